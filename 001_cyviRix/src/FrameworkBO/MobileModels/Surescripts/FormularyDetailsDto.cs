@@ -1,0 +1,15 @@
+using FrameworkBO.MobileModels.Surescripts.PMBC;
+
+namespace FrameworkBO.MobileModels.Surescripts
+{
+    /// <summary>
+    /// Holds both formulary results, pricing and coverage, and the RFS formulary. Either one may be
+    /// null.
+    /// </summary>
+    public class FormularyDetailsDto
+    {
+        public ResponseDto ResponsePMBC { get; set; }
+
+        public RFS.ResponseDto ResponseRFS { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace FrameworkBO.MobileModels.Surescripts
+{
+    /// <summary>
+    /// Role of a medication among the choices offered.
+    /// </summary>
+    public enum MedicationAlternativeTypeEnum
+    {
+        Selected,
+        Alternative,
+        AlternativeSubstitute,
+        SubstituteNonFormulary,
+    }
+}

@@ -1,0 +1,17 @@
+namespace FrameworkBO.MobileModels.Surescripts
+{
+    /// <summary>
+    /// Lowercase member names are kept as they stand.
+    /// </summary>
+    public enum StatusEnum
+    {
+        none,
+        denied,
+        insufficient,
+        unchanged,
+        processing,
+        completed,
+        error,
+        disposed
+    }
+}

@@ -1,0 +1,7 @@
+namespace FrameworkBO.Util.DirectMail.Nitor
+{
+    public class ResponseBodyContent
+    {
+        public string content { get; set; }
+    }
+}

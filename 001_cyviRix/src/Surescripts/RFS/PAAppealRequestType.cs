@@ -1,0 +1,67 @@
+namespace Surescripts.RFS {
+    using System.Xml.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://pa-structures.services.pmbc.com")]
+    public partial class PAAppealRequestType {
+        
+        private string pACaseIDField;
+        
+        private string appealCaseIDField;
+        
+        private DateType deadlineForReplyField;
+        
+        private PAQuestionSetGroupForRequest questionSetField;
+        
+        private string pANoteField;
+        
+        public string PACaseID {
+            get {
+                return this.pACaseIDField;
+            }
+            set {
+                this.pACaseIDField = value;
+            }
+        }
+        
+        public string AppealCaseID {
+            get {
+                return this.appealCaseIDField;
+            }
+            set {
+                this.appealCaseIDField = value;
+            }
+        }
+        
+        public DateType DeadlineForReply {
+            get {
+                return this.deadlineForReplyField;
+            }
+            set {
+                this.deadlineForReplyField = value;
+            }
+        }
+        
+        public PAQuestionSetGroupForRequest QuestionSet {
+            get {
+                return this.questionSetField;
+            }
+            set {
+                this.questionSetField = value;
+            }
+        }
+        
+        public string PANote {
+            get {
+                return this.pANoteField;
+            }
+            set {
+                this.pANoteField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using cyviRix.Framework.CustomAttributes;
+using System.Xml.Serialization;
+using System.ServiceModel;
+using cyviRix.Framework.ServiceModel;
+using cyviRix.FrameworkBO.Util.SMSServices;
+using cyviRix.FrameworkBO.Services.SMS;
+using cyviRix.FrameworkBO.Services.SMS.Models;
+using cyviRix.FrameworkBO.Repositories.Models;
+using System.IO.Ports;
+using FrameworkBO.MobileNeo;
+using cyviRix.FrameworkBO.WebAPI.ViewModels;
+using cyviRix.FrameworkBO.Util.ServiceConfiguration;
+using System.IO.Pipes;
+using cyviRix.SmsGateway.Interfaces;
+using System.Dynamic;
+using Framework.WCF.Helper;
+using cyviRix.AppServer.Email.Interfaces;
+using cyviRix.FrameworkBO.Services.Notifications.DependencyStatus.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
+using cyviRix.FrameworkBO.Services.Notifications.NotificationPermissions;
+
+namespace cyviRix.FrameworkBO.ClientEndpoints
+{
+    /// <summary>
+    /// Created through the dependency injection creator, with no ServiceBehavior of its own.
+    /// </summary>
+    [CustomInstanceCreator(typeof(Util.DependencyResolver.DependencyInjectionCreator))]
+    public class NotificationClientEndpoint
+    {
+        private readonly IEmailDependencyStatusLookupService emailDependencyStatusLookupService;
+        private readonly ISmsDependencyStatusLookupService smsDependencyStatusLookupService;
+        private readonly INotificationPermisionStatusLookupService notificationPermisionStatusLookupService;
+        /// <summary>
+        /// The three lookup services are used for the whole life of the instance, so every query
+        /// goes to the same objects.
+        /// </summary>
+        public NotificationClientEndpoint(IEmailDependencyStatusLookupService emailDependencyStatusLookupService, ISmsDependencyStatusLookupService smsDependencyStatusLookupService, INotificationPermisionStatusLookupService notificationPermisionStatusLookupService)
+        {
+            this.emailDependencyStatusLookupService = emailDependencyStatusLookupService;
+            this.smsDependencyStatusLookupService = smsDependencyStatusLookupService;
+            this.notificationPermisionStatusLookupService = notificationPermisionStatusLookupService;
+        }
+
+        /// <summary>
+        /// Passes the email readiness report straight through from the lookup service, with no
+        /// caching or extra checks.
+        /// </summary>
+        public EmailDependencyStatusesDto GetEmailDependencyStatus()
+        {
+            var results = emailDependencyStatusLookupService.EmailDependencyStatuses();
+            return results;
+        }
+
+        /// <summary>
+        /// Passes the text message readiness report straight through from the lookup service, with
+        /// no caching or extra checks.
+        /// </summary>
+        public SmsDependencyStatusesDto GetSmsDependencyStatus()
+        {
+            var results = smsDependencyStatusLookupService.SmsDependencyStatuses();
+            return results;
+        }
+
+        /// <summary>
+        /// Permission lookups come from the same service for email, and it is called again on every
+        /// request.
+        /// </summary>
+        public EmailNotificationPermissionsDto GetEmailNotificationPermissions()
+        {
+            var results = notificationPermisionStatusLookupService.GetEmailNotificationPermissions();
+            return results;
+        }
+
+        /// <summary>
+        /// Permission lookups come from the same service for text messages, and it is called again
+        /// on every request.
+        /// </summary>
+        public SmsNotificationPermissionsDto GetSmsNotificationPermissions()
+        {
+            var results = notificationPermisionStatusLookupService.GetSmsNotificationPermissions();
+            return results;
+        }
+
+    }
+}

@@ -1,0 +1,13 @@
+using cyviRix.Prm.BusinessObject;
+using Neo.Core;
+
+namespace cyviRix.FrameworkBO.Interfaces
+{
+    /// <summary>
+    /// Returns the list find control behavior registered under the given Id.
+    /// </summary>
+    public interface IDynamicFindControlService
+    {
+        ListFindControlBehavior GetListFindControlBehavior(ObjectContext oc, string Id);
+    }
+}

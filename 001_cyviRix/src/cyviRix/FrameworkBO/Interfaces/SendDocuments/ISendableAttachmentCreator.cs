@@ -1,0 +1,20 @@
+using AppService.Frameworks.Validation;
+using Neo.Core;
+using System;
+
+namespace cyviRix.FrameworkBO.Interfaces.SendDocuments
+{
+    using Services.SendDocuments.Models;
+
+    /// <summary>
+    /// Prepares an attachment for sending.
+    /// </summary>
+    public interface ISendableAttachmentCreator
+    {
+        /// <summary>
+        /// The result wraps the sendable attachment built from the setup data.
+        /// </summary>
+        CommandResult<SendDocumentSendableAttachment> Create(ObjectContext objectContext, Guid attachmentUid,
+            SendDocumentSetupData setupData);
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace cyviRix.FrameworkBO.MobileModels.AddIn
+{
+    /// <summary>
+    /// Common fields shared by note processor values and diagnoses.
+    /// </summary>
+    public class NoteProcessorEntry
+    {
+        public NoteProcessorType Type { get; set; }
+        public NoteProcessorStatus Status { get; set; }
+        public string Name { get; set; }
+    }
+}

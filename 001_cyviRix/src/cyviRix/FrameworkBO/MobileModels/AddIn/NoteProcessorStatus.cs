@@ -1,0 +1,13 @@
+namespace cyviRix.FrameworkBO.MobileModels.AddIn
+{
+    /// <summary>
+    /// What to do with a note after comparison.
+    /// </summary>
+    public enum NoteProcessorStatus
+    {
+        Add,
+        Delete,
+        UpdateNotRequired,
+        UpdateRequired
+    }
+}

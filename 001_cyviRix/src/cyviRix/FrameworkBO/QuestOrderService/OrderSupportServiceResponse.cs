@@ -1,0 +1,28 @@
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace cyviRix.FrameworkBO.QuestOrderService
+{
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.2612.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="java:com.medplus.serviceHub.orders.webservice")]
+    public partial class OrderSupportServiceResponse : OrderResponse {
+        
+        private OrderSupportDocument[] orderSupportDocumentsField;
+
+        [System.Xml.Serialization.SoapElementAttribute(IsNullable=true)]
+        public OrderSupportDocument[] orderSupportDocuments {
+            get {
+                return this.orderSupportDocumentsField;
+            }
+            set {
+                this.orderSupportDocumentsField = value;
+                this.RaisePropertyChanged("orderSupportDocuments");
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace cyviRix.FrameworkBO.Repositories.Interfaces
+{
+    public interface INotificationPermissions
+    {
+        bool SendingOfEmailEnabledIfTestDatabase();
+
+        bool SendingOfSmsMessageEnabledIfTestDatabase();
+    }
+}

@@ -1,0 +1,12 @@
+using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
+
+namespace cyviRix.FrameworkBO.Services.BatchProcessing.Interfaces {
+	/// <summary>
+	/// Builds the batch command that sends marketing notifications to patients from a staging
+	/// request.
+	/// </summary>
+	public interface IPatientMarketingCommandFactory {     
+		ICommandWithActionResult CreateSendNotificationsToPatientCommand(BatchProcessStagingRequest batchProcessStagingRequest);     
+	}
+}

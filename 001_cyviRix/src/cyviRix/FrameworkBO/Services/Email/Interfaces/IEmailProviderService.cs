@@ -1,0 +1,11 @@
+using cyviRix.FrameworkBO.Services.Email.Models;
+
+namespace cyviRix.FrameworkBO.Services.Email.Interfaces {
+	/// <summary>
+	/// Sends mail through the configured provider.
+	/// </summary>
+	public interface IEmailProviderService {
+		SendEmailResponse Send(Models.Email email);
+		bool GetIsSetup();
+	}
+}

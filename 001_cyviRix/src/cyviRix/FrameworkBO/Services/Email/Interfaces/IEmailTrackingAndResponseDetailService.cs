@@ -1,0 +1,13 @@
+using cyviRix.FrameworkBO.Repositories.Models;
+using cyviRix.FrameworkBO.Repositories.Models.Filters;
+using System;
+using cyviRix.FrameworkBO.Services.Email.Models;
+
+namespace cyviRix.FrameworkBO.Services.Email.Interfaces {
+	/// <summary>
+	/// Reads delivery tracking and response detail for one sent email.
+	/// </summary>
+	public interface IEmailTrackingAndResponseDetailService {
+		EmailTrackingAndResponseDetail Read(Guid emailTrackingUid);
+	}
+}

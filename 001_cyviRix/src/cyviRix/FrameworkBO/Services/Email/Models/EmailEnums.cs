@@ -1,0 +1,31 @@
+namespace cyviRix.FrameworkBO.Services.Email.Models {
+	/// <summary>
+	/// The numeric values are fixed, so adding members does not change the numbers of existing
+	/// ones.
+	/// </summary>
+	public enum EmailStatusEnum {
+		Undefined = 0,
+		Bounce = 1,
+		Click = 2,
+		Deferred = 3,
+		Delivered = 4,
+		Dropped = 5,
+		Group_Resubscribe = 6,
+		Group_Unsubscribe = 7,
+		Open = 8,
+		Processed = 9,
+		Sent = 10,
+		SpamReport = 11,
+		Unsubscribe = 12,
+		Resubscribe = 13,
+	}
+
+	/// <summary>
+	/// Summarises block state as none, partial or full.
+	/// </summary>
+	public enum EmailBlockStatusMasterState {
+		Unblocked,
+		PartiallyBlocked,
+		FullyBlocked
+	}
+}

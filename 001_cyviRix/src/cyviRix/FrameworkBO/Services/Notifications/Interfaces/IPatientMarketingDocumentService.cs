@@ -1,0 +1,15 @@
+using System;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
+
+namespace cyviRix.FrameworkBO.Services.Notifications.Interfaces
+{
+    public interface IPatientMarketingDocumentService
+    {
+        /// <summary>
+        /// Both methods return the batch detail document converted to PDF for viewing.
+        /// </summary>
+        NotificationDocumentContent GetRtfDocumentAsPdfForViewing(Guid batchProcessUid, Guid batchProcessDetailUid);
+
+        NotificationDocumentContent GetTextDocumentAsPdfForViewing(Guid batchProcessUid, Guid batchProcessDetailUid);
+    }
+}

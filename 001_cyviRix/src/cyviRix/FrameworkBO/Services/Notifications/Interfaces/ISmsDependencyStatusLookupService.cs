@@ -1,0 +1,12 @@
+using cyviRix.FrameworkBO.Services.Notifications.Models;
+
+namespace cyviRix.FrameworkBO.Services.Notifications.Interfaces
+{
+    public interface ISmsDependencyStatusLookupService
+    {
+        /// <summary>
+        /// Tells whether the services that SMS depends on are available.
+        /// </summary>
+        SmsDependencyStatusesDto SmsDependencyStatuses();
+    }
+}

@@ -1,0 +1,27 @@
+using Neo.Core;
+using Neo.Core.Objects;
+using Neo.Framework;
+using Neo.Framework.Objects;
+using System.Xml.Serialization;
+
+namespace cyviRix.FrameworkBO.USCDI
+{
+	/// <summary>
+	/// The names of the notes and narratives available through USCDI
+	/// </summary>
+	public enum USCDI_NoteType
+	{
+		/// <summary>
+		/// Member order sets the underlying integer values, so insert new names at the end if
+		/// values are stored or serialized.
+		/// </summary>
+		ConsultationNote,
+		DischargeSummaryNote,
+		HistoryAndPhysical,
+		ProcedureNote,
+		ProgressNote,
+		ImagingNarrative,
+		LaboratoryReportNarrative,
+		PathologyReportNarrative
+	}
+}

@@ -1,0 +1,10 @@
+namespace cyviRix.FrameworkBO.Util.Notifications.NotificationLogging
+{
+	public interface INotificationLoggerSetup
+	{
+		/// <summary>
+		/// Configures notification logging.
+		/// </summary>
+		void Setup();
+	}
+}

@@ -1,0 +1,19 @@
+using cyviRix.Prm.BusinessObject;
+
+namespace cyviRix.FrameworkBO.Util.SMSServices
+{
+	public interface ISMSConfigurationService
+	{
+		/// <summary>
+		/// The client id used for Norsavia.
+		/// </summary>
+		string NorsaviaClientId { get; }
+		string ApiKey { get; }
+		bool IsSMSServiceLicensed();
+		string AccountID { get; }
+		/// <summary>
+		/// Returns the customer number used for registration.
+		/// </summary>
+		string RegistrationCustomerNumber();
+	}
+}

@@ -1,0 +1,8 @@
+namespace cyviRix.FrameworkBO.Util.ServiceUtils
+{
+    public interface IServiceInstanceWithInstanceId
+    {
+        string InstanceId { get; }
+    }
+
+}

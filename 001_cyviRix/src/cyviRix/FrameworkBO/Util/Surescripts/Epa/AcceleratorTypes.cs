@@ -1,0 +1,9 @@
+namespace cyviRix.FrameworkBO.Util.Surescripts.Epa
+{
+    public enum AcceleratorTypes
+    {
+        None = 0
+        , ePA = 1
+    }
+
+}

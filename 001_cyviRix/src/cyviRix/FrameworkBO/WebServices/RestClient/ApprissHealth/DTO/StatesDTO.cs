@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace cyviRix.FrameworkBO.WebServices.RestClient.ApprissHealth.DTO
+{
+    /// <summary>
+    /// Wraps the list so it serializes as an object holding a "states" array.
+    /// </summary>
+    public class StatesDTO
+    {
+        public List<string> states { get; set; }
+    }
+}

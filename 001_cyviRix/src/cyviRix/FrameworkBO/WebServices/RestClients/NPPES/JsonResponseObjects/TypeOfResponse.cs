@@ -1,0 +1,8 @@
+namespace cyviRix.FrameworkBO.WebServices.RestClients.NPPES.JsonResponseObjects
+{
+	public enum TypeOfResponse
+	{
+		Provider,
+		Organization
+	}
+}

@@ -1,0 +1,7 @@
+namespace cyviRix.FrameworkBO.WebServices.RestClients.PlatformServices.Terminology
+{
+    public enum Module
+    {
+        ImoProblemSearch = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace cyviRix.FrameworkBO.WebServices.RestClients.PlatformServices.Terminology
+{
+    public enum ResponseStatus
+    {
+        Failure = 0,
+        Success = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.Interface
+{
+    public interface IChironInsurance
+    {
+        bool CreateInsurance();
+
+        void GetInsurance();
+    }
+}

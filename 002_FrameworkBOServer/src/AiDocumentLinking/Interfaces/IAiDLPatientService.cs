@@ -1,0 +1,14 @@
+using FrameworkBO.Server.AiDocumentLinking.Models;
+using cyviRix.Prm.BusinessObject;
+using Neo.Core;
+
+namespace FrameworkBO.Server.AiDocumentLinking.Interfaces
+{
+	/// <summary>
+	/// This service will query for the patient based on the Aidl Documents metadata (First and Last name, Date of Birth, MRN).
+	/// </summary>
+	public interface IAiDlPatientService
+	{
+		(Patient patient, string matchNote) GetPatientByMatchingValues(ObjectContext objectContext, AidlDocumentContext documentContext);
+	}
+}

@@ -1,0 +1,32 @@
+using FrameworkBO.Server.DravaTo.Models;
+
+namespace FrameworkBO.Server.DravaTo.Extensions
+{
+    public static class PayloadContextExtensions
+    {
+        /// <summary>
+        /// Records one polling result, filing it under success or failure by the validation
+        /// outcome; type defaults to Person.
+        /// </summary>
+        public static void AddPayloadUpdateIdentifier(
+            this PayloadContext payloadContext, 
+            UpdateValidationResult validationResult,
+            PollingDetailsUpdateType type = PollingDetailsUpdateType.Person)
+        {
+            var details = new PollingUpdateIdentifier
+            {
+                Result = validationResult,
+                Type = type
+            };
+
+            if (validationResult.IsSuccess)
+            {
+                payloadContext.PollingDetails.SuccessIdentifiers.Add(details);
+            }
+            else
+            {
+                payloadContext.PollingDetails.FailureIdentifiers.Add(details);
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using AppService.Frameworks.Validation;
+using cyviRix.FrameworkBO.Server.Interfaces.Services.Email;
+using cyviRix.FrameworkBO.Services.Email.Models;
+using cyviRix.FrameworkBO.Services.Email.Models.Requests;
+using FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses;
+using cyviRix.FrameworkBO.Server.Interfaces.Services;
+
+using Neo.Core;
+using System;
+
+namespace FrameworkBO.Server.Email
+{
+    /// <summary>
+    /// Looks up the callback definition that was registered for one tracked email.
+    /// </summary>
+    public interface IEmailTrackingService
+    {
+        /// <summary>
+        /// get the listener notification
+        /// </summary>
+        EmailTrackingCallbackDefinition GetListenerNotification(Guid emailTrackingUid);
+    }
+}

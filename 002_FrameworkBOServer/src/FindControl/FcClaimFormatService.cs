@@ -1,0 +1,24 @@
+using AppService.Core.Models.ApiInformation;
+using AppService.Core.Models.FindControl;
+
+using FrameworkBO.Server.Interfaces.ApiInformation;
+using FrameworkBO.Server.Interfaces.FindControl;
+
+using FrameworkInterfaces;
+
+using Neo.Core;
+
+using Newtonsoft.Json.Linq;
+
+namespace FrameworkBO.Server.FindControl
+{
+    /// <summary>
+    /// Declares no behavior of its own and uses every base find-control operation as it stands.
+    /// </summary>
+    public class FcClaimFormatService : FindControlBaseService
+    {
+        public FcClaimFormatService(FindControlBaseServiceDependencies dependencies) : base(dependencies)
+        {
+        }
+    }
+}

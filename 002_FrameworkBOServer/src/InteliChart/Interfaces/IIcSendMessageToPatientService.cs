@@ -1,0 +1,10 @@
+using FrameworkBO.Server.InteliChart.Models;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
+namespace FrameworkBO.Server.InteliChart.Interfaces
+{
+    public interface IIcSendMessageToPatientService
+    {
+        (PayloadContext, IcSendMessageToPatientResponse) SendOnDemand(IcSendMessageToPatientRequest request);
+    }
+}

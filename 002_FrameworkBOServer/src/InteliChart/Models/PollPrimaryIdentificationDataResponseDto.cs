@@ -1,0 +1,13 @@
+using cyviRix.FrameworkBO.InteliChart.Models;
+using System.Collections.Generic;
+
+namespace FrameworkBO.Server.InteliChart.Models
+{
+    public class PollPrimaryIdentificationDataResponseDto : PollBaseResponse
+    {
+        /// <summary>
+        /// Not initialized, so it stays null unless it is set.
+        /// </summary>
+        public IEnumerable<IcPrimaryIdentificationInfoDto> PrimaryIdentificationInfo { get; set; }
+    }
+}

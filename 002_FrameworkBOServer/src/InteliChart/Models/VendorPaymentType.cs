@@ -1,0 +1,11 @@
+namespace FrameworkBO.Server.InteliChart.Models
+{
+    /// <summary>
+    /// Previsit or balance payments.
+    /// </summary>
+    public enum VendorPaymentType
+    {
+        Previsit = 1,
+        Balance = 2
+    }
+}

@@ -1,0 +1,32 @@
+using AppService.Core.Models.AppointmentQueue;
+using FrameworkBO.Server.Interfaces.PatientMenu;
+using cyviRix.FrameworkBO.PatientMenu;
+using System.Collections.Generic;
+
+namespace FrameworkBO.Server.PatientMenu.MenuItems
+{
+    /// <summary>
+    /// Single desktop-only entry for patient results. It needs a selected patient and both security
+    /// ids.
+    /// </summary>
+    public class PatientResultsMenuItem : SinglePatientMenuItemBase
+    {
+        public PatientResultsMenuItem()
+            : base("mcPatientResults", PatientMenuItemDisplayOrder.PatientResultsDisplayOrder, true)
+        {
+
+        }
+
+        protected override ActionMenuDetailDto CreateMenuItem(PatientMenuItemCreateContext createContext)
+        {
+            var detail = new ActionMenuDetailDto()
+            {
+                MenuText = "Patient Results",
+                Name = Name
+            };
+            detail.Filters[ActionMenuFilterType.HasASelectedPatientFilter] = ActionMenuFilterShowHideTypes.Show;
+            detail.SecurityIds = new List<string>() { "ClinicalInformation", "resulttracking" };
+            return detail;
+        }
+    }
+}
