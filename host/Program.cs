@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Threading;
+
+namespace FrameworkBO.Host
+{
+    /// <summary>
+    /// The start: composes the server (<see cref="Server.Start"/>) and runs until stopped.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            using (var stopped = new ManualResetEvent(false))
+            using (Server.Start(Console.Out))
+            {
+                Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
+                Console.WriteLine("Running; Ctrl+C stops.");
+                stopped.WaitOne();
+            }
+            return 0;
+        }
+    }
+
+    /// <summary>
+    /// The server's composition, in one place that the start, the tests and tries call alike.
+    /// </summary>
+    public sealed class Server : IDisposable
+    {
+        public static Server Start(TextWriter log)
+        {
+            var server = new Server();
+            log.WriteLine("FrameworkBO server started.");
+            return server;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
