@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.AddIn
+{
+    public class AngularHomepageFavoritesDto
+    {
+    }
+}

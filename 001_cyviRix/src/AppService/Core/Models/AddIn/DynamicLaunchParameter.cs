@@ -1,0 +1,9 @@
+using System;
+
+namespace AppService.Core.Models.AddIn
+{
+    public class DynamicLaunchParameter
+    {
+        public Guid Id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.AddIn
+{
+    public class FHIRClientConfigurationItem
+    {
+        public string PredefinedKeyId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.AppointmentQueue
+{
+    public class ActionMenuDetailsDto
+    {
+        public object Details { get; set; }
+    }
+}

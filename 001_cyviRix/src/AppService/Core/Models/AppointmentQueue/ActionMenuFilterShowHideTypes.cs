@@ -1,0 +1,10 @@
+namespace AppService.Core.Models.AppointmentQueue
+{
+    public enum ActionMenuFilterShowHideTypes
+    {
+        Hide,
+        Show,
+        ShowAll,
+        ShowFirst
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.AppointmentQueue
+{
+    public class AppointmentQueueDetailDto
+    {
+        public string AccountId { get; set; }
+        public string AppointmentId { get; set; }
+        public string AppointmentReason { get; set; }
+        public IEnumerable<IcAppointmentStatusUpdateDto> AppointmentStatus { get; set; }
+        public string AppointmentTime { get; set; }
+        public string AppointmentType { get; set; }
+        public string BillingProviderId { get; set; }
+        public ListCalendar Calendar { get; set; }
+        public object CalendarTimeZoneShort { get; set; }
+        public DateTime? CheckInTime { get; set; }
+        public object CollectionAlerted { get; set; }
+        public Guid CollectionStatusUid { get; set; }
+        public DateType DateOfBirth { get; set; }
+        public DateTime? DischargeTime { get; set; }
+        public string EligibilityNote { get; set; }
+        public string EligibilityStatus { get; set; }
+        public string ExternalId { get; set; }
+        public string FinancialCenterId { get; set; }
+        public string LanguageId { get; set; }
+        public string LanguageName { get; set; }
+        public string MRN { get; set; }
+        public string PatientAkaName { get; set; }
+        public Guid PatientId { get; set; }
+        public string RenderingProviderId { get; set; }
+        public string Room { get; set; }
+        public string ScheduleType { get; set; }
+        public Guid? ServiceSiteId { get; set; }
+        public object UnsubmittedChargeCapture { get; set; }
+        public Guid VisitId { get; set; }
+        public List<AppService.Core.Models.Appointments.VisitNoteSummaryDto> VisitNoteSummaries { get; set; }
+    }
+}

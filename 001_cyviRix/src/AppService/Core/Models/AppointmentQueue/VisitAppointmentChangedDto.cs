@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.AppointmentQueue
+{
+    public class VisitAppointmentChangedDto
+    {
+        public string AppointmentId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.Appointments
+{
+    public class RoomRequestDto
+    {
+        public string RoomType { get; set; }
+    }
+}

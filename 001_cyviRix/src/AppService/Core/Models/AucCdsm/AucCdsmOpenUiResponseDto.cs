@@ -1,0 +1,13 @@
+namespace AppService.Core.Models.AucCdsm
+{
+    public class AucCdsmOpenUiResponseDto
+    {
+        public string CustomerUUId { get; set; }
+        public string Error { get; set; }
+        public string SessionUUId { get; set; }
+        public string Token { get; set; }
+        public string Url { get; set; }
+        public string UrlWithQueryParams { get; set; }
+        public string VisitProcedureId { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace AppService.Core.Models.AucCdsm
+{
+    public enum AucCdsmStatus
+    {
+        ButtonHidden,
+        Required
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace AppService.Core.Models.BatchProcess
+{
+    public class SendMessagePatient
+    {
+        public Guid BatchProcessDetailUid { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.BatchProcess
+{
+    public class ViewBatchProcessCombinedUdsDto
+    {
+    }
+}

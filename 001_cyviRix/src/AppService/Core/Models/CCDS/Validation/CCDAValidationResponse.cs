@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.CCDS.Validation
+{
+    public class CCDAValidationResponse
+    {
+    }
+}

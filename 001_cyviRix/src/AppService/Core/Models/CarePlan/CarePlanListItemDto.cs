@@ -1,0 +1,17 @@
+using System;
+
+namespace AppService.Core.Models.CarePlan
+{
+    public class CarePlanListItemDto
+    {
+        public object CareTeam { get; set; }
+        public DateTime? CreatedDate { get; set; }
+        public Guid ListCarePlanUid { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public Guid PatientCarePlanUid { get; set; }
+        public Guid PatientUid { get; set; }
+        public string ReasonForDelete { get; set; }
+        public Guid VisitId { get; set; }
+    }
+}

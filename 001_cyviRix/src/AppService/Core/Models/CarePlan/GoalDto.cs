@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.CarePlan
+{
+    public class GoalDto
+    {
+        public bool Achieved { get; set; }
+        public AppService.Core.Models.Common.TimeFrameTypeDto AchievedDateTimeFrame { get; set; }
+        public Guid? AnswerUid { get; set; }
+        public string Author { get; set; }
+        public AppService.Core.Models.Common.TimeFrameTypeDto DateToAchieveTimeFrame { get; set; }
+        public AppService.Core.Models.Common.TimeFrameTypeDto EndDateTimeFrame { get; set; }
+        public Guid? GoalUid { get; set; }
+        public Guid GroupingUid { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public SearchResultObservationDto Observation { get; set; }
+        public Guid PatientCarePlanUid { get; set; }
+        public Guid PatientGoalHistoryUid { get; set; }
+        public Guid PatientUid { get; set; }
+        public Guid ProviderUid { get; set; }
+        public Guid QuestionUid { get; set; }
+        public string ReasonForDelete { get; set; }
+        public List<Guid> RelatedHealthConcernGroupingUids { get; set; }
+        public object Reviews { get; set; }
+        public AppService.Core.Models.Common.TimeFrameTypeDto StartDateTimeFrame { get; set; }
+        public List<string> Values { get; set; }
+        public DateTime? VisitDate { get; set; }
+        public Guid VisitId { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+
+namespace AppService.Core.Models.CarePlan
+{
+    public class HealthConcernDto
+    {
+        public string Concern { get; set; }
+        public Guid GroupingUid { get; set; }
+        public bool IsRisk { get; set; }
+        public string Notes { get; set; }
+        public Guid PatientCarePlanUid { get; set; }
+        public Guid PatientHealthConcernsHistoryUid { get; set; }
+        public object PatientObservationItems { get; set; }
+        public Guid PatientUid { get; set; }
+        public string ReasonForDelete { get; set; }
+        public object RelatedPatientHistory { get; set; }
+        public object RelatedPatientProblemDiagnoses { get; set; }
+        public Guid StatusUid { get; set; }
+        public string TableId { get; set; }
+        public string TableName { get; set; }
+        public DateTime? VisitDate { get; set; }
+        public Guid VisitId { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.CarePlan.InterfaceDtos
+{
+    public interface IGroupedHistoryDto
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.CarePlan
+{
+    public class SearchResultGoalDto
+    {
+    }
+}

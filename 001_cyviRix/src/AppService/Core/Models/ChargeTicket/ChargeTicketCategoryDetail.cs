@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.ChargeTicket
+{
+    public class ChargeTicketCategoryDetail
+    {
+        public ChargeTicketCategoryDto ChargeTicketCategory { get; set; }
+        public Guid ChargeTicketId { get; set; }
+        public string ChargeTicketType { get; set; }
+        public IList<Guid> ChildCategories { get; set; }
+        public IList<ChargeTicketDetailDto> Items { get; set; }
+        public ChargeTicketCategoryDetail.ChargeTicketType TicketType { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+namespace AppService.Core.Models.ChargeTicket
+{
+    public interface IChargeTicketProcItemDto
+    {
+        string AddToHistoryGroupId { get; set; }
+        string Code { get; set; }
+        string Description { get; set; }
+        int DisplayOrder { get; set; }
+        string HistoryGroupName { get; set; }
+        bool IsEM { get; set; }
+        object Lab { get; set; }
+        string LaboratoryId { get; set; }
+        int MedId { get; set; }
+        object Modifiers { get; set; }
+        string Notes { get; set; }
+        string ProcedureId { get; set; }
+        string ProcedurePanelId { get; set; }
+        AppService.Core.Models.FND.History.ProcedureTypeofVaccineDto ProcedureTypeofVaccine { get; set; }
+        object Qty { get; set; }
+        string ShortDescription { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.CombinedUDS
+{
+    public class UdsHealthCenterReportingData
+    {
+    }
+}

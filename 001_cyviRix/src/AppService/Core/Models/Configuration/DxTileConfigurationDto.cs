@@ -1,0 +1,10 @@
+namespace AppService.Core.Models.Configuration
+{
+    public class DxTileConfigurationDto
+    {
+        public string InstanceId { get; set; }
+        public string Name { get; set; }
+        public object Pk { get; set; }
+        public object observationItemIds { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace AppService.Core.Models.Configuration
+{
+    public class GroupUIConfigurationDto
+    {
+        public string DataTypeId { get; set; }
+        public DateTime LastModifiedDate { get; set; }
+        public string Name { get; set; }
+        public object Pk { get; set; }
+        public object UserDefined { get; set; }
+    }
+}

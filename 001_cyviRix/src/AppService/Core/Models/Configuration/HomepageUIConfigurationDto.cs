@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Configuration
+{
+    public class HomepageUIConfigurationDto
+    {
+    }
+}

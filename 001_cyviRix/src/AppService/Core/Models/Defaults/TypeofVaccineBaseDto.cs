@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Defaults
+{
+    public class TypeofVaccineBaseDto
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.Defaults
+{
+    public class VaccineGroup
+    {
+        public List<AppService.Core.Models.FND.History.ImmunizationHistoryDto> HistoryRows { get; set; }
+        public string VaccineGroupName { get; set; }
+        public string VaccineId { get; set; }
+    }
+}

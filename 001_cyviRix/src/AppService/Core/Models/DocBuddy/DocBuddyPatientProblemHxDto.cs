@@ -1,0 +1,13 @@
+using System;
+
+namespace AppService.Core.Models.DocBuddy
+{
+    public class DocBuddyPatientProblemHxDto
+    {
+        public bool Inactive { get; set; }
+        public object NotesHTML { get; set; }
+        public object NotesRTF { get; set; }
+        public Guid PatientProblemUid { get; set; }
+        public Guid VisitDiagnosisUid { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace AppService.Core.Models.Dosing
+{
+    public class PatientDosingDetailsDto
+    {
+        public int AgeInDays { get; set; }
+        public object HeightInCm { get; set; }
+        public DateTime? HeightPerformedDate { get; set; }
+        public object WeightInKg { get; set; }
+        public DateTime? WeightPerformedDate { get; set; }
+    }
+}

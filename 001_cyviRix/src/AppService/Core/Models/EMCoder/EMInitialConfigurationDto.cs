@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.EMCoder
+{
+    public class EMInitialConfigurationDto
+    {
+    }
+}

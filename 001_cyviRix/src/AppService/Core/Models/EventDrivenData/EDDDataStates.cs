@@ -1,0 +1,9 @@
+namespace AppService.Core.Models.EventDrivenData
+{
+    public enum EDDDataStates
+    {
+        DataChanged,
+        DataIsRead,
+        DataIsStable
+    }
+}

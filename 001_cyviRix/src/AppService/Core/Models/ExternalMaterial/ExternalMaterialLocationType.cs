@@ -1,0 +1,10 @@
+namespace AppService.Core.Models.ExternalMaterial
+{
+    public enum ExternalMaterialLocationType
+    {
+        Banner,
+        Me,
+        NavBar,
+        None
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.ExternalMaterial
+{
+    public class ExternalMaterialSettingsDto
+    {
+        public IEnumerable<ExternalMaterialSourceDto> ExternalMaterialSource { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace AppService.Core.Models.ExternalMaterial
+{
+    public class GetSettingArgs
+    {
+        public string SearchBuildNumber { get; set; }
+        public string SearchVersion { get; set; }
+        public Guid UserId { get; set; }
+    }
+}

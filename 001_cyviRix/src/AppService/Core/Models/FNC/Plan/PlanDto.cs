@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.FNC.Plan
+{
+    public class PlanDto
+    {
+    }
+}

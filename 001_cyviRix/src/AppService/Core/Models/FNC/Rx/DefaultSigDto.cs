@@ -1,0 +1,14 @@
+using System;
+
+namespace AppService.Core.Models.FNC.Rx
+{
+    public class DefaultSigDto
+    {
+        public string ExternalId { get; set; }
+        public string KdbConfigurationId { get; set; }
+        public string MedicationSigId { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public Guid ProviderDefaultSigId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.FNC.Rx
+{
+    public class RxHistoryDto
+    {
+        public List<AppService.Core.Models.FNC.Rx.RxHistoryDto.RxHistoryMedicationGroupDto> Groups { get; set; }
+        public PatientTakesNoMedicationsDto PatientTakesNoMeds { get; set; }
+        public object TotalHistoryMedications { get; set; }
+    }
+}

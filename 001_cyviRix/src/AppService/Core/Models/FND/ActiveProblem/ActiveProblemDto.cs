@@ -1,0 +1,16 @@
+namespace AppService.Core.Models.FND.ActiveProblem
+{
+    public class ActiveProblemDto
+    {
+        public ActiveProblemItemDto[] ActiveProblemItems { get; set; }
+        public AppService.Core.Models.FNC.ColumnItemDto<ActiveProblemColumns>[] ColumnItems { get; set; }
+        public object ContainsSuspected { get; set; }
+        public decimal HCCActiveHistoryTotal { get; set; }
+        public decimal HCCDiseaseTotal { get; set; }
+        public object HccActiveHistoryCategoryTotal { get; set; }
+        public object HccCategoryTotal { get; set; }
+        public object ReadOnly { get; set; }
+        public int ReportYear { get; set; }
+        public bool ShowHccModelCat { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace AppService.Core.Models.FND.ActiveProblem
+{
+    public class ActiveProblemImoIplCleanupDto
+    {
+        public bool DeleteItem { get; set; }
+        public bool DuplicateItem { get; set; }
+        public bool LapsedItem { get; set; }
+        public object Pk { get; set; }
+        public object ReasonForDelete { get; set; }
+        public bool ResolvedInactiveItem { get; set; }
+        public DateTime? ResolvedTimeFrame { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.FND.ActivitySinceLastVisit
+{
+    public class ASLVAdditionalInformation
+    {
+        public object NotesHTML { get; set; }
+    }
+}

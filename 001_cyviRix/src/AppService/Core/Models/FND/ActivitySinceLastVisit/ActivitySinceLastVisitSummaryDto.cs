@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.FND.ActivitySinceLastVisit
+{
+    public class ActivitySinceLastVisitSummaryDto
+    {
+        public string Content { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.FND.AppointmentHistory
+{
+    public class AppointmentHistoryDtos
+    {
+        public object AppointmentHistoriesDto { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.FND.AppointmentHistory
+{
+    public class AppointmentStatusIdsDto
+    {
+        public object AppointmentStatusIds { get; set; }
+    }
+}

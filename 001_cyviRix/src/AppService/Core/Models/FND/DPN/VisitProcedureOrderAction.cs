@@ -1,0 +1,10 @@
+using System;
+
+namespace AppService.Core.Models.FND.DPN
+{
+    public class VisitProcedureOrderAction
+    {
+        public VisitProcedure VisitProcedure { get; set; }
+        public Guid VisitProcedureUid { get; set; }
+    }
+}

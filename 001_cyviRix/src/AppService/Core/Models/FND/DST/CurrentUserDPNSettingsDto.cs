@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.FND.DST
+{
+    public class CurrentUserDPNSettingsDto
+    {
+        public string DynamicProcedureNoteXml { get; set; }
+    }
+}

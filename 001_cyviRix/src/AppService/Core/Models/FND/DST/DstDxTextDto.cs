@@ -1,0 +1,17 @@
+using System;
+
+namespace AppService.Core.Models.FND.DST
+{
+    public class DstDxTextDto
+    {
+        public object Dx { get; set; }
+        public object OptionalMacros { get; set; }
+        public Guid PatientProblemDiagnosisHistoryId { get; set; }
+        public Guid Pk { get; set; }
+        public bool ReadOnly { get; set; }
+        public bool ShouldRunDrugScreening { get; set; }
+        public string Text { get; set; }
+        public DateTime? VisitDate { get; set; }
+        public Guid VisitId { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace AppService.Core.Models.FND.DST
+{
+    public class DstObservationDto
+    {
+        public string AbnormalFlagCode { get; set; }
+        public AppService.Core.Models.FND.FndPatientCarePlan.FndObservationGoalDto Goal { get; set; }
+        public bool IsBloodPressure { get; set; }
+        public bool IsVitals { get; set; }
+        public string ObservationName { get; set; }
+        public DateTime PerformDate { get; set; }
+        public object Pk { get; set; }
+        public DstObservationValueDto Result { get; set; }
+        public DstObservationValueDto[] Trend { get; set; }
+        public string UnitOfMeasure { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace AppService.Core.Models.FND.Documents
+{
+    public class UDFAttachmentGroup
+    {
+        public Guid AttachmentGroupUid { get; set; }
+        public Guid AttachmentTypeUid { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.FND.Favorite
+{
+    public class DpnNodeDto
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.FND.FndPatientCarePlan
+{
+    public class FndCarePlanDto
+    {
+    }
+}

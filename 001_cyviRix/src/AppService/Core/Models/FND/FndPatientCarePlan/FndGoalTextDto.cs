@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.FND.FndPatientCarePlan
+{
+    public class FndGoalTextDto
+    {
+        public string goalText { get; set; }
+    }
+}

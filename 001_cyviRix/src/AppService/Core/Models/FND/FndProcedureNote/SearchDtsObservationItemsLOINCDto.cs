@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.FND.FndProcedureNote
+{
+    public class SearchDtsObservationItemsLOINCDto
+    {
+        public string LOINCGroupId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace AppService.Core.Models.FND.FndVisitProcedure
+{
+    public class VisitProcedureDXAssociationDto
+    {
+        public string DiagnosisDescription { get; set; }
+        public int DisplayOrder { get; set; }
+        public string ProcedureDescription { get; set; }
+        public int VisitDiagnosisDisplayOrder { get; set; }
+        public string VisitDiagnosisId { get; set; }
+        public string VisitProcedureId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace AppService.Core.Models.FND.History
+{
+    public enum ImmunizationHistoryTypes
+    {
+        Administered,
+        Historical,
+        Manual,
+        None
+    }
+}

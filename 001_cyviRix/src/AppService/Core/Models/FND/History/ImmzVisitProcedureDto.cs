@@ -1,0 +1,8 @@
+namespace AppService.Core.Models.FND.History
+{
+    public class ImmzVisitProcedureDto
+    {
+        public ImmzProcedureDto Procedure { get; set; }
+        public string VisitProcedureId { get; set; }
+    }
+}

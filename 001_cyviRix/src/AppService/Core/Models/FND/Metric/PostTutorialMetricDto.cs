@@ -1,0 +1,8 @@
+namespace AppService.Core.Models.FND.Metric
+{
+    public class PostTutorialMetricDto
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.FND.RecentVisits
+{
+    public class RecentVisitDto
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.FND
+{
+    public enum RequestMode
+    {
+        CleanUp
+    }
+}

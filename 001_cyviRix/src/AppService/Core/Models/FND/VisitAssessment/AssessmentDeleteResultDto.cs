@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.FND.VisitAssessment
+{
+    public class AssessmentDeleteResultDto
+    {
+        public bool AssessmentDeleted { get; set; }
+        public List<string> Errors { get; set; }
+        public bool ProcedureDeleted { get; set; }
+        public bool VaccineDeleted { get; set; }
+        public object Warnings { get; set; }
+    }
+}

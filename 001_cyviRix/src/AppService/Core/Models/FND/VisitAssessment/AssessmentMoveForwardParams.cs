@@ -1,0 +1,9 @@
+namespace AppService.Core.Models.FND.VisitAssessment
+{
+    public class AssessmentMoveForwardParams
+    {
+        public CurrentUserDto CurrentUser { get; set; }
+        public CurrentUserSettingsDto CurrentUserSettings { get; set; }
+        public object MoveForwardDto { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.FND.VisitAssessment
+{
+    public class AssessmentMoveForwardResultDto
+    {
+        public bool AssessmentAdded { get; set; }
+        public List<string> Errors { get; set; }
+        public bool HasVaccineChanges { get; set; }
+        public object SPsAddedMessages { get; set; }
+        public object Warnings { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.FND.VisitAssessment
+{
+    public class DeleteAssessmentProcedureParams
+    {
+        public CurrentUserDto CurrentUser { get; set; }
+        public Guid FormLayoutUid { get; set; }
+        public IEnumerable<Guid> RestrictedVisitUids { get; set; }
+        public Visit Visit { get; set; }
+    }
+}

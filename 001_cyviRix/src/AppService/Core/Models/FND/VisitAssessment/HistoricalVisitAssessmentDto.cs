@@ -1,0 +1,21 @@
+using System;
+
+namespace AppService.Core.Models.FND.VisitAssessment
+{
+    public class HistoricalVisitAssessmentDto
+    {
+        public bool AllowMulti { get; set; }
+        public string AssessmentFormId { get; set; }
+        public int Count { get; set; }
+        public object Data { get; set; }
+        public string Date { get; set; }
+        public int DisplayOrder { get; set; }
+        public Guid GroupingId { get; set; }
+        public string Name { get; set; }
+        public string Score { get; set; }
+        public string Text { get; set; }
+        public string VisitAssessmentFormId { get; set; }
+        public DateTime? VisitDate { get; set; }
+        public Guid VisitId { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.FND.VisitChecklist
+{
+    public class VisitCheckListData
+    {
+    }
+}

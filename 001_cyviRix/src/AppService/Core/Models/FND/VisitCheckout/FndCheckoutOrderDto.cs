@@ -1,0 +1,15 @@
+namespace AppService.Core.Models.FND.VisitCheckout
+{
+    public class FndCheckoutOrderDto
+    {
+        public string LabName { get; set; }
+        public string OrderCode { get; set; }
+        public string ProcedureCode { get; set; }
+        public string ProcedureDescription { get; set; }
+        public string ProcedureId { get; set; }
+        public bool ReadyToSend { get; set; }
+        public bool Sent { get; set; }
+        public CFRxEntryTechnician Technician { get; set; }
+        public string VisitProcedureId { get; set; }
+    }
+}

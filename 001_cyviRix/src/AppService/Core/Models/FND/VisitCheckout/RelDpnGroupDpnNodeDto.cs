@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.FND.VisitCheckout
+{
+    public class RelDpnGroupDpnNodeDto
+    {
+        public object Default { get; set; }
+        public int DisplayOrder { get; set; }
+        public string DpnNode { get; set; }
+        public bool IsMultiSelect { get; set; }
+        public bool IsNodeLeaf { get; set; }
+        public int NodeLevel { get; set; }
+        public string Notes { get; set; }
+        public bool PreSelected { get; set; }
+        public List<RelDpnGroupDpnNodeDto> RelDpnGroupDpnNodeChildList { get; set; }
+        public Guid RelDpnGroupDpnNodeId { get; set; }
+        public bool Required { get; set; }
+        public bool Selected { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.FacilityPortal
+{
+    public class CreatePatientProgramAccountDto
+    {
+    }
+}

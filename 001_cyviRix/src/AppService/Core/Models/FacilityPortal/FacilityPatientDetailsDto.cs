@@ -1,0 +1,12 @@
+namespace AppService.Core.Models.FacilityPortal
+{
+    public class FacilityPatientDetailsDto
+    {
+        public string FirstName { get; set; }
+        public string Id { get; set; }
+        public string LastName { get; set; }
+        public object PatientPrograms { get; set; }
+        public Provider Provider { get; set; }
+        public RouteByIdentifier ServiceSite { get; set; }
+    }
+}

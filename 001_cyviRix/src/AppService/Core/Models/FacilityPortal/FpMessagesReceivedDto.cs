@@ -1,0 +1,21 @@
+using System;
+
+namespace AppService.Core.Models.FacilityPortal
+{
+    public class FpMessagesReceivedDto
+    {
+        public DateTime CreatedDate { get; set; }
+        public DateTime DateCompleted { get; set; }
+        public CSF_RowDto Header { get; set; }
+        public bool IsCompleted { get; set; }
+        public bool IsDanger { get; set; }
+        public string MessageId { get; set; }
+        public Guid MessageSubTypeId { get; set; }
+        public string MessageTypeId { get; set; }
+        public string PatientFirstName { get; set; }
+        public Guid PatientId { get; set; }
+        public string PatientLastName { get; set; }
+        public int UnreadMessageCount { get; set; }
+        public AppService.Core.Models.Attachments.UrgencyDto Urgency { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace AppService.Core.Models.FacilityPortal
+{
+    public class FpThreadMessageDto
+    {
+        public string Assigned { get; set; }
+        public string Attachment { get; set; }
+        public string Body { get; set; }
+        public string From { get; set; }
+        public bool IsRead { get; set; }
+        public string MessageThreadId { get; set; }
+        public PatientType Patient { get; set; }
+        public object PracticeProvider { get; set; }
+        public string Program { get; set; }
+        public DateTime? SendDateTime { get; set; }
+        public RouteByIdentifier ServiceSite { get; set; }
+        public string Subject { get; set; }
+        public object Subtype { get; set; }
+        public Guid Urgency { get; set; }
+        public object UrgencyHtmlColor { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Financials.ClaimFormatValue
+{
+    public class ClaimFormatValueDto
+    {
+    }
+}

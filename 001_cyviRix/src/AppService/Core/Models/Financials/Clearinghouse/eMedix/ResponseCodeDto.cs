@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Financials.Clearinghouse.eMedix
+{
+    public class ResponseCodeDto
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace AppService.Core.Models.FindControl
+{
+    public class FcGenericListItemDto
+    {
+        public string ExternalID { get; set; }
+        public Guid Id { get; set; }
+        public bool Inactive { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public bool UserDefined { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace AppService.Core.Models.FindControl
+{
+    public class FcIndustryDto
+    {
+        public string ExternalID { get; set; }
+        public string Id { get; set; }
+        public bool Inactive { get; set; }
+        public string IndustryCode { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public object UserDefined { get; set; }
+    }
+}

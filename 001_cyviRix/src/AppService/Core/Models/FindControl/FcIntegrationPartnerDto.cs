@@ -1,0 +1,11 @@
+namespace AppService.Core.Models.FindControl
+{
+    public class FcIntegrationPartnerDto
+    {
+        public string ExternalID { get; set; }
+        public string Id { get; set; }
+        public bool Inactive { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+    }
+}

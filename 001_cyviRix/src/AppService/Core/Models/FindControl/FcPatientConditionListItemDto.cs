@@ -1,0 +1,13 @@
+namespace AppService.Core.Models.FindControl
+{
+    public class FcPatientConditionListItemDto
+    {
+        public Color Color { get; set; }
+        public string ExternalID { get; set; }
+        public string Id { get; set; }
+        public bool Inactive { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public bool UserDefined { get; set; }
+    }
+}

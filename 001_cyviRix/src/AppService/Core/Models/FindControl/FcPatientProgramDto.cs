@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.FindControl
+{
+    public class FcPatientProgramDto
+    {
+        public Color Color { get; set; }
+        public string ExternalID { get; set; }
+        public string Id { get; set; }
+        public bool Inactive { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public Guid PatientProgramUid { get; set; }
+        public List<FcRelPatientProgramPersonWebDto> RelPatientProgramPersonWeb { get; set; }
+        public string ToolbarText { get; set; }
+        public object UserDefined { get; set; }
+    }
+}

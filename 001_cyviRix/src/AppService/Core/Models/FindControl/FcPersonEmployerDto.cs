@@ -1,0 +1,24 @@
+using System;
+
+namespace AppService.Core.Models.FindControl
+{
+    public class FcPersonEmployerDto
+    {
+        public object Department { get; set; }
+        public int DisplayOrder { get; set; }
+        public string EmployerName { get; set; }
+        public Guid EmployerUid { get; set; }
+        public string EmploymentStatusName { get; set; }
+        public Guid EmploymentStatusUid { get; set; }
+        public DateTime EndDate { get; set; }
+        public AppService.Core.Models.Common.TimeFrameTypeDto EndFuzzyDate { get; set; }
+        public string IndustryName { get; set; }
+        public Guid IndustryUid { get; set; }
+        public string OccupationName { get; set; }
+        public Guid OccupationUid { get; set; }
+        public string PersonName { get; set; }
+        public Guid PersonUid { get; set; }
+        public DateTime StartDate { get; set; }
+        public AppService.Core.Models.Common.TimeFrameTypeDto StartFuzzyDate { get; set; }
+    }
+}

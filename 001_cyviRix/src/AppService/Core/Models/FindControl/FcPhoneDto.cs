@@ -1,0 +1,11 @@
+using System;
+
+namespace AppService.Core.Models.FindControl
+{
+    public class FcPhoneDto
+    {
+        public string PhoneNumber { get; set; }
+        public String PhoneType { get; set; }
+        public Guid PhoneTypeUid { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace AppService.Core.Models.FindControl
+{
+    public class FcRelPatientProgramPersonWebDto
+    {
+        public string FullName { get; set; }
+        public object PatientWebAccess { get; set; }
+        public Guid PersonUid { get; set; }
+        public Guid RelPatientProgramPersonWebUid { get; set; }
+        public string UserName { get; set; }
+    }
+}

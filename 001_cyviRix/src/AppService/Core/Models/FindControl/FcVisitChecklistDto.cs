@@ -1,0 +1,12 @@
+namespace AppService.Core.Models.FindControl
+{
+    public class FcVisitChecklistDto
+    {
+        public object CheckListItems { get; set; }
+        public string Id { get; set; }
+        public bool Inactive { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public object UserDefined { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.FindControl
+{
+    public class FindControlAdditionalSearchParametersDto
+    {
+        public List<FindControlSearchParameterItemDto> AdditionalSearchParameters { get; set; }
+        public int? Type { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace AppService.Core.Models.FindControl
+{
+    public enum FindControlAdditionalSearchParametersType
+    {
+        And,
+        MultipleGrouped,
+        None,
+        Normal,
+        OR,
+        ToSearch
+    }
+}

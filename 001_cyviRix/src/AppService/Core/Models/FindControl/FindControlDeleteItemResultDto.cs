@@ -1,0 +1,11 @@
+using System;
+
+namespace AppService.Core.Models.FindControl
+{
+    public class FindControlDeleteItemResultDto
+    {
+        public string DeleteItemStatus { get; set; }
+        public Guid ItemId { get; set; }
+        public string ResultMessage { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace AppService.Core.Models.FindControl
+{
+    public enum FindControlDeleteItemStatus
+    {
+        CanDelete,
+        CannotDelete,
+        Deleted,
+        Failed,
+        InUse,
+        NotMergeable,
+        Success
+    }
+}

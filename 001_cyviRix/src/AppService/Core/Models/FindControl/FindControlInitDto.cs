@@ -1,0 +1,8 @@
+namespace AppService.Core.Models.FindControl
+{
+    public class FindControlInitDto
+    {
+        public FindControlUIBehaviorDto FindControlBehavior { get; set; }
+        public FindControlSystemPermissionsDto SystemPermission { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace AppService.Core.Models.FindControl
+{
+    public class FindControlSearchDto
+    {
+        public FindControlAdditionalSearchParametersDto AdditionalSearchParameters { get; set; }
+        public object MaxRowsOverride { get; set; }
+        public bool Prepopulate { get; set; }
+        public object PrepopulateOverride { get; set; }
+        public FindControlRequiredSearchParametersDto RequiredSearchParameters { get; set; }
+        public string SearchText { get; set; }
+        public bool ShowInactive { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.FindControl
+{
+    public class FindControlStoredProcedureSearchParameters
+    {
+        public object BeginningWildCard { get; set; }
+        public object EndingWildCard { get; set; }
+        public int MaxRows { get; set; }
+        public List<string> SearchColumns { get; set; }
+        public string SearchText { get; set; }
+        public bool ShowInactive { get; set; }
+    }
+}

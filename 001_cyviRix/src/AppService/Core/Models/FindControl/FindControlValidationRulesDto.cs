@@ -1,0 +1,14 @@
+namespace AppService.Core.Models.FindControl
+{
+    public class FindControlValidationRulesDto
+    {
+        public string ColumnName { get; set; }
+        public bool? IsRequired { get; set; }
+        public bool IsUnique { get; set; }
+        public int? Max { get; set; }
+        public object MaxLength { get; set; }
+        public int? Min { get; set; }
+        public object MinLength { get; set; }
+        public object RegExp { get; set; }
+    }
+}

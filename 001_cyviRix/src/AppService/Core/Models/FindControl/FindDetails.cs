@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.FindControl
+{
+    public class FindDetails
+    {
+        public List<string> FindSelectedItems { get; set; }
+        public string FindTableId { get; set; }
+        public object FindTablePk { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.FindControl
+{
+    public enum UserDefined
+    {
+        IsPartlyDefined
+    }
+}

@@ -1,0 +1,9 @@
+namespace AppService.Core.Models.FindControl
+{
+    public enum UserDefinedType
+    {
+        Default,
+        FalseValue,
+        YesProtected
+    }
+}

@@ -1,0 +1,9 @@
+namespace AppService.Core.Models.Fnd.Attachments
+{
+    public class FndAttachmentDto
+    {
+        public string AttachmentId { get; set; }
+        public string FileName { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace AppService.Core.Models.FormattingModels
+{
+    public enum FormattingModelRootObjectEnum
+    {
+        AccountResponsibleParty,
+        Patient
+    }
+}

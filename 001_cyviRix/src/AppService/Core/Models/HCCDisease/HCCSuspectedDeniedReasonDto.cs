@@ -1,0 +1,8 @@
+namespace AppService.Core.Models.HCCDisease
+{
+    public class HCCSuspectedDeniedReasonDto
+    {
+        public string DeniedReason { get; set; }
+        public string SuspectedDiagnosisId { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.HL7.Tool
+{
+    public class InterfaceLaboratoryDto
+    {
+    }
+}

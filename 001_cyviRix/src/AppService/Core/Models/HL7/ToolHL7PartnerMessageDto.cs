@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.HL7
+{
+    public class ToolHL7PartnerMessageDto
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace AppService.Core.Models.History
+{
+    public class MedicalDeviceSearchCommand
+    {
+        public Guid PatientId { get; set; }
+        public Guid VisitId { get; set; }
+    }
+}

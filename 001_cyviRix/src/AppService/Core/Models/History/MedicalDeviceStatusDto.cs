@@ -1,0 +1,9 @@
+using System;
+
+namespace AppService.Core.Models.History
+{
+    public class MedicalDeviceStatusDto
+    {
+        public Guid MedicalDeviceStatusUid { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace AppService.Core.Models.HomeDashboard.DocumentLinking
+{
+    public class DocumentLinkingDesktop
+    {
+        public Guid DocumentLinkingFolderTypeUid { get; set; }
+    }
+}

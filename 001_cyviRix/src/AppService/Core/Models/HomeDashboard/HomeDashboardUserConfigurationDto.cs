@@ -1,0 +1,16 @@
+using System;
+
+namespace AppService.Core.Models.HomeDashboard
+{
+    public class HomeDashboardUserConfigurationDto
+    {
+        public object Data { get; set; }
+        public DateTime LastModifiedDate { get; set; }
+        public object Pk { get; set; }
+        public string TileInstanceId { get; set; }
+        public string TileTypeId { get; set; }
+        public object UserDefined { get; set; }
+        public Guid UserId { get; set; }
+        public object isPrimaryControl { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace AppService.Core.Models.HomeDashboard
+{
+    public class OptimizeRxLoginDto
+    {
+        public string Content { get; set; }
+        public int DurationTimeout { get; set; }
+    }
+}

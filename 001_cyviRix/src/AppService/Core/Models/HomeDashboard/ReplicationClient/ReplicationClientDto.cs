@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.HomeDashboard.ReplicationClient
+{
+    public class ReplicationClientDto
+    {
+        public string DownloadStatus { get; set; }
+        public DateTime? InitialReplicationCompletedDate { get; set; }
+        public object LogonAt { get; set; }
+        public IEnumerable<ReplicationClientOwnerDataDto> OwnerData { get; set; }
+        public string ReplicationClientId { get; set; }
+        public string UploadStatus { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.HomeDashboard.ReplicationClient
+{
+    public class ReplicationClientUploadStatusDto
+    {
+        public object Failures { get; set; }
+        public DateTime? LastCompletedDate { get; set; }
+        public object LastCompletedFailures { get; set; }
+        public object LastCopiedObjectInProgress { get; set; }
+        public IEnumerable<Message> Messages { get; set; }
+        public PatientCommonWell[] Patients { get; set; }
+        public bool Pending { get; set; }
+        public object StartAt { get; set; }
+        public string Status { get; set; }
+        public object TableInProgress { get; set; }
+        public object Total { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.HomeDashboard.Sorting
+{
+    public class HdSortListRequest
+    {
+    }
+}

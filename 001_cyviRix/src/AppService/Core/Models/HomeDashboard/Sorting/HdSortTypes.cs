@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.HomeDashboard.Sorting
+{
+    public enum HdSortTypes
+    {
+        WaitingList
+    }
+}

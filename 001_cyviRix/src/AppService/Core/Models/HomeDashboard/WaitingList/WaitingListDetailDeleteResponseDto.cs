@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.HomeDashboard.WaitingList
+{
+    public class WaitingListDetailDeleteResponseDto
+    {
+        public bool RefreshRequired { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.IMO.Common.Commands
+{
+    public class ImoCountCommand
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace AppService.Core.Models.IMO.Error.Results
+{
+    public class SessionRequest
+    {
+        public string ClientApp { get; set; }
+        public string ClientAppVersion { get; set; }
+        public string HccDefaultDisplay { get; set; }
+        public bool PRM_UseHccDefaultDisplayUserSetting { get; set; }
+        public string SiteExternalId { get; set; }
+        public string UserExternalId { get; set; }
+    }
+}

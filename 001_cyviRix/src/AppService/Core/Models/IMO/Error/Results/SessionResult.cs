@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.IMO.Error.Results
+{
+    public class SessionResult
+    {
+    }
+}

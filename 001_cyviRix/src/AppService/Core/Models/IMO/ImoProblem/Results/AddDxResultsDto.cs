@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.IMO.ImoProblem.Results
+{
+    public class AddDxResultsDto
+    {
+    }
+}

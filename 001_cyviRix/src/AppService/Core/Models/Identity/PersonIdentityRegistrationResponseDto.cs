@@ -1,0 +1,15 @@
+using System;
+
+namespace AppService.Core.Models.Identity
+{
+    public class PersonIdentityRegistrationResponseDto
+    {
+        public string ApiResourceUrl { get; set; }
+        public object ChallengeAnswer { get; set; }
+        public object ChallengeQuestion { get; set; }
+        public Guid PersonId { get; set; }
+        public string Type { get; set; }
+        public string VerificationMessage { get; set; }
+        public string VerificationUrl { get; set; }
+    }
+}

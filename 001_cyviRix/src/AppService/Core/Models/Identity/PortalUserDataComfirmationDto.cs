@@ -1,0 +1,11 @@
+using System;
+
+namespace AppService.Core.Models.Identity
+{
+    public class PortalUserDataComfirmationDto
+    {
+        public DateType DateOfBirth { get; set; }
+        public string EmailAddress { get; set; }
+        public Guid PersonUid { get; set; }
+    }
+}

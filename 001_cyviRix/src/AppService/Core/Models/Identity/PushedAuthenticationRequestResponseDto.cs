@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.Identity
+{
+    public class PushedAuthenticationRequestResponseDto
+    {
+        public object RequestUri { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.IntegrationPartners
+{
+    public class HIEPatientDto
+    {
+    }
+}

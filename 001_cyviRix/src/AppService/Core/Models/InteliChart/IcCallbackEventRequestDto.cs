@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.InteliChart
+{
+    public class IcCallbackEventRequestDto
+    {
+        public string VendorId { get; set; }
+    }
+}

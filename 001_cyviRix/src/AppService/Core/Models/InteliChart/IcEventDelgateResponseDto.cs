@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.InteliChart
+{
+    public class IcEventDelgateResponseDto
+    {
+        public string VendorID { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace AppService.Core.Models.InteliChart
+{
+    public class SendDocumentDataCallbackDto
+    {
+        public Guid VendorDocumentId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.InteliChart
+{
+    public class SendStatementDataCallbackDto
+    {
+        public string VendorStatementId { get; set; }
+    }
+}

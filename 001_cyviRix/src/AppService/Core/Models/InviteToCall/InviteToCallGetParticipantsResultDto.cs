@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.InviteToCall
+{
+    public class InviteToCallGetParticipantsResultDto
+    {
+        public string AppointmentId { get; set; }
+        public object AppointmentTelehealthParticipantIds { get; set; }
+        public List<Guid> ContactIds { get; set; }
+        public string ErrorMessage { get; set; }
+        public bool GetSuccess { get; set; }
+        public Guid PatientId { get; set; }
+        public List<Guid> ProviderIds { get; set; }
+    }
+}

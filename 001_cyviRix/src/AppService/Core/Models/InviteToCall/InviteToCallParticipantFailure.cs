@@ -1,0 +1,11 @@
+using System;
+
+namespace AppService.Core.Models.InviteToCall
+{
+    public class InviteToCallParticipantFailure
+    {
+        public string ErrorMessage { get; set; }
+        public ParticipantTypes ParticipantType { get; set; }
+        public Guid PersonId { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.InviteToCall
+{
+    public class InviteToCallParticipantsResultDto
+    {
+        public dynamic AppointmentId { get; set; }
+        public List<Guid> ContactIds { get; set; }
+        public string ErrorMessage { get; set; }
+        public bool IsSuccessful { get; set; }
+        public List<InviteToCallParticipantFailure> ParticipantFailures { get; set; }
+        public Guid PatientId { get; set; }
+        public List<Guid> ProviderIds { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace AppService.Core.Models.InviteToCall
+{
+    public enum ParticipantTypes
+    {
+        Contact,
+        Provider
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.JalvoTec
+{
+    public class JalvoTecIntegrationDetailsCfg
+    {
+        public string EndpointType { get; set; }
+    }
+}

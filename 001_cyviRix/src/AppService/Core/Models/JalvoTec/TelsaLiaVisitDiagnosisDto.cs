@@ -1,0 +1,18 @@
+using System;
+
+namespace AppService.Core.Models.JalvoTec
+{
+    public class TelsaLiaVisitDiagnosisDto
+    {
+        public string Code10 { get; set; }
+        public int DisplayOrder { get; set; }
+        public object HccCommunityFactors { get; set; }
+        public int HccModelCat { get; set; }
+        public string LexicalCode { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public DateTime? VisitDate { get; set; }
+        public Guid VisitDiagnosisUid { get; set; }
+        public Guid VisitUid { get; set; }
+    }
+}

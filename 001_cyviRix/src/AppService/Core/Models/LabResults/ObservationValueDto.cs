@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.LabResults
+{
+    public class ObservationValueDto
+    {
+    }
+}

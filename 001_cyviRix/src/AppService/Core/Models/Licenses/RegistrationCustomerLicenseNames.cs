@@ -1,0 +1,8 @@
+namespace AppService.Core.Models.Licenses
+{
+    public enum RegistrationCustomerLicenseNames
+    {
+        InteliChartPatientPortal,
+        TinyMce
+    }
+}

@@ -1,0 +1,11 @@
+namespace AppService.Core.Models.Lists
+{
+    public class ExternalPatientFilterDto
+    {
+        public string Description { get; set; }
+        public string ExternalId { get; set; }
+        public string ExternalTypeId { get; set; }
+        public string Id { get; set; }
+        public RouteByIdentifier ServiceSite { get; set; }
+    }
+}

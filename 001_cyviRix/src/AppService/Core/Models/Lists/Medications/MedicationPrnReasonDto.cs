@@ -1,0 +1,11 @@
+namespace AppService.Core.Models.Lists.Medications
+{
+    public class MedicationPrnReasonDto
+    {
+        public string ExternalID { get; set; }
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public string SnomedConceptId { get; set; }
+    }
+}

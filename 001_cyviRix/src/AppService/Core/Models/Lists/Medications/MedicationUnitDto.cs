@@ -1,0 +1,16 @@
+using System;
+
+namespace AppService.Core.Models.Lists.Medications
+{
+    public class MedicationUnitDto
+    {
+        public int DisplayOrder { get; set; }
+        public string ExternalID { get; set; }
+        public Guid? Id { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public object PatientInstructions { get; set; }
+        public string PrescriptionText { get; set; }
+        public object ProfessionalInstructions { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace AppService.Core.Models.Lists.Medications
+{
+    public class PatienteRxElgibilityDto
+    {
+        public Guid PatienteRxElgibilityUid { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace AppService.Core.Models.Medication
+{
+    public class ChangePrescriptionFromHistoryOnlyResponseDto
+    {
+        public string ChangeRxRelPatientMedicationId { get; set; }
+        public string ChangeRxRelVisitMedicationId { get; set; }
+        public string ChangeRxVisitId { get; set; }
+        public string DiscontinuedRelPatientMedicationId { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+namespace AppService.Core.Models.Medication.DosingConditionDto
+{
+    public class DosingSuggestionDto
+    {
+        public AppService.Core.Models.Lists.Medications.MedicationActionDto Action { get; set; }
+        public string Description { get; set; }
+        public SIGTypeDuration Duration { get; set; }
+        public string EndText { get; set; }
+        public AppService.Core.Models.Lists.Medications.MedicationFrequencyDto Frequency { get; set; }
+        public object PostAction { get; set; }
+        public object PostDosage { get; set; }
+        public string PostFrequency { get; set; }
+        public object PostPrn { get; set; }
+        public object PostRoute { get; set; }
+        public string PostUnits { get; set; }
+        public bool PrescribeAsNeeded { get; set; }
+        public string PrnReason { get; set; }
+        public QuantityType Quantity { get; set; }
+        public string StartText { get; set; }
+        public AppService.Core.Models.Lists.Medications.MedicationUnitDto Units { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.Medication
+{
+    public class DrugPatientConsentQueryDto
+    {
+        public string DrugName { get; set; }
+    }
+}

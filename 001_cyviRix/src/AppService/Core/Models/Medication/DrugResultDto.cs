@@ -1,0 +1,18 @@
+using System;
+
+namespace AppService.Core.Models.Medication
+{
+    public class DrugResultDto
+    {
+        public bool CanSkipSigwriter { get; set; }
+        public DrugDto Drug { get; set; }
+        public string DrugResultType { get; set; }
+        public string ProviderDefaultSIGName { get; set; }
+        public string RelPatientMedicationId { get; set; }
+        public string ResultType { get; set; }
+        public string SigId { get; set; }
+        public string SigText { get; set; }
+        public DateTime StartDate { get; set; }
+        public DateTime StopDate { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace AppService.Core.Models.Medication
+{
+    public enum DrugScreeningError
+    {
+        NoMedications,
+        NoMedicationsToScreen,
+        NoOptionsSelected,
+        NoTestsSelected,
+        NotEnoughMedicationsToTest,
+        NothingToScreen
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Medication
+{
+    public class DrugScreeningResultDto
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.Medication.Epa
+{
+    public class EpaResultDto
+    {
+        public string Status { get; set; }
+    }
+}

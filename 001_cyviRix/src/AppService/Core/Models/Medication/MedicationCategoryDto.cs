@@ -1,0 +1,11 @@
+namespace AppService.Core.Models.Medication
+{
+    public class MedicationCategoryDto
+    {
+        public int DisplayOrder { get; set; }
+        public string ExternalID { get; set; }
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+    }
+}

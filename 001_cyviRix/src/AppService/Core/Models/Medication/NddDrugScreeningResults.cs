@@ -1,0 +1,25 @@
+namespace AppService.Core.Models.Medication
+{
+    public class NddDrugScreeningResults
+    {
+        public object ActXResult { get; set; }
+        public object AllergyResult { get; set; }
+        public string DisclaimerText { get; set; }
+        public object DuplicateIngredientResult { get; set; }
+        public object DuplicateTherapyResult { get; set; }
+        public string Error { get; set; }
+        public object GeriatricResult { get; set; }
+        public object InteractionResult { get; set; }
+        public object LactationResult { get; set; }
+        public object MedicalConditionResult { get; set; }
+        public int OverallSeverityLevel { get; set; }
+        public object PediatricResult { get; set; }
+        public string PlainTextResults { get; set; }
+        public object PregnancyResult { get; set; }
+        public object ProposedDrug { get; set; }
+        public string Status { get; set; }
+        public object UserDefinedAllergyResult { get; set; }
+        public object UserDefinedMedicationResult { get; set; }
+        public string Version { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace AppService.Core.Models.Medication
+{
+    public enum NormalizedSeverityLevel
+    {
+        Allergy,
+        DuplicateIngredient,
+        DuplicateTherapy,
+        NoAlert,
+        UserDefinedAllergy,
+        UserDefinedMedication
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.Medication
+{
+    public class SigwriterResultsDto
+    {
+        public DateTime? AdministeredDateTime { get; set; }
+        public string AuthorCode { get; set; }
+        public bool BrandMedicallyNecessary { get; set; }
+        public MedicationCategoryDto Category { get; set; }
+        public bool DispenseAsWritten { get; set; }
+        public string Drug { get; set; }
+        public object DrugWaste { get; set; }
+        public DateType ExpirationDate { get; set; }
+        public FormularyDetailsDto FormularyResults { get; set; }
+        public bool FromDesktop { get; set; }
+        public bool IncludeMonograph { get; set; }
+        public object Initials { get; set; }
+        public DateTime? Instruction { get; set; }
+        public bool IsAdministered { get; set; }
+        public bool IsHighRiskMedication { get; set; }
+        public bool IsMaintenanclanleRiation { get; set; }
+        public bool IsPrn { get; set; }
+        public bool IsSampleGiven { get; set; }
+        public LotNumber LotNumber { get; set; }
+        public string MedicationConsentInfoHowDiscussed { get; set; }
+        public string MedicationConsentInfoSymptom { get; set; }
+        public MedicationFundingSourceDto MedicationFundingSource { get; set; }
+        public MedicationManufacturerDto MedicationManufacturer { get; set; }
+        public Guid MedicationSigUid { get; set; }
+        public MedicationSiteDto MedicationSite { get; set; }
+        public AppService.Core.Models.Lists.Medications.PatienteRxElgibilityDto PatienteRxEligibility { get; set; }
+        public string Pharmacy { get; set; }
+        public AppService.Core.Models.Common.ProviderDto Prescriber { get; set; }
+        public Guid PreviousMedicationSigUid { get; set; }
+        public AppService.Core.Models.Lists.Medications.MedicationPrnReasonDto PrnReason { get; set; }
+        public List<AppService.Core.Models.Patients.PatientProblemDiagnosisDto> Problems { get; set; }
+        public AppService.Core.Models.Lists.ProcedureDto Procedure { get; set; }
+        public int? RefillQuantity { get; set; }
+        public Guid? RelVisitMedicationId { get; set; }
+        public int? RepeatSigCount { get; set; }
+        public AppService.Core.Models.Lists.Medications.MedicationRouteDto Route { get; set; }
+        public object ScreeningOverride { get; set; }
+        public object ScreeningResult { get; set; }
+        public bool SendIsSpecialty { get; set; }
+        public bool SendPriorAuth { get; set; }
+        public DateTime? SpecialtySureScriptsDownloadDateTime { get; set; }
+        public bool? UnitOfMeasure { get; set; }
+        public object VariableDosing { get; set; }
+    }
+}

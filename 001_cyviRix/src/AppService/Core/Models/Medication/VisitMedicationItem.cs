@@ -1,0 +1,17 @@
+namespace AppService.Core.Models.Medication
+{
+    public class VisitMedicationItem
+    {
+        public bool CanChangePharmacy { get; set; }
+        public bool CanDelete { get; set; }
+        public bool CanEdit { get; set; }
+        public string Description { get; set; }
+        public bool HasPharmacy { get; set; }
+        public object InfoButtonData { get; set; }
+        public bool IsDeleted { get; set; }
+        public short MedicationDays { get; set; }
+        public OptionalPharmacy Pharmacy { get; set; }
+        public short RefillQuantity { get; set; }
+        public RelVisitMedication RelVisitMedication { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+
+namespace AppService.Core.Models.Messages.Commands
+{
+    public class UpdateAAMessageCommandDto
+    {
+        public Guid ApproveProviderUid { get; set; }
+        public bool Approved { get; set; }
+        public object AssignedUsers { get; set; }
+        public object AttachmentInfos { get; set; }
+        public Guid AttachmentTypeUid { get; set; }
+        public object AutoComplete { get; set; }
+        public bool CCMDto { get; set; }
+        public string DocumentName { get; set; }
+        public DateTime? DueDate { get; set; }
+        public string Id { get; set; }
+        public Guid MessageSubTypeId { get; set; }
+        public string Notes { get; set; }
+        public object ObservationOrders { get; set; }
+        public object PatientProviderRelationships { get; set; }
+        public object PatientReferrals { get; set; }
+        public string Reason { get; set; }
+        public bool Rejected { get; set; }
+        public string Status { get; set; }
+        public bool Strikeout { get; set; }
+        public string StrikeoutReason { get; set; }
+        public string UrgencyId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace AppService.Core.Models.Messages
+{
+    public class MessageUrgencyDetailDto
+    {
+        public string UrgencyColorCode { get; set; }
+        public int UrgencyCount { get; set; }
+        public string UrgencyId { get; set; }
+        public string UrgencyName { get; set; }
+    }
+}

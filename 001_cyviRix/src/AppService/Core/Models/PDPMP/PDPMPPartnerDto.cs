@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.PDPMP
+{
+    public class PDPMPPartnerDto
+    {
+        public object States { get; set; }
+    }
+}

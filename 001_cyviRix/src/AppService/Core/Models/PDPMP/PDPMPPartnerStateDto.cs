@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.PDPMP
+{
+    public class PDPMPPartnerStateDto
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace AppService.Core.Models.PatientConnect
+{
+    public class PatientConnectConfigurationCancellationDto
+    {
+        public string CustomAlertText { get; set; }
+        public string CustomLandingScreenText { get; set; }
+        public string PrimaryAlertText { get; set; }
+        public string PrimaryLandingScreenText { get; set; }
+    }
+}

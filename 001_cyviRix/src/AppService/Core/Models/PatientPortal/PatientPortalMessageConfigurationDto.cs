@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.PatientPortal
+{
+    public class PatientPortalMessageConfigurationDto
+    {
+    }
+}

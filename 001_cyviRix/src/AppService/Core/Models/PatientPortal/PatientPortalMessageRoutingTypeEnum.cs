@@ -1,0 +1,10 @@
+namespace AppService.Core.Models.PatientPortal
+{
+    public enum PatientPortalMessageRoutingTypeEnum
+    {
+        Practice,
+        Provider,
+        Providers,
+        ServiceSite
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.PatientPortal
+{
+    public class PatientPortalMessageSettingsDto
+    {
+        public bool DefaultRoutingItem { get; set; }
+        public List<PatientPortalMessageSubTypeDto> MessageSubTypes { get; set; }
+        public string Name { get; set; }
+        public string ProviderOrServiceSiteId { get; set; }
+        public string RouteType { get; set; }
+    }
+}

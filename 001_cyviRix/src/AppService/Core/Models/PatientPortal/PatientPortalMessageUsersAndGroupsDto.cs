@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.PatientPortal
+{
+    public class PatientPortalMessageUsersAndGroupsDto
+    {
+        public Guid ProviderOrServiceSiteId { get; set; }
+        public string ProviderOrServiceSiteName { get; set; }
+        public string RouteType { get; set; }
+        public List<UsersAndGroupsDto> UsersAndGroups { get; set; }
+    }
+}

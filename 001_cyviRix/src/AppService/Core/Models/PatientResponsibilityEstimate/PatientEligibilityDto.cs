@@ -1,0 +1,13 @@
+using System;
+
+namespace AppService.Core.Models.PatientResponsibilityEstimate
+{
+    public class PatientEligibilityDto
+    {
+        public string Content { get; set; }
+        public Guid EligibilityRequestUid { get; set; }
+        public DateTime? EligibiltyDate { get; set; }
+        public object PREstatus { get; set; }
+        public string Status { get; set; }
+    }
+}

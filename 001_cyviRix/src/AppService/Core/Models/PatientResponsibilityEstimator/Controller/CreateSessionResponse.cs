@@ -1,0 +1,9 @@
+namespace AppService.Core.Models.PatientResponsibilityEstimator.Controller
+{
+    public class CreateSessionResponse
+    {
+        public string FailureMessage { get; set; }
+        public object PostSessionResponse { get; set; }
+        public bool Success { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.PatientResponsibilityEstimator.Partner
+{
+    public class GetEstimatePdfResponse
+    {
+        public string Pdf { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.PatientResponsibilityEstimator.Partner
+{
+    public enum InsurancePlanProviderNetworkStatus
+    {
+        InNetwork
+    }
+}

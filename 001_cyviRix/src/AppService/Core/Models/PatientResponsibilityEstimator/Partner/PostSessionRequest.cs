@@ -1,0 +1,16 @@
+using System;
+
+namespace AppService.Core.Models.PatientResponsibilityEstimator.Partner
+{
+    public class PostSessionRequest
+    {
+        public object Ansi271 { get; set; }
+        public DateTime? EligibilityDate { get; set; }
+        public EmedixCredentials EmedixCredentials { get; set; }
+        public string OriginUrl { get; set; }
+        public PatientDetails PatientDetails { get; set; }
+        public PrintingDetails PrintingDetails { get; set; }
+        public ProcedureCode[] ProcedureCodes { get; set; }
+        public ServiceProviderDetails ServiceProviderDetails { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Patients
+{
+    public class PatientHeaderPharmacyDto
+    {
+    }
+}

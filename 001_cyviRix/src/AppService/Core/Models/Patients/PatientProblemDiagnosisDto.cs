@@ -1,0 +1,29 @@
+using System;
+
+namespace AppService.Core.Models.Patients
+{
+    public class PatientProblemDiagnosisDto
+    {
+        public string Date { get; set; }
+        public string Description { get; set; }
+        public string DiagnosisId { get; set; }
+        public string DiseaseId { get; set; }
+        public int DisplayOrder { get; set; }
+        public SIGTypeDuration Duration { get; set; }
+        public string Icd10Code { get; set; }
+        public string Icd9Code { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsProblem { get; set; }
+        public string ItemId { get; set; }
+        public string Name { get; set; }
+        public string Notes { get; set; }
+        public object OnsetTimeFrameAnswer { get; set; }
+        public DateTime? OnsetTimeFrameDate { get; set; }
+        public string OnsetTimeFrameId { get; set; }
+        public string OnsetTimeFrameValue { get; set; }
+        public Guid Uid { get; set; }
+        public Guid VisitId { get; set; }
+        public bool VisitIsCompleted { get; set; }
+        public string VisitTypeId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.Patients.Results
+{
+    public class LatestVitalsDto
+    {
+        public List<AppService.Core.Models.Patients.Results.LatestVitalsDto.VitalValueDto> VitalValues { get; set; }
+    }
+}

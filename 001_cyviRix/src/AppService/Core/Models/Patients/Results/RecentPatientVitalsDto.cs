@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.Patients.Results
+{
+    public class RecentPatientVitalsDto
+    {
+        public List<VitalColumnDto> Columns { get; set; }
+        public List<CSF_RowDto> Rows { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Patients.Results
+{
+    public class VitalMinMax
+    {
+    }
+}

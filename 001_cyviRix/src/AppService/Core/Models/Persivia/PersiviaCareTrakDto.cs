@@ -1,0 +1,9 @@
+using System;
+
+namespace AppService.Core.Models.Persivia
+{
+    public class PersiviaCareTrakDto
+    {
+        public Guid VisitUid { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.PromoteInterop
+{
+    public class PromoteInteropDto
+    {
+    }
+}

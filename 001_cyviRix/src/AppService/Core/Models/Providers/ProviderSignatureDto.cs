@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Providers
+{
+    public class ProviderSignatureDto
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.RXDisposition
+{
+    public class CopayAssistance
+    {
+        public object responseMessageBrief { get; set; }
+    }
+}

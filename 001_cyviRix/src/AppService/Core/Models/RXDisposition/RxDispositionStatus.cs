@@ -1,0 +1,11 @@
+namespace AppService.Core.Models.RXDisposition
+{
+    public enum RxDispositionStatus
+    {
+        ApprovedWithChange,
+        Complete,
+        Deleted,
+        Error,
+        InProcess
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace AppService.Core.Models.RxWorkflow
+{
+    public class RxUnmatchedMessageAssignmentDto
+    {
+        public Guid MessageUid { get; set; }
+        public Guid PatientUid { get; set; }
+    }
+}

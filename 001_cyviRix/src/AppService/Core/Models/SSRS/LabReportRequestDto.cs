@@ -1,0 +1,11 @@
+using System;
+
+namespace AppService.Core.Models.SSRS
+{
+    public class LabReportRequestDto
+    {
+        public bool IsSpecimen { get; set; }
+        public string LaboratoryId { get; set; }
+        public Guid VisitId { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.SSRS
+{
+    public class ListReportDto
+    {
+        public string Id { get; set; }
+        public object ReportFolder { get; set; }
+        public List<ListReportItemDto> ReportItems { get; set; }
+        public string Title { get; set; }
+        public bool UserDefined { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace AppService.Core.Models.SSRS
+{
+    public class ListReportItemDto
+    {
+        public string ReportId { get; set; }
+        public string Title { get; set; }
+        public bool UserDefined { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace AppService.Core.Models.SSRS
+{
+    public class ReportControlsDto
+    {
+        public object Data { get; set; }
+        public bool IsExcel { get; set; }
+        public string UIConfigurationId { get; set; }
+    }
+}

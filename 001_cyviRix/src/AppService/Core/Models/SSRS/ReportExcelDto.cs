@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.SSRS
+{
+    public class ReportExcelDto
+    {
+        public byte[] File { get; set; }
+    }
+}

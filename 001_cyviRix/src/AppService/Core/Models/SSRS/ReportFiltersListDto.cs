@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.SSRS
+{
+    public class ReportFiltersListDto
+    {
+        public object Filters { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.SSRS
+{
+    public class SerializableDynamicColumnListDto
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Security
+{
+    public class ComplexPermissionResultDto
+    {
+    }
+}

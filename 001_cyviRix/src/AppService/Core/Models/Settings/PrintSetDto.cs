@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Settings
+{
+    public class PrintSetDto
+    {
+    }
+}

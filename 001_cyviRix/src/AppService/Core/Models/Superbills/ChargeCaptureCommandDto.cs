@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.Superbills
+{
+    public class ChargeCaptureCommandDto
+    {
+        public Guid? ChargeCaptureId { get; set; }
+        public bool IsSuperbill { get; set; }
+        public Guid PatientId { get; set; }
+        public IList<CdsmLabProcedure> Procedures { get; set; }
+        public Guid ProviderId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.SystemStatus
+{
+    public class SystemStatusOutageDetails
+    {
+        public List<SystemStatusOutageDetail> Caution { get; set; }
+        public List<SystemStatusOutageDetail> Critical { get; set; }
+        public object CurrentOutage { get; set; }
+        public List<SystemStatusOutageDetail> Restored { get; set; }
+    }
+}

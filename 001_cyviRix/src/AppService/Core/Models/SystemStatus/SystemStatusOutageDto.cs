@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.SystemStatus
+{
+    public class SystemStatusOutageDto
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace AppService.Core.Models.SystemStatus
+{
+    public enum SystemStatusOutageType
+    {
+        ApplicationIsAvailable,
+        ApplicationIsDown,
+        Caution,
+        Ignore,
+        NoNotifications
+    }
+}

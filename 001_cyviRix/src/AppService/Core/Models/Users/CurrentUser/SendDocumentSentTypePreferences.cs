@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Users.CurrentUser
+{
+    public enum SendDocumentSentTypePreferences
+    {
+    }
+}

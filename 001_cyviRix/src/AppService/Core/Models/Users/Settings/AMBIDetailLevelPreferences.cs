@@ -1,0 +1,8 @@
+namespace AppService.Core.Models.Users.Settings
+{
+    public enum AMBIDetailLevelPreferences
+    {
+        Debtor,
+        SigningForm
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Users.Settings
+{
+    public class ConsentMedicationSettingDto
+    {
+    }
+}

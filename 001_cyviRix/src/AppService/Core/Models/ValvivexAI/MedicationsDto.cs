@@ -1,0 +1,20 @@
+namespace AppService.Core.Models.ValvivexAI
+{
+    public class MedicationsDto
+    {
+        public object AdministrationMethod { get; set; }
+        public int ConfidenceLevel { get; set; }
+        public object Days { get; set; }
+        public string DrugForm { get; set; }
+        public string DrugName { get; set; }
+        public string Frequency { get; set; }
+        public string FrequencyAbbreviation { get; set; }
+        public string Instructions { get; set; }
+        public AppService.Core.Models.Lists.Medications.MedicationAction MedicationAction { get; set; }
+        public bool PrescribeAsNeeded { get; set; }
+        public AppService.Core.Models.Medication.DosingConditionDto.DosingSuggestionDto ProcessedDosingSuggestion { get; set; }
+        public object QuantityPerAction { get; set; }
+        public string RelPatientMedId { get; set; }
+        public string StrengthUnits { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.ValvivexAI
+{
+    public class SmartChartActionUpdateDto
+    {
+        public cast Data { get; set; }
+    }
+}

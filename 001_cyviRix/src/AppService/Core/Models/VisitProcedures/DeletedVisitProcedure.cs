@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.VisitProcedures
+{
+    public class DeletedVisitProcedure
+    {
+        public bool ImmunizationsRemoved { get; set; }
+    }
+}

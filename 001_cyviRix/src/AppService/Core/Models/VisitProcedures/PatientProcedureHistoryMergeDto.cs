@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.VisitProcedures
+{
+    public class PatientProcedureHistoryMergeDto
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+
+namespace AppService.Core.Models.VisitProcedures
+{
+    public class VisitProcedureCreateDto
+    {
+        public bool IsAllowDuplicates { get; set; }
+        public bool IsAutoLinkDxCpt { get; set; }
+        public bool IsCopyProcedureNotes { get; set; }
+        public bool IsPerformed { get; set; }
+        public string ProcedureCategoryId { get; set; }
+        public string ProcedureId { get; set; }
+        public string ProcedureName { get; set; }
+        public Guid ProcedurePanelId { get; set; }
+        public IEnumerable<Guid> RestrictedVisitIds { get; set; }
+        public List<Guid> TypeOfVaccines { get; set; }
+    }
+}

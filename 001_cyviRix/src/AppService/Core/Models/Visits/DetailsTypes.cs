@@ -1,0 +1,11 @@
+namespace AppService.Core.Models.Visits
+{
+    public enum DetailsTypes
+    {
+        Action,
+        ActionError,
+        VisitProcAction,
+        VisitProcActionDebug,
+        VisitProcDelete
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace AppService.Core.Models.Visits
+{
+    public class PatientIdentifierDto
+    {
+        public DateType DateOfBirth { get; set; }
+        public string InsuranceCarrierName { get; set; }
+        public object InterpreterRequired { get; set; }
+        public string LanguageName { get; set; }
+        public string MRN { get; set; }
+        public Guid PatientId { get; set; }
+        public string PatientName { get; set; }
+        public string PhoneNumber { get; set; }
+        public object TranslatorRequired { get; set; }
+    }
+}
