@@ -1,11 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace AppService.Frameworks.Validation
 {
     /// <summary>
-    /// The outcome of a command: whether it succeeded, and the validation errors that made it fail.
+    /// The outcome of a command: whether it succeeded, and the validation errors (and an optional error code) that made it fail.
     /// </summary>
     public class CommandResult
     {
@@ -22,11 +21,53 @@ namespace AppService.Frameworks.Validation
         public ValidationResults ValidationResult { get; }
 
         /// <summary>
+        /// A caller-defined code for the failure; 0 when none was given.
+        /// </summary>
+        public int ErrorCode { get; protected set; }
+
+        /// <summary>
         /// All error messages, one a line.
         /// </summary>
         public string GetErrorDescription() => string.Join(Environment.NewLine, ValidationResult.Errors.Select(e => e.ErrorMessage));
 
+        /// <summary>
+        /// All error messages joined with "; ".
+        /// </summary>
+        public string GetValidationResultErrorMessages() => string.Join("; ", ValidationResult.Errors.Select(e => e.ErrorMessage));
+
         public string GetFirstError() => ValidationResult.Errors.FirstOrDefault()?.ErrorMessage;
+
+        /// <summary>
+        /// The same outcome, errors and error code, carrying the given value.
+        /// </summary>
+        public CommandResult<TOut> Convert<TOut>(TOut value) => new CommandResult<TOut>(value, IsSuccess, ValidationResult) { ErrorCode = ErrorCode };
+
+        /// <summary>
+        /// On failure, hands out the failure as a result of another type and returns true.
+        /// </summary>
+        public bool ConvertIfFailure<TOut>(out CommandResult<TOut> failure)
+        {
+            failure = IsFailure ? Convert<TOut>(default(TOut)) : null;
+            return IsFailure;
+        }
+
+        /// <summary>
+        /// Runs the next step only when this one succeeded; a failure is passed on unchanged.
+        /// </summary>
+        public CommandResult OnSuccess(Func<CommandResult> next) => IsSuccess ? next() : this;
+
+        public CommandResult OnSuccess(Action next)
+        {
+            if (IsSuccess)
+            {
+                next();
+            }
+            return this;
+        }
+
+        public CommandResult<TOut> OnSuccess<TOut>(Func<CommandResult<TOut>> next) => IsSuccess ? next() : Convert<TOut>(default(TOut));
+
+        public CommandResult<TOut> OnSuccess<TOut>(Func<TOut> next) => IsSuccess ? Success(next()) : Convert<TOut>(default(TOut));
 
         public static CommandResult Success() => new CommandResult(true, null);
 
@@ -41,6 +82,8 @@ namespace AppService.Frameworks.Validation
         public static CommandResult Failure(ValidationResults validationResults, string errorMessage) => new CommandResult(false, AddError(validationResults, errorMessage));
 
         public static CommandResult<T> Failure<T>(string errorMessage) => new CommandResult<T>(default(T), false, ValidationResults.CreateFromError(errorMessage));
+
+        public static CommandResult<T> Failure<T>(string errorMessage, int errorCode) => new CommandResult<T>(default(T), false, ValidationResults.CreateFromError(errorMessage)) { ErrorCode = errorCode };
 
         public static CommandResult<T> Failure<T>(ValidationResults validationResults) => new CommandResult<T>(default(T), false, validationResults);
 
@@ -60,17 +103,25 @@ namespace AppService.Frameworks.Validation
     }
 
     /// <summary>
-    /// A command result that carries the command's value.
+    /// A command result that carries the command's value in Result.
     /// </summary>
     public class CommandResult<T> : CommandResult
     {
         public CommandResult(bool isSuccess, ValidationResults validationResult) : base(isSuccess, validationResult) { }
 
-        public CommandResult(T value, bool isSuccess, ValidationResults validationResult) : base(isSuccess, validationResult)
+        public CommandResult(T result, bool isSuccess, ValidationResults validationResult) : base(isSuccess, validationResult)
         {
-            Value = value;
+            Result = result;
         }
 
-        public T Value { get; }
+        public T Result { get; }
+
+        /// <summary>
+        /// On success, the result mapped by the converter; a failure is passed on with its errors.
+        /// </summary>
+        public CommandResult<TOut> Convert<TOut>(Func<T, TOut> converter) =>
+            Convert<TOut>(IsSuccess && converter != null ? converter(Result) : default(TOut));
+
+        public static implicit operator CommandResult<T>(T result) => Success(result);
     }
 }

@@ -1,0 +1,17 @@
+using System;
+
+namespace AppService.Frameworks.Core.Extensions
+{
+    public static class GuidExtensions
+    {
+        /// <summary>
+        /// Guid.Empty becomes null.
+        /// </summary>
+        public static Guid? AsNullable(this Guid value) => value == Guid.Empty ? (Guid?)null : value;
+
+        /// <summary>
+        /// null becomes Guid.Empty.
+        /// </summary>
+        public static Guid AsNonNullable(this Guid? value) => value ?? Guid.Empty;
+    }
+}
