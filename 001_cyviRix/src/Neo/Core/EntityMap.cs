@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+
+namespace Neo.Core
+{
+    /// <summary>
+    /// The map of one entity class, built once from the class itself: table = class name, primary key =
+    /// &lt;ClassName&gt;Uid, columns = the properties whose getter reads GetValue, relations = those whose getter reads
+    /// GetRelatedObject / GetInverseObject / GetRelatedObjects (found by calling each getter once in probe mode).
+    /// </summary>
+    public class EntityMap : IEntityMap
+    {
+        internal class Probe
+        {
+            public string Column;
+            public Type Type;
+            public RelationKind Kind;
+        }
+
+        readonly Dictionary<string, Type> columnTypes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+        readonly List<RelationInfo> relations = new List<RelationInfo>();
+
+        public EntityMap(Type type)
+        {
+            ObjectType = type;
+            TableName = type.Name;
+            PrimaryKeyColumn = type.Name + "Uid";
+            var instance = Activator.CreateInstance(type);
+            foreach (var prop in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (prop.GetIndexParameters().Length > 0 || prop.GetGetMethod() == null || prop.DeclaringType == typeof(EntityObject))
+                    continue;
+                var probes = new List<Probe>();
+                EntityObject.Probing = probes;
+                try
+                {
+                    prop.GetValue(instance, null);
+                }
+                catch (TargetInvocationException)
+                {
+                }
+                finally
+                {
+                    EntityObject.Probing = null;
+                }
+                if (probes.Count != 1)
+                    continue;
+                var probe = probes[0];
+                if (probe.Kind == RelationKind.Column && probe.Column == prop.Name)
+                    columnTypes[prop.Name] = probe.Type;
+                else if (probe.Kind != RelationKind.Column)
+                    relations.Add(new RelationInfo { Name = prop.Name, Kind = probe.Kind, ForeignKeyColumn = probe.Column, RelatedType = probe.Type });
+            }
+            if (!columnTypes.ContainsKey(PrimaryKeyColumn))
+                columnTypes[PrimaryKeyColumn] = typeof(Guid);
+        }
+
+        public Type ObjectType { get; private set; }
+        public Type ConcreteObjectType { get { return ObjectType; } }
+        public string TableName { get; private set; }
+        public string PrimaryKeyColumn { get; private set; }
+        public string[] PrimaryKeyColumns { get { return new[] { PrimaryKeyColumn }; } }
+        public string[] Columns { get { return columnTypes.Keys.ToArray(); } }
+        public IList<RelationInfo> Relations { get { return relations; } }
+
+        public bool HasColumn(string column) { return columnTypes.ContainsKey(column); }
+        public bool HasRelation(string name) { return GetRelationInfo(name) != null; }
+        public RelationInfo GetRelationInfo(string name) { return relations.FirstOrDefault(r => r.Name == name); }
+
+        public Type GetPropertyType(string column)
+        {
+            Type type;
+            return columnTypes.TryGetValue(column, out type) ? type : null;
+        }
+
+        /// <summary>The DataTable of this map: one column per column property, stored as its plain type.</summary>
+        public DataTable CreateTable()
+        {
+            var table = new DataTable(TableName);
+            foreach (var column in columnTypes)
+                table.Columns.Add(column.Key, StorageType(column.Value));
+            table.PrimaryKey = new[] { table.Columns[PrimaryKeyColumn] };
+            return table;
+        }
+
+        public IEntityObjectList CreateEntityList()
+        {
+            return (IEntityObjectList)Activator.CreateInstance(typeof(EntityObjectList<>).MakeGenericType(ObjectType));
+        }
+
+        internal static Type StorageType(Type type)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            if (type.IsEnum)
+                return Enum.GetUnderlyingType(type);
+            return type == typeof(NeoDate) ? typeof(DateTime) : type;
+        }
+
+        public override string ToString()
+        {
+            return TableName;
+        }
+    }
+}

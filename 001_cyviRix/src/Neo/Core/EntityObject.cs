@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Runtime.CompilerServices;
+
+namespace Neo.Core
+{
+    /// <summary>
+    /// Base class of every entity. An entity wraps one DataRow of its context's DataSet; the table is named after the
+    /// class, its primary key is the Guid column <c>&lt;ClassName&gt;Uid</c>. Entities are written in one form
+    /// (namespace cyviRix.Prm.BusinessObject, one file per entity):
+    /// <code>
+    /// public class Visit : EntityObject
+    /// {
+    ///     // column: one line over the row, the column name is the property name
+    ///     public Guid VisitUid { get { return GetValue&lt;Guid&gt;(); } set { SetValue(value); } }
+    ///     public Guid PatientUid { get { return GetValue&lt;Guid&gt;(); } set { SetValue(value); } }
+    ///     public DateTime? CheckOutDate { get { return GetValue&lt;DateTime?&gt;(); } set { SetValue(value); } }
+    ///     // to-one: the Patient whose key is this row's PatientUid
+    ///     public Patient Patient { get { return GetRelatedObject&lt;Patient&gt;("PatientUid"); } set { SetRelatedObject("PatientUid", value); } }
+    ///     // to-many (named &lt;Entity&gt;&lt;RoleName&gt;): live list of the VisitProcedures whose VisitUid is this key
+    ///     public IEntityObjectList&lt;VisitProcedure&gt; VisitProcedureVisit { get { return GetRelatedObjects&lt;VisitProcedure&gt;("VisitUid"); } }
+    /// }
+    /// // inverse to-one, read-only (in Person): the Patient whose PersonUid is this person's key
+    /// public Patient PatientPerson { get { return GetInverseObject&lt;Patient&gt;("PersonUid"); } }
+    ///
+    /// public class VisitFactory : ObjectFactory&lt;Visit&gt;
+    /// {
+    ///     public VisitFactory(ObjectContext context) : base(context) { }
+    /// }
+    /// </code>
+    /// Nullable columns use nullable types (Guid?, DateTime?, int?, bool?, decimal?); string and byte[] are nullable
+    /// anyway. Where the code names <c>XBase</c> (e.g. <c>BatchProcessBase.Statuss.Completed</c>):
+    /// <c>public class X : XBase { }</c> in X.cs and <c>public abstract class XBase : EntityObject</c> with the columns,
+    /// relations and nested enums in XBase.cs. Example: <c>new VisitFactory(context).FindFirst("PatientUid = {0}", uid).Patient</c>.
+    /// </summary>
+    public abstract class EntityObject : IEntityObject
+    {
+        /// <summary>Set while the entity map probes a getter: the helpers record what they read and touch no row.</summary>
+        [ThreadStatic] internal static List<EntityMap.Probe> Probing;
+
+        public ObjectContext Context { get; private set; }
+        public DataRow Row { get; private set; }
+        public IEntityMap EntityMap { get { return ObjectContext.EntityMapFactory.GetMap(GetType()); } }
+        public bool IsDeleted { get { return Row.RowState == DataRowState.Deleted || Row.RowState == DataRowState.Detached; } }
+        public DataRowState RowState { get { return Row.RowState; } }
+        public bool HasChanges { get { return Row.RowState != DataRowState.Unchanged; } }
+        public object PrimaryKey { get { return ReadRaw(EntityMap.PrimaryKeyColumn); } }
+
+        internal void Attach(ObjectContext context, DataRow row)
+        {
+            Context = context;
+            Row = row;
+        }
+
+        public void Delete()
+        {
+            Context.DeleteObject(this);
+        }
+
+        public object GetProperty(string propertyName)
+        {
+            var prop = GetType().GetProperty(propertyName);
+            return prop != null ? prop.GetValue(this, null) : NullToNull(ReadRaw(propertyName));
+        }
+
+        public void SetProperty(string propertyName, object value)
+        {
+            var prop = GetType().GetProperty(propertyName);
+            if (prop != null && prop.CanWrite)
+                prop.SetValue(this, value == DBNull.Value ? null : ObjectContext.ConvertTo(value, prop.PropertyType), null);
+            else
+                WriteRaw(propertyName, value);
+        }
+
+        public bool IsNull(string column)
+        {
+            return ReadRaw(column) == DBNull.Value;
+        }
+
+        public override string ToString()
+        {
+            return GetType().Name + " " + (Row == null ? "" : Convert.ToString(PrimaryKey));
+        }
+
+        /// <summary>The value of the column named like the calling property.</summary>
+        protected T GetValue<T>([CallerMemberName] string column = null)
+        {
+            if (Probing != null)
+            {
+                Probing.Add(new EntityMap.Probe { Column = column, Type = typeof(T) });
+                return default(T);
+            }
+            return (T)ObjectContext.ConvertTo(ReadRaw(column), typeof(T));
+        }
+
+        /// <summary>Sets the column named like the calling property; an equal value leaves the row unchanged.</summary>
+        protected void SetValue(object value, [CallerMemberName] string column = null)
+        {
+            WriteRaw(column, value);
+        }
+
+        /// <summary>To-one: the T whose primary key equals this row's column <paramref name="fkColumn"/>.</summary>
+        protected T GetRelatedObject<T>(string fkColumn) where T : class, IEntityObject
+        {
+            if (Probing != null)
+            {
+                Probing.Add(new EntityMap.Probe { Column = fkColumn, Type = typeof(T), Kind = RelationKind.ToOne });
+                return null;
+            }
+            var key = ReadRaw(fkColumn);
+            return key == DBNull.Value || Guid.Empty.Equals(key) ? null : Context.GetObject<T>(key);
+        }
+
+        protected void SetRelatedObject(string fkColumn, IEntityObject value)
+        {
+            WriteRaw(fkColumn, value == null ? null : value.Row[value.EntityMap.PrimaryKeyColumn]);
+        }
+
+        /// <summary>Inverse to-one: the T whose column <paramref name="fkColumnOfT"/> equals this key.</summary>
+        protected T GetInverseObject<T>(string fkColumnOfT) where T : class, IEntityObject
+        {
+            if (Probing != null)
+            {
+                Probing.Add(new EntityMap.Probe { Column = fkColumnOfT, Type = typeof(T), Kind = RelationKind.InverseToOne });
+                return null;
+            }
+            foreach (T item in Context.GetRelated(typeof(T), fkColumnOfT, PrimaryKey))
+                return item;
+            return null;
+        }
+
+        /// <summary>To-many: live list of the T whose column <paramref name="fkColumnOfT"/> equals this key.</summary>
+        protected IEntityObjectList<T> GetRelatedObjects<T>(string fkColumnOfT) where T : class, IEntityObject
+        {
+            if (Probing != null)
+            {
+                Probing.Add(new EntityMap.Probe { Column = fkColumnOfT, Type = typeof(T), Kind = RelationKind.ToMany });
+                return null;
+            }
+            return new RelatedObjectList<T>(this, fkColumnOfT);
+        }
+
+        internal object ReadRaw(string column)
+        {
+            if (Row.RowState == DataRowState.Deleted)
+                return Row[column, DataRowVersion.Original];
+            return Row.RowState == DataRowState.Detached && !Row.HasVersion(DataRowVersion.Default) ? DBNull.Value : Row[column];
+        }
+
+        internal void WriteRaw(string column, object value)
+        {
+            var col = Row.Table.Columns[column];
+            var stored = ObjectContext.ToStored(value, col.DataType);
+            if (!Equals(Row[column], stored))
+                Row[column] = stored;
+        }
+
+        static object NullToNull(object value)
+        {
+            return value == DBNull.Value ? null : value;
+        }
+    }
+
+    public enum RelationKind
+    {
+        Column,
+        ToOne,
+        InverseToOne,
+        ToMany
+    }
+}

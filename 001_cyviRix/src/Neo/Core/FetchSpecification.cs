@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Neo.Core
+{
+    /// <summary>What to fetch: the entity map, a qualifier, sort orderings and a limit.</summary>
+    public interface IFetchSpecification
+    {
+        IEntityMap EntityMap { get; }
+        Qualifier Qualifier { get; set; }
+        PropertyComparer[] SortOrderings { get; set; }
+        int FetchLimit { get; set; }
+        string[] Spans { get; set; }
+    }
+
+    public class FetchSpecification : IFetchSpecification
+    {
+        public FetchSpecification() { }
+        public FetchSpecification(Type type) : this(ObjectContext.EntityMapFactory.GetMap(type)) { }
+        public FetchSpecification(IEntityMap entityMap) { EntityMap = entityMap; }
+        public FetchSpecification(IEntityMap entityMap, Qualifier qualifier) : this(entityMap) { Qualifier = qualifier; }
+        public FetchSpecification(IEntityMap entityMap, Qualifier qualifier, PropertyComparer[] sortOrderings) : this(entityMap, qualifier) { SortOrderings = sortOrderings; }
+
+        public IEntityMap EntityMap { get; set; }
+        public Qualifier Qualifier { get; set; }
+        public PropertyComparer[] SortOrderings { get; set; }
+        public int FetchLimit { get; set; }
+        /// <summary>Relations to load with the objects; relations here are read on use, so spans only name them.</summary>
+        public string[] Spans { get; set; }
+        public bool NoLock { get; set; }
+        public bool IncludeLargeProperties { get; set; }
+        public FetchSpecificationJoin[] Joins { get; set; }
+
+        public void AddSortOrdering(string property, SortDirection direction)
+        {
+            SortOrderings = (SortOrderings ?? new PropertyComparer[0]).Concat(new[] { new PropertyComparer(property, direction) }).ToArray();
+        }
+
+        public override string ToString()
+        {
+            return (EntityMap == null ? "" : EntityMap.TableName) + (Qualifier == null ? "" : " WHERE " + Qualifier);
+        }
+
+        /// <summary>A join to a related table, with a qualifier on that table.</summary>
+        public class FetchSpecificationJoin
+        {
+            public FetchSpecificationJoin(string tableName, Qualifier qualifier, bool outerJoin)
+            {
+                TableName = tableName;
+                Qualifier = qualifier;
+                OuterJoin = outerJoin;
+            }
+
+            public string TableName { get; private set; }
+            public Qualifier Qualifier { get; private set; }
+            public bool OuterJoin { get; private set; }
+        }
+    }
+
+    /// <summary>A fetch specification of T, optionally bound to the context it fetches from.</summary>
+    public class FetchSpecification<T> : FetchSpecification
+    {
+        public FetchSpecification() : base(typeof(T)) { }
+        public FetchSpecification(ObjectContext context) : this() { Context = context; }
+        public FetchSpecification(ObjectContext context, Qualifier qualifier) : this(context) { Qualifier = qualifier; }
+
+        public ObjectContext Context { get; set; }
+
+        public IEntityObjectList<T> GetObjects() { return GetObjects(false); }
+        public IEntityObjectList<T> GetObjects(bool replace) { return (IEntityObjectList<T>)Context.GetObjects(this, replace); }
+        public T GetObject() { return GetObjects().FirstOrDefault(); }
+        public IEntityObjectList<T> GetLocalObjects() { return Context.GetLocalObjects<T>(this); }
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+namespace Neo.Core
+{
+    /// <summary>Where contexts fetch from and save to (SQL Server in the product).</summary>
+    public interface IDataStore : IDisposable, ICloneable
+    {
+        string Database { get; }
+        string DatabaseServer { get; }
+        PropertyCollection ExtendedProperties { get; }
+        /// <summary>Loads the rows matching <paramref name="fetchSpec"/> into <paramref name="os"/> and returns their objects.</summary>
+        IEntityObjectList FetchRows(IObjectStore os, IFetchSpecification fetchSpec, bool removeRowsNotReturned, int timeout);
+        /// <summary>Loads the row with the given primary key into <paramref name="os"/>; null when there is none.</summary>
+        IEntityObject FetchRow(IObjectStore os, string tableName, object[] pkvalues, object[] eMapArgs = null);
+        int CountRows(IObjectStore objectStore, IFetchSpecification fetchSpec, int timeout);
+        /// <summary>Saves the added, changed and deleted rows of <paramref name="dataset"/>, then runs <paramref name="dscs"/>.</summary>
+        SyncRowData SaveChanges(DataSet dataset, IDataStoreCommand[] dscs = null, ICollection<ObjectId> deleteOids = null, int timeout = 30, bool changesOnly = true);
+        IEntityObjectList FetchStoredProcedure(IObjectStore os, string storedProcedure, bool useBusinessObjects = false, int timeout = -1, bool removeRowsNotReturned = false, params object[] parameters);
+        DataSet FetchDataSet(string storedProcedure, params object[] parameters);
+        DataSet FetchDataSet(string storedProcedure, int timeout = -1, params object[] parameters);
+        int ExecuteNonQuery(params IDataStoreCommand[] dscs);
+        object ExecuteScalar(IDataStoreCommand dsc);
+    }
+
+    /// <summary>A SQL command or stored procedure call run by the data store.</summary>
+    public interface IDataStoreCommand
+    {
+        string CommandText { get; }
+        CommandType CommandType { get; }
+        List<IDataParameter> Parameters { get; }
+        int Timeout { get; }
+    }
+
+    /// <summary>A data store on a SQL Server database.</summary>
+    public interface ISqlDataStore : IDataStore
+    {
+    }
+
+    /// <summary>What a data store loads fetched rows into (an object context).</summary>
+    public interface IObjectStore
+    {
+        /// <summary>Loads a row (its table named after its entity) and returns its object; rows changed in the store are kept.</summary>
+        IEntityObject ImportRow(DataRow row);
+    }
+
+    /// <summary>The result of a save (the rows the data store wrote).</summary>
+    public class SyncRowData
+    {
+        public int RowCount { get; set; }
+    }
+
+    /// <summary>Identifies one entity object: table name and primary key.</summary>
+    [Serializable]
+    public class ObjectId
+    {
+        public ObjectId(string tableName, object primaryKey)
+        {
+            TableName = tableName;
+            PrimaryKey = primaryKey;
+        }
+
+        public string TableName { get; private set; }
+        public object PrimaryKey { get; private set; }
+    }
+
+    [Serializable]
+    public class NeoException : Exception
+    {
+        public NeoException() { }
+        public NeoException(string message) : base(message) { }
+        public NeoException(string message, Exception inner) : base(message, inner) { }
+    }
+
+    /// <summary>Marks a timed section of code (timing is not recorded here).</summary>
+    public sealed class PerformanceTrace : IDisposable
+    {
+        public PerformanceTrace(string name) { Name = name; }
+        public string Name { get; private set; }
+        public void Dispose() { }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Neo.Core
+{
+    /// <summary>A list of entity objects.</summary>
+    public interface IEntityObjectList : IList
+    {
+        Type ObjectType { get; }
+        void Sort(string propertyName, SortDirection direction);
+    }
+
+    /// <summary>A typed list of entity objects; a relation's list is live (it reads its context on every use).</summary>
+    public interface IEntityObjectList<T> : IList<T>, IEntityObjectList
+    {
+        new int Count { get; }
+        new T this[int index] { get; set; }
+        new void Clear();
+        new void RemoveAt(int index);
+        void AddRange(IEnumerable<T> items);
+        IEntityObjectList<T> GetSortedList(string propertyName, SortDirection direction);
+        IEntityObjectList<T> GetSortedList(params PropertyComparer[] comparers);
+        void Sort(params PropertyComparer[] comparers);
+        void Sort(Comparison<T> comparison);
+        T[] ToArray();
+    }
+}
