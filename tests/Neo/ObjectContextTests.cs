@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using Neo.Core;
+using Stubs.SqlServer;
+using Xunit;
+
+namespace FrameworkBO.Tests.Neo
+{
+    public class ObjectContextTests
+    {
+        [Fact]
+        public void SavedObjectsAreFetchedBySiblingContext()
+        {
+            var context = new ObjectContext(new InMemoryDataStore());
+            var patient = new TPatientFactory(context).CreateObject();
+            patient.Name = "Ann";
+            patient.Age = 30;
+            patient.BirthDate = new DateTime(1990, 5, 1);
+            new TPatientFactory(context).CreateObject().Name = "Bob";
+            Assert.True(context.HasChanges);
+            context.SaveChanges();
+            Assert.False(context.HasChanges);
+
+            var sibling = context.CreateSiblingContext();
+            var found = new TPatientFactory(sibling).FindFirst("Name = {0} AND Age > 20", "ann");
+            Assert.NotNull(found);
+            Assert.NotSame(patient, found);
+            Assert.Equal(patient.TPatientUid, found.TPatientUid);
+            Assert.Equal(new DateTime(1990, 5, 1), found.BirthDate);
+            Assert.Same(found, new TPatientFactory(sibling).FindObject(patient.TPatientUid));
+            Assert.Equal(2, new TPatientFactory(sibling).FindAllObjects().Count);
+        }
+
+        [Fact]
+        public void RelationsFollowKeysAndToManyListIsLive()
+        {
+            var store = new InMemoryDataStore();
+            var context = new ObjectContext(store);
+            var patient = context.CreateObject<TPatient>();
+            var visit = context.CreateObject<TVisit>();
+            visit.Patient = patient;
+            Assert.Equal(patient.TPatientUid, visit.TPatientUid);
+            var visits = patient.TVisitPatient;
+            Assert.Single(visits);
+            visits.Add(context.CreateObject<TVisit>());
+            Assert.Equal(2, visits.Count);
+            visit.Delete();
+            Assert.Single(visits);
+            context.SaveChanges();
+
+            var other = new ObjectContext(store);
+            var loaded = other.GetObject<TPatient>(patient.TPatientUid);
+            Assert.Same(loaded, loaded.TVisitPatient.Single().Patient);
+            Assert.Single(new TVisitFactory(other).Find("Patient.TPatientUid = {0}", patient.TPatientUid));
+        }
+
+        [Fact]
+        public void RejectChangesRestoresAndDropsNewObjects()
+        {
+            var store = new InMemoryDataStore();
+            var context = new ObjectContext(store);
+            var patient = context.CreateObject<TPatient>();
+            patient.Name = "Ann";
+            context.SaveChanges();
+
+            patient.Name = "Changed";
+            var added = context.CreateObject<TPatient>();
+            context.RejectChanges();
+            Assert.Equal("Ann", patient.Name);
+            Assert.False(context.HasChanges);
+            Assert.Single(context.GetAllLocalObjects<TPatient>());
+
+            patient.Delete();
+            Assert.Empty(new TPatientFactory(context).FindAllObjects());   // local deletion counts before the save
+            context.SaveChanges();
+            Assert.Null(new ObjectContext(store).GetObject<TPatient>(patient.TPatientUid));
+        }
+
+        [Fact]
+        public void ChildContextSavesIntoItsParentOnly()
+        {
+            var store = new InMemoryDataStore();
+            var parent = new ObjectContext(store);
+            var patient = parent.CreateObject<TPatient>();
+            parent.SaveChanges();
+
+            var child = parent.CreateChildContext();
+            child.GetObject<TPatient>(patient.TPatientUid).Name = "Set in child";
+            child.SaveChanges();
+            Assert.Equal("Set in child", patient.Name);
+            Assert.Null(new ObjectContext(store).GetObject<TPatient>(patient.TPatientUid).Name);
+        }
+
+        [Fact]
+        public void SqlNeedsSqlServer()
+        {
+            var context = new ObjectContext(new InMemoryDataStore());
+            var e = Assert.Throws<NotSupportedException>(() => context.FetchEntityList("LoadPatient", "@PatientUid", Guid.NewGuid()));
+            Assert.Contains("LoadPatient", e.Message);
+        }
+    }
+}
