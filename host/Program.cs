@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Threading;
+using Neo.Core;
+using Stubs.SqlServer;
 
 namespace FrameworkBO.Host
 {
@@ -27,9 +29,13 @@ namespace FrameworkBO.Host
     /// </summary>
     public sealed class Server : IDisposable
     {
+        public IDataStore DataStore { get; private set; }
+
         public static Server Start(TextWriter log)
         {
-            var server = new Server();
+            var server = new Server { DataStore = new InMemoryDataStore() };
+            ObjectContext.DefaultDataStore = server.DataStore;
+            log.WriteLine("Data store: in-memory stand-in for SQL Server.");
             log.WriteLine("FrameworkBO server started.");
             return server;
         }
