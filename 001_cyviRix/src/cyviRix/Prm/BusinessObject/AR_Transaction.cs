@@ -1,0 +1,12 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class AR_Transaction : EntityObject
+    {
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid TransactionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class AR_ViewLedgerExtended : EntityObject
+    {
+    }
+
+    public class AR_ViewLedgerExtendedFactory : ObjectFactory<AR_ViewLedgerExtended>
+    {
+        public AR_ViewLedgerExtendedFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class AR_ViewSuperbillAggregate : EntityObject
+    {
+        public decimal? UnAssignedLiabilityBalanceNull { get { return GetValue<decimal?>("UnAssignedLiabilityBalance"); } set { SetValue(value, "UnAssignedLiabilityBalance"); } }
+    }
+
+    public class AR_ViewSuperbillAggregateFactory : ObjectFactory<AR_ViewSuperbillAggregate>
+    {
+        public AR_ViewSuperbillAggregateFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class Account : EntityObject
+    {
+        public string AccountBalanceAll { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<AccountPeriod> AccountPeriodAccount { get { return GetRelatedObjects<AccountPeriod>("AccountUid"); } }
+        public AccountResponsibleParty AccountResponsibleParty { get { return GetRelatedObject<AccountResponsibleParty>("AccountResponsiblePartyUid"); } set { SetRelatedObject("AccountResponsiblePartyUid", value); } }
+        public Guid AccountResponsiblePartyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid AccountUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool IsMain { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public PatienteRxEligibility PatienteRxEligibility { get { return GetRelatedObject<PatienteRxEligibility>("PatienteRxEligibilityUid"); } set { SetRelatedObject("PatienteRxEligibilityUid", value); } }
+        public Guid PatienteRxEligibilityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string PersonBalanceAll { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class AccountFactory : ObjectFactory<Account>
+    {
+        public AccountFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class AddressHistory : EntityObject
+    {
+        public Address Address1 { get { return GetRelatedObject<Address>("Address1Uid"); } set { SetRelatedObject("Address1Uid", value); } }
+        public Guid AddressTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime EndDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime EndDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime? EndDateTimeNull { get { return GetValue<DateTime?>("EndDateTime"); } set { SetValue(value, "EndDateTime"); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime StartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime StartDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime? StartDateTimeNull { get { return GetValue<DateTime?>("StartDateTime"); } set { SetValue(value, "StartDateTime"); } }
+    }
+
+    public class AddressHistoryFactory : ObjectFactory<AddressHistory>
+    {
+        public AddressHistoryFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class AppointmentTelehealthParticipant : EntityObject
+    {
+        public Appointment Appointment { get { return GetRelatedObject<Appointment>("AppointmentUid"); } set { SetRelatedObject("AppointmentUid", value); } }
+        public Guid AppointmentTelehealthParticipantUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid AppointmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool IsUninvited { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string JoinRoomURL { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Person Participant { get { return GetRelatedObject<Person>("ParticipantUid"); } set { SetRelatedObject("ParticipantUid", value); } }
+        public string ParticipantType { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ParticipantUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class AppointmentTelehealthParticipantFactory : ObjectFactory<AppointmentTelehealthParticipant>
+    {
+        public AppointmentTelehealthParticipantFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class HistoryGroup : EntityObject
+    {
+        public static class ColumnNames { public const string HistoryGroupUid = "HistoryGroupUid"; public const string Inactive = "Inactive"; }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class IcMessageLog : EntityObject
+    {
+        public string DiagnosticMessage { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string HttpStatusCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid IcMessageLogUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string MessageName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string MessageObjectId { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string RawReturn { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime RepliedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public bool SuccessfullyTransmitted { get { return GetValue<bool>(); } set { SetValue(value); } }
+    }
+
+    public class IcMessageLogFactory : ObjectFactory<IcMessageLog>
+    {
+        public IcMessageLogFactory(ObjectContext context) : base(context) { }
+    }
+}

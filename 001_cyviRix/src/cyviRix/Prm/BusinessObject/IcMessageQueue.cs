@@ -1,0 +1,15 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class IcMessageQueue : EntityObject
+    {
+        public string DiagnosticDetails { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string EntityId { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string EntityType { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid IcMessageQueueUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool IsAccepted { get { return GetValue<bool>(); } set { SetValue(value); } }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class InsurancePlan : EntityObject
+    {
+        public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
+        public ChcInsurancePlan ChcInsurancePlanInsurancePlan { get { return GetInverseObject<ChcInsurancePlan>("InsurancePlanUid"); } }
+        public InsuranceCarrier InsuranceCarrier { get { return GetRelatedObject<InsuranceCarrier>("InsuranceCarrierUid"); } set { SetRelatedObject("InsuranceCarrierUid", value); } }
+        public Guid InsuranceCarrierUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid InsurancePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string OrderDefaults { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Phone Phone { get { return GetRelatedObject<Phone>("PhoneUid"); } set { SetRelatedObject("PhoneUid", value); } }
+        public Phone Phone2 { get { return GetRelatedObject<Phone>("Phone2Uid"); } set { SetRelatedObject("Phone2Uid", value); } }
+        public Phone Phone3 { get { return GetRelatedObject<Phone>("Phone3Uid"); } set { SetRelatedObject("Phone3Uid", value); } }
+        public Phone Phone4 { get { return GetRelatedObject<Phone>("Phone4Uid"); } set { SetRelatedObject("Phone4Uid", value); } }
+        public ListReimbursementRule ReimbursementRule { get { return GetRelatedObject<ListReimbursementRule>("ReimbursementRuleUid"); } set { SetRelatedObject("ReimbursementRuleUid", value); } }
+        public Guid ReimbursementRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class InsurancePlanFactory : ObjectFactory<InsurancePlan>
+    {
+        public InsurancePlanFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class JobSchedule : EntityObject
+    {
+        public string ActionAQN { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public ListJob Job { get { return GetRelatedObject<ListJob>("JobUid"); } set { SetRelatedObject("JobUid", value); } }
+        public IEntityObjectList<JobHistory> JobHistoryJobSchedule { get { return GetRelatedObjects<JobHistory>("JobScheduleUid"); } }
+        public ListJob JobPreferred { get { return GetRelatedObject<ListJob>("JobPreferredUid"); } set { SetRelatedObject("JobPreferredUid", value); } }
+        public ListJob JobRestart { get { return GetRelatedObject<ListJob>("JobRestartUid"); } set { SetRelatedObject("JobRestartUid", value); } }
+        public ListJobScheduleTimeBase JobScheduleTimeBase { get { return GetRelatedObject<ListJobScheduleTimeBase>("JobScheduleTimeBaseUid"); } set { SetRelatedObject("JobScheduleTimeBaseUid", value); } }
+        public ListJobScheduleTimeBase JobScheduleTimeBasePreferred { get { return GetRelatedObject<ListJobScheduleTimeBase>("JobScheduleTimeBasePreferredUid"); } set { SetRelatedObject("JobScheduleTimeBasePreferredUid", value); } }
+        public Guid JobScheduleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListJobServer JobServer { get { return GetRelatedObject<ListJobServer>("JobServerUid"); } set { SetRelatedObject("JobServerUid", value); } }
+        public Guid JobUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime LastErrorDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime? LastErrorDateNull { get { return GetValue<DateTime?>("LastErrorDate"); } set { SetValue(value, "LastErrorDate"); } }
+        public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public IEntityObjectList<ListFilter> ListFilterJobSchedule { get { return GetRelatedObjects<ListFilter>("JobScheduleUid"); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool RunImmediately { get { return GetValue<bool>(); } set { SetValue(value); } }
+    }
+
+    public class JobScheduleFactory : ObjectFactory<JobSchedule>
+    {
+        public JobScheduleFactory(ObjectContext context) : base(context) { }
+    }
+}
