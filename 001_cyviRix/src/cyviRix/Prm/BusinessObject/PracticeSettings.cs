@@ -32,6 +32,7 @@ namespace cyviRix.Prm.BusinessObject
         public string CodeValidationMinimumErrorReport { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CodeValidationErrorStopLevel { get { return GetValue<string>(); } set { SetValue(value); } }
         public int TriggerReplicationSeconds { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int ReplicationAttachmentSizeKB { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid RouteSurveyMessageToUserGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RouteClaimErorrMessageToUserGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string PatientPortalMessageRouting { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -1,0 +1,9 @@
+namespace cyviRix.Prm.BusinessObject.NonEntityObjects.BehavioralHealth
+{
+    /// <summary>Messages sent and failed on one channel.</summary>
+    public class BehavioralHealthSendCounterData
+    {
+        public int SendSuccessCount { get; set; }
+        public int SendFailedCount { get; set; }
+    }
+}
