@@ -4,7 +4,7 @@ namespace AppService.Core.Models.AddIn
     {
         public bool AllowPatientBanner { get; set; }
         public string ClientUrl { get; set; }
-        public string[] Items { get; set; }
+        public object Items { get; set; }
         public bool PatientContext { get; set; }
         public string UId { get; set; }
         public bool VisitContext { get; set; }

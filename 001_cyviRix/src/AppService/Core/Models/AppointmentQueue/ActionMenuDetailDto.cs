@@ -12,7 +12,7 @@ namespace AppService.Core.Models.AppointmentQueue
         public bool IsOpenLocally { get; set; }
         public string MenuText { get; set; }
         public string Name { get; set; }
-        public object Parameters { get; set; }
+        public List<string> Parameters { get; set; }
         public List<string> SecurityIds { get; set; }
         public List<Guid> SelectorIds { get; set; }
         public bool ShowDividerAfter { get; set; }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.Attachments
 {
     public class UrgencyDto
     {
-        public Color Color { get; set; }
+        public string Color { get; set; }
         public string Id { get; set; }
         public bool IsDefault { get; set; }
         public string Name { get; set; }

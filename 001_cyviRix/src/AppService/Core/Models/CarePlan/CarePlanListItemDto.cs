@@ -6,6 +6,7 @@ namespace AppService.Core.Models.CarePlan
     {
         public object CareTeam { get; set; }
         public DateTime? CreatedDate { get; set; }
+        public DateTime? CreatedDateTime { get; set; }
         public Guid ListCarePlanUid { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }

@@ -4,6 +4,8 @@ namespace AppService.Core.Models.CarePlan
 {
     public class SearchResultObservationDto
     {
+        public Guid ControlTypeUid { get; set; }
+        public bool IsBloodpressure { get; set; }
         public Guid? ObservationItemUid { get; set; }
     }
 }

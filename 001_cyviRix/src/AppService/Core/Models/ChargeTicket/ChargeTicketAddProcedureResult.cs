@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.ChargeTicket
@@ -5,13 +6,13 @@ namespace AppService.Core.Models.ChargeTicket
     public class ChargeTicketAddProcedureResult
     {
         public object AddedSOCodes { get; set; }
-        public object AddedSOIds { get; set; }
+        public List<Guid> AddedSOIds { get; set; }
         public object AddedSPCodes { get; set; }
-        public object AddedSPIds { get; set; }
+        public List<Guid> AddedSPIds { get; set; }
         public List<string> Errors { get; set; }
         public object ImmunizationsChanged { get; set; }
-        public object SOsAddedMessages { get; set; }
-        public object SPsAddedMessages { get; set; }
+        public List<string> SOsAddedMessages { get; set; }
+        public List<string> SPsAddedMessages { get; set; }
         public bool ShouldRunDrugScreening { get; set; }
     }
 }

@@ -10,6 +10,6 @@ namespace AppService.Core.Models.ChargeTicket
         public string ChargeTicketType { get; set; }
         public IList<Guid> ChildCategories { get; set; }
         public IList<ChargeTicketDetailDto> Items { get; set; }
-        public ChargeTicketCategoryDetail.ChargeTicketType TicketType { get; set; }
+        public string TicketType { get; set; }
     }
 }

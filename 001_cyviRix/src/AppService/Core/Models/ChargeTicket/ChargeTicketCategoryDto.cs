@@ -4,7 +4,7 @@ namespace AppService.Core.Models.ChargeTicket
 {
     public class ChargeTicketCategoryDto
     {
-        public Color Color { get; set; }
+        public string Color { get; set; }
         public int DisplayOrder { get; set; }
         public Guid Id { get; set; }
         public bool IsDefaultSelectedCategory { get; set; }

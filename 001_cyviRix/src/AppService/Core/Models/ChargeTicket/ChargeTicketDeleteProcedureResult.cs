@@ -6,7 +6,7 @@ namespace AppService.Core.Models.ChargeTicket
     {
         public List<string> Errors { get; set; }
         public object ImmunizationsChanged { get; set; }
-        public object SOsDeletedMessages { get; set; }
-        public object SPsDeletedMessages { get; set; }
+        public List<string> SOsDeletedMessages { get; set; }
+        public List<string> SPsDeletedMessages { get; set; }
     }
 }

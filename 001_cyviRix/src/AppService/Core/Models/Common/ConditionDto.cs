@@ -2,7 +2,7 @@ namespace AppService.Core.Models.Common
 {
     public class ConditionDto
     {
-        public Color Color { get; set; }
+        public string Color { get; set; }
         public string Id { get; set; }
         public string Name { get; set; }
     }

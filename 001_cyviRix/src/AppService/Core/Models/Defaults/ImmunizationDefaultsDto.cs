@@ -5,7 +5,7 @@ namespace AppService.Core.Models.Defaults
     public class ImmunizationDefaultsDto
     {
         public object DateOnVIS { get; set; }
-        public DateType ExpirationDate { get; set; }
+        public string ExpirationDate { get; set; }
         public Guid TypeofVaccineDefaultUid { get; set; }
         public string TypeofVaccineId { get; set; }
         public string VFCEligibilityId { get; set; }

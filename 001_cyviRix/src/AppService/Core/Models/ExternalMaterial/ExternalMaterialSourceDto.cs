@@ -13,6 +13,6 @@ namespace AppService.Core.Models.ExternalMaterial
         public string Location { get; set; }
         public string Name { get; set; }
         public DateTime? PublishedDate { get; set; }
-        public String URL { get; set; }
+        public string URL { get; set; }
     }
 }

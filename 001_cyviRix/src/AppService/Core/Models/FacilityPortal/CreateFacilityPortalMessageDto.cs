@@ -1,11 +1,10 @@
 using System;
-using System.Collections.Generic;
 
 namespace AppService.Core.Models.FacilityPortal
 {
     public class CreateFacilityPortalMessageDto
     {
-        public List<Kno2Attachment> Attachments { get; set; }
+        public object Attachments { get; set; }
         public string Body { get; set; }
         public string DueDate { get; set; }
         public Guid MessageSubTypeId { get; set; }

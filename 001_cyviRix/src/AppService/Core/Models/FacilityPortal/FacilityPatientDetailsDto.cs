@@ -6,7 +6,7 @@ namespace AppService.Core.Models.FacilityPortal
         public string Id { get; set; }
         public string LastName { get; set; }
         public object PatientPrograms { get; set; }
-        public Provider Provider { get; set; }
-        public RouteByIdentifier ServiceSite { get; set; }
+        public string Provider { get; set; }
+        public object ServiceSite { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace AppService.Core.Models.FacilityPortal
     {
         public DateTime CreatedDate { get; set; }
         public DateTime DateCompleted { get; set; }
-        public CSF_RowDto Header { get; set; }
+        public object Header { get; set; }
         public bool IsCompleted { get; set; }
         public bool IsDanger { get; set; }
         public string MessageId { get; set; }

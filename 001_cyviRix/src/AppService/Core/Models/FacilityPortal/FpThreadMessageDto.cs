@@ -10,13 +10,13 @@ namespace AppService.Core.Models.FacilityPortal
         public string From { get; set; }
         public bool IsRead { get; set; }
         public string MessageThreadId { get; set; }
-        public PatientType Patient { get; set; }
+        public string Patient { get; set; }
         public object PracticeProvider { get; set; }
         public string Program { get; set; }
         public DateTime? SendDateTime { get; set; }
-        public RouteByIdentifier ServiceSite { get; set; }
+        public string ServiceSite { get; set; }
         public string Subject { get; set; }
-        public object Subtype { get; set; }
+        public string Subtype { get; set; }
         public Guid Urgency { get; set; }
         public object UrgencyHtmlColor { get; set; }
     }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.FacilityPortal
 {
     public class PatientBannerDto
     {
-        public DateType DateOfBirth { get; set; }
+        public string DateOfBirth { get; set; }
         public object DateOfDeath { get; set; }
         public string Id { get; set; }
     }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.FacilityPortal
 {
     public class PatientHeaderDetailsDto
     {
-        public DateType DateOfBirth { get; set; }
+        public string DateOfBirth { get; set; }
         public string ExternalId { get; set; }
         public string Id { get; set; }
     }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.FindControl
     public class FcInsurancePlanDto
     {
         public Guid? AccountTypeUid { get; set; }
-        public AddressType Address { get; set; }
+        public string Address { get; set; }
         public Guid? AmountAllowedFeeScheduleUid { get; set; }
         public Guid? AutoWriteoffCreditTypeUid { get; set; }
         public Guid? ElectronicClaimFormatUid { get; set; }
@@ -24,9 +24,9 @@ namespace AppService.Core.Models.FindControl
         public Guid? PaperClaimDefaultOptionUid { get; set; }
         public Guid? PaperClaimFormatUid { get; set; }
         public Guid? PayerTypologySourceUid { get; set; }
-        public PhoneNumberDto Phone1 { get; set; }
+        public string Phone1 { get; set; }
         public string Phone2 { get; set; }
-        public PhoneNumberDto Phone3 { get; set; }
+        public string Phone3 { get; set; }
         public string Phone4 { get; set; }
         public object PreferredLaboratoriesUid { get; set; }
         public bool ReferralRequired { get; set; }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcPatientConditionListItemDto
     {
-        public Color Color { get; set; }
+        public string Color { get; set; }
         public string ExternalID { get; set; }
         public string Id { get; set; }
         public bool Inactive { get; set; }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcPatientProgramDto
     {
-        public Color Color { get; set; }
+        public string Color { get; set; }
         public string ExternalID { get; set; }
         public string Id { get; set; }
         public bool Inactive { get; set; }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.FindControl
     public class FcPhoneDto
     {
         public string PhoneNumber { get; set; }
-        public String PhoneType { get; set; }
+        public string PhoneType { get; set; }
         public Guid PhoneTypeUid { get; set; }
     }
 }

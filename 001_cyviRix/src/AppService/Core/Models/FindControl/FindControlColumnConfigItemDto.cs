@@ -2,6 +2,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FindControlColumnConfigItemDto
     {
+        public object AdditionalInfoDto { get; set; }
         public bool CanFilter { get; set; }
         public bool CanSelect { get; set; }
         public string ColumnDisplayName { get; set; }

@@ -6,6 +6,6 @@ namespace AppService.Core.Models.FindControl
     {
         public List<string> FindSelectedItems { get; set; }
         public string FindTableId { get; set; }
-        public object FindTablePk { get; set; }
+        public string FindTablePk { get; set; }
     }
 }

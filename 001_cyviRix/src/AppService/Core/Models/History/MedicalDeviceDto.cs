@@ -19,14 +19,14 @@ namespace AppService.Core.Models.History
         public string DeviceName { get; set; }
         public string DonationId { get; set; }
         public string ErrorMessage { get; set; }
-        public DateType ExpirationDate { get; set; }
+        public string ExpirationDate { get; set; }
         public Guid GroupingId { get; set; }
         public bool Inactive { get; set; }
         public DateTime InactiveDate { get; set; }
         public bool IsCurrentHistoryRow { get; set; }
         public bool IsDelete { get; set; }
         public string IssuingAgency { get; set; }
-        public LotNumber LotNumber { get; set; }
+        public string LotNumber { get; set; }
         public string ManufacturingDate { get; set; }
         public Guid? MedicalDeviceStatusId { get; set; }
         public string MedicalDeviceStatusName { get; set; }

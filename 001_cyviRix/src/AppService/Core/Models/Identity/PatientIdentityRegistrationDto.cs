@@ -4,7 +4,7 @@ namespace AppService.Core.Models.Identity
     {
         public string AddressLine1 { get; set; }
         public string City { get; set; }
-        public DateType DateOfBirth { get; set; }
+        public string DateOfBirth { get; set; }
         public string Email { get; set; }
         public string FamilyName { get; set; }
         public string GivenName { get; set; }

@@ -6,7 +6,7 @@ namespace AppService.Core.Models.Identity
         public string ChallengeAnswer { get; set; }
         public string ChallengeQuestion { get; set; }
         public string City { get; set; }
-        public DateType DateOfBirth { get; set; }
+        public string DateOfBirth { get; set; }
         public string Email { get; set; }
         public string FamilyName { get; set; }
         public string GivenName { get; set; }

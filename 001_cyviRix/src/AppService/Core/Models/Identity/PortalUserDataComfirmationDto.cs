@@ -4,7 +4,7 @@ namespace AppService.Core.Models.Identity
 {
     public class PortalUserDataComfirmationDto
     {
-        public DateType DateOfBirth { get; set; }
+        public string DateOfBirth { get; set; }
         public string EmailAddress { get; set; }
         public Guid PersonUid { get; set; }
     }

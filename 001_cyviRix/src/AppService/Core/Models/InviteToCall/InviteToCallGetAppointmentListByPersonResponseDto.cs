@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
+
 namespace AppService.Core.Models.InviteToCall
 {
     public class InviteToCallGetAppointmentListByPersonResponseDto
     {
-        public object AppointmentUidList { get; set; }
+        public List<Guid> AppointmentUidList { get; set; }
         public string ErrorMessage { get; set; }
         public bool GetSuccess { get; set; }
     }

@@ -6,6 +6,6 @@ namespace AppService.Core.Models.Lists
         public string ExternalId { get; set; }
         public string ExternalTypeId { get; set; }
         public string Id { get; set; }
-        public RouteByIdentifier ServiceSite { get; set; }
+        public object ServiceSite { get; set; }
     }
 }

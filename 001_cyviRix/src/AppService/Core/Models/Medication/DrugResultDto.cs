@@ -5,7 +5,7 @@ namespace AppService.Core.Models.Medication
     public class DrugResultDto
     {
         public bool CanSkipSigwriter { get; set; }
-        public DrugDto Drug { get; set; }
+        public object Drug { get; set; }
         public string DrugResultType { get; set; }
         public string ProviderDefaultSIGName { get; set; }
         public string RelPatientMedicationId { get; set; }

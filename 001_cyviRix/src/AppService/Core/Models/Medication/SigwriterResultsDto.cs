@@ -12,8 +12,8 @@ namespace AppService.Core.Models.Medication
         public bool DispenseAsWritten { get; set; }
         public string Drug { get; set; }
         public object DrugWaste { get; set; }
-        public DateType ExpirationDate { get; set; }
-        public FormularyDetailsDto FormularyResults { get; set; }
+        public string ExpirationDate { get; set; }
+        public object FormularyResults { get; set; }
         public bool FromDesktop { get; set; }
         public bool IncludeMonograph { get; set; }
         public object Initials { get; set; }
@@ -23,7 +23,7 @@ namespace AppService.Core.Models.Medication
         public bool IsMaintenanclanleRiation { get; set; }
         public bool IsPrn { get; set; }
         public bool IsSampleGiven { get; set; }
-        public LotNumber LotNumber { get; set; }
+        public string LotNumber { get; set; }
         public string MedicationConsentInfoHowDiscussed { get; set; }
         public string MedicationConsentInfoSymptom { get; set; }
         public MedicationFundingSourceDto MedicationFundingSource { get; set; }

@@ -10,8 +10,8 @@ namespace AppService.Core.Models.Medication
         public object InfoButtonData { get; set; }
         public bool IsDeleted { get; set; }
         public short MedicationDays { get; set; }
-        public OptionalPharmacy Pharmacy { get; set; }
+        public object Pharmacy { get; set; }
         public short RefillQuantity { get; set; }
-        public RelVisitMedication RelVisitMedication { get; set; }
+        public object RelVisitMedication { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace AppService.Core.Models.Messages
         public DateTime CreatedDateTime { get; set; }
         public string DueDate { get; set; }
         public string EDDResultStatus { get; set; }
-        public CSF_RowDto Header { get; set; }
+        public object Header { get; set; }
         public string Id { get; set; }
         public bool IsCompleted { get; set; }
         public bool IsOverDue { get; set; }
@@ -18,7 +18,7 @@ namespace AppService.Core.Models.Messages
         public string PatientGenderANSICode { get; set; }
         public Guid PatientId { get; set; }
         public string PatientName { get; set; }
-        public cyviRix.Framework.Interfaces.ActionResult Result { get; set; }
+        public string Result { get; set; }
         public string Status { get; set; }
         public string SubType { get; set; }
         public string SubTypeId { get; set; }

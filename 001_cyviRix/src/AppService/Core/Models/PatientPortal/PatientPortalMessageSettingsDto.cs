@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.PatientPortal
@@ -7,7 +8,7 @@ namespace AppService.Core.Models.PatientPortal
         public bool DefaultRoutingItem { get; set; }
         public List<PatientPortalMessageSubTypeDto> MessageSubTypes { get; set; }
         public string Name { get; set; }
-        public string ProviderOrServiceSiteId { get; set; }
+        public Guid ProviderOrServiceSiteId { get; set; }
         public string RouteType { get; set; }
     }
 }

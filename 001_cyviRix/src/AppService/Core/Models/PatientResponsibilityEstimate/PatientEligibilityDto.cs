@@ -6,7 +6,7 @@ namespace AppService.Core.Models.PatientResponsibilityEstimate
     {
         public string Content { get; set; }
         public Guid EligibilityRequestUid { get; set; }
-        public DateTime? EligibiltyDate { get; set; }
+        public DateTime EligibiltyDate { get; set; }
         public object PREstatus { get; set; }
         public string Status { get; set; }
     }

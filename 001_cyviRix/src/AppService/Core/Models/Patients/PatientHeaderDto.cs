@@ -5,22 +5,22 @@ namespace AppService.Core.Models.Patients
     public class PatientHeaderDto
     {
         public object AdditionalPharmacies { get; set; }
-        public string AdvancedDirectiveAttachmentGroupId { get; set; }
+        public Guid AdvancedDirectiveAttachmentGroupId { get; set; }
         public string AdvancedDirectiveName { get; set; }
         public string Age { get; set; }
         public decimal Balance { get; set; }
         public string BirthGender { get; set; }
-        public object CDSRule { get; set; }
+        public string CDSRule { get; set; }
         public object CDSRuleProcedureList { get; set; }
         public CareCoordinatorDto CareCoordinator { get; set; }
         public object Contacts { get; set; }
-        public DateType DateOfBirth { get; set; }
+        public string DateOfBirth { get; set; }
         public DateTime? EMVisitDate { get; set; }
         public string ExternalId { get; set; }
         public string FullName { get; set; }
         public string GAToolbar { get; set; }
         public string Gender { get; set; }
-        public object GenderIdentity { get; set; }
+        public string GenderIdentity { get; set; }
         public bool HasPatientHmRule { get; set; }
         public bool HasPortalAccount { get; set; }
         public object HieIntegrationPartners { get; set; }
@@ -32,8 +32,8 @@ namespace AppService.Core.Models.Patients
         public DateTime? LastAppointmentDate { get; set; }
         public string MedicalRecordNumber { get; set; }
         public DateTime? NextAppointmentDate { get; set; }
-        public object PatientCondition { get; set; }
-        public object PatientConditionColor { get; set; }
+        public string PatientCondition { get; set; }
+        public string PatientConditionColor { get; set; }
         public string PatientContactEmail { get; set; }
         public string PatientContactPhoneNumber { get; set; }
         public AppService.Core.Models.FND.Allergies.PatientAllergyStatusEnum PatientDrugAllergyStatus { get; set; }
@@ -41,10 +41,10 @@ namespace AppService.Core.Models.Patients
         public object Pharmacies { get; set; }
         public string PharmacyName { get; set; }
         public string PharmacyZipCode { get; set; }
-        public object PracticeProvider { get; set; }
-        public object PreferredLanguage { get; set; }
+        public string PracticeProvider { get; set; }
+        public string PreferredLanguage { get; set; }
         public object Programs { get; set; }
-        public RouteByIdentifier ServiceSite { get; set; }
+        public string ServiceSite { get; set; }
         public object Translator { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace AppService.Core.Models.Patients
         public string DiagnosisId { get; set; }
         public string DiseaseId { get; set; }
         public int DisplayOrder { get; set; }
-        public SIGTypeDuration Duration { get; set; }
+        public string Duration { get; set; }
         public string Icd10Code { get; set; }
         public string Icd9Code { get; set; }
         public bool IsActive { get; set; }

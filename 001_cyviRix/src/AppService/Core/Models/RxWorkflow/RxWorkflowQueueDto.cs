@@ -13,7 +13,7 @@ namespace AppService.Core.Models.RxWorkflow
         public Guid? PatientId { get; set; }
         public string ProviderId { get; set; }
         public object RxWorkflowQueueItems { get; set; }
-        public object TotalNumberOfPrescriptions { get; set; }
+        public int TotalNumberOfPrescriptions { get; set; }
         public int TotalNumberOfPrescriptionsReadyToPrescribe { get; set; }
     }
 }

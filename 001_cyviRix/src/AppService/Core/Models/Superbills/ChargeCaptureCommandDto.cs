@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace AppService.Core.Models.Superbills
 {
@@ -8,7 +7,7 @@ namespace AppService.Core.Models.Superbills
         public Guid? ChargeCaptureId { get; set; }
         public bool IsSuperbill { get; set; }
         public Guid PatientId { get; set; }
-        public IList<CdsmLabProcedure> Procedures { get; set; }
+        public object Procedures { get; set; }
         public Guid ProviderId { get; set; }
     }
 }

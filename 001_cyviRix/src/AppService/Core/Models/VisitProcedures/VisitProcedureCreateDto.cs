@@ -9,6 +9,7 @@ namespace AppService.Core.Models.VisitProcedures
         public bool IsAutoLinkDxCpt { get; set; }
         public bool IsCopyProcedureNotes { get; set; }
         public bool IsPerformed { get; set; }
+        public PatientProcedureHistoryMergeDto PatientProcedureHistoryMergeDto { get; set; }
         public string ProcedureCategoryId { get; set; }
         public string ProcedureId { get; set; }
         public string ProcedureName { get; set; }

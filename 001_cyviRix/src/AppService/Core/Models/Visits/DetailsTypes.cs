@@ -6,6 +6,7 @@ namespace AppService.Core.Models.Visits
         ActionError,
         VisitProcAction,
         VisitProcActionDebug,
+        VisitProcAdd,
         VisitProcDelete
     }
 }

@@ -4,7 +4,7 @@ namespace AppService.Core.Models.Visits
 {
     public class PatientIdentifierDto
     {
-        public DateType DateOfBirth { get; set; }
+        public string DateOfBirth { get; set; }
         public string InsuranceCarrierName { get; set; }
         public object InterpreterRequired { get; set; }
         public string LanguageName { get; set; }

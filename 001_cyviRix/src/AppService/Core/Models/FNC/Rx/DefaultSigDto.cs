@@ -6,7 +6,7 @@ namespace AppService.Core.Models.FNC.Rx
     {
         public string ExternalId { get; set; }
         public string KdbConfigurationId { get; set; }
-        public string MedicationSigId { get; set; }
+        public Guid MedicationSigId { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
         public Guid ProviderDefaultSigId { get; set; }

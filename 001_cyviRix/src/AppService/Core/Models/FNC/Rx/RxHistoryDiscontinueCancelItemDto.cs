@@ -16,10 +16,10 @@ namespace AppService.Core.Models.FNC.Rx
         public string DrugName { get; set; }
         public bool IsDrugOnPatientAllergyList { get; set; }
         public bool IsFutureStartDate { get; set; }
-        public OptionalPharmacy Pharmacy { get; set; }
+        public object Pharmacy { get; set; }
         public Guid PharmacyId { get; set; }
         public string ProviderId { get; set; }
-        public string RelPatientMedicationId { get; set; }
+        public Guid RelPatientMedicationId { get; set; }
         public Guid? ServiceSiteId { get; set; }
         public DateTime StartDate { get; set; }
         public DateTime StopDate { get; set; }

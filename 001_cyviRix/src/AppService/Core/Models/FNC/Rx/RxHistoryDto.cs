@@ -6,6 +6,6 @@ namespace AppService.Core.Models.FNC.Rx
     {
         public List<AppService.Core.Models.FNC.Rx.RxHistoryDto.RxHistoryMedicationGroupDto> Groups { get; set; }
         public PatientTakesNoMedicationsDto PatientTakesNoMeds { get; set; }
-        public object TotalHistoryMedications { get; set; }
+        public int TotalHistoryMedications { get; set; }
     }
 }

@@ -21,12 +21,12 @@ namespace AppService.Core.Models.FNC.Rx
         public bool IsHighRisk { get; set; }
         public bool IsMaintenanceAfterStopDate { get; set; }
         public bool IsPatientInput { get; set; }
-        public OptionalPharmacy Pharmacy { get; set; }
+        public object Pharmacy { get; set; }
         public string ProviderId { get; set; }
         public string ProviderName { get; set; }
         public Guid RelPatientMedicationUid { get; set; }
         public Guid RelVisitMedicationUid { get; set; }
-        public Sig Sig { get; set; }
+        public string Sig { get; set; }
         public string StatusText { get; set; }
         public DateTime StopDate { get; set; }
         public string StopDateDescription { get; set; }

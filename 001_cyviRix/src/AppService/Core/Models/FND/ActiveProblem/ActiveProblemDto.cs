@@ -9,7 +9,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public decimal HCCDiseaseTotal { get; set; }
         public object HccActiveHistoryCategoryTotal { get; set; }
         public object HccCategoryTotal { get; set; }
-        public object ReadOnly { get; set; }
+        public bool ReadOnly { get; set; }
         public int ReportYear { get; set; }
         public bool ShowHccModelCat { get; set; }
     }

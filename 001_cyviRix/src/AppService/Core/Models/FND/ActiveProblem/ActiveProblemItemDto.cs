@@ -15,7 +15,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public Guid DxTileConfigurationId { get; set; }
         public Guid GroupingId { get; set; }
         public string HCCDiseaseDSTValue { get; set; }
-        public object ImoCategory { get; set; }
+        public string ImoCategory { get; set; }
         public DateTime InactiveDate { get; set; }
         public bool IsCompleteNote { get; set; }
         public DateTime? LastDiagnosisDate { get; set; }

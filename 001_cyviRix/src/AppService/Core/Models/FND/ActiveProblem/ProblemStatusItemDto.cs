@@ -1,6 +1,9 @@
+using System;
+
 namespace AppService.Core.Models.FND.ActiveProblem
 {
     public class ProblemStatusItemDto
     {
+        public Guid ProblemStatusId { get; set; }
     }
 }

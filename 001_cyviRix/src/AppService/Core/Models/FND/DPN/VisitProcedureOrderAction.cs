@@ -4,7 +4,7 @@ namespace AppService.Core.Models.FND.DPN
 {
     public class VisitProcedureOrderAction
     {
-        public VisitProcedure VisitProcedure { get; set; }
+        public object VisitProcedure { get; set; }
         public Guid VisitProcedureUid { get; set; }
     }
 }

@@ -1,11 +1,13 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.FND.DST
 {
     public class DstDxTextDto
     {
         public object Dx { get; set; }
-        public object OptionalMacros { get; set; }
+        public bool ImmunizationsChanged { get; set; }
+        public List<string> OptionalMacros { get; set; }
         public Guid PatientProblemDiagnosisHistoryId { get; set; }
         public Guid Pk { get; set; }
         public bool ReadOnly { get; set; }

@@ -10,7 +10,7 @@ namespace AppService.Core.Models.FND.DST
         public string AucCdsmStatus { get; set; }
         public bool CanSendOrder { get; set; }
         public string Code { get; set; }
-        public PersonVersion Demographics { get; set; }
+        public object Demographics { get; set; }
         public string Description { get; set; }
         public int DisplayOrder { get; set; }
         public Guid DpnGroupUid { get; set; }
@@ -31,7 +31,7 @@ namespace AppService.Core.Models.FND.DST
         public object Negation { get; set; }
         public Guid NegationReasonUid { get; set; }
         public string Notes { get; set; }
-        public object Pk { get; set; }
+        public Guid Pk { get; set; }
         public string ProcedureCategoryId { get; set; }
         public Guid ProcedureModifier1Uid { get; set; }
         public Guid ProcedureModifier2Uid { get; set; }

@@ -1,8 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.FND.History
 {
     public class HistoryAnswer
     {
-        public string AnswerId { get; set; }
+        public Guid? AnswerId { get; set; }
         public string AnswerName { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace AppService.Core.Models.FND.History
         public object Contraindications { get; set; }
         public object DateOnVIS { get; set; }
         public object DateVISGiven { get; set; }
-        public DateType ExpirationDate { get; set; }
+        public string ExpirationDate { get; set; }
         public ImmunizationHistoryTypes HistoryType { get; set; }
         public string ImmunizationHistoryId { get; set; }
         public string ImmzCompletionId { get; set; }
@@ -35,6 +35,6 @@ namespace AppService.Core.Models.FND.History
         public string VaccineSiteId { get; set; }
         public string VaccineUnits { get; set; }
         public Guid VisitId { get; set; }
-        public VisitProcedure VisitProcedure { get; set; }
+        public object VisitProcedure { get; set; }
     }
 }

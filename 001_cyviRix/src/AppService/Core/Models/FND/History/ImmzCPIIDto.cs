@@ -1,9 +1,11 @@
+using System;
+
 namespace AppService.Core.Models.FND.History
 {
     public class ImmzCPIIDto
     {
-        public DateType EffectiveDate { get; set; }
-        public DateType ExpirationDate { get; set; }
+        public DateTime? EffectiveDate { get; set; }
+        public string ExpirationDate { get; set; }
         public string ImmunizationHistoryId { get; set; }
         public string ImmzCPIIId { get; set; }
         public string ImmzContraindicationId { get; set; }

@@ -5,9 +5,9 @@ namespace AppService.Core.Models.FND.VisitAssessment
     public class AddAssessmentProcedureParams
     {
         public bool AllowMulti { get; set; }
-        public CurrentUserDto CurrentUser { get; set; }
+        public CurrentUser CurrentUser { get; set; }
         public CurrentUserSettingsDto CurrentUserSettings { get; set; }
         public Guid FormLayoutUid { get; set; }
-        public Visit Visit { get; set; }
+        public object Visit { get; set; }
     }
 }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class AssessmentDeleteParams
     {
-        public CurrentUserDto CurrentUser { get; set; }
+        public CurrentUser CurrentUser { get; set; }
         public IEnumerable<Guid> RestrictedVisitUids { get; set; }
         public string VisitAssessmentFormId { get; set; }
     }

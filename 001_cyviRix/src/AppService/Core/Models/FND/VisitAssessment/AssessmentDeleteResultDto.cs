@@ -8,6 +8,6 @@ namespace AppService.Core.Models.FND.VisitAssessment
         public List<string> Errors { get; set; }
         public bool ProcedureDeleted { get; set; }
         public bool VaccineDeleted { get; set; }
-        public object Warnings { get; set; }
+        public List<string> Warnings { get; set; }
     }
 }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class AssessmentMoveForwardParams
     {
-        public CurrentUserDto CurrentUser { get; set; }
+        public CurrentUser CurrentUser { get; set; }
         public CurrentUserSettingsDto CurrentUserSettings { get; set; }
         public object MoveForwardDto { get; set; }
     }

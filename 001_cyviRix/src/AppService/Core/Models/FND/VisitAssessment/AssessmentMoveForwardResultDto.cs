@@ -8,6 +8,6 @@ namespace AppService.Core.Models.FND.VisitAssessment
         public List<string> Errors { get; set; }
         public bool HasVaccineChanges { get; set; }
         public object SPsAddedMessages { get; set; }
-        public object Warnings { get; set; }
+        public List<string> Warnings { get; set; }
     }
 }

@@ -5,9 +5,9 @@ namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class DeleteAssessmentProcedureParams
     {
-        public CurrentUserDto CurrentUser { get; set; }
+        public CurrentUser CurrentUser { get; set; }
         public Guid FormLayoutUid { get; set; }
         public IEnumerable<Guid> RestrictedVisitUids { get; set; }
-        public Visit Visit { get; set; }
+        public object Visit { get; set; }
     }
 }

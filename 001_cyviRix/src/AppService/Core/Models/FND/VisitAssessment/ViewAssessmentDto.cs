@@ -6,7 +6,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
     {
         public string DocumentHtml { get; set; }
         public string Name { get; set; }
-        public string VisitAssessmentId { get; set; }
+        public Guid VisitAssessmentId { get; set; }
         public Guid VisitId { get; set; }
     }
 }

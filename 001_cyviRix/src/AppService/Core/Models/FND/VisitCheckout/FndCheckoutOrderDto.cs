@@ -1,3 +1,5 @@
+using System;
+
 namespace AppService.Core.Models.FND.VisitCheckout
 {
     public class FndCheckoutOrderDto
@@ -6,10 +8,10 @@ namespace AppService.Core.Models.FND.VisitCheckout
         public string OrderCode { get; set; }
         public string ProcedureCode { get; set; }
         public string ProcedureDescription { get; set; }
-        public string ProcedureId { get; set; }
+        public Guid ProcedureId { get; set; }
         public bool ReadyToSend { get; set; }
         public bool Sent { get; set; }
-        public CFRxEntryTechnician Technician { get; set; }
+        public object Technician { get; set; }
         public string VisitProcedureId { get; set; }
     }
 }

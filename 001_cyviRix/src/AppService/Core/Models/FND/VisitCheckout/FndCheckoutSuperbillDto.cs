@@ -11,8 +11,8 @@ namespace AppService.Core.Models.FND.VisitCheckout
         public int ProviderSuperbillStatusId { get; set; }
         public string ReferingProviderName { get; set; }
         public Guid SuperbillId { get; set; }
-        public string SuperbillStatusId { get; set; }
+        public Guid SuperbillStatusId { get; set; }
         public string SuperbillStatusName { get; set; }
-        public object VisitCompleted { get; set; }
+        public bool VisitCompleted { get; set; }
     }
 }

@@ -1,11 +1,11 @@
-using System.Collections.Generic;
+using System;
 
 namespace AppService.Core.Models.Fnd.Attachments
 {
     public class AttachmentGroupDto
     {
-        public string AttachmentGroupId { get; set; }
-        public List<Kno2Attachment> Attachments { get; set; }
+        public Guid AttachmentGroupId { get; set; }
+        public object Attachments { get; set; }
         public string Name { get; set; }
     }
 }

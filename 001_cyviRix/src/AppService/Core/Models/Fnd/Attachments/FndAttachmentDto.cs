@@ -1,8 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.Fnd.Attachments
 {
     public class FndAttachmentDto
     {
-        public string AttachmentId { get; set; }
+        public Guid AttachmentId { get; set; }
         public string FileName { get; set; }
         public string Name { get; set; }
     }

@@ -4,7 +4,7 @@ namespace AppService.Core.Models.HomeDashboard.ReplicationClient
 {
     public class ReplicationClientOwnerDataDto
     {
-        public string FinancialCenterId { get; set; }
+        public Guid FinancialCenterId { get; set; }
         public string Name { get; set; }
         public Guid PersonId { get; set; }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace AppService.Core.Models.HomeDashboard.ReplicationClient
 {
@@ -9,8 +8,8 @@ namespace AppService.Core.Models.HomeDashboard.ReplicationClient
         public DateTime? LastCompletedDate { get; set; }
         public object LastCompletedFailures { get; set; }
         public object LastCopiedObjectInProgress { get; set; }
-        public IEnumerable<Message> Messages { get; set; }
-        public PatientCommonWell[] Patients { get; set; }
+        public object Messages { get; set; }
+        public object Patients { get; set; }
         public bool Pending { get; set; }
         public object StartAt { get; set; }
         public string Status { get; set; }

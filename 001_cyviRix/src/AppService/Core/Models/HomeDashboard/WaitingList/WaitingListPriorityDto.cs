@@ -2,7 +2,7 @@ namespace AppService.Core.Models.HomeDashboard.WaitingList
 {
     public class WaitingListPriorityDto
     {
-        public Color Color { get; set; }
+        public string Color { get; set; }
         public string Id { get; set; }
         public string Name { get; set; }
         public string Priority { get; set; }

@@ -4,7 +4,7 @@ namespace AppService.Core.Models.Medication.DosingConditionDto
     {
         public AppService.Core.Models.Lists.Medications.MedicationActionDto Action { get; set; }
         public string Description { get; set; }
-        public SIGTypeDuration Duration { get; set; }
+        public string Duration { get; set; }
         public string EndText { get; set; }
         public AppService.Core.Models.Lists.Medications.MedicationFrequencyDto Frequency { get; set; }
         public object PostAction { get; set; }
@@ -15,7 +15,7 @@ namespace AppService.Core.Models.Medication.DosingConditionDto
         public string PostUnits { get; set; }
         public bool PrescribeAsNeeded { get; set; }
         public string PrnReason { get; set; }
-        public QuantityType Quantity { get; set; }
+        public string Quantity { get; set; }
         public string StartText { get; set; }
         public AppService.Core.Models.Lists.Medications.MedicationUnitDto Units { get; set; }
     }

@@ -19,7 +19,7 @@ namespace AppService.Core.Models.PatientResponsibilityEstimator.Partner
         public string PatientPhone { get; set; }
         public string PatientState { get; set; }
         public string PatientZipCode { get; set; }
-        public object Relationship { get; set; }
+        public string Relationship { get; set; }
         public string RemitPayerId { get; set; }
         public string ServiceType { get; set; }
     }

@@ -4,7 +4,7 @@ namespace AppService.Core.Models.PatientResponsibilityEstimator.Partner
 {
     public class PostSessionRequest
     {
-        public object Ansi271 { get; set; }
+        public string Ansi271 { get; set; }
         public DateTime? EligibilityDate { get; set; }
         public EmedixCredentials EmedixCredentials { get; set; }
         public string OriginUrl { get; set; }

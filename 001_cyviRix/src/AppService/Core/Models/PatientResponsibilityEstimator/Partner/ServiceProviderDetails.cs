@@ -2,8 +2,8 @@ namespace AppService.Core.Models.PatientResponsibilityEstimator.Partner
 {
     public class ServiceProviderDetails
     {
-        public object ServiceProviderAddressLine1 { get; set; }
-        public object ServiceProviderAddressLine2 { get; set; }
+        public string ServiceProviderAddressLine1 { get; set; }
+        public string ServiceProviderAddressLine2 { get; set; }
         public string ServiceProviderCity { get; set; }
         public string ServiceProviderName { get; set; }
         public string ServiceProviderState { get; set; }

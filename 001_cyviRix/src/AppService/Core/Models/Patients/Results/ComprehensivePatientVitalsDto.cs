@@ -5,6 +5,6 @@ namespace AppService.Core.Models.Patients.Results
     public class ComprehensivePatientVitalsDto
     {
         public List<VitalColumnDto> Columns { get; set; }
-        public List<CSF_RowDto> Rows { get; set; }
+        public object Rows { get; set; }
     }
 }

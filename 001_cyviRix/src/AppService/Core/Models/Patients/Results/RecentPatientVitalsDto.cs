@@ -5,6 +5,6 @@ namespace AppService.Core.Models.Patients.Results
     public class RecentPatientVitalsDto
     {
         public List<VitalColumnDto> Columns { get; set; }
-        public List<CSF_RowDto> Rows { get; set; }
+        public int Rows { get; set; }
     }
 }

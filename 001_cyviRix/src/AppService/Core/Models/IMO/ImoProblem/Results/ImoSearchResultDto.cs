@@ -2,5 +2,6 @@ namespace AppService.Core.Models.IMO.ImoProblem.Results
 {
     public class ImoSearchResultDto
     {
+        public object Results { get; set; }
     }
 }

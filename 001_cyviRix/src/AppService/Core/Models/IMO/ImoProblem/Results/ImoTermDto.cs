@@ -2,6 +2,6 @@ namespace AppService.Core.Models.IMO.ImoProblem.Results
 {
     public class ImoTermDto
     {
-        public Coding PrimaryDiagnosis { get; set; }
+        public object PrimaryDiagnosis { get; set; }
     }
 }

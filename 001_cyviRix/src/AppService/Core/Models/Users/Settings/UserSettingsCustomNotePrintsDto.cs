@@ -1,4 +1,4 @@
-namespace AppService.Core.Models.Users.CurrentUser
+namespace AppService.Core.Models.Users.Settings
 {
     public class UserSettingsCustomNotePrintsDto
     {

@@ -1,6 +1,0 @@
-namespace AppService.Core.Models.Users.CurrentUser
-{
-    public enum SendDocumentSentTypePreferences
-    {
-    }
-}
