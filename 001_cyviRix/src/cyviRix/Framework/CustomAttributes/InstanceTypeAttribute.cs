@@ -1,0 +1,14 @@
+using System;
+
+namespace cyviRix.Framework.CustomAttributes
+{
+    /// <summary>
+    /// Names a service implementation (ClassName) and the id it is looked up by among its siblings (InstanceId).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public class InstanceTypeAttribute : Attribute
+    {
+        public string ClassName { get; set; }
+        public string InstanceId { get; set; }
+    }
+}

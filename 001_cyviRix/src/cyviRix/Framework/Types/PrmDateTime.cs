@@ -1,0 +1,46 @@
+using System;
+
+namespace cyviRix.Framework.Types
+{
+    /// <summary>
+    /// A date and time value of the product's data (converts to and from DateTime).
+    /// </summary>
+    [Serializable]
+    public class PrmDateTime : IComparable
+    {
+        public PrmDateTime(DateTime value)
+        {
+            Value = value;
+        }
+
+        public DateTime Value { get; }
+
+        public static implicit operator PrmDateTime(DateTime value) => new PrmDateTime(value);
+
+        public static explicit operator DateTime(PrmDateTime value) => value.Value;
+
+        /// <summary>Compares two values; null sorts first.</summary>
+        public static int Compare(PrmDateTime left, PrmDateTime right)
+        {
+            if (ReferenceEquals(left, right)) return 0;
+            if (left == null) return -1;
+            if (right == null) return 1;
+            return DateTime.Compare(left.Value, right.Value);
+        }
+
+        public int CompareTo(object obj)
+        {
+            return Compare(this, obj as PrmDateTime);
+        }
+
+        public string ToString(string format)
+        {
+            return Value.ToString(format);
+        }
+
+        public override string ToString()
+        {
+            return Value.ToString();
+        }
+    }
+}

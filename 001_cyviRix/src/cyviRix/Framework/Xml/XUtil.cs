@@ -1,0 +1,131 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Windows.Forms;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.XPath;
+
+namespace cyviRix.Framework.Xml
+{
+    /// <summary>
+    /// Reads attribute and element values (by XPath) from LINQ to XML documents, converting them to the wanted type.
+    /// </summary>
+    public static class XUtil
+    {
+        /// <summary>
+        /// The attribute's text, or null when the element or attribute is missing.
+        /// </summary>
+        public static string GetAttributeValue(XElement element, string attributeName)
+        {
+            return element?.Attribute(attributeName)?.Value;
+        }
+
+        public static T GetAttributeValue<T>(XElement element, string attributeName)
+        {
+            return GetAttributeValue(element, attributeName, default(T));
+        }
+
+        /// <summary>
+        /// The attribute's value converted to T, or defaultValue when it is missing, empty or can't be converted.
+        /// </summary>
+        public static T GetAttributeValue<T>(XElement element, string attributeName, T defaultValue)
+        {
+            return ConvertValue(GetAttributeValue(element, attributeName), defaultValue);
+        }
+
+        public static bool HasAttribute(XElement element, string attributeName)
+        {
+            return element?.Attribute(attributeName) != null;
+        }
+
+        /// <summary>
+        /// The text of the first element the XPath selects, or null.
+        /// </summary>
+        public static string GetElementValue(XNode node, string xpath)
+        {
+            return node?.XPathSelectElement(xpath)?.Value;
+        }
+
+        public static T GetElementValue<T>(XNode node, string xpath, T defaultValue)
+        {
+            return ConvertValue(GetElementValue(node, xpath), defaultValue);
+        }
+
+        public static T GetElementValue<T>(XNode node, string xpath, IXmlNamespaceResolver namespaceManager, T defaultValue)
+        {
+            return ConvertValue(node?.XPathSelectElement(xpath, namespaceManager)?.Value, defaultValue);
+        }
+
+        /// <summary>
+        /// The named attribute of the first element the XPath selects, or null.
+        /// </summary>
+        public static string GetElementAttributeValue(XNode node, string xpath, string attributeName)
+        {
+            return GetAttributeValue(node?.XPathSelectElement(xpath), attributeName);
+        }
+
+        /// <summary>
+        /// A namespace manager mapping prefix to the document root's default namespace (for XPath over namespaced documents).
+        /// </summary>
+        public static XmlNamespaceManager GetDefaultNamespaceManager(XDocument document, string prefix)
+        {
+            var manager = new XmlNamespaceManager(new NameTable());
+            manager.AddNamespace(prefix, document.Root?.GetDefaultNamespace().NamespaceName ?? string.Empty);
+            return manager;
+        }
+
+        /// <summary>
+        /// Parses xml; null when it is empty or not well formed (then the error is shown when showError is set).
+        /// </summary>
+        public static XElement TryParse(string xml, bool showError = false, IWin32Window owner = null)
+        {
+            if (string.IsNullOrWhiteSpace(xml))
+            {
+                return null;
+            }
+            try
+            {
+                return XElement.Parse(xml);
+            }
+            catch (XmlException ex)
+            {
+                if (showError && Environment.UserInteractive)
+                {
+                    MessageBox.Show(owner, ex.Message, "XML error");
+                }
+                return null;
+            }
+        }
+
+        internal static T ConvertValue<T>(string text, T defaultValue)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return defaultValue;
+            }
+            Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            try
+            {
+                if (type == typeof(string))
+                {
+                    return (T)(object)text;
+                }
+                if (type.IsEnum)
+                {
+                    return (T)Enum.Parse(type, text, true);
+                }
+                TypeConverter converter = TypeDescriptor.GetConverter(type);
+                if (converter.CanConvertFrom(typeof(string)))
+                {
+                    return (T)converter.ConvertFromInvariantString(text);
+                }
+                return (T)Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is ArgumentException || ex is NotSupportedException || ex is OverflowException)
+            {
+                return defaultValue;
+            }
+        }
+    }
+}
