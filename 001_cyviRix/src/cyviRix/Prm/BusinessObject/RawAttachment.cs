@@ -1,0 +1,16 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class RawAttachment : EntityObject
+    {
+        public Attachment Attachment { get { return GetRelatedObject<Attachment>("AttachmentUid"); } set { SetRelatedObject("AttachmentUid", value); } }
+    }
+
+    public class RawAttachmentFactory : ObjectFactory<RawAttachment>
+    {
+        public RawAttachmentFactory(ObjectContext context) : base(context) { }
+    }
+}

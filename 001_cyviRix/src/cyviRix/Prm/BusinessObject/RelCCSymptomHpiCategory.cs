@@ -1,0 +1,15 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class RelCCSymptomHpiCategory : EntityObject
+    {
+    }
+
+    public class RelCCSymptomHpiCategoryFactory : ObjectFactory<RelCCSymptomHpiCategory>
+    {
+        public RelCCSymptomHpiCategoryFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class RelFormLayoutClinicalNoteType : EntityObject
+    {
+    }
+
+    public class RelFormLayoutClinicalNoteTypeFactory : ObjectFactory<RelFormLayoutClinicalNoteType>
+    {
+        public RelFormLayoutClinicalNoteTypeFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class RelPatientCP_Goal_PatientCP_Intervention : EntityObject
+    {
+        public Guid PatientCP_GoalHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PatientCP_InterventionHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class RelPatientCP_Goal_PatientCP_InterventionFactory : ObjectFactory<RelPatientCP_Goal_PatientCP_Intervention>
+    {
+        public RelPatientCP_Goal_PatientCP_InterventionFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class RelPersonEthnicity : EntityObject
+    {
+        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+    }
+
+    public class RelPersonEthnicityFactory : ObjectFactory<RelPersonEthnicity>
+    {
+        public RelPersonEthnicityFactory(ObjectContext context) : base(context) { }
+    }
+}

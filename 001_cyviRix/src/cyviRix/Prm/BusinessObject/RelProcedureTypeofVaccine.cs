@@ -1,0 +1,17 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class RelProcedureTypeofVaccine : EntityObject
+    {
+        public Guid TypeofVaccineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListTypeofVaccine TypeofVaccine { get { return GetRelatedObject<ListTypeofVaccine>("TypeofVaccineUid"); } set { SetRelatedObject("TypeofVaccineUid", value); } }
+    }
+
+    public class RelProcedureTypeofVaccineFactory : ObjectFactory<RelProcedureTypeofVaccine>
+    {
+        public RelProcedureTypeofVaccineFactory(ObjectContext context) : base(context) { }
+    }
+}

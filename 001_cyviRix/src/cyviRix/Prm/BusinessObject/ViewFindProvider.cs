@@ -1,0 +1,15 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ViewFindProvider : EntityObject
+    {
+    }
+
+    public class ViewFindProviderFactory : ObjectFactory<ViewFindProvider>
+    {
+        public ViewFindProviderFactory(ObjectContext context) : base(context) { }
+    }
+}

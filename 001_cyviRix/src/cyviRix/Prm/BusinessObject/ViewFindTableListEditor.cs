@@ -1,0 +1,10 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ViewFindTableListEditor : EntityObject
+    {
+    }
+}

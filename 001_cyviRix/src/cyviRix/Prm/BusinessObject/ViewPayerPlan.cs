@@ -1,0 +1,15 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ViewPayerPlan : EntityObject
+    {
+    }
+
+    public class ViewPayerPlanFactory : ObjectFactory<ViewPayerPlan>
+    {
+        public ViewPayerPlanFactory(ObjectContext context) : base(context) { }
+    }
+}
