@@ -2,7 +2,11 @@ namespace AppService.Core.Models.AucCdsm
 {
     public class AucCdsmActionDetail
     {
+        public enum DetailsTypes
+        {
+        }
+
         public string Detail { get; set; }
-        public AppService.Core.Models.Visits.DetailsTypes DetailType { get; set; }
+        public AucCdsmActionDetail.DetailsTypes DetailType { get; set; }
     }
 }

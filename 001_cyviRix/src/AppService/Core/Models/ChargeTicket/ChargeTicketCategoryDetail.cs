@@ -5,9 +5,12 @@ namespace AppService.Core.Models.ChargeTicket
 {
     public class ChargeTicketCategoryDetail
     {
+        public enum ChargeTicketType
+        {
+        }
+
         public ChargeTicketCategoryDto ChargeTicketCategory { get; set; }
         public Guid ChargeTicketId { get; set; }
-        public string ChargeTicketType { get; set; }
         public IList<Guid> ChildCategories { get; set; }
         public IList<ChargeTicketDetailDto> Items { get; set; }
         public string TicketType { get; set; }

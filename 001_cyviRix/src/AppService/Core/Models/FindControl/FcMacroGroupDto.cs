@@ -4,6 +4,10 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcMacroGroupDto
     {
+        public class RelMacroGroupSecurityDto
+        {
+        }
+
         public string ExternalID { get; set; }
         public Guid Id { get; set; }
         public bool Inactive { get; set; }

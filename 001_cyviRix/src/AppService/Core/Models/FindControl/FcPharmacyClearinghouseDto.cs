@@ -2,6 +2,10 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcPharmacyClearinghouseDto
     {
+        public class InterfaceDetailsDto
+        {
+        }
+
         public string ClinicName { get; set; }
         public string ExternalID { get; set; }
         public string Id { get; set; }

@@ -2,6 +2,9 @@ namespace AppService.Core.Models.JalvoTec
 {
     public class JalvoTecIntegrationDetailsCfg
     {
-        public string EndpointType { get; set; }
+        public enum EndpointType
+        {
+        }
+
     }
 }

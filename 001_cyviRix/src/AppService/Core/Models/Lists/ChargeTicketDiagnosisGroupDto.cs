@@ -4,6 +4,10 @@ namespace AppService.Core.Models.Lists
 {
     public class ChargeTicketDiagnosisGroupDto
     {
+        public class ChargeTicketDiagnosis
+        {
+        }
+
         public List<AppService.Core.Models.Lists.ChargeTicketDiagnosisGroupDto.ChargeTicketDiagnosis> Diagnoses { get; set; }
         public string DiagnosisCategoryId { get; set; }
         public string DiagnosisCategoryName { get; set; }

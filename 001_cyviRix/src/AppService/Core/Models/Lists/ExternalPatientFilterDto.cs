@@ -2,6 +2,10 @@ namespace AppService.Core.Models.Lists
 {
     public class ExternalPatientFilterDto
     {
+        public class ServiceSiteDto
+        {
+        }
+
         public string Description { get; set; }
         public string ExternalId { get; set; }
         public string ExternalTypeId { get; set; }

@@ -4,9 +4,12 @@ namespace AppService.Core.Models.Medication
 {
     public class DrugResultDto
     {
+        public enum DrugResultType
+        {
+        }
+
         public bool CanSkipSigwriter { get; set; }
         public object Drug { get; set; }
-        public string DrugResultType { get; set; }
         public string ProviderDefaultSIGName { get; set; }
         public string RelPatientMedicationId { get; set; }
         public string ResultType { get; set; }

@@ -2,6 +2,9 @@ namespace AppService.Core.Models.Medication
 {
     public class DrugSearch
     {
-        public object ViewSearchDrugsAndSigsProcedureEnum { get; set; }
+        public enum ViewSearchDrugsAndSigsProcedureEnum
+        {
+        }
+
     }
 }

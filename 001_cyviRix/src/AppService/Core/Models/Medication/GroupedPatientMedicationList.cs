@@ -4,6 +4,14 @@ namespace AppService.Core.Models.Medication
 {
     public class GroupedPatientMedicationList
     {
+        public class PmlPatientMedication
+        {
+        }
+
+        public class InfoButtonData
+        {
+        }
+
         public List<AppService.Core.Models.FNC.Rx.PmlGroup> Groups { get; set; }
         public bool PrintGroupLabels { get; set; }
     }

@@ -2,6 +2,110 @@ namespace AppService.Core.Models.Medication
 {
     public class NddDrugScreeningResults
     {
+        public class UserDefinedMedicationWarning
+        {
+        }
+
+        public class UserDefinedMedicationScreening
+        {
+        }
+
+        public class UserDefinedAllergyWarning
+        {
+        }
+
+        public class UserDefinedAllergyScreening
+        {
+        }
+
+        public class ProspectiveDrug
+        {
+        }
+
+        public class PregnancyScreening
+        {
+        }
+
+        public class PregnancyFinding
+        {
+        }
+
+        public class PediatricScreening
+        {
+        }
+
+        public class PediatricFinding
+        {
+        }
+
+        public class MedicalConditionScreening
+        {
+        }
+
+        public class MedicalConditionFinding
+        {
+        }
+
+        public class LactationScreening
+        {
+        }
+
+        public class LactationFinding
+        {
+        }
+
+        public class InteractionScreening
+        {
+        }
+
+        public class InteractionFinding
+        {
+        }
+
+        public class GeriatricScreening
+        {
+        }
+
+        public class GeriatricFinding
+        {
+        }
+
+        public enum FindingSeverity
+        {
+        }
+
+        public class DuplicateTherapyWarning
+        {
+        }
+
+        public class DuplicateTherapyScreening
+        {
+        }
+
+        public class DuplicateIngredientWarning
+        {
+        }
+
+        public class DuplicateIngredientScreening
+        {
+        }
+
+        public class AllergyWarning
+        {
+        }
+
+        public class AllergyScreening
+        {
+        }
+
+        public class ActXWarning
+        {
+        }
+
+        public class ActXScreening
+        {
+        }
+
         public object ActXResult { get; set; }
         public object AllergyResult { get; set; }
         public string DisclaimerText { get; set; }

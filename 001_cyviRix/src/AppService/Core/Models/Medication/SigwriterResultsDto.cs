@@ -5,6 +5,14 @@ namespace AppService.Core.Models.Medication
 {
     public class SigwriterResultsDto
     {
+        public class VariableDosingDto
+        {
+        }
+
+        public class InstructionDto
+        {
+        }
+
         public DateTime? AdministeredDateTime { get; set; }
         public string AuthorCode { get; set; }
         public bool BrandMedicallyNecessary { get; set; }

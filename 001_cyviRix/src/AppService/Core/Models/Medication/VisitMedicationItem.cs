@@ -2,6 +2,10 @@ namespace AppService.Core.Models.Medication
 {
     public class VisitMedicationItem
     {
+        public class PharmacyItem
+        {
+        }
+
         public bool CanChangePharmacy { get; set; }
         public bool CanDelete { get; set; }
         public bool CanEdit { get; set; }

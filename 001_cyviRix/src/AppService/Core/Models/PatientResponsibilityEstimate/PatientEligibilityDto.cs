@@ -4,10 +4,13 @@ namespace AppService.Core.Models.PatientResponsibilityEstimate
 {
     public class PatientEligibilityDto
     {
+        public enum PREstatus
+        {
+        }
+
         public string Content { get; set; }
         public Guid EligibilityRequestUid { get; set; }
         public DateTime EligibiltyDate { get; set; }
-        public object PREstatus { get; set; }
         public string Status { get; set; }
     }
 }

@@ -4,6 +4,14 @@ namespace AppService.Core.Models.Superbills
 {
     public class ChargeCaptureCommandDto
     {
+        public class ChargeCaptureProcedure
+        {
+        }
+
+        public class ChargeCaptureDiagnosis
+        {
+        }
+
         public Guid? ChargeCaptureId { get; set; }
         public bool IsSuperbill { get; set; }
         public Guid PatientId { get; set; }

@@ -1,19 +1,10 @@
 using System;
 using System.Collections.Generic;
-using AppService.Core.Models.Security;
 
 namespace AppService.Core.Models.Users
 {
     public class CurrentUser
     {
-        public enum SendDocumentSentTypePreferences
-        {
-            None,
-            DefaultToFax,
-            FaxElseDirectMessage,
-            ImagingApp
-        }
-
         public string CachePartition { get; set; }
         public string ClientId { get; set; }
         public string DatabaseName { get; set; }
@@ -24,9 +15,9 @@ namespace AppService.Core.Models.Users
         public List<string> Features { get; set; }
         public bool IsPRMUser { get; set; }
         public bool IsReplicationDatabase { get; set; }
-        public TokenType TokenType { get; set; }
+        public string TokenType { get; set; }
         public Guid UserId { get; set; }
-        public DralanoUserType UserType { get; set; }
+        public AppService.Core.Models.Security.DralanoUserType UserType { get; set; }
         public string Username { get; set; }
     }
 }

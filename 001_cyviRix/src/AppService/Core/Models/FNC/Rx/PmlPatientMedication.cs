@@ -4,6 +4,10 @@ namespace AppService.Core.Models.FNC.Rx
 {
     public class PmlPatientMedication
     {
+        public class PmlPatientMedicationListSortComparer
+        {
+        }
+
         public bool CanChanglanleRiation { get; set; }
         public bool CanDelete { get; set; }
         public bool CanDiscontinue { get; set; }

@@ -4,6 +4,14 @@ namespace AppService.Core.Models.FNC.Rx
 {
     public class RxHistoryMedicationDto
     {
+        public class PharmacyInfo
+        {
+        }
+
+        public class MedicationSig
+        {
+        }
+
         public bool CanChanglanleRiation { get; set; }
         public bool CanDelete { get; set; }
         public bool CanDiscontinue { get; set; }

@@ -2,6 +2,10 @@ namespace AppService.Core.Models.FND.ActivitySinceLastVisit
 {
     public class AslvMessageEventDto
     {
+        public class EventTypeDto
+        {
+        }
+
         public string MessageId { get; set; }
     }
 }

@@ -4,6 +4,14 @@ namespace AppService.Core.Models.Patients.Results
 {
     public class ComprehensivePatientVitalsDto
     {
+        public class VitalObservation
+        {
+        }
+
+        public class ObservationModifierDto
+        {
+        }
+
         public List<VitalColumnDto> Columns { get; set; }
         public object Rows { get; set; }
     }

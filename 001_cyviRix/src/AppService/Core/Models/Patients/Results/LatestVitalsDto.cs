@@ -4,6 +4,10 @@ namespace AppService.Core.Models.Patients.Results
 {
     public class LatestVitalsDto
     {
+        public class VitalValueDto
+        {
+        }
+
         public List<AppService.Core.Models.Patients.Results.LatestVitalsDto.VitalValueDto> VitalValues { get; set; }
     }
 }

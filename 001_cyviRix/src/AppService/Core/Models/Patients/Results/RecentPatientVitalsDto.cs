@@ -4,6 +4,10 @@ namespace AppService.Core.Models.Patients.Results
 {
     public class RecentPatientVitalsDto
     {
+        public class VitalObservation
+        {
+        }
+
         public List<VitalColumnDto> Columns { get; set; }
         public int Rows { get; set; }
     }

@@ -4,6 +4,38 @@ namespace AppService.Core.Models.Users.Settings
 {
     public class CurrentUserSettingsDto
     {
+        public class UserSettingsFndConfigurationDto
+        {
+        }
+
+        public class UserSettingsFHIRClientAddInsDto
+        {
+        }
+
+        public class UserSettingsDto
+        {
+        }
+
+        public class UserSettingsDesktopAddInsDto
+        {
+        }
+
+        public class UserSettingsClinicalNoteTypeDto
+        {
+        }
+
+        public class SecurityItemsDto
+        {
+        }
+
+        public class LicensesDto
+        {
+        }
+
+        public class ARBatchDto
+        {
+        }
+
         public AMBIDetailLevelPreferences AMBIDetailLevelPreference { get; set; }
         public object ARBatch { get; set; }
         public bool AllowEPCSGoldLAC { get; set; }
@@ -33,7 +65,7 @@ namespace AppService.Core.Models.Users.Settings
         public string PrintSetId { get; set; }
         public string RxRefillMessageGeneralNoteTypeId { get; set; }
         public object Security { get; set; }
-        public CurrentUser.SendDocumentSentTypePreferences SendDocumentSendTypePreferences { get; set; }
+        public SendDocumentSentTypePreferences SendDocumentSendTypePreferences { get; set; }
         public int SuperbillStatusId { get; set; }
         public string TaskMessageGeneralNoteTypeId { get; set; }
         public string UserSettingId { get; set; }
