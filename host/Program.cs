@@ -7,14 +7,14 @@ using Stubs.SqlServer;
 namespace FrameworkBO.Host
 {
     /// <summary>
-    /// The start: composes the server (<see cref="Server.Start"/>) and runs until stopped.
+    /// The start: composes the server (<see cref="ServerHost.Start"/>) and runs until stopped.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
             using (var stopped = new ManualResetEvent(false))
-            using (Server.Start(Console.Out))
+            using (ServerHost.Start(Console.Out))
             {
                 Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
                 Console.WriteLine("Running; Ctrl+C stops.");
@@ -27,13 +27,13 @@ namespace FrameworkBO.Host
     /// <summary>
     /// The server's composition, in one place that the start, the tests and tries call alike.
     /// </summary>
-    public sealed class Server : IDisposable
+    public sealed class ServerHost : IDisposable
     {
         public IDataStore DataStore { get; private set; }
 
-        public static Server Start(TextWriter log)
+        public static ServerHost Start(TextWriter log)
         {
-            var server = new Server { DataStore = new InMemoryDataStore() };
+            var server = new ServerHost { DataStore = new InMemoryDataStore() };
             ObjectContext.DefaultDataStore = server.DataStore;
             log.WriteLine("Data store: in-memory stand-in for SQL Server.");
             log.WriteLine("FrameworkBO server started.");

@@ -11,7 +11,7 @@ namespace FrameworkBO.Tests.Host
         public void StartSetsTheDataStoreForNewContexts()
         {
             var log = new StringWriter();
-            using (var server = Server.Start(log))
+            using (var server = ServerHost.Start(log))
             {
                 Assert.Same(server.DataStore, new ObjectContext().DbDataStore);
                 Assert.Contains("started", log.ToString());
