@@ -87,6 +87,8 @@ namespace AppService.Frameworks.Validation
 
         public static CommandResult<T> Failure<T>(ValidationResults validationResults) => new CommandResult<T>(default(T), false, validationResults);
 
+        public static CommandResult<T> Failure<T>(IValidationResults validationResults) => new CommandResult<T>(default(T), false, new ValidationResults(validationResults?.Errors));
+
         public static CommandResult<T> Failure<T>(ValidationResults validationResults, string errorMessage) => new CommandResult<T>(default(T), false, AddError(validationResults, errorMessage));
 
         public static CommandResult<T> Failure<T>(T value, ValidationResults validationResults, string errorMessage) => new CommandResult<T>(value, false, AddError(validationResults, errorMessage));

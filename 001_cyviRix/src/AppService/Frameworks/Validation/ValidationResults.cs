@@ -6,7 +6,7 @@ namespace AppService.Frameworks.Validation
     /// <summary>
     /// The errors found by a validation; valid when it holds none.
     /// </summary>
-    public class ValidationResults
+    public class ValidationResults : IValidationResults
     {
         public ValidationResults()
         {
