@@ -10,5 +10,7 @@ namespace cyviRix.Framework.CustomAttributes
     {
         public string ClassName { get; set; }
         public string InstanceId { get; set; }
+        /// <summary>Whether this is the implementation used when no instance id is asked for.</summary>
+        public bool IsDefault { get; set; }
     }
 }
