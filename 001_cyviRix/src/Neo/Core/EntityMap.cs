@@ -13,6 +13,13 @@ namespace Neo.Core
     /// </summary>
     public class EntityMap : IEntityMap
     {
+        /// <summary>Whether a map's objects are kept in a client cache (not done here).</summary>
+        public enum CacheType
+        {
+            None,
+            Cached
+        }
+
         internal class Probe
         {
             public string Column;
@@ -52,7 +59,7 @@ namespace Neo.Core
                 if (probe.Kind == RelationKind.Column && probe.Column == prop.Name)
                     columnTypes[prop.Name] = probe.Type;
                 else if (probe.Kind != RelationKind.Column)
-                    relations.Add(new RelationInfo { Name = prop.Name, Kind = probe.Kind, ForeignKeyColumn = probe.Column, RelatedType = probe.Type });
+                    relations.Add(new RelationInfo { OwnerMap = this, Name = prop.Name, Kind = probe.Kind, ForeignKeyColumn = probe.Column, RelatedType = probe.Type });
             }
             if (!columnTypes.ContainsKey(PrimaryKeyColumn))
                 columnTypes[PrimaryKeyColumn] = typeof(Guid);
@@ -64,9 +71,27 @@ namespace Neo.Core
         public string PrimaryKeyColumn { get; private set; }
         public string[] PrimaryKeyColumns { get { return new[] { PrimaryKeyColumn }; } }
         public string[] Columns { get { return columnTypes.Keys.ToArray(); } }
-        public IList<RelationInfo> Relations { get { return relations; } }
+        public string[] Relations { get { return relations.Select(r => r.Name).ToArray(); } }
+        public CacheType IsCached { get; set; }
+        public bool HasCachedObjects { get { return false; } }
+        public bool IsView { get { return TableName.StartsWith("View", StringComparison.Ordinal) || IsUDFView; } }
+        public bool IsUDFView { get { return TableName.StartsWith("UDFView", StringComparison.Ordinal); } }
+        public IEnumerable<string> UniqueIndexes { get { return new string[0]; } }
 
         public bool HasColumn(string column) { return columnTypes.ContainsKey(column); }
+        public bool Contains(string column) { return HasColumn(column); }
+        public int GetPropertyOrdinal(string column) { return Array.FindIndex(Columns, c => string.Equals(c, column, StringComparison.OrdinalIgnoreCase)); }
+        public bool PropertyInPrimaryKey(string column) { return string.Equals(column, PrimaryKeyColumn, StringComparison.OrdinalIgnoreCase); }
+        public bool IsHidden(string column) { return false; }
+        public string[] GetUniqueIndexColumns(string indexName) { return new string[0]; }
+        public RelationInfo GetPropertyRelationInfo(string column) { return relations.FirstOrDefault(r => r.Kind == RelationKind.ToOne && r.ForeignKeyColumn == column); }
+
+        /// <summary>A column whose type holds no null (Guid, int, bool, DateTime, ... rather than their nullables).</summary>
+        public bool IsRequired(string column)
+        {
+            var type = GetPropertyType(column);
+            return type != null && type.IsValueType && Nullable.GetUnderlyingType(type) == null && type != typeof(NeoDate);
+        }
         public bool HasRelation(string name) { return GetRelationInfo(name) != null; }
         public RelationInfo GetRelationInfo(string name) { return relations.FirstOrDefault(r => r.Name == name); }
 

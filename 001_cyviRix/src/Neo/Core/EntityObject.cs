@@ -46,6 +46,8 @@ namespace Neo.Core
         public DataRowState RowState { get { return Row.RowState; } }
         public bool HasChanges { get { return Row.RowState != DataRowState.Unchanged; } }
         public object PrimaryKey { get { return ReadRaw(EntityMap.PrimaryKeyColumn); } }
+        public object[] PrimaryKeyValues { get { return new[] { PrimaryKey }; } }
+        public object GetPrimaryKeyValue() { return PrimaryKey; }
 
         internal void Attach(ObjectContext context, DataRow row)
         {
@@ -73,9 +75,45 @@ namespace Neo.Core
                 WriteRaw(propertyName, value);
         }
 
-        public bool IsNull(string column)
+        public T GetProperty<T>(string propertyName)
+        {
+            return (T)ObjectContext.ConvertTo(GetProperty(propertyName), typeof(T));
+        }
+
+        /// <summary>The value at a dotted path through to-one relations; null when a relation on the way is empty.</summary>
+        public object GetPropertyPath(string path, bool throwIfMissing = true)
+        {
+            var value = ObjectContext.PathValue(this, path);
+            return value == DBNull.Value ? null : value;
+        }
+
+        /// <summary>Sets the property unless it already holds the value; true when it changed.</summary>
+        public bool SetPropertyIfDifferent(string propertyName, object value)
+        {
+            var prop = GetType().GetProperty(propertyName);
+            var type = prop != null ? prop.PropertyType : Row.Table.Columns[propertyName].DataType;
+            var converted = value == null || value == DBNull.Value ? null : ObjectContext.ConvertTo(value, type);
+            if (Equals(NullToNull(GetProperty(propertyName)), converted))
+                return false;
+            SetProperty(propertyName, converted);
+            return true;
+        }
+
+        public bool SetPropertyPathIfDifferent(string path, object value)
+        {
+            int dot = path.LastIndexOf('.');
+            var owner = dot < 0 ? this : GetPropertyPath(path.Substring(0, dot)) as IEntityObject;
+            return owner != null && owner.SetPropertyIfDifferent(path.Substring(dot + 1), value);
+        }
+
+        public bool IsDBNullValue(string column)
         {
             return ReadRaw(column) == DBNull.Value;
+        }
+
+        public bool IsNull(string column)
+        {
+            return IsDBNullValue(column);
         }
 
         public override string ToString()

@@ -38,14 +38,30 @@ namespace Neo.Core
         public bool Contains(T item) { return Items.Contains(item); }
         public void CopyTo(T[] array, int arrayIndex) { Items.CopyTo(array, arrayIndex); }
         public T[] ToArray() { return Items.ToArray(); }
+        IEntityObject[] IEntityObjectList.ToArray() { return Items.Cast<IEntityObject>().ToArray(); }
+        public T FindObject(object primaryKey) { return Items.FirstOrDefault(i => Equals(((IEntityObject)i).GetPrimaryKeyValue(), ObjectContext.ConvertTo(primaryKey, typeof(Guid)))); }
+        IEntityObject IEntityObjectList.FindObject(object primaryKey) { return (IEntityObject)FindObject(primaryKey); }
+        public IEntityObjectList<T> GetReadOnlyList() { return new EntityObjectList<T>(Items); }
+        public static EntityObjectList<T> CreateEmptyList() { return new EntityObjectList<T>(); }
+
+        public IEntityObjectList<T> Find(string qualifierFormat, params object[] parameters)
+        {
+            var qualifier = Qualifier.Format(qualifierFormat, parameters);
+            return new EntityObjectList<T>(Items.Where(i => qualifier.EvaluateWithObject((IEntityObject)i)));
+        }
+
+        public T FindFirst(string qualifierFormat, params object[] parameters) { return Find(qualifierFormat, parameters).FirstOrDefault(); }
         public IEnumerator<T> GetEnumerator() { return Items.ToList().GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
-        public void Sort(string propertyName, SortDirection direction) { Sort(new PropertyComparer(propertyName, direction)); }
+        public void Sort(string propertyName, SortDirection direction = SortDirection.Ascending) { Sort(new PropertyComparer(propertyName, direction)); }
+        public void Sort(string[] propertyNames, SortDirection direction = SortDirection.Ascending) { Sort(propertyNames.Select(p => new PropertyComparer(p, direction)).ToArray()); }
+        public void Sort(Enum field, SortDirection direction = SortDirection.Ascending) { Sort(field.ToString(), direction); }
+        public void Sort(IComparer comparer) { Sort((x, y) => comparer.Compare(x, y)); }
         public virtual void Sort(params PropertyComparer[] comparers) { items.Sort(PropertyComparer.Combine<T>(comparers)); }
         public virtual void Sort(Comparison<T> comparison) { items.Sort(comparison); }
 
-        public IEntityObjectList<T> GetSortedList(string propertyName, SortDirection direction)
+        public IEntityObjectList<T> GetSortedList(string propertyName, SortDirection direction = SortDirection.Ascending)
         {
             return GetSortedList(new PropertyComparer(propertyName, direction));
         }

@@ -12,6 +12,9 @@ namespace Neo.Core
         PropertyComparer[] SortOrderings { get; set; }
         int FetchLimit { get; set; }
         string[] Spans { get; set; }
+        object[] eMapArgs { get; }
+        /// <summary>The primary key value when the qualifier is just "key = value", else null.</summary>
+        object QualifierIsPrimaryKey { get; }
     }
 
     public class FetchSpecification : IFetchSpecification
@@ -31,6 +34,14 @@ namespace Neo.Core
         public bool NoLock { get; set; }
         public bool IncludeLargeProperties { get; set; }
         public FetchSpecificationJoin[] Joins { get; set; }
+        public string Option { get; set; }
+        public object[] eMapArgs { get { return new object[0]; } }
+        public object QualifierIsPrimaryKey { get { return Qualifier == null ? null : Qualifier.PrimaryKeyValue(EntityMap.PrimaryKeyColumn); } }
+
+        public void AddSpan(string span)
+        {
+            Spans = (Spans ?? new string[0]).Concat(new[] { span }).ToArray();
+        }
 
         public void AddSortOrdering(string property, SortDirection direction)
         {
@@ -45,11 +56,11 @@ namespace Neo.Core
         /// <summary>A join to a related table, with a qualifier on that table.</summary>
         public class FetchSpecificationJoin
         {
-            public FetchSpecificationJoin(string tableName, Qualifier qualifier, bool outerJoin)
+            public FetchSpecificationJoin(string tableName, Qualifier qualifier, bool isOuterJoin)
             {
                 TableName = tableName;
                 Qualifier = qualifier;
-                OuterJoin = outerJoin;
+                OuterJoin = isOuterJoin;
             }
 
             public string TableName { get; private set; }

@@ -28,6 +28,7 @@ namespace Neo.Core
         CreateUpdateIfOutdated = 256,
         DontTrackObject = 512,
         IncludeLevel = 1024,
+        IncludeLevel1 = 1024,
         NoLoadReferences = 2048,
         NoThrow = 4096,
         ReturnDeletedObjectProxies = 8192,

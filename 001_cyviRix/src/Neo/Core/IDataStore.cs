@@ -43,12 +43,15 @@ namespace Neo.Core
     {
         /// <summary>Loads a row (its table named after its entity) and returns its object; rows changed in the store are kept.</summary>
         IEntityObject ImportRow(DataRow row);
+        ObjectTable ObjectTable { get; }
     }
 
     /// <summary>The result of a save (the rows the data store wrote).</summary>
     public class SyncRowData
     {
         public int RowCount { get; set; }
+        /// <summary>Milliseconds the save took.</summary>
+        public int Duration { get; set; }
     }
 
     /// <summary>Identifies one entity object: table name and primary key.</summary>
@@ -63,6 +66,7 @@ namespace Neo.Core
 
         public string TableName { get; private set; }
         public object PrimaryKey { get; private set; }
+        public object[] PkValues { get { return new[] { PrimaryKey }; } }
     }
 
     [Serializable]
@@ -73,11 +77,23 @@ namespace Neo.Core
         public NeoException(string message, Exception inner) : base(message, inner) { }
     }
 
-    /// <summary>Marks a timed section of code (timing is not recorded here).</summary>
+    /// <summary>Times a block (using) and traces its duration and the samples taken in it.</summary>
     public sealed class PerformanceTrace : IDisposable
     {
+        readonly System.Diagnostics.Stopwatch stopwatch = System.Diagnostics.Stopwatch.StartNew();
+
         public PerformanceTrace(string name) { Name = name; }
         public string Name { get; private set; }
-        public void Dispose() { }
+
+        public void AddSample(string label)
+        {
+            System.Diagnostics.Trace.WriteLine(Name + " " + label + ": " + stopwatch.ElapsedMilliseconds + " ms");
+        }
+
+        public void Dispose()
+        {
+            stopwatch.Stop();
+            System.Diagnostics.Trace.WriteLine(Name + ": " + stopwatch.ElapsedMilliseconds + " ms");
+        }
     }
 }

@@ -13,8 +13,21 @@ namespace Neo.Core
         string PrimaryKeyColumn { get; }
         string[] PrimaryKeyColumns { get; }
         string[] Columns { get; }
-        IList<RelationInfo> Relations { get; }
+        /// <summary>The names of the relation properties.</summary>
+        string[] Relations { get; }
+        EntityMap.CacheType IsCached { get; set; }
+        bool HasCachedObjects { get; }
+        bool IsView { get; }
+        bool IsUDFView { get; }
+        IEnumerable<string> UniqueIndexes { get; }
         bool HasColumn(string column);
+        bool Contains(string column);
+        int GetPropertyOrdinal(string column);
+        bool IsRequired(string column);
+        bool IsHidden(string column);
+        bool PropertyInPrimaryKey(string column);
+        string[] GetUniqueIndexColumns(string indexName);
+        RelationInfo GetPropertyRelationInfo(string column);
         bool HasRelation(string name);
         RelationInfo GetRelationInfo(string name);
         Type GetPropertyType(string column);
@@ -22,9 +35,18 @@ namespace Neo.Core
         IEntityObjectList CreateEntityList();
     }
 
-    /// <summary>A relation property of an entity class: its foreign key column and the class it leads to.</summary>
+    /// <summary>
+    /// A relation property of an entity class: its foreign key column and the class it leads to. The parent is the
+    /// entity whose primary key the foreign key holds, the child the entity with the foreign key column.
+    /// </summary>
     public class RelationInfo
     {
+        public IEntityMap OwnerMap { get; set; }
+        public IEntityMap ParentEntity { get { return Kind == RelationKind.ToOne ? RelatedMap : OwnerMap; } }
+        public string ParentKey { get { return ParentEntity.PrimaryKeyColumn; } }
+        public IEntityMap ChildEntity { get { return Kind == RelationKind.ToOne ? OwnerMap : RelatedMap; } }
+        public string ChildKey { get { return ForeignKeyColumn; } }
+        public Rule DeleteRule { get { return Rule.None; } }
         public string Name { get; set; }
         public RelationKind Kind { get; set; }
         /// <summary>For ToOne the column of this entity; for InverseToOne and ToMany the column of the related entity.</summary>

@@ -11,8 +11,15 @@ namespace Neo.Core
         DataRow Row { get; }
         IEntityMap EntityMap { get; }
         bool IsDeleted { get; }
+        object[] PrimaryKeyValues { get; }
+        object GetPrimaryKeyValue();
         object GetProperty(string propertyName);
+        T GetProperty<T>(string propertyName);
+        object GetPropertyPath(string path, bool throwIfMissing = true);
         void SetProperty(string propertyName, object value);
+        bool SetPropertyIfDifferent(string propertyName, object value);
+        bool SetPropertyPathIfDifferent(string path, object value);
+        bool IsDBNullValue(string column);
         void Delete();
     }
 }

@@ -8,7 +8,12 @@ namespace Neo.Core
     public interface IEntityObjectList : IList
     {
         Type ObjectType { get; }
-        void Sort(string propertyName, SortDirection direction);
+        void Sort(string propertyName, SortDirection direction = SortDirection.Ascending);
+        void Sort(string[] propertyNames, SortDirection direction = SortDirection.Ascending);
+        void Sort(Enum field, SortDirection direction = SortDirection.Ascending);
+        void Sort(IComparer comparer);
+        IEntityObject FindObject(object primaryKey);
+        IEntityObject[] ToArray();
     }
 
     /// <summary>A typed list of entity objects; a relation's list is live (it reads its context on every use).</summary>
@@ -19,10 +24,15 @@ namespace Neo.Core
         new void Clear();
         new void RemoveAt(int index);
         void AddRange(IEnumerable<T> items);
-        IEntityObjectList<T> GetSortedList(string propertyName, SortDirection direction);
+        IEntityObjectList<T> GetSortedList(string propertyName, SortDirection direction = SortDirection.Ascending);
         IEntityObjectList<T> GetSortedList(params PropertyComparer[] comparers);
+        IEntityObjectList<T> GetReadOnlyList();
         void Sort(params PropertyComparer[] comparers);
         void Sort(Comparison<T> comparison);
-        T[] ToArray();
+        new T[] ToArray();
+        new T FindObject(object primaryKey);
+        /// <summary>The items matching the qualifier format, evaluated on the items themselves.</summary>
+        IEntityObjectList<T> Find(string qualifierFormat, params object[] parameters);
+        T FindFirst(string qualifierFormat, params object[] parameters);
     }
 }

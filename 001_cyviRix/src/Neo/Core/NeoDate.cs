@@ -15,6 +15,10 @@ namespace Neo.Core
         public static NeoDate Today { get { return new NeoDate(DateTime.Today); } }
 
         public bool IsNull { get { return value == null; } }
+        public bool HasValue { get { return value != null; } }
+        public DateTime DateTime { get { return value.Value; } }
+        public NeoDate AddDays(int days) { return value.HasValue ? new NeoDate(value.Value.AddDays(days)) : Null; }
+        public string ToShortDateString() { return ToString(); }
         public DateTime Value { get { return value.Value; } }
         public DateTime? ToNullable() { return value; }
 
@@ -24,7 +28,9 @@ namespace Neo.Core
 
         public static implicit operator NeoDate(DateTime value) { return new NeoDate(value); }
         public static implicit operator NeoDate(DateTime? value) { return value.HasValue ? new NeoDate(value.Value) : Null; }
-        public static explicit operator DateTime(NeoDate date) { return date.Value; }
+        public static implicit operator DateTime(NeoDate date) { return date.Value; }
+        public static implicit operator string(NeoDate date) { return date.ToString(); }
+        public static implicit operator NeoDate(string text) { return string.IsNullOrEmpty(text) ? Null : new NeoDate(DateTime.Parse(text, System.Globalization.CultureInfo.CurrentCulture)); }
         public static implicit operator DateTime?(NeoDate date) { return date.value; }
         public static bool operator ==(NeoDate a, NeoDate b) { return Compare(a, b) == 0; }
         public static bool operator !=(NeoDate a, NeoDate b) { return Compare(a, b) != 0; }

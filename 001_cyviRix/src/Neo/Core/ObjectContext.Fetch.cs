@@ -87,6 +87,10 @@ namespace Neo.Core
         }
 
         public IEntityObjectList<T> GetObjects<T>(IFetchSpecification fetchSpec) { return (IEntityObjectList<T>)GetObjects(fetchSpec); }
+        public IEntityObjectList<T> GetObjects<T>(FetchSpecification<T> fetchSpec) { return (IEntityObjectList<T>)GetObjects(fetchSpec); }
+        public IEntityObjectList<T> GetObjects<T>(FetchSpecification<T> fetchSpec, bool replace) { return (IEntityObjectList<T>)GetObjects(fetchSpec, replace); }
+        public T GetObject<T>(FetchSpecification<T> fetchSpec) { return (T)GetObject(fetchSpec); }
+        public IEntityObjectList<T> GetLocalObjects<T>(FetchSpecification<T> fetchSpec) { return (IEntityObjectList<T>)GetLocalObjects(fetchSpec); }
         public IEntityObjectList ReplaceObjects(IFetchSpecification fetchSpec) { return GetObjects(fetchSpec, true); }
 
         public IEntityObject GetObject(IFetchSpecification fetchSpec) { return GetObject(fetchSpec, GetObjectsRules.Default); }
@@ -155,7 +159,7 @@ namespace Neo.Core
         public object ExecuteScalar(string sql, List<IDataParameter> parameters) { return ExecuteScalar(new DataStoreCommand(sql, parameters)); }
         public int ExecuteNonQuery(params IDataStoreCommand[] commands) { return Store.ExecuteNonQuery(commands); }
         public int ExecuteNonQuery(string sql) { return ExecuteNonQuery(new DataStoreCommand(sql)); }
-        public int ExecuteNonQuery(string sql, List<IDataParameter> parameters, int timeout) { return ExecuteNonQuery(new DataStoreCommand(sql, parameters, timeout)); }
+        public int ExecuteNonQuery(string sql, List<IDataParameter> parameters, int timeout = 30) { return ExecuteNonQuery(new DataStoreCommand(sql, parameters, timeout)); }
 
         IDataStore Store
         {

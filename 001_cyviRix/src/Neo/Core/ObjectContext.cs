@@ -52,7 +52,7 @@ namespace Neo.Core
         public ObjectContext Parent { get { return parent; } }
         public bool IsDisposed { get; private set; }
         public bool HasChanges { get { return DataSet.HasChanges() || DataStoreCommands.Count > 0; } }
-        public ObjectContext ObjectTable { get { return this; } }
+        public ObjectTable ObjectTable { get { return new ObjectTable(this); } }
 
         public ObjectContext CreateSiblingContext()
         {
@@ -221,8 +221,8 @@ namespace Neo.Core
                 var deleted = AllObjects().Where(e => e.Row.RowState == DataRowState.Deleted).Select(e => new ObjectId(e.EntityMap.TableName, e.PrimaryKey)).ToList();
                 DbDataStore.SaveChanges(DataSet.GetChanges() ?? new DataSet(), DataStoreCommands.ToArray(), deleted, timeout, true);
             }
-            ExtendedProperties.Remove("AuditDescription");
-            ExtendedProperties.Remove("AuditPatientUid");
+            foreach (var key in new[] { "AuditType", "AuditDescription", "AuditPatientUid", "NoAudit" })
+                ExtendedProperties.Remove(key);
             AcceptChanges();
         }
 
@@ -249,6 +249,21 @@ namespace Neo.Core
         public void Dispose()
         {
             IsDisposed = true;
+        }
+
+        public void RegisterForColumnChanges(DataColumnChangeEventHandler handler, string tableName, string columnName)
+        {
+            var table = TableFor(EntityMapFactory.GetMap(tableName));
+            table.ColumnChanged += (sender, e) =>
+            {
+                if (string.IsNullOrEmpty(columnName) || e.Column.ColumnName == columnName)
+                    handler(sender, e);
+            };
+        }
+
+        public void RegisterForRowChanges(DataRowChangeEventHandler handler, string tableName)
+        {
+            TableFor(EntityMapFactory.GetMap(tableName)).RowChanged += handler;
         }
 
         // ---- loaded types ----
@@ -364,6 +379,23 @@ namespace Neo.Core
             RowLoadTypeWithoutLocation = 131072,
             LP = 262144,
             Long = 524288
+        }
+    }
+
+    /// <summary>The objects a context holds, by table.</summary>
+    public class ObjectTable
+    {
+        readonly ObjectContext context;
+
+        internal ObjectTable(ObjectContext context)
+        {
+            this.context = context;
+        }
+
+        /// <summary>The objects of the table held in the context (none fetched).</summary>
+        public IEntityObjectList GetObjects(string tableName)
+        {
+            return context.GetLocalObjects(new FetchSpecification(ObjectContext.EntityMapFactory.GetMap(tableName)));
         }
     }
 

@@ -32,6 +32,13 @@ namespace Neo.Core
         /// <summary>The column paths this qualifier reads.</summary>
         public abstract IEnumerable<string> Paths { get; }
 
+        /// <summary>The value when this qualifier is just "<paramref name="keyColumn"/> = value", else null.</summary>
+        public object PrimaryKeyValue(string keyColumn)
+        {
+            var comparison = this as Comparison;
+            return comparison != null && comparison.Op == "=" && string.Equals(comparison.Path, keyColumn, StringComparison.OrdinalIgnoreCase) ? comparison.Value : null;
+        }
+
         public static Qualifier And(params Qualifier[] parts) { return new Junction(true, parts); }
         public static Qualifier Or(params Qualifier[] parts) { return new Junction(false, parts); }
 
@@ -103,6 +110,9 @@ namespace Neo.Core
             readonly string path, op;
             readonly object value;
             public Comparison(string path, string op, object value) { this.path = path; this.op = op; this.value = value; }
+            public string Path { get { return path; } }
+            public string Op { get { return op; } }
+            public object Value { get { return value; } }
             public override IEnumerable<string> Paths { get { return new[] { path }; } }
             public override string ToString() { return path + " " + op + " " + (op.EndsWith("LIKE") ? Literal(value) : op.EndsWith("IN") ? "(" + string.Join(", ", ((IEnumerable)value).Cast<object>().Select(Literal)) + ")" : Literal(value)); }
 

@@ -11,6 +11,8 @@ namespace Neo.Core
         Asc = Ascending,
         ASCENDING = Ascending,
         DESC = Descending,
-        DESCENDING = Descending
+        DESCENDING = Descending,
+        ASCENDING_CASE_INSENSITIVE = AscendingCaseInsensitive,
+        DESCENDING_CASE_INSENSITIVE = DescendingCaseInsensitive
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using Neo.Core;
 
 namespace Neo.Extensions
@@ -16,6 +17,25 @@ namespace Neo.Extensions
         {
             context.ExtendedProperties["AuditDescription"] = auditDescription;
             return context;
+        }
+
+        /// <summary>Names the patient the next save is audited for.</summary>
+        public static ObjectContext AuditPatientId(this ObjectContext context, Guid patientUid)
+        {
+            context.ExtendedProperties["AuditPatientUid"] = patientUid;
+            return context;
+        }
+
+        /// <summary>The next save writes no audit records.</summary>
+        public static ObjectContext NoAudit(this ObjectContext context)
+        {
+            context.ExtendedProperties["NoAudit"] = true;
+            return context;
+        }
+
+        public static T GetObject<T>(this ObjectContext context, Guid primaryKey)
+        {
+            return context.GetObject<T>((object)primaryKey);
         }
     }
 }

@@ -13,6 +13,8 @@ namespace Neo.Framework
             ObjectType = objectType;
         }
 
+        public ObjectFactory(ObjectContext context, string tableName) : this(context, ObjectContext.EntityMapFactory.GetMap(tableName).ObjectType) { }
+
         public ObjectContext Context { get; private set; }
         public Type ObjectType { get; private set; }
         public IEntityMap EntityMap { get { return ObjectContext.EntityMapFactory.GetMap(ObjectType); } }
@@ -23,6 +25,7 @@ namespace Neo.Framework
         public IEntityObjectList Find(string qualifierFormat, params object[] parameters) { return Find(Qualifier.Format(qualifierFormat, parameters)); }
         public IEntityObjectList FindAllObjects() { return Find(new FetchSpecification(EntityMap)); }
         public IEntityObject FindFirst(string qualifierFormat, params object[] parameters) { return FindFirst(Qualifier.Format(qualifierFormat, parameters)); }
+        public IEntityObject FindFirst(IFetchSpecification fetchSpec) { return Context.GetObject(fetchSpec); }
         public IEntityObject FindFirst(Qualifier qualifier) { return (IEntityObject)Find(new FetchSpecification(EntityMap, qualifier) { FetchLimit = 1 }).Cast<object>().FirstOrDefault(); }
 
         /// <summary>The one object that matches, null when none does; more than one is an error.</summary>
@@ -50,6 +53,7 @@ namespace Neo.Framework
         public new IEntityObjectList<T> Find(string qualifierFormat, params object[] parameters) { return (IEntityObjectList<T>)base.Find(qualifierFormat, parameters); }
         public new IEntityObjectList<T> FindAllObjects() { return (IEntityObjectList<T>)base.FindAllObjects(); }
         public new T FindFirst(string qualifierFormat, params object[] parameters) { return (T)base.FindFirst(qualifierFormat, parameters); }
+        public new T FindFirst(IFetchSpecification fetchSpec) { return (T)base.FindFirst(fetchSpec); }
         public new T FindFirst(Qualifier qualifier) { return (T)base.FindFirst(qualifier); }
         public new T FindUnique(string qualifierFormat, params object[] parameters) { return (T)base.FindUnique(qualifierFormat, parameters); }
         public new T CreateObject() { return (T)base.CreateObject(); }

@@ -18,17 +18,18 @@ namespace Neo.Core.Qualifiers
             Or,
             AND = And,
             Conjunctor = And,
-            OR = Or
+            OR = Or,
+            Conjunctor_OR = Or
         }
 
         /// <summary>Comparison of a condition (the code spells the same few comparisons in several ways).</summary>
         public enum ComparisonType
         {
             Equal, EqualTo = Equal, Equals = Equal, EQUALS = Equal, EQUAL = Equal, EQ = Equal, equals = Equal, Equality = Equal, IsEqualTo = Equal,
-            NotEqual, NotEquals = NotEqual, NotEqualTo = NotEqual, IsNotEqualTo = NotEqual, Inequality = NotEqual, NOT = NotEqual,
+            NotEqual, NOT_EQUAL = NotEqual, NotEquals = NotEqual, NotEqualTo = NotEqual, IsNotEqualTo = NotEqual, Inequality = NotEqual, NOT = NotEqual,
             GreaterThan, GREATER = GreaterThan,
-            GreaterThanOrEqual, GreaterThanOrEqualTo = GreaterThanOrEqual, GreaterThanOrEquals = GreaterThanOrEqual, GreaterThanEqualTo = GreaterThanOrEqual, GE = GreaterThanOrEqual,
-            LessThan, LESS = LessThan, LT = LessThan,
+            GreaterThanOrEqual, GreaterThanOrEqualTo = GreaterThanOrEqual, GreaterThanOrEquals = GreaterThanOrEqual, GreaterThanEqualTo = GreaterThanOrEqual, GE = GreaterThanOrEqual, GREATER_THAN_OR_EQUAL = GreaterThanOrEqual,
+            LessThan, LESS = LessThan, LT = LessThan, LESS_THAN = LessThan,
             LessThanOrEqual, LessThanOrEqualTo = LessThanOrEqual, LessThanOrEquals = LessThanOrEqual, LessThanEquals = LessThanOrEqual, LesserThanEquals = LessThanOrEqual, LessThanEqualTo = LessThanOrEqual, LessOrEqual = LessThanOrEqual,
             Like, LIKE = Like, Approximately = Like,
             Null, Empty = Null,
@@ -74,7 +75,7 @@ namespace Neo.Core.Qualifiers
             return Append(column + " " + Operator(comparisonType) + " " + Parameter(parameter));
         }
 
-        public DynamicQualifier AppendConditionLike(string column, object parameter, bool beginWildcard, bool endWildcard)
+        public DynamicQualifier AppendConditionLike(string column, object parameter, bool beginWildcard = false, bool endWildcard = true)
         {
             return Append(column + " LIKE " + Parameter((beginWildcard ? "%" : "") + parameter + (endWildcard ? "%" : "")));
         }
@@ -95,7 +96,7 @@ namespace Neo.Core.Qualifiers
             return Append("(" + string.Join(" OR ", parms.Cast<object>().Select(p => column + " " + Operator(comparisonType) + " " + Parameter(p))) + ")");
         }
 
-        public DynamicQualifier BeginGroupCondition(ConjunctorType conjunctorType)
+        public DynamicQualifier BeginGroupCondition(ConjunctorType conjunctorType = ConjunctorType.And)
         {
             Append("(");
             groups.Push(new Group { Conjunctor = conjunctorType, Empty = true });

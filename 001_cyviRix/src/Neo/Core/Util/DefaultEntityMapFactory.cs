@@ -13,6 +13,22 @@ namespace Neo.Core.Util
         readonly ConcurrentDictionary<Type, IEntityMap> maps = new ConcurrentDictionary<Type, IEntityMap>();
         readonly ConcurrentDictionary<string, Type> typesByTable = new ConcurrentDictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>Raised when a save changed tables whose maps are cached.</summary>
+        public static event EventHandler<CachedEntityMapEventArgs> CachedEntityMapChanged;
+
+        public static void OnCachedEntityMapChanged(string[] tableNames)
+        {
+            var handler = CachedEntityMapChanged;
+            if (handler != null)
+                handler(SharedInstance, new CachedEntityMapEventArgs(tableNames));
+        }
+
+        public class CachedEntityMapEventArgs : EventArgs
+        {
+            public CachedEntityMapEventArgs(string[] tableNames) { TableNames = tableNames; }
+            public string[] TableNames { get; private set; }
+        }
+
         public IEntityMap GetMap(Type type)
         {
             return maps.GetOrAdd(type, t => new EntityMap(t));
