@@ -1,4 +1,5 @@
 using System;
+using AppService.Core.Models.FND.VisitCheckout;
 
 namespace AppService.Core.Models.AppointmentQueue
 {
@@ -10,7 +11,7 @@ namespace AppService.Core.Models.AppointmentQueue
         public DateTime EndDate { get; set; }
         public bool FetchAll { get; set; }
         public object RoomIds { get; set; }
-        public object SortOrders { get; set; }
+        public FndCheckoutOrdersPanelDto SortOrders { get; set; }
         public DateTime StartDate { get; set; }
     }
 }

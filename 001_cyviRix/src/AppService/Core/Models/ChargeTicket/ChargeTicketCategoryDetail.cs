@@ -7,6 +7,13 @@ namespace AppService.Core.Models.ChargeTicket
     {
         public enum ChargeTicketType
         {
+            ChargeTicket,
+            Performed,
+            SO,
+            SP,
+            ServiceOrder,
+            ServicePerformed,
+            SpecificOrder
         }
 
         public ChargeTicketCategoryDto ChargeTicketCategory { get; set; }

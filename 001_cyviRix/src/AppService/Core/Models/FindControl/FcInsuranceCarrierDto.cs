@@ -14,7 +14,7 @@ namespace AppService.Core.Models.FindControl
         public Guid ClaimStatusPayerUid { get; set; }
         public Guid ClearinghouseUid { get; set; }
         public Guid? CodeValidationCarrierMapUid { get; set; }
-        public object Corporation { get; set; }
+        public FcCorporationDto Corporation { get; set; }
         public Guid DemographicsClearingHouseUid { get; set; }
         public DateTime? EM2021Date { get; set; }
         public string ERAPayerID { get; set; }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.FindControl
     public class FcInsurancePlanDto
     {
         public Guid? AccountTypeUid { get; set; }
-        public string Address { get; set; }
+        public FcAddressDto Address { get; set; }
         public Guid? AmountAllowedFeeScheduleUid { get; set; }
         public Guid? AutoWriteoffCreditTypeUid { get; set; }
         public Guid? ElectronicClaimFormatUid { get; set; }

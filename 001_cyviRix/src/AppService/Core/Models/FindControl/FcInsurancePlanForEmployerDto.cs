@@ -2,6 +2,6 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcInsurancePlanForEmployerDto
     {
-        public string Address { get; set; }
+        public FcAddressDto Address { get; set; }
     }
 }

@@ -4,6 +4,9 @@ namespace AppService.Core.Models.FindControl
     {
         public class InterfaceDetailsDto
         {
+            public object ProductionModeSettings { get; set; }
+            public bool TestMode { get; set; }
+            public object TestModeSettings { get; set; }
         }
 
         public string ClinicName { get; set; }
@@ -11,7 +14,7 @@ namespace AppService.Core.Models.FindControl
         public string Id { get; set; }
         public object InactivateFaxOnly { get; set; }
         public bool Inactive { get; set; }
-        public object InterfaceDetails { get; set; }
+        public FcPharmacyClearinghouseDto.InterfaceDetailsDto InterfaceDetails { get; set; }
         public string Notes { get; set; }
         public object Providers { get; set; }
         public string SenderID { get; set; }

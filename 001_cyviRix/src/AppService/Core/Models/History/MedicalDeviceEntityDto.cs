@@ -1,4 +1,5 @@
 using System;
+using AppService.Core.Models.Common;
 
 namespace AppService.Core.Models.History
 {

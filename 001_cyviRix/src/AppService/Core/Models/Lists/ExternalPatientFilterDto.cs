@@ -1,9 +1,13 @@
+using System;
+
 namespace AppService.Core.Models.Lists
 {
     public class ExternalPatientFilterDto
     {
         public class ServiceSiteDto
         {
+            public Guid Id { get; set; }
+            public string Name { get; set; }
         }
 
         public string Description { get; set; }

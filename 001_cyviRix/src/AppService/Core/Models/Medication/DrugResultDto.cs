@@ -6,10 +6,14 @@ namespace AppService.Core.Models.Medication
     {
         public enum DrugResultType
         {
+            AllOthers,
+            FormularyCpp,
+            FormularyCppRxPlan,
+            Household
         }
 
         public bool CanSkipSigwriter { get; set; }
-        public object Drug { get; set; }
+        public DrugPatientConsentQueryDto Drug { get; set; }
         public string ProviderDefaultSIGName { get; set; }
         public string RelPatientMedicationId { get; set; }
         public string ResultType { get; set; }

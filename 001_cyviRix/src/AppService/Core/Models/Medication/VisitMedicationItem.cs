@@ -1,9 +1,14 @@
+using System;
+
 namespace AppService.Core.Models.Medication
 {
     public class VisitMedicationItem
     {
         public class PharmacyItem
         {
+            public string Address { get; set; }
+            public string Name { get; set; }
+            public Guid? PharmacyUid { get; set; }
         }
 
         public bool CanChangePharmacy { get; set; }

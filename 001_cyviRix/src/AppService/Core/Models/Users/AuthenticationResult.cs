@@ -1,3 +1,5 @@
+using AppService.Core.Models.Users;
+
 namespace AppService.Core.Models.Users
 {
     public class AuthenticationResult

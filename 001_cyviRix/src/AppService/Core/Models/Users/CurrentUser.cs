@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.InteliChart;
 
 namespace AppService.Core.Models.Users
 {
@@ -15,7 +16,8 @@ namespace AppService.Core.Models.Users
         public List<string> Features { get; set; }
         public bool IsPRMUser { get; set; }
         public bool IsReplicationDatabase { get; set; }
-        public string TokenType { get; set; }
+        public SendDocumentDataCallbackDto SendDocumentSentTypePreferences { get; set; }
+        public AppService.Core.Models.FND.ActivitySinceLastVisit.AslvMessageEventDto.EventTypeDto TokenType { get; set; }
         public Guid UserId { get; set; }
         public AppService.Core.Models.Security.DralanoUserType UserType { get; set; }
         public string Username { get; set; }

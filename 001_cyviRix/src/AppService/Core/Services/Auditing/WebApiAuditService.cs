@@ -1,6 +1,5 @@
 using System;
 using AppService.Core.Services.Users;
-using cyviRix.Framework.Audit;
 using cyviRix.FrameworkBO.Interfaces;
 
 namespace AppService.Core.Services.Auditing
@@ -22,7 +21,7 @@ namespace AppService.Core.Services.Auditing
         public void WriteAudit(string description, string auditType, Guid patientUid, string changes = null)
         {
             var userId = _currentUserContext.CurrentUser?.UserId ?? Guid.Empty;
-            Auditing.WriteAuditServer(_appServerDbContext.DBContext, null, description, auditType, patientUid, changes ?? string.Empty, userId, null, Guid.Empty);
+            cyviRix.Framework.Audit.Auditing.WriteAuditServer(_appServerDbContext.DBContext, null, description, auditType, patientUid, changes ?? string.Empty, userId, null, Guid.Empty);
         }
     }
 }

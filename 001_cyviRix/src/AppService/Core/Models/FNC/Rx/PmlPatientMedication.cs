@@ -17,7 +17,7 @@ namespace AppService.Core.Models.FNC.Rx
         public bool CanShowPdr { get; set; }
         public string DrugDescription { get; set; }
         public bool HasStopDate { get; set; }
-        public object InfoButtonData { get; set; }
+        public AppService.Core.Models.Medication.GroupedPatientMedicationList.InfoButtonData InfoButtonData { get; set; }
         public bool IsActive { get; set; }
         public bool IsDeleted { get; set; }
         public bool IsHazardousDrug { get; set; }
@@ -28,7 +28,7 @@ namespace AppService.Core.Models.FNC.Rx
         public object Pharamacy { get; set; }
         public Guid ProviderId { get; set; }
         public string ProviderName { get; set; }
-        public object RelPatientMedication { get; set; }
+        public RxHistoryMedicationDto RelPatientMedication { get; set; }
         public string Status { get; set; }
         public DateTime StopDate { get; set; }
         public string StopDateString { get; set; }

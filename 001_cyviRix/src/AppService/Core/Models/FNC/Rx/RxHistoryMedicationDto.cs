@@ -10,6 +10,10 @@ namespace AppService.Core.Models.FNC.Rx
 
         public class MedicationSig
         {
+            public string DrugName { get; set; }
+            public string FdbMedId { get; set; }
+            public string NDC { get; set; }
+            public string RXNORMCode { get; set; }
         }
 
         public bool CanChanglanleRiation { get; set; }

@@ -1,4 +1,4 @@
-using System;
+using AppService.Core.Models.Common;
 
 namespace AppService.Core.Models.FND.ActiveProblem
 {
@@ -10,6 +10,6 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public object Pk { get; set; }
         public object ReasonForDelete { get; set; }
         public bool ResolvedInactiveItem { get; set; }
-        public DateTime? ResolvedTimeFrame { get; set; }
+        public TimeFrameTypeDto ResolvedTimeFrame { get; set; }
     }
 }

@@ -1,14 +1,16 @@
 using System;
+using AppService.Core.Models.Common;
+using AppService.Core.Models.FND.DST;
 
 namespace AppService.Core.Models.FND.ActiveProblem
 {
     public class ActiveProblemItemDto
     {
         public DateTime ActiveDate { get; set; }
-        public object CurrentAssessment { get; set; }
-        public object CurrentDxPlan { get; set; }
-        public object CurrentUserPreviousAssessment { get; set; }
-        public object CurrentUserPreviousDxPlan { get; set; }
+        public DstDxTextDto CurrentAssessment { get; set; }
+        public DstDxTextDto CurrentDxPlan { get; set; }
+        public DstDxTextDto CurrentUserPreviousAssessment { get; set; }
+        public DstDxTextDto CurrentUserPreviousDxPlan { get; set; }
         public object DSMAxis { get; set; }
         public string Description { get; set; }
         public string DiagnosisType { get; set; }
@@ -21,10 +23,10 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public DateTime? LastDiagnosisDate { get; set; }
         public string Notes { get; set; }
         public int OccurrenceCount { get; set; }
-        public DateTime? OnsetTimeFrame { get; set; }
+        public TimeFrameTypeDto OnsetTimeFrame { get; set; }
         public object Pk { get; set; }
-        public object PreviousAssessment { get; set; }
-        public object PreviousDxPlan { get; set; }
+        public DstDxTextDto PreviousAssessment { get; set; }
+        public DstDxTextDto PreviousDxPlan { get; set; }
         public AppService.Core.Models.FND.DST.DstDxTextDto PreviousDxPlanSameNoteType { get; set; }
         public ProblemStatusItemDto ProblemStatus { get; set; }
         public string ProblemStory { get; set; }
@@ -33,7 +35,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public object ReasonForDeleteRequired { get; set; }
         public DateTime? RecordedDate { get; set; }
         public object RelatedVisitPresent { get; set; }
-        public DateTime? ResolvedTimeFrame { get; set; }
+        public TimeFrameTypeDto ResolvedTimeFrame { get; set; }
         public string SnomedConceptID { get; set; }
         public object SortTag { get; set; }
         public string VisitDiagnosisId { get; set; }

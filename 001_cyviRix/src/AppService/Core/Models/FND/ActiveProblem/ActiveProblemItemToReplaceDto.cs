@@ -1,8 +1,11 @@
+using AppService.Core.Models.FND.FndVisitProcedure;
+using AppService.Core.Models.JalvoTec;
+
 namespace AppService.Core.Models.FND.ActiveProblem
 {
     public class ActiveProblemItemToReplaceDto
     {
-        public object ProblemToResolve { get; set; }
-        public string ReplacementDx { get; set; }
+        public JalvoTecPatientProblemHxDto ProblemToResolve { get; set; }
+        public DstAddVisitProcedureDxDto ReplacementDx { get; set; }
     }
 }

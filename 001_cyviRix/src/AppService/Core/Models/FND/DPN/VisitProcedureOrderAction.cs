@@ -1,10 +1,11 @@
 using System;
+using AppService.Core.Models.FND.History;
 
 namespace AppService.Core.Models.FND.DPN
 {
     public class VisitProcedureOrderAction
     {
-        public object VisitProcedure { get; set; }
+        public ImmzVisitProcedureDto VisitProcedure { get; set; }
         public Guid VisitProcedureUid { get; set; }
     }
 }

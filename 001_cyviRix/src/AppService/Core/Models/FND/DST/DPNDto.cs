@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using AppService.Core.Models.FND.VisitCheckout;
 
 namespace AppService.Core.Models.FND.DST
 {

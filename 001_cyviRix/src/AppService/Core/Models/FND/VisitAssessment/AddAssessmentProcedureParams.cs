@@ -1,4 +1,6 @@
 using System;
+using AppService.Core.Models.Users;
+using AppService.Core.Models.Users.Settings;
 
 namespace AppService.Core.Models.FND.VisitAssessment
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.Users;
 
 namespace AppService.Core.Models.FND.VisitAssessment
 {

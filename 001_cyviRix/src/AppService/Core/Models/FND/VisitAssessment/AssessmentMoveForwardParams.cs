@@ -1,9 +1,12 @@
+using AppService.Core.Models.Users;
+using AppService.Core.Models.Users.Settings;
+
 namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class AssessmentMoveForwardParams
     {
         public CurrentUser CurrentUser { get; set; }
         public CurrentUserSettingsDto CurrentUserSettings { get; set; }
-        public object MoveForwardDto { get; set; }
+        public AssessmentMoveForwardResultDto MoveForwardDto { get; set; }
     }
 }

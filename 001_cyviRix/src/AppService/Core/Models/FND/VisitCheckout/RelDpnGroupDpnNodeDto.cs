@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.FND.Favorite;
 
 namespace AppService.Core.Models.FND.VisitCheckout
 {
@@ -7,7 +8,7 @@ namespace AppService.Core.Models.FND.VisitCheckout
     {
         public object Default { get; set; }
         public int DisplayOrder { get; set; }
-        public string DpnNode { get; set; }
+        public DpnNodeDto DpnNode { get; set; }
         public bool IsMultiSelect { get; set; }
         public bool IsNodeLeaf { get; set; }
         public int NodeLevel { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using AppService.Core.Models.HomeDashboard.ProviderEAndM;
 
 namespace AppService.Core.Models.Messages.Commands
 {
@@ -10,7 +11,7 @@ namespace AppService.Core.Models.Messages.Commands
         public object AttachmentInfos { get; set; }
         public Guid AttachmentTypeUid { get; set; }
         public object AutoComplete { get; set; }
-        public bool CCMDto { get; set; }
+        public EAndMBarChartDetailDto CCMDto { get; set; }
         public string DocumentName { get; set; }
         public DateTime? DueDate { get; set; }
         public string Id { get; set; }

@@ -6,6 +6,9 @@ namespace AppService.Core.Models.Patients.Results
     {
         public class VitalObservation
         {
+            public VitalColumnDto Column { get; set; }
+            public bool IsInRange { get; set; }
+            public string Value { get; set; }
         }
 
         public List<VitalColumnDto> Columns { get; set; }

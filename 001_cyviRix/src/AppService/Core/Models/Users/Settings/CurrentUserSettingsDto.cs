@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.Users.Settings
@@ -10,10 +11,13 @@ namespace AppService.Core.Models.Users.Settings
 
         public class UserSettingsFHIRClientAddInsDto
         {
+            public bool PatientContext { get; set; }
+            public bool VisitContext { get; set; }
         }
 
         public class UserSettingsDto
         {
+            public object UserSettings { get; set; }
         }
 
         public class UserSettingsDesktopAddInsDto
@@ -22,18 +26,33 @@ namespace AppService.Core.Models.Users.Settings
 
         public class UserSettingsClinicalNoteTypeDto
         {
+            public int DisplayOrder { get; set; }
+            public string Id { get; set; }
+            public bool IncludeInCreate { get; set; }
+            public string Name { get; set; }
         }
 
         public class SecurityItemsDto
         {
+            public bool IsConfigureHomeAllowed { get; set; }
+            public bool IsDemographicsAllowed { get; set; }
+            public bool IsModifyCurrentSettingsAllowed { get; set; }
+            public bool IsNewPatientAllowed { get; set; }
+            public bool IsQuickSearchAllowed { get; set; }
         }
 
         public class LicensesDto
         {
+            public bool HasFdbDosing { get; set; }
+            public bool HasImoDiagnosis { get; set; }
+            public bool HasImoIpl { get; set; }
         }
 
         public class ARBatchDto
         {
+            public Guid ARBatchId { get; set; }
+            public string ARBatchName { get; set; }
+            public bool ARBatchRequired { get; set; }
         }
 
         public AMBIDetailLevelPreferences AMBIDetailLevelPreference { get; set; }

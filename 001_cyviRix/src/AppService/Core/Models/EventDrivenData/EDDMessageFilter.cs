@@ -1,6 +1,0 @@
-namespace AppService.Core.Models.EventDrivenData
-{
-    public class EDDMessageFilter
-    {
-    }
-}
