@@ -3,5 +3,7 @@ namespace AppService.Core.Models.Common
     public class PatientProgramDto
     {
         public string ExternalId { get; set; }
+        public string Id { get; set; }
+        public string Name { get; set; }
     }
 }

@@ -2,5 +2,7 @@ namespace AppService.Core.Models.Defaults
 {
     public class TypeofVaccineBaseDto
     {
+        public string TypeofVaccineId { get; set; }
+        public string TypeofVaccineName { get; set; }
     }
 }

@@ -15,5 +15,17 @@ namespace AppService.Core.Models.Identity
         public string PhoneNumber { get; set; }
         public string State { get; set; }
         public string Zip { get; set; }
+
+        /// <summary>The registration as the identity service's patient endpoint takes it.</summary>
+        public object ToPatientDto()
+        {
+            return new { PersonIdentifier, GivenName, FamilyName, Name, DateOfBirth, Email, PhoneNumber, AddressLine1, City, State, Zip, ChallengeQuestion, ChallengeAnswer };
+        }
+
+        /// <summary>The registration as the identity service's practitioner endpoint takes it.</summary>
+        public object ToPractionerDto()
+        {
+            return new { PersonIdentifier, GivenName, FamilyName, Name, Email, PhoneNumber };
+        }
     }
 }

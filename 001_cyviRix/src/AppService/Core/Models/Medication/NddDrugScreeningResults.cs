@@ -7,6 +7,7 @@ namespace AppService.Core.Models.Medication
     {
         public class UserDefinedMedicationWarning
         {
+            public string MedicationName { get; set; }
         }
 
         public class UserDefinedMedicationScreening
@@ -17,6 +18,7 @@ namespace AppService.Core.Models.Medication
 
         public class UserDefinedAllergyWarning
         {
+            public string AllergyName { get; set; }
         }
 
         public class UserDefinedAllergyScreening
@@ -165,6 +167,10 @@ namespace AppService.Core.Models.Medication
 
         public class ActXWarning
         {
+            public object ExtendedSummary { get; set; }
+            public string MedicationName { get; set; }
+            public string Seriousness { get; set; }
+            public string ShortSummary { get; set; }
         }
 
         public class ActXScreening

@@ -2,5 +2,8 @@ namespace AppService.Core.Models.Patients
 {
     public class PatientHeaderContactPersonDto
     {
+        public string FullName { get; set; }
+        public string PhoneNumber { get; set; }
+        public object Relationship { get; set; }
     }
 }

@@ -7,10 +7,16 @@ namespace AppService.Core.Models.Users.Settings
     {
         public class UserSettingsFndConfigurationDto
         {
+            public int DisplayOrder { get; set; }
+            public string Id { get; set; }
+            public string Name { get; set; }
         }
 
         public class UserSettingsFHIRClientAddInsDto
         {
+            public int DisplayOrder { get; set; }
+            public string Id { get; set; }
+            public string Name { get; set; }
             public bool PatientContext { get; set; }
             public bool VisitContext { get; set; }
         }
@@ -22,6 +28,9 @@ namespace AppService.Core.Models.Users.Settings
 
         public class UserSettingsDesktopAddInsDto
         {
+            public int DisplayOrder { get; set; }
+            public string Id { get; set; }
+            public string Name { get; set; }
         }
 
         public class UserSettingsClinicalNoteTypeDto
