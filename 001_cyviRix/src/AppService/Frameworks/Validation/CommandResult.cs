@@ -21,9 +21,9 @@ namespace AppService.Frameworks.Validation
         public ValidationResults ValidationResult { get; }
 
         /// <summary>
-        /// A caller-defined code for the failure; 0 when none was given.
+        /// A caller-defined code for the failure (such as an HTTP status); null when none was given.
         /// </summary>
-        public int ErrorCode { get; protected set; }
+        public int? ErrorCode { get; protected set; }
 
         /// <summary>
         /// All error messages, one a line.
@@ -52,6 +52,15 @@ namespace AppService.Frameworks.Validation
         }
 
         /// <summary>
+        /// On failure, hands out the failure, which converts to a result of any type, and returns true.
+        /// </summary>
+        public bool ConvertIfFailure(out CommandFailure failure)
+        {
+            failure = IsFailure ? new CommandFailure(ValidationResult, ErrorCode) : null;
+            return IsFailure;
+        }
+
+        /// <summary>
         /// Runs the next step only when this one succeeded; a failure is passed on unchanged.
         /// </summary>
         public CommandResult OnSuccess(Func<CommandResult> next) => IsSuccess ? next() : this;
@@ -73,9 +82,13 @@ namespace AppService.Frameworks.Validation
 
         public static CommandResult<T> Success<T>(T value) => new CommandResult<T>(value, true, null);
 
+        public static CommandResult<object> Success(object value) => new CommandResult<object>(value, true, null);
+
         public static CommandResult<T> Success<T>(T value, ValidationResults validationResults) => new CommandResult<T>(value, true, validationResults);
 
         public static CommandResult Failure(string errorMessage) => new CommandResult(false, ValidationResults.CreateFromError(errorMessage));
+
+        public static CommandResult Failure(string errorMessage, int? errorCode) => new CommandResult(false, ValidationResults.CreateFromError(errorMessage)) { ErrorCode = errorCode };
 
         public static CommandResult Failure(ValidationResults validationResults) => new CommandResult(false, validationResults);
 
@@ -83,7 +96,7 @@ namespace AppService.Frameworks.Validation
 
         public static CommandResult<T> Failure<T>(string errorMessage) => new CommandResult<T>(default(T), false, ValidationResults.CreateFromError(errorMessage));
 
-        public static CommandResult<T> Failure<T>(string errorMessage, int errorCode) => new CommandResult<T>(default(T), false, ValidationResults.CreateFromError(errorMessage)) { ErrorCode = errorCode };
+        public static CommandResult<T> Failure<T>(string errorMessage, int? errorCode) => new CommandResult<T>(default(T), false, ValidationResults.CreateFromError(errorMessage)) { ErrorCode = errorCode };
 
         public static CommandResult<T> Failure<T>(ValidationResults validationResults) => new CommandResult<T>(default(T), false, validationResults);
 
@@ -125,5 +138,7 @@ namespace AppService.Frameworks.Validation
             Convert<TOut>(IsSuccess && converter != null ? converter(Result) : default(TOut));
 
         public static implicit operator CommandResult<T>(T result) => Success(result);
+
+        public static implicit operator CommandResult<T>(CommandFailure failure) => new CommandResult<T>(default(T), false, failure.ValidationResult) { ErrorCode = failure.ErrorCode };
     }
 }
