@@ -13,6 +13,8 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsLocked { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsOpen { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime GLDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public Guid OwnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ARBatchFactory : ObjectFactory<ARBatch>

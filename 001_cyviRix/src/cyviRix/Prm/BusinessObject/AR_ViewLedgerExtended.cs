@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class AR_ViewLedgerExtended : EntityObject
     {
+        public Guid SuperbillUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class AR_ViewLedgerExtendedFactory : ObjectFactory<AR_ViewLedgerExtended>

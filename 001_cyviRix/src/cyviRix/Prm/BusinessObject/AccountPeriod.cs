@@ -18,5 +18,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid FundTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListRegion Region { get { return GetRelatedObject<ListRegion>("RegionUid"); } set { SetRelatedObject("RegionUid", value); } }
         public Guid RegionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Account Account { get { return GetRelatedObject<Account>("AccountUid"); } set { SetRelatedObject("AccountUid", value); } }
+        public Guid AccountUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

@@ -19,5 +19,6 @@ namespace cyviRix.Prm.BusinessObject
         public string RootName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string State { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Zip { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FullAddress { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

@@ -47,5 +47,12 @@ namespace cyviRix.Prm.BusinessObject
         public string TelehealthExternalUrl { get { return GetValue<string>(); } set { SetValue(value); } }
         public IEntityObjectList<Visit> VisitAppointment { get { return GetRelatedObjects<Visit>("AppointmentUid"); } }
         public enum ScheduleTypes { Created = 0 }
+        public Guid BillingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelAppointmentConnect> RelAppointmentConnectAppointment { get { return GetRelatedObjects<RelAppointmentConnect>("AppointmentUid"); } }
+        public ListRoom Room { get { return GetRelatedObject<ListRoom>("RoomUid"); } set { SetRelatedObject("RoomUid", value); } }
+        public ScheduleTypes ScheduleType { get { return GetValue<ScheduleTypes>(); } set { SetValue(value); } }
+        public DateTime? StartDateTimeUtc { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public Guid CalendarUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

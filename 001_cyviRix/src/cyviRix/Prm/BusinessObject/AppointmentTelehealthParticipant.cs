@@ -12,7 +12,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsUninvited { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string JoinRoomURL { get { return GetValue<string>(); } set { SetValue(value); } }
         public Person Participant { get { return GetRelatedObject<Person>("ParticipantUid"); } set { SetRelatedObject("ParticipantUid", value); } }
-        public string ParticipantType { get { return GetValue<string>(); } set { SetValue(value); } }
+        public AppService.Core.Models.InviteToCall.ParticipantTypes ParticipantType { get { return GetValue<AppService.Core.Models.InviteToCall.ParticipantTypes>(); } set { SetValue(value); } }
         public Guid ParticipantUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

@@ -16,7 +16,7 @@ namespace cyviRix.Prm.BusinessObject
         public byte[] AttachmentData { get { return GetValue<byte[]>(); } set { SetValue(value); } }
         public AttachmentGroup AttachmentGroup { get { return GetRelatedObject<AttachmentGroup>("AttachmentGroupUid"); } set { SetRelatedObject("AttachmentGroupUid", value); } }
         public Guid AttachmentGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string AttachmentType { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListAttachmentType AttachmentType { get { return GetRelatedObject<ListAttachmentType>("AttachmentTypeUid"); } set { SetRelatedObject("AttachmentTypeUid", value); } }
         public Guid AttachmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CDASectionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -32,7 +32,7 @@ namespace cyviRix.Prm.BusinessObject
         public FormattingTemplate FormattingTemplate { get { return GetRelatedObject<FormattingTemplate>("FormattingTemplateUid"); } set { SetRelatedObject("FormattingTemplateUid", value); } }
         public Guid FormattingTemplateUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public byte[] GetConsentAttachmentData { get { return GetValue<byte[]>(); } set { SetValue(value); } }
-        public string GraphicNote { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListGraphicNote GraphicNote { get { return GetRelatedObject<ListGraphicNote>("GraphicNoteUid"); } set { SetRelatedObject("GraphicNoteUid", value); } }
         public Guid GraphicNoteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string IntermediateData { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -12,6 +12,11 @@ namespace cyviRix.Prm.BusinessObject
         public Guid AttachmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelAttachmentGroup> RelAttachmentGroupAttachmentGroup { get { return GetRelatedObjects<RelAttachmentGroup>("AttachmentGroupUid"); } }
+        public bool StrikeOut { get { return GetValue<bool>(); } set { SetValue(value); } }
     }
 
     public class AttachmentGroupFactory : ObjectFactory<AttachmentGroup>

@@ -10,6 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public const string ProviderUidColumn = "ProviderUid";
         public string Value { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ClaimFormatValueFactory : ObjectFactory<ClaimFormatValue>

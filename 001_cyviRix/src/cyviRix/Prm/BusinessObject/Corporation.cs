@@ -19,6 +19,7 @@ namespace cyviRix.Prm.BusinessObject
         public string PrimaryContact { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SecondaryContact { get { return GetValue<string>(); } set { SetValue(value); } }
         public int UserDefined { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class CorporationFactory : ObjectFactory<Corporation>

@@ -6,6 +6,9 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class EDDTableRequest : EntityObject
     {
+        public bool ChangeDetected { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string TableModelType { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class EDDTableRequestFactory : ObjectFactory<EDDTableRequest>

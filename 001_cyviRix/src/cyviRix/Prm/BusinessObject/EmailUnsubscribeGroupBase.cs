@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid EmailUnsubscribeGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ReferenceId { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Type { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Types Type { get { return GetValue<Types>(); } set { SetValue(value); } }
         public enum Types { UndefinedOrNew = 0, PatientMarketing = 1, PatientStatements = 2, CountrySponsor = 3, InvestigationCenter = 4, Member = 5 }
     }
 }

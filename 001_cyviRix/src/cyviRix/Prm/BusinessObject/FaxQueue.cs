@@ -16,6 +16,9 @@ namespace cyviRix.Prm.BusinessObject
         public int SequentialNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid UserUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Message { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Parameters2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Subject { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class FaxQueueFactory : ObjectFactory<FaxQueue>

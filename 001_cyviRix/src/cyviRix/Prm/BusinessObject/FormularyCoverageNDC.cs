@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class FormularyCoverageNDC : EntityObject
     {
+        public string CoverageListType { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class FormularyCoverageNDCFactory : ObjectFactory<FormularyCoverageNDC>

@@ -15,6 +15,8 @@ namespace cyviRix.Prm.BusinessObject
         public string InterfaceMessageStructureHL7PartnerMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public string MessageBackfillQueueHL7PartnerMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public string RelDpnGroupOrderActionHL7PartnerMessage { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string MessageType { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class HL7PartnerMessageFactory : ObjectFactory<HL7PartnerMessage>

@@ -11,6 +11,8 @@ namespace cyviRix.Prm.BusinessObject
         public string InteliChartApiName { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime SuccessfulTransmission { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public bool Transmitted { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool DeleteSent { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public DateTime? Reviewed { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
     }
 
     public class IcTransactedFactory : ObjectFactory<IcTransacted>

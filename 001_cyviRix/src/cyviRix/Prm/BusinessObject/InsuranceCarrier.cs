@@ -11,6 +11,11 @@ namespace cyviRix.Prm.BusinessObject
         public ListElectronicPayer ElectronicPayer { get { return GetRelatedObject<ListElectronicPayer>("ElectronicPayerUid"); } set { SetRelatedObject("ElectronicPayerUid", value); } }
         public DateTime? ICD10Date { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public string OrderDefaults { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListAccountType AccountType { get { return GetRelatedObject<ListAccountType>("AccountTypeUid"); } set { SetRelatedObject("AccountTypeUid", value); } }
+        public Guid AccountTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListReimbursementRule ReimbursementRule { get { return GetRelatedObject<ListReimbursementRule>("ReimbursementRuleUid"); } set { SetRelatedObject("ReimbursementRuleUid", value); } }
+        public Guid ReimbursementRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class InsuranceCarrierFactory : ObjectFactory<InsuranceCarrier>

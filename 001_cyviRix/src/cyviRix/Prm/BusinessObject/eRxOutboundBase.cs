@@ -18,7 +18,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PharmacyClearinghouseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Processed { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string ProcessedRxMessage { get { return GetValue<string>(); } set { SetValue(value); } }
+        public enum ProcessedRxMessage { MessageSuccessfullyTransmitted = 1 }
         public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string RelatesToMessageID { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -12,6 +12,7 @@ namespace cyviRix.Prm.BusinessObject
         public string SendResponse { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Successful { get { return GetValue<bool>(); } set { SetValue(value); } }
         public const string SuccessfulColumn = "Successful";
+        public string RelatesToMessageID { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class eRxPRVBRDOutboundFactory : ObjectFactory<eRxPRVBRDOutbound>

@@ -1,0 +1,16 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class Calendar : EntityObject
+    {
+        public Guid CalendarUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class CalendarFactory : ObjectFactory<Calendar>
+    {
+        public CalendarFactory(ObjectContext context) : base(context) { }
+    }
+}
