@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelAnswerGroupAnswer : EntityObject
     {
+        public ListAnswer Answer { get { return GetRelatedObject<ListAnswer>("AnswerUid"); } set { SetRelatedObject("AnswerUid", value); } }
     }
 
     public class RelAnswerGroupAnswerFactory : ObjectFactory<RelAnswerGroupAnswer>

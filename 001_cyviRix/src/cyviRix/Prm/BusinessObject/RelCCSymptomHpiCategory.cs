@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelCCSymptomHpiCategory : EntityObject
     {
+        public string NaturalLanguage { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class RelCCSymptomHpiCategoryFactory : ObjectFactory<RelCCSymptomHpiCategory>

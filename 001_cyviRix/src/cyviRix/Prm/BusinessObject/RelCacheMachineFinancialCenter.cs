@@ -6,5 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelCacheMachineFinancialCenter : EntityObject
     {
+        public Guid CacheMachineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public static class Properties { public static readonly System.Reflection.PropertyInfo CacheMachineUid = typeof(RelCacheMachineFinancialCenter).GetProperty("CacheMachineUid"); }
     }
 }

@@ -6,6 +6,9 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelCalendarTemplateHeadDaySlotExclude : EntityObject
     {
+        public Guid AppointmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime Date { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime? StartTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
     }
 
     public class RelCalendarTemplateHeadDaySlotExcludeFactory : ObjectFactory<RelCalendarTemplateHeadDaySlotExclude>

@@ -6,5 +6,13 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelCaseAuthorizationCodeSet : EntityObject
     {
+        public string AuthorizationCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CaseAuthorizationCodeSet { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid CaseAuthorizationCodeSetUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime ExpirationDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public Guid RelCaseAuthorizationCodeSetUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Units { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelCaseAuthorizationDxCodeSet> RelCaseAuthorizationDxCodeSetRelCaseAuthorizationCodeSet { get { return GetRelatedObjects<RelCaseAuthorizationDxCodeSet>("RelCaseAuthorizationCodeSetUid"); } }
+        public RelCaseAuthorizationCodeSet RelProcedureCaseAuthorizationCodeSetRelCaseAuthorizationCodeSet { get { return GetRelatedObject<RelCaseAuthorizationCodeSet>("RelProcedureCaseAuthorizationCodeSetRelCaseAuthorizationCodeSetUid"); } set { SetRelatedObject("RelProcedureCaseAuthorizationCodeSetRelCaseAuthorizationCodeSetUid", value); } }
     }
 }

@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelCaseAuthorizationDxCodeSet : EntityObject
     {
+        public string RelCaseAuthorizationDx { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

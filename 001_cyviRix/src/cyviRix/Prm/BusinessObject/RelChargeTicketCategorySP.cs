@@ -6,5 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelChargeTicketCategorySP : EntityObject
     {
+        public string CategoryName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ChargeTicketUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int? ColorNull { get { return GetValue<int?>("Color"); } set { SetValue(value, "Color"); } }
     }
 }

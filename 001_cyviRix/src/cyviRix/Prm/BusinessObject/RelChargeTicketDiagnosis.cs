@@ -6,5 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelChargeTicketDiagnosis : EntityObject
     {
+        public string Code10 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Code9 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CodeDescription { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

@@ -6,6 +6,12 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelChargeTicketSP : EntityObject
     {
+        public int? ColorNull { get { return GetValue<int?>("Color"); } set { SetValue(value, "Color"); } }
+        public string Panel { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ProcedurePanel { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ProcedurePanelUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListProcedure Procedure { get { return GetRelatedObject<ListProcedure>("ProcedureUid"); } set { SetRelatedObject("ProcedureUid", value); } }
     }
 
     public class RelChargeTicketSPFactory : ObjectFactory<RelChargeTicketSP>

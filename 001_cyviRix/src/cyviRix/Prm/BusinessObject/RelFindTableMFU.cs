@@ -6,6 +6,10 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelFindTableMFU : EntityObject
     {
+        public int Count { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid FindControlBehaviorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid FindTableUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid UserUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelFindTableMFUFactory : ObjectFactory<RelFindTableMFU>

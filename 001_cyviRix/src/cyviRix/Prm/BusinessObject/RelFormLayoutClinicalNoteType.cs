@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelFormLayoutClinicalNoteType : EntityObject
     {
+        public string FormLayout { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class RelFormLayoutClinicalNoteTypeFactory : ObjectFactory<RelFormLayoutClinicalNoteType>

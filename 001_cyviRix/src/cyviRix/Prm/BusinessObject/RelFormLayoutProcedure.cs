@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelFormLayoutProcedure : EntityObject
     {
+        public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelFormLayoutProcedureFactory : ObjectFactory<RelFormLayoutProcedure>

@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelFormTitleUserSetting : EntityObject
     {
+        public string Prefix { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

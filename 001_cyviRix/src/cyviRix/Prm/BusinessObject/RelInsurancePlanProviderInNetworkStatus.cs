@@ -6,6 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelInsurancePlanProviderInNetworkStatus : EntityObject
     {
+        public Guid InsurancePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelInsurancePlanProviderInNetworkStatusFactory : ObjectFactory<RelInsurancePlanProviderInNetworkStatus>

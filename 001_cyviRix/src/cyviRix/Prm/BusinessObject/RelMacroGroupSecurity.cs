@@ -6,5 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelMacroGroupSecurity : EntityObject
     {
+        public Guid UserGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid UserUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

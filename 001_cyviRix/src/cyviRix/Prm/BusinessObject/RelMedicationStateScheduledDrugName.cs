@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelMedicationStateScheduledDrugName : EntityObject
     {
+        public string MedicationStateScheduled { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

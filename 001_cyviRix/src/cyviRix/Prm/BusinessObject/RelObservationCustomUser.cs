@@ -6,6 +6,9 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelObservationCustomUser : EntityObject
     {
+        public string LabelText { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ObservationItem { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ObservationItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelObservationCustomUserFactory : ObjectFactory<RelObservationCustomUser>

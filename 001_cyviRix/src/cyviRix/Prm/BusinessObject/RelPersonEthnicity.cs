@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class RelPersonEthnicity : EntityObject
     {
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid EthnicityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelPersonEthnicityFactory : ObjectFactory<RelPersonEthnicity>

@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelProcedureCaseAuthorizationCodeSet : EntityObject
     {
+        public ListProcedure Procedure { get { return GetRelatedObject<ListProcedure>("ProcedureUid"); } set { SetRelatedObject("ProcedureUid", value); } }
     }
 }

@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelProcedureDpn : EntityObject
     {
+        public string DpnGroup { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class RelProcedureDpnFactory : ObjectFactory<RelProcedureDpn>

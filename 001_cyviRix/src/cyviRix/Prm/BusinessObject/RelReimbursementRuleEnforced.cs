@@ -6,5 +6,9 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelReimbursementRuleEnforced : EntityObject
     {
+        public Guid LetterModelUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Message { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ReimbursementRuleTriggerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid VisitProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

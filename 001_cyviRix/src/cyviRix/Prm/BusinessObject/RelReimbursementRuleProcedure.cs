@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelReimbursementRuleProcedure : EntityObject
     {
+        public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelServiceSiteFaxCoverSheetGroup : EntityObject
     {
+        public Guid FaxCoverSheetGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelServiceSiteFaxCoverSheetGroupFactory : ObjectFactory<RelServiceSiteFaxCoverSheetGroup>

@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelServiceSiteTypeofVaccineDefault : EntityObject
     {
+        public string TypeofVaccineDefault { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class RelServiceSiteTypeofVaccineDefaultFactory : ObjectFactory<RelServiceSiteTypeofVaccineDefault>

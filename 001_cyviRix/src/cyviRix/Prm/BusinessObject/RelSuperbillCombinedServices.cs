@@ -6,6 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelSuperbillCombinedServices : EntityObject
     {
+        public Guid SourceSuperbillProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid TargetSuperbillUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelSuperbillCombinedServicesFactory : ObjectFactory<RelSuperbillCombinedServices>

@@ -6,6 +6,14 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class SecurityUserGroup : EntityObject
     {
+        public string ObjectName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ObjectUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ParentObjectUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid SecurityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string SecurityUserGroupUid { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid UserGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid UserPRMUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public SecurityMask Permission { get { return GetValue<SecurityMask>(); } set { SetValue(value); } }
     }
 
     public class SecurityUserGroupFactory : ObjectFactory<SecurityUserGroup>

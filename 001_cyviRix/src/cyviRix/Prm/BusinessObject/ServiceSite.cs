@@ -6,5 +6,16 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ServiceSite : EntityObject
     {
+        public string DefaultFromEmail { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string DefaultFromName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FormalName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FromEmail { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FromName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Phone1 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Phone2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Phone3 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Phone4 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
     }
 }

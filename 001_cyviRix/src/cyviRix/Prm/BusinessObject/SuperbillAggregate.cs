@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class SuperbillAggregate : EntityObject
     {
-        public string CurrentCarrier { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class SuperbillAggregateFactory : ObjectFactory<SuperbillAggregate>

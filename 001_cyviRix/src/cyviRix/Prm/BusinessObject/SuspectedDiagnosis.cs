@@ -6,5 +6,22 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class SuspectedDiagnosis : EntityObject
     {
+        public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Code10 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid CreatedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime DeniedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public Guid DeniedProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string DeniedReason { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string HccCommunityFactors { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal? HccCommunityFactorsNull { get { return GetValue<decimal?>("HccCommunityFactors"); } set { SetValue(value, "HccCommunityFactors"); } }
+        public string HccModelCat { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int? HccModelCatNull { get { return GetValue<int?>("HccModelCat"); } set { SetValue(value, "HccModelCat"); } }
+        public long? LexicalCodeNull { get { return GetValue<long?>("LexicalCode"); } set { SetValue(value, "LexicalCode"); } }
+        public string LexicalDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public long? ParentLexicalCodeNull { get { return GetValue<long?>("ParentLexicalCode"); } set { SetValue(value, "ParentLexicalCode"); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public long? SnomedCTConceptIdNull { get { return GetValue<long?>("SnomedCTConceptId"); } set { SetValue(value, "SnomedCTConceptId"); } }
+        public string SuspectedDiagnosisUid { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

@@ -6,5 +6,12 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class UIConfigurationHistory : EntityObject
     {
+        public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool IsPublished { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid UIConfigurationDataTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string UIConfigurationHistoryData { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid UIConfigurationHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid UIConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public UIConfiguration UIConfiguration { get { return GetRelatedObject<UIConfiguration>("UIConfigurationUid"); } set { SetRelatedObject("UIConfigurationUid", value); } }
     }
 }

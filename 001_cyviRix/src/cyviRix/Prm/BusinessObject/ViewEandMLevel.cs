@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewEandMLevel : EntityObject
     {
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

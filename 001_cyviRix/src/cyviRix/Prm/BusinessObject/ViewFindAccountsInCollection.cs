@@ -6,6 +6,15 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindAccountsInCollection : EntityObject
     {
+        public string AccountName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FirstName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string LastName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string MedicalRecordNumber { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string MiddleName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string OldestSuperbillDateEnteredCollections { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string PersonBalance { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Prefix { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Suffix { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class ViewFindAccountsInCollectionFactory : ObjectFactory<ViewFindAccountsInCollection>

@@ -6,5 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindCCSymptom : EntityObject
     {
+        public string EffectiveName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string EffectiveSystemName { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

@@ -6,5 +6,15 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindDirectMailAddress : EntityObject
     {
+        public string DirectMailAddress { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FullName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool IsDefault { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public int IsOrganization { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int IsProvider { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string OrganizationName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Password { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid TransmissionConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

@@ -6,6 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindDrugClass : EntityObject
     {
+        public int ClassID { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class ViewFindDrugClassFactory : ObjectFactory<ViewFindDrugClass>

@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindProvider : EntityObject
     {
+        public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ViewFindProviderFactory : ObjectFactory<ViewFindProvider>

@@ -6,6 +6,17 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindSuperbillsInCollection : EntityObject
     {
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FirstName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string LastName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string MedicalRecordNumber { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string MiddleName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Prefix { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ServiceDateEnd { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ServiceDateStart { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Suffix { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string SuperbillBalance { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal? SuperbillBalanceNull { get { return GetValue<decimal?>("SuperbillBalance"); } set { SetValue(value, "SuperbillBalance"); } }
     }
 
     public class ViewFindSuperbillsInCollectionFactory : ObjectFactory<ViewFindSuperbillsInCollection>

@@ -6,5 +6,14 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindUser : EntityObject
     {
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FirstName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FormattedInternalName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string LastName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Login { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int Type { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 }

@@ -6,6 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindUserAndUserGroupAndFacilityPortalGroup : EntityObject
     {
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string UserGroupType { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class ViewFindUserAndUserGroupAndFacilityPortalGroupFactory : ObjectFactory<ViewFindUserAndUserGroupAndFacilityPortalGroup>

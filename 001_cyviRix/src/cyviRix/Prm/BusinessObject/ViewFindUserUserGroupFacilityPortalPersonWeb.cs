@@ -6,5 +6,9 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindUserUserGroupFacilityPortalPersonWeb : EntityObject
     {
+        public string FirstName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string LastName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string UserGroupType { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ViewObservationCustomSetting : EntityObject
     {
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid ObservationItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ViewObservationCustomSettingFactory : ObjectFactory<ViewObservationCustomSetting>

@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewOutstandingOrders : EntityObject
     {
+        public int ForeignKeyIndex { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
     public class ViewOutstandingOrdersFactory : ObjectFactory<ViewOutstandingOrders>

@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewPayerPlan : EntityObject
     {
+        public Guid InsuranceCarrierUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ViewPayerPlanFactory : ObjectFactory<ViewPayerPlan>

@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewPrimaryInsurance : EntityObject
     {
+        public string AccountTypeANSICode { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

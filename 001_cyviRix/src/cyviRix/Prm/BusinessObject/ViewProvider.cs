@@ -6,6 +6,15 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewProvider : EntityObject
     {
+        public string Address1 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Address2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FirstName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FullName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string InternalName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string LastName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string NPI { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string PrimaryKeyValues { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 

@@ -6,5 +6,9 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewReportDefinition : EntityObject
     {
+        public bool IsUserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ReportFolder { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ReportUid { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

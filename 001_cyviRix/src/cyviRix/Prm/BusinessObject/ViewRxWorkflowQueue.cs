@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewRxWorkflowQueue : EntityObject
     {
+        public Guid RelVisitMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

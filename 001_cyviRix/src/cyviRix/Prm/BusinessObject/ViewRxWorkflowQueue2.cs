@@ -6,6 +6,18 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewRxWorkflowQueue2 : EntityObject
     {
+        public int DEASchedule { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int? DEAScheduleNull { get { return GetValue<int?>("DEASchedule"); } set { SetValue(value, "DEASchedule"); } }
+        public string FdbMedid { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int ForeignKeyIndex { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int QueueType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid RxWorkflowStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ViewRxWorkflowQueue2Factory : ObjectFactory<ViewRxWorkflowQueue2>

@@ -6,5 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewSuperbillProcedureScrubFullInsurance : EntityObject
     {
+        public Guid SuperbillProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid SuperbillUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

@@ -6,6 +6,66 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class VisitBase : EntityObject
     {
-        public string RelatedEntityObjects { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid AccountUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid AppointmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ClinicalNoteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime CompletedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime? CompletedDateNull { get { return GetValue<DateTime?>("CompletedDate"); } set { SetValue(value, "CompletedDate"); } }
+        public DateTime DefaultEndTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime DefaultStartTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string FinancialCenter { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Historian { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string HistorianRepName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid HistorianUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool IsCompleted { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public Guid PatientCaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ProviderSignatureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ReferredByProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid RenderingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ServiceSiteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string VisitActionItem { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime VisitDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public int VisitType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid VisitTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid VoiceAttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public IEntityObjectList<ASLVAdditionalInformation> ASLVAdditionalInformationVisit { get { return GetRelatedObjects<ASLVAdditionalInformation>("VisitUid"); } }
+        public Account Account { get { return GetRelatedObject<Account>("AccountUid"); } set { SetRelatedObject("AccountUid", value); } }
+        public Appointment Appointment { get { return GetRelatedObject<Appointment>("AppointmentUid"); } set { SetRelatedObject("AppointmentUid", value); } }
+        public ListClinicalNoteType ClinicalNoteType { get { return GetRelatedObject<ListClinicalNoteType>("ClinicalNoteTypeUid"); } set { SetRelatedObject("ClinicalNoteTypeUid", value); } }
+        public const string CurrentEntityName = "Visit";
+        public IEntityObjectList<ImmunizationHistory> ImmunizationHistoryVisit { get { return GetRelatedObjects<ImmunizationHistory>("VisitUid"); } }
+        public Visit ObservationOrderVisit { get { return GetRelatedObject<Visit>("ObservationOrderVisitUid"); } set { SetRelatedObject("ObservationOrderVisitUid", value); } }
+        public IEntityObjectList<ObservationValue> ObservationValueVisit { get { return GetRelatedObjects<ObservationValue>("VisitUid"); } }
+        public Patient Patient { get { return GetRelatedObject<Patient>("PatientUid"); } set { SetRelatedObject("PatientUid", value); } }
+        public Visit PatientProblemDiagnosisHistoryVisit { get { return GetRelatedObject<Visit>("PatientProblemDiagnosisHistoryVisitUid"); } set { SetRelatedObject("PatientProblemDiagnosisHistoryVisitUid", value); } }
+        public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
+        public ProviderSignature ProviderSignature { get { return GetRelatedObject<ProviderSignature>("ProviderSignatureUid"); } set { SetRelatedObject("ProviderSignatureUid", value); } }
+        public IEntityObjectList<RelAttachmentGroup> RelAttachmentGroupVisit { get { return GetRelatedObjects<RelAttachmentGroup>("VisitUid"); } }
+        public IEntityObjectList<RelVisitMedication> RelVisitMedicationVisit { get { return GetRelatedObjects<RelVisitMedication>("VisitUid"); } }
+        public Provider RenderingProvider { get { return GetRelatedObject<Provider>("RenderingProviderUid"); } set { SetRelatedObject("RenderingProviderUid", value); } }
+        public ServiceSite ServiceSite { get { return GetRelatedObject<ServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
+        public IEntityObjectList<Superbill> SuperbillVisit { get { return GetRelatedObjects<Superbill>("VisitUid"); } }
+        public Provider SupervisingProvider { get { return GetRelatedObject<Provider>("SupervisingProviderUid"); } set { SetRelatedObject("SupervisingProviderUid", value); } }
+        public IEntityObjectList<VisitCC> VisitCCVisit { get { return GetRelatedObjects<VisitCC>("VisitUid"); } }
+        public IEntityObjectList<VisitCoSign> VisitCoSignVisit { get { return GetRelatedObjects<VisitCoSign>("VisitUid"); } }
+        public IEntityObjectList<VisitComment> VisitCommentExtensionVisit { get { return GetRelatedObjects<VisitComment>("ExtensionVisitUid"); } }
+        public IEntityObjectList<VisitComment> VisitCommentVisit { get { return GetRelatedObjects<VisitComment>("VisitUid"); } }
+        public Visit VisitComplexityVisit { get { return GetRelatedObject<Visit>("VisitComplexityVisitUid"); } set { SetRelatedObject("VisitComplexityVisitUid", value); } }
+        public IEntityObjectList<VisitDiagnosis> VisitDiagnosisVisit { get { return GetRelatedObjects<VisitDiagnosis>("VisitUid"); } }
+        public IEntityObjectList<VisitEduForm> VisitEduFormVisit { get { return GetRelatedObjects<VisitEduForm>("VisitUid"); } }
+        public Visit VisitHpiVisit { get { return GetRelatedObject<Visit>("VisitHpiVisitUid"); } set { SetRelatedObject("VisitHpiVisitUid", value); } }
+        public IEntityObjectList<VisitPE> VisitPEVisit { get { return GetRelatedObjects<VisitPE>("VisitUid"); } }
+        public IEntityObjectList<VisitPlan> VisitPlanVisitPreferred { get { return GetRelatedObjects<VisitPlan>("VisitPreferredUid"); } }
+        public IEntityObjectList<VisitProcedure> VisitProcedureVisit { get { return GetRelatedObjects<VisitProcedure>("VisitUid"); } }
+        public IEntityObjectList<VisitRos> VisitRosVisit { get { return GetRelatedObjects<VisitRos>("VisitUid"); } }
+        public VoiceAttachment VoiceAttachment { get { return GetRelatedObject<VoiceAttachment>("VoiceAttachmentUid"); } set { SetRelatedObject("VoiceAttachmentUid", value); } }
     }
 }

@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class VisitDiet : EntityObject
     {
+        public const string CurrentEntityName = "VisitDiet";
     }
 }

@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class VisitExercise : EntityObject
     {
+        public const string CurrentEntityName = "VisitExercise";
     }
 }

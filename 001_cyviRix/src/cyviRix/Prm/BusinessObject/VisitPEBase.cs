@@ -6,5 +6,25 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class VisitPEBase : EntityObject
     {
+        public string AddendumNotes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string BilateralityValue { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int? BilateralityValueNull { get { return GetValue<int?>("BilateralityValue"); } set { SetValue(value, "BilateralityValue"); } }
+        public string DisplaySort { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsPEParentSystemBilateral { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsPESymptomBilateral { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsPESystemBilateral { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool NormalFlag { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string PEDescriptionName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PEDescriptionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string PEParentSystemName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PEParentSystemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string PESymptomName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PESymptomUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string PESystemName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PESystemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public enum BilateralityValues { Both = 0, Left = 1, Right = 2, NoOp = 3, NotBilateral = 4, LeftOnly = 5, BothSides = 6, RightOnly = 7, NotSet = 8 }
+        public const string CurrentEntityName = "VisitPE";
     }
 }

@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class VisitPlan : EntityObject
     {
+        public const string CurrentEntityName = "VisitPlan";
     }
 }
