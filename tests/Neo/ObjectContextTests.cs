@@ -92,6 +92,16 @@ namespace FrameworkBO.Tests.Neo
         }
 
         [Fact]
+        public void NeoDateComparesWithNullAndDateTime()
+        {
+            NeoDate none = null;
+            Assert.True(none == NeoDate.Null);
+            Assert.True(NeoDate.Today > new DateTime(2000, 1, 1));
+            Assert.True(new DateTime(2000, 1, 1) < NeoDate.Today);
+            Assert.False(NeoDate.Today == null);
+        }
+
+        [Fact]
         public void SqlNeedsSqlServer()
         {
             var context = new ObjectContext(new InMemoryDataStore());

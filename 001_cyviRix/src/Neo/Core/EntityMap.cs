@@ -71,6 +71,7 @@ namespace Neo.Core
         public string PrimaryKeyColumn { get; private set; }
         public string[] PrimaryKeyColumns { get { return new[] { PrimaryKeyColumn }; } }
         public string[] Columns { get { return columnTypes.Keys.ToArray(); } }
+        public string[] Attributes { get { return Columns; } }
         public string[] Relations { get { return relations.Select(r => r.Name).ToArray(); } }
         public CacheType IsCached { get; set; }
         public bool HasCachedObjects { get { return false; } }
@@ -85,6 +86,43 @@ namespace Neo.Core
         public bool IsHidden(string column) { return false; }
         public string[] GetUniqueIndexColumns(string indexName) { return new string[0]; }
         public RelationInfo GetPropertyRelationInfo(string column) { return relations.FirstOrDefault(r => r.Kind == RelationKind.ToOne && r.ForeignKeyColumn == column); }
+
+        /// <summary>The other side of a relation: the parent's key for a foreign key of this map, else the child's foreign key.</summary>
+        public void GetForeignRelationInfo(RelationInfo relation, out IEntityMap foreignMap, out string foreignProperty)
+        {
+            bool thisIsChild = relation.ChildEntity == this;
+            foreignMap = thisIsChild ? relation.ParentEntity : relation.ChildEntity;
+            foreignProperty = thisIsChild ? relation.ParentKey : relation.ChildKey;
+        }
+
+        /// <summary>The SQL Server type of a column.</summary>
+        public SqlDbType GetPropertySqlType(string column)
+        {
+            var type = StorageType(GetPropertyType(column));
+            if (type == typeof(Guid)) return SqlDbType.UniqueIdentifier;
+            if (type == typeof(byte)) return SqlDbType.TinyInt;
+            if (type == typeof(short)) return SqlDbType.SmallInt;
+            if (type == typeof(int)) return SqlDbType.Int;
+            if (type == typeof(long)) return SqlDbType.BigInt;
+            if (type == typeof(decimal)) return SqlDbType.Decimal;
+            if (type == typeof(double)) return SqlDbType.Float;
+            if (type == typeof(float)) return SqlDbType.Real;
+            if (type == typeof(bool)) return SqlDbType.Bit;
+            if (type == typeof(DateTime)) return SqlDbType.DateTime;
+            if (type == typeof(byte[])) return SqlDbType.VarBinary;
+            return SqlDbType.NVarChar;
+        }
+
+        /// <summary>The SQL type name of a column as the import code switches on it (UNIQUEIDENTIFIER, INTEGER, BIT, ...).</summary>
+        public string GetPropertyTypeName(string column)
+        {
+            switch (GetPropertySqlType(column))
+            {
+                case SqlDbType.Int: return "INTEGER";
+                case SqlDbType.DateTime: return "DATETIME";
+                default: return GetPropertySqlType(column).ToString().ToUpperInvariant();
+            }
+        }
 
         /// <summary>A column whose type holds no null (Guid, int, bool, DateTime, ... rather than their nullables).</summary>
         public bool IsRequired(string column)

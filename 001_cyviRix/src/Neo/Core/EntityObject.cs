@@ -48,6 +48,7 @@ namespace Neo.Core
         public object PrimaryKey { get { return ReadRaw(EntityMap.PrimaryKeyColumn); } }
         public object[] PrimaryKeyValues { get { return new[] { PrimaryKey }; } }
         public object GetPrimaryKeyValue() { return PrimaryKey; }
+        public T GetPrimaryKeyValue<T>() { return (T)ObjectContext.ConvertTo(PrimaryKey, typeof(T)); }
 
         internal void Attach(ObjectContext context, DataRow row)
         {

@@ -13,6 +13,8 @@ namespace Neo.Core
         string PrimaryKeyColumn { get; }
         string[] PrimaryKeyColumns { get; }
         string[] Columns { get; }
+        /// <summary>The column names (as Columns).</summary>
+        string[] Attributes { get; }
         /// <summary>The names of the relation properties.</summary>
         string[] Relations { get; }
         EntityMap.CacheType IsCached { get; set; }
@@ -28,6 +30,9 @@ namespace Neo.Core
         bool PropertyInPrimaryKey(string column);
         string[] GetUniqueIndexColumns(string indexName);
         RelationInfo GetPropertyRelationInfo(string column);
+        void GetForeignRelationInfo(RelationInfo relation, out IEntityMap foreignMap, out string foreignProperty);
+        System.Data.SqlDbType GetPropertySqlType(string column);
+        string GetPropertyTypeName(string column);
         bool HasRelation(string name);
         RelationInfo GetRelationInfo(string name);
         Type GetPropertyType(string column);

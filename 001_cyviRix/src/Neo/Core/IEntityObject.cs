@@ -13,6 +13,7 @@ namespace Neo.Core
         bool IsDeleted { get; }
         object[] PrimaryKeyValues { get; }
         object GetPrimaryKeyValue();
+        T GetPrimaryKeyValue<T>();
         object GetProperty(string propertyName);
         T GetProperty<T>(string propertyName);
         object GetPropertyPath(string path, bool throwIfMissing = true);

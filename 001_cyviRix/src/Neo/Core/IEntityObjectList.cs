@@ -12,8 +12,11 @@ namespace Neo.Core
         void Sort(string[] propertyNames, SortDirection direction = SortDirection.Ascending);
         void Sort(Enum field, SortDirection direction = SortDirection.Ascending);
         void Sort(IComparer comparer);
+        void Sort(params PropertyComparer[] comparers);
         IEntityObject FindObject(object primaryKey);
         IEntityObject[] ToArray();
+        /// <summary>A list of the objects the list holds now.</summary>
+        IEntityObjectList RelatedEntityObjects { get; }
     }
 
     /// <summary>A typed list of entity objects; a relation's list is live (it reads its context on every use).</summary>
@@ -27,9 +30,10 @@ namespace Neo.Core
         IEntityObjectList<T> GetSortedList(string propertyName, SortDirection direction = SortDirection.Ascending);
         IEntityObjectList<T> GetSortedList(params PropertyComparer[] comparers);
         IEntityObjectList<T> GetReadOnlyList();
-        void Sort(params PropertyComparer[] comparers);
+        new void Sort(params PropertyComparer[] comparers);
         void Sort(Comparison<T> comparison);
         new T[] ToArray();
+        T First();
         new T FindObject(object primaryKey);
         /// <summary>The items matching the qualifier format, evaluated on the items themselves.</summary>
         IEntityObjectList<T> Find(string qualifierFormat, params object[] parameters);

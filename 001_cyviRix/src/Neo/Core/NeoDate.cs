@@ -1,13 +1,15 @@
 using System;
+using System.Globalization;
 
 namespace Neo.Core
 {
-    /// <summary>A date that may be null (Neo's date column value).</summary>
+    /// <summary>A date that may be null (Neo's date value); converts to and from DateTime, DateTime? and string.</summary>
     [Serializable]
-    public struct NeoDate : IComparable
+    public sealed class NeoDate : IComparable
     {
         readonly DateTime? value;
 
+        public NeoDate() { }
         public NeoDate(DateTime value) { this.value = value; }
         public NeoDate(int year, int month, int day) : this(new DateTime(year, month, day)) { }
 
@@ -16,32 +18,56 @@ namespace Neo.Core
 
         public bool IsNull { get { return value == null; } }
         public bool HasValue { get { return value != null; } }
-        public DateTime DateTime { get { return value.Value; } }
-        public NeoDate AddDays(int days) { return value.HasValue ? new NeoDate(value.Value.AddDays(days)) : Null; }
-        public string ToShortDateString() { return ToString(); }
         public DateTime Value { get { return value.Value; } }
+        public DateTime DateTime { get { return value.Value; } }
         public DateTime? ToNullable() { return value; }
+        public NeoDate AddDays(int days) { return value.HasValue ? new NeoDate(value.Value.AddDays(days)) : Null; }
 
-        public static bool IsNullOrEmpty(NeoDate date) { return date.IsNull || date.value == DateTime.MinValue; }
-        public static int Compare(NeoDate a, NeoDate b) { return PropertyComparer.CompareValues(a.value, b.value); }
-        public int CompareTo(object obj) { return Compare(this, obj is NeoDate ? (NeoDate)obj : obj is DateTime ? new NeoDate((DateTime)obj) : Null); }
+        public static bool IsNullOrEmpty(NeoDate date) { return ReferenceEquals(date, null) || date.IsNull || date.value == DateTime.MinValue; }
+        public static int Compare(NeoDate a, NeoDate b) { return PropertyComparer.CompareValues(Raw(a), Raw(b)); }
+        public int CompareTo(object obj) { return PropertyComparer.CompareValues(value, obj is NeoDate ? Raw((NeoDate)obj) : obj); }
+
+        static object Raw(NeoDate date) { return ReferenceEquals(date, null) ? null : (object)date.value; }
 
         public static implicit operator NeoDate(DateTime value) { return new NeoDate(value); }
         public static implicit operator NeoDate(DateTime? value) { return value.HasValue ? new NeoDate(value.Value) : Null; }
         public static implicit operator DateTime(NeoDate date) { return date.Value; }
-        public static implicit operator string(NeoDate date) { return date.ToString(); }
-        public static implicit operator NeoDate(string text) { return string.IsNullOrEmpty(text) ? Null : new NeoDate(DateTime.Parse(text, System.Globalization.CultureInfo.CurrentCulture)); }
-        public static implicit operator DateTime?(NeoDate date) { return date.value; }
+        public static implicit operator DateTime?(NeoDate date) { return ReferenceEquals(date, null) ? null : date.value; }
+        public static implicit operator string(NeoDate date) { return ReferenceEquals(date, null) ? null : date.ToString(); }
+        public static implicit operator NeoDate(string text) { return string.IsNullOrEmpty(text) ? Null : new NeoDate(DateTime.Parse(text, CultureInfo.CurrentCulture)); }
+
+        // Equality treats a null reference and NeoDate.Null alike; the mixed forms keep comparisons with DateTime unambiguous.
         public static bool operator ==(NeoDate a, NeoDate b) { return Compare(a, b) == 0; }
         public static bool operator !=(NeoDate a, NeoDate b) { return Compare(a, b) != 0; }
+        public static bool operator ==(NeoDate a, DateTime b) { return Compare(a, b) == 0; }
+        public static bool operator !=(NeoDate a, DateTime b) { return Compare(a, b) != 0; }
+        public static bool operator ==(DateTime a, NeoDate b) { return Compare(a, b) == 0; }
+        public static bool operator !=(DateTime a, NeoDate b) { return Compare(a, b) != 0; }
         public static bool operator <(NeoDate a, NeoDate b) { return Compare(a, b) < 0; }
         public static bool operator >(NeoDate a, NeoDate b) { return Compare(a, b) > 0; }
         public static bool operator <=(NeoDate a, NeoDate b) { return Compare(a, b) <= 0; }
         public static bool operator >=(NeoDate a, NeoDate b) { return Compare(a, b) >= 0; }
+        public static bool operator <(NeoDate a, DateTime b) { return Compare(a, b) < 0; }
+        public static bool operator >(NeoDate a, DateTime b) { return Compare(a, b) > 0; }
+        public static bool operator <=(NeoDate a, DateTime b) { return Compare(a, b) <= 0; }
+        public static bool operator >=(NeoDate a, DateTime b) { return Compare(a, b) >= 0; }
+        public static bool operator <(DateTime a, NeoDate b) { return Compare(a, b) < 0; }
+        public static bool operator >(DateTime a, NeoDate b) { return Compare(a, b) > 0; }
+        public static bool operator <=(DateTime a, NeoDate b) { return Compare(a, b) <= 0; }
+        public static bool operator >=(DateTime a, NeoDate b) { return Compare(a, b) >= 0; }
+        public static bool operator <(NeoDate a, DateTime? b) { return Compare(a, b) < 0; }
+        public static bool operator >(NeoDate a, DateTime? b) { return Compare(a, b) > 0; }
+        public static bool operator <=(NeoDate a, DateTime? b) { return Compare(a, b) <= 0; }
+        public static bool operator >=(NeoDate a, DateTime? b) { return Compare(a, b) >= 0; }
+        public static bool operator <(DateTime? a, NeoDate b) { return Compare(a, b) < 0; }
+        public static bool operator >(DateTime? a, NeoDate b) { return Compare(a, b) > 0; }
+        public static bool operator <=(DateTime? a, NeoDate b) { return Compare(a, b) <= 0; }
+        public static bool operator >=(DateTime? a, NeoDate b) { return Compare(a, b) >= 0; }
 
         public override bool Equals(object obj) { return obj is NeoDate && this == (NeoDate)obj; }
         public override int GetHashCode() { return value.GetHashCode(); }
         public string ToString(string format) { return value.HasValue ? value.Value.ToString(format) : string.Empty; }
+        public string ToShortDateString() { return ToString(); }
         public override string ToString() { return value.HasValue ? value.Value.ToShortDateString() : string.Empty; }
     }
 }

@@ -69,7 +69,7 @@ namespace Neo.Core
         /// context, so that objects created, changed or deleted here count as they are now. <paramref name="replace"/>
         /// drops local changes to the fetched objects first.
         /// </summary>
-        public IEntityObjectList GetObjects(IFetchSpecification fetchSpec, bool replace, GetObjectsRules rules, int timeout)
+        public IEntityObjectList GetObjects(IFetchSpecification fetchSpec, bool replace, GetObjectsRules rules, int timeout = 30)
         {
             var map = fetchSpec.EntityMap;
             if ((rules & GetObjectsRules.LocalOnly) == 0 && !IsLoaded(map.ObjectType))

@@ -329,6 +329,9 @@ namespace Neo.Core
             return entity.EntityMap.HasColumn(last) ? ((EntityObject)entity).ReadRaw(last) : entity.GetProperty(last);
         }
 
+        /// <summary>Raised by a data store when a fetched table's columns differ from the entity map's.</summary>
+        public delegate void ColumnMismatchHandler(object sender, string command, string columnMismatch, System.Diagnostics.StackTrace stackTrace);
+
         /// <summary>Flags of a single-object fetch.</summary>
         [Flags]
         public enum LoadRules

@@ -89,7 +89,7 @@ namespace Neo.Core.Qualifiers
         public DynamicQualifier AppendInCondition(string column, Guid[] parms) { return AppendInCondition(column, (IList)parms); }
         public DynamicQualifier AppendNotInCondition(string column, params object[] parms) { return Append(column + " NOT IN " + Parameter(parms.ToList())); }
         public DynamicQualifier AppendNotInCondition(string column, params Guid[] parms) { return AppendNotInCondition(column, parms.Cast<object>().ToArray()); }
-        public DynamicQualifier AppendMultipleOrCondition(string column, Guid[] parms) { return AppendMultipleOrCondition(column, ComparisonType.Equal, parms); }
+        public DynamicQualifier AppendMultipleOrCondition(string column, params Guid[] parms) { return AppendMultipleOrCondition(column, ComparisonType.Equal, parms); }
 
         public DynamicQualifier AppendMultipleOrCondition(string column, ComparisonType comparisonType, IList parms)
         {

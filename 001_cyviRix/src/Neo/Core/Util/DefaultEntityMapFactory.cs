@@ -16,17 +16,38 @@ namespace Neo.Core.Util
         /// <summary>Raised when a save changed tables whose maps are cached.</summary>
         public static event EventHandler<CachedEntityMapEventArgs> CachedEntityMapChanged;
 
-        public static void OnCachedEntityMapChanged(string[] tableNames)
+        /// <summary>Set when the process keeps cached tables (replication cache); maps here keep no cache.</summary>
+        public static bool UsesCache { get; set; }
+
+        /// <summary>Builds the maps of every entity class loaded now, so tables are known by name from the start.</summary>
+        public static void Register()
+        {
+            foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes))
+                if (!type.IsAbstract && typeof(EntityObject).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    SharedInstance.GetMap(type);
+                    SharedInstance.typesByTable[type.Name] = type;
+                }
+        }
+
+        public static void OnCachedEntityMapChanged(CacheTableInfo[] tables)
         {
             var handler = CachedEntityMapChanged;
             if (handler != null)
-                handler(SharedInstance, new CachedEntityMapEventArgs(tableNames));
+                handler(SharedInstance, new CachedEntityMapEventArgs(tables));
         }
 
         public class CachedEntityMapEventArgs : EventArgs
         {
-            public CachedEntityMapEventArgs(string[] tableNames) { TableNames = tableNames; }
-            public string[] TableNames { get; private set; }
+            public CachedEntityMapEventArgs(CacheTableInfo[] tables) { Tables = tables; }
+            public CacheTableInfo[] Tables { get; private set; }
+        }
+
+        /// <summary>A cached table a save changed.</summary>
+        public class CacheTableInfo
+        {
+            public string TableName { get; set; }
+            public bool HasDeletedRows { get; set; }
         }
 
         public IEntityMap GetMap(Type type)
@@ -62,22 +83,20 @@ namespace Neo.Core.Util
 
         static Type FindType(string tableName)
         {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            return AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes)
+                .FirstOrDefault(t => t.Name == tableName && !t.IsAbstract && typeof(EntityObject).IsAssignableFrom(t));
+        }
+
+        static IEnumerable<Type> LoadableTypes(System.Reflection.Assembly assembly)
+        {
+            try
             {
-                Type[] types;
-                try
-                {
-                    types = assembly.GetTypes();
-                }
-                catch (System.Reflection.ReflectionTypeLoadException e)
-                {
-                    types = e.Types.Where(t => t != null).ToArray();
-                }
-                var found = types.FirstOrDefault(t => t.Name == tableName && !t.IsAbstract && typeof(EntityObject).IsAssignableFrom(t));
-                if (found != null)
-                    return found;
+                return assembly.GetTypes();
             }
-            return null;
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
         }
     }
 }
