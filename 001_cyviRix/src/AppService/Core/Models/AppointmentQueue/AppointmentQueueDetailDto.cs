@@ -20,7 +20,7 @@ namespace AppService.Core.Models.AppointmentQueue
         public string DateOfBirth { get; set; }
         public DateTime? DischargeTime { get; set; }
         public string EligibilityNote { get; set; }
-        public string EligibilityStatus { get; set; }
+        public int? EligibilityStatus { get; set; }
         public string EligibilitySubscriberID { get; set; }
         public string ExternalId { get; set; }
         public string FinancialCenterId { get; set; }

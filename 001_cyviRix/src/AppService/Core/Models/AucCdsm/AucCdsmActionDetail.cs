@@ -4,12 +4,6 @@ namespace AppService.Core.Models.AucCdsm
     {
         public enum DetailsTypes
         {
-            Action,
-            ActionError,
-            VisitProcAction,
-            VisitProcActionDebug,
-            VisitProcAdd,
-            VisitProcDelete
         }
 
         public string Detail { get; set; }

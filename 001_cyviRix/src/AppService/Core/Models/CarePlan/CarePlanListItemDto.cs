@@ -1,10 +1,11 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.CarePlan
 {
     public class CarePlanListItemDto
     {
-        public object CareTeam { get; set; }
+        public List<CareTeamMemberDto> CareTeam { get; set; }
         public DateTime? CreatedDate { get; set; }
         public DateTime? CreatedDateTime { get; set; }
         public Guid ListCarePlanUid { get; set; }

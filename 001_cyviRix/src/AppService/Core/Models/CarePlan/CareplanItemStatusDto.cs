@@ -1,8 +1,9 @@
+using System;
+
 namespace AppService.Core.Models.CarePlan
 {
     public class CareplanItemStatusDto
     {
-        public string Name { get; set; }
-        public string StatusId { get; set; }
+        public Guid StatusId { get; set; }
     }
 }

@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
-using AppService.Core.Models.Common;
 
 namespace AppService.Core.Models.CarePlan
 {
     public class GoalDto
     {
         public bool Achieved { get; set; }
-        public TimeFrameTypeDto AchievedDateTimeFrame { get; set; }
+        public AppService.Core.Models.Common.TimeFrameTypeDto AchievedDateTimeFrame { get; set; }
         public Guid? AnswerUid { get; set; }
         public string Author { get; set; }
-        public TimeFrameTypeDto DateToAchieveTimeFrame { get; set; }
-        public TimeFrameTypeDto EndDateTimeFrame { get; set; }
+        public AppService.Core.Models.Common.TimeFrameTypeDto DateToAchieveTimeFrame { get; set; }
+        public AppService.Core.Models.Common.TimeFrameTypeDto EndDateTimeFrame { get; set; }
         public Guid? GoalUid { get; set; }
         public Guid GroupingUid { get; set; }
         public string Name { get; set; }
@@ -20,13 +19,13 @@ namespace AppService.Core.Models.CarePlan
         public Guid PatientCarePlanUid { get; set; }
         public Guid PatientGoalHistoryUid { get; set; }
         public Guid PatientUid { get; set; }
-        public Guid ProviderUid { get; set; }
-        public Guid QuestionUid { get; set; }
+        public string ProviderUid { get; set; }
+        public string QuestionUid { get; set; }
         public string ReasonForDelete { get; set; }
         public List<Guid> RelatedHealthConcernGroupingUids { get; set; }
         public object Reviews { get; set; }
-        public TimeFrameTypeDto StartDateTimeFrame { get; set; }
-        public GoalObservationValueDto Values { get; set; }
+        public AppService.Core.Models.Common.TimeFrameTypeDto StartDateTimeFrame { get; set; }
+        public string Values { get; set; }
         public DateTime? VisitDate { get; set; }
         public Guid VisitId { get; set; }
     }

@@ -2,7 +2,9 @@ namespace AppService.Core.Models.CarePlan
 {
     public class GoalObservationValueDto
     {
-        public object Value1 { get; set; }
+        public string GoalValue { get; set; }
+        public cyviRix.Prm.BusinessObject.PatientCP_GoalHistoryBase.Operators Operator { get; set; }
+        public string Value1 { get; set; }
         public object Value2 { get; set; }
     }
 }

@@ -16,7 +16,7 @@ namespace AppService.Core.Models.CarePlan
         public object RelatedPatientHistory { get; set; }
         public object RelatedPatientProblemDiagnoses { get; set; }
         public Guid StatusUid { get; set; }
-        public string TableId { get; set; }
+        public Guid TableId { get; set; }
         public string TableName { get; set; }
         public DateTime? VisitDate { get; set; }
         public Guid VisitId { get; set; }

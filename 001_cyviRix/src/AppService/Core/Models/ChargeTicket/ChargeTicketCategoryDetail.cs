@@ -7,19 +7,12 @@ namespace AppService.Core.Models.ChargeTicket
     {
         public enum ChargeTicketType
         {
-            ChargeTicket,
-            Performed,
-            SO,
-            SP,
-            ServiceOrder,
-            ServicePerformed,
-            SpecificOrder
         }
 
         public ChargeTicketCategoryDto ChargeTicketCategory { get; set; }
         public Guid ChargeTicketId { get; set; }
         public IList<Guid> ChildCategories { get; set; }
         public IList<ChargeTicketDetailDto> Items { get; set; }
-        public string TicketType { get; set; }
+        public ChargeTicketCategoryDetail.ChargeTicketType TicketType { get; set; }
     }
 }

@@ -1,10 +1,11 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.Common
 {
     public class MacroGroupSecurityDto
     {
-        public string MacroGroupUid { get; set; }
+        public Guid MacroGroupUid { get; set; }
         public List<MacroGroupSecurityDetail> RelMacroGroupSecurityList { get; set; }
     }
 }

@@ -1,8 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.Common
 {
     public class ProviderDto
     {
-        public string DefaultServiceSiteId { get; set; }
+        public Guid? DefaultServiceSiteId { get; set; }
         public string Description { get; set; }
         public string Email1 { get; set; }
         public string Email2 { get; set; }

@@ -10,7 +10,7 @@ namespace AppService.Core.Models.Constants
         public Guid ObservationItemUid { get; set; }
         public string ObservationName { get; set; }
         public DateTime PerformDate { get; set; }
-        public object Value1 { get; set; }
+        public string Value1 { get; set; }
         public object Value2 { get; set; }
     }
 }

@@ -4,17 +4,17 @@ namespace AppService.Core.Models.Defaults
 {
     public class ImmunizationDefaultsDto
     {
-        public object DateOnVIS { get; set; }
+        public DateTime? DateOnVIS { get; set; }
         public string ExpirationDate { get; set; }
         public Guid TypeofVaccineDefaultUid { get; set; }
-        public string TypeofVaccineId { get; set; }
-        public string VFCEligibilityId { get; set; }
+        public Guid? TypeofVaccineId { get; set; }
+        public Guid? VFCEligibilityId { get; set; }
         public object VaccineDose { get; set; }
-        public string VaccineFundingSourceId { get; set; }
+        public Guid? VaccineFundingSourceId { get; set; }
         public object VaccineLotNo { get; set; }
-        public string VaccineMfrId { get; set; }
-        public string VaccineRouteId { get; set; }
-        public string VaccineSiteId { get; set; }
+        public Guid? VaccineMfrId { get; set; }
+        public Guid? VaccineRouteId { get; set; }
+        public Guid? VaccineSiteId { get; set; }
         public string VaccineUnits { get; set; }
     }
 }

@@ -1,8 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.Defaults
 {
     public class TypeofVaccineBaseDto
     {
-        public string TypeofVaccineId { get; set; }
+        public Guid? TypeofVaccineId { get; set; }
         public string TypeofVaccineName { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.Defaults
@@ -6,6 +7,6 @@ namespace AppService.Core.Models.Defaults
     {
         public List<AppService.Core.Models.FND.History.ImmunizationHistoryDto> HistoryRows { get; set; }
         public string VaccineGroupName { get; set; }
-        public string VaccineId { get; set; }
+        public Guid VaccineId { get; set; }
     }
 }

@@ -8,6 +8,6 @@ namespace AppService.Core.Models.DocBuddy
         public object NotesHTML { get; set; }
         public object NotesRTF { get; set; }
         public Guid PatientProblemUid { get; set; }
-        public Guid VisitDiagnosisUid { get; set; }
+        public string VisitDiagnosisUid { get; set; }
     }
 }

@@ -1,10 +1,8 @@
-using AppService.Core.Models.FND.ActiveProblem;
-
 namespace AppService.Core.Models.FND
 {
     public class IplLapsed
     {
-        public ActiveProblemItemDto ActiveProblemItem { get; set; }
+        public ActiveProblem.ActiveProblemItemDto ActiveProblemItem { get; set; }
         public string Code { get; set; }
     }
 }

@@ -1,10 +1,11 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.FacilityPortal
 {
     public class CreateFacilityPortalMessageDto
     {
-        public object Attachments { get; set; }
+        public IEnumerable<AppService.Core.Models.Attachments.AttachmentContentsDto> Attachments { get; set; }
         public string Body { get; set; }
         public string DueDate { get; set; }
         public Guid MessageSubTypeId { get; set; }

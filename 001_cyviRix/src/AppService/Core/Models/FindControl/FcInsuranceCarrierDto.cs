@@ -29,7 +29,7 @@ namespace AppService.Core.Models.FindControl
         public string ExternalID { get; set; }
         public Guid? FeeScheduleUid { get; set; }
         public string GroupIDFormat { get; set; }
-        public DateTime? ICD10Date { get; set; }
+        public DateTime ICD10Date { get; set; }
         public string Id { get; set; }
         public bool Inactive { get; set; }
         public bool IsEPrescribingIncentive { get; set; }
@@ -40,7 +40,7 @@ namespace AppService.Core.Models.FindControl
         public Guid PQRIGroupUid { get; set; }
         public Guid? PaperClaimDefaultOptionUid { get; set; }
         public Guid? PaperClaimFormatUid { get; set; }
-        public Guid PreferredLaboratoriesUid { get; set; }
+        public IList<Guid> PreferredLaboratoriesUid { get; set; }
         public Guid PrmRuleGroupUid { get; set; }
         public IList<FcMapItemDto> ProcedureCodeMapping { get; set; }
         public bool ReferralRequired { get; set; }

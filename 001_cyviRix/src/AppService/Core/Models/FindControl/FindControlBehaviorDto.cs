@@ -11,10 +11,10 @@ namespace AppService.Core.Models.FindControl
         public string Id { get; set; }
         public bool Inactive { get; set; }
         public string LicenseCode { get; set; }
-        public object MaxRows { get; set; }
+        public int MaxRows { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public object Prepopulate { get; set; }
+        public cyviRix.Prm.BusinessObject.ListFindControlBehaviorBase.Prepopulates Prepopulate { get; set; }
         public Guid? SecurityGroupUid { get; set; }
     }
 }

@@ -4,7 +4,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FindControlDeleteItemResultDto
     {
-        public string DeleteItemStatus { get; set; }
+        public FindControlDeleteItemStatus DeleteItemStatus { get; set; }
         public Guid ItemId { get; set; }
         public string ResultMessage { get; set; }
     }

@@ -2,6 +2,6 @@ namespace AppService.Core.Models.FindControl
 {
     public class FindControlRequiredSearchParametersDto
     {
-        public string RequiredSearchParameters { get; set; }
+        public FindControlSearchParameterItemDto[] RequiredSearchParameters { get; set; }
     }
 }

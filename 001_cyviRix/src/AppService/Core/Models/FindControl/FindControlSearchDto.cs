@@ -3,7 +3,7 @@ namespace AppService.Core.Models.FindControl
     public class FindControlSearchDto
     {
         public FindControlAdditionalSearchParametersDto AdditionalSearchParameters { get; set; }
-        public object MaxRowsOverride { get; set; }
+        public int? MaxRowsOverride { get; set; }
         public bool Prepopulate { get; set; }
         public object PrepopulateOverride { get; set; }
         public FindControlRequiredSearchParametersDto RequiredSearchParameters { get; set; }

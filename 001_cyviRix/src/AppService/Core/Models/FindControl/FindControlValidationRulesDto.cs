@@ -9,6 +9,6 @@ namespace AppService.Core.Models.FindControl
         public object MaxLength { get; set; }
         public int? Min { get; set; }
         public object MinLength { get; set; }
-        public object RegExp { get; set; }
+        public string RegExp { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.FindControl
@@ -6,6 +7,6 @@ namespace AppService.Core.Models.FindControl
     {
         public List<string> FindSelectedItems { get; set; }
         public string FindTableId { get; set; }
-        public string FindTablePk { get; set; }
+        public Guid FindTablePk { get; set; }
     }
 }

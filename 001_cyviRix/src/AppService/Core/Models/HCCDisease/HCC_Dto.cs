@@ -3,9 +3,11 @@ namespace AppService.Core.Models.HCCDisease
     public class HCC_Dto
     {
         public string Category { get; set; }
-        public object DxDetail { get; set; }
-        public object HCC { get; set; }
+        public HCCResultDetailDto DxDetail { get; set; }
+        public double HCC { get; set; }
+        public object HccCategoryTotal { get; set; }
         public int HccModelCat { get; set; }
         public bool InCurrentVisit { get; set; }
+        public int Value { get; set; }
     }
 }

@@ -7,10 +7,10 @@ namespace AppService.Core.Models.HomeDashboard
         public object Data { get; set; }
         public DateTime LastModifiedDate { get; set; }
         public object Pk { get; set; }
-        public string TileInstanceId { get; set; }
-        public string TileTypeId { get; set; }
+        public Guid TileInstanceId { get; set; }
+        public Guid TileTypeId { get; set; }
         public object UserDefined { get; set; }
         public Guid UserId { get; set; }
-        public object isPrimaryControl { get; set; }
+        public bool isPrimaryControl { get; set; }
     }
 }

@@ -11,7 +11,7 @@ namespace AppService.Core.Models.Identity
         public string FamilyName { get; set; }
         public string GivenName { get; set; }
         public string Name { get; set; }
-        public int PersonIdentifier { get; set; }
+        public string PersonIdentifier { get; set; }
         public string PhoneNumber { get; set; }
         public string State { get; set; }
         public string Zip { get; set; }

@@ -2,6 +2,6 @@ namespace AppService.Core.Models.Identity
 {
     public class PushedAuthenticationRequestResponseDto
     {
-        public object RequestUri { get; set; }
+        public string RequestUri { get; set; }
     }
 }

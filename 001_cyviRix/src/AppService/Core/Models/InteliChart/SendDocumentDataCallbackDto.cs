@@ -1,9 +1,7 @@
-using System;
-
 namespace AppService.Core.Models.InteliChart
 {
     public class SendDocumentDataCallbackDto
     {
-        public Guid VendorDocumentId { get; set; }
+        public string VendorDocumentId { get; set; }
     }
 }

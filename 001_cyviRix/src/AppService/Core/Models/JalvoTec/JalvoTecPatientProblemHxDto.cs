@@ -16,8 +16,9 @@ namespace AppService.Core.Models.JalvoTec
         public string Notes { get; set; }
         public string OnsetDate { get; set; }
         public Guid PatientProblemUid { get; set; }
+        public object Pk { get; set; }
         public DateTime? VisitDate { get; set; }
-        public Guid VisitDiagnosisUid { get; set; }
+        public string VisitDiagnosisUid { get; set; }
         public Guid VisitUid { get; set; }
     }
 }

@@ -12,7 +12,7 @@ namespace AppService.Core.Models.JalvoTec
         public string Name { get; set; }
         public string Notes { get; set; }
         public DateTime? VisitDate { get; set; }
-        public Guid VisitDiagnosisUid { get; set; }
+        public string VisitDiagnosisUid { get; set; }
         public Guid VisitUid { get; set; }
     }
 }

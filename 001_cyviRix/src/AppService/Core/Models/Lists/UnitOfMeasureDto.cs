@@ -7,6 +7,7 @@ namespace AppService.Core.Models.Lists
         public string NCtlCode { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
+        public string PatientInstructions { get; set; }
         public string PrescriptionText { get; set; }
     }
 }

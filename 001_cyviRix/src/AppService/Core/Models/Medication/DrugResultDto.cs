@@ -6,18 +6,14 @@ namespace AppService.Core.Models.Medication
     {
         public enum DrugResultType
         {
-            AllOthers,
-            FormularyCpp,
-            FormularyCppRxPlan,
-            Household
         }
 
         public bool CanSkipSigwriter { get; set; }
-        public DrugPatientConsentQueryDto Drug { get; set; }
+        public DrugDto Drug { get; set; }
         public string ProviderDefaultSIGName { get; set; }
-        public string RelPatientMedicationId { get; set; }
-        public string ResultType { get; set; }
-        public string SigId { get; set; }
+        public Guid? RelPatientMedicationId { get; set; }
+        public DrugResultDto.DrugResultType ResultType { get; set; }
+        public Guid? SigId { get; set; }
         public string SigText { get; set; }
         public DateTime StartDate { get; set; }
         public DateTime StopDate { get; set; }

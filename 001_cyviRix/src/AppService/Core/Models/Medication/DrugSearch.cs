@@ -4,8 +4,6 @@ namespace AppService.Core.Models.Medication
     {
         public enum ViewSearchDrugsAndSigsProcedureEnum
         {
-            ViewSearchDrugsAndSigsByUids,
-            ViewSearchGenerics
         }
 
     }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AppService.Core.Models.Lists;
-using AppService.Core.Models.Lists.Medications;
 
 namespace AppService.Core.Models.Medication
 {
@@ -9,34 +7,11 @@ namespace AppService.Core.Models.Medication
     {
         public class VariableDosingDto
         {
-            public int? DefaultDosingQuantity { get; set; }
-            public object DefaultMaximumDoseQuantity { get; set; }
-            public int MaxAgeInDays { get; set; }
-            public int MinAgeInDays { get; set; }
-            public object Overrides { get; set; }
-            public string VariableDosingTypeId { get; set; }
+            public List<string> CalculationErrors { get; set; }
         }
 
         public class InstructionDto
         {
-            public MedicationActionDto Action { get; set; }
-            public object Days { get; set; }
-            public string DosageQuantity { get; set; }
-            public UnitOfMeasureDto DosageUnit { get; set; }
-            public string EndText { get; set; }
-            public MedicationFrequencyDto Frequency { get; set; }
-            public string InternalNote { get; set; }
-            public string PharmacyInstructions { get; set; }
-            public string PostActionText { get; set; }
-            public string PostDosageQuantityText { get; set; }
-            public string PostDosageUnitText { get; set; }
-            public string PostFrequencyText { get; set; }
-            public string PostPrnText { get; set; }
-            public string PostRouteText { get; set; }
-            public DateTime StartDate { get; set; }
-            public string StartText { get; set; }
-            public DateTime StopDate { get; set; }
-            public string TotalQuantity { get; set; }
         }
 
         public DateTime? AdministeredDateTime { get; set; }
@@ -44,14 +19,23 @@ namespace AppService.Core.Models.Medication
         public bool BrandMedicallyNecessary { get; set; }
         public MedicationCategoryDto Category { get; set; }
         public bool DispenseAsWritten { get; set; }
-        public DrugPatientConsentQueryDto Drug { get; set; }
+        public string Drug { get; set; }
         public object DrugWaste { get; set; }
         public string ExpirationDate { get; set; }
         public object FormularyResults { get; set; }
         public bool FromDesktop { get; set; }
         public bool IncludeMonograph { get; set; }
         public object Initials { get; set; }
-        public SigwriterResultsDto.InstructionDto Instruction { get; set; }
+        public DateTime? Instruction { get; set; }
+        public DateTime InstructionDto.AdministeredDateTime { get; set; }
+        public int? InstructionDto.Days { get; set; }
+        public AppService.Core.Models.Lists.Medications.MedicationUnitDto InstructionDto.DosageUnit { get; set; }
+        public DrugDto InstructionDto.Drug { get; set; }
+        public string InstructionDto.Initials { get; set; }
+        public int InstructionDto.LotNumber { get; set; }
+        public AppService.Core.Models.Common.ProviderDto InstructionDto.Prescriber { get; set; }
+        public string InstructionDto.RefillQuantity { get; set; }
+        public string InstructionDto.ScreeningResult { get; set; }
         public bool IsAdministered { get; set; }
         public bool IsHighRiskMedication { get; set; }
         public bool IsMaintenanclanleRiation { get; set; }
@@ -64,23 +48,25 @@ namespace AppService.Core.Models.Medication
         public MedicationManufacturerDto MedicationManufacturer { get; set; }
         public Guid MedicationSigUid { get; set; }
         public MedicationSiteDto MedicationSite { get; set; }
-        public PatienteRxElgibilityDto PatienteRxEligibility { get; set; }
-        public VisitMedicationItem.PharmacyItem Pharmacy { get; set; }
-        public MedicationCategoryDto Prescriber { get; set; }
+        public AppService.Core.Models.Lists.Medications.PatienteRxElgibilityDto PatienteRxEligibility { get; set; }
+        public string Pharmacy { get; set; }
+        public AppService.Core.Models.Common.ProviderDto Prescriber { get; set; }
         public Guid PreviousMedicationSigUid { get; set; }
-        public MedicationPrnReasonDto PrnReason { get; set; }
+        public AppService.Core.Models.Lists.Medications.MedicationPrnReasonDto PrnReason { get; set; }
         public List<AppService.Core.Models.Patients.PatientProblemDiagnosisDto> Problems { get; set; }
-        public ProcedureDto Procedure { get; set; }
+        public AppService.Core.Models.Lists.ProcedureDto Procedure { get; set; }
         public int? RefillQuantity { get; set; }
         public Guid? RelVisitMedicationId { get; set; }
         public int? RepeatSigCount { get; set; }
-        public MedicationRouteDto Route { get; set; }
+        public AppService.Core.Models.Lists.Medications.MedicationRouteDto Route { get; set; }
         public object ScreeningOverride { get; set; }
         public object ScreeningResult { get; set; }
         public bool SendIsSpecialty { get; set; }
         public bool SendPriorAuth { get; set; }
         public DateTime? SpecialtySureScriptsDownloadDateTime { get; set; }
-        public UnitOfMeasureDto UnitOfMeasure { get; set; }
-        public SigwriterResultsDto.VariableDosingDto VariableDosing { get; set; }
+        public bool? UnitOfMeasure { get; set; }
+        public object VariableDosing { get; set; }
+        public decimal? VariableDosingDto.DefaultMaximumDoseQuantity { get; set; }
+        public Guid? VariableDosingDto.VariableDosingTypeId { get; set; }
     }
 }

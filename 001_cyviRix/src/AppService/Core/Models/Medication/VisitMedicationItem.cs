@@ -6,9 +6,8 @@ namespace AppService.Core.Models.Medication
     {
         public class PharmacyItem
         {
-            public string Address { get; set; }
-            public string Name { get; set; }
-            public Guid? PharmacyUid { get; set; }
+            public string MasterPharmacy { get; set; }
+            public Guid PharmacyId { get; set; }
         }
 
         public bool CanChangePharmacy { get; set; }

@@ -9,6 +9,6 @@ namespace AppService.Core.Models.PatientPortal
         public List<PatientPortalMessageSubTypeDto> MessageSubTypes { get; set; }
         public string Name { get; set; }
         public Guid ProviderOrServiceSiteId { get; set; }
-        public string RouteType { get; set; }
+        public PatientPortalMessageRoutingTypeEnum RouteType { get; set; }
     }
 }

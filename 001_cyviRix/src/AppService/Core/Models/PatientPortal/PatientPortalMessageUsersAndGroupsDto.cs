@@ -7,7 +7,7 @@ namespace AppService.Core.Models.PatientPortal
     {
         public Guid ProviderOrServiceSiteId { get; set; }
         public string ProviderOrServiceSiteName { get; set; }
-        public string RouteType { get; set; }
+        public PatientPortalMessageRoutingTypeEnum RouteType { get; set; }
         public List<UsersAndGroupsDto> UsersAndGroups { get; set; }
     }
 }

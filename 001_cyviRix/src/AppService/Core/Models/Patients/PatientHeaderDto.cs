@@ -5,7 +5,7 @@ namespace AppService.Core.Models.Patients
     public class PatientHeaderDto
     {
         public object AdditionalPharmacies { get; set; }
-        public Guid AdvancedDirectiveAttachmentGroupId { get; set; }
+        public Guid? AdvancedDirectiveAttachmentGroupId { get; set; }
         public string AdvancedDirectiveName { get; set; }
         public string Age { get; set; }
         public decimal Balance { get; set; }
@@ -33,7 +33,7 @@ namespace AppService.Core.Models.Patients
         public string MedicalRecordNumber { get; set; }
         public DateTime? NextAppointmentDate { get; set; }
         public string PatientCondition { get; set; }
-        public string PatientConditionColor { get; set; }
+        public int PatientConditionColor { get; set; }
         public string PatientContactEmail { get; set; }
         public string PatientContactPhoneNumber { get; set; }
         public AppService.Core.Models.FND.Allergies.PatientAllergyStatusEnum PatientDrugAllergyStatus { get; set; }

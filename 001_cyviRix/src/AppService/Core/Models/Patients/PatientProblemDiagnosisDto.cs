@@ -7,14 +7,14 @@ namespace AppService.Core.Models.Patients
         public string Date { get; set; }
         public string Description { get; set; }
         public string DiagnosisId { get; set; }
-        public string DiseaseId { get; set; }
+        public Guid DiseaseId { get; set; }
         public int DisplayOrder { get; set; }
         public string Duration { get; set; }
         public string Icd10Code { get; set; }
         public string Icd9Code { get; set; }
         public bool IsActive { get; set; }
         public bool IsProblem { get; set; }
-        public string ItemId { get; set; }
+        public Guid ItemId { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
         public object OnsetTimeFrameAnswer { get; set; }
@@ -24,6 +24,6 @@ namespace AppService.Core.Models.Patients
         public Guid Uid { get; set; }
         public Guid VisitId { get; set; }
         public bool VisitIsCompleted { get; set; }
-        public string VisitTypeId { get; set; }
+        public Guid? VisitTypeId { get; set; }
     }
 }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.SSRS
     public class LabReportRequestDto
     {
         public bool IsSpecimen { get; set; }
-        public string LaboratoryId { get; set; }
+        public Guid LaboratoryId { get; set; }
         public Guid VisitId { get; set; }
     }
 }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.Security
     public class SecurityAccessControlDto
     {
         public Guid Id { get; set; }
-        public string ParentId { get; set; }
+        public Guid? ParentId { get; set; }
         public AppService.Core.Security.Permission Permission { get; set; }
         public string SecurityMaskNumber { get; set; }
     }

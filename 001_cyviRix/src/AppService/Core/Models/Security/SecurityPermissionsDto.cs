@@ -15,7 +15,7 @@ namespace AppService.Core.Models.Security
         public bool IsSelectAllowed { get; set; }
         public bool IsUserDefinedOnlyAllowed { get; set; }
         public bool IsWarnAllowed { get; set; }
-        public Guid ObjectUid { get; set; }
+        public Guid? ObjectUid { get; set; }
         public string PermissionName { get; set; }
     }
 }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.SystemStatus
 {
     public class SystemStatusOutageDetail
     {
-        public int OutageStatusLevel { get; set; }
+        public SystemStatusOutageType OutageStatusLevel { get; set; }
         public string Text { get; set; }
     }
 }

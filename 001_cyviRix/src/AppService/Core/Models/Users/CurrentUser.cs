@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using AppService.Core.Models.InteliChart;
 
 namespace AppService.Core.Models.Users
 {
@@ -13,11 +11,10 @@ namespace AppService.Core.Models.Users
         public string DeviceId { get; set; }
         public string DeviceInformation { get; set; }
         public string Email { get; set; }
-        public List<string> Features { get; set; }
+        public string[] Features { get; set; }
         public bool IsPRMUser { get; set; }
         public bool IsReplicationDatabase { get; set; }
-        public SendDocumentDataCallbackDto SendDocumentSentTypePreferences { get; set; }
-        public AppService.Core.Models.FND.ActivitySinceLastVisit.AslvMessageEventDto.EventTypeDto TokenType { get; set; }
+        public AppService.Core.Models.Security.TokenType TokenType { get; set; }
         public Guid UserId { get; set; }
         public AppService.Core.Models.Security.DralanoUserType UserType { get; set; }
         public string Username { get; set; }

@@ -2,9 +2,9 @@ namespace AppService.Core.Models.ValvivexAI
 {
     public class MedicationsDto
     {
-        public object AdministrationMethod { get; set; }
-        public int ConfidenceLevel { get; set; }
-        public object Days { get; set; }
+        public string AdministrationMethod { get; set; }
+        public string ConfidenceLevel { get; set; }
+        public int? Days { get; set; }
         public string DrugForm { get; set; }
         public string DrugName { get; set; }
         public string Frequency { get; set; }
@@ -13,7 +13,7 @@ namespace AppService.Core.Models.ValvivexAI
         public AppService.Core.Models.Lists.Medications.MedicationAction MedicationAction { get; set; }
         public bool PrescribeAsNeeded { get; set; }
         public AppService.Core.Models.Medication.DosingConditionDto.DosingSuggestionDto ProcessedDosingSuggestion { get; set; }
-        public object QuantityPerAction { get; set; }
+        public string QuantityPerAction { get; set; }
         public string RelPatientMedId { get; set; }
         public string StrengthUnits { get; set; }
     }

@@ -3,5 +3,6 @@ namespace AppService.Core.Models.VisitProcedures
     public class DeletedVisitProcedure
     {
         public bool ImmunizationsRemoved { get; set; }
+        public bool IsEM { get; set; }
     }
 }

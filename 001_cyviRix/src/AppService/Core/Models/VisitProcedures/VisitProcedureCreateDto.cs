@@ -15,6 +15,6 @@ namespace AppService.Core.Models.VisitProcedures
         public string ProcedureName { get; set; }
         public Guid ProcedurePanelId { get; set; }
         public IEnumerable<Guid> RestrictedVisitIds { get; set; }
-        public List<Guid> TypeOfVaccines { get; set; }
+        public IEnumerable<Guid> TypeOfVaccines { get; set; }
     }
 }

@@ -1,8 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.FNC.Rx
 {
     public class DrugReactionDto
     {
-        public string AnswerId { get; set; }
+        public Guid AnswerId { get; set; }
         public string Name { get; set; }
     }
 }

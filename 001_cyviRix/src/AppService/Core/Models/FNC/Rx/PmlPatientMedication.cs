@@ -1,4 +1,5 @@
 using System;
+using cyviRix.Prm.BusinessObject;
 
 namespace AppService.Core.Models.FNC.Rx
 {
@@ -17,7 +18,7 @@ namespace AppService.Core.Models.FNC.Rx
         public bool CanShowPdr { get; set; }
         public string DrugDescription { get; set; }
         public bool HasStopDate { get; set; }
-        public AppService.Core.Models.Medication.GroupedPatientMedicationList.InfoButtonData InfoButtonData { get; set; }
+        public object InfoButtonData { get; set; }
         public bool IsActive { get; set; }
         public bool IsDeleted { get; set; }
         public bool IsHazardousDrug { get; set; }
@@ -26,9 +27,10 @@ namespace AppService.Core.Models.FNC.Rx
         public bool IsPatientInput { get; set; }
         public string MedName { get; set; }
         public object Pharamacy { get; set; }
+        public RelPatientMedication PmlPatientMedicationListSortComparer.RelPatientMedication { get; set; }
         public Guid ProviderId { get; set; }
         public string ProviderName { get; set; }
-        public RxHistoryMedicationDto RelPatientMedication { get; set; }
+        public object RelPatientMedication { get; set; }
         public string Status { get; set; }
         public DateTime StopDate { get; set; }
         public string StopDateString { get; set; }

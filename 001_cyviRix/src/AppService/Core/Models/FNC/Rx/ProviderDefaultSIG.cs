@@ -7,7 +7,7 @@ namespace AppService.Core.Models.FNC.Rx
         public string ExternalID { get; set; }
         public bool Inactive { get; set; }
         public bool IsCreated { get; set; }
-        public Guid KdbConfigurationUid { get; set; }
+        public string KdbConfigurationUid { get; set; }
         public Guid LastModifiedByUid { get; set; }
         public DateTime LastModifiedDate { get; set; }
         public Guid MedicationSIGUid { get; set; }

@@ -38,6 +38,6 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public TimeFrameTypeDto ResolvedTimeFrame { get; set; }
         public string SnomedConceptID { get; set; }
         public object SortTag { get; set; }
-        public string VisitDiagnosisId { get; set; }
+        public Guid VisitDiagnosisId { get; set; }
     }
 }

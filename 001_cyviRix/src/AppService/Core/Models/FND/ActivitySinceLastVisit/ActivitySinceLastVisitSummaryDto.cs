@@ -3,5 +3,6 @@ namespace AppService.Core.Models.FND.ActivitySinceLastVisit
     public class ActivitySinceLastVisitSummaryDto
     {
         public string Content { get; set; }
+        public bool HasValue { get; set; }
     }
 }

@@ -1,12 +1,14 @@
+using System;
+
 namespace AppService.Core.Models.FND.ActivitySinceLastVisit
 {
     public class AslvMessageEventDto
     {
         public class EventTypeDto
         {
-            public string Id { get; set; }
         }
 
+        public Guid EventTypeDto.MessageId { get; set; }
         public string MessageId { get; set; }
     }
 }

@@ -1,11 +1,8 @@
-using System;
-using AppService.Core.Models.FND.History;
-
 namespace AppService.Core.Models.FND.DPN
 {
     public class VisitProcedureOrderAction
     {
-        public ImmzVisitProcedureDto VisitProcedure { get; set; }
-        public Guid VisitProcedureUid { get; set; }
+        public object VisitProcedure { get; set; }
+        public string VisitProcedureUid { get; set; }
     }
 }

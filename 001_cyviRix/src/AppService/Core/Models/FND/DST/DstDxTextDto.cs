@@ -5,7 +5,7 @@ namespace AppService.Core.Models.FND.DST
 {
     public class DstDxTextDto
     {
-        public object Dx { get; set; }
+        public DxDto Dx { get; set; }
         public bool ImmunizationsChanged { get; set; }
         public List<string> OptionalMacros { get; set; }
         public Guid PatientProblemDiagnosisHistoryId { get; set; }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.FND.DST
 {
     public class DstObservationValueDto
     {
-        public object Value1 { get; set; }
+        public string Value1 { get; set; }
         public object Value2 { get; set; }
     }
 }

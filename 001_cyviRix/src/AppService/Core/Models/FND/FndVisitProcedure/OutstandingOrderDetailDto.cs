@@ -8,7 +8,7 @@ namespace AppService.Core.Models.FND.FndVisitProcedure
         public string Description { get; set; }
         public int DisplayOrder { get; set; }
         public string DueDate { get; set; }
-        public object IDC10 { get; set; }
+        public string IDC10 { get; set; }
         public bool IsPerformed { get; set; }
         public string LabAccessionNumber { get; set; }
         public string LabName { get; set; }
@@ -22,7 +22,7 @@ namespace AppService.Core.Models.FND.FndVisitProcedure
         public DateTime StartDate { get; set; }
         public string StatusName { get; set; }
         public DateTime StopDate { get; set; }
-        public string UrgencyName { get; set; }
+        public Guid UrgencyName { get; set; }
         public DateTime? VisitDate { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace AppService.Core.Models.FND.FndVisitProcedure
 {
     public class VisitProcedureDXAssociationDto
@@ -6,7 +8,7 @@ namespace AppService.Core.Models.FND.FndVisitProcedure
         public int DisplayOrder { get; set; }
         public string ProcedureDescription { get; set; }
         public int VisitDiagnosisDisplayOrder { get; set; }
-        public string VisitDiagnosisId { get; set; }
+        public Guid VisitDiagnosisId { get; set; }
         public string VisitProcedureId { get; set; }
     }
 }

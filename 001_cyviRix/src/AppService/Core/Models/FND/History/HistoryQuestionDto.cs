@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.FND.History
@@ -8,7 +9,7 @@ namespace AppService.Core.Models.FND.History
         public string CompositeAnswerName { get; set; }
         public bool IsMultiSelect { get; set; }
         public string Notes { get; set; }
-        public string QuestionId { get; set; }
+        public Guid QuestionId { get; set; }
         public string QuestionName { get; set; }
     }
 }

@@ -4,13 +4,13 @@ namespace AppService.Core.Models.FND.History
 {
     public class ImmzCPIIDto
     {
-        public DateTime? EffectiveDate { get; set; }
+        public DateTime EffectiveDate { get; set; }
         public string ExpirationDate { get; set; }
-        public string ImmunizationHistoryId { get; set; }
-        public string ImmzCPIIId { get; set; }
-        public string ImmzContraindicationId { get; set; }
-        public string ImmzEvidenceOfImmunityId { get; set; }
-        public string ImmzReactionId { get; set; }
-        public string ImmzSpecialIndicationsId { get; set; }
+        public Guid ImmunizationHistoryId { get; set; }
+        public Guid? ImmzCPIIId { get; set; }
+        public Guid ImmzContraindicationId { get; set; }
+        public Guid ImmzEvidenceOfImmunityId { get; set; }
+        public Guid ImmzReactionId { get; set; }
+        public Guid ImmzSpecialIndicationsId { get; set; }
     }
 }

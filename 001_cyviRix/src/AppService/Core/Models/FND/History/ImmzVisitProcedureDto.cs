@@ -1,8 +1,11 @@
+using System;
+
 namespace AppService.Core.Models.FND.History
 {
     public class ImmzVisitProcedureDto
     {
         public ImmzProcedureDto Procedure { get; set; }
         public string VisitProcedureId { get; set; }
+        public Guid VisitUid { get; set; }
     }
 }

@@ -4,5 +4,6 @@ namespace AppService.Core.Models.FND.Metric
     {
         public string Id { get; set; }
         public string Name { get; set; }
+        public string Text { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using AppService.Core.Models.Users;
 using AppService.Core.Models.Users.Settings;
+using cyviRix.Prm.BusinessObject;
 
 namespace AppService.Core.Models.FND.VisitAssessment
 {
@@ -10,6 +11,6 @@ namespace AppService.Core.Models.FND.VisitAssessment
         public CurrentUser CurrentUser { get; set; }
         public CurrentUserSettingsDto CurrentUserSettings { get; set; }
         public Guid FormLayoutUid { get; set; }
-        public object Visit { get; set; }
+        public Visit Visit { get; set; }
     }
 }

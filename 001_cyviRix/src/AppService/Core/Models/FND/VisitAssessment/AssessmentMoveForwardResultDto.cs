@@ -6,8 +6,10 @@ namespace AppService.Core.Models.FND.VisitAssessment
     {
         public bool AssessmentAdded { get; set; }
         public List<string> Errors { get; set; }
+        public string FromVisitAssessmentFormId { get; set; }
         public bool HasVaccineChanges { get; set; }
         public object SPsAddedMessages { get; set; }
+        public string ToVisitId { get; set; }
         public List<string> Warnings { get; set; }
     }
 }

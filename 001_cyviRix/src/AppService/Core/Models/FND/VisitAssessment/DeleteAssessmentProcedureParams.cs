@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppService.Core.Models.Users;
+using cyviRix.Prm.BusinessObject;
 
 namespace AppService.Core.Models.FND.VisitAssessment
 {
@@ -8,7 +9,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
     {
         public CurrentUser CurrentUser { get; set; }
         public Guid FormLayoutUid { get; set; }
-        public IEnumerable<Guid> RestrictedVisitUids { get; set; }
-        public object Visit { get; set; }
+        public List<Guid> RestrictedVisitUids { get; set; }
+        public Visit Visit { get; set; }
     }
 }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
     public class HistoricalVisitAssessmentDto
     {
         public bool AllowMulti { get; set; }
-        public string AssessmentFormId { get; set; }
+        public Guid AssessmentFormId { get; set; }
         public int Count { get; set; }
         public object Data { get; set; }
         public string Date { get; set; }
@@ -14,7 +14,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
         public string Name { get; set; }
         public string Score { get; set; }
         public string Text { get; set; }
-        public string VisitAssessmentFormId { get; set; }
+        public Guid VisitAssessmentFormId { get; set; }
         public DateTime? VisitDate { get; set; }
         public Guid VisitId { get; set; }
     }

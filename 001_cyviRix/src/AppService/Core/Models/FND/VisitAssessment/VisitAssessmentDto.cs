@@ -4,7 +4,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class VisitAssessmentDto
     {
-        public string AssessmentFormId { get; set; }
+        public Guid AssessmentFormId { get; set; }
         public object Data { get; set; }
         public string Date { get; set; }
         public int DisplayOrder { get; set; }
@@ -12,7 +12,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
         public string Name { get; set; }
         public string Score { get; set; }
         public string Text { get; set; }
-        public string VisitAssessmentFormId { get; set; }
+        public Guid VisitAssessmentFormId { get; set; }
         public DateTime? VisitDate { get; set; }
         public Guid VisitId { get; set; }
     }

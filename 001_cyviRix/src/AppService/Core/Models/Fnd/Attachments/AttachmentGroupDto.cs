@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.Fnd.Attachments
 {
     public class AttachmentGroupDto
     {
         public Guid AttachmentGroupId { get; set; }
-        public object Attachments { get; set; }
+        public IEnumerable<AppService.Core.Models.Attachments.AttachmentContentsDto> Attachments { get; set; }
         public string Name { get; set; }
     }
 }

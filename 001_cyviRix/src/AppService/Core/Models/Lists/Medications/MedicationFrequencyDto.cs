@@ -11,6 +11,6 @@ namespace AppService.Core.Models.Lists.Medications
         public string Name { get; set; }
         public string Notes { get; set; }
         public string NumericValue { get; set; }
-        public object PatientInstructions { get; set; }
+        public string PatientInstructions { get; set; }
     }
 }

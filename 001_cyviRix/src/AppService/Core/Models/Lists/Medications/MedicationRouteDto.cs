@@ -7,6 +7,6 @@ namespace AppService.Core.Models.Lists.Medications
         public string Id { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public object PatientInstructions { get; set; }
+        public string PatientInstructions { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace AppService.Core.Models.Lists.Medications
         public Guid? Id { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public object PatientInstructions { get; set; }
+        public string PatientInstructions { get; set; }
         public string PrescriptionText { get; set; }
         public object ProfessionalInstructions { get; set; }
     }

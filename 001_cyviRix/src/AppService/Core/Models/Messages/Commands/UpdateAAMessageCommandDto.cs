@@ -1,5 +1,5 @@
 using System;
-using AppService.Core.Models.HomeDashboard.ProviderEAndM;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.Messages.Commands
 {
@@ -10,16 +10,16 @@ namespace AppService.Core.Models.Messages.Commands
         public object AssignedUsers { get; set; }
         public object AttachmentInfos { get; set; }
         public Guid AttachmentTypeUid { get; set; }
-        public object AutoComplete { get; set; }
-        public EAndMBarChartDetailDto CCMDto { get; set; }
+        public bool AutoComplete { get; set; }
+        public bool CCMDto { get; set; }
         public string DocumentName { get; set; }
         public DateTime? DueDate { get; set; }
         public string Id { get; set; }
         public Guid MessageSubTypeId { get; set; }
         public string Notes { get; set; }
-        public object ObservationOrders { get; set; }
-        public object PatientProviderRelationships { get; set; }
-        public object PatientReferrals { get; set; }
+        public IEnumerable<Guid> ObservationOrders { get; set; }
+        public IEnumerable<Guid> PatientProviderRelationships { get; set; }
+        public IEnumerable<Guid> PatientReferrals { get; set; }
         public string Reason { get; set; }
         public bool Rejected { get; set; }
         public string Status { get; set; }

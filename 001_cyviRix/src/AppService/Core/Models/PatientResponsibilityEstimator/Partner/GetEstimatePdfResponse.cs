@@ -2,6 +2,6 @@ namespace AppService.Core.Models.PatientResponsibilityEstimator.Partner
 {
     public class GetEstimatePdfResponse
     {
-        public string Pdf { get; set; }
+        public byte[] Pdf { get; set; }
     }
 }

@@ -2,9 +2,9 @@ namespace AppService.Core.Models.IMO.ImoProblem.Results
 {
     public class ImoIplCategorizeDto
     {
-        public string Categories { get; set; }
-        public string Duplicates { get; set; }
-        public string Lapsed { get; set; }
-        public string Related { get; set; }
+        public AppService.Core.Models.FND.IplCategories[] Categories { get; set; }
+        public AppService.Core.Models.FND.IplDuplicates[] Duplicates { get; set; }
+        public AppService.Core.Models.FND.IplLapsed[] Lapsed { get; set; }
+        public AppService.Core.Models.FND.IplRelated[] Related { get; set; }
     }
 }
