@@ -1,16 +1,17 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.Common;
 
 namespace AppService.Core.Models.CarePlan
 {
     public class GoalDto
     {
         public bool Achieved { get; set; }
-        public AppService.Core.Models.Common.TimeFrameTypeDto AchievedDateTimeFrame { get; set; }
+        public TimeFrameTypeDto AchievedDateTimeFrame { get; set; }
         public Guid? AnswerUid { get; set; }
         public string Author { get; set; }
-        public AppService.Core.Models.Common.TimeFrameTypeDto DateToAchieveTimeFrame { get; set; }
-        public AppService.Core.Models.Common.TimeFrameTypeDto EndDateTimeFrame { get; set; }
+        public TimeFrameTypeDto DateToAchieveTimeFrame { get; set; }
+        public TimeFrameTypeDto EndDateTimeFrame { get; set; }
         public Guid? GoalUid { get; set; }
         public Guid GroupingUid { get; set; }
         public string Name { get; set; }
@@ -24,7 +25,7 @@ namespace AppService.Core.Models.CarePlan
         public string ReasonForDelete { get; set; }
         public List<Guid> RelatedHealthConcernGroupingUids { get; set; }
         public object Reviews { get; set; }
-        public AppService.Core.Models.Common.TimeFrameTypeDto StartDateTimeFrame { get; set; }
+        public TimeFrameTypeDto StartDateTimeFrame { get; set; }
         public string Values { get; set; }
         public DateTime? VisitDate { get; set; }
         public Guid VisitId { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.Common;
 
 namespace AppService.Core.Models.CarePlan
 {
@@ -7,7 +8,7 @@ namespace AppService.Core.Models.CarePlan
     {
         public DateTime ActiveDate { get; set; }
         public DateTime CompletedDate { get; set; }
-        public AppService.Core.Models.Common.TimeFrameTypeDto CompletedTimeFrame { get; set; }
+        public TimeFrameTypeDto CompletedTimeFrame { get; set; }
         public string Description { get; set; }
         public Guid GroupingUid { get; set; }
         public string Notes { get; set; }

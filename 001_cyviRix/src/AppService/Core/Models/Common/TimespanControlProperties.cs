@@ -5,7 +5,7 @@ namespace AppService.Core.Models.Common
     public class TimespanControlProperties
     {
         public DateTime? CalculatedDateTime { get; set; }
-        public object DateTimeProperties { get; set; }
+        public TimeFrameInputDto DateTimeProperties { get; set; }
         public string EditText { get; set; }
         public string ResultText { get; set; }
         public Guid TimeFrameUid { get; set; }

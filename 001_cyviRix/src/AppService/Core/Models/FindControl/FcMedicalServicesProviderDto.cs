@@ -4,7 +4,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcMedicalServicesProviderDto
     {
-        public object Corporation { get; set; }
+        public FcCorporationDto Corporation { get; set; }
         public Guid CorporationUid { get; set; }
         public string ExternalID { get; set; }
         public string Id { get; set; }

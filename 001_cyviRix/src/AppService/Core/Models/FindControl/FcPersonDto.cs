@@ -4,8 +4,8 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcPersonDto
     {
-        public string Address1 { get; set; }
-        public string Address2 { get; set; }
+        public FcAddressDto Address1 { get; set; }
+        public FcAddressDto Address2 { get; set; }
         public string AkaFirstName { get; set; }
         public string AkaLastName { get; set; }
         public object BadAddress1 { get; set; }

@@ -13,7 +13,7 @@ namespace AppService.Core.Models.FindControl
         public string Id { get; set; }
         public object InactivateFaxOnly { get; set; }
         public bool Inactive { get; set; }
-        public object InterfaceDetails { get; set; }
+        public FindDetails InterfaceDetails { get; set; }
         public Guid[] InterfaceDetailsDto.Providers { get; set; }
         public string Notes { get; set; }
         public object Providers { get; set; }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FindControlBehaviorConfigDto
     {
-        public object FindControlBehavior { get; set; }
-        public object FindControlBehaviorSecurity { get; set; }
+        public FindControlBehaviorDto FindControlBehavior { get; set; }
+        public FindControlBehaviorSecurityDto FindControlBehaviorSecurity { get; set; }
     }
 }

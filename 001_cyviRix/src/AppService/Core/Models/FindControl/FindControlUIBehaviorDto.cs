@@ -2,8 +2,8 @@ namespace AppService.Core.Models.FindControl
 {
     public class FindControlUIBehaviorDto
     {
-        public object ColumnsConfig { get; set; }
-        public object DefaultColumnsConfig { get; set; }
+        public FindControlColumnsConfigDto ColumnsConfig { get; set; }
+        public FindControlColumnsConfigDto DefaultColumnsConfig { get; set; }
         public string Id { get; set; }
         public object RequiredSearchParameters { get; set; }
         public bool UseGenericOutputFormat { get; set; }

@@ -2,6 +2,6 @@ namespace AppService.Core.Models.FindControl
 {
     public class FindControlUserBehaviorDto
     {
-        public object ColumnsConfig { get; set; }
+        public FindControlColumnsConfigDto ColumnsConfig { get; set; }
     }
 }

@@ -3,7 +3,7 @@ namespace AppService.Core.Models.HCCDisease
     public class HCCResult
     {
         public string CategoryName { get; set; }
-        public string DxDetail { get; set; }
+        public HCCResultDetailDto DxDetail { get; set; }
         public object HccCategoryTotal { get; set; }
         public int HccModelCat { get; set; }
         public bool InCurrentVisit { get; set; }

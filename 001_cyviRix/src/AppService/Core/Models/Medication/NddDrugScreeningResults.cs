@@ -1,3 +1,7 @@
+using AppService.Core.Models.Common;
+using AppService.Core.Models.FND.VisitAssessment;
+using AppService.Core.Models.FindControl;
+
 namespace AppService.Core.Models.Medication
 {
     public class NddDrugScreeningResults
@@ -117,10 +121,10 @@ namespace AppService.Core.Models.Medication
         public NddDrugScreeningResults.PregnancyScreening ActXScreening.PregnancyResult { get; set; }
         public NddDrugScreeningResults.ProspectiveDrug ActXScreening.ProposedDrug { get; set; }
         public NddDrugScreeningResults.UserDefinedMedicationScreening ActXScreening.UserDefinedMedicationResult { get; set; }
-        public object AllergyResult { get; set; }
+        public AssessmentDeleteResultDto AllergyResult { get; set; }
         public string DisclaimerText { get; set; }
-        public object DuplicateIngredientResult { get; set; }
-        public object DuplicateTherapyResult { get; set; }
+        public NddDrugScreeningResults.DuplicateIngredientScreening DuplicateIngredientResult { get; set; }
+        public NddDrugScreeningResults.DuplicateTherapyScreening DuplicateTherapyResult { get; set; }
         public string Error { get; set; }
         public object GeriatricResult { get; set; }
         public object InteractionResult { get; set; }
@@ -134,8 +138,8 @@ namespace AppService.Core.Models.Medication
         public object PregnancyResult { get; set; }
         public object ProposedDrug { get; set; }
         public string Status { get; set; }
-        public object UserDefinedAllergyResult { get; set; }
+        public UserDefinedControlDto UserDefinedAllergyResult { get; set; }
         public object UserDefinedMedicationResult { get; set; }
-        public string Version { get; set; }
+        public AssemblyVersionDto Version { get; set; }
     }
 }

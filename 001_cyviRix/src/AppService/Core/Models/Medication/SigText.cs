@@ -1,14 +1,18 @@
+using AppService.Core.Models.AppointmentQueue;
+using AppService.Core.Models.FND.DST;
+using AppService.Core.Models.FND.Metric;
+
 namespace AppService.Core.Models.Medication
 {
     public class SigText
     {
-        public string tbEndText { get; set; }
-        public string tbPostAction { get; set; }
-        public object tbPostDosage { get; set; }
-        public string tbPostFrequency { get; set; }
-        public object tbPostPRN { get; set; }
-        public string tbPostRoute { get; set; }
-        public string tbPostUnit { get; set; }
-        public string tbStartText { get; set; }
+        public DstDxTextDto tbEndText { get; set; }
+        public ActionMenuDetailsDto tbPostAction { get; set; }
+        public PostTutorialMetricDto tbPostDosage { get; set; }
+        public PostTutorialMetricDto tbPostFrequency { get; set; }
+        public CurrentUserDPNSettingsDto tbPostPRN { get; set; }
+        public PostTutorialMetricDto tbPostRoute { get; set; }
+        public PostTutorialMetricDto tbPostUnit { get; set; }
+        public DstDxTextDto tbStartText { get; set; }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.Lists;
+using AppService.Core.Models.Lists.Medications;
 
 namespace AppService.Core.Models.Medication
 {
@@ -19,14 +21,14 @@ namespace AppService.Core.Models.Medication
         public bool BrandMedicallyNecessary { get; set; }
         public MedicationCategoryDto Category { get; set; }
         public bool DispenseAsWritten { get; set; }
-        public string Drug { get; set; }
+        public DrugPatientConsentQueryDto Drug { get; set; }
         public object DrugWaste { get; set; }
         public string ExpirationDate { get; set; }
         public object FormularyResults { get; set; }
         public bool FromDesktop { get; set; }
         public bool IncludeMonograph { get; set; }
         public object Initials { get; set; }
-        public DateTime? Instruction { get; set; }
+        public object Instruction { get; set; }
         public DateTime InstructionDto.AdministeredDateTime { get; set; }
         public int? InstructionDto.Days { get; set; }
         public AppService.Core.Models.Lists.Medications.MedicationUnitDto InstructionDto.DosageUnit { get; set; }
@@ -48,24 +50,24 @@ namespace AppService.Core.Models.Medication
         public MedicationManufacturerDto MedicationManufacturer { get; set; }
         public Guid MedicationSigUid { get; set; }
         public MedicationSiteDto MedicationSite { get; set; }
-        public AppService.Core.Models.Lists.Medications.PatienteRxElgibilityDto PatienteRxEligibility { get; set; }
-        public string Pharmacy { get; set; }
-        public AppService.Core.Models.Common.ProviderDto Prescriber { get; set; }
+        public PatienteRxElgibilityDto PatienteRxEligibility { get; set; }
+        public VisitMedicationItem.PharmacyItem Pharmacy { get; set; }
+        public MedicationCategoryDto Prescriber { get; set; }
         public Guid PreviousMedicationSigUid { get; set; }
-        public AppService.Core.Models.Lists.Medications.MedicationPrnReasonDto PrnReason { get; set; }
+        public MedicationPrnReasonDto PrnReason { get; set; }
         public List<AppService.Core.Models.Patients.PatientProblemDiagnosisDto> Problems { get; set; }
-        public AppService.Core.Models.Lists.ProcedureDto Procedure { get; set; }
+        public ProcedureDto Procedure { get; set; }
         public int? RefillQuantity { get; set; }
         public Guid? RelVisitMedicationId { get; set; }
         public int? RepeatSigCount { get; set; }
-        public AppService.Core.Models.Lists.Medications.MedicationRouteDto Route { get; set; }
+        public MedicationRouteDto Route { get; set; }
         public object ScreeningOverride { get; set; }
         public object ScreeningResult { get; set; }
         public bool SendIsSpecialty { get; set; }
         public bool SendPriorAuth { get; set; }
         public DateTime? SpecialtySureScriptsDownloadDateTime { get; set; }
-        public bool? UnitOfMeasure { get; set; }
-        public object VariableDosing { get; set; }
+        public UnitOfMeasureDto UnitOfMeasure { get; set; }
+        public SigwriterResultsDto.VariableDosingDto VariableDosing { get; set; }
         public decimal? VariableDosingDto.DefaultMaximumDoseQuantity { get; set; }
         public Guid? VariableDosingDto.VariableDosingTypeId { get; set; }
     }

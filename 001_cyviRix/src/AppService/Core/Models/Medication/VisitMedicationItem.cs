@@ -1,4 +1,5 @@
 using System;
+using AppService.Core.Models.Patients;
 
 namespace AppService.Core.Models.Medication
 {
@@ -6,7 +7,7 @@ namespace AppService.Core.Models.Medication
     {
         public class PharmacyItem
         {
-            public string MasterPharmacy { get; set; }
+            public PatientHeaderPharmacyDto MasterPharmacy { get; set; }
             public Guid PharmacyId { get; set; }
         }
 

@@ -2,6 +2,6 @@ namespace AppService.Core.Models.ValvivexAI
 {
     public class SmartChartActionUpdateDto
     {
-        public cast Data { get; set; }
+        public object Data { get; set; }
     }
 }

@@ -18,7 +18,7 @@ namespace AppService.Core.Models.FNC.Rx
         public bool CanShowPdr { get; set; }
         public string DrugDescription { get; set; }
         public bool HasStopDate { get; set; }
-        public object InfoButtonData { get; set; }
+        public InfoButtonDto InfoButtonData { get; set; }
         public bool IsActive { get; set; }
         public bool IsDeleted { get; set; }
         public bool IsHazardousDrug { get; set; }
@@ -30,7 +30,7 @@ namespace AppService.Core.Models.FNC.Rx
         public RelPatientMedication PmlPatientMedicationListSortComparer.RelPatientMedication { get; set; }
         public Guid ProviderId { get; set; }
         public string ProviderName { get; set; }
-        public object RelPatientMedication { get; set; }
+        public RxHistoryMedicationDto RelPatientMedication { get; set; }
         public string Status { get; set; }
         public DateTime StopDate { get; set; }
         public string StopDateString { get; set; }

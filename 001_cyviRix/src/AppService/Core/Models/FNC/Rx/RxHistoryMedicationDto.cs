@@ -29,7 +29,7 @@ namespace AppService.Core.Models.FNC.Rx
         public bool IsHighRisk { get; set; }
         public bool IsMaintenanceAfterStopDate { get; set; }
         public bool IsPatientInput { get; set; }
-        public object MedicationSIG { get; set; }
+        public ProviderDefaultSIG MedicationSIG { get; set; }
         public string MedicationSig.RelVisitMedicationUid { get; set; }
         public object Pharmacy { get; set; }
         public string ProviderId { get; set; }

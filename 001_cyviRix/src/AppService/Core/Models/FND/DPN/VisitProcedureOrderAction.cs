@@ -1,8 +1,10 @@
+using AppService.Core.Models.FND.History;
+
 namespace AppService.Core.Models.FND.DPN
 {
     public class VisitProcedureOrderAction
     {
-        public object VisitProcedure { get; set; }
+        public ImmzVisitProcedureDto VisitProcedure { get; set; }
         public string VisitProcedureUid { get; set; }
     }
 }

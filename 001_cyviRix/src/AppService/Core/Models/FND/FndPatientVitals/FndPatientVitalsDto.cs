@@ -1,10 +1,11 @@
 using System.Collections.Generic;
+using AppService.Core.Models.Patients.Results;
 
 namespace AppService.Core.Models.FND.FndPatientVitals
 {
     public class FndPatientVitalsDto
     {
         public IList<AppService.Core.Models.FND.FndPatientCarePlan.FndObservationGoalDto> Goals { get; set; }
-        public AppService.Core.Models.Patients.Results.ComprehensivePatientVitalsDto Vitals { get; set; }
+        public ComprehensivePatientVitalsDto Vitals { get; set; }
     }
 }

@@ -35,6 +35,6 @@ namespace AppService.Core.Models.FND.History
         public Guid? VaccineSiteId { get; set; }
         public string VaccineUnits { get; set; }
         public Guid VisitId { get; set; }
-        public object VisitProcedure { get; set; }
+        public ImmzVisitProcedureDto VisitProcedure { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using AppService.Core.Models.FND.FndVisitProcedure;
 
 namespace AppService.Core.Models.FND.PatientVitals
 {
@@ -8,6 +9,6 @@ namespace AppService.Core.Models.FND.PatientVitals
         public object Observations { get; set; }
         public Guid PatientId { get; set; }
         public Guid UserId { get; set; }
-        public Guid? VisitId { get; set; }
+        public CreatedVisitProcedureResultDto VisitId { get; set; }
     }
 }

@@ -1,12 +1,12 @@
 using System;
-using System.Collections.Generic;
+using AppService.Core.Models.FindControl;
 
 namespace AppService.Core.Models.FND.VisitChecklist
 {
     public class VisitChecklistDataDto
     {
         public Guid VisitChecklistDataId { get; set; }
-        public List<ChecklistItemDto> VisitChecklistItems { get; set; }
+        public FcVisitChecklistDto VisitChecklistItems { get; set; }
         public Guid VisitId { get; set; }
     }
 }

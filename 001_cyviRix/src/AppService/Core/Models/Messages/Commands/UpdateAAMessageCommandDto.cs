@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.HomeDashboard.ProviderEAndM;
 
 namespace AppService.Core.Models.Messages.Commands
 {
@@ -11,7 +12,7 @@ namespace AppService.Core.Models.Messages.Commands
         public object AttachmentInfos { get; set; }
         public Guid AttachmentTypeUid { get; set; }
         public bool AutoComplete { get; set; }
-        public bool CCMDto { get; set; }
+        public EAndMBarChartDetailDto CCMDto { get; set; }
         public string DocumentName { get; set; }
         public DateTime? DueDate { get; set; }
         public string Id { get; set; }

@@ -75,7 +75,7 @@ namespace AppService.Core.Models.Users.Settings
         public string PrintSetId { get; set; }
         public string RxRefillMessageGeneralNoteTypeId { get; set; }
         public object Security { get; set; }
-        public SendDocumentSentTypePreferences SendDocumentSendTypePreferences { get; set; }
+        public CurrentUser.SendDocumentSentTypePreferences SendDocumentSendTypePreferences { get; set; }
         public int SuperbillStatusId { get; set; }
         public string TaskMessageGeneralNoteTypeId { get; set; }
         public string UserSettingId { get; set; }
