@@ -1,0 +1,22 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListAddIn : EntityObject
+    {
+        public Guid ListAddInUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string AcquirerAssemblyQualifiedName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ConfigurationData { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsAddInEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelAddInType> RelAddInTypeAddIn { get { return GetRelatedObjects<RelAddInType>("AddInUid"); } }
+    }
+
+    public class ListAddInFactory : ObjectFactory<ListAddIn>
+    {
+        public ListAddInFactory(ObjectContext context) : base(context) { }
+    }
+}

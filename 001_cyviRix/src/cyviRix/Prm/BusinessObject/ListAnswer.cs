@@ -1,0 +1,18 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListAnswer : EntityObject
+    {
+        public Guid ListAnswerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid AnswerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ListAnswerFactory : ObjectFactory<ListAnswer>
+    {
+        public ListAnswerFactory(ObjectContext context) : base(context) { }
+    }
+}

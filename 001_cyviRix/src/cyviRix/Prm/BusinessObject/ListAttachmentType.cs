@@ -1,0 +1,20 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListAttachmentType : EntityObject
+    {
+        public Guid ListAttachmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid AttachmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool NeedReview { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+    }
+
+    public class ListAttachmentTypeFactory : ObjectFactory<ListAttachmentType>
+    {
+        public ListAttachmentTypeFactory(ObjectContext context) : base(context) { }
+    }
+}

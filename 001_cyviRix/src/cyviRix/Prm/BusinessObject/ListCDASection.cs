@@ -1,0 +1,17 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListCDASection : EntityObject
+    {
+        public Guid ListCDASectionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid CDASectionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string GetFileExtension { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid RuleMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool StoreIntermediateData { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool UseCat1DocumentGenerator { get { return GetValue<bool>(); } set { SetValue(value); } }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListCacheMachine : ListCacheMachineBase { }
+}

@@ -1,0 +1,18 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListClaimClearingHouse : EntityObject
+    {
+        public Guid ListClaimClearingHouseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ClaimClearingHouseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+    }
+
+    public class ListClaimClearingHouseFactory : ObjectFactory<ListClaimClearingHouse>
+    {
+        public ListClaimClearingHouseFactory(ObjectContext context) : base(context) { }
+    }
+}

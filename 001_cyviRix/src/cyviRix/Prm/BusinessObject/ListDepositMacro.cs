@@ -1,0 +1,16 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListDepositMacro : EntityObject
+    {
+        public Guid ListDepositMacroUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class ListDepositMacroFactory : ObjectFactory<ListDepositMacro>
+    {
+        public ListDepositMacroFactory(ObjectContext context) : base(context) { }
+    }
+}

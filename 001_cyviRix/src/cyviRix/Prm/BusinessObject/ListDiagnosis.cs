@@ -1,0 +1,14 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListDiagnosis : EntityObject
+    {
+        public Guid ListDiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Code10 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Code9 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CodeDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+}

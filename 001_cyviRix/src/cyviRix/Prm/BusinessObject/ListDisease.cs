@@ -1,0 +1,21 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListDisease : EntityObject
+    {
+        public Guid ListDiseaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid DiseaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool IsCreated { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string SnomedConceptID { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ListDiseaseFactory : ObjectFactory<ListDisease>
+    {
+        public ListDiseaseFactory(ObjectContext context) : base(context) { }
+    }
+}

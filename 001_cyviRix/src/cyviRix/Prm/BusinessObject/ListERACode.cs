@@ -1,0 +1,16 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListERACode : EntityObject
+    {
+        public Guid ListERACodeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class ListERACodeFactory : ObjectFactory<ListERACode>
+    {
+        public ListERACodeFactory(ObjectContext context) : base(context) { }
+    }
+}

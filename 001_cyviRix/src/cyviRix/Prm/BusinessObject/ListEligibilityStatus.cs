@@ -1,0 +1,17 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListEligibilityStatus : EntityObject
+    {
+        public Guid ListEligibilityStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid EligibilityStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class ListEligibilityStatusFactory : ObjectFactory<ListEligibilityStatus>
+    {
+        public ListEligibilityStatusFactory(ObjectContext context) : base(context) { }
+    }
+}

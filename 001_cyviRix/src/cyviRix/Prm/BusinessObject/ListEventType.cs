@@ -1,0 +1,12 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListEventType : EntityObject
+    {
+        public Guid ListEventTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid EventTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+}

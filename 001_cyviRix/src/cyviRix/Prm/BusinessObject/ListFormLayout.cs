@@ -1,0 +1,19 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListFormLayout : EntityObject
+    {
+        public Guid ListFormLayoutUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Data { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+    }
+
+    public class ListFormLayoutFactory : ObjectFactory<ListFormLayout>
+    {
+        public ListFormLayoutFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListGraphicNote : EntityObject
+    {
+        public Guid ListGraphicNoteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string AttachmentContent { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ListGraphicNoteFactory : ObjectFactory<ListGraphicNote>
+    {
+        public ListGraphicNoteFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListIcPollingProcessor : EntityObject
+    {
+        public Guid ListIcPollingProcessorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string MessageName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int ProcessingOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string SendablePayload { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string WebApiDirectory { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public abstract class ListIntegrationPartnerBase : EntityObject
+    {
+        public Guid ListIntegrationPartnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ActivationHandlerAQN { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string AdditionalOutboundXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool ConsentRequired { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool ConsentSharingProtection { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public int ConsentStatus { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FieldsEditorControlAQN { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid IntegrationPartnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool TestMode { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool TryGetProductCode { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public const string InactiveColumn = "Inactive";
+    }
+}

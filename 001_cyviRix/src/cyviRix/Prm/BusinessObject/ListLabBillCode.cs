@@ -1,0 +1,24 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListLabBillCode : EntityObject
+    {
+        public Guid ListLabBillCodeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid HL7PartnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid InsurancePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid LabBillCodeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+    }
+
+    public class ListLabBillCodeFactory : ObjectFactory<ListLabBillCode>
+    {
+        public ListLabBillCodeFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListMedicalServicesType : EntityObject
+    {
+        public Guid ListMedicalServicesTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListMedicationFundingSource : EntityObject
+    {
+        public Guid ListMedicationFundingSourceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid MedicationFundingSourceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ListMedicationFundingSourceFactory : ObjectFactory<ListMedicationFundingSource>
+    {
+        public ListMedicationFundingSourceFactory(ObjectContext context) : base(context) { }
+    }
+}

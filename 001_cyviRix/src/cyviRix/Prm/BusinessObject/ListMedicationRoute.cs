@@ -1,0 +1,23 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListMedicationRoute : EntityObject
+    {
+        public Guid ListMedicationRouteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid MedicationRouteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string PatientInstructions { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string SnomedConceptID { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ListMedicationRouteFactory : ObjectFactory<ListMedicationRoute>
+    {
+        public ListMedicationRouteFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListMessageRouting : EntityObject
+    {
+        public Guid ListMessageRoutingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string RoutingUserGroupXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string RoutingUserXML { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ListMessageRoutingFactory : ObjectFactory<ListMessageRouting>
+    {
+        public ListMessageRoutingFactory(ObjectContext context) : base(context) { }
+    }
+}

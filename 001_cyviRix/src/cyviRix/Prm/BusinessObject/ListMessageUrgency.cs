@@ -1,0 +1,22 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListMessageUrgency : EntityObject
+    {
+        public Guid ListMessageUrgencyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Color { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string HTMLColor { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid MessageUrgencyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string UrgentTypeID { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ListMessageUrgencyFactory : ObjectFactory<ListMessageUrgency>
+    {
+        public ListMessageUrgencyFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListMisc : EntityObject
+    {
+        public Guid ListMiscUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid MiscUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Val { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ListMiscFactory : ObjectFactory<ListMisc>
+    {
+        public ListMiscFactory(ObjectContext context) : base(context) { }
+    }
+}

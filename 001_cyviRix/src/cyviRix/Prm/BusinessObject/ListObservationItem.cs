@@ -1,0 +1,21 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListObservationItem : EntityObject
+    {
+        public Guid ListObservationItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ControlTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid? GetUnitOfMeasure { get { return GetValue<Guid?>(); } set { SetValue(value); } }
+        public bool IsVitals { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+    }
+
+    public class ListObservationItemFactory : ObjectFactory<ListObservationItem>
+    {
+        public ListObservationItemFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListPQRIMeasure : EntityObject
+    {
+        public Guid ListPQRIMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<PQRIDenominator> PQRIDenominatorPQRIMeasure { get { return GetRelatedObjects<PQRIDenominator>("PQRIMeasureUid"); } }
+        public string PQRIDiseaseGroup { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PQRIDiseaseGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PQRIMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public IEntityObjectList<PQRINumerator> PQRINumeratorPQRIMeasure { get { return GetRelatedObjects<PQRINumerator>("PQRIMeasureUid"); } }
+        public int RecurTimeType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid RecurTimeTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int RecurrenceInterval { get { return GetValue<int>(); } set { SetValue(value); } }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListPatientCondition : EntityObject
+    {
+        public Guid ListPatientConditionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int Color { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PatientConditionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+    }
+
+    public class ListPatientConditionFactory : ObjectFactory<ListPatientCondition>
+    {
+        public ListPatientConditionFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListPharmacy : EntityObject
+    {
+        public Guid ListPharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public MasterPharmacy MasterPharmacy { get { return GetRelatedObject<MasterPharmacy>("MasterPharmacyUid"); } set { SetRelatedObject("MasterPharmacyUid", value); } }
+        public Guid MasterPharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Phone1 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Phone2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Phone3 { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ListPharmacyFactory : ObjectFactory<ListPharmacy>
+    {
+        public ListPharmacyFactory(ObjectContext context) : base(context) { }
+    }
+}

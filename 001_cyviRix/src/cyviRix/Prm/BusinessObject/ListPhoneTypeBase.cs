@@ -1,0 +1,15 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public abstract class ListPhoneTypeBase : EntityObject
+    {
+        public Guid ListPhoneTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PhoneTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string SmsEnabledDefault { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListProblemStatus : EntityObject
+    {
+        public Guid ListProblemStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ActiveStatus { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DurationTypes DurationType { get { return GetValue<DurationTypes>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ProblemStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ResolvedProblemStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public enum DurationTypes { Acute = 0, Undetermined = 1 }
+    }
+}

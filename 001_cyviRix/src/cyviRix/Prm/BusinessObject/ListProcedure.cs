@@ -1,0 +1,51 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListProcedure : EntityObject
+    {
+        public Guid ListProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool DefaultDontClaim { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int FDB_MEDID { get { return GetValue<int>(); } set { SetValue(value); } }
+        public bool GenerateObservationOrder { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public HistoryGroup HistoryGroup { get { return GetRelatedObject<HistoryGroup>("HistoryGroupUid"); } set { SetRelatedObject("HistoryGroupUid", value); } }
+        public Guid HistoryGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string IDDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string IDDescriptionWithModifiers { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsCreated { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsEM { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string LongDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ProcedureCodeTypeName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ProcedureCodeTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ProcedureGroup { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ProcedureGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ProcedureModifier1 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ProcedureModifier1Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ProcedureModifier2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ProcedureModifier2Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ProcedureModifier3 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ProcedureModifier3Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ProcedureModifier4 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ProcedureModifier4Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string RelProcedureCategoryProcedure { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string RelProcedureLaboratoryOrderProcedure { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelProcedureTypeofVaccine> RelProcedureTypeofVaccineProcedure { get { return GetRelatedObjects<RelProcedureTypeofVaccine>("ProcedureUid"); } }
+        public bool RequireDpn { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string ShortDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Unit { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string UnitNull { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ListProcedureFactory : ObjectFactory<ListProcedure>
+    {
+        public ListProcedureFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListQuestion : EntityObject
+    {
+        public Guid ListQuestionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool AllowMultiple { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid AnswerGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Colwidth { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ColwidthNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int? EffectiveDisplayOrder { get { return GetValue<int?>(); } set { SetValue(value); } }
+        public string FDBIDType { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int FDB_HIC_SEQN { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int? FDB_HIC_SEQNNull { get { return GetValue<int?>("FDB_HIC_SEQN"); } set { SetValue(value, "FDB_HIC_SEQN"); } }
+        public string Header { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid HistoryGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool IsCreated { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<PatientHistoryDetail> PatientHistoryDetailQuestion { get { return GetRelatedObjects<PatientHistoryDetail>("QuestionUid"); } }
+        public Guid QuestionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public static class FieldNames { public const string DisplayOrder = "DisplayOrder"; }
+    }
+
+    public class ListQuestionFactory : ObjectFactory<ListQuestion>
+    {
+        public ListQuestionFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListReport : EntityObject
+    {
+        public Guid ListReportUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsExcel { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public IEntityObjectList<ListReportRdl> ListReportRdlReport { get { return GetRelatedObjects<ListReportRdl>("ReportUid"); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Rdl { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ReportFolder { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ReportParameters { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListReportRdl ReportRdl { get { return GetRelatedObject<ListReportRdl>("ReportRdlUid"); } set { SetRelatedObject("ReportRdlUid", value); } }
+        public int ReportRdlIndex { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid ReportUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid UIConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid UserDefinedControlGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class ListReportFactory : ObjectFactory<ListReport>
+    {
+        public ListReportFactory(ObjectContext context) : base(context) { }
+    }
+}

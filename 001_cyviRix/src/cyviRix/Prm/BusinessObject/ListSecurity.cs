@@ -1,0 +1,17 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListSecurity : EntityObject
+    {
+        public Guid ListSecurityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid SecurityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class ListSecurityFactory : ObjectFactory<ListSecurity>
+    {
+        public ListSecurityFactory(ObjectContext context) : base(context) { }
+    }
+}

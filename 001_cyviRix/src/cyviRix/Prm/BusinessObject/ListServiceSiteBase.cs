@@ -1,0 +1,28 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public abstract class ListServiceSiteBase : EntityObject
+    {
+        public Guid ListServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
+        public string Email1 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Email2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string FormalName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string GetPrimaryPhone { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Phone1 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Phone2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Phone3 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Phone4 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int ServiceSiteType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid ServiceSiteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public static class DatabaseMetaData { public const string ServiceSiteUid = "ServiceSiteUid"; }
+    }
+}

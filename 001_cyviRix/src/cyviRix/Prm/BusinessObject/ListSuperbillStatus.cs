@@ -1,0 +1,18 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListSuperbillStatus : EntityObject
+    {
+        public Guid ListSuperbillStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid SuperbillStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class ListSuperbillStatusFactory : ObjectFactory<ListSuperbillStatus>
+    {
+        public ListSuperbillStatusFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListTypeofVaccine : EntityObject
+    {
+        public Guid ListTypeofVaccineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListCVXCode CVXCode { get { return GetRelatedObject<ListCVXCode>("CVXCodeUid"); } set { SetRelatedObject("CVXCodeUid", value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelProcedureTypeofVaccine> RelProcedureTypeofVaccineTypeofVaccine { get { return GetRelatedObjects<RelProcedureTypeofVaccine>("TypeofVaccineUid"); } }
+        public Guid TypeofVaccineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class ListTypeofVaccineFactory : ObjectFactory<ListTypeofVaccine>
+    {
+        public ListTypeofVaccineFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListVaccineMfr : EntityObject
+    {
+        public Guid ListVaccineMfrUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid VaccineMfrUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class ListVaccineMfrFactory : ObjectFactory<ListVaccineMfr>
+    {
+        public ListVaccineMfrFactory(ObjectContext context) : base(context) { }
+    }
+}

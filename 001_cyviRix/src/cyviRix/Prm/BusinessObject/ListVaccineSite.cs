@@ -1,0 +1,18 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ListVaccineSite : EntityObject
+    {
+        public Guid ListVaccineSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid VaccineSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class ListVaccineSiteFactory : ObjectFactory<ListVaccineSite>
+    {
+        public ListVaccineSiteFactory(ObjectContext context) : base(context) { }
+    }
+}

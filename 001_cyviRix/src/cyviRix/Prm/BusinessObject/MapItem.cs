@@ -1,0 +1,24 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class MapItem : EntityObject
+    {
+        public Guid MapItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid FindTableFromItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid FindTableToItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string MapItemFromName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string MapItemToName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public MapSource MapSource { get { return GetRelatedObject<MapSource>("MapSourceUid"); } set { SetRelatedObject("MapSourceUid", value); } }
+        public Guid MapSourceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string SubstitutionText { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class MapItemFactory : ObjectFactory<MapItem>
+    {
+        public MapItemFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,134 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public abstract class MedicationSIGBase : EntityObject
+    {
+        public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime? AdministeredDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public string AllSIGDetail { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string AllSIGDetailGetSortedList { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string AuthorCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool BrandMedicallyNecessary { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public int Code2ScheduleNumber { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string ControlledScheduleTag { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CreatedBy { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime CreatedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public int DetailDuration { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string DetailFillInstructions { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string DetailPatientInstructions { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string DetailQuantity { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid DiscontinueReasonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime DiscontinueRecordDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public bool DispenseAsWritten { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string DrugName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string DrugNameKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string DrugScreeningResult { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string DrugWaste { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime EarliestFillDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime? ExpirationDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public int FDB_CLASSID { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string FDB_CLASSIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int FDB_GCN_SEQNO { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string FDB_GCN_SEQNOKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int FDB_HIC_SEQN { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string FDB_HIC_SEQNKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int FDB_MEDID { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string FDB_MEDIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int FDB_MNID { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string FDB_MNIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int FDB_RMID { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string FDB_RMIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FDB_RMIDNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FederalDEAClassCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FederalDEAClassCodeKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid FindSIGQuantityUnitOfMeasure { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string FirstRelVisitMedication { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FirstSIGDetail { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FullTextSIG { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FullTextSIGKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid GetDrugId { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime GetMedicationStatus { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime GetOverallStartStopDates { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string HxProvider { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string HxSource { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Initials { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool IsAdministered { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsControlledDrug { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsHazardousDrug { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsHighRiskDrug { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsHighRiskDrugKey { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsMaintenanceDrug { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsMaintenanceDrugKey { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsPRN { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsRefill { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsRevised { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsSampleGiven { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsSupply { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string LookupSIGQuantityUnitOfMeasure { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int LotNumber { get { return GetValue<int>(); } set { SetValue(value); } }
+        public ListMedicationCategory MedicationCategory { get { return GetRelatedObject<ListMedicationCategory>("MedicationCategoryUid"); } set { SetRelatedObject("MedicationCategoryUid", value); } }
+        public Guid MedicationCategoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string MedicationConsentInfo { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMedicationFundingSource MedicationFundingSource { get { return GetRelatedObject<ListMedicationFundingSource>("MedicationFundingSourceUid"); } set { SetRelatedObject("MedicationFundingSourceUid", value); } }
+        public Guid MedicationFundingSourceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListMedicationMfr MedicationMfr { get { return GetRelatedObject<ListMedicationMfr>("MedicationMfrUid"); } set { SetRelatedObject("MedicationMfrUid", value); } }
+        public Guid MedicationMfrUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListMedicationPRNReason MedicationPRNReason { get { return GetRelatedObject<ListMedicationPRNReason>("MedicationPRNReasonUid"); } set { SetRelatedObject("MedicationPRNReasonUid", value); } }
+        public Guid MedicationPRNReasonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListMedicationSite MedicationSite { get { return GetRelatedObject<ListMedicationSite>("MedicationSiteUid"); } set { SetRelatedObject("MedicationSiteUid", value); } }
+        public Guid MedicationSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string NDC { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string NDCKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string NameKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime OverallStartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime OverallStopDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public PatienteRxEligibility PatienteRxEligibility { get { return GetRelatedObject<PatienteRxEligibility>("PatienteRxEligibilityUid"); } set { SetRelatedObject("PatienteRxEligibilityUid", value); } }
+        public Guid PatienteRxEligibilityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListPharmacy Pharmacy { get { return GetRelatedObject<ListPharmacy>("PharmacyUid"); } set { SetRelatedObject("PharmacyUid", value); } }
+        public Guid PharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string PotencyUnitCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string PotencyUnitCodeDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedure Procedure { get { return GetRelatedObject<ListProcedure>("ProcedureUid"); } set { SetRelatedObject("ProcedureUid", value); } }
+        public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
+        public ProviderDirectory ProviderDirectory { get { return GetRelatedObject<ProviderDirectory>("ProviderDirectoryUid"); } set { SetRelatedObject("ProviderDirectoryUid", value); } }
+        public Guid ProviderDirectoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string RXNORMCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string RXNORMCodeKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string RXNORMQualifier { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string RXNORMQualifierKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ReasonForOverrideScreening { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int RefillQuantity { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string RefillQuantityNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelMedicationDiagnosis> RelMedicationDiagnosisMedicationSIG { get { return GetRelatedObjects<RelMedicationDiagnosis>("MedicationSIGUid"); } }
+        public IEntityObjectList<RelMedicationProblem> RelMedicationProblemMedicationSIG { get { return GetRelatedObjects<RelMedicationProblem>("MedicationSIGUid"); } }
+        public IEntityObjectList<RelPatientMedication> RelPatientMedicationMedicationSIG { get { return GetRelatedObjects<RelPatientMedication>("MedicationSIGUid"); } }
+        public IEntityObjectList<RelVisitMedication> RelVisitMedicationMedicationSIG { get { return GetRelatedObjects<RelVisitMedication>("MedicationSIGUid"); } }
+        public string Route { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string RouteKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<SIGDetail> SIGDetailMedicationSIG { get { return GetRelatedObjects<SIGDetail>("MedicationSIGUid"); } }
+        public ListSIGQuantityUnitOfMeasure SIGQuantityUnitOfMeasure { get { return GetRelatedObject<ListSIGQuantityUnitOfMeasure>("SIGQuantityUnitOfMeasureUid"); } set { SetRelatedObject("SIGQuantityUnitOfMeasureUid", value); } }
+        public Guid SIGQuantityUnitOfMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ScheduleEPCS { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ScheduleTag2Code { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Strength { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string StrengthKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string StrengthUnits { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string StrengthUnitsKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid SupervisingProviderDirectoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime WrittenDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public static class DatabaseMetaData { public const string AuthorCode = "AuthorCode"; public const string BrandMedicallyNecessary = "BrandMedicallyNecessary"; public const string CancelledDate = "CancelledDate"; public const string ControlledScheduleTag = "ControlledScheduleTag"; public const string CreatedDate = "CreatedDate"; public const string DispenseAsWritten = "DispenseAsWritten"; public const string EarliestFillDate = "EarliestFillDate"; public const string FDB_GCN_SEQNO = "FDB_GCN_SEQNO"; public const string FDB_MEDID = "FDB_MEDID"; public const string IsSupply = "IsSupply"; public const string MedicationSIGUid = "MedicationSIGUid"; public const string NDC = "NDC"; public const string PRNReason = "PRNReason"; public const string PRNSnomedConceptID = "PRNSnomedConceptID"; public const string PatienteRxEligibilityUid = "PatienteRxEligibilityUid"; public const string PotencyUnitCode = "PotencyUnitCode"; public const string RXNORMCode = "RXNORMCode"; public const string RXNORMQualifier = "RXNORMQualifier"; public const string RefillQuantity = "RefillQuantity"; public const string Route = "Route"; public const string RouteSnomedConceptID = "RouteSnomedConceptID"; public const string SIGQuantityUnitOfMeasure = "SIGQuantityUnitOfMeasure"; public const string Strength = "Strength"; public const string StrengthUnits = "StrengthUnits"; public const string SupervisingProviderDEA = "SupervisingProviderDEA"; public const string SupervisingProviderDirectoryUid = "SupervisingProviderDirectoryUid"; public const string SupervisingProviderNPI = "SupervisingProviderNPI"; public const string SupervisingProviderUid = "SupervisingProviderUid"; public const string WrittenDate = "WrittenDate"; }
+        public enum DetailDurationNull {  }
+        public enum DiscontinueReason {  }
+        public static class MetaData { public const string Name = "Name"; }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class MessageAA : EntityObject
+    {
+        public Guid MessageAAUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Approved { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool HasClinicalDocument { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public Message Message { get { return GetRelatedObject<Message>("MessageUid"); } set { SetRelatedObject("MessageUid", value); } }
+        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Phone Phone { get { return GetRelatedObject<Phone>("PhoneUid"); } set { SetRelatedObject("PhoneUid", value); } }
+        public bool Rejected { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public RelAttachmentGroup RelAttachmentGroup { get { return GetRelatedObject<RelAttachmentGroup>("RelAttachmentGroupUid"); } set { SetRelatedObject("RelAttachmentGroupUid", value); } }
+        public Guid RelAttachmentGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool SetApproved { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid VoiceAttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class MessageAAFactory : ObjectFactory<MessageAA>
+    {
+        public MessageAAFactory(ObjectContext context) : base(context) { }
+    }
+}

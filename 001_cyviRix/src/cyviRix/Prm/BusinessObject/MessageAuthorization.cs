@@ -1,0 +1,18 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class MessageAuthorization : EntityObject
+    {
+        public Guid MessageAuthorizationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string CaseAuthorization { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+    }
+
+    public class MessageAuthorizationFactory : ObjectFactory<MessageAuthorization>
+    {
+        public MessageAuthorizationFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class MessageClaimError : EntityObject
+    {
+        public Guid MessageClaimErrorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string AppendNote { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public Guid SuperbillUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class MessageClaimErrorFactory : ObjectFactory<MessageClaimError>
+    {
+        public MessageClaimErrorFactory(ObjectContext context) : base(context) { }
+    }
+}

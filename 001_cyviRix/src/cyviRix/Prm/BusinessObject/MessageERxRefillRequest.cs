@@ -1,0 +1,41 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class MessageERxRefillRequest : EntityObject
+    {
+        public Guid MessageERxRefillRequestUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int AcceptRefillRequest { get { return GetValue<int>(); } set { SetValue(value); } }
+        public bool DAW { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string DialogReferenceFromXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public MasterPharmacy MasterPharmacy { get { return GetRelatedObject<MasterPharmacy>("MasterPharmacyUid"); } set { SetRelatedObject("MasterPharmacyUid", value); } }
+        public Guid MasterPharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Message Message { get { return GetRelatedObject<Message>("MessageUid"); } set { SetRelatedObject("MessageUid", value); } }
+        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string MessageXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string PatientElement { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string PrescriberOrderNumberFromXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string RefillQuantity { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int RefillQuantityFromXML { get { return GetValue<int>(); } set { SetValue(value); } }
+        public RelVisitMedication RelVisitMedication { get { return GetRelatedObject<RelVisitMedication>("RelVisitMedicationUid"); } set { SetRelatedObject("RelVisitMedicationUid", value); } }
+        public Guid RelVisitMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid RespondingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ResponseComment { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int RxReferenceNumber { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string eRxInbound { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid eRxInboundUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string eRxMessageDenyReason { get { return GetValue<string>(); } set { SetValue(value); } }
+        public eRxOutbound eRxOutbound { get { return GetRelatedObject<eRxOutbound>("eRxOutboundUid"); } set { SetRelatedObject("eRxOutboundUid", value); } }
+        public Guid eRxOutboundUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class MessageERxRefillRequestFactory : ObjectFactory<MessageERxRefillRequest>
+    {
+        public MessageERxRefillRequestFactory(ObjectContext context) : base(context) { }
+    }
+}

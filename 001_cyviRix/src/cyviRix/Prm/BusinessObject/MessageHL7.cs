@@ -1,0 +1,17 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class MessageHL7 : EntityObject
+    {
+        public Guid MessageHL7Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+    }
+
+    public class MessageHL7Factory : ObjectFactory<MessageHL7>
+    {
+        public MessageHL7Factory(ObjectContext context) : base(context) { }
+    }
+}

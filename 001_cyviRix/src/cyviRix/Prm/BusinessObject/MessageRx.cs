@@ -1,0 +1,18 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class MessageRx : EntityObject
+    {
+        public Guid MessageRxUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public eRxOutbound eRxOutbound { get { return GetRelatedObject<eRxOutbound>("eRxOutboundUid"); } set { SetRelatedObject("eRxOutboundUid", value); } }
+    }
+
+    public class MessageRxFactory : ObjectFactory<MessageRx>
+    {
+        public MessageRxFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class MessageSubTypeUrgencyCount : EntityObject
+    {
+        public Guid MessageSubTypeUrgencyCountUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class MessageSubTypeUrgencyCountFactory : ObjectFactory<MessageSubTypeUrgencyCount>
+    {
+        public MessageSubTypeUrgencyCountFactory(ObjectContext context) : base(context) { }
+    }
+}

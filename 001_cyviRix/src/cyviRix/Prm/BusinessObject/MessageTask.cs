@@ -1,0 +1,24 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class MessageTask : EntityObject
+    {
+        public Guid MessageTaskUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string CPOApproved { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime CPODate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public int CPOMinutes { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid CPOProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Note { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class MessageTaskFactory : ObjectFactory<MessageTask>
+    {
+        public MessageTaskFactory(ObjectContext context) : base(context) { }
+    }
+}

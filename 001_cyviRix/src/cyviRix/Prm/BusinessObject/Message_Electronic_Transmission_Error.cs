@@ -1,0 +1,11 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class Message_Electronic_Transmission_Error : EntityObject
+    {
+        public Guid Message_Electronic_Transmission_ErrorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class ObservationValue : EntityObject
+    {
+        public Guid ObservationValueUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string AbnormalFlagCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string DateTimeValue { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime? DateTimeValueNull { get { return GetValue<DateTime?>("DateTimeValue"); } set { SetValue(value, "DateTimeValue"); } }
+        public Guid EnteredByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string GetAbnormalFlag { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool IsVitals { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public int Length { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string MeasurementUnits { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal MetricValue1 { get { return GetValue<decimal>(); } set { SetValue(value); } }
+        public string MetricValue1Null { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal? MetricValue2 { get { return GetValue<decimal?>(); } set { SetValue(value); } }
+        public string MetricValue2Null { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Modifier1Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid Modifier1Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Modifier2Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid Modifier2Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Modifier3Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid Modifier3Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListObservationItem ObservationItem { get { return GetRelatedObject<ListObservationItem>("ObservationItemUid"); } set { SetRelatedObject("ObservationItemUid", value); } }
+        public Guid ObservationItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ObservationOrder ObservationOrder { get { return GetRelatedObject<ObservationOrder>("ObservationOrderUid"); } set { SetRelatedObject("ObservationOrderUid", value); } }
+        public Guid ObservationOrderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string StringMax { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string StringMin { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string StringValue { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public static class FieldNames { public const string AbnormalFlagCode = "AbnormalFlagCode"; public const string DisplayOrder = "DisplayOrder"; public const string MeasurementUnits = "MeasurementUnits"; public const string Notes = "Notes"; public const string ObservationValue = "ObservationValue"; public const string StringMax = "StringMax"; public const string StringMin = "StringMin"; }
+        public enum RangeEnum { Normal = 0 }
+    }
+
+    public class ObservationValueFactory : ObjectFactory<ObservationValue>
+    {
+        public ObservationValueFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public abstract class PatientBase : EntityObject
+    {
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Age { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int AgeInYears { get { return GetValue<int>(); } set { SetValue(value); } }
+        public IEntityObjectList<Appointment> AppointmentPatient { get { return GetRelatedObjects<Appointment>("PatientUid"); } }
+        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime GetDefaultReferringProviderGuid { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public IEntityObjectList<ImmunizationHistory> ImmunizationHistoryPatient { get { return GetRelatedObjects<ImmunizationHistory>("PatientUid"); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string MedicalRecordNumber { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<PatientCareManagement> PatientCareManagementPatient { get { return GetRelatedObjects<PatientCareManagement>("PatientUid"); } }
+        public IEntityObjectList<PatientHMRule> PatientHMRulePatient { get { return GetRelatedObjects<PatientHMRule>("PatientUid"); } }
+        public PatientHistory PatientHistoryPatient { get { return GetInverseObject<PatientHistory>("PatientUid"); } }
+        public IEntityObjectList<PatientPharmacy> PatientPharmacyPatient { get { return GetRelatedObjects<PatientPharmacy>("PatientUid"); } }
+        public IEntityObjectList<PatientProblemDiagnosisHistory> PatientProblemDiagnosisHistoryPatient { get { return GetRelatedObjects<PatientProblemDiagnosisHistory>("PatientUid"); } }
+        public string PatientStory { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<PatienteRxEligibility> PatienteRxEligibilityPatient { get { return GetRelatedObjects<PatienteRxEligibility>("PatientUid"); } }
+        public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
+        public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string PrimaryCondition { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string RelPatientConditionPatient { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelPatientMedication> RelPatientMedicationPatient { get { return GetRelatedObjects<RelPatientMedication>("PatientUid"); } }
+        public IEntityObjectList<RelPatientProgram> RelPatientProgramPatient { get { return GetRelatedObjects<RelPatientProgram>("PatientUid"); } }
+        public string ReportCaption { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ServiceSite ServiceSite { get { return GetRelatedObject<ServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
+        public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string UserDefinedXml { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool eRXHPatientConsent { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public static class DatabaseMetaData { public const string ExternalID = "ExternalID"; public const string PersonUid = "PersonUid"; }
+        public static class MetaData { public const string eRXHPatientConsent = "eRXHPatientConsent"; }
+        public enum PatientPerson { Person = 0 }
+        public const string PersonUidProperty = "PersonUid";
+    }
+}

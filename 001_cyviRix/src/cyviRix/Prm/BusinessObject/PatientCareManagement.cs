@@ -1,0 +1,23 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class PatientCareManagement : EntityObject
+    {
+        public Guid PatientCareManagementUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int? APCMLevel { get { return GetValue<int?>(); } set { SetValue(value); } }
+        public string CareCoordinator { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid CareCoordinatorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid CareTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime EffectiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime ExpirationDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public MedicalServicesProvider MedicalServicesProvider { get { return GetRelatedObject<MedicalServicesProvider>("MedicalServicesProviderUid"); } set { SetRelatedObject("MedicalServicesProviderUid", value); } }
+        public Patient Patient { get { return GetRelatedObject<Patient>("PatientUid"); } set { SetRelatedObject("PatientUid", value); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelPatientCareManagementDiagnosis> RelPatientCareManagementDiagnosisPatientCareManagement { get { return GetRelatedObjects<RelPatientCareManagementDiagnosis>("PatientCareManagementUid"); } }
+        public Guid StatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class PatientCase : EntityObject
+    {
+        public Guid PatientCaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string AuthorizationCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CaseNum { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CaseNumNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int CaseType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string CaseTypePhase { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid CaseTypePhaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid CaseTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime EndDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public PatientCaseModuleData PatientCaseModuleDataPatientCase { get { return GetInverseObject<PatientCaseModuleData>("PatientCaseUid"); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime StartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+    }
+
+    public class PatientCaseFactory : ObjectFactory<PatientCase>
+    {
+        public PatientCaseFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class PatientFamilyHistory : EntityObject
+    {
+        public Guid PatientFamilyHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string BirthTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string DeathTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListHxRelationship HxRelationship { get { return GetRelatedObject<ListHxRelationship>("HxRelationshipUid"); } set { SetRelatedObject("HxRelationshipUid", value); } }
+        public Guid HxRelationshipUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime InactiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsMaternal { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsPaternal { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsPatientInput { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool NoKnownDisease { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<PatientFamilyHistoryDisease> PatientFamilyHistoryDiseasePatientFamilyHistory { get { return GetRelatedObjects<PatientFamilyHistoryDisease>("PatientFamilyHistoryUid"); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime RecordDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime? RecordDateTimeNull { get { return GetValue<DateTime?>("RecordDateTime"); } set { SetValue(value, "RecordDateTime"); } }
+    }
+
+    public class PatientFamilyHistoryFactory : ObjectFactory<PatientFamilyHistory>
+    {
+        public PatientFamilyHistoryFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class PatientHMRule : EntityObject
+    {
+        public Guid PatientHMRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime DueDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string HMRule { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid HMRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public DateTime? LastPerformDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public string LastPerformProvider { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime? PastDueDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+    }
+
+    public class PatientHMRuleFactory : ObjectFactory<PatientHMRule>
+    {
+        public PatientHMRuleFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class PatientHistoryComment : EntityObject
+    {
+        public Guid PatientHistoryCommentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime? ActiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public string Comment { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime? InactiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+    }
+
+    public class PatientHistoryCommentFactory : ObjectFactory<PatientHistoryComment>
+    {
+        public PatientHistoryCommentFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class PatientProblemDiagnosisHistory : EntityObject
+    {
+        public Guid PatientProblemDiagnosisHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Code10 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Code9 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CodeDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string DSMAxis { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListDisease Disease { get { return GetRelatedObject<ListDisease>("DiseaseUid"); } set { SetRelatedObject("DiseaseUid", value); } }
+        public Guid DiseaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool EqualsDiagnosis { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string FullDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string HccCommunityFactors { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string HccCommunityFactorsNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int HccModelCat { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string HccModelCatNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public DateTime? InactiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public bool IsActive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsComplete { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsCreated { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsCurrentHistoryRow { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsPatientInput { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsPatientProblem { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public DateTime LastDiagnosisDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string LexicalCodeNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string LexicalDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime OnsetDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string OnsetTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string PK { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListProblemStatus ProblemStatus { get { return GetRelatedObject<ListProblemStatus>("ProblemStatusUid"); } set { SetRelatedObject("ProblemStatusUid", value); } }
+        public Guid ProblemStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime? RecordDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public DateTime? RecordDateTimeNull { get { return GetValue<DateTime?>("RecordDateTime"); } set { SetValue(value, "RecordDateTime"); } }
+        public string ResolvedTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int Sequence { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string SnomedCTConceptIdNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
+        public int VisitDiagnosisType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class PatientProblemDiagnosisHistoryFactory : ObjectFactory<PatientProblemDiagnosisHistory>
+    {
+        public PatientProblemDiagnosisHistoryFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public abstract class PatientProcedureHistoryBase : EntityObject
+    {
+        public Guid PatientProcedureHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string FullDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid HistoryGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string NegationReason { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid NegationReasonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PatientProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string PerformTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string TermName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public static class FieldNames { public const string FullDescription = "FullDescription"; public const string Notes = "Notes"; public const string PerformTimeFrame = "PerformTimeFrame"; }
+    }
+}

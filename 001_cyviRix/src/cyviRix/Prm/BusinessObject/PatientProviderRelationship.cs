@@ -1,0 +1,29 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class PatientProviderRelationship : EntityObject
+    {
+        public Guid PatientProviderRelationshipUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string CareTypeActiveFrom { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CareTypeActiveUntil { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public MedicalServicesProvider MedicalServicesProvider { get { return GetRelatedObject<MedicalServicesProvider>("MedicalServicesProviderUid"); } set { SetRelatedObject("MedicalServicesProviderUid", value); } }
+        public Guid MedicalServicesProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<PatientReferral> PatientReferralPatientProviderRelationship { get { return GetRelatedObjects<PatientReferral>("PatientProviderRelationshipUid"); } }
+        public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
+        public int ProviderCareType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid ProviderCareTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ServiceSite ServiceSite { get { return GetRelatedObject<ServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
+        public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+    }
+
+    public class PatientProviderRelationshipFactory : ObjectFactory<PatientProviderRelationship>
+    {
+        public PatientProviderRelationshipFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class PersonContact : EntityObject
+    {
+        public Guid PersonContactUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ContactPerson { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ContactRelationship { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class PersonContactFactory : ObjectFactory<PersonContact>
+    {
+        public PersonContactFactory(ObjectContext context) : base(context) { }
+    }
+}

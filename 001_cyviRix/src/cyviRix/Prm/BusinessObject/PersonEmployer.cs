@@ -1,0 +1,32 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class PersonEmployer : EntityObject
+    {
+        public Guid PersonEmployerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Department { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Employer Employer { get { return GetRelatedObject<Employer>("EmployerUid"); } set { SetRelatedObject("EmployerUid", value); } }
+        public Guid EmployerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string EmploymentStatus { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid EmploymentStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime? EndDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public DateTime EndFuzzyDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public ListIndustry Industry { get { return GetRelatedObject<ListIndustry>("IndustryUid"); } set { SetRelatedObject("IndustryUid", value); } }
+        public Guid IndustryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Occupation { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid OccupationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
+        public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime? StartDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public DateTime StartFuzzyDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+    }
+
+    public class PersonEmployerFactory : ObjectFactory<PersonEmployer>
+    {
+        public PersonEmployerFactory(ObjectContext context) : base(context) { }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using Neo.Core;
+using Neo.Framework;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    public class PersonWeb : EntityObject
+    {
+        public Guid PersonWebUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int ChartConsentVersion { get { return GetValue<int>(); } set { SetValue(value); } }
+        public DateTime ExpirationDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public bool FacilityPortalWebAccess { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public int IncorrectLoginCount { get { return GetValue<int>(); } set { SetValue(value); } }
+        public DateTime IncorrectLoginDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public bool LimitedTimePassword { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string Password { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string PatientSecurityAnswerList { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool PatientWebAccess { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
+        public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int PracticeConsentVersion { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int ProductConsentVersion { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string ProviderWebAccess { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool RequireNew { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool SetPropertyIfDifferent { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string UserName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string UserPRMWebAccess { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class PersonWebFactory : ObjectFactory<PersonWeb>
+    {
+        public PersonWebFactory(ObjectContext context) : base(context) { }
+    }
+}
