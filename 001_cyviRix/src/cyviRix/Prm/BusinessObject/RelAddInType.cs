@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelAddInType : EntityObject
     {
+        public Guid AddInTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

@@ -6,6 +6,9 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelHL7PartnerPatientConsent : EntityObject
     {
+        public bool ConsentAgreed { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public int? ConsentAgreedNull { get { return GetValue<int?>("ConsentAgreed"); } set { SetValue(value, "ConsentAgreed"); } }
+        public string ProtectionIndicator { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class RelHL7PartnerPatientConsentFactory : ObjectFactory<RelHL7PartnerPatientConsent>

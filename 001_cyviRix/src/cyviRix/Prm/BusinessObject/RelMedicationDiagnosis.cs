@@ -7,9 +7,11 @@ namespace cyviRix.Prm.BusinessObject
     public class RelMedicationDiagnosis : EntityObject
     {
         public string DiagnosisCode9 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Code10 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Code9 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CodeDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int CodeType { get { return GetValue<int>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -19,6 +21,7 @@ namespace cyviRix.Prm.BusinessObject
         public string MetaData { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid RelMedicationDiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static class DatabaseMetaData { public const string DbTableName = "RelMedicationDiagnosis"; public const string RelMedicationDiagnosisUid = "RelMedicationDiagnosisUid"; public const string DiagnosisCode9 = "DiagnosisCode9"; public const string Inactive = "Inactive"; public const string IsDelete = "IsDelete"; }
+        public ListDiagnosis Diagnosis { get { return GetRelatedObject<ListDiagnosis>("DiagnosisUid"); } set { SetRelatedObject("DiagnosisUid", value); } }
         public MedicationSIG MedicationSIG { get { return GetRelatedObject<MedicationSIG>("MedicationSIGUid"); } set { SetRelatedObject("MedicationSIGUid", value); } }
     }
 

@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelProcedureTypeofVaccine : EntityObject
     {
+        public string Procedure { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid TypeofVaccineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListTypeofVaccine TypeofVaccine { get { return GetRelatedObject<ListTypeofVaccine>("TypeofVaccineUid"); } set { SetRelatedObject("TypeofVaccineUid", value); } }
     }

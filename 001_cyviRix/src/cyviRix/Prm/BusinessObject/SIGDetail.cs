@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public string Action { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Comment { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string CommentEPrescribe { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Direction { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DirectionEPrescribe { get { return GetValue<string>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }

@@ -16,6 +16,9 @@ namespace cyviRix.Prm.BusinessObject
         public string Phone2 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Phone3 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Phone4 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListServiceSiteType ServiceSiteType { get { return GetRelatedObject<ListServiceSiteType>("ServiceSiteTypeUid"); } set { SetRelatedObject("ServiceSiteTypeUid", value); } }
+        public Guid ServiceSiteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
     }
 }

@@ -20,7 +20,9 @@ namespace cyviRix.Prm.BusinessObject
         public bool Emergency { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime FirstFiledDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public bool IsCombined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public DateTime LastFiledDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string LedgerSyncHelper { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,6 +6,10 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class UIConfiguration : EntityObject
     {
+        public string Data { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid UIConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

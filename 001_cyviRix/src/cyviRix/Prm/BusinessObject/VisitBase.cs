@@ -8,28 +8,39 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid AccountUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AppointmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int? BasedOnTypeIDNull { get { return GetValue<int?>("BasedOnTypeID"); } set { SetValue(value, "BasedOnTypeID"); } }
         public Guid ClinicalNoteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime CompletedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? CompletedDateNull { get { return GetValue<DateTime?>("CompletedDate"); } set { SetValue(value, "CompletedDate"); } }
+        public string CounselingDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime? CounselingTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public DateTime DefaultEndTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime DefaultStartTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public int DocumentMdmSelect { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int? DocumentMdmSelectNull { get { return GetValue<int?>("DocumentMdmSelect"); } set { SetValue(value, "DocumentMdmSelect"); } }
+        public DateTime? FaceToFaceTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public string FinancialCenter { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Historian { get { return GetValue<string>(); } set { SetValue(value); } }
         public string HistorianRepName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid HistorianUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool IsComplete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsCompleted { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public int LevelOfCare { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int? LevelOfCareNull { get { return GetValue<int?>("LevelOfCare"); } set { SetValue(value, "LevelOfCare"); } }
         public Guid PatientCaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProviderSignatureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ReferredByProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string RelatedEntityObjects { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid RenderingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ServiceSiteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool TransitionOfCare { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string VisitActionItem { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime VisitDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public int VisitType { get { return GetValue<int>(); } set { SetValue(value); } }
@@ -39,12 +50,14 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<ASLVAdditionalInformation> ASLVAdditionalInformationVisit { get { return GetRelatedObjects<ASLVAdditionalInformation>("VisitUid"); } }
         public Account Account { get { return GetRelatedObject<Account>("AccountUid"); } set { SetRelatedObject("AccountUid", value); } }
         public Appointment Appointment { get { return GetRelatedObject<Appointment>("AppointmentUid"); } set { SetRelatedObject("AppointmentUid", value); } }
+        public VisitComplexityBase.BasedOnTypeIDs BasedOnTypeID { get { return GetValue<VisitComplexityBase.BasedOnTypeIDs>(); } set { SetValue(value); } }
         public ListClinicalNoteType ClinicalNoteType { get { return GetRelatedObject<ListClinicalNoteType>("ClinicalNoteTypeUid"); } set { SetRelatedObject("ClinicalNoteTypeUid", value); } }
         public const string CurrentEntityName = "Visit";
         public IEntityObjectList<ImmunizationHistory> ImmunizationHistoryVisit { get { return GetRelatedObjects<ImmunizationHistory>("VisitUid"); } }
         public Visit ObservationOrderVisit { get { return GetRelatedObject<Visit>("ObservationOrderVisitUid"); } set { SetRelatedObject("ObservationOrderVisitUid", value); } }
         public IEntityObjectList<ObservationValue> ObservationValueVisit { get { return GetRelatedObjects<ObservationValue>("VisitUid"); } }
         public Patient Patient { get { return GetRelatedObject<Patient>("PatientUid"); } set { SetRelatedObject("PatientUid", value); } }
+        public PatientCase PatientCase { get { return GetRelatedObject<PatientCase>("PatientCaseUid"); } set { SetRelatedObject("PatientCaseUid", value); } }
         public Visit PatientProblemDiagnosisHistoryVisit { get { return GetRelatedObject<Visit>("PatientProblemDiagnosisHistoryVisitUid"); } set { SetRelatedObject("PatientProblemDiagnosisHistoryVisitUid", value); } }
         public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
         public ProviderSignature ProviderSignature { get { return GetRelatedObject<ProviderSignature>("ProviderSignatureUid"); } set { SetRelatedObject("ProviderSignatureUid", value); } }
@@ -54,6 +67,7 @@ namespace cyviRix.Prm.BusinessObject
         public ServiceSite ServiceSite { get { return GetRelatedObject<ServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
         public IEntityObjectList<Superbill> SuperbillVisit { get { return GetRelatedObjects<Superbill>("VisitUid"); } }
         public Provider SupervisingProvider { get { return GetRelatedObject<Provider>("SupervisingProviderUid"); } set { SetRelatedObject("SupervisingProviderUid", value); } }
+        public VisitComplexityBase.TypeOfServices TypeOfService { get { return GetValue<VisitComplexityBase.TypeOfServices>(); } set { SetValue(value); } }
         public IEntityObjectList<VisitCC> VisitCCVisit { get { return GetRelatedObjects<VisitCC>("VisitUid"); } }
         public IEntityObjectList<VisitCoSign> VisitCoSignVisit { get { return GetRelatedObjects<VisitCoSign>("VisitUid"); } }
         public IEntityObjectList<VisitComment> VisitCommentExtensionVisit { get { return GetRelatedObjects<VisitComment>("ExtensionVisitUid"); } }

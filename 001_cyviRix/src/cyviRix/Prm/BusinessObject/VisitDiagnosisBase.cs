@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public abstract class VisitDiagnosisBase : EntityObject
     {
         public string AddendumNotes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Code10 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Code9 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CodeDescription { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -52,6 +52,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool ReimbursementRuleDiagnosis { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool ReimbursementRuleOverride { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid RelAttachmentGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int Unit { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? UnitNull { get { return GetValue<int?>("Unit"); } set { SetValue(value, "Unit"); } }
         public string UserDefinedProcedureNoteText { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -10,6 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime DateMerged { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime DateReceived { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime DateRecorded { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime DateSent { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string DictationToTranscribedId { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool InNoteDictation { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool ReadyToTranscribe { get { return GetValue<bool>(); } set { SetValue(value); } }
