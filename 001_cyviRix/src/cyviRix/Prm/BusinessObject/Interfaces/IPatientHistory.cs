@@ -1,0 +1,16 @@
+using System;
+
+namespace cyviRix.Prm.BusinessObject.Interfaces
+{
+    /// <summary>A patient history row as the history comparers order it.</summary>
+    public interface IPatientHistory
+    {
+        Guid HistoryGroupUid { get; }
+        Guid QuestionUid { get; }
+        bool IsActive { get; }
+        DateTime? InactiveDate { get; }
+        DateTime OriginCreateTime { get; }
+        DateTime LastModifiedDate { get; }
+        int DisplayOrder { get; }
+    }
+}
