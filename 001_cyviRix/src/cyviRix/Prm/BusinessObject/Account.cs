@@ -17,6 +17,7 @@ namespace cyviRix.Prm.BusinessObject
         public PatienteRxEligibility PatienteRxEligibility { get { return GetRelatedObject<PatienteRxEligibility>("PatienteRxEligibilityUid"); } set { SetRelatedObject("PatienteRxEligibilityUid", value); } }
         public Guid PatienteRxEligibilityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string PersonBalanceAll { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class AccountFactory : ObjectFactory<Account>

@@ -20,5 +20,7 @@ namespace cyviRix.Prm.BusinessObject
         public string State { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Zip { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FullAddress { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FullAddressSingleLine { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool IsEmpty { get { return GetValue<bool>(); } set { SetValue(value); } }
     }
 }

@@ -14,6 +14,7 @@ namespace cyviRix.Prm.BusinessObject
         public Person Participant { get { return GetRelatedObject<Person>("ParticipantUid"); } set { SetRelatedObject("ParticipantUid", value); } }
         public AppService.Core.Models.InviteToCall.ParticipantTypes ParticipantType { get { return GetValue<AppService.Core.Models.InviteToCall.ParticipantTypes>(); } set { SetValue(value); } }
         public Guid ParticipantUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
     }
 
     public class AppointmentTelehealthParticipantFactory : ObjectFactory<AppointmentTelehealthParticipant>

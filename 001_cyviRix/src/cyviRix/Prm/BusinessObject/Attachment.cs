@@ -47,6 +47,7 @@ namespace cyviRix.Prm.BusinessObject
         public byte[] ThumbnailAttachmentContent { get { return GetValue<byte[]>(); } set { SetValue(value); } }
         public string ThumbnailAttachmentContentType { get { return GetValue<string>(); } set { SetValue(value); } }
         public int ViewMode { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid CompressionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     [Flags] public enum AttachmentPrintOptions { None = 0, HeaderRequired = 1, FooterRequired = 2 }

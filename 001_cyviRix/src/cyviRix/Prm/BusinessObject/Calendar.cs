@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class Calendar : EntityObject
     {
+        public string TimeZone { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid CalendarUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

@@ -42,6 +42,7 @@ namespace cyviRix.Prm.BusinessObject
         public string WSResultURL { get { return GetValue<string>(); } set { SetValue(value); } }
         public string WSUsername { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string TransmissionSettings { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class HL7PartnerFactory : ObjectFactory<HL7Partner>

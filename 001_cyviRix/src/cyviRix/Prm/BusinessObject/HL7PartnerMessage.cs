@@ -17,6 +17,8 @@ namespace cyviRix.Prm.BusinessObject
         public string RelDpnGroupOrderActionHL7PartnerMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string MessageType { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid HL7PartnerMessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string SendFunction { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class HL7PartnerMessageFactory : ObjectFactory<HL7PartnerMessage>

@@ -16,6 +16,7 @@ namespace cyviRix.Prm.BusinessObject
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListReimbursementRule ReimbursementRule { get { return GetRelatedObject<ListReimbursementRule>("ReimbursementRuleUid"); } set { SetRelatedObject("ReimbursementRuleUid", value); } }
         public Guid ReimbursementRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListEligibilityPayer EligibilityPayer { get { return GetRelatedObject<ListEligibilityPayer>("EligibilityPayerUid"); } set { SetRelatedObject("EligibilityPayerUid", value); } }
     }
 
     public class InsuranceCarrierFactory : ObjectFactory<InsuranceCarrier>

@@ -18,6 +18,8 @@ namespace cyviRix.Prm.BusinessObject
         public Phone Phone4 { get { return GetRelatedObject<Phone>("Phone4Uid"); } set { SetRelatedObject("Phone4Uid", value); } }
         public ListReimbursementRule ReimbursementRule { get { return GetRelatedObject<ListReimbursementRule>("ReimbursementRuleUid"); } set { SetRelatedObject("ReimbursementRuleUid", value); } }
         public Guid ReimbursementRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool UseCarrierAddress { get { return GetValue<bool>(); } set { SetValue(value); } }
     }
 
     public class InsurancePlanFactory : ObjectFactory<InsurancePlan>

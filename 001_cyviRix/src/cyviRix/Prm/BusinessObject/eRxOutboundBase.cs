@@ -31,5 +31,6 @@ namespace cyviRix.Prm.BusinessObject
         public Guid TransmissionConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public const string RelVisitMedicationUidColumn = "RelVisitMedicationUid";
+        public string MessageXML { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }
