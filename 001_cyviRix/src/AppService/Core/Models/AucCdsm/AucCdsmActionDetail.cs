@@ -4,6 +4,12 @@ namespace AppService.Core.Models.AucCdsm
     {
         public enum DetailsTypes
         {
+            Action,
+            ActionError,
+            VisitProcAction,
+            VisitProcActionDebug,
+            VisitProcAdd,
+            VisitProcDelete
         }
 
         public string Detail { get; set; }

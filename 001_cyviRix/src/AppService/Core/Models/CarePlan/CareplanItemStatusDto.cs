@@ -1,9 +1,7 @@
-using System;
-
 namespace AppService.Core.Models.CarePlan
 {
     public class CareplanItemStatusDto
     {
-        public Guid StatusId { get; set; }
+        public string Name { get; set; }
     }
 }

@@ -26,7 +26,7 @@ namespace AppService.Core.Models.CarePlan
         public List<Guid> RelatedHealthConcernGroupingUids { get; set; }
         public object Reviews { get; set; }
         public TimeFrameTypeDto StartDateTimeFrame { get; set; }
-        public string Values { get; set; }
+        public GoalObservationValueDto Values { get; set; }
         public DateTime? VisitDate { get; set; }
         public Guid VisitId { get; set; }
     }

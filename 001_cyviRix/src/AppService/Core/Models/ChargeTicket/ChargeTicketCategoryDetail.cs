@@ -7,6 +7,11 @@ namespace AppService.Core.Models.ChargeTicket
     {
         public enum ChargeTicketType
         {
+            Performed,
+            SO,
+            SP,
+            ServiceOrder,
+            ServicePerformed
         }
 
         public ChargeTicketCategoryDto ChargeTicketCategory { get; set; }

@@ -1,11 +1,12 @@
-using System;
-
 namespace AppService.Core.Models.FindControl
 {
     public class FcPharmacyClearinghouseDto
     {
         public class InterfaceDetailsDto
         {
+            public object ProductionModeSettings { get; set; }
+            public bool TestMode { get; set; }
+            public object TestModeSettings { get; set; }
         }
 
         public string ClinicName { get; set; }
@@ -13,8 +14,7 @@ namespace AppService.Core.Models.FindControl
         public string Id { get; set; }
         public object InactivateFaxOnly { get; set; }
         public bool Inactive { get; set; }
-        public FindDetails InterfaceDetails { get; set; }
-        public Guid[] InterfaceDetailsDto.Providers { get; set; }
+        public FcPharmacyClearinghouseDto.InterfaceDetailsDto InterfaceDetails { get; set; }
         public string Notes { get; set; }
         public object Providers { get; set; }
         public string SenderID { get; set; }

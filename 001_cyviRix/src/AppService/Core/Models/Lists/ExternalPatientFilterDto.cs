@@ -6,6 +6,8 @@ namespace AppService.Core.Models.Lists
     {
         public class ServiceSiteDto
         {
+            public Guid Id { get; set; }
+            public string Name { get; set; }
         }
 
         public string Description { get; set; }
@@ -13,6 +15,5 @@ namespace AppService.Core.Models.Lists
         public string ExternalTypeId { get; set; }
         public string Id { get; set; }
         public object ServiceSite { get; set; }
-        public Guid? ServiceSiteDto.ExternalTypeId { get; set; }
     }
 }

@@ -6,10 +6,14 @@ namespace AppService.Core.Models.Medication
     {
         public enum DrugResultType
         {
+            AllOthers,
+            FormularyCpp,
+            FormularyCppRxPlan,
+            Household
         }
 
         public bool CanSkipSigwriter { get; set; }
-        public DrugDto Drug { get; set; }
+        public DrugPatientConsentQueryDto Drug { get; set; }
         public string ProviderDefaultSIGName { get; set; }
         public Guid? RelPatientMedicationId { get; set; }
         public DrugResultDto.DrugResultType ResultType { get; set; }

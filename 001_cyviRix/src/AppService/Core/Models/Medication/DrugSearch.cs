@@ -4,6 +4,8 @@ namespace AppService.Core.Models.Medication
     {
         public enum ViewSearchDrugsAndSigsProcedureEnum
         {
+            ViewSearchDrugsAndSigsByUids,
+            ViewSearchGenerics
         }
 
     }

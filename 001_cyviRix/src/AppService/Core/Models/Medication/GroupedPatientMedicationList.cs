@@ -10,6 +10,9 @@ namespace AppService.Core.Models.Medication
 
         public class InfoButtonData
         {
+            public string ErrorMessage { get; set; }
+            public bool IsUrlValid { get; set; }
+            public string Url { get; set; }
         }
 
         public List<AppService.Core.Models.FNC.Rx.PmlGroup> Groups { get; set; }

@@ -10,10 +10,34 @@ namespace AppService.Core.Models.Medication
         public class VariableDosingDto
         {
             public List<string> CalculationErrors { get; set; }
+            public int? DefaultDosingQuantity { get; set; }
+            public object DefaultMaximumDoseQuantity { get; set; }
+            public int MaxAgeInDays { get; set; }
+            public int MinAgeInDays { get; set; }
+            public object Overrides { get; set; }
+            public string VariableDosingTypeId { get; set; }
         }
 
         public class InstructionDto
         {
+            public MedicationActionDto Action { get; set; }
+            public string Days { get; set; }
+            public string DosageQuantity { get; set; }
+            public UnitOfMeasureDto DosageUnit { get; set; }
+            public string EndText { get; set; }
+            public MedicationFrequencyDto Frequency { get; set; }
+            public string InternalNote { get; set; }
+            public string PharmacyInstructions { get; set; }
+            public string PostActionText { get; set; }
+            public string PostDosageQuantityText { get; set; }
+            public string PostDosageUnitText { get; set; }
+            public string PostFrequencyText { get; set; }
+            public string PostPrnText { get; set; }
+            public string PostRouteText { get; set; }
+            public DateTime StartDate { get; set; }
+            public string StartText { get; set; }
+            public DateTime StopDate { get; set; }
+            public string TotalQuantity { get; set; }
         }
 
         public DateTime? AdministeredDateTime { get; set; }
@@ -28,16 +52,7 @@ namespace AppService.Core.Models.Medication
         public bool FromDesktop { get; set; }
         public bool IncludeMonograph { get; set; }
         public object Initials { get; set; }
-        public object Instruction { get; set; }
-        public DateTime InstructionDto.AdministeredDateTime { get; set; }
-        public int? InstructionDto.Days { get; set; }
-        public AppService.Core.Models.Lists.Medications.MedicationUnitDto InstructionDto.DosageUnit { get; set; }
-        public DrugDto InstructionDto.Drug { get; set; }
-        public string InstructionDto.Initials { get; set; }
-        public int InstructionDto.LotNumber { get; set; }
-        public AppService.Core.Models.Common.ProviderDto InstructionDto.Prescriber { get; set; }
-        public string InstructionDto.RefillQuantity { get; set; }
-        public string InstructionDto.ScreeningResult { get; set; }
+        public SigwriterResultsDto.InstructionDto Instruction { get; set; }
         public bool IsAdministered { get; set; }
         public bool IsHighRiskMedication { get; set; }
         public bool IsMaintenanclanleRiation { get; set; }
@@ -68,7 +83,5 @@ namespace AppService.Core.Models.Medication
         public DateTime? SpecialtySureScriptsDownloadDateTime { get; set; }
         public UnitOfMeasureDto UnitOfMeasure { get; set; }
         public SigwriterResultsDto.VariableDosingDto VariableDosing { get; set; }
-        public decimal? VariableDosingDto.DefaultMaximumDoseQuantity { get; set; }
-        public Guid? VariableDosingDto.VariableDosingTypeId { get; set; }
     }
 }

@@ -7,8 +7,11 @@ namespace AppService.Core.Models.Medication
     {
         public class PharmacyItem
         {
+            public string Address { get; set; }
             public PatientHeaderPharmacyDto MasterPharmacy { get; set; }
+            public string Name { get; set; }
             public Guid PharmacyId { get; set; }
+            public Guid PharmacyUid { get; set; }
         }
 
         public bool CanChangePharmacy { get; set; }

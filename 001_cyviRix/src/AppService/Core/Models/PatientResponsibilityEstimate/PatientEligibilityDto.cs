@@ -6,6 +6,15 @@ namespace AppService.Core.Models.PatientResponsibilityEstimate
     {
         public enum PREstatus
         {
+            Failed,
+            Fetched,
+            HasEligibility,
+            NoEligibilityTransmissionJobFound,
+            NoInsurancePlanFound,
+            NoJobSchedulesFound,
+            NoProviderFound,
+            Timeout,
+            Unknown
         }
 
         public string Content { get; set; }

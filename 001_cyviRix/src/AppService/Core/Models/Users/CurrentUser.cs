@@ -1,9 +1,18 @@
 using System;
+using AppService.Core.Models.Security;
 
 namespace AppService.Core.Models.Users
 {
     public class CurrentUser
     {
+        public enum SendDocumentSentTypePreferences
+        {
+            None,
+            DefaultToFax,
+            FaxElseDirectMessage,
+            ImagingApp
+        }
+
         public string CachePartition { get; set; }
         public string ClientId { get; set; }
         public string DatabaseName { get; set; }
@@ -14,9 +23,9 @@ namespace AppService.Core.Models.Users
         public string[] Features { get; set; }
         public bool IsPRMUser { get; set; }
         public bool IsReplicationDatabase { get; set; }
-        public AppService.Core.Models.Security.TokenType TokenType { get; set; }
+        public TokenType TokenType { get; set; }
         public Guid UserId { get; set; }
-        public AppService.Core.Models.Security.DralanoUserType UserType { get; set; }
+        public DralanoUserType UserType { get; set; }
         public string Username { get; set; }
     }
 }

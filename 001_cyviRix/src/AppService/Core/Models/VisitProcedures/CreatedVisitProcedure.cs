@@ -1,10 +1,8 @@
-using cyviRix.Prm.BusinessObject;
-
 namespace AppService.Core.Models.VisitProcedures
 {
     public class CreatedVisitProcedure
     {
         public object ImmunizationsAdded { get; set; }
-        public VisitProcedure VisitProcedure { get; set; }
+        public DeletedVisitProcedure VisitProcedure { get; set; }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using cyviRix.Prm.BusinessObject;
 
 namespace AppService.Core.Models.FNC.Rx
 {
@@ -18,7 +17,7 @@ namespace AppService.Core.Models.FNC.Rx
         public bool CanShowPdr { get; set; }
         public string DrugDescription { get; set; }
         public bool HasStopDate { get; set; }
-        public InfoButtonDto InfoButtonData { get; set; }
+        public AppService.Core.Models.Medication.GroupedPatientMedicationList.InfoButtonData InfoButtonData { get; set; }
         public bool IsActive { get; set; }
         public bool IsDeleted { get; set; }
         public bool IsHazardousDrug { get; set; }
@@ -27,7 +26,6 @@ namespace AppService.Core.Models.FNC.Rx
         public bool IsPatientInput { get; set; }
         public string MedName { get; set; }
         public object Pharamacy { get; set; }
-        public RelPatientMedication PmlPatientMedicationListSortComparer.RelPatientMedication { get; set; }
         public Guid ProviderId { get; set; }
         public string ProviderName { get; set; }
         public RxHistoryMedicationDto RelPatientMedication { get; set; }

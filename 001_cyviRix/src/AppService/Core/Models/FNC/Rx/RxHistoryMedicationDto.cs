@@ -10,6 +10,10 @@ namespace AppService.Core.Models.FNC.Rx
 
         public class MedicationSig
         {
+            public string DrugName { get; set; }
+            public string FdbMedId { get; set; }
+            public string NDC { get; set; }
+            public string RXNORMCode { get; set; }
         }
 
         public bool CanChanglanleRiation { get; set; }
@@ -30,7 +34,6 @@ namespace AppService.Core.Models.FNC.Rx
         public bool IsMaintenanceAfterStopDate { get; set; }
         public bool IsPatientInput { get; set; }
         public ProviderDefaultSIG MedicationSIG { get; set; }
-        public string MedicationSig.RelVisitMedicationUid { get; set; }
         public object Pharmacy { get; set; }
         public string ProviderId { get; set; }
         public string ProviderName { get; set; }

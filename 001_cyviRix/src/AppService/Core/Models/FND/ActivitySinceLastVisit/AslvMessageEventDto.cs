@@ -1,5 +1,3 @@
-using System;
-
 namespace AppService.Core.Models.FND.ActivitySinceLastVisit
 {
     public class AslvMessageEventDto
@@ -8,7 +6,6 @@ namespace AppService.Core.Models.FND.ActivitySinceLastVisit
         {
         }
 
-        public Guid EventTypeDto.MessageId { get; set; }
         public string MessageId { get; set; }
     }
 }

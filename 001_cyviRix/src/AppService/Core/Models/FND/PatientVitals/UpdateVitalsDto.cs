@@ -9,6 +9,6 @@ namespace AppService.Core.Models.FND.PatientVitals
         public object Observations { get; set; }
         public Guid PatientId { get; set; }
         public Guid UserId { get; set; }
-        public CreatedVisitProcedureResultDto VisitId { get; set; }
+        public DeletedVisitProcedureResultDto VisitId { get; set; }
     }
 }

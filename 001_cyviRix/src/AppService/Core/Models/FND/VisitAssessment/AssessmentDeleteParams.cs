@@ -7,7 +7,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
     public class AssessmentDeleteParams
     {
         public CurrentUser CurrentUser { get; set; }
-        public List<Guid> RestrictedVisitUids { get; set; }
+        public IEnumerable<Guid> RestrictedVisitUids { get; set; }
         public Guid VisitAssessmentFormId { get; set; }
     }
 }

@@ -6,6 +6,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
     {
         public bool AssessmentDeleted { get; set; }
         public List<string> Errors { get; set; }
+        public AppService.Core.Models.Medication.NormalizedSeverityLevel OverallSeverityLevel { get; set; }
         public bool ProcedureDeleted { get; set; }
         public bool VaccineDeleted { get; set; }
         public List<string> Warnings { get; set; }

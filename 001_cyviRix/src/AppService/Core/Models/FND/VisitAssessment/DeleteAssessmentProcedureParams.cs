@@ -9,7 +9,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
     {
         public CurrentUser CurrentUser { get; set; }
         public Guid FormLayoutUid { get; set; }
-        public List<Guid> RestrictedVisitUids { get; set; }
+        public IEnumerable<Guid> RestrictedVisitUids { get; set; }
         public Visit Visit { get; set; }
     }
 }

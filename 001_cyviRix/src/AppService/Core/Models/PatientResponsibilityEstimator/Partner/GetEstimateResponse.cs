@@ -2,7 +2,7 @@ namespace AppService.Core.Models.PatientResponsibilityEstimator.Partner
 {
     public class GetEstimateResponse
     {
-        public string ByteArrayValue { get; set; }
+        public byte[] ByteArrayValue { get; set; }
         public string StringValue { get; set; }
     }
 }

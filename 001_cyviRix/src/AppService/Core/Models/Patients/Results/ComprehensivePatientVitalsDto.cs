@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.Patients.Results
@@ -7,15 +6,26 @@ namespace AppService.Core.Models.Patients.Results
     {
         public class VitalObservation
         {
+            public VitalColumnDto Column { get; set; }
+            public string FormattedDescription { get; set; }
+            public bool IsInRange { get; set; }
+            public string MetricValue1 { get; set; }
+            public string MetricValue2 { get; set; }
+            public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier1 { get; set; }
+            public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier2 { get; set; }
+            public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier3 { get; set; }
+            public string ObservationItemId { get; set; }
+            public string ObservationValueId { get; set; }
+            public string StringValue { get; set; }
         }
 
         public class ObservationModifierDto
         {
+            public string ModifierId { get; set; }
+            public string Name { get; set; }
         }
 
         public List<VitalColumnDto> Columns { get; set; }
-        public Guid? ObservationModifierDto.ModifierId { get; set; }
         public object Rows { get; set; }
-        public Guid? VitalObservation.ObservationValueId { get; set; }
     }
 }

@@ -6,10 +6,12 @@ namespace AppService.Core.Models.Patients.Results
     {
         public class VitalObservation
         {
+            public VitalColumnDto Column { get; set; }
+            public bool IsInRange { get; set; }
+            public string Value { get; set; }
         }
 
         public List<VitalColumnDto> Columns { get; set; }
         public int Rows { get; set; }
-        public List<VitalRowDto<AppService.Core.Models.Patients.Results.RecentPatientVitalsDto.VitalObservation>> VitalObservation.Rows { get; set; }
     }
 }

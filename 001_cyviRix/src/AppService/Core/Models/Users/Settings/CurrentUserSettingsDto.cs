@@ -7,47 +7,65 @@ namespace AppService.Core.Models.Users.Settings
     {
         public class UserSettingsFndConfigurationDto
         {
+            public int DisplayOrder { get; set; }
+            public string Id { get; set; }
+            public string Name { get; set; }
         }
 
         public class UserSettingsFHIRClientAddInsDto
         {
+            public int DisplayOrder { get; set; }
+            public Guid Id { get; set; }
+            public string Name { get; set; }
+            public bool PatientContext { get; set; }
+            public bool VisitContext { get; set; }
         }
 
         public class UserSettingsDto
         {
+            public object UserSettings { get; set; }
         }
 
         public class UserSettingsDesktopAddInsDto
         {
+            public int DisplayOrder { get; set; }
+            public string Id { get; set; }
+            public string Name { get; set; }
         }
 
         public class UserSettingsClinicalNoteTypeDto
         {
+            public int DisplayOrder { get; set; }
+            public Guid Id { get; set; }
+            public bool IncludeInCreate { get; set; }
+            public string Name { get; set; }
         }
 
         public class SecurityItemsDto
         {
+            public bool IsConfigureHomeAllowed { get; set; }
+            public bool IsDemographicsAllowed { get; set; }
+            public bool IsModifyCurrentSettingsAllowed { get; set; }
+            public bool IsNewPatientAllowed { get; set; }
+            public bool IsQuickSearchAllowed { get; set; }
         }
 
         public class LicensesDto
         {
+            public bool HasFdbDosing { get; set; }
+            public bool HasImoDiagnosis { get; set; }
+            public bool HasImoIpl { get; set; }
         }
 
         public class ARBatchDto
         {
+            public Guid ARBatchId { get; set; }
+            public string ARBatchName { get; set; }
+            public bool ARBatchRequired { get; set; }
         }
 
         public AMBIDetailLevelPreferences AMBIDetailLevelPreference { get; set; }
         public object ARBatch { get; set; }
-        public Guid? ARBatchDto.DefaultVitalsSettingId { get; set; }
-        public Guid? ARBatchDto.KdbConfigurationId { get; set; }
-        public Guid? ARBatchDto.MedicationOverrideGeneralNoteTypeId { get; set; }
-        public Guid? ARBatchDto.PharmacyGeneralNoteTypeId { get; set; }
-        public Guid? ARBatchDto.PhoneMessageGeneralNoteTypeId { get; set; }
-        public Guid? ARBatchDto.PortalMessageGeneralNoteTypeId { get; set; }
-        public Guid? ARBatchDto.PrintSetId { get; set; }
-        public Guid? ARBatchDto.RxRefillMessageGeneralNoteTypeId { get; set; }
-        public Guid? ARBatchDto.TaskMessageGeneralNoteTypeId { get; set; }
         public bool AllowEPCSGoldLAC { get; set; }
         public bool AllowEPCSGoldPOB { get; set; }
         public bool AllowImperialUnitsInPrescription { get; set; }
