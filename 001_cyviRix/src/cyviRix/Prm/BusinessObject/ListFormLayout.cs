@@ -9,6 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ListFormLayoutUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Data { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string UIControl { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
     }
 

@@ -57,6 +57,7 @@ namespace cyviRix.Prm.BusinessObject
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool StrikeOut { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public void Uncomplete() { Complete = false; DateCompletedNull = null; }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

@@ -8,6 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MessageANUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public string Note { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class MessageANFactory : ObjectFactory<MessageAN>

@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MessageCollectionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class MessageCollectionFactory : ObjectFactory<MessageCollection>

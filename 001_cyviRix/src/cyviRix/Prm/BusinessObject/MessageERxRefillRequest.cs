@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MessageERxRefillRequestUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int AcceptRefillRequest { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string Body { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool DAW { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string DialogReferenceFromXML { get { return GetValue<string>(); } set { SetValue(value); } }
         public MasterPharmacy MasterPharmacy { get { return GetRelatedObject<MasterPharmacy>("MasterPharmacyUid"); } set { SetRelatedObject("MasterPharmacyUid", value); } }

@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MessageHL7Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public string ReviewNotes { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class MessageHL7Factory : ObjectFactory<MessageHL7>

@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class MessageInstantMessage : EntityObject
     {
         public Guid MessageInstantMessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string InstantMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
     }
 

@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class MessageRx : EntityObject
     {
         public Guid MessageRxUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Body { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public eRxOutbound eRxOutbound { get { return GetRelatedObject<eRxOutbound>("eRxOutboundUid"); } set { SetRelatedObject("eRxOutboundUid", value); } }
     }

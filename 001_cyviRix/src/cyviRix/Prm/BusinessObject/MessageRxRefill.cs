@@ -22,6 +22,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public RelVisitMedication RelVisitMedication { get { return GetRelatedObject<RelVisitMedication>("RelVisitMedicationUid"); } set { SetRelatedObject("RelVisitMedicationUid", value); } }
         public string ResponseComment { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class MessageRxRefillFactory : ObjectFactory<MessageRxRefill>

@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public abstract class PatientProcedureHistoryBase : EntityObject
     {
         public Guid PatientProcedureHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string FullDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid HistoryGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -16,6 +17,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PatientProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string PerformTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ShortDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public string TermName { get { return GetValue<string>(); } set { SetValue(value); } }
         public static class FieldNames { public const string FullDescription = "FullDescription"; public const string Notes = "Notes"; public const string PerformTimeFrame = "PerformTimeFrame"; }
     }

@@ -38,8 +38,10 @@ namespace cyviRix.Prm.BusinessObject
         public ListGender Gender { get { return GetRelatedObject<ListGender>("GenderUid"); } set { SetRelatedObject("GenderUid", value); } }
         public Guid GenderIdentityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid GenderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string GetFirstEmailAddress() { return !string.IsNullOrEmpty(Email1) ? Email1 : Email2; }
         public bool Hispanic { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string InternalName { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool InterpreterRequired { get { return GetValue<bool>(); } set { SetValue(value); } }
         public ListLanguage Language { get { return GetRelatedObject<ListLanguage>("LanguageUid"); } set { SetRelatedObject("LanguageUid", value); } }
         public Guid LanguageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -10,6 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public string ContactPerson { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ContactRelationship { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
     public class PersonContactFactory : ObjectFactory<PersonContact>

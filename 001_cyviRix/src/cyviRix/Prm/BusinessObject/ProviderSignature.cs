@@ -11,6 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsImage { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsPermanentSignature { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
+        public string RelatedEntityObjects { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Signature { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }
