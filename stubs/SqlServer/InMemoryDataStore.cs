@@ -159,8 +159,7 @@ namespace Stubs.SqlServer
             {
                 var table = Table(fetchSpec.EntityMap);
                 var rows = table.Rows.Cast<DataRow>();
-                if (fetchSpec.Qualifier != null)
-                    rows = rows.Where(row => fetchSpec.Qualifier.Evaluate(path => PathValue(row, path)));
+                rows = rows.Where(row => FetchSpecification.Matches(fetchSpec, path => PathValue(row, path)));
                 return rows.Select(Copy).ToList();
             }
         }

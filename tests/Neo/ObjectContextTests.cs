@@ -52,6 +52,8 @@ namespace FrameworkBO.Tests.Neo
             var loaded = other.GetObject<TPatient>(patient.TPatientUid);
             Assert.Same(loaded, loaded.TVisitPatient.Single().Patient);
             Assert.Single(new TVisitFactory(other).Find("Patient.TPatientUid = {0}", patient.TPatientUid));
+            var join = new FetchSpecification.FetchSpecificationJoin("TPatient", Qualifier.Format("Name = {0}", "nobody"), false);
+            Assert.Empty(new ObjectContext(store).GetObjects(new FetchSpecification(typeof(TVisit)) { Joins = new[] { join } }));
         }
 
         [Fact]

@@ -38,6 +38,28 @@ namespace Neo.Core
         public object[] eMapArgs { get { return new object[0]; } }
         public object QualifierIsPrimaryKey { get { return Qualifier == null ? null : Qualifier.PrimaryKeyValue(EntityMap.PrimaryKeyColumn); } }
 
+        /// <summary>
+        /// Whether a row matches: the qualifier, and each inner join's qualifier on the row's to-one relation to the
+        /// join's table (evaluated through the path "&lt;relation&gt;.&lt;column&gt;").
+        /// </summary>
+        public static bool Matches(IFetchSpecification fetchSpec, Func<string, object> valueOfPath)
+        {
+            if (fetchSpec.Qualifier != null && !fetchSpec.Qualifier.Evaluate(valueOfPath))
+                return false;
+            var spec = fetchSpec as FetchSpecification;
+            if (spec == null || spec.Joins == null)
+                return true;
+            foreach (var join in spec.Joins.Where(j => !j.OuterJoin && j.Qualifier != null))
+            {
+                var relation = spec.EntityMap.Relations.Select(spec.EntityMap.GetRelationInfo)
+                    .FirstOrDefault(r => r.Kind == RelationKind.ToOne && (r.Name == join.TableName || r.RelatedType.Name == join.TableName));
+                var prefix = (relation == null ? join.TableName : relation.Name) + ".";
+                if (!join.Qualifier.Evaluate(path => valueOfPath(prefix + path)))
+                    return false;
+            }
+            return true;
+        }
+
         public void AddSpan(string span)
         {
             Spans = (Spans ?? new string[0]).Concat(new[] { span }).ToArray();

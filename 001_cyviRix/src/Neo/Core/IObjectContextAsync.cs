@@ -7,6 +7,7 @@ namespace Neo.Core
     {
         Task<IEntityObject> GetObjectAsync(IFetchSpecification fetchSpec);
         Task<T> GetObjectAsync<T>(IFetchSpecification fetchSpec);
+        Task<T> GetObjectAsync<T>(FetchSpecification<T> fetchSpec);
         Task<IEntityObjectList<T>> GetObjectsAsync<T>(IFetchSpecification fetchSpec);
         Task<IEntityObjectList<T>> GetObjectsAsync<T>(IFetchSpecification fetchSpec, bool replace, GetObjectsRules rules, int timeout);
         Task<IEntityObjectList<T>> GetObjectsAsync<T>(string storedProcedure, params object[] parameters);
@@ -18,6 +19,7 @@ namespace Neo.Core
     {
         public Task<IEntityObject> GetObjectAsync(IFetchSpecification fetchSpec) { return Task.FromResult(GetObject(fetchSpec)); }
         public Task<T> GetObjectAsync<T>(IFetchSpecification fetchSpec) { return Task.FromResult(GetObject<T>(fetchSpec)); }
+        public Task<T> GetObjectAsync<T>(FetchSpecification<T> fetchSpec) { return Task.FromResult(GetObject<T>(fetchSpec)); }
         public Task<IEntityObjectList<T>> GetObjectsAsync<T>(IFetchSpecification fetchSpec) { return Task.FromResult(GetObjects<T>(fetchSpec)); }
         public Task<IEntityObjectList<T>> GetObjectsAsync<T>(IFetchSpecification fetchSpec, bool replace, GetObjectsRules rules, int timeout) { return Task.FromResult((IEntityObjectList<T>)GetObjects(fetchSpec, replace, rules, timeout)); }
         public Task<IEntityObjectList<T>> GetObjectsAsync<T>(string storedProcedure, params object[] parameters) { return Task.FromResult(FetchEntityList<T>(storedProcedure, parameters)); }

@@ -125,9 +125,7 @@ namespace Neo.Core
 
         static bool Matches(IFetchSpecification fetchSpec, EntityObject entity, bool original)
         {
-            if (fetchSpec.Qualifier == null)
-                return true;
-            return fetchSpec.Qualifier.Evaluate(path => original && entity.Row.HasVersion(DataRowVersion.Original) && entity.EntityMap.HasColumn(path)
+            return FetchSpecification.Matches(fetchSpec, path => original && entity.Row.HasVersion(DataRowVersion.Original) && entity.EntityMap.HasColumn(path)
                 ? entity.Row[path, DataRowVersion.Original]
                 : PathValue(entity, path));
         }
