@@ -3,7 +3,7 @@ using System.Collections;
 using Neo.Core;
 using Neo.Core.Qualifiers;
 
-namespace FrameworkBO.MobileNeo
+namespace Neo.Core.Qualifiers
 {
     /// <summary>
     /// A chaining wrapper over DynamicQualifier: every Append, Begin and End call returns this same

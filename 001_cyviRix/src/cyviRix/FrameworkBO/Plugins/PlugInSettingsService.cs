@@ -1,6 +1,5 @@
 using AppService.Frameworks.Core.Mappers;
 using Neo.Core;
-using Neo.Framework.ObjectFactory;
 using System;
 
 namespace cyviRix.FrameworkBO.Plugins

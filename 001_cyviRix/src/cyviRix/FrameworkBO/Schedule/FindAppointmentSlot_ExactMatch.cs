@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Neo.Core;
-using Neo.Framework.ObjectFactory;
 using System.Collections;
 using System.Xml;
 using cyviRix.FrameworkBO;

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 
 using Neo.Core;
-using Neo.Framework.ObjectFactory;
 using cyviRix.Framework.Service;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Prm.BusinessObject;
