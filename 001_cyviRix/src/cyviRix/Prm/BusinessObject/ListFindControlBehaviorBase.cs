@@ -8,8 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ListFindControlBehaviorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid? AddInUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
-        public bool AllowDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool AllowDeletes { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public AllowDeletes AllowDelete { get { return GetValue<AllowDeletes>(); } set { SetValue(value); } }
         public bool AllowExport { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AllowImport { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AllowMaintenance { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -42,6 +41,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ValidationConfig { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ValidationIndicator { get { return GetValue<string>(); } set { SetValue(value); } }
+        public enum AllowDeletes { AllowDelete = 0, AllowDestroy = 1, Mergeable = 2 }
         public static class ColumnNames { public const string Id = "Id"; public const string Inactive = "Inactive"; }
         public enum Prepopulates { All = 0, MFU = 1, MFUAlpha = 2, MFUAlphaList = 3, MFUList = 4, MFU_Alpha = 5, MRU = 6, MRUList = 7, Mfu = 8, MfuAlphaSplit = 9, Mru = 10, NONE = 11, None = 12, SelectAll = 13 }
     }

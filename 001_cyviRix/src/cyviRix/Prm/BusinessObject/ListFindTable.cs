@@ -7,8 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListFindTable : EntityObject
     {
         public Guid ListFindTableUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public bool AllowDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool AllowDeletes { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public AllowDeletes AllowDelete { get { return GetValue<AllowDeletes>(); } set { SetValue(value); } }
         public bool AllowExport { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AllowHide { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AllowImport { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -35,6 +34,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool ShowInListEditor { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool SizableFindDialog { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public enum AllowDeletes { NoDeleting = 0 }
         public enum Prepopulates { PrepopulateOnChange = 0 }
     }
 

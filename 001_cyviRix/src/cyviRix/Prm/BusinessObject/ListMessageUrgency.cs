@@ -12,8 +12,8 @@ namespace cyviRix.Prm.BusinessObject
         public string HTMLColor { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid MessageUrgencyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string URGENT_TYPE_ID_URGENT { get { return GetValue<string>(); } set { SetValue(value); } }
         public string UrgentTypeID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const int URGENT_TYPE_ID_URGENT = 1;
     }
 
     public class ListMessageUrgencyFactory : ObjectFactory<ListMessageUrgency>

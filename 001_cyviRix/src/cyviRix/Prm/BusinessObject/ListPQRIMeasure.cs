@@ -15,7 +15,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PQRIDiseaseGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PQRIMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public IEntityObjectList<PQRINumerator> PQRINumeratorPQRIMeasure { get { return GetRelatedObjects<PQRINumerator>("PQRIMeasureUid"); } }
-        public int RecurTimeType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public ListTimeType RecurTimeType { get { return GetRelatedObject<ListTimeType>("RecurTimeTypeUid"); } set { SetRelatedObject("RecurTimeTypeUid", value); } }
         public Guid RecurTimeTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int RecurrenceInterval { get { return GetValue<int>(); } set { SetValue(value); } }
     }

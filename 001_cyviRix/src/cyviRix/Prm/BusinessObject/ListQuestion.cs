@@ -11,7 +11,6 @@ namespace cyviRix.Prm.BusinessObject
         public Guid AnswerGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Colwidth { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ColwidthNull { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? EffectiveDisplayOrder { get { return GetValue<int?>(); } set { SetValue(value); } }
         public string FDBIDType { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -24,6 +23,7 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<PatientHistoryDetail> PatientHistoryDetailQuestion { get { return GetRelatedObjects<PatientHistoryDetail>("QuestionUid"); } }
         public Guid QuestionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static class FieldNames { public const string DisplayOrder = "DisplayOrder"; }
+        public const string CurrentEntityName = "ListQuestion";
     }
 
     public class ListQuestionFactory : ObjectFactory<ListQuestion>

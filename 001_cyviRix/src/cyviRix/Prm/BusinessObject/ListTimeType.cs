@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListTimeType : EntityObject
     {
         public Guid ListTimeTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public ListTimeType TimeType { get { return GetRelatedObject<ListTimeType>("TimeTypeUid"); } set { SetRelatedObject("TimeTypeUid", value); } }
+        public int TimeTypeValue { get { return GetValue<int>(); } set { SetValue(value); } }
+        public enum TimeType { Nothing = 0, Days = 1, Weeks = 2, Months = 3, Years = 4 }
     }
 }

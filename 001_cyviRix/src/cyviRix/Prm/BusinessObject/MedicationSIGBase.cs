@@ -24,31 +24,22 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime DiscontinueRecordDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public bool DispenseAsWritten { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string DrugName { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string DrugNameKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DrugScreeningResult { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DrugWaste { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime EarliestFillDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? ExpirationDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public int FDB_CLASSID { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string FDB_CLASSIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public int FDB_GCN_SEQNO { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string FDB_GCN_SEQNOKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public int FDB_HIC_SEQN { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string FDB_HIC_SEQNKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public int FDB_MEDID { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string FDB_MEDIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public int FDB_MNID { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string FDB_MNIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public int FDB_RMID { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string FDB_RMIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FDB_RMIDNull { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FederalDEAClassCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string FederalDEAClassCodeKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FindSIGQuantityUnitOfMeasure { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string FirstRelVisitMedication { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FirstSIGDetail { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FullTextSIG { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string FullTextSIGKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GetDrugId { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime GetMedicationStatus { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime GetOverallStartStopDates { get { return GetValue<DateTime>(); } set { SetValue(value); } }
@@ -59,9 +50,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsControlledDrug { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsHazardousDrug { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsHighRiskDrug { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool IsHighRiskDrugKey { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsMaintenanceDrug { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool IsMaintenanceDrugKey { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsPRN { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsRefill { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsRevised { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -82,9 +71,7 @@ namespace cyviRix.Prm.BusinessObject
         public ListMedicationSite MedicationSite { get { return GetRelatedObject<ListMedicationSite>("MedicationSiteUid"); } set { SetRelatedObject("MedicationSiteUid", value); } }
         public Guid MedicationSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string NDC { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string NDCKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string NameKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime OverallStartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime OverallStopDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public PatienteRxEligibility PatienteRxEligibility { get { return GetRelatedObject<PatienteRxEligibility>("PatienteRxEligibilityUid"); } set { SetRelatedObject("PatienteRxEligibilityUid", value); } }
@@ -100,9 +87,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProviderDirectoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string RXNORMCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RXNORMCodeKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public string RXNORMQualifier { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RXNORMQualifierKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ReasonForOverrideScreening { get { return GetValue<string>(); } set { SetValue(value); } }
         public int RefillQuantity { get { return GetValue<int>(); } set { SetValue(value); } }
         public string RefillQuantityNull { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -111,16 +96,13 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<RelPatientMedication> RelPatientMedicationMedicationSIG { get { return GetRelatedObjects<RelPatientMedication>("MedicationSIGUid"); } }
         public IEntityObjectList<RelVisitMedication> RelVisitMedicationMedicationSIG { get { return GetRelatedObjects<RelVisitMedication>("MedicationSIGUid"); } }
         public string Route { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RouteKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public IEntityObjectList<SIGDetail> SIGDetailMedicationSIG { get { return GetRelatedObjects<SIGDetail>("MedicationSIGUid"); } }
         public ListSIGQuantityUnitOfMeasure SIGQuantityUnitOfMeasure { get { return GetRelatedObject<ListSIGQuantityUnitOfMeasure>("SIGQuantityUnitOfMeasureUid"); } set { SetRelatedObject("SIGQuantityUnitOfMeasureUid", value); } }
         public Guid SIGQuantityUnitOfMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ScheduleEPCS { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ScheduleTag2Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Strength { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string StrengthKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public string StrengthUnits { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string StrengthUnitsKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid SupervisingProviderDirectoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
@@ -130,5 +112,23 @@ namespace cyviRix.Prm.BusinessObject
         public enum DetailDurationNull {  }
         public enum DiscontinueReason {  }
         public static class MetaData { public const string Name = "Name"; }
+        public const string DrugNameKey = "DrugName";
+        public const string FDB_CLASSIDKey = "FDB_CLASSID";
+        public const string FDB_GCN_SEQNOKey = "FDB_GCN_SEQNO";
+        public const string FDB_HIC_SEQNKey = "FDB_HIC_SEQN";
+        public const string FDB_MEDIDKey = "FDB_MEDID";
+        public const string FDB_MNIDKey = "FDB_MNID";
+        public const string FDB_RMIDKey = "FDB_RMID";
+        public const string FederalDEAClassCodeKey = "FederalDEAClassCode";
+        public const string FullTextSIGKey = "FullTextSIG";
+        public const string IsHighRiskDrugKey = "IsHighRiskDrug";
+        public const string IsMaintenanceDrugKey = "IsMaintenanceDrug";
+        public const string NDCKey = "NDC";
+        public const string NameKey = "Name";
+        public const string RXNORMCodeKey = "RXNORMCode";
+        public const string RXNORMQualifierKey = "RXNORMQualifier";
+        public const string RouteKey = "Route";
+        public const string StrengthKey = "Strength";
+        public const string StrengthUnitsKey = "StrengthUnits";
     }
 }

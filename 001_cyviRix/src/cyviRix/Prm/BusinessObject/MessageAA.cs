@@ -12,7 +12,6 @@ namespace cyviRix.Prm.BusinessObject
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Message Message { get { return GetRelatedObject<Message>("MessageUid"); } set { SetRelatedObject("MessageUid", value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Phone Phone { get { return GetRelatedObject<Phone>("PhoneUid"); } set { SetRelatedObject("PhoneUid", value); } }
@@ -21,6 +20,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid RelAttachmentGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool SetApproved { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid VoiceAttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public static readonly Guid MessageType = SystemGuid.AAMessageType;
     }
 
     public class MessageAAFactory : ObjectFactory<MessageAA>

@@ -7,9 +7,9 @@ namespace cyviRix.Prm.BusinessObject
     public class MessageAN : EntityObject
     {
         public Guid MessageANUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public string Note { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public static readonly Guid MessageType = SystemGuid.ANMessageType;
     }
 
     public class MessageANFactory : ObjectFactory<MessageAN>

@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MessageAuthorizationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string CaseAuthorization { get { return GetValue<string>(); } set { SetValue(value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public static readonly Guid MessageType = SystemGuid.AuthorizationMessageType;
     }
 
     public class MessageAuthorizationFactory : ObjectFactory<MessageAuthorization>

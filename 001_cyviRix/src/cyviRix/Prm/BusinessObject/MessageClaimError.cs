@@ -8,9 +8,9 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MessageClaimErrorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AppendNote { get { return GetValue<string>(); } set { SetValue(value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid SuperbillUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public static readonly Guid MessageType = SystemGuid.ClaimErrorMessageType;
     }
 
     public class MessageClaimErrorFactory : ObjectFactory<MessageClaimError>

@@ -7,8 +7,8 @@ namespace cyviRix.Prm.BusinessObject
     public class MessageCollection : EntityObject
     {
         public Guid MessageCollectionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public static readonly Guid MessageType = SystemGuid.CollectionMessageMessageType;
     }
 
     public class MessageCollectionFactory : ObjectFactory<MessageCollection>

@@ -14,7 +14,6 @@ namespace cyviRix.Prm.BusinessObject
         public MasterPharmacy MasterPharmacy { get { return GetRelatedObject<MasterPharmacy>("MasterPharmacyUid"); } set { SetRelatedObject("MasterPharmacyUid", value); } }
         public Guid MasterPharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Message Message { get { return GetRelatedObject<Message>("MessageUid"); } set { SetRelatedObject("MessageUid", value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string MessageXML { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PatientElement { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -33,6 +32,7 @@ namespace cyviRix.Prm.BusinessObject
         public string eRxMessageDenyReason { get { return GetValue<string>(); } set { SetValue(value); } }
         public eRxOutbound eRxOutbound { get { return GetRelatedObject<eRxOutbound>("eRxOutboundUid"); } set { SetRelatedObject("eRxOutboundUid", value); } }
         public Guid eRxOutboundUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public static readonly Guid MessageType = SystemGuid.ERxRefillMessageType;
     }
 
     public class MessageERxRefillRequestFactory : ObjectFactory<MessageERxRefillRequest>

@@ -8,8 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MessageRxUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Body { get { return GetValue<string>(); } set { SetValue(value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public eRxOutbound eRxOutbound { get { return GetRelatedObject<eRxOutbound>("eRxOutboundUid"); } set { SetRelatedObject("eRxOutboundUid", value); } }
+        public static readonly Guid MessageType = SystemGuid.RxMessageType;
     }
 
     public class MessageRxFactory : ObjectFactory<MessageRx>

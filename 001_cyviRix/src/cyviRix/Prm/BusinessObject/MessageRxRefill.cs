@@ -13,7 +13,6 @@ namespace cyviRix.Prm.BusinessObject
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Medication { get { return GetValue<string>(); } set { SetValue(value); } }
         public IEntityObjectList<MessageRxRefillMedication> MessageRxRefillMedicationMessageRxRefill { get { return GetRelatedObjects<MessageRxRefillMedication>("MessageRxRefillUid"); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListPharmacy Pharmacy { get { return GetRelatedObject<ListPharmacy>("PharmacyUid"); } set { SetRelatedObject("PharmacyUid", value); } }
         public Guid PharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -23,6 +22,7 @@ namespace cyviRix.Prm.BusinessObject
         public RelVisitMedication RelVisitMedication { get { return GetRelatedObject<RelVisitMedication>("RelVisitMedicationUid"); } set { SetRelatedObject("RelVisitMedicationUid", value); } }
         public string ResponseComment { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public static readonly Guid MessageType = SystemGuid.RxRefillMessageType;
     }
 
     public class MessageRxRefillFactory : ObjectFactory<MessageRxRefill>

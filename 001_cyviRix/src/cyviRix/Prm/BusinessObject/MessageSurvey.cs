@@ -11,10 +11,10 @@ namespace cyviRix.Prm.BusinessObject
         public bool GetMessageDto { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string MessageXml { get { return GetValue<string>(); } set { SetValue(value); } }
         public string UpdateMessageXml { get { return GetValue<string>(); } set { SetValue(value); } }
+        public static readonly Guid MessageType = SystemGuid.SurveyMessageType;
     }
 
     public class MessageSurveyFactory : ObjectFactory<MessageSurvey>

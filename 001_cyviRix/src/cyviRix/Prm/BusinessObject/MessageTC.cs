@@ -7,9 +7,9 @@ namespace cyviRix.Prm.BusinessObject
     public class MessageTC : EntityObject
     {
         public Guid MessageTCUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public Phone Phone { get { return GetRelatedObject<Phone>("PhoneUid"); } set { SetRelatedObject("PhoneUid", value); } }
         public string Reason { get { return GetValue<string>(); } set { SetValue(value); } }
+        public static readonly Guid MessageType = SystemGuid.TCMessageType;
     }
 
     public class MessageTCFactory : ObjectFactory<MessageTC>

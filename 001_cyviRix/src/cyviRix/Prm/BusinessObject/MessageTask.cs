@@ -12,9 +12,9 @@ namespace cyviRix.Prm.BusinessObject
         public int CPOMinutes { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid CPOProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Note { get { return GetValue<string>(); } set { SetValue(value); } }
+        public static readonly Guid MessageType = SystemGuid.TaskMessageType;
     }
 
     public class MessageTaskFactory : ObjectFactory<MessageTask>

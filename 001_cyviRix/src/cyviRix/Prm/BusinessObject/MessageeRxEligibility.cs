@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MessageeRxEligibilityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Body { get { return GetValue<string>(); } set { SetValue(value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public static readonly Guid MessageType = SystemGuid.ERxEligibilityMessageType;
     }
 
     public class MessageeRxEligibilityFactory : ObjectFactory<MessageeRxEligibility>

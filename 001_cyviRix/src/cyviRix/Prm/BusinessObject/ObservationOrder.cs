@@ -18,13 +18,11 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CaseTypePhaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CreatedBy { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime CreatedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
         public int CyvirixAccessionNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public DateTime? ExtractDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public DateTime? ExtractDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDetached { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public Guid LIST_OBSERVATION_ORDER_RESULT_STATUS_CANCELLED { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid LabSourceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListLaboratory Laboratory { get { return GetRelatedObject<ListLaboratory>("LaboratoryUid"); } set { SetRelatedObject("LaboratoryUid", value); } }
         public Guid LaboratoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -58,6 +56,8 @@ namespace cyviRix.Prm.BusinessObject
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public enum AbnormalFlagEnum { Undefined = 0, None = 1, Normal = 2, Abnormal = 3, Alert = 4, Critical = 5 }
         public static class FieldNames { public const string ApproveDate = "ApproveDate"; }
+        public const string CurrentEntityName = "ObservationOrder";
+        public static readonly Guid LIST_OBSERVATION_ORDER_RESULT_STATUS_CANCELLED = new Guid("5d0e6f4c-2b7a-4c1e-9a43-8f1b6c2d7e90");
     }
 
     public class ObservationOrderFactory : ObjectFactory<ObservationOrder>

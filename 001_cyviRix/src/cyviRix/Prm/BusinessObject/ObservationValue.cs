@@ -8,7 +8,6 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ObservationValueUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AbnormalFlagCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DateTimeValue { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime? DateTimeValueNull { get { return GetValue<DateTime?>("DateTimeValue"); } set { SetValue(value, "DateTimeValue"); } }
         public Guid EnteredByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -38,6 +37,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static class FieldNames { public const string AbnormalFlagCode = "AbnormalFlagCode"; public const string DisplayOrder = "DisplayOrder"; public const string MeasurementUnits = "MeasurementUnits"; public const string Notes = "Notes"; public const string ObservationValue = "ObservationValue"; public const string StringMax = "StringMax"; public const string StringMin = "StringMin"; }
         public enum RangeEnum { Normal = 0 }
+        public const string CurrentEntityName = "ObservationValue";
     }
 
     public class ObservationValueFactory : ObjectFactory<ObservationValue>

@@ -10,7 +10,6 @@ namespace cyviRix.Prm.BusinessObject
         public string Age { get { return GetValue<string>(); } set { SetValue(value); } }
         public int AgeInYears { get { return GetValue<int>(); } set { SetValue(value); } }
         public IEntityObjectList<Appointment> AppointmentPatient { get { return GetRelatedObjects<Appointment>("PatientUid"); } }
-        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime GetDefaultReferringProviderGuid { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public IEntityObjectList<ImmunizationHistory> ImmunizationHistoryPatient { get { return GetRelatedObjects<ImmunizationHistory>("PatientUid"); } }
@@ -40,6 +39,7 @@ namespace cyviRix.Prm.BusinessObject
         public static class DatabaseMetaData { public const string ExternalID = "ExternalID"; public const string PersonUid = "PersonUid"; }
         public static class MetaData { public const string eRXHPatientConsent = "eRXHPatientConsent"; }
         public enum PatientPerson { Person = 0 }
+        public const string CurrentEntityName = "Patient";
         public const string PersonUidProperty = "PersonUid";
     }
 }

@@ -9,7 +9,6 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PatientHistoryDetailUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AnswerName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid AnswerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Denies { get { return GetValue<bool>(); } set { SetValue(value); } }
         public PatientHistory PatientHistory { get { return GetRelatedObject<PatientHistory>("PatientHistoryUid"); } set { SetRelatedObject("PatientHistoryUid", value); } }
         public Guid PatientHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -20,6 +19,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid QuestionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime RecordDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? RecordDateTimeNull { get { return GetValue<DateTime?>("RecordDateTime"); } set { SetValue(value, "RecordDateTime"); } }
+        public const string CurrentEntityName = "PatientHistoryDetail";
     }
 
     public class PatientHistoryDetailFactory : ObjectFactory<PatientHistoryDetail>

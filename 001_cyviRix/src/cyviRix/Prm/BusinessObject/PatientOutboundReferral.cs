@@ -7,6 +7,6 @@ namespace cyviRix.Prm.BusinessObject
     public class PatientOutboundReferral : EntityObject
     {
         public Guid PatientOutboundReferralUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string CurrentEntityName = "PatientOutboundReferral";
     }
 }

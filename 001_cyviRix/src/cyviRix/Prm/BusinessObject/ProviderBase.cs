@@ -9,8 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool AllowProcedureWithoutDiag { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AutoAddMedicationReport { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool AutoLinkDxCpt { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool AutoLinkDxCpts { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public AutoLinkDxCpts AutoLinkDxCpt { get { return GetValue<AutoLinkDxCpts>(); } set { SetValue(value); } }
         public bool AutoSendLabOrderMsgs { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool? AutoSendLabOrderMsgsNull { get { return GetValue<bool?>(); } set { SetValue(value); } }
         public string CTP { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -54,6 +53,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool UsePracticeSettingsMaintenaceDrugCls { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool UsePracticeSettingsPatientEmails { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool ValidateBillingTime { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public enum AutoLinkDxCpts { Default = 0, No = 1, Yes = 2 }
         public static class ColumnNames { public const string PersonUid = "PersonUid"; }
         public static class DatabaseMetaData { public const string CTP = "CTP"; public const string DEA = "DEA"; public const string NPI = "NPI"; public const string ParticipantID = "ParticipantID"; public const string PersonUid = "PersonUid"; public const string UPIN = "UPIN"; }
         public enum ProviderLicenses { None = 0, PM = 1, EMR = 2, PMEMR = 3 }
