@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using ApplicationServer.Interfaces;
+using cyviRix.Framework.Interfaces;
+using cyviRix.Prm.BusinessObject;
+using Neo.Core;
 
 namespace cyviRix.Framework.Context
 {
@@ -52,6 +55,18 @@ namespace cyviRix.Framework.Context
         {
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, assemblyFileName);
             return File.Exists(path) ? FileVersionInfo.GetVersionInfo(path).FileVersion ?? string.Empty : string.Empty;
+        }
+
+        /// <summary>
+        /// The schema version of the product database: the string value of the product parameter named after the
+        /// database, which the schema update (and the cache sync) record.
+        /// </summary>
+        public string GetPRMDBVersion(IDBContext dbContext)
+        {
+            using (ObjectContext context = dbContext.GetObjectContext(GetType().Name + "::GetPRMDBVersion"))
+            {
+                return ListProductParameter.GetParameterValueString(context, dbContext.Database) ?? string.Empty;
+            }
         }
     }
 }

@@ -4,10 +4,24 @@ using System.Xml;
 namespace cyviRix.Framework.Xml
 {
     /// <summary>
-    /// Escapes and unescapes text for XML and reads node text.
+    /// Escapes and unescapes text for XML and reads node text; an instance holds one loaded XML document and finds
+    /// its nodes by XPath.
     /// </summary>
-    public static class XmlLib
+    public class XmlLib
     {
+        private readonly XmlDocument _document = new XmlDocument();
+
+        public XmlLib(string xml)
+        {
+            _document.LoadXml(xml);
+        }
+
+        /// <summary>The first node the XPath selects, or null.</summary>
+        public XmlNode GetNode(string xpath)
+        {
+            return _document.SelectSingleNode(xpath);
+        }
+
         public static string Escape(string text)
         {
             return text == null ? null : SecurityElement.Escape(text);
