@@ -2,6 +2,6 @@ namespace AppService.Core.Models.FND
 {
     public class IplRelated
     {
-        public object Problems { get; set; }
+        public IplProblem[] Problems { get; set; }
     }
 }

@@ -10,10 +10,10 @@ namespace AppService.Core.Models.FindControl
         public bool Inactive { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public Phone Phone1 { get; set; }
-        public Phone Phone2 { get; set; }
-        public Phone Phone3 { get; set; }
-        public Phone Phone4 { get; set; }
+        public FcPhoneDto Phone1 { get; set; }
+        public FcPhoneDto Phone2 { get; set; }
+        public FcPhoneDto Phone3 { get; set; }
+        public FcPhoneDto Phone4 { get; set; }
         public string PrimaryContact { get; set; }
         public string SecondaryContact { get; set; }
         public object UserDefined { get; set; }

@@ -24,10 +24,10 @@ namespace AppService.Core.Models.FindControl
         public Guid? PaperClaimDefaultOptionUid { get; set; }
         public Guid? PaperClaimFormatUid { get; set; }
         public Guid? PayerTypologySourceUid { get; set; }
-        public Phone Phone1 { get; set; }
-        public Phone Phone2 { get; set; }
-        public Phone Phone3 { get; set; }
-        public Phone Phone4 { get; set; }
+        public FcPhoneDto Phone1 { get; set; }
+        public FcPhoneDto Phone2 { get; set; }
+        public FcPhoneDto Phone3 { get; set; }
+        public FcPhoneDto Phone4 { get; set; }
         public object PreferredLaboratoriesUid { get; set; }
         public bool ReferralRequired { get; set; }
         public Guid? ReimbursementRuleUid { get; set; }

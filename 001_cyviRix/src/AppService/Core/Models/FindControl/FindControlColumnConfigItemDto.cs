@@ -12,5 +12,11 @@ namespace AppService.Core.Models.FindControl
         public string Type { get; set; }
         public bool Visible { get; set; }
         public int Width { get; set; }
+
+        /// <summary>A shallow copy of the column settings.</summary>
+        public FindControlColumnConfigItemDto Clone()
+        {
+            return (FindControlColumnConfigItemDto)MemberwiseClone();
+        }
     }
 }

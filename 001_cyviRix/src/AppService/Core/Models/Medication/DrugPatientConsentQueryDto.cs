@@ -8,6 +8,7 @@ namespace AppService.Core.Models.Medication
         public string DrugName { get; set; }
         public string DrugTypeDescription { get; set; }
         public string FederalDeaClassCode { get; set; }
+        public int? GenericMedId { get; set; }
         public int MedId { get; set; }
         public int? MnId { get; set; }
         public string Ndc { get; set; }

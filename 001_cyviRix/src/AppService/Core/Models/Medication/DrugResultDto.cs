@@ -13,7 +13,7 @@ namespace AppService.Core.Models.Medication
         }
 
         public bool CanSkipSigwriter { get; set; }
-        public DrugPatientConsentQueryDto Drug { get; set; }
+        public DrugDto Drug { get; set; }
         public string ProviderDefaultSIGName { get; set; }
         public Guid? RelPatientMedicationId { get; set; }
         public DrugResultDto.DrugResultType ResultType { get; set; }

@@ -45,7 +45,7 @@ namespace AppService.Core.Models.Medication
         public bool BrandMedicallyNecessary { get; set; }
         public MedicationCategoryDto Category { get; set; }
         public bool DispenseAsWritten { get; set; }
-        public DrugPatientConsentQueryDto Drug { get; set; }
+        public DrugDto Drug { get; set; }
         public object DrugWaste { get; set; }
         public string ExpirationDate { get; set; }
         public object FormularyResults { get; set; }

@@ -6,5 +6,7 @@ namespace AppService.Core.Models.FND.DPN
     {
         public ImmzVisitProcedureDto VisitProcedure { get; set; }
         public string VisitProcedureUid { get; set; }
+        public object alpha { get; set; }
+        public object imo { get; set; }
     }
 }

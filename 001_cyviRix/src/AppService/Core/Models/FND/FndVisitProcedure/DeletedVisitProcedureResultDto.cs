@@ -2,6 +2,7 @@ namespace AppService.Core.Models.FND.FndVisitProcedure
 {
     public class DeletedVisitProcedureResultDto
     {
+        public bool HasValue { get; set; }
         public object ImmunizationsChanged { get; set; }
     }
 }

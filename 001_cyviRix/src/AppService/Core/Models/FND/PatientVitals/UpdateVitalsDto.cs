@@ -1,5 +1,4 @@
 using System;
-using AppService.Core.Models.FND.FndVisitProcedure;
 
 namespace AppService.Core.Models.FND.PatientVitals
 {
@@ -9,6 +8,6 @@ namespace AppService.Core.Models.FND.PatientVitals
         public object Observations { get; set; }
         public Guid PatientId { get; set; }
         public Guid UserId { get; set; }
-        public DeletedVisitProcedureResultDto VisitId { get; set; }
+        public Guid? VisitId { get; set; }
     }
 }

@@ -1,8 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.FND.VisitChecklist
 {
     public class ChecklistItemDto
     {
-        public string Id { get; set; }
+        public Guid Id { get; set; }
         public bool IsChecked { get; set; }
     }
 }

@@ -1,12 +1,12 @@
 using System;
-using AppService.Core.Models.FindControl;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.FND.VisitChecklist
 {
     public class VisitChecklistDataDto
     {
         public Guid VisitChecklistDataId { get; set; }
-        public FcVisitChecklistDto VisitChecklistItems { get; set; }
+        public List<ChecklistItemDto> VisitChecklistItems { get; set; }
         public Guid VisitId { get; set; }
     }
 }

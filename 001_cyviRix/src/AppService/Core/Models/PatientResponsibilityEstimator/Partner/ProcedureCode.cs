@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.PatientResponsibilityEstimator.Partner
+{
+    public class ProcedureCode
+    {
+    }
+}
