@@ -40,6 +40,9 @@ namespace cyviRix.Framework.Net
         /// <summary>The proxy of the remote service.</summary>
         public T Call { get; private set; }
 
+        /// <summary>The proxy as a context channel, for an OperationContextScope around calls that add message headers.</summary>
+        public IContextChannel ContextChannel => (IContextChannel)Call;
+
         public CommunicationState State => ((ICommunicationObject)Call).State;
 
         public bool IsUsable => State == CommunicationState.Created || State == CommunicationState.Opened;
