@@ -7,11 +7,13 @@ namespace AppService.Core.Models.ChargeTicket
     {
         public enum ChargeTicketType
         {
+            ChargeTicket,
             Performed,
             SO,
             SP,
             ServiceOrder,
-            ServicePerformed
+            ServicePerformed,
+            SpecificOrder
         }
 
         public ChargeTicketCategoryDto ChargeTicketCategory { get; set; }

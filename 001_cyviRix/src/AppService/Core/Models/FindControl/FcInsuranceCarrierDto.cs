@@ -45,7 +45,7 @@ namespace AppService.Core.Models.FindControl
         public IList<FcMapItemDto> ProcedureCodeMapping { get; set; }
         public bool ReferralRequired { get; set; }
         public Guid? ReimbursementRuleUid { get; set; }
-        public object RelInsuranceCarrierProviderExclusion { get; set; }
+        public IList<Guid> RelInsuranceCarrierProviderExclusion { get; set; }
         public bool RequiresABNChecking { get; set; }
         public Guid ScrubProfileUid { get; set; }
         public IList<FcMapItemDto> ServiceSiteMapping { get; set; }

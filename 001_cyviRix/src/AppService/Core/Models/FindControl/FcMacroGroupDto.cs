@@ -6,6 +6,7 @@ namespace AppService.Core.Models.FindControl
     {
         public class RelMacroGroupSecurityDto
         {
+            public Guid UserOrUserGroupUid { get; set; }
         }
 
         public string ExternalID { get; set; }

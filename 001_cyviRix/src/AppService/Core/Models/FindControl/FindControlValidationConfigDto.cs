@@ -1,7 +1,9 @@
+using System.Collections.Generic;
+
 namespace AppService.Core.Models.FindControl
 {
     public class FindControlValidationConfigDto
     {
-        public object ColumnsValidation { get; set; }
+        public IList<FindControlValidationRulesDto> ColumnsValidation { get; set; }
     }
 }

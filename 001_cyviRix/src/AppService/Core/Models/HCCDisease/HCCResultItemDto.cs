@@ -2,9 +2,9 @@ namespace AppService.Core.Models.HCCDisease
 {
     public class HCCResultItemDto
     {
-        public HCCResult ActiveHistory { get; set; }
+        public HCCResultDetailDto ActiveHistory { get; set; }
         public string CategoryName { get; set; }
-        public HCCResult CurrentYear { get; set; }
+        public HCCResultDetailDto CurrentYear { get; set; }
         public bool IsSuspected { get; set; }
         public string SuspectedDiagnosisId { get; set; }
     }

@@ -8,6 +8,9 @@ namespace AppService.Core.Models.Lists
         public class ChargeTicketDiagnosis
         {
             public Guid ChargeTicketDiagnosisId { get; set; }
+            public object DiagnosisCode10 { get; set; }
+            public object DiagnosisCode9 { get; set; }
+            public string DiagnosisName { get; set; }
             public int DisplayOrder { get; set; }
         }
 

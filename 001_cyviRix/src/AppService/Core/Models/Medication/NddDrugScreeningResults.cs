@@ -82,8 +82,8 @@ namespace AppService.Core.Models.Medication
         public class LactationFinding
         {
             public string Description { get; set; }
-            public object EffectsOnInfant { get; set; }
-            public object ExcretionPotential { get; set; }
+            public string EffectsOnInfant { get; set; }
+            public string ExcretionPotential { get; set; }
             public string MedicationName { get; set; }
             public NddDrugScreeningResults.FindingSeverity Severity { get; set; }
             public string SeverityDescription { get; set; }

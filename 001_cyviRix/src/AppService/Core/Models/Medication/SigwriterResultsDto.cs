@@ -11,19 +11,19 @@ namespace AppService.Core.Models.Medication
         {
             public List<string> CalculationErrors { get; set; }
             public int? DefaultDosingQuantity { get; set; }
-            public object DefaultMaximumDoseQuantity { get; set; }
+            public decimal? DefaultMaximumDoseQuantity { get; set; }
             public int MaxAgeInDays { get; set; }
             public int MinAgeInDays { get; set; }
             public object Overrides { get; set; }
-            public string VariableDosingTypeId { get; set; }
+            public Guid? VariableDosingTypeId { get; set; }
         }
 
         public class InstructionDto
         {
             public MedicationActionDto Action { get; set; }
-            public string Days { get; set; }
+            public int? Days { get; set; }
             public string DosageQuantity { get; set; }
-            public UnitOfMeasureDto DosageUnit { get; set; }
+            public AppService.Core.Models.Lists.Medications.MedicationUnitDto DosageUnit { get; set; }
             public string EndText { get; set; }
             public MedicationFrequencyDto Frequency { get; set; }
             public string InternalNote { get; set; }

@@ -6,7 +6,7 @@ namespace AppService.Core.Models.RxCoupon
     {
         public Guid ConnectiveRxVisitEduFormUid { get; set; }
         public bool IsAvailable { get; set; }
-        public string RelVisitMedicationUid { get; set; }
+        public Guid RelVisitMedicationUid { get; set; }
         public Guid VisitEduFormUid { get; set; }
     }
 }

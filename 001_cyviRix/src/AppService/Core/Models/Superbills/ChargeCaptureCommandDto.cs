@@ -10,6 +10,7 @@ namespace AppService.Core.Models.Superbills
 
         public class ChargeCaptureDiagnosis
         {
+            public string Description { get; set; }
         }
 
         public Guid? ChargeCaptureId { get; set; }

@@ -1,8 +1,10 @@
+using cyviRix.Prm.BusinessObject;
+
 namespace AppService.Core.Models.VisitProcedures
 {
     public class CreatedVisitProcedure
     {
         public object ImmunizationsAdded { get; set; }
-        public DeletedVisitProcedure VisitProcedure { get; set; }
+        public VisitProcedure VisitProcedure { get; set; }
     }
 }

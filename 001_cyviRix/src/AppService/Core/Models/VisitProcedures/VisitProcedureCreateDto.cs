@@ -6,7 +6,7 @@ namespace AppService.Core.Models.VisitProcedures
     public class VisitProcedureCreateDto
     {
         public bool IsAllowDuplicates { get; set; }
-        public bool IsAutoLinkDxCpt { get; set; }
+        public cyviRix.Prm.BusinessObject.ProviderBase.AutoLinkDxCpts IsAutoLinkDxCpt { get; set; }
         public bool IsCopyProcedureNotes { get; set; }
         public bool IsPerformed { get; set; }
         public PatientProcedureHistoryMergeDto PatientProcedureHistoryMergeDto { get; set; }

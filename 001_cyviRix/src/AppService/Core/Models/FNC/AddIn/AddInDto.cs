@@ -1,9 +1,10 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.FNC.AddIn
 {
     public class AddInDto
     {
-        public Guid AddInTypeUid { get; set; }
+        public IEnumerable<Guid> AddInTypeUid { get; set; }
     }
 }

@@ -33,7 +33,7 @@ namespace AppService.Core.Models.FNC.Rx
         public bool IsHighRisk { get; set; }
         public bool IsMaintenanceAfterStopDate { get; set; }
         public bool IsPatientInput { get; set; }
-        public ProviderDefaultSIG MedicationSIG { get; set; }
+        public RxHistoryMedicationDto.MedicationSig MedicationSIG { get; set; }
         public object Pharmacy { get; set; }
         public string ProviderId { get; set; }
         public string ProviderName { get; set; }

@@ -4,6 +4,7 @@ namespace AppService.Core.Models.FND.ActivitySinceLastVisit
     {
         public class EventTypeDto
         {
+            public string Id { get; set; }
         }
 
         public string MessageId { get; set; }

@@ -1,5 +1,4 @@
 using System;
-using AppService.Core.Models.Lists;
 
 namespace AppService.Core.Models.FND.FndVisitProcedure
 {
@@ -7,7 +6,7 @@ namespace AppService.Core.Models.FND.FndVisitProcedure
     {
         public DxDto Dx { get; set; }
         public AppService.Core.Models.FND.DST.OrderServiceDetailDto OrderServiceDetail { get; set; }
-        public ChargeTicketDiagnosisGroupDto PrimaryDiagnosis { get; set; }
+        public AppService.Core.Models.IMO.ImoProblem.Results.ImoTermDto.ImoDiagnosisDto PrimaryDiagnosis { get; set; }
         public Guid VisitId { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.FND.VisitAssessment
@@ -6,10 +7,10 @@ namespace AppService.Core.Models.FND.VisitAssessment
     {
         public bool AssessmentAdded { get; set; }
         public List<string> Errors { get; set; }
-        public string FromVisitAssessmentFormId { get; set; }
+        public Guid FromVisitAssessmentFormId { get; set; }
         public bool HasVaccineChanges { get; set; }
         public object SPsAddedMessages { get; set; }
-        public string ToVisitId { get; set; }
+        public Guid ToVisitId { get; set; }
         public List<string> Warnings { get; set; }
     }
 }

@@ -4,7 +4,7 @@ namespace AppService.Core.Models.HomeDashboard.ProviderEAndM
 {
     public class EAndMBarChartDetailDto
     {
-        public object BillingProvider { get; set; }
+        public string BillingProvider { get; set; }
         public string ComplexDecisionMaking { get; set; }
         public List<EAndMBarChartDto> Details { get; set; }
         public bool IsBHIGeneral { get; set; }

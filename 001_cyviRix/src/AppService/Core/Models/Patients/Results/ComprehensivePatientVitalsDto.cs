@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.Patients.Results
@@ -15,13 +16,13 @@ namespace AppService.Core.Models.Patients.Results
             public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier2 { get; set; }
             public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier3 { get; set; }
             public string ObservationItemId { get; set; }
-            public string ObservationValueId { get; set; }
+            public Guid? ObservationValueId { get; set; }
             public string StringValue { get; set; }
         }
 
         public class ObservationModifierDto
         {
-            public string ModifierId { get; set; }
+            public Guid? ModifierId { get; set; }
             public string Name { get; set; }
         }
 

@@ -14,7 +14,7 @@ namespace AppService.Core.Models.Patients.Results
             public DateTime? ObservationDate { get; set; }
             public Guid ObservationItemId { get; set; }
             public string ObservationItemName { get; set; }
-            public Guid ObservationValueId { get; set; }
+            public Guid? ObservationValueId { get; set; }
         }
 
         public List<AppService.Core.Models.Patients.Results.LatestVitalsDto.VitalValueDto> VitalValues { get; set; }

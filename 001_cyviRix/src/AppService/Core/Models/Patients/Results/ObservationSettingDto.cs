@@ -1,8 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.Patients.Results
 {
     public class ObservationSettingDto
     {
-        public string MiscUid { get; set; }
+        public Guid MiscUid { get; set; }
         public string Name { get; set; }
     }
 }

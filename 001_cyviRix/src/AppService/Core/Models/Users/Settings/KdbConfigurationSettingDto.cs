@@ -1,9 +1,7 @@
-using System;
-
 namespace AppService.Core.Models.Users.Settings
 {
     public class KdbConfigurationSettingDto
     {
-        public Guid? KdbConfigurationId { get; set; }
+        public string KdbConfigurationId { get; set; }
     }
 }

@@ -1,6 +1,0 @@
-namespace AppService.Core.Models.Appointments
-{
-    public class ScheduleTypes
-    {
-    }
-}

@@ -1,7 +1,0 @@
-namespace AppService.Core.Models.FND.ActivitySinceLastVisit
-{
-    public class ASLVAdditionalInformation
-    {
-        public object NotesHTML { get; set; }
-    }
-}

@@ -1,9 +1,0 @@
-using System;
-
-namespace AppService.Core.Models.FND.ActivitySinceLastVisit
-{
-    public class HospitalRound
-    {
-        public Guid HospitalRoundUid { get; set; }
-    }
-}

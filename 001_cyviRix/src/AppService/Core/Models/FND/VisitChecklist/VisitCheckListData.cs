@@ -1,6 +1,0 @@
-namespace AppService.Core.Models.FND.VisitChecklist
-{
-    public class VisitCheckListData
-    {
-    }
-}
