@@ -2,7 +2,7 @@ using System;
 
 namespace AppService.Frameworks.Core.Extensions
 {
-    public static class GuidExtensions
+    public static class NullableExtensions
     {
         /// <summary>
         /// Guid.Empty becomes null.
@@ -13,5 +13,10 @@ namespace AppService.Frameworks.Core.Extensions
         /// null becomes Guid.Empty.
         /// </summary>
         public static Guid AsNonNullable(this Guid? value) => value ?? Guid.Empty;
+
+        /// <summary>
+        /// DateTime.MinValue (an unset date) becomes null.
+        /// </summary>
+        public static DateTime? AsNullable(this DateTime value) => value == DateTime.MinValue ? (DateTime?)null : value;
     }
 }
