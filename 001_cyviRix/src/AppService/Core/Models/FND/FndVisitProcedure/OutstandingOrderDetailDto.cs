@@ -22,7 +22,7 @@ namespace AppService.Core.Models.FND.FndVisitProcedure
         public DateTime StartDate { get; set; }
         public string StatusName { get; set; }
         public DateTime StopDate { get; set; }
-        public string UrgencyName { get; set; }
+        public Guid UrgencyName { get; set; }
         public DateTime? VisitDate { get; set; }
     }
 }

@@ -1,12 +1,10 @@
-using System;
-
 namespace AppService.Core.Models.FND.History
 {
     public class ImmzProcedureDto
     {
         public string Code { get; set; }
         public int MedId { get; set; }
-        public Guid ProcedureId { get; set; }
+        public string ProcedureId { get; set; }
         public string ShortDescription { get; set; }
     }
 }

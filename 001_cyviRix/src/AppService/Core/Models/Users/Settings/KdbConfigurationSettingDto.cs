@@ -1,7 +1,9 @@
+using System;
+
 namespace AppService.Core.Models.Users.Settings
 {
     public class KdbConfigurationSettingDto
     {
-        public string KdbConfigurationId { get; set; }
+        public Guid? KdbConfigurationId { get; set; }
     }
 }

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Appointments.SubTypes
+{
+    public class AppointmentStatusDto
+    {
+    }
+}

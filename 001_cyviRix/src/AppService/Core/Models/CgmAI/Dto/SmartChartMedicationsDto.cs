@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.CgmAI.Dto
+{
+    public class SmartChartMedicationsDto
+    {
+    }
+}

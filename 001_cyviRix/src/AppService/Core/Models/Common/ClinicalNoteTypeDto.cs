@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Common
+{
+    public class ClinicalNoteTypeDto
+    {
+    }
+}

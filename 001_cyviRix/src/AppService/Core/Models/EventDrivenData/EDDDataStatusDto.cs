@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.EventDrivenData
+{
+    public class EDDDataStatusDto
+    {
+    }
+}

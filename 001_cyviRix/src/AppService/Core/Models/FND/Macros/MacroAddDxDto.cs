@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.FND.Macros
+{
+    public class MacroAddDxDto
+    {
+    }
+}

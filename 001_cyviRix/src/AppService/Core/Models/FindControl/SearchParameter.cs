@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.FindControl
+{
+    public class SearchParameter
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Identity
+{
+    public class TokenReponseDto
+    {
+    }
+}

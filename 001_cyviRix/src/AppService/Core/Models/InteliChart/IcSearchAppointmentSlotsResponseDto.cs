@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.InteliChart
+{
+    public class IcSearchAppointmentSlotsResponseDto
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Lists
+{
+    public class CtReconciliationDto
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Macros
+{
+    public class MacroPatientDto
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace AppService.Core.Models.Messages
+{
+    public enum MessageStatus
+    {
+        AddedToSendQueue,
+        Approved,
+        Complete,
+        Completed,
+        NotCompleted
+    }
+}

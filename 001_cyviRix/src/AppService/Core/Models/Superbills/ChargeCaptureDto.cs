@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Superbills
+{
+    public class ChargeCaptureDto
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.Users
+{
+    public class RoleDto
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AppService.Core.Models.ValvivexAI.FND
+{
+    public class SoapNoteResponseDto
+    {
+    }
+}
