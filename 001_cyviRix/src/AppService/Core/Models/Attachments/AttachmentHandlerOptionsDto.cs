@@ -2,7 +2,7 @@ namespace AppService.Core.Models.Attachments
 {
     public class AttachmentHandlerOptionsDto
     {
-        public object AutoOpen { get; set; }
+        public bool AutoOpen { get; set; }
         public string Extension { get; set; }
         public object HandlerAQN { get; set; }
     }

@@ -5,6 +5,6 @@ namespace AppService.Core.Models.Attachments
     public class EditAttachmentDto
     {
         public Guid AttachmentUid { get; set; }
-        public object Data { get; set; }
+        public string Data { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace AppService.Core.Models.CarePlan
         public Guid PatientCP_CareTeamUid { get; set; }
         public Guid? PersonContactUid { get; set; }
         public Guid? ProviderUid { get; set; }
-        public object Relationship { get; set; }
+        public string Relationship { get; set; }
         public Guid? UserUid { get; set; }
     }
 }

@@ -8,7 +8,7 @@ namespace AppService.Core.Models.CarePlan
     {
         public bool Achieved { get; set; }
         public TimeFrameTypeDto AchievedDateTimeFrame { get; set; }
-        public Guid? AnswerUid { get; set; }
+        public Guid AnswerUid { get; set; }
         public string Author { get; set; }
         public TimeFrameTypeDto DateToAchieveTimeFrame { get; set; }
         public TimeFrameTypeDto EndDateTimeFrame { get; set; }

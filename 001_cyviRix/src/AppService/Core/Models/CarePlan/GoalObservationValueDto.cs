@@ -5,6 +5,6 @@ namespace AppService.Core.Models.CarePlan
         public string GoalValue { get; set; }
         public cyviRix.Prm.BusinessObject.PatientCP_GoalHistoryBase.Operators Operator { get; set; }
         public string Value1 { get; set; }
-        public object Value2 { get; set; }
+        public string Value2 { get; set; }
     }
 }

@@ -6,6 +6,6 @@ namespace AppService.Core.Models.CarePlan
     {
         public Guid ControlTypeUid { get; set; }
         public bool IsBloodpressure { get; set; }
-        public Guid? ObservationItemUid { get; set; }
+        public Guid ObservationItemUid { get; set; }
     }
 }

@@ -8,7 +8,7 @@ namespace AppService.Core.Models.CarePlan
         public string AssociatedValue { get; set; }
         public DateTime? MostRecentPerformDate { get; set; }
         public string MostRecentValue { get; set; }
-        public Guid? ObservationItemUid { get; set; }
+        public Guid ObservationItemUid { get; set; }
         public string UnitOfMeasure { get; set; }
     }
 }

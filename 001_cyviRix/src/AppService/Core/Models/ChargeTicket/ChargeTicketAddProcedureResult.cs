@@ -10,7 +10,7 @@ namespace AppService.Core.Models.ChargeTicket
         public object AddedSPCodes { get; set; }
         public List<Guid> AddedSPIds { get; set; }
         public List<string> Errors { get; set; }
-        public object ImmunizationsChanged { get; set; }
+        public bool ImmunizationsChanged { get; set; }
         public List<string> SOsAddedMessages { get; set; }
         public List<string> SPsAddedMessages { get; set; }
         public bool ShouldRunDrugScreening { get; set; }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.ChargeTicket
     public class ChargeTicketDeleteProcedureResult
     {
         public List<string> Errors { get; set; }
-        public object ImmunizationsChanged { get; set; }
+        public bool ImmunizationsChanged { get; set; }
         public List<string> SOsDeletedMessages { get; set; }
         public List<string> SPsDeletedMessages { get; set; }
     }

@@ -14,7 +14,7 @@ namespace AppService.Core.Models.ChargeTicket
         string LaboratoryId { get; set; }
         object Modifiers { get; set; }
         string NegationReasonId { get; set; }
-        object Pk { get; set; }
+        Guid Pk { get; set; }
         string ProcedureCategoryId { get; set; }
         Guid ProcedureId { get; set; }
         string ProcedurePanelId { get; set; }

@@ -10,7 +10,7 @@ namespace AppService.Core.Models.Common
         public Guid MacroGroupUid { get; set; }
         public object ModifyAllowed { get; set; }
         public object NewAllowed { get; set; }
-        public object UserDefined { get; set; }
+        public bool UserDefined { get; set; }
         public Guid UserGroupUid { get; set; }
         public Guid UserUid { get; set; }
     }

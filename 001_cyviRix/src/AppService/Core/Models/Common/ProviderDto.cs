@@ -15,7 +15,7 @@ namespace AppService.Core.Models.Common
         public string Id { get; set; }
         public bool IsLicensedForAMBI { get; set; }
         public string LastName { get; set; }
-        public object ProviderLicense { get; set; }
+        public string ProviderLicense { get; set; }
         public string SpecialityName { get; set; }
     }
 }

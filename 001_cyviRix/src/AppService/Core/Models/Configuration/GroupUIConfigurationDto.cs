@@ -7,7 +7,7 @@ namespace AppService.Core.Models.Configuration
         public string DataTypeId { get; set; }
         public DateTime LastModifiedDate { get; set; }
         public string Name { get; set; }
-        public object Pk { get; set; }
-        public object UserDefined { get; set; }
+        public Guid Pk { get; set; }
+        public bool UserDefined { get; set; }
     }
 }

@@ -4,7 +4,7 @@ namespace AppService.Core.Models.Configuration
 {
     public class TileConfigurationDto
     {
-        public object Data { get; set; }
+        public string Data { get; set; }
         public string TileConfigurationId { get; set; }
         public Guid TileTypeId { get; set; }
         public string UIConfigurationId { get; set; }

@@ -1,9 +1,11 @@
+using System;
+
 namespace AppService.Core.Models.Configuration
 {
     public class UIConfigurationDto
     {
-        public object Data { get; set; }
+        public string Data { get; set; }
         public string DataTypeId { get; set; }
-        public object Pk { get; set; }
+        public Guid Pk { get; set; }
     }
 }

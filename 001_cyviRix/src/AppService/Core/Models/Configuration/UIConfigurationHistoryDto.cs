@@ -12,7 +12,7 @@ namespace AppService.Core.Models.Configuration
         public bool IsPublished { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public object Pk { get; set; }
+        public Guid Pk { get; set; }
         public string UIConfigurationId { get; set; }
     }
 }

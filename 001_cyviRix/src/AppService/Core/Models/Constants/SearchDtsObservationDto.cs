@@ -11,6 +11,6 @@ namespace AppService.Core.Models.Constants
         public string ObservationName { get; set; }
         public DateTime PerformDate { get; set; }
         public string Value1 { get; set; }
-        public object Value2 { get; set; }
+        public string Value2 { get; set; }
     }
 }

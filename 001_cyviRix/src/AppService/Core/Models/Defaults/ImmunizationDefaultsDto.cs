@@ -5,13 +5,13 @@ namespace AppService.Core.Models.Defaults
     public class ImmunizationDefaultsDto
     {
         public DateTime? DateOnVIS { get; set; }
-        public string ExpirationDate { get; set; }
+        public DateTime ExpirationDate { get; set; }
         public Guid TypeofVaccineDefaultUid { get; set; }
         public Guid? TypeofVaccineId { get; set; }
         public Guid? VFCEligibilityId { get; set; }
-        public object VaccineDose { get; set; }
+        public string VaccineDose { get; set; }
         public Guid? VaccineFundingSourceId { get; set; }
-        public object VaccineLotNo { get; set; }
+        public string VaccineLotNo { get; set; }
         public Guid? VaccineMfrId { get; set; }
         public Guid? VaccineRouteId { get; set; }
         public Guid? VaccineSiteId { get; set; }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.DocBuddy
     public class DocBuddyPatientProblemHxDto
     {
         public bool Inactive { get; set; }
-        public object NotesHTML { get; set; }
+        public string NotesHTML { get; set; }
         public object NotesRTF { get; set; }
         public Guid PatientProblemUid { get; set; }
         public string VisitDiagnosisUid { get; set; }

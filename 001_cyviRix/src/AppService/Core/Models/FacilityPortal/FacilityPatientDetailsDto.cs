@@ -7,6 +7,6 @@ namespace AppService.Core.Models.FacilityPortal
         public string LastName { get; set; }
         public object PatientPrograms { get; set; }
         public string Provider { get; set; }
-        public object ServiceSite { get; set; }
+        public string ServiceSite { get; set; }
     }
 }

@@ -5,8 +5,8 @@ namespace AppService.Core.Models.FacilityPortal
     public class FacilityPortalReplyMessageDto
     {
         public string Body { get; set; }
-        public string DueDate { get; set; }
-        public Guid MessageId { get; set; }
+        public DateTime? DueDate { get; set; }
+        public string MessageId { get; set; }
         public Guid UrgencyId { get; set; }
     }
 }

@@ -6,10 +6,10 @@ namespace AppService.Core.Models.FacilityPortal
     {
         public DateTime CreatedDate { get; set; }
         public DateTime? DateCompleted { get; set; }
-        public object Header { get; set; }
+        public string Header { get; set; }
         public bool IsCompleted { get; set; }
         public bool IsDanger { get; set; }
-        public Guid MessageId { get; set; }
+        public string MessageId { get; set; }
         public Guid MessageSubTypeId { get; set; }
         public string MessageTypeId { get; set; }
         public string PatientFirstName { get; set; }

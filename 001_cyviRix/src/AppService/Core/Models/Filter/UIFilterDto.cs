@@ -4,7 +4,7 @@ namespace AppService.Core.Models.Filter
 {
     public class UIFilterDto
     {
-        public object Data { get; set; }
+        public string Data { get; set; }
         public string FilterTypeId { get; set; }
         public bool IsDefault { get; set; }
         public string Name { get; set; }

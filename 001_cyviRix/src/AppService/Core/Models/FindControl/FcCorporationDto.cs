@@ -16,6 +16,6 @@ namespace AppService.Core.Models.FindControl
         public FcPhoneDto Phone4 { get; set; }
         public string PrimaryContact { get; set; }
         public string SecondaryContact { get; set; }
-        public object UserDefined { get; set; }
+        public bool UserDefined { get; set; }
     }
 }

@@ -8,6 +8,6 @@ namespace AppService.Core.Models.FindControl
         public string IndustryCode { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public object UserDefined { get; set; }
+        public bool UserDefined { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace AppService.Core.Models.FindControl
     {
         public object AcceptAssignment { get; set; }
         public object AcceptAssignmentLabOnly { get; set; }
-        public Guid? AccountTypeUid { get; set; }
+        public Guid AccountTypeUid { get; set; }
         public Guid AlternateInsurancePlanUid { get; set; }
         public Guid? AmountAllowedFeeScheduleUid { get; set; }
         public Guid? AutoWriteoffCreditTypeUid { get; set; }
@@ -44,7 +44,7 @@ namespace AppService.Core.Models.FindControl
         public Guid PrmRuleGroupUid { get; set; }
         public IList<FcMapItemDto> ProcedureCodeMapping { get; set; }
         public bool ReferralRequired { get; set; }
-        public Guid? ReimbursementRuleUid { get; set; }
+        public Guid ReimbursementRuleUid { get; set; }
         public IList<Guid> RelInsuranceCarrierProviderExclusion { get; set; }
         public bool RequiresABNChecking { get; set; }
         public Guid ScrubProfileUid { get; set; }

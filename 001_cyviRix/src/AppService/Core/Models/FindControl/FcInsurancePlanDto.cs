@@ -4,7 +4,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcInsurancePlanDto
     {
-        public Guid? AccountTypeUid { get; set; }
+        public Guid AccountTypeUid { get; set; }
         public FcAddressDto Address { get; set; }
         public Guid? AmountAllowedFeeScheduleUid { get; set; }
         public Guid? AutoWriteoffCreditTypeUid { get; set; }
@@ -30,7 +30,7 @@ namespace AppService.Core.Models.FindControl
         public FcPhoneDto Phone4 { get; set; }
         public object PreferredLaboratoriesUid { get; set; }
         public bool ReferralRequired { get; set; }
-        public Guid? ReimbursementRuleUid { get; set; }
+        public Guid ReimbursementRuleUid { get; set; }
         public bool UseCarrierAddress { get; set; }
         public bool UseCarrierAmountAllowedFeeSchedule { get; set; }
         public bool UseCarrierAutoWriteoffCreditType { get; set; }

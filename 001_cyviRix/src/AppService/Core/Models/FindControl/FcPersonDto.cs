@@ -8,7 +8,7 @@ namespace AppService.Core.Models.FindControl
         public FcAddressDto Address2 { get; set; }
         public string AkaFirstName { get; set; }
         public string AkaLastName { get; set; }
-        public object BadAddress1 { get; set; }
+        public bool BadAddress1 { get; set; }
         public DateTime? BirthDate { get; set; }
         public Guid BirthGenderUid { get; set; }
         public DateTime? BirthTime { get; set; }
@@ -18,9 +18,9 @@ namespace AppService.Core.Models.FindControl
         public string DriverLicenseNumber { get; set; }
         public string DriverLicenseState { get; set; }
         public string Email1 { get; set; }
-        public object Email1MessagingAllowed { get; set; }
+        public bool Email1MessagingAllowed { get; set; }
         public string Email2 { get; set; }
-        public object Email2MessagingAllowed { get; set; }
+        public bool Email2MessagingAllowed { get; set; }
         public Guid[] EthnicityUids { get; set; }
         public string FirstName { get; set; }
         public Guid GenderIdentityUid { get; set; }
@@ -28,37 +28,37 @@ namespace AppService.Core.Models.FindControl
         public bool Hispanic { get; set; }
         public string Id { get; set; }
         public bool Inactive { get; set; }
-        public object InterpreterRequired { get; set; }
+        public bool InterpreterRequired { get; set; }
         public Guid LanguageUid { get; set; }
         public string LastName { get; set; }
         public Guid LivesWithPersonUid { get; set; }
         public string MaidenName { get; set; }
         public Guid MaritalStatusUid { get; set; }
         public string MiddleName { get; set; }
-        public object NoEmailAddressProvided { get; set; }
+        public bool NoEmailAddressProvided { get; set; }
         public string Notes { get; set; }
         public Guid PatientCenterUid { get; set; }
         public Guid PersonUid { get; set; }
         public FcPhoneDto Phone1 { get; set; }
-        public object Phone1MessagingAllowed { get; set; }
+        public bool Phone1MessagingAllowed { get; set; }
         public bool Phone1SmsEnabledDefault { get; set; }
         public FcPhoneDto Phone2 { get; set; }
-        public object Phone2MessagingAllowed { get; set; }
+        public bool Phone2MessagingAllowed { get; set; }
         public bool Phone2SmsEnabledDefault { get; set; }
         public FcPhoneDto Phone3 { get; set; }
-        public object Phone3MessagingAllowed { get; set; }
+        public bool Phone3MessagingAllowed { get; set; }
         public bool Phone3SmsEnabledDefault { get; set; }
         public FcPhoneDto Phone4 { get; set; }
-        public object Phone4MessagingAllowed { get; set; }
+        public bool Phone4MessagingAllowed { get; set; }
         public bool Phone4SmsEnabledDefault { get; set; }
         public Guid PhotoAttachmentUid { get; set; }
-        public object PreferredContactMethod { get; set; }
+        public string PreferredContactMethod { get; set; }
         public string Prefix { get; set; }
         public Guid PronounUid { get; set; }
         public Guid[] RaceUids { get; set; }
         public Guid SexualOrientationUid { get; set; }
         public string SocialSecurityNumber { get; set; }
         public string Suffix { get; set; }
-        public object TranslatorRequired { get; set; }
+        public bool TranslatorRequired { get; set; }
     }
 }

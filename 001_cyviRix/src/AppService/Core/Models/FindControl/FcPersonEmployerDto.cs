@@ -4,7 +4,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcPersonEmployerDto
     {
-        public object Department { get; set; }
+        public string Department { get; set; }
         public int DisplayOrder { get; set; }
         public string EmployerName { get; set; }
         public Guid EmployerUid { get; set; }

@@ -12,7 +12,7 @@ namespace AppService.Core.Models.FindControl
         public string ClinicName { get; set; }
         public string ExternalID { get; set; }
         public string Id { get; set; }
-        public object InactivateFaxOnly { get; set; }
+        public bool InactivateFaxOnly { get; set; }
         public bool Inactive { get; set; }
         public FcPharmacyClearinghouseDto.InterfaceDetailsDto InterfaceDetails { get; set; }
         public string Notes { get; set; }

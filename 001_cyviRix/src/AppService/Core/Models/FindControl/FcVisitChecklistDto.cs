@@ -7,6 +7,6 @@ namespace AppService.Core.Models.FindControl
         public bool Inactive { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public object UserDefined { get; set; }
+        public bool UserDefined { get; set; }
     }
 }

@@ -4,8 +4,8 @@ namespace AppService.Core.Models.FindControl
 {
     public class FindControlStoredProcedureSearchParameters
     {
-        public object BeginningWildCard { get; set; }
-        public object EndingWildCard { get; set; }
+        public bool BeginningWildCard { get; set; }
+        public bool EndingWildCard { get; set; }
         public int MaxRows { get; set; }
         public List<string> SearchColumns { get; set; }
         public string SearchText { get; set; }

@@ -6,6 +6,6 @@ namespace AppService.Core.Models.FindControl
     {
         public List<ControlConfigSettingDto> ControlConfigSettings { get; set; }
         public string ControlType { get; set; }
-        public object Warnings { get; set; }
+        public List<string> Warnings { get; set; }
     }
 }

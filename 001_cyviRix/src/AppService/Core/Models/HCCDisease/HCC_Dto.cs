@@ -6,7 +6,7 @@ namespace AppService.Core.Models.HCCDisease
         public HCCResultDetailDto DxDetail { get; set; }
         public double HCC { get; set; }
         public object HccCategoryTotal { get; set; }
-        public int HccModelCat { get; set; }
+        public string HccModelCat { get; set; }
         public bool InCurrentVisit { get; set; }
         public int Value { get; set; }
     }

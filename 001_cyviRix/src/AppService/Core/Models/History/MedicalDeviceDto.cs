@@ -20,14 +20,14 @@ namespace AppService.Core.Models.History
         public string DeviceName { get; set; }
         public string DonationId { get; set; }
         public string ErrorMessage { get; set; }
-        public string ExpirationDate { get; set; }
+        public DateTime ExpirationDate { get; set; }
         public Guid GroupingId { get; set; }
         public bool Inactive { get; set; }
         public DateTime InactiveDate { get; set; }
         public bool IsCurrentHistoryRow { get; set; }
         public bool IsDelete { get; set; }
         public string IssuingAgency { get; set; }
-        public int LotNumber { get; set; }
+        public string LotNumber { get; set; }
         public string ManufacturingDate { get; set; }
         public Guid? MedicalDeviceStatusId { get; set; }
         public string MedicalDeviceStatusName { get; set; }
@@ -36,10 +36,10 @@ namespace AppService.Core.Models.History
         public string Notes { get; set; }
         public Guid PatientId { get; set; }
         public string PatientMedicalDeviceHistoryId { get; set; }
-        public DateTime? Sequence { get; set; }
+        public int Sequence { get; set; }
         public string SerialNumber { get; set; }
         public string UniqueDeviceIdentifier { get; set; }
-        public DateTime? VisitDate { get; set; }
+        public DateTime VisitDate { get; set; }
         public Guid VisitId { get; set; }
     }
 }

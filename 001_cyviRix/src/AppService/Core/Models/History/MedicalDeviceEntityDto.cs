@@ -26,10 +26,10 @@ namespace AppService.Core.Models.History
         public string Notes { get; set; }
         public Guid PatientId { get; set; }
         public Guid PatientMedicalDeviceId { get; set; }
-        public DateTime? Sequence { get; set; }
+        public int Sequence { get; set; }
         public string UniqueDeviceId { get; set; }
         public string UniqueDeviceXml { get; set; }
-        public DateTime? VisitDate { get; set; }
+        public DateTime VisitDate { get; set; }
         public Guid VisitId { get; set; }
     }
 }

@@ -6,18 +6,18 @@ namespace AppService.Core.Models.JalvoTec
     {
         public string Code10 { get; set; }
         public string Code9 { get; set; }
-        public object HccCommunityFactors { get; set; }
-        public int HccModelCat { get; set; }
+        public string HccCommunityFactors { get; set; }
+        public string HccModelCat { get; set; }
         public bool Inactive { get; set; }
         public bool IsPatientProblem { get; set; }
-        public DateTime? LastDiagnosisDate { get; set; }
+        public DateTime LastDiagnosisDate { get; set; }
         public string LexicalCode { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public string OnsetDate { get; set; }
+        public DateTime OnsetDate { get; set; }
         public Guid PatientProblemUid { get; set; }
-        public object Pk { get; set; }
-        public DateTime? VisitDate { get; set; }
+        public Guid Pk { get; set; }
+        public DateTime VisitDate { get; set; }
         public string VisitDiagnosisUid { get; set; }
         public Guid VisitUid { get; set; }
     }

@@ -6,12 +6,12 @@ namespace AppService.Core.Models.JalvoTec
     {
         public string Code10 { get; set; }
         public int DisplayOrder { get; set; }
-        public object HccCommunityFactors { get; set; }
-        public int HccModelCat { get; set; }
+        public string HccCommunityFactors { get; set; }
+        public string HccModelCat { get; set; }
         public string LexicalCode { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public DateTime? VisitDate { get; set; }
+        public DateTime VisitDate { get; set; }
         public string VisitDiagnosisUid { get; set; }
         public Guid VisitUid { get; set; }
     }

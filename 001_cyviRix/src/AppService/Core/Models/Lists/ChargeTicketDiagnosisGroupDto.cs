@@ -9,7 +9,7 @@ namespace AppService.Core.Models.Lists
         {
             public Guid ChargeTicketDiagnosisId { get; set; }
             public object DiagnosisCode10 { get; set; }
-            public object DiagnosisCode9 { get; set; }
+            public string DiagnosisCode9 { get; set; }
             public string DiagnosisName { get; set; }
             public int DisplayOrder { get; set; }
         }

@@ -14,6 +14,6 @@ namespace AppService.Core.Models.Lists
         public string ExternalId { get; set; }
         public string ExternalTypeId { get; set; }
         public string Id { get; set; }
-        public object ServiceSite { get; set; }
+        public string ServiceSite { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace AppService.Core.Models.Lists
     {
         public string Code { get; set; }
         public string DescriptionAndCode { get; set; }
-        public object DescriptionAndCodeWithModifiers { get; set; }
+        public string DescriptionAndCodeWithModifiers { get; set; }
         public string Notes { get; set; }
         public string ProcedureCodeTypeName { get; set; }
         public Guid ProcedureId { get; set; }

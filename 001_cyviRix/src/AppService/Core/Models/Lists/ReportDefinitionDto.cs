@@ -1,13 +1,11 @@
-using System;
-
 namespace AppService.Core.Models.Lists
 {
     public class ReportDefinitionDto
     {
-        public object Definition { get; set; }
+        public string Definition { get; set; }
         public string Name { get; set; }
-        public Guid ReportId { get; set; }
+        public string ReportId { get; set; }
         public string ReportRdlId { get; set; }
-        public object UserDefined { get; set; }
+        public bool UserDefined { get; set; }
     }
 }

@@ -4,9 +4,9 @@ namespace AppService.Core.Models.Medication
 {
     public class ChangePrescriptionFromHistoryOnlyResponseDto
     {
-        public string ChangeRxRelPatientMedicationId { get; set; }
+        public Guid ChangeRxRelPatientMedicationId { get; set; }
         public Guid ChangeRxRelVisitMedicationId { get; set; }
-        public string ChangeRxVisitId { get; set; }
-        public string DiscontinuedRelPatientMedicationId { get; set; }
+        public Guid ChangeRxVisitId { get; set; }
+        public Guid DiscontinuedRelPatientMedicationId { get; set; }
     }
 }

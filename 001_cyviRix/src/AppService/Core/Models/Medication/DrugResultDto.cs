@@ -12,7 +12,7 @@ namespace AppService.Core.Models.Medication
             Household
         }
 
-        public bool CanSkipSigwriter { get; set; }
+        public Guid CanSkipSigwriter { get; set; }
         public DrugDto Drug { get; set; }
         public string ProviderDefaultSIGName { get; set; }
         public Guid? RelPatientMedicationId { get; set; }

@@ -13,7 +13,7 @@ namespace AppService.Core.Models.Medication
         public class UserDefinedMedicationScreening
         {
             public NormalizedSeverityLevel OverallSeverityLevel { get; set; }
-            public object Warnings { get; set; }
+            public List<string> Warnings { get; set; }
         }
 
         public class UserDefinedAllergyWarning
@@ -24,7 +24,7 @@ namespace AppService.Core.Models.Medication
         public class UserDefinedAllergyScreening
         {
             public NormalizedSeverityLevel OverallSeverityLevel { get; set; }
-            public object Warnings { get; set; }
+            public List<string> Warnings { get; set; }
         }
 
         public class ProspectiveDrug
@@ -178,7 +178,7 @@ namespace AppService.Core.Models.Medication
         public class ActXScreening
         {
             public NormalizedSeverityLevel OverallSeverityLevel { get; set; }
-            public object Warnings { get; set; }
+            public List<string> Warnings { get; set; }
         }
 
         public object ActXResult { get; set; }

@@ -46,12 +46,12 @@ namespace AppService.Core.Models.Medication
         public MedicationCategoryDto Category { get; set; }
         public bool DispenseAsWritten { get; set; }
         public DrugDto Drug { get; set; }
-        public object DrugWaste { get; set; }
-        public string ExpirationDate { get; set; }
+        public string DrugWaste { get; set; }
+        public DateTime ExpirationDate { get; set; }
         public object FormularyResults { get; set; }
         public bool FromDesktop { get; set; }
         public bool IncludeMonograph { get; set; }
-        public object Initials { get; set; }
+        public string Initials { get; set; }
         public SigwriterResultsDto.InstructionDto Instruction { get; set; }
         public bool IsAdministered { get; set; }
         public bool IsHighRiskMedication { get; set; }
@@ -76,8 +76,8 @@ namespace AppService.Core.Models.Medication
         public Guid? RelVisitMedicationId { get; set; }
         public int? RepeatSigCount { get; set; }
         public MedicationRouteDto Route { get; set; }
-        public object ScreeningOverride { get; set; }
-        public object ScreeningResult { get; set; }
+        public string ScreeningOverride { get; set; }
+        public string ScreeningResult { get; set; }
         public bool SendIsSpecialty { get; set; }
         public bool SendPriorAuth { get; set; }
         public DateTime? SpecialtySureScriptsDownloadDateTime { get; set; }

@@ -4,10 +4,10 @@ namespace AppService.Core.Models.Messages
 {
     public class MessageCenterMessageDto
     {
-        public DateTime? ApproveDate { get; set; }
+        public DateTime ApproveDate { get; set; }
         public DateTime? DateCompleted { get; set; }
         public DateTime DateToBeCompleted { get; set; }
         public DateTime LastModifiedDate { get; set; }
-        public object Pk { get; set; }
+        public Guid Pk { get; set; }
     }
 }

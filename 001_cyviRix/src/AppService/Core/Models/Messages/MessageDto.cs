@@ -5,9 +5,9 @@ namespace AppService.Core.Models.Messages
     public class MessageDto
     {
         public DateTime CreatedDateTime { get; set; }
-        public string DueDate { get; set; }
+        public DateTime DueDate { get; set; }
         public string EDDResultStatus { get; set; }
-        public object Header { get; set; }
+        public string Header { get; set; }
         public string Id { get; set; }
         public bool IsCompleted { get; set; }
         public bool IsOverDue { get; set; }
@@ -24,7 +24,7 @@ namespace AppService.Core.Models.Messages
         public string SubTypeId { get; set; }
         public string Type { get; set; }
         public string TypeId { get; set; }
-        public string Urgency { get; set; }
+        public Guid Urgency { get; set; }
         public object UrgencyColor { get; set; }
         public string UrgencyId { get; set; }
     }

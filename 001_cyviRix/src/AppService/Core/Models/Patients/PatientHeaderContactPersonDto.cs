@@ -4,6 +4,6 @@ namespace AppService.Core.Models.Patients
     {
         public string FullName { get; set; }
         public string PhoneNumber { get; set; }
-        public object Relationship { get; set; }
+        public string Relationship { get; set; }
     }
 }

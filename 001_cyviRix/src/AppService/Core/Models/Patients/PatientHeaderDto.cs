@@ -26,7 +26,7 @@ namespace AppService.Core.Models.Patients
         public object HieIntegrationPartners { get; set; }
         public Guid? HmRuleId { get; set; }
         public object Insurances { get; set; }
-        public object Interpreter { get; set; }
+        public bool Interpreter { get; set; }
         public bool IsCDSRuleOverdue { get; set; }
         public bool IsPreferredContact { get; set; }
         public DateTime? LastAppointmentDate { get; set; }
@@ -45,6 +45,6 @@ namespace AppService.Core.Models.Patients
         public string PreferredLanguage { get; set; }
         public object Programs { get; set; }
         public string ServiceSite { get; set; }
-        public object Translator { get; set; }
+        public bool Translator { get; set; }
     }
 }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.SSRS
 {
     public class ReportControlsDto
     {
-        public object Data { get; set; }
+        public string Data { get; set; }
         public bool IsExcel { get; set; }
         public string UIConfigurationId { get; set; }
     }

@@ -2,8 +2,8 @@ namespace AppService.Core.Models.Site
 {
     public class ClientProductParametersDto
     {
-        public bool? EnableAngularListEditor { get; set; }
-        public bool? EnableAngularReports { get; set; }
-        public bool? EnableBoldReportsDebug { get; set; }
+        public bool EnableAngularListEditor { get; set; }
+        public bool EnableAngularReports { get; set; }
+        public bool EnableBoldReportsDebug { get; set; }
     }
 }

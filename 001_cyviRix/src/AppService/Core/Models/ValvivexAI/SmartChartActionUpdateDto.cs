@@ -2,6 +2,6 @@ namespace AppService.Core.Models.ValvivexAI
 {
     public class SmartChartActionUpdateDto
     {
-        public object Data { get; set; }
+        public string Data { get; set; }
     }
 }

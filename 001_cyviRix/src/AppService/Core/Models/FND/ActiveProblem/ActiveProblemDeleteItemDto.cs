@@ -1,8 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.FND.ActiveProblem
 {
     public class ActiveProblemDeleteItemDto
     {
-        public object Pk { get; set; }
+        public Guid Pk { get; set; }
         public object ReasonForDelete { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using AppService.Core.Models.Common;
 
 namespace AppService.Core.Models.FND.ActiveProblem
@@ -7,7 +8,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public bool DeleteItem { get; set; }
         public bool DuplicateItem { get; set; }
         public bool LapsedItem { get; set; }
-        public object Pk { get; set; }
+        public Guid Pk { get; set; }
         public object ReasonForDelete { get; set; }
         public bool ResolvedInactiveItem { get; set; }
         public TimeFrameTypeDto ResolvedTimeFrame { get; set; }

@@ -11,7 +11,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public DstDxTextDto CurrentDxPlan { get; set; }
         public DstDxTextDto CurrentUserPreviousAssessment { get; set; }
         public DstDxTextDto CurrentUserPreviousDxPlan { get; set; }
-        public object DSMAxis { get; set; }
+        public string DSMAxis { get; set; }
         public string Description { get; set; }
         public string DiagnosisType { get; set; }
         public Guid DxTileConfigurationId { get; set; }
@@ -24,7 +24,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public string Notes { get; set; }
         public int OccurrenceCount { get; set; }
         public TimeFrameTypeDto OnsetTimeFrame { get; set; }
-        public object Pk { get; set; }
+        public Guid Pk { get; set; }
         public DstDxTextDto PreviousAssessment { get; set; }
         public DstDxTextDto PreviousDxPlan { get; set; }
         public AppService.Core.Models.FND.DST.DstDxTextDto PreviousDxPlanSameNoteType { get; set; }

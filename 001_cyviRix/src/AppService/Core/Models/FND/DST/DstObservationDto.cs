@@ -10,7 +10,7 @@ namespace AppService.Core.Models.FND.DST
         public bool IsVitals { get; set; }
         public string ObservationName { get; set; }
         public DateTime PerformDate { get; set; }
-        public object Pk { get; set; }
+        public Guid Pk { get; set; }
         public DstObservationValueDto Result { get; set; }
         public DstObservationValueDto[] Trend { get; set; }
         public string UnitOfMeasure { get; set; }

@@ -3,6 +3,6 @@ namespace AppService.Core.Models.FND.DST
     public class DstObservationValueDto
     {
         public string Value1 { get; set; }
-        public object Value2 { get; set; }
+        public string Value2 { get; set; }
     }
 }

@@ -3,6 +3,6 @@ namespace AppService.Core.Models.FND.FndVisitProcedure
     public class DeletedVisitProcedureResultDto
     {
         public bool HasValue { get; set; }
-        public object ImmunizationsChanged { get; set; }
+        public bool ImmunizationsChanged { get; set; }
     }
 }

@@ -4,7 +4,7 @@ namespace AppService.Core.Models.FND.History
 {
     public class HistoryAnswer
     {
-        public Guid? AnswerId { get; set; }
+        public Guid AnswerId { get; set; }
         public string AnswerName { get; set; }
     }
 }

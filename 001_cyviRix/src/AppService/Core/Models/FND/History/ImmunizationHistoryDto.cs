@@ -9,7 +9,7 @@ namespace AppService.Core.Models.FND.History
         public object Contraindications { get; set; }
         public DateTime? DateOnVIS { get; set; }
         public DateTime? DateVISGiven { get; set; }
-        public string ExpirationDate { get; set; }
+        public DateTime ExpirationDate { get; set; }
         public ImmunizationHistoryTypes HistoryType { get; set; }
         public Guid ImmunizationHistoryId { get; set; }
         public string ImmzCompletionId { get; set; }
@@ -20,7 +20,7 @@ namespace AppService.Core.Models.FND.History
         public string NDC11 { get; set; }
         public string Notes { get; set; }
         public Guid PatientId { get; set; }
-        public object PatientRefused { get; set; }
+        public bool PatientRefused { get; set; }
         public object PrintedInLast24Hours { get; set; }
         public Guid? TypeofVaccineId { get; set; }
         public string TypeofVaccineName { get; set; }

@@ -4,8 +4,8 @@ namespace AppService.Core.Models.FND.History
 {
     public class ImmzCPIIDto
     {
-        public DateTime? EffectiveDate { get; set; }
-        public string ExpirationDate { get; set; }
+        public DateTime EffectiveDate { get; set; }
+        public DateTime ExpirationDate { get; set; }
         public Guid ImmunizationHistoryId { get; set; }
         public Guid? ImmzCPIIId { get; set; }
         public Guid ImmzContraindicationId { get; set; }

@@ -5,10 +5,10 @@ namespace AppService.Core.Models.FND.PatientCDS
 {
     public class PatientCDSDto
     {
-        public string DueDate { get; set; }
+        public DateTime DueDate { get; set; }
         public bool IsPastDue { get; set; }
         public DateTime? LastPerformDate { get; set; }
-        public object LastPerformProvider { get; set; }
+        public string LastPerformProvider { get; set; }
         public string Name { get; set; }
         public DateTime? PastDueDate { get; set; }
         public List<string> Procedures { get; set; }

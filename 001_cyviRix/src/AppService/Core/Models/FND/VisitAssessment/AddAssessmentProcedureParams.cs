@@ -1,5 +1,4 @@
 using System;
-using AppService.Core.Models.Users;
 using AppService.Core.Models.Users.Settings;
 using cyviRix.Prm.BusinessObject;
 
@@ -8,7 +7,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
     public class AddAssessmentProcedureParams
     {
         public bool AllowMulti { get; set; }
-        public CurrentUser CurrentUser { get; set; }
+        public Guid CurrentUser { get; set; }
         public CurrentUserSettingsDto CurrentUserSettings { get; set; }
         public Guid FormLayoutUid { get; set; }
         public Visit Visit { get; set; }

@@ -1,11 +1,11 @@
-using AppService.Core.Models.Users;
+using System;
 using AppService.Core.Models.Users.Settings;
 
 namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class AssessmentMoveForwardParams
     {
-        public CurrentUser CurrentUser { get; set; }
+        public Guid CurrentUser { get; set; }
         public CurrentUserSettingsDto CurrentUserSettings { get; set; }
         public AssessmentMoveForwardResultDto MoveForwardDto { get; set; }
     }

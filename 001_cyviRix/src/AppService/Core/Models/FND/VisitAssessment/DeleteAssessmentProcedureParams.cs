@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using AppService.Core.Models.Users;
 using cyviRix.Prm.BusinessObject;
 
 namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class DeleteAssessmentProcedureParams
     {
-        public CurrentUser CurrentUser { get; set; }
+        public Guid CurrentUser { get; set; }
         public Guid FormLayoutUid { get; set; }
         public IEnumerable<Guid> RestrictedVisitUids { get; set; }
         public Visit Visit { get; set; }

@@ -8,6 +8,6 @@ namespace AppService.Core.Models.FND.VisitCheckout
         public List<AppService.Core.Models.FND.DST.OrderServiceDetailDto> EMProcedures { get; set; }
         public object EMReminder { get; set; }
         public List<FndCheckoutSuperbillDto> Superbills { get; set; }
-        public DateTime? VisitDate { get; set; }
+        public DateTime VisitDate { get; set; }
     }
 }

@@ -12,7 +12,7 @@ namespace AppService.Core.Models.FND.VisitCheckout
         public bool SendOrderTaskMessage { get; set; }
         public List<Guid> SendOrderTaskUsers { get; set; }
         public object SortOrderingsDetails { get; set; }
-        public DateTime? VisitDate { get; set; }
+        public DateTime VisitDate { get; set; }
         public List<FndCheckoutOrderDto> orders { get; set; }
     }
 }

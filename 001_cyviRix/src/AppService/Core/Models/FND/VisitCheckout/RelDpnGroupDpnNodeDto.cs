@@ -8,7 +8,7 @@ namespace AppService.Core.Models.FND.VisitCheckout
 {
     public class RelDpnGroupDpnNodeDto
     {
-        public object Default { get; set; }
+        public string Default { get; set; }
         public int DisplayOrder { get; set; }
         public AppService.Core.Models.FND.Favorite.DpnNodeDto DpnNode { get; set; }
         public bool IsMultiSelect { get; set; }

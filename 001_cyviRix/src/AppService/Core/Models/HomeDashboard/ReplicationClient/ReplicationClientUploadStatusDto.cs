@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.HomeDashboard.ReplicationClient
 {
@@ -8,7 +9,7 @@ namespace AppService.Core.Models.HomeDashboard.ReplicationClient
         public DateTime? LastCompletedDate { get; set; }
         public object LastCompletedFailures { get; set; }
         public object LastCopiedObjectInProgress { get; set; }
-        public object Messages { get; set; }
+        public List<string> Messages { get; set; }
         public object Patients { get; set; }
         public bool Pending { get; set; }
         public object StartAt { get; set; }

@@ -7,7 +7,7 @@ namespace AppService.Core.Models.HomeDashboard.WaitingList
         public string AppointmentId { get; set; }
         public object GenderInitial { get; set; }
         public string MRN { get; set; }
-        public object PatientDOB { get; set; }
+        public string PatientDOB { get; set; }
         public Guid PatientId { get; set; }
         public string PhoneNumber { get; set; }
         public string Priority { get; set; }

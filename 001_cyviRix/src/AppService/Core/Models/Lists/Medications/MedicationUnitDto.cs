@@ -11,6 +11,6 @@ namespace AppService.Core.Models.Lists.Medications
         public string Notes { get; set; }
         public string PatientInstructions { get; set; }
         public string PrescriptionText { get; set; }
-        public object ProfessionalInstructions { get; set; }
+        public string ProfessionalInstructions { get; set; }
     }
 }

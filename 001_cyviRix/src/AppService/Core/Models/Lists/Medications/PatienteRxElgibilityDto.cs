@@ -4,6 +4,6 @@ namespace AppService.Core.Models.Lists.Medications
 {
     public class PatienteRxElgibilityDto
     {
-        public Guid? PatienteRxElgibilityUid { get; set; }
+        public Guid PatienteRxElgibilityUid { get; set; }
     }
 }

@@ -10,8 +10,8 @@ namespace AppService.Core.Models.Patients.Results
             public VitalColumnDto Column { get; set; }
             public string FormattedDescription { get; set; }
             public bool IsInRange { get; set; }
-            public string MetricValue1 { get; set; }
-            public string MetricValue2 { get; set; }
+            public decimal MetricValue1 { get; set; }
+            public decimal? MetricValue2 { get; set; }
             public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier1 { get; set; }
             public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier2 { get; set; }
             public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier3 { get; set; }

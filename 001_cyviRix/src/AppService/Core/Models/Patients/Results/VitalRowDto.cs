@@ -9,7 +9,7 @@ namespace AppService.Core.Models.Patients.Results
         public int DisplayOrder { get; set; }
         public bool HasObservationValues { get; set; }
         public string Name { get; set; }
-        public Guid? ObservationItemId { get; set; }
+        public Guid ObservationItemId { get; set; }
         public List<AppService.Core.Models.Patients.Results.RecentPatientVitalsDto.VitalObservation> Observations { get; set; }
         public ObservationSettingDto Setting1 { get; set; }
         public ObservationSettingDto Setting2 { get; set; }
