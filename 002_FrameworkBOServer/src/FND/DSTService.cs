@@ -24,8 +24,6 @@ using FrameworkBO.Server.FND;
 using FrameworkBO.Server.Interfaces.FND;
 using cyviRix.Framework;
 using cyviRix.Framework.Context;
-using cyviRix.Framework.Lib;
-using cyviRix.Framework.Utilities;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;

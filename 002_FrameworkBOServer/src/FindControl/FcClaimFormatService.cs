@@ -4,7 +4,6 @@ using AppService.Core.Models.FindControl;
 using FrameworkBO.Server.Interfaces.ApiInformation;
 using FrameworkBO.Server.Interfaces.FindControl;
 
-using FrameworkInterfaces;
 
 using Neo.Core;
 

@@ -6,7 +6,6 @@ using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Core.Mappers;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Util;
-using cyviRix.Framework.Data;
 using cyviRix.Framework.Xml;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

@@ -3,7 +3,6 @@ using AppService.Core.Constants;
 using AppService.Core.Models.FND.Metric;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces.Merge;
-using cyviRix.Framework.Services.Interfaces;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Constants;

@@ -4,7 +4,6 @@ using AppService.Core.Constants;
 using AppService.Core.Models.FND.Metric;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces.Metrics;
-using cyviRix.Framework.Services.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Constants;
 using cyviRix.FrameworkBO.Repositories.Interfaces;

@@ -2,7 +2,6 @@ using AppService.Core.Models.HomeDashboard;
 using AppService.Core.Services.Users;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces.OptimizeRx;
-using FrameworkInterfaces.Log;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;

@@ -2,7 +2,6 @@ using AppService.Core.Models.PatientResponsibilityEstimate.Service;
 using AppService.Core.Models.PatientResponsibilityEstimator.Controller;
 using AppService.Core.Models.PatientResponsibilityEstimator.Partner;
 using AppService.Frameworks.Validation;
-using Framework.Data;
 using FrameworkBO.Server.Interfaces.Identity;
 using FrameworkBO.Server.Interfaces.PatientResponsibilityEstimator;
 using cyviRix.Framework.Interfaces;

@@ -20,7 +20,6 @@ using FrameworkBO.Server.Interfaces.Identity;
 using FrameworkBO.Server.Interfaces.Security;
 using FrameworkBO.Server.Interfaces.Terminology;
 using FrameworkBO.Server.Interfaces.Versions;
-using FrameworkInterfaces.Interfaces;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Caching;

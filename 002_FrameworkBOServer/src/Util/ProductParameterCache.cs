@@ -1,5 +1,4 @@
 using AppService.Caching;
-using cyviRix.Framework.Extensions;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Config;
 using cyviRix.FrameworkBO.Interfaces;

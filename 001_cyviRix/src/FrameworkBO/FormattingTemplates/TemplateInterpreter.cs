@@ -71,11 +71,9 @@ using Leadtools;
 using Leadtools.Codecs;
 using AppService.Core.Services.ServiceClients;
 using Font = System.Drawing.Font;
-using Ldm.Bridge;
 using cyviRix.FrameworkBO.OPS;
 using cyviRix.FrameworkBO.Util.PatientIdentityDetails.GetModel;
 using System.ServiceModel;
-using DICOMService;
 using cyviRix.FrameworkBO.Util.DataFormatters;
 using cyviRix.FrameworkBO.Util.Encryption;
 #endregion

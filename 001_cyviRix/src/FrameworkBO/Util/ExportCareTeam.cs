@@ -8,7 +8,6 @@ using Neo.Core.Util;
 using cyviRix.Framework.Util;
 using cyviRix.Framework.Xml;
 using cyviRix.Framework.Exceptions;
-using cyviRix.Framework.Services;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using log4net;

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using cyviRix.Framework.Context;
 using Neo.Core;
-using cyviRix.Framework.Validation;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Xml;
 using cyviRix.Framework.Util;

@@ -12,7 +12,6 @@ using cyviRix.Framework.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Framework.Util;
 using cyviRix.Framework.Reporting;
-using cyviRix.Framework.Data;
 using Neo.Core;
 
 namespace cyviRix.FrameworkBO

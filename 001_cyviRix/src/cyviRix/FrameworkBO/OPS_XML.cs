@@ -9,10 +9,8 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using cyviRix.Framework;
-using cyviRix.Framework.Security;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;  // all business objects for the prm package
-using cyviRix.Framework.BusinessObject;
 using log4net;
 using Neo.Core.Composite;
 using FrameworkBO.Util;

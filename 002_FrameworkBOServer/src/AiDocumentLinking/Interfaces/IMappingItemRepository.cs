@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FrameworkBO.Server.AiDocumentLinking.Models;
-using cyviRix.Framework.Util.Search;
 using Neo.Core;
 
 namespace FrameworkBO.Server.AiDocumentLinking.Interfaces

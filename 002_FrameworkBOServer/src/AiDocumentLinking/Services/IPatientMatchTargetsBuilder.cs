@@ -1,4 +1,3 @@
-using cyviRix.Framework.InterfaceEngine.MessageAssemblies;
 
 namespace FrameworkBO.Server.AiDocumentLinking.Services
 {

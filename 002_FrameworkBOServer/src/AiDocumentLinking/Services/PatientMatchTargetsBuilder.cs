@@ -1,7 +1,6 @@
 namespace FrameworkBO.Server.AiDocumentLinking.Services
 {
     using FrameworkBO.Server.AiDocumentLinking.Interfaces;
-    using cyviRix.Framework.InterfaceEngine.MessageAssemblies;
 
     /// <summary>
     /// Collects patient-matching keys; blank or whitespace values are skipped so they never become

@@ -4,8 +4,6 @@ using System.ComponentModel.DataAnnotations;
 using AppService.Core.ValidationHandling;
 using FrameworkBO.Server.DravaTo.Reflection;
 using FrameworkBO.Data;
-using Framework.Service.CodingService;
-using Framework.Service.CodeTypeData;
 
 namespace FrameworkBO.Server.DravaTo.Models
 {

@@ -10,7 +10,6 @@ using DynamicQualifier = Neo.Core.Qualifiers.DynamicQualifier;
 using Neo.Framework;
 using log4net;
 using cyviRix.Framework.Util;
-using cyviRix.Framework.Extension;
 
 namespace FrameworkBO.Server.DravaTo.PatientInteraction
 {

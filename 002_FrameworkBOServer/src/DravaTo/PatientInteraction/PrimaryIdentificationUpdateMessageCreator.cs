@@ -6,7 +6,6 @@ using FrameworkBO.Server.DravaTo.Extensions;
 using FrameworkBO.Server.DravaTo.Interfaces;
 using FrameworkBO.Server.DravaTo.Messages;
 using FrameworkBO.Server.DravaTo.Models;
-using cyviRix.Framework.Messaging.Repository;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.Util.ValidatorUtils;

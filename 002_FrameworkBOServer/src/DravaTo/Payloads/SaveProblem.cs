@@ -4,7 +4,6 @@ using FrameworkBO.Server.DravaTo.Infrastructure;
 using FrameworkBO.Server.DravaTo.Interfaces;
 using FrameworkBO.Server.DravaTo.Models;
 using FrameworkBO.Server.DravaTo.Validation.SaveValidationRules;
-using cyviRix.Framework.Extensions;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;

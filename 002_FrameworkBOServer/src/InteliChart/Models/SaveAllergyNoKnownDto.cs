@@ -1,5 +1,4 @@
 using FrameworkBO.Server.InteliChart.Models;
-using cyviRix.Infrastructure.Json.Converters;
 using Newtonsoft.Json;
 
 namespace FrameworkBO.Server.InteliChart.Models

@@ -1,7 +1,6 @@
 using System;
 using AppService.Core;
 using FrameworkBO.Server.InteliChart.Infrastructure;
-using cyviRix.Infrastructure.Json.Converters;
 using Newtonsoft.Json;
 
 namespace FrameworkBO.Server.InteliChart.Models

@@ -1,5 +1,4 @@
 using cyviRix.FrameworkBO.Core.Exceptions;
-using cyviRix.Framework.PropertyServices;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Framework.Xml;

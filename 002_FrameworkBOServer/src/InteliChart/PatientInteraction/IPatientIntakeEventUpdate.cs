@@ -1,4 +1,3 @@
-using Framework.DHARMA.Messages;
 using FrameworkBO.Server.InteliChart.Models;
 using Neo.Core;
 

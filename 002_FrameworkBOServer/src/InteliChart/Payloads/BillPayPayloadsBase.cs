@@ -2,7 +2,6 @@ using FrameworkBO.Server.Caching;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 using FrameworkBO.Server.Interfaces.Caching;
-using cyviRix.Framework.Logging;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using Neo.Database;

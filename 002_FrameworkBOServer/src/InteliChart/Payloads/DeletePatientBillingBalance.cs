@@ -2,7 +2,6 @@ using cyviRix.Framework.Interfaces;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
-using cyviRix.Framework.Logging;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;

@@ -1,5 +1,3 @@
-using cyviRix.Common.Net.Extensions.ErrorHelper;
-using cyviRix.Framework.Core;
 using System.Diagnostics.CodeAnalysis;
 
 namespace ApplicationServer.IntegrationTests.NotificationService

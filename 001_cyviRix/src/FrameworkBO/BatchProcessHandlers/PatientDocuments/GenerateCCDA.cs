@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Text;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using cyviRix.Framework.Data;
 using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Util;
 using cyviRix.Framework.Xml;

@@ -5,7 +5,6 @@ using System.Text;
 using Neo.Core;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.NeoWrapper;
-using cyviRix.Framework.Widget;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using cyviRix.FrameworkBO.Util.BatchProcessing.PatientDocumentBatch;
 using cyviRix.Framework.Xml;

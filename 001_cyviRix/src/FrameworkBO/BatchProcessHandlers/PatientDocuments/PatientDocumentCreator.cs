@@ -7,7 +7,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Framework.Activation;
-using FrameworkInterfaces.FormattingTemplates;
 using FrameworkBO.FormattingTemplates;
 using cyviRix.FrameworkBO.BatchProcessHandlers;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using FrameworkInterfaces.BatchProcess;
 using log4net;
 using Neo.Core;
 using cyviRix.Prm.BusinessObject;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml;
 using Neo.Core;
 
-using FrameworkInterfaces;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Framework.Xml;
 using Framework.Activation;

@@ -3,7 +3,6 @@ using System;
 using cyviRix.Framework.Exceptions;
 
 using cyviRix.Framework.Service;
-using cyviRix.Framework.Security;
 using cyviRix.Framework.Interfaces;
 using AppService.Core.Repositories;
 

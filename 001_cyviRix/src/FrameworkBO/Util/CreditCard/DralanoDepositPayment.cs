@@ -15,7 +15,6 @@ using FrameworkBO.Util;
 
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.DAO.Imp;
-using FrameworkInterfaces;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Reporting;
 

@@ -5,7 +5,6 @@ using System.Data;
 using System.Xml.Serialization;
 using Neo.Core;
 using log4net;
-using Ldm.Bridge.Core;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory;
 

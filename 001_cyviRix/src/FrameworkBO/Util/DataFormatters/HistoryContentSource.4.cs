@@ -7,7 +7,6 @@ using Neo.Core;
 using System.Data.SqlClient;
 using System.Data;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters;
-using FrameworkInterfaces;
 using cyviRix.Prm.BusinessObject;
 using AppService.Core.Util.CodeSystem;
 using Neo.Framework;

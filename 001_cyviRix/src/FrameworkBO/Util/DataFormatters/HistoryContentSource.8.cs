@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using cyviRix.Framework;
-using cyviRix.Framework.CustomTypes;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Security;

@@ -21,7 +21,6 @@ using Neo.Framework.FND;
 using Neo.Framework.cyviRixSecurity;
 using cyviRix.Framework.NeoWrapper;
 using cyviRix.Framework.Context;
-using cyviRix.Framework.AppCore;
 using cyviRix.Framework.Exceptions;
 using cyviRix.Prm.BusinessObject.Reports;
 using cyviRix.Prm.BusinessObject.Accounting.Epic;

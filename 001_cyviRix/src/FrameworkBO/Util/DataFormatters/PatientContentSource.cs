@@ -1,6 +1,5 @@
 namespace FrameworkBO.Util.DataFormatters {
     using cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceFormatters;
-    using FrameworkInterfaces;
     using Neo.Core;
     using cyviRix.Framework.Util;
     using cyviRix.Prm.BusinessObject;

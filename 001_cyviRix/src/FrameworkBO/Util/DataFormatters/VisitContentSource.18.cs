@@ -23,7 +23,6 @@ using Neo.ApplicationFramework.Interfaces;
 using Neo.Core;
 using Neo.Core.EntityObjectStatus;
 using Neo.Database;
-using Framework.Common;
 using FrameworkBO.Logger;
 using FrameworkBO.Portability.ProviderAssignment;
 using SendGrid.Helpers.Mail;

@@ -6,7 +6,6 @@ namespace FrameworkBO.Util.DataFormatters
     using FrameworkBO;
     using FrameworkBO.Properties;
     using FrameworkBO.Util;
-    using FrameworkInterfaces;
     using cyviRix.Prm.BusinessObject;
     using cyviRix.Prm.BusinessObject.Cachable;
     using cyviRix.Prm.BusinessObject.Util;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using FrameworkBO;
 using FrameworkBO.Util.EventStoreSearchFormatters.ExtensionMethods;
-using FrameworkInterfaces;
 using cyviRix.Prm.BusinessObject;
-using Ldm.Bridge;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

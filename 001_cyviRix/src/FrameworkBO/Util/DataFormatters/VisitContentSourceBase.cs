@@ -1,5 +1,3 @@
-using Framework.Utilities.DataFormatting;
-using Framework.Utilities.FormattingEngine;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Core.Qualifiers;
@@ -8,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters;
-using Framework.Utilities.Dates;
 
 namespace FrameworkBO.Util.DataFormatters
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using FrameworkBO.Util.Observation;
-using cyviRix.Framework.RTF;
 using cyviRix.FrameworkBO.Services.Plan.Models;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;

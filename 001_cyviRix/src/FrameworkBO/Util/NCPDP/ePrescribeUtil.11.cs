@@ -1,7 +1,6 @@
 using cyviRix.Prm.BusinessObject;
 using System;
 using System.Xml;
-using Framework.Utility;
 using cyviRix.Prm.BusinessObject.ClaimsProcessing;
 using cyviRix.Prm.BusinessObject.QueryObjects;
 using FrameworkBO.Data;

@@ -25,7 +25,6 @@ using System.Xml.Linq;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.Snomed;
 using System.Security.Cryptography.X509Certificates;
 using System.IdentityModel.Tokens.Jwt;
-using cyviRix.Framework.Context.Core;
 using System.Net.Http.Headers;
 using cyviRix.FrameworkBO.NonEntityObjects;
 using FrameworkBO.Core.DTO.eRx;

@@ -4,7 +4,6 @@ using System.Text;
 using System.Linq;
 using Neo.Core;
 using Neo.Core.Util;
-using cyviRix.ApplicationServer.BusinessObjectInterface;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.ProblemDiagnosis;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;

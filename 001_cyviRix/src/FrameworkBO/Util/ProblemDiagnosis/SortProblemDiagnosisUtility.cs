@@ -9,8 +9,6 @@ using cyviRix.Prm.BusinessObject.Interfaces;
 using cyviRix.Prm.ServiceInterfaces;
 using System.Collections;
 using cyviRix.Framework.Exceptions;
-using cyviRix.Framework.ApplicationContext;
-using cyviRix.Common.GeneralUtility.Interfaces;
 
 namespace FrameworkBO.Util.ProblemDiagnosis
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using FrameworkBO.Util.DirectMail;
-using FrameworkInterfaces;
 using Neo.Core;
 using cyviRix.Framework.ClinicalDocument;
 using cyviRix.Framework.Exceptions;

@@ -7,7 +7,6 @@ using cyviRix.Framework.Context;
 using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.NeoWrapper;
-using cyviRix.Framework.Utilities;
 using cyviRix.Prm.BusinessObject;
 
 using Neo.Core;
@@ -15,7 +14,6 @@ using Neo.Core;
 using log4net;
 using ApplicationServer.Interfaces;
 using cyviRix.Framework;
-using cyviRix.Framework.Interfaces.Cache;
 namespace cyviRix.Framework.Replication
 {
     #region IReplicationDataRetriever

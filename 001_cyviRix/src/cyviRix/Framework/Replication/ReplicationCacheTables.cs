@@ -8,7 +8,6 @@ using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Net;
 using cyviRix.Framework.Service;
-using cyviRix.Framework.ServiceDataRetriever;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Replication;
 using cyviRix.Prm.BusinessObject;

@@ -5,18 +5,11 @@ using Neo;
 using Neo.Core;
 using Neo.Database;
 using cyviRix.Framework.NeoWrapper;
-using cyviRix.Framework.Core.Data;
-using cyviRix.Framework.BO;
 using cyviRix.Framework.Util.Logging;
 using cyviRix.Framework.Util;
 using System.Data.SqlClient;
-using cyviRix.Framework.Core.Validation;
 using BO = cyviRix.Framework.BO;
-using cyviRix.Framework.Core;
 using DO = cyviRix.Framework.Core.Data.DataObject;
-using cyviRix.Framework.Util.Sql;
-using cyviRix.Framework.BusinessLogic;
-using cyviRix.Framework.Session;
 using System.Web;
 using cyviRix.Prm.BusinessObject.TableObject;
 

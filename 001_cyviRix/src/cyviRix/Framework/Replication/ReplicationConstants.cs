@@ -2,7 +2,6 @@ using System;
 using System.Xml.XPath;
 using System.Web;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Framework.Core.Data;
 using BO = cyviRix.Framework.BO;
 using cyviRix.Framework.Util;
 using cyviRix.Framework.Util.Logging;

@@ -9,8 +9,6 @@ using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Xml;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Util;
-using cyviRix.Framework.Datasources;
-using cyviRix.Framework.CustomException;
 
 namespace cyviRix.Framework.Replication
 {

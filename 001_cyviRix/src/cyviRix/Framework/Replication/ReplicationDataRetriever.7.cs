@@ -5,19 +5,16 @@ using cyviRix.Prm.BusinessObject;
 using cyviRix.Framework.Replication;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Util;
-using cyviRix.Framework.Persistence;
 using cyviRix.FrameworkBO;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Xml;
-using cyviRix.Framework.Interceptor;
 using cyviRix.Framework.Exceptions;
 using System.Net;
 using cyviRix.Prm.BusinessObject.Replication;
 using ApplicationServer.Interfaces;
 using cyviRix.Framework.Net;
 using System.Xml;
-using cyviRix.Framework.Observers;
 using cyviRix.FrameworkBO.Replication;
 
 namespace cyviRix.Framework.Replication

@@ -11,7 +11,6 @@ using System.Xml.XPath;
 using System.IO;
 using System.Data;
 using cyviRix.Framework.Net;
-using cyviRix.Framework.ExceptionManagement;
 using ApplicationServer.Interfaces;
 using Neo.Core.Util;
 using cyviRix.Framework.Exceptions;

@@ -21,8 +21,6 @@ using Neo.Core.Codegen.API;
 using Neo.Core.Compatibility.Codegen;
 using Neo.Core.Entities;
 using cyviRix.Framework.Interfaces;
-using cyviRix.Framework.Service.STS;
-using cyviRix.Framework.Util.ExtensionMethods;
 using cyviRix.FrameworkBO.Replication;
 using STSTask = cyviRix.Framework.Service.STS.STSTask;
 

@@ -1,7 +1,6 @@
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Net;
-using cyviRix.Framework.Software;
 using cyviRix.Framework.Util;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.Replication;

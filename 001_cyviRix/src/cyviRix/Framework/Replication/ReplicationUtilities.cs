@@ -26,15 +26,6 @@ using log4net.Layout;
 using log4net.Core;
 using cyviRix.Framework.Context;
 using cyviRix.FrameworkBO.Replication;
-using PrefetchMapping;
-using cyviRix.Framework.Net.ServerCommand;
-using cyviRix.Framework.Net.ClientCommand;
-using cyviRix.Framework.SharedCommand;
-using cyviRix.Framework.Request;
-using cyviRix.Framework.Equipment.Config;
-using cyviRix.Framework.Notification;
-using cyviRix.Framework.NeoWrapper.Patient;
-using cyviRix.Framework.Patients.Config;
 
 namespace cyviRix.Framework.Replication
 {

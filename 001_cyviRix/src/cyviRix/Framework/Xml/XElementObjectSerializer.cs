@@ -40,7 +40,7 @@ namespace cyviRix.Framework.Xml
             return ToXElement(value, namespaces);
         }
 
-        public static T FromXmlString<T>(string xml)
+        public static T FromXmlString<T>(this string xml)
         {
             using (var reader = new StringReader(xml))
             {

@@ -16,12 +16,12 @@ namespace cyviRix.Framework.Xml
         /// <summary>
         /// The attribute's text, or null when the element or attribute is missing.
         /// </summary>
-        public static string GetAttributeValue(XElement element, string attributeName)
+        public static string GetAttributeValue(this XElement element, string attributeName)
         {
             return element?.Attribute(attributeName)?.Value;
         }
 
-        public static T GetAttributeValue<T>(XElement element, string attributeName)
+        public static T GetAttributeValue<T>(this XElement element, string attributeName)
         {
             return GetAttributeValue(element, attributeName, default(T));
         }
@@ -29,7 +29,7 @@ namespace cyviRix.Framework.Xml
         /// <summary>
         /// The attribute's value converted to T, or defaultValue when it is missing, empty or can't be converted.
         /// </summary>
-        public static T GetAttributeValue<T>(XElement element, string attributeName, T defaultValue)
+        public static T GetAttributeValue<T>(this XElement element, string attributeName, T defaultValue)
         {
             return ConvertValue(GetAttributeValue(element, attributeName), defaultValue);
         }

@@ -10,7 +10,7 @@ namespace cyviRix.Framework.Xml
     /// </summary>
     public static class XmlUtil
     {
-        public static T GetAttributeValue<T>(XmlElement element, string attributeName)
+        public static T GetAttributeValue<T>(this XmlElement element, string attributeName)
         {
             return GetAttributeValue(element, attributeName, default(T));
         }
@@ -18,7 +18,7 @@ namespace cyviRix.Framework.Xml
         /// <summary>
         /// The attribute's value converted to T, or defaultValue when it is missing, empty or can't be converted.
         /// </summary>
-        public static T GetAttributeValue<T>(XmlElement element, string attributeName, T defaultValue)
+        public static T GetAttributeValue<T>(this XmlElement element, string attributeName, T defaultValue)
         {
             if (element == null || !element.HasAttribute(attributeName))
             {

@@ -7,7 +7,6 @@ using ApplicationServer.Interfaces;
 using Framework.Activation;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
-using cyviRix.Framework.Interfaces.Client;
 using cyviRix.Framework.Net;
 using cyviRix.Framework.Security;
 using cyviRix.Framework.Service;

@@ -1,7 +1,6 @@
 using cyviRix.Framework.CustomAttributes;
 using System.Xml.Serialization;
 using System.ServiceModel;
-using cyviRix.Framework.ServiceModel;
 using cyviRix.FrameworkBO.Util.SMSServices;
 using cyviRix.FrameworkBO.Services.SMS;
 using cyviRix.FrameworkBO.Services.SMS.Models;
@@ -11,10 +10,7 @@ using FrameworkBO.MobileNeo;
 using cyviRix.FrameworkBO.WebAPI.ViewModels;
 using cyviRix.FrameworkBO.Util.ServiceConfiguration;
 using System.IO.Pipes;
-using cyviRix.SmsGateway.Interfaces;
 using System.Dynamic;
-using Framework.WCF.Helper;
-using cyviRix.AppServer.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.DependencyStatus.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationPermissions;

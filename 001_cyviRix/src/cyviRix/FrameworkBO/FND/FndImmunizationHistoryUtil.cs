@@ -7,7 +7,6 @@ using AppService.Core.Models.Users.Settings;
 using AppService.Core.Models.VisitProcedures;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework;
-using cyviRix.Framework.Cache;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Types;

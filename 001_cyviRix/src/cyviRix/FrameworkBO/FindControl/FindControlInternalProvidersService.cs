@@ -7,9 +7,7 @@ using AppService.Frameworks.Core.Mappers;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories;
 using AppService.Core.Models;
-using Framework.Core.Provider.Models;
 using cyviRix.Framework.Util;
-using Framework.Core.Provider;
 
 namespace cyviRix.FrameworkBO.FindControl
 {

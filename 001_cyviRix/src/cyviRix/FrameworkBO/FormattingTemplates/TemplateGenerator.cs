@@ -5,7 +5,6 @@ using System.Text;
 using FrameworkBO.FormattingTemplates;
 using FrameworkBO.MobileLogging;
 using cyviRix.Framework.Interfaces;
-using cyviRix.Framework.Logging;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Util;
 

@@ -3,7 +3,6 @@ using AppService.Frameworks.Core;
 using log4net;
 using AppService.Frameworks.Core.Mappers;
 using AutoMapper;
-using cyviRix.Framework.Extensions;
 using Neo.Core;
 using System.Linq.Expressions;
 using System.Reflection;

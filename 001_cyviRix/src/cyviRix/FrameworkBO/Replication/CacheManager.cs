@@ -17,7 +17,6 @@ using Neo.Framework;
 using Neo.Core.Util;
 using Neo.Database;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Framework.Db;
 using cyviRix.Framework.DB;
 using cyviRix.Framework.Service;
 using cyviRix.Framework.Xml;

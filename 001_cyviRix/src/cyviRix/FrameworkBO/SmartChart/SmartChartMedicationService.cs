@@ -2,8 +2,6 @@ using AppService.Core.Models.ValvivexAI;
 using AppService.Core.Models.Lists.Medications;
 using AppService.Core.Models.Medication.DosingConditionDto;
 using AppService.Frameworks.Core.Mappers;
-using cyviRix.Framework.Configuration;
-using cyviRix.Framework.Core.Log;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.CommonFramework;
 using cyviRix.FrameworkBO.Interfaces;

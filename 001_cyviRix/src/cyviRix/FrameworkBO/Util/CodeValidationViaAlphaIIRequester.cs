@@ -20,13 +20,10 @@ using Neo.Core;
 using Neo.Framework;
 
 using ApplicationServer.Interfaces;
-using JobEngine.BusinessObject.Manage;
 
-using cyviRix.Framework.BusinessObject.SystemBO;
 
 using log4net;
 
-using cyviRix.Framework.Application;
 
 
 using cyviRix.FrameworkBO.Interfaces;

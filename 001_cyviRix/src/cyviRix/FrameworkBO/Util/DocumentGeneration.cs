@@ -21,7 +21,6 @@ using Neo.Core;
 using cyviRix.Framework;
 using cyviRix.Framework.Audit;
 using cyviRix.Framework.Context;
-using cyviRix.Framework.Exception;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Service;
 using cyviRix.Framework.Util;

@@ -2,7 +2,6 @@ using AppService.Core.Models.Security;
 using AppService.Core.Models.Users;
 using FrameworkBO.WebServices;
 using cyviRix.Framework.Context;
-using cyviRix.Framework.WebServices.Environment.BOEnvironment;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.Appointments;
 using cyviRix.FrameworkBO.Services.Encounters;

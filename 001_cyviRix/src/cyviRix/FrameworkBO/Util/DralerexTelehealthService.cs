@@ -3,7 +3,6 @@ using AppService.Frameworks.Validation;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.Framework.Interfaces;
-using cyviRix.Framework.Notifications.Sendgrid.Models;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;

@@ -7,21 +7,17 @@ using System.ServiceModel;
 using System.Text;
 using System.Xml;
 
-using Framework.CustomAttributes;
 using Neo.Core;
 using Neo.Core.Qualifiers;
 using Neo.Generation.BusinessObject;
 
 using cyviRix.Framework;
 using cyviRix.Framework.Interfaces;
-using cyviRix.Framework.Services;
 
 using cyviRix.Prm.BusinessObject;
 
 using cyviRix.Framework.Service;
-using cyviRix.Shared;
 using cyviRix.Framework.Utility;
-using cyviRix.Shared.Controls;
 using cyviRix.FrameworkBO.Ldm;
 using Newtonsoft.Json;
 using cyviRix.Framework.CustomAttributes;

@@ -2,7 +2,6 @@ using AppService.Core.Models.MessageLog;
 using AppService.Core.Models.MessageLog.PMBC;
 using AppService.Core.Models.Surescripts;
 using AppService.Core.Models.Surescripts.PMBC;
-using cyviRix.Framework.Template;
 using cyviRix.Framework.Types;
 using cyviRix.Prm.BusinessObject;
 using log4net;

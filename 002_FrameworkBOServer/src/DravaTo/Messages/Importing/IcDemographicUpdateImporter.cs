@@ -8,8 +8,6 @@ using AppService.Frameworks.Validation;
 using Neo.Core;
 using System;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
-using cyviRix.Framework.ORM.Extensions;
-using FrameworkInterfaces.Contexts;
 using FrameworkBO.Server.DravaTo.Infrastructure;
 using FrameworkBO.Server.DravaTo.Models;
 

@@ -2,7 +2,6 @@ using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 using FrameworkBO.Server.InteliChart.Models.Forms;
 using FrameworkBO.Server.InteliChart.PatientInteraction;
-using cyviRix.Framework.Extensions;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;

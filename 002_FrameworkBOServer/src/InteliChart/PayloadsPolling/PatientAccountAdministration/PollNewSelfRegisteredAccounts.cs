@@ -1,7 +1,6 @@
 using System;
 using FrameworkBO.Server.InteliChart.Models;
 using FrameworkBO.Server.InteliChart.PatientInteraction;
-using cyviRix.Framework.Extensions;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Framework.DB;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Models.Partner.Statements.Models;

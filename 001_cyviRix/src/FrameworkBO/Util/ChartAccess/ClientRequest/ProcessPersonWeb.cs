@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using cyviRix.Framework.Audit;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.FrameworkBO.Util.ChartAccess;
-using cyviRix.Framework.Configuration;
 
 
 namespace FrameworkBO.Util.ChartAccess.ClientRequest

@@ -1,5 +1,4 @@
 using System.Linq;
-using cyviRix.Framework.Common;
 using cyviRix.Framework.Exceptions;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Util.Surescripts;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using cyviRix.Framework.Common;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using cyviRix.Framework.Xml;

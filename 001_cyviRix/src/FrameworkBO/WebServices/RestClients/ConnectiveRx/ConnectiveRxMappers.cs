@@ -1,5 +1,4 @@
 using FrameworkBO.WebServices.RestClients.ConnectiveRx.DTO;
-using cyviRix.FrameworkInterfaces;
 using System;
 using System.IO;
 using System.Linq;

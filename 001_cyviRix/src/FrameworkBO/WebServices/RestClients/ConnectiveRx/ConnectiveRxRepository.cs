@@ -1,6 +1,5 @@
 using FrameworkBO.Util;
 using FrameworkBO.WebServices.RestClients.ConnectiveRx.DTO;
-using cyviRix.FrameworkInterfaces;
 using Newtonsoft.Json;
 using RestClients.ActX.JsonObjects;
 using System;

@@ -9,7 +9,6 @@ using cyviRix.FrameworkBO.WebServices.WebApiClients.RXCouponSvc.DTO.News;
 using cyviRix.FrameworkBO.WebServices.WebApiClients.RXCouponSvc.DTO.Optimize;
 using cyviRix.FrameworkBO.WebServices.WebApiClients.RXCouponSvc.DTO.UpdateBasicProfile;
 using cyviRix.FrameworkBO.WebServices.WebApiEngageClients.RXCouponSvcEngage.DTO.ShowAd;
-using LDMSvc;
 using System;
 
 namespace FrameworkBO.WebServices.RestClients.RXCouponSvc 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using cyviRix.Framework.Reporting;
-using cyviRix.Framework.Serialization;
 using cyviRix.Framework.Exceptions;
 
 

@@ -19,7 +19,6 @@ using Neo.Core;
 using Neo.Database;
 using System.IO.Compression;
 using AppService.Core.Models.PatientPortal.Consent;
-using INeoEndpoint;
 using cyviRix.FrameworkBO.ExportHandlers.HL7.Ccda.RecordCreators;
 using cyviRix.FrameworkBO.HL7.Ccda;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;

@@ -11,7 +11,6 @@ using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
 using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
-using cyviRix.Framework.Util.Extensions;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.Util.BatchProcessing.PatientMarketing;
 using System.Collections;

@@ -1,5 +1,4 @@
 using AppService.Core.Util;
-using FrameworkInterfaces;
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Models;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FrameworkInterfaces;
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Prm.BusinessObject;

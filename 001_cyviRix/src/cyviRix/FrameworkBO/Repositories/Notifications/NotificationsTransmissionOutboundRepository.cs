@@ -12,7 +12,6 @@ using cyviRix.FrameworkBO.Util;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.Repositories.FormattingTemplate;
 using cyviRix.FrameworkBO.FormattingTemplates;
-using cyviRix.Framework.TextDocument;
 
 namespace cyviRix.FrameworkBO.Repositories.Notifications
 {

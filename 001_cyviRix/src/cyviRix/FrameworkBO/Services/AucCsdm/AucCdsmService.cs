@@ -16,7 +16,6 @@ using cyviRix.FrameworkBO.Services.Cdsm.Mappers;
 using cyviRix.FrameworkBO.Services.Cdsm.Models;
 using cyviRix.FrameworkBO.Utils;
 using cyviRix.Prm.BusinessObject;
-using Ldm.Core.Extensions;
 using Neo.Core;
 using System;
 using System.Threading.Tasks;

@@ -23,7 +23,6 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using TXTextControl;
 using AppService.Core.Exceptions;
-using Ldm.Bridge;
 using Newtonsoft.Json;
 using RelVisitMedicationDomain = cyviRix.Api.Models.Medications.RelVisitMedicationDomain;
 

@@ -17,7 +17,6 @@ using AppService.Core.Models.System.Responses;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Core.Interfaces;
 using FrameworkBO.Util.NCPDPD;
-using FrameworkInterfaces;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Core.Qualifiers;

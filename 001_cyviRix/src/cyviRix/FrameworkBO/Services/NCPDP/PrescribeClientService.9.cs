@@ -11,7 +11,6 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Models.Medication;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Framework.Context;
-using cyviRix.Framework.DataAccess;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.Common;
 

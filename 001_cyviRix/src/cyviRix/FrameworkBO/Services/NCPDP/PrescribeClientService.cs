@@ -4,7 +4,6 @@ using System.Linq;
 using AppService.Core.Models.Medication;
 using cyviRix.FrameworkBO.Rx;
 using cyviRix.FrameworkBO.FNC;
-using Ldm.Bridge.Configuration;
 using Neo.Core;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;

@@ -13,7 +13,6 @@ using AppService.Core.Providers.ObservationValue;
 using cyviRix.Prm.BusinessObject.Dto;
 using Neo.Framework.Transaction;
 using Neo.Framework.Transaction.Manage;
-using cyviRix.Framework.Logging.Audit;
 using AppService.Core.Models;
 using AppService.Core.Models.Medication;
 using AppService.Core.Models.Patients;

@@ -1,8 +1,5 @@
 using AppService.Core.Extensions;
 using AppService.Core.Models.Medication;
-using cyviRix.Framework.Encryption;
-using cyviRix.Framework.Utilities.Log.Logging;
-using cyviRix.Framework.Utilities.String;
 using cyviRix.Framework.Xml;
 using cyviRix.Prm.BusinessObject;
 using static cyviRix.Prm.BusinessObject.MessageRxRefillData;

@@ -5,14 +5,11 @@ using System.Web;
 using FrameworkBO.Util.Observation;
 using cyviRix.Bridge;
 using cyviRix.FrameworkBO.Util.Observation;
-using cyviRix.Framework.Extendable;
-using cyviRix.Framework.Extendable.System;
 using cyviRix.Framework.NeoWrapper;
 using cyviRix.IPL.Util.Load.Client;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
 using Neo.Core;
-using FormularyContext = cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script.FormularyContext;
 
 namespace cyviRix.FrameworkBO.Services.NCPDP
 {

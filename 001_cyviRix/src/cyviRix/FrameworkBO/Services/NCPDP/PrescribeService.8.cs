@@ -1,7 +1,4 @@
 using cyviRix.Framework;
-using cyviRix.Framework.EPrescriptions;
-using cyviRix.Framework.ePrescriptions;
-using cyviRix.Framework.ePrescriptions.NewCrop;
 using cyviRix.Framework.Xml;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.Exceptions;

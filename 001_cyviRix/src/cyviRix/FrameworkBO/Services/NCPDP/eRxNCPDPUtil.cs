@@ -9,7 +9,6 @@ using Neo.Core;
 using Neo.Framework;
 
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Framework.BusinessObject;
 
 using cyviRix.Framework.Xml;
 using cyviRix.Framework.Interfaces;

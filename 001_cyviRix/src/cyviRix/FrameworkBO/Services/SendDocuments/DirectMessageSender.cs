@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Util;
-using cyviRix.Framework.Validation;
 using cyviRix.FrameworkBO.Services.SendDocuments.Interfaces;
 using cyviRix.FrameworkBO.Services.SendDocuments.Models;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.DirectMessage;

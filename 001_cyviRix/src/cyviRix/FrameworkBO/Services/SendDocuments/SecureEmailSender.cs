@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Mail;
 using cyviRix.Framework.Exceptions;
-using cyviRix.Framework.Validation;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.SecureEmail;
 using cyviRix.FrameworkBO.Services.SendDocuments.Interfaces;

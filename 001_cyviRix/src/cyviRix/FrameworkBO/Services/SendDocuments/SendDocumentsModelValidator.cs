@@ -2,7 +2,6 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments
 {
     using System;
     using System.Collections.Generic;
-    using cyviRix.Framework.Constants;
     using cyviRix.FrameworkBO.Interfaces.SendDocuments;
     using cyviRix.FrameworkBO.Services.SendDocuments.Interfaces;
     using cyviRix.FrameworkBO.Services.SendDocuments.Models;

@@ -11,7 +11,6 @@ using cyviRix.Framework;
 using FrameworkBO.Util.Cat1Config;
 using FrameworkBO.Util.ChartDocParsing;
 using cyviRix.Framework.Audit;
-using cyviRix.Framework.ErrorHandling;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;

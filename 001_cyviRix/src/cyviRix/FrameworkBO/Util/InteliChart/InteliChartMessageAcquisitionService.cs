@@ -18,15 +18,6 @@ using System.Xml;
 using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.RTF;
 using cyviRix.FrameworkBO.DTOs.InteliChart;
-using cyviRix.FrameworkInterfaces.InteliChart;
-using cyviRix.FrameworkInterfaces.InteliChart.CreateSSO;
-using cyviRix.FrameworkInterfaces.InteliChart.SaveEncounter;
-using cyviRix.FrameworkInterfaces.InteliChart.SaveEncounterCareTeamMember;
-using cyviRix.FrameworkInterfaces.InteliChart.SaveEncounterDiagnosis;
-using cyviRix.FrameworkInterfaces.InteliChart.SaveEncounterInstructionsClinical;
-using cyviRix.FrameworkInterfaces.InteliChart.SaveEncounterProcedures;
-using cyviRix.FrameworkInterfaces.InteliChart.SaveLocation;
-using cyviRix.FrameworkInterfaces.InteliChart.SaveUser;
 
 namespace cyviRix.FrameworkBO.Util.InteliChart
 {

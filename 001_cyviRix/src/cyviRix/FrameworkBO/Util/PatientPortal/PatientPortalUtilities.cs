@@ -1,4 +1,3 @@
-using cyviRix.Framework.Common;
 using cyviRix.Framework.Context;
 using cyviRix.FrameworkBO.Util.MobileUtils;
 using cyviRix.Prm.BusinessObject;

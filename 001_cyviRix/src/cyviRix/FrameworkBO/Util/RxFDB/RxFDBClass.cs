@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using cyviRix.Framework.Interfaces.ValidationExceptions;
 using static cyviRix.Prm.BusinessObject.DataAccessLayer.DrugScreening;
 using AppService.Core.Models.Medication;
 

@@ -1,5 +1,4 @@
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Framework.Attributes;
 using cyviRix.BizInterfaces.Interfaces;
 using cyviRix.Framework.CustomAttributes;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters.FormatterDtos;
 using cyviRix.Framework.Xml;
-using cyviRix.FrameworkInterfaces;
 using cyviRix.Prm.BusinessObject;
 using Neo;
 using Neo.Core;

@@ -17,8 +17,6 @@ using cyviRix.Prm.Services.Helpers;
 using cyviRix.Prm.Services.Intefaces.VisitProcedure;
 using cyviRix.Prm.Services.Json.Objects;
 using cyviRix.Prm.Services.Json.Objects.Orders;
-using Ldm.Core.Expressions;
-using Ldm.Core.Extensions;
 using Neo.ApplicationFramework.Common;
 using Neo.ApplicationFramework.Interfaces;
 using Neo.Core;

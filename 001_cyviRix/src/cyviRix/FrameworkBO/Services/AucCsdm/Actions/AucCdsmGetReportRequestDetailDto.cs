@@ -8,7 +8,6 @@ using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.Services.Actions.VisitProcedure;
 using cyviRix.Prm.Services.Intefaces.VisitProcedure;
-using Ldm.Core.Extensions;
 using Neo.Core;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using cyviRix.Framework.Core.Json;
 using cyviRix.FrameworkBO.Interfaces.Cdsm;
 using cyviRix.FrameworkBO.Services.AucCsdm.Validators;
 using cyviRix.FrameworkBO.Services.Cdsm;

@@ -1,7 +1,6 @@
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Reporting;
-using cyviRix.Framework.Util.DateTimeExtensions;
 using cyviRix.FrameworkBO.Interfaces.Financials.DepositProcessing;
 using cyviRix.FrameworkBO.Models.Financials.DepositProcessing;
 using cyviRix.Prm.BusinessObject;

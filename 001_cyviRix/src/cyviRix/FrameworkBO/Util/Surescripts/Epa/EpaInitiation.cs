@@ -6,7 +6,6 @@ using Neo.Core;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Util;
 using cyviRix.FrameworkBO.Services.NCPDP;
-using FrameworkInterfaces;
 
 namespace cyviRix.FrameworkBO.Util.Surescripts.Epa
 {

@@ -1,5 +1,4 @@
 using System;
-using cyviRix.ApplicationServer.Interfaces;
 namespace cyviRix.FrameworkBO.Util.Surescripts.PMBC
 {
     /// <summary>

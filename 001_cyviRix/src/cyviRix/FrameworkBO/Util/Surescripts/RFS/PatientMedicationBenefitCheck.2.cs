@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using FrameworkBO.MobileModels.Surescripts;
 using FrameworkBO.MobileModels.Surescripts.PMBC;
 using cyviRix.Framework.Context;
-using cyviRix.Framework.Core;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.Features;
 using Neo.Core;

@@ -4,8 +4,6 @@ using AppService.Core.Models.Surescripts.Medication;
 using AppService.Core.Models.Surescripts.PMBC;
 using cyviRix.FrameworkBO.Data.EntityUtil;
 using cyviRix.Framework.Context;
-using cyviRix.Framework.Mapping;
-using cyviRix.Framework.Reflector;
 using cyviRix.FrameworkBO.Data.List;
 using cyviRix.FrameworkBO.Data.Entities;
 using cyviRix.Prm.BusinessObject;

@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using DTOs = AppService.Core.Models.Surescripts.RFS;
 using System.Threading.Tasks;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Framework.Extensions;
 using cyviRix.Framework.Context;
 
 namespace cyviRix.FrameworkBO.Util.Surescripts.RFS

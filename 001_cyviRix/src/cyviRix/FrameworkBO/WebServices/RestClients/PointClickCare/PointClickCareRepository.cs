@@ -1,4 +1,3 @@
-using Framework.Service.Provider.DataAccess;
 using FrameworkBO.Crypto;
 using FrameworkBO.Util;
 using cyviRix.FrameworkBO.WebServices.RestClients.PointClickCare.DTO;
