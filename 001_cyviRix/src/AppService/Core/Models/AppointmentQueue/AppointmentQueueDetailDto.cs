@@ -33,7 +33,7 @@ namespace AppService.Core.Models.AppointmentQueue
         public string PlanMemberID { get; set; }
         public string RenderingProviderId { get; set; }
         public string Room { get; set; }
-        public ScheduleTypes ScheduleType { get; set; }
+        public string ScheduleType { get; set; }
         public Guid? ServiceSiteId { get; set; }
         public object UnsubmittedChargeCapture { get; set; }
         public Guid VisitId { get; set; }

@@ -16,8 +16,8 @@ namespace AppService.Core.Models.FacilityPortal
         public DateTime? SendDateTime { get; set; }
         public string ServiceSite { get; set; }
         public string Subject { get; set; }
-        public string Subtype { get; set; }
-        public Guid Urgency { get; set; }
+        public object Subtype { get; set; }
+        public string Urgency { get; set; }
         public object UrgencyHtmlColor { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.FindControl
@@ -11,7 +10,7 @@ namespace AppService.Core.Models.FindControl
         public bool Inactive { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public Guid PatientProgramUid { get; set; }
+        public string PatientProgramUid { get; set; }
         public List<FcRelPatientProgramPersonWebDto> RelPatientProgramPersonWeb { get; set; }
         public string ToolbarText { get; set; }
         public bool UserDefined { get; set; }

@@ -6,7 +6,7 @@ namespace AppService.Core.Models.JalvoTec
     {
         public string Code10 { get; set; }
         public string Code9 { get; set; }
-        public string HccCommunityFactors { get; set; }
+        public decimal? HccCommunityFactors { get; set; }
         public string HccModelCat { get; set; }
         public bool Inactive { get; set; }
         public bool IsPatientProblem { get; set; }

@@ -6,7 +6,7 @@ namespace AppService.Core.Models.JalvoTec
     {
         public string Code10 { get; set; }
         public int DisplayOrder { get; set; }
-        public string HccCommunityFactors { get; set; }
+        public decimal? HccCommunityFactors { get; set; }
         public string HccModelCat { get; set; }
         public string LexicalCode { get; set; }
         public string Name { get; set; }

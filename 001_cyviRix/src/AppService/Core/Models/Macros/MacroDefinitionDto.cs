@@ -1,10 +1,13 @@
+using System.Collections.Generic;
+using AppService.Core.Models.FND.Macros;
+
 namespace AppService.Core.Models.Macros
 {
     public class MacroDefinitionDto
     {
-        public object AddDxs { get; set; }
-        public object AddSOs { get; set; }
-        public object AddSPs { get; set; }
+        public IEnumerable<MacroAddDxDto> AddDxs { get; set; }
+        public IEnumerable<MacroAddProceduresDto> AddSOs { get; set; }
+        public IEnumerable<MacroAddProceduresDto> AddSPs { get; set; }
         public cyviRix.Prm.BusinessObject.ListMacro.DataContexts DataContext { get; set; }
         public cyviRix.Prm.BusinessObject.ListMacro.DataSources DataSource { get; set; }
         public string Goal { get; set; }

@@ -1,8 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.SSRS
 {
     public class ListReportItemDto
     {
-        public string ReportId { get; set; }
+        public Guid ReportId { get; set; }
         public string Title { get; set; }
         public bool UserDefined { get; set; }
     }

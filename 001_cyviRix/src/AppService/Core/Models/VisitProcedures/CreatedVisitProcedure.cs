@@ -4,7 +4,7 @@ namespace AppService.Core.Models.VisitProcedures
 {
     public class CreatedVisitProcedure
     {
-        public object ImmunizationsAdded { get; set; }
+        public bool ImmunizationsAdded { get; set; }
         public VisitProcedure VisitProcedure { get; set; }
     }
 }

@@ -4,6 +4,7 @@ namespace AppService.Core.Models.FND.ActivitySinceLastVisit
     {
         public class EventTypeDto
         {
+            public bool HasFlag { get; set; }
             public string Id { get; set; }
         }
 

@@ -1,9 +1,11 @@
-using AppService.Core.Models.Users.Settings;
-
 namespace AppService.Core.Models.ValvivexAI.FND
 {
     public class SoapNoteResponseDto
     {
-        public UserSettingsCustomNotePrintsDto SoapNote { get; set; }
+        public class SoapNoteDto
+        {
+        }
+
+        public SoapNoteResponseDto.SoapNoteDto SoapNote { get; set; }
     }
 }
