@@ -13,6 +13,7 @@ namespace FrameworkBO.Tests.Neo
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime? BirthDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public IEntityObjectList<TVisit> TVisitPatient { get { return GetRelatedObjects<TVisit>("TPatientUid"); } }
+        public TErrorLogRelation TErrorLogPatient { get { return GetRelatedObjects<TErrorLog, TErrorLogRelation>("TPatientUid"); } }
     }
 
     public class TVisit : EntityObject
@@ -22,6 +23,23 @@ namespace FrameworkBO.Tests.Neo
         public decimal Fee { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public TPatient Patient { get { return GetRelatedObject<TPatient>("TPatientUid"); } set { SetRelatedObject("TPatientUid", value); } }
     }
+
+    public enum TStatus
+    {
+        Waiting = 1,
+        Done = 2
+    }
+
+    // Key not named <ClassName>Uid; enum and nullable enum columns; a typed relation class.
+    public class TErrorLog : EntityObject
+    {
+        public Guid LogUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid? TPatientUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
+        public TStatus Status { get { return GetValue<TStatus>(); } set { SetValue(value); } }
+        public TStatus? LastStatus { get { return GetValue<TStatus?>(); } set { SetValue(value); } }
+    }
+
+    public class TErrorLogRelation : RelatedObjectList<TErrorLog> { }
 
     public class TPatientFactory : ObjectFactory<TPatient>
     {

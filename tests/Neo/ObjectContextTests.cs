@@ -104,6 +104,27 @@ namespace FrameworkBO.Tests.Neo
         }
 
         [Fact]
+        public void EnumColumnsAndOtherwiseNamedKeyRoundTrip()
+        {
+            var store = new InMemoryDataStore();
+            var context = new ObjectContext(store);
+            var patient = context.CreateObject<TPatient>();
+            var log = context.CreateObject<TErrorLog>();
+            log.Status = TStatus.Done;
+            log.TPatientUid = patient.TPatientUid;
+            context.SaveChanges();
+
+            Assert.Equal("LogUid", log.EntityMap.PrimaryKeyColumn);
+            var other = new ObjectContext(store);
+            var found = other.GetObject<TErrorLog>(log.LogUid);
+            Assert.Equal(TStatus.Done, found.Status);
+            Assert.Null(found.LastStatus);
+            found.LastStatus = TStatus.Waiting;
+            Assert.Same(found, other.GetObjects<TErrorLog>(new FetchSpecification(typeof(TErrorLog)) { Qualifier = Qualifier.Format("Status = {0} AND LastStatus = {1}", TStatus.Done, TStatus.Waiting) }).Single());
+            Assert.Same(found, other.GetObject<TPatient>(patient.TPatientUid).GetProperty<TErrorLogRelation>("TErrorLogPatient").Single());
+        }
+
+        [Fact]
         public void SqlNeedsSqlServer()
         {
             var context = new ObjectContext(new InMemoryDataStore());

@@ -29,6 +29,7 @@ namespace Neo.Core
 
         readonly Dictionary<string, Type> columnTypes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
         readonly List<RelationInfo> relations = new List<RelationInfo>();
+        readonly System.Collections.Concurrent.ConcurrentDictionary<object, bool> cachedKeys = new System.Collections.Concurrent.ConcurrentDictionary<object, bool>();
 
         public EntityMap(Type type)
         {
@@ -38,7 +39,7 @@ namespace Neo.Core
             var instance = Activator.CreateInstance(type);
             foreach (var prop in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (prop.GetIndexParameters().Length > 0 || prop.GetGetMethod() == null || prop.DeclaringType == typeof(EntityObject))
+                if (prop.GetIndexParameters().Length > 0 || prop.GetGetMethod() == null || prop.DeclaringType.IsAssignableFrom(typeof(EntityObject)))
                     continue;
                 var probes = new List<Probe>();
                 EntityObject.Probing = probes;
@@ -62,7 +63,20 @@ namespace Neo.Core
                     relations.Add(new RelationInfo { OwnerMap = this, Name = prop.Name, Kind = probe.Kind, ForeignKeyColumn = probe.Column, RelatedType = probe.Type });
             }
             if (!columnTypes.ContainsKey(PrimaryKeyColumn))
+                PrimaryKeyColumn = KeyOtherwiseNamed(type.Name) ?? PrimaryKeyColumn;
+            if (!columnTypes.ContainsKey(PrimaryKeyColumn))
                 columnTypes[PrimaryKeyColumn] = typeof(Guid);
+        }
+
+        /// <summary>
+        /// The key of a class without a &lt;ClassName&gt;Uid column: the longest Guid column &lt;X&gt;Uid whose X ends the
+        /// class name or, plural, is it without its s (CreditCardErrorLog: ErrorLogUid; downloadedFiles: downloadedFileUid).
+        /// </summary>
+        string KeyOtherwiseNamed(string className)
+        {
+            return columnTypes.Where(c => c.Value == typeof(Guid) && c.Key.Length > 3 && c.Key.EndsWith("Uid", StringComparison.Ordinal))
+                .Select(c => c.Key).Where(c => className.EndsWith(c.Substring(0, c.Length - 3), StringComparison.Ordinal) || className == c.Substring(0, c.Length - 3) + "s")
+                .OrderByDescending(c => c.Length).FirstOrDefault();
         }
 
         public Type ObjectType { get; private set; }
@@ -74,7 +88,21 @@ namespace Neo.Core
         public string[] Attributes { get { return Columns; } }
         public string[] Relations { get { return relations.Select(r => r.Name).ToArray(); } }
         public CacheType IsCached { get; set; }
-        public bool HasCachedObjects { get { return false; } }
+        public bool HasCachedObjects { get { return !cachedKeys.IsEmpty; } }
+        public string CachedViewQuery { get; set; }
+        public void SetCachedObjects(params ObjectId[] objectIds) { foreach (var id in objectIds) cachedKeys[id.PrimaryKey] = true; }
+        public void RemoveCachedObjects(ObjectId objectId) { bool removed; cachedKeys.TryRemove(objectId.PrimaryKey, out removed); }
+        public bool IsObjectCached(ObjectId objectId) { return cachedKeys.ContainsKey(objectId.PrimaryKey); }
+
+        public void UpdateSchemaInDataSet(DataSet dataSet, SchemaUpdate update)
+        {
+            if (dataSet.Tables.Contains(TableName))
+                return;
+            var table = CreateTable();
+            if ((update & SchemaUpdate.PrimaryKey) == 0)
+                table.PrimaryKey = new DataColumn[0];
+            dataSet.Tables.Add(table);
+        }
         public bool IsView { get { return TableName.StartsWith("View", StringComparison.Ordinal) || IsUDFView; } }
         public bool IsUDFView { get { return TableName.StartsWith("UDFView", StringComparison.Ordinal); } }
         public IEnumerable<string> UniqueIndexes { get { return new string[0]; } }

@@ -34,51 +34,14 @@ namespace Neo.Core
     /// <c>public class X : XBase { }</c> in X.cs and <c>public abstract class XBase : EntityObject</c> with the columns,
     /// relations and nested enums in XBase.cs. Example: <c>new VisitFactory(context).FindFirst("PatientUid = {0}", uid).Patient</c>.
     /// </summary>
-    public abstract class EntityObject : IEntityObject
+    public abstract class EntityObject : GeneralObject, IEntityObject
     {
         /// <summary>Set while the entity map probes a getter: the helpers record what they read and touch no row.</summary>
         [ThreadStatic] internal static List<EntityMap.Probe> Probing;
 
-        public ObjectContext Context { get; private set; }
-        public DataRow Row { get; private set; }
-        public IEntityMap EntityMap { get { return ObjectContext.EntityMapFactory.GetMap(GetType()); } }
-        public bool IsDeleted { get { return Row.RowState == DataRowState.Deleted || Row.RowState == DataRowState.Detached; } }
-        public DataRowState RowState { get { return Row.RowState; } }
-        public bool HasChanges { get { return Row.RowState != DataRowState.Unchanged; } }
-        public object PrimaryKey { get { return ReadRaw(EntityMap.PrimaryKeyColumn); } }
-        public object[] PrimaryKeyValues { get { return new[] { PrimaryKey }; } }
-        public object GetPrimaryKeyValue() { return PrimaryKey; }
-        public T GetPrimaryKeyValue<T>() { return (T)ObjectContext.ConvertTo(PrimaryKey, typeof(T)); }
-
-        internal void Attach(ObjectContext context, DataRow row)
-        {
-            Context = context;
-            Row = row;
-        }
-
         public void Delete()
         {
             Context.DeleteObject(this);
-        }
-
-        public object GetProperty(string propertyName)
-        {
-            var prop = GetType().GetProperty(propertyName);
-            return prop != null ? prop.GetValue(this, null) : NullToNull(ReadRaw(propertyName));
-        }
-
-        public void SetProperty(string propertyName, object value)
-        {
-            var prop = GetType().GetProperty(propertyName);
-            if (prop != null && prop.CanWrite)
-                prop.SetValue(this, value == DBNull.Value ? null : ObjectContext.ConvertTo(value, prop.PropertyType), null);
-            else
-                WriteRaw(propertyName, value);
-        }
-
-        public T GetProperty<T>(string propertyName)
-        {
-            return (T)ObjectContext.ConvertTo(GetProperty(propertyName), typeof(T));
         }
 
         /// <summary>The value at a dotted path through to-one relations; null when a relation on the way is empty.</summary>
@@ -88,38 +51,11 @@ namespace Neo.Core
             return value == DBNull.Value ? null : value;
         }
 
-        /// <summary>Sets the property unless it already holds the value; true when it changed.</summary>
-        public bool SetPropertyIfDifferent(string propertyName, object value)
-        {
-            var prop = GetType().GetProperty(propertyName);
-            var type = prop != null ? prop.PropertyType : Row.Table.Columns[propertyName].DataType;
-            var converted = value == null || value == DBNull.Value ? null : ObjectContext.ConvertTo(value, type);
-            if (Equals(NullToNull(GetProperty(propertyName)), converted))
-                return false;
-            SetProperty(propertyName, converted);
-            return true;
-        }
-
         public bool SetPropertyPathIfDifferent(string path, object value)
         {
             int dot = path.LastIndexOf('.');
             var owner = dot < 0 ? this : GetPropertyPath(path.Substring(0, dot)) as IEntityObject;
             return owner != null && owner.SetPropertyIfDifferent(path.Substring(dot + 1), value);
-        }
-
-        public bool IsDBNullValue(string column)
-        {
-            return ReadRaw(column) == DBNull.Value;
-        }
-
-        public bool IsNull(string column)
-        {
-            return IsDBNullValue(column);
-        }
-
-        public override string ToString()
-        {
-            return GetType().Name + " " + (Row == null ? "" : Convert.ToString(PrimaryKey));
         }
 
         /// <summary>The value of the column named like the calling property.</summary>
@@ -180,24 +116,11 @@ namespace Neo.Core
             return new RelatedObjectList<T>(this, fkColumnOfT);
         }
 
-        internal object ReadRaw(string column)
+        /// <summary>To-many read as the typed relation class the code names (PersonEmployerRelation).</summary>
+        protected TRelation GetRelatedObjects<T, TRelation>(string fkColumnOfT) where T : class, IEntityObject where TRelation : RelatedObjectList<T>, new()
         {
-            if (Row.RowState == DataRowState.Deleted)
-                return Row[column, DataRowVersion.Original];
-            return Row.RowState == DataRowState.Detached && !Row.HasVersion(DataRowVersion.Default) ? DBNull.Value : Row[column];
-        }
-
-        internal void WriteRaw(string column, object value)
-        {
-            var col = Row.Table.Columns[column];
-            var stored = ObjectContext.ToStored(value, col.DataType);
-            if (!Equals(Row[column], stored))
-                Row[column] = stored;
-        }
-
-        static object NullToNull(object value)
-        {
-            return value == DBNull.Value ? null : value;
+            var list = GetRelatedObjects<T>(fkColumnOfT);
+            return list == null ? null : (TRelation)((IRelatedObjectList)list).As(typeof(TRelation));
         }
     }
 

@@ -52,6 +52,7 @@ namespace Neo.Core
             return new EntityObjectList<T>(Items.Where(i => qualifier.EvaluateWithObject((IEntityObject)i)));
         }
 
+        public void Find(IEntityObjectList results, string qualifierFormat, params object[] parameters) { foreach (var item in Find(qualifierFormat, parameters)) results.Add(item); }
         public T FindFirst(string qualifierFormat, params object[] parameters) { return Find(qualifierFormat, parameters).FirstOrDefault(); }
         public IEnumerator<T> GetEnumerator() { return Items.ToList().GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
@@ -87,20 +88,39 @@ namespace Neo.Core
         void ICollection.CopyTo(Array array, int index) { ((ICollection)Items).CopyTo(array, index); }
     }
 
+    /// <summary>Gives a to-many relation's list as a typed relation class over the same owner and key.</summary>
+    internal interface IRelatedObjectList
+    {
+        object As(Type relationType);
+    }
+
     /// <summary>
     /// A to-many relation: the objects of the context whose foreign key column equals the owner's key, read anew
-    /// on every use; adding sets the foreign key, removing clears it.
+    /// on every use; adding sets the foreign key, removing clears it. A typed relation class the code names derives
+    /// from it with nothing else (<c>public class RelPersonRaceRelation : RelatedObjectList&lt;RelPersonRace&gt; { }</c>)
+    /// and is read with <c>GetProperty&lt;RelPersonRaceRelation&gt;("RelPersonRacePerson")</c>.
     /// </summary>
-    class RelatedObjectList<T> : EntityObjectList<T> where T : class, IEntityObject
+    public class RelatedObjectList<T> : EntityObjectList<T>, IRelatedObjectList where T : class, IEntityObject
     {
-        readonly EntityObject owner;
-        readonly string fkColumn;
+        EntityObject owner;
+        string fkColumn;
         Comparison<T> order;
 
-        public RelatedObjectList(EntityObject owner, string fkColumn)
+        public RelatedObjectList() { }
+
+        internal RelatedObjectList(EntityObject owner, string fkColumn)
         {
             this.owner = owner;
             this.fkColumn = fkColumn;
+        }
+
+        object IRelatedObjectList.As(Type relationType)
+        {
+            var relation = (RelatedObjectList<T>)Activator.CreateInstance(relationType);
+            relation.owner = owner;
+            relation.fkColumn = fkColumn;
+            relation.order = order;
+            return relation;
         }
 
         protected override List<T> Items

@@ -82,18 +82,30 @@ namespace Neo.Core
     {
         readonly System.Diagnostics.Stopwatch stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
+        readonly NeoTracing trace;
+
         public PerformanceTrace(string name) { Name = name; }
+        /// <summary>Traces to <paramref name="trace"/> (when its information level is on) rather than to Trace.</summary>
+        public PerformanceTrace(NeoTracing trace, string name) : this(name) { this.trace = trace; }
         public string Name { get; private set; }
 
         public void AddSample(string label)
         {
-            System.Diagnostics.Trace.WriteLine(Name + " " + label + ": " + stopwatch.ElapsedMilliseconds + " ms");
+            Write(Name + " " + label + ": " + stopwatch.ElapsedMilliseconds + " ms");
         }
 
         public void Dispose()
         {
             stopwatch.Stop();
-            System.Diagnostics.Trace.WriteLine(Name + ": " + stopwatch.ElapsedMilliseconds + " ms");
+            Write(Name + ": " + stopwatch.ElapsedMilliseconds + " ms");
+        }
+
+        void Write(string text)
+        {
+            if (trace == null)
+                System.Diagnostics.Trace.WriteLine(text);
+            else
+                trace.TraceInformation("{0}", text);
         }
     }
 }

@@ -19,6 +19,13 @@ namespace Neo.Core
         string[] Relations { get; }
         EntityMap.CacheType IsCached { get; set; }
         bool HasCachedObjects { get; }
+        /// <summary>The SQL of a view as kept in the client cache.</summary>
+        string CachedViewQuery { get; set; }
+        void SetCachedObjects(params ObjectId[] objectIds);
+        void RemoveCachedObjects(ObjectId objectId);
+        bool IsObjectCached(ObjectId objectId);
+        /// <summary>Adds this map's table to <paramref name="dataSet"/> when missing (with its primary key if asked).</summary>
+        void UpdateSchemaInDataSet(DataSet dataSet, SchemaUpdate update);
         bool IsView { get; }
         bool IsUDFView { get; }
         IEnumerable<string> UniqueIndexes { get; }
@@ -59,6 +66,14 @@ namespace Neo.Core
         public Type RelatedType { get; set; }
         public IEntityMap RelatedMap { get { return ObjectContext.EntityMapFactory.GetMap(RelatedType); } }
         public bool IsToMany { get { return Kind == RelationKind.ToMany; } }
+    }
+
+    /// <summary>What UpdateSchemaInDataSet sets on the table besides its columns.</summary>
+    [Flags]
+    public enum SchemaUpdate
+    {
+        Columns = 0,
+        PrimaryKey = 1
     }
 
     /// <summary>Gives the entity map of a class or table.</summary>

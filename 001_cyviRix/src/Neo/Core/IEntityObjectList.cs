@@ -15,6 +15,8 @@ namespace Neo.Core
         void Sort(params PropertyComparer[] comparers);
         IEntityObject FindObject(object primaryKey);
         IEntityObject[] ToArray();
+        /// <summary>Adds the items matching the qualifier format to <paramref name="results"/>.</summary>
+        void Find(IEntityObjectList results, string qualifierFormat, params object[] parameters);
         /// <summary>A list of the objects the list holds now.</summary>
         IEntityObjectList RelatedEntityObjects { get; }
     }

@@ -54,6 +54,12 @@ namespace Neo.Core
         public bool HasChanges { get { return DataSet.HasChanges() || DataStoreCommands.Count > 0; } }
         public ObjectTable ObjectTable { get { return new ObjectTable(this); } }
 
+        /// <summary>The server and database of the data store (for connections opened beside the context).</summary>
+        public (string Server, string Database) GetNames()
+        {
+            return (Store.DatabaseServer, Store.Database);
+        }
+
         public ObjectContext CreateSiblingContext()
         {
             return new ObjectContext(DbDataStore);

@@ -23,6 +23,7 @@ namespace Neo.Database
         public List<IDataParameter> Parameters { get; set; }
         public int Timeout { get; set; }
         public int CommandTimeout { get { return Timeout; } set { Timeout = value; } }
+        public string Command { get { return CommandText; } set { CommandText = value; } }
 
         public DbDataParameter AddParameter(string name, object value)
         {

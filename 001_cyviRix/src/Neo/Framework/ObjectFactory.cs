@@ -42,10 +42,10 @@ namespace Neo.Framework
         public IEntityObjectList FetchEntityList(string storedProcedure, params object[] parameters) { return Context.FetchEntityList(storedProcedure, parameters); }
     }
 
-    /// <summary>The factory of T; every XFactory derives from it with only the constructor.</summary>
-    public class ObjectFactory<T> : ObjectFactory where T : class, IEntityObject
+    /// <summary>The finders of T (the read-only part of its factory; a view's factory is used as one).</summary>
+    public class ObjectFactoryView<T> : ObjectFactory where T : class, IEntityObject
     {
-        public ObjectFactory(ObjectContext context) : base(context, typeof(T)) { }
+        public ObjectFactoryView(ObjectContext context) : base(context, typeof(T)) { }
 
         public new T FindObject(object primaryKey) { return (T)base.FindObject(primaryKey); }
         public new IEntityObjectList<T> Find(IFetchSpecification fetchSpec) { return (IEntityObjectList<T>)base.Find(fetchSpec); }
@@ -56,8 +56,15 @@ namespace Neo.Framework
         public new T FindFirst(IFetchSpecification fetchSpec) { return (T)base.FindFirst(fetchSpec); }
         public new T FindFirst(Qualifier qualifier) { return (T)base.FindFirst(qualifier); }
         public new T FindUnique(string qualifierFormat, params object[] parameters) { return (T)base.FindUnique(qualifierFormat, parameters); }
+        public new IEntityObjectList<T> FetchEntityList(string storedProcedure, params object[] parameters) { return (IEntityObjectList<T>)base.FetchEntityList(storedProcedure, parameters); }
+    }
+
+    /// <summary>The factory of T; every XFactory derives from it with only the constructor.</summary>
+    public class ObjectFactory<T> : ObjectFactoryView<T> where T : class, IEntityObject
+    {
+        public ObjectFactory(ObjectContext context) : base(context) { }
+
         public new T CreateObject() { return (T)base.CreateObject(); }
         public new T CreateObject(object primaryKey) { return (T)base.CreateObject(primaryKey); }
-        public new IEntityObjectList<T> FetchEntityList(string storedProcedure, params object[] parameters) { return (IEntityObjectList<T>)base.FetchEntityList(storedProcedure, parameters); }
     }
 }
