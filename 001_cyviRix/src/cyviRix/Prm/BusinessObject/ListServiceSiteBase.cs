@@ -16,10 +16,10 @@ namespace cyviRix.Prm.BusinessObject
         public string GetPrimaryPhone { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone1 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone2 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone3 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone4 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Phone Phone1 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone2 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone3 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone4 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public int ServiceSiteType { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid ServiceSiteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -14,7 +14,7 @@ namespace cyviRix.Prm.BusinessObject
         public Message Message { get { return GetRelatedObject<Message>("MessageUid"); } set { SetRelatedObject("MessageUid", value); } }
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Phone Phone { get { return GetRelatedObject<Phone>("PhoneUid"); } set { SetRelatedObject("PhoneUid", value); } }
+        public Phone Phone { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public bool Rejected { get { return GetValue<bool>(); } set { SetValue(value); } }
         public RelAttachmentGroup RelAttachmentGroup { get { return GetRelatedObject<RelAttachmentGroup>("RelAttachmentGroupUid"); } set { SetRelatedObject("RelAttachmentGroupUid", value); } }
         public Guid RelAttachmentGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -16,7 +16,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListPharmacy Pharmacy { get { return GetRelatedObject<ListPharmacy>("PharmacyUid"); } set { SetRelatedObject("PharmacyUid", value); } }
         public Guid PharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public Phone Phone { get { return GetRelatedObject<Phone>("PhoneUid"); } set { SetRelatedObject("PhoneUid", value); } }
+        public Phone Phone { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public RelVisitMedication RelVisitMedication { get { return GetRelatedObject<RelVisitMedication>("RelVisitMedicationUid"); } set { SetRelatedObject("RelVisitMedicationUid", value); } }

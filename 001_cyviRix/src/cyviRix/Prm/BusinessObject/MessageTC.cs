@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class MessageTC : EntityObject
     {
         public Guid MessageTCUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public Phone Phone { get { return GetRelatedObject<Phone>("PhoneUid"); } set { SetRelatedObject("PhoneUid", value); } }
+        public Phone Phone { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public string Reason { get { return GetValue<string>(); } set { SetValue(value); } }
         public static readonly Guid MessageType = SystemGuid.TCMessageType;
     }

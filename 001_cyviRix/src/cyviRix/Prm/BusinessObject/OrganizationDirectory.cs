@@ -32,14 +32,14 @@ namespace cyviRix.Prm.BusinessObject
         public int PPONumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public string ParentOrganizationID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PayerID { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone1 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone2 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone3 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone4 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone5 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone6 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone7 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone8 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Phone Phone1 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone2 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone3 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone4 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone5 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone6 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone7 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone8 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public string PriorAuthorization { get { return GetValue<string>(); } set { SetValue(value); } }
         public int PromotionNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public string SecondaryCoverage { get { return GetValue<string>(); } set { SetValue(value); } }

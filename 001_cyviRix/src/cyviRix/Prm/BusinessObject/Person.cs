@@ -62,13 +62,13 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<PersonContact> PersonContactPerson { get { return GetRelatedObjects<PersonContact>("PersonUid"); } }
         public IEntityObjectList<PersonEmployer> PersonEmployerPerson { get { return GetRelatedObjects<PersonEmployer>("PersonUid"); } }
         public PersonWeb PersonWebPerson { get { return GetInverseObject<PersonWeb>("PersonUid"); } }
-        public string Phone1 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Phone Phone1 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public bool Phone1MessagingAllowed { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string Phone2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Phone Phone2 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public bool Phone2MessagingAllowed { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string Phone3 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Phone Phone3 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public bool Phone3MessagingAllowed { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string Phone4 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Phone Phone4 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public bool Phone4MessagingAllowed { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid PhotoAttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string PreferredContactMethod { get { return GetValue<string>(); } set { SetValue(value); } }
