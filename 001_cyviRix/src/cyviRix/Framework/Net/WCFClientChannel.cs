@@ -29,6 +29,12 @@ namespace cyviRix.Framework.Net
             Call = _factory.CreateChannel();
         }
 
+        /// <summary>A channel with the given send timeout in minutes (-1: no limit).</summary>
+        public WCFClientChannel(string uri, IDataStoreProfiler profiler, bool longRunning, int sendTimeoutMinutes)
+            : this(uri, profiler, null, sendTimeoutMinutes < 0 ? TimeSpan.MaxValue : TimeSpan.FromMinutes(sendTimeoutMinutes), longRunning)
+        {
+        }
+
         /// <summary>The server's base address the channel was made for.</summary>
         public string Uri { get; }
 

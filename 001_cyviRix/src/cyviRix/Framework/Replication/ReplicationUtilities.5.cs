@@ -1,3 +1,4 @@
+using ApplicationServer.Interfaces;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Net;

@@ -61,19 +61,8 @@ namespace cyviRix.FrameworkBO.Replication
         /// </summary>
         public static bool IsRetryableException(Exception exception)
         {
-            foreach (Exception e in Chain(exception))
-            {
-                SqlException sql = e as SqlException;
-                if (sql != null && (sql.Number == 1205 || sql.Number == -2 || sql.Number == 53 || sql.Number == 233 || sql.Number == 10054))
-                {
-                    return true;
-                }
-                if (e is TimeoutException || HasMessage(e, "deadlock") || HasMessage(e, "FOREIGN KEY constraint"))
-                {
-                    return true;
-                }
-            }
-            return false;
+            return RetryableSqlExceptionMapper.IsRetryableException(exception)
+                || Chain(exception).Any(e => HasMessage(e, "deadlock") || HasMessage(e, "FOREIGN KEY constraint"));
         }
 
         /// <summary>A delete refused because other rows still reference the row (REFERENCE constraint).</summary>
