@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Collections.Generic;
 using Neo.Core;
 using Neo.Framework;
 
@@ -42,6 +44,12 @@ namespace cyviRix.Prm.BusinessObject
         public string ShortDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Unit { get { return GetValue<string>(); } set { SetValue(value); } }
         public string UnitNull { get { return GetValue<string>(); } set { SetValue(value); } }
+
+        /// <summary>The types of vaccine the procedure is linked to.</summary>
+        public List<Guid> GetTypeOfVaccinesRelatedToProcedure()
+        {
+            return RelProcedureTypeofVaccineProcedure.Select(r => r.TypeofVaccineUid).ToList();
+        }
     }
 
     public class ListProcedureFactory : ObjectFactory<ListProcedure>

@@ -20,6 +20,13 @@ namespace cyviRix.Prm.BusinessObject
         public Guid UIConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid UserDefinedControlGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>Points the report at the definition (RDL) of the given report RDL row.</summary>
+        public void SetReportDefinition(Guid reportRdlUid)
+        {
+            ListReportRdl rdl = new ListReportRdlFactory(Context).FindObject(reportRdlUid);
+            Rdl = rdl == null ? null : rdl.ReportDefinition;
+        }
     }
 
     public class ListReportFactory : ObjectFactory<ListReport>

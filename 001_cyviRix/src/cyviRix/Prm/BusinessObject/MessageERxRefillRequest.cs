@@ -33,6 +33,13 @@ namespace cyviRix.Prm.BusinessObject
         public eRxOutbound eRxOutbound { get { return GetRelatedObject<eRxOutbound>("eRxOutboundUid"); } set { SetRelatedObject("eRxOutboundUid", value); } }
         public Guid eRxOutboundUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static readonly Guid MessageType = SystemGuid.ERxRefillMessageType;
+
+        /// <summary>The original outbound order the request refers to: the one whose order number the pharmacy sent back (PrescriberOrderNumber); null when none.</summary>
+        public eRxOutbound getRxOrderInfo()
+        {
+            string orderNumber = PrescriberOrderNumberFromXML;
+            return string.IsNullOrEmpty(orderNumber) ? null : new eRxOutboundFactory(Context).FindFirst("OrderNumber = {0}", orderNumber);
+        }
     }
 
     public class MessageERxRefillRequestFactory : ObjectFactory<MessageERxRefillRequest>

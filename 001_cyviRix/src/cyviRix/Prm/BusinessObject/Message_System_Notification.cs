@@ -10,5 +10,17 @@ namespace cyviRix.Prm.BusinessObject
         public string Header { get { return GetValue<string>(); } set { SetValue(value); } }
         public string MessageDataXML { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid MessageSubTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>Assigns the message to the user or user group of the find row (a MessageUser row keyed by this message).</summary>
+        public void AddAssignedToUserOrGroup(ViewFindUserAndUserGroup userOrUserGroup)
+        {
+            MessageUser messageUser = Context.CreateObject<MessageUser>();
+            messageUser.MessageUid = Message_System_NotificationUid;
+            Guid uid = new Guid(userOrUserGroup.UId.ToString());
+            if (userOrUserGroup.UserGroupType == "User")
+                messageUser.UserUid = uid;
+            else
+                messageUser.UserGroupUid = uid;
+        }
     }
 }

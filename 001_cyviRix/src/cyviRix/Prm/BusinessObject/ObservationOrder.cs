@@ -54,6 +54,12 @@ namespace cyviRix.Prm.BusinessObject
         public VisitProcedure VisitProcedure { get { return GetRelatedObject<VisitProcedure>("VisitProcedureUid"); } set { SetRelatedObject("VisitProcedureUid", value); } }
         public Guid VisitProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        /// <summary>Marks the order as updated now (the argument some callers pass, null, is not used).</summary>
+        public void UpdateCompleted(object unused = null)
+        {
+            LastModifiedDate = DateTime.Now;
+        }
+
         public enum AbnormalFlagEnum { Undefined = 0, None = 1, Normal = 2, Abnormal = 3, Alert = 4, Critical = 5 }
         public static class FieldNames { public const string ApproveDate = "ApproveDate"; }
         public const string CurrentEntityName = "ObservationOrder";

@@ -1,10 +1,11 @@
 using System;
+using System.Globalization;
 using Neo.Core;
 using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class ObservationValue : EntityObject
+    public class ObservationValue : ObservationValueBase
     {
         public Guid ObservationValueUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AbnormalFlagCode { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -36,7 +37,27 @@ namespace cyviRix.Prm.BusinessObject
         public string StringValue { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static class FieldNames { public const string AbnormalFlagCode = "AbnormalFlagCode"; public const string DisplayOrder = "DisplayOrder"; public const string MeasurementUnits = "MeasurementUnits"; public const string Notes = "Notes"; public const string ObservationValue = "ObservationValue"; public const string StringMax = "StringMax"; public const string StringMin = "StringMin"; }
-        public enum RangeEnum { Normal = 0 }
+        public enum RangeEnum { Normal = 0, Low = 1, High = 2 }
+
+        /// <summary>The first metric value against the value's range (StringMin..StringMax); Normal when either is missing or not a number.</summary>
+        public RangeEnum TestAgainstRange()
+        {
+            decimal min, max;
+            bool hasMin = decimal.TryParse(StringMin, NumberStyles.Float, CultureInfo.InvariantCulture, out min);
+            bool hasMax = decimal.TryParse(StringMax, NumberStyles.Float, CultureInfo.InvariantCulture, out max);
+            if (hasMin && MetricValue1 < min)
+                return RangeEnum.Low;
+            if (hasMax && MetricValue1 > max)
+                return RangeEnum.High;
+            return RangeEnum.Normal;
+        }
+
+        /// <summary>Marks the value's order as updated now (the argument some callers pass, null, is not used).</summary>
+        public void UpdateCompleted(object unused = null)
+        {
+            if (ObservationOrder != null)
+                ObservationOrder.UpdateCompleted();
+        }
         public const string CurrentEntityName = "ObservationValue";
     }
 

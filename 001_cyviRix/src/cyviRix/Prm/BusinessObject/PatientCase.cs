@@ -16,7 +16,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CaseTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime EndDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public PatientCaseModuleData PatientCaseModuleDataPatientCase { get { return GetInverseObject<PatientCaseModuleData>("PatientCaseUid"); } }
+        public IEntityObjectList<PatientCaseModuleData> PatientCaseModuleDataPatientCase { get { return GetRelatedObjects<PatientCaseModuleData>("PatientCaseUid"); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime StartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
     }

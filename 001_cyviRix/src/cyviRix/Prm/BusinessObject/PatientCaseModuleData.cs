@@ -11,6 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string ModuleData { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PatientCaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public PatientCase PatientCase { get { return GetRelatedObject<PatientCase>("PatientCaseUid"); } set { SetRelatedObject("PatientCaseUid", value); } }
         public const string CurrentEntityName = "PatientCaseModuleData";
     }

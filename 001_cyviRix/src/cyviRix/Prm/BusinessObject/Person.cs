@@ -79,20 +79,32 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PronounUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public IEntityObjectList<RelPersonEthnicity> RelPersonEthnicityPerson { get { return GetRelatedObjects<RelPersonEthnicity>("PersonUid"); } }
         public IEntityObjectList<RelPersonRace> RelPersonRacePerson { get { return GetRelatedObjects<RelPersonRace>("PersonUid"); } }
-        public Guid SetPropertyIfDifferent { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SexualOrientationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string SocialSecurityNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Suffix { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool TranslatorRequired { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string UserName { get { return GetValue<string>(); } set { SetValue(value); } }
         public UserPRM UserPRMPerson { get { return GetInverseObject<UserPRM>("PersonUid"); } }
-        public enum BirthGender {  }
+        public ListGender BirthGender { get { return GetRelatedObject<ListGender>("BirthGenderUid"); } set { SetRelatedObject("BirthGenderUid", value); } }
         public static class DatabaseMetaData { public const string Birthdate = "Birthdate"; public const string FirstName = "FirstName"; public const string LastName = "LastName"; public const string MaritalStatus = "MaritalStatus"; public const string MiddleName = "MiddleName"; public const string PersonUid = "PersonUid"; public const string Prefix = "Prefix"; public const string Suffix = "Suffix"; }
-        public enum GenderIdentity {  }
-        public enum MainAccount {  }
+        public ListGender GenderIdentity { get { return GetRelatedObject<ListGender>("GenderIdentityUid"); } set { SetRelatedObject("GenderIdentityUid", value); } }
+        public Account MainAccount { get { return GetRelatedObject<Account>("MainAccountUid"); } set { SetRelatedObject("MainAccountUid", value); } }
+        public Guid MainAccountUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static class MetaData { public const string FullName = "FullName"; }
-        public enum PhotoAttachment {  }
-        public enum SexualOrientation {  }
+        public Attachment PhotoAttachment { get { return GetRelatedObject<Attachment>("PhotoAttachmentUid"); } set { SetRelatedObject("PhotoAttachmentUid", value); } }
+        public ListMisc SexualOrientation { get { return GetRelatedObject<ListMisc>("SexualOrientationUid"); } set { SetRelatedObject("SexualOrientationUid", value); } }
+        public ListLanguage LanguagePreferred { get { return GetRelatedObject<ListLanguage>("LanguagePreferredUid"); } set { SetRelatedObject("LanguagePreferredUid", value); } }
+        public Guid LanguagePreferredUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelPatientPersonWeb> RelPatientPersonWebPerson { get { return GetRelatedObjects<RelPatientPersonWeb>("PersonUid"); } }
+        public string AkaFullNameOnly { get { return GetValue<string>(); } set { SetValue(value); } }
+
+        /// <summary>The first email address; <paramref name="isInvalid"/> when there is none or the person gave none.</summary>
+        public string GetEmailAddress(out bool isInvalid)
+        {
+            string address = GetFirstEmailAddress();
+            isInvalid = NoEmailAddressProvided || string.IsNullOrWhiteSpace(address);
+            return address;
+        }
         public const string PersonUidProperty = "PersonUid";
     }
 
