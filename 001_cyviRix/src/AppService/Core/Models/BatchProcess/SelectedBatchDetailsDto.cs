@@ -6,7 +6,7 @@ namespace AppService.Core.Models.BatchProcess
     public class SelectedBatchDetailsDto
     {
         public List<Guid> BatchProcessDetailUids { get; set; }
-        public List<Guid> BatchProcessUid { get; set; }
+        public Guid BatchProcessUid { get; set; }
         public bool IsValid { get; set; }
     }
 }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.Common
 {
     public class AssemblyVersionDto
     {
-        public string BuildNumber { get; set; }
+        public int BuildNumber { get; set; }
         public object Copyright { get; set; }
         public string ExpirationWarning { get; set; }
         public string FullVersion { get; set; }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.FacilityPortal
 {
     public class CreateFacilityPortalMessageDto
     {
-        public IEnumerable<AppService.Core.Models.Attachments.AttachmentContentsDto> Attachments { get; set; }
+        public List<AppService.Core.Models.Fnd.Attachments.FndAttachmentDto> Attachments { get; set; }
         public string Body { get; set; }
         public DateTime? DueDate { get; set; }
         public Guid MessageSubTypeId { get; set; }

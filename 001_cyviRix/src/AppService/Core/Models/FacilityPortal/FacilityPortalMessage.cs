@@ -17,6 +17,6 @@ namespace AppService.Core.Models.FacilityPortal
         public object ToPersons { get; set; }
         public object ToUserGroups { get; set; }
         public object UrgencyHtmlColor { get; set; }
-        public Guid UrgencyName { get; set; }
+        public string UrgencyName { get; set; }
     }
 }

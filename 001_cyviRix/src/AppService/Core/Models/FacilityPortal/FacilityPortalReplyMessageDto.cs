@@ -6,7 +6,7 @@ namespace AppService.Core.Models.FacilityPortal
     {
         public string Body { get; set; }
         public DateTime? DueDate { get; set; }
-        public Guid MessageId { get; set; }
+        public string MessageId { get; set; }
         public Guid UrgencyId { get; set; }
     }
 }

@@ -17,7 +17,7 @@ namespace AppService.Core.Models.FacilityPortal
         public string ServiceSite { get; set; }
         public string Subject { get; set; }
         public object Subtype { get; set; }
-        public string Urgency { get; set; }
+        public Guid Urgency { get; set; }
         public object UrgencyHtmlColor { get; set; }
     }
 }

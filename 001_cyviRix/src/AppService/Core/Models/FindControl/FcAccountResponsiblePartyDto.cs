@@ -5,7 +5,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcAccountResponsiblePartyDto
     {
-        public string AccountResponsiblePartyUid { get; set; }
+        public Guid AccountResponsiblePartyUid { get; set; }
         public string CalculatedPaymentAmount { get; set; }
         public DateTime CollectionStatusExpirationDate { get; set; }
         public Guid CollectionStatusLevelUid { get; set; }

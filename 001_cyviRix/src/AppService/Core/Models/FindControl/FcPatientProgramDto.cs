@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace AppService.Core.Models.FindControl
@@ -10,7 +11,7 @@ namespace AppService.Core.Models.FindControl
         public bool Inactive { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public string PatientProgramUid { get; set; }
+        public Guid PatientProgramUid { get; set; }
         public List<FcRelPatientProgramPersonWebDto> RelPatientProgramPersonWeb { get; set; }
         public string ToolbarText { get; set; }
         public bool UserDefined { get; set; }

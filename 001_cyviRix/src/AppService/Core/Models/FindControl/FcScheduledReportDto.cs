@@ -8,7 +8,7 @@ namespace AppService.Core.Models.FindControl
         public string Id { get; set; }
         public string MethodParamsOutputFormType { get; set; }
         public List<Guid> MethodParamsRecipientUids { get; set; }
-        public Guid MethodParamsReportUid { get; set; }
+        public string MethodParamsReportUid { get; set; }
         public Guid MethodParamsUiFilterUid { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace AppService.Core.Models.FindControl
     {
         public string OutputFormType { get; set; }
         public List<Guid> RecipientUids { get; set; }
-        public string ReportUid { get; set; }
+        public Guid ReportUid { get; set; }
         public Guid UiFilterUid { get; set; }
     }
 }

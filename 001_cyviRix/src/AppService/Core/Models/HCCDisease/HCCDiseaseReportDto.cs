@@ -9,7 +9,7 @@ namespace AppService.Core.Models.HCCDisease
         public HCCResultItemDto[] DiseaseResultItem { get; set; }
         public HCCResultItemDto HCCDiseaseTotal { get; set; }
         public bool IsInternalProvider { get; set; }
-        public int ReportYear { get; set; }
+        public string ReportYear { get; set; }
         public bool ShowHccModelCat { get; set; }
         public string Version { get; set; }
         public int Year { get; set; }

@@ -27,7 +27,7 @@ namespace AppService.Core.Models.History
         public bool IsCurrentHistoryRow { get; set; }
         public bool IsDelete { get; set; }
         public string IssuingAgency { get; set; }
-        public int LotNumber { get; set; }
+        public string LotNumber { get; set; }
         public string ManufacturingDate { get; set; }
         public Guid? MedicalDeviceStatusId { get; set; }
         public string MedicalDeviceStatusName { get; set; }

@@ -21,7 +21,7 @@ namespace AppService.Core.Models.Medication
         public class InstructionDto
         {
             public MedicationActionDto Action { get; set; }
-            public string Days { get; set; }
+            public int? Days { get; set; }
             public string DosageQuantity { get; set; }
             public AppService.Core.Models.Lists.Medications.MedicationUnitDto DosageUnit { get; set; }
             public string EndText { get; set; }

@@ -24,7 +24,7 @@ namespace AppService.Core.Models.Messages
         public string SubTypeId { get; set; }
         public string Type { get; set; }
         public string TypeId { get; set; }
-        public string Urgency { get; set; }
+        public Guid Urgency { get; set; }
         public object UrgencyColor { get; set; }
         public string UrgencyId { get; set; }
     }

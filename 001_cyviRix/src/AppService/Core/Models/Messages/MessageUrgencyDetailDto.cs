@@ -7,6 +7,6 @@ namespace AppService.Core.Models.Messages
         public string UrgencyColorCode { get; set; }
         public int? UrgencyCount { get; set; }
         public Guid UrgencyId { get; set; }
-        public Guid UrgencyName { get; set; }
+        public string UrgencyName { get; set; }
     }
 }

@@ -7,9 +7,9 @@ namespace AppService.Core.Models.Patients
         public DateTime Date { get; set; }
         public string Description { get; set; }
         public string DiagnosisId { get; set; }
-        public string DiseaseId { get; set; }
+        public Guid DiseaseId { get; set; }
         public int DisplayOrder { get; set; }
-        public int? Duration { get; set; }
+        public string Duration { get; set; }
         public string Icd10Code { get; set; }
         public string Icd9Code { get; set; }
         public bool IsActive { get; set; }

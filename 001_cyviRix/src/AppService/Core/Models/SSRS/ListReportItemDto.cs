@@ -1,10 +1,8 @@
-using System;
-
 namespace AppService.Core.Models.SSRS
 {
     public class ListReportItemDto
     {
-        public Guid ReportId { get; set; }
+        public string ReportId { get; set; }
         public string Title { get; set; }
         public bool UserDefined { get; set; }
     }

@@ -4,7 +4,7 @@ namespace AppService.Core.Models.ValvivexAI
     {
         public string AdministrationMethod { get; set; }
         public string ConfidenceLevel { get; set; }
-        public string Days { get; set; }
+        public int? Days { get; set; }
         public string DrugForm { get; set; }
         public string DrugName { get; set; }
         public string Frequency { get; set; }

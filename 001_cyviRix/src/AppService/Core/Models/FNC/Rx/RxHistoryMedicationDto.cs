@@ -11,8 +11,8 @@ namespace AppService.Core.Models.FNC.Rx
         public class MedicationSig
         {
             public string DrugName { get; set; }
-            public int FDB_MEDID { get; set; }
-            public string FdbMedId { get; set; }
+            public string FDB_MEDID { get; set; }
+            public int FdbMedId { get; set; }
             public string NDC { get; set; }
             public string RXNORMCode { get; set; }
         }

@@ -14,7 +14,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public object HccCategoryTotal { get; set; }
         public AppService.Core.Models.FND.IplLapsed[] Lapsed { get; set; }
         public AppService.Core.Models.FND.IplRelated[] Related { get; set; }
-        public string ReportYear { get; set; }
+        public int ReportYear { get; set; }
         public bool ShowCleanupBanner { get; set; }
         public bool ShowHccModelCat { get; set; }
     }

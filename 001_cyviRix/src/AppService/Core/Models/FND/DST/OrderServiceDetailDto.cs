@@ -33,12 +33,12 @@ namespace AppService.Core.Models.FND.DST
         public string Notes { get; set; }
         public Guid Pk { get; set; }
         public string ProcedureCategoryId { get; set; }
-        public string ProcedureModifier1Uid { get; set; }
-        public string ProcedureModifier2Uid { get; set; }
-        public string ProcedureModifier3Uid { get; set; }
-        public string ProcedureModifier4Uid { get; set; }
+        public Guid ProcedureModifier1Uid { get; set; }
+        public Guid ProcedureModifier2Uid { get; set; }
+        public Guid ProcedureModifier3Uid { get; set; }
+        public Guid ProcedureModifier4Uid { get; set; }
         public Guid ProcedurePanelUid { get; set; }
-        public Guid ProcedureUid { get; set; }
+        public string ProcedureUid { get; set; }
         public int Qty { get; set; }
         public string ShortDescription { get; set; }
         public Guid? TypeOfVaccineId { get; set; }

@@ -11,7 +11,7 @@ namespace AppService.Core.Models.FND.Documents
         public string Notes { get; set; }
         public Guid PatientId { get; set; }
         public DateTime? PrintedDate { get; set; }
-        public Guid ReportId { get; set; }
+        public string ReportId { get; set; }
         public DateTime VisitDate { get; set; }
         public string VisitEduFormId { get; set; }
         public Guid VisitId { get; set; }

@@ -17,12 +17,12 @@ namespace AppService.Core.Models.FND.FndVisitProcedure
         public DateTime OrderDate { get; set; }
         public Guid Pk { get; set; }
         public string PrmAccessionNumber { get; set; }
-        public Guid ProcedureUid { get; set; }
+        public string ProcedureUid { get; set; }
         public string ProviderName { get; set; }
         public DateTime StartDate { get; set; }
         public string StatusName { get; set; }
         public DateTime StopDate { get; set; }
-        public Guid UrgencyName { get; set; }
+        public string UrgencyName { get; set; }
         public DateTime VisitDate { get; set; }
     }
 }

@@ -4,7 +4,7 @@ namespace AppService.Core.Models.FND.History
 {
     public class ImmzCPIIDto
     {
-        public DateTime? EffectiveDate { get; set; }
+        public DateTime EffectiveDate { get; set; }
         public DateTime ExpirationDate { get; set; }
         public Guid ImmunizationHistoryId { get; set; }
         public Guid? ImmzCPIIId { get; set; }

@@ -6,7 +6,7 @@ namespace AppService.Core.Models.Fnd.Attachments
     public class AttachmentGroupDto
     {
         public Guid AttachmentGroupId { get; set; }
-        public IEnumerable<AppService.Core.Models.Attachments.AttachmentContentsDto> Attachments { get; set; }
+        public List<FndAttachmentDto> Attachments { get; set; }
         public string Name { get; set; }
     }
 }

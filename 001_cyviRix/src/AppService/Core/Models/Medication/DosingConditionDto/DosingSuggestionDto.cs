@@ -4,7 +4,7 @@ namespace AppService.Core.Models.Medication.DosingConditionDto
     {
         public AppService.Core.Models.Lists.Medications.MedicationActionDto Action { get; set; }
         public string Description { get; set; }
-        public int? Duration { get; set; }
+        public string Duration { get; set; }
         public string EndText { get; set; }
         public AppService.Core.Models.Lists.Medications.MedicationFrequencyDto Frequency { get; set; }
         public object PostAction { get; set; }
