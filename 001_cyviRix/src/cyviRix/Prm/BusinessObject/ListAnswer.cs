@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListAnswer : EntityObject
     {
-        public Guid ListAnswerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AnswerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
     }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListAppointmentStatus : EntityObject
     {
-        public Guid ListAppointmentStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AppointmentStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public decimal ChargeCancelationFee { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public int Color { get { return GetValue<int>(); } set { SetValue(value); } }

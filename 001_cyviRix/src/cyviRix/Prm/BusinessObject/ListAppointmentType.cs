@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListAppointmentType : EntityObject
     {
-        public Guid ListAppointmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AppointmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Blocking { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ChargeCancelationProcedure { get { return GetValue<string>(); } set { SetValue(value); } }

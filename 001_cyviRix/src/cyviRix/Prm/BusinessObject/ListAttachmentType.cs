@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListAttachmentType : EntityObject
     {
-        public Guid ListAttachmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AttachmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool NeedReview { get { return GetValue<bool>(); } set { SetValue(value); } }

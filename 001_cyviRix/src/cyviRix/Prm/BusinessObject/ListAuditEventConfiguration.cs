@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListAuditEventConfiguration : EntityObject
     {
-        public Guid ListAuditEventConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AuditEventConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool SendAlertMessage { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListCDASection : EntityObject
     {
-        public Guid ListCDASectionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CDASectionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string GetFileExtension { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

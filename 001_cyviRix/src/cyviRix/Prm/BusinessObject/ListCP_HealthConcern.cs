@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListCP_HealthConcern : EntityObject
     {
-        public Guid ListCP_HealthConcernUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CP_HealthConcernUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool IsRisk { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

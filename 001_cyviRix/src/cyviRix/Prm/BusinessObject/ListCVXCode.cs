@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListCVXCode : EntityObject
     {
-        public Guid ListCVXCodeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CVXCodeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string CVXShortDesc { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListCalendar : EntityObject
     {
-        public Guid ListCalendarUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CalendarUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string CalendarUtilities { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid DefaultProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListClaimClearingHouse : EntityObject
     {
-        public Guid ListClaimClearingHouseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ClaimClearingHouseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
     }

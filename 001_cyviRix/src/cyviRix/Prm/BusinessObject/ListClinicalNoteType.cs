@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListClinicalNoteType : EntityObject
     {
-        public Guid ListClinicalNoteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ClinicalNoteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

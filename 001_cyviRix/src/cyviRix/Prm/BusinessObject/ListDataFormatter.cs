@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListDataFormatter : EntityObject
     {
-        public Guid ListDataFormatterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ContentSourceAssemblyQualifiedName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid DataFormatterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string FieldDefinition { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListDiagnosisCategory : EntityObject
     {
-        public Guid ListDiagnosisCategoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid DiagnosisCategoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
     }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListDisease : EntityObject
     {
-        public Guid ListDiseaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid DiseaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool IsCreated { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListDominantHand : EntityObject
     {
-        public Guid ListDominantHandUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid DominantHandUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

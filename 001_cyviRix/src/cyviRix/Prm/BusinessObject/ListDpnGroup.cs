@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListDpnGroup : EntityObject
     {
-        public Guid ListDpnGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid DpnGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int MaxNodeLevel { get { return GetValue<int>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListDxTileConfiguration : EntityObject
     {
-        public Guid ListDxTileConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool AutoSyncDxs { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid DxTileConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

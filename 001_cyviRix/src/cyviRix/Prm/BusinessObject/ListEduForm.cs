@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListEduForm : EntityObject
     {
-        public Guid ListEduFormUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Attachment Attachment { get { return GetRelatedObject<Attachment>("AttachmentUid"); } set { SetRelatedObject("AttachmentUid", value); } }
         public Guid AttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid EduFormUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListEligibilityStatus : EntityObject
     {
-        public Guid ListEligibilityStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid EligibilityStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

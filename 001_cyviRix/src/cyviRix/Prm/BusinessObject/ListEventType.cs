@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListEventType : EntityObject
     {
-        public Guid ListEventTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid EventTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

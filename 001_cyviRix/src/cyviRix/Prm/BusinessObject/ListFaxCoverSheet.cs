@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListFaxCoverSheet : EntityObject
     {
-        public Guid ListFaxCoverSheetUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid FaxCoverSheetUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

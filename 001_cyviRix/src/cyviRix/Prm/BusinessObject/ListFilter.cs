@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListFilter : EntityObject
     {
-        public Guid ListFilterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Columns { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Criteria { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class ListFindControlBehaviorBase : EntityObject
     {
-        public Guid ListFindControlBehaviorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid? AddInUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public AllowDeletes AllowDelete { get { return GetValue<AllowDeletes>(); } set { SetValue(value); } }
         public bool AllowExport { get { return GetValue<bool>(); } set { SetValue(value); } }

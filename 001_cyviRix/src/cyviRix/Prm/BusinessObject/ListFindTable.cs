@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListFindTable : EntityObject
     {
-        public Guid ListFindTableUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public AllowDeletes AllowDelete { get { return GetValue<AllowDeletes>(); } set { SetValue(value); } }
         public bool AllowExport { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AllowHide { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -7,7 +7,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListFormattingTemplate : EntityObject
     {
-        public Guid ListFormattingTemplateUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid FormattingTemplateUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool QualifiesAsClinicalSummary { get { return GetValue<bool>(); } set { SetValue(value); } }

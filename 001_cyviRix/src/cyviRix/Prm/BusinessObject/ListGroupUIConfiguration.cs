@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListGroupUIConfiguration : EntityObject
     {
-        public Guid ListGroupUIConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid GroupUIConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListHistoryGroup : EntityObject
     {
-        public Guid ListHistoryGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AnswerHeader { get { return GetValue<string>(); } set { SetValue(value); } }
         public int ClassTypeID { get { return GetValue<int>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }

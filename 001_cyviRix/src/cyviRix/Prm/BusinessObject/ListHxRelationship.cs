@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListHxRelationship : EntityObject
     {
-        public Guid ListHxRelationshipUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool AllowMultipleUsage { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid DegreeRelatedUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid HxRelationshipUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListInstantMessageServer : EntityObject
     {
-        public Guid ListInstantMessageServerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid InstantMessageServerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int Port { get { return GetValue<int>(); } set { SetValue(value); } }
         public string Server { get { return GetValue<string>(); } set { SetValue(value); } }

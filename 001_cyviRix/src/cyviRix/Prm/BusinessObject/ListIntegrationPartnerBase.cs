@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class ListIntegrationPartnerBase : EntityObject
     {
-        public Guid ListIntegrationPartnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ActivationHandlerAQN { get { return GetValue<string>(); } set { SetValue(value); } }
         public string AdditionalOutboundXML { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool ConsentRequired { get { return GetValue<bool>(); } set { SetValue(value); } }

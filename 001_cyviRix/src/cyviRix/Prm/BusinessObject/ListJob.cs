@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListJob : EntityObject
     {
-        public Guid ListJobUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public IEntityObjectList<JobSchedule> JobScheduleJob { get { return GetRelatedObjects<JobSchedule>("JobUid"); } }
         public Guid JobUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

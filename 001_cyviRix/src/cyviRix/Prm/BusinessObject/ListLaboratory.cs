@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListLaboratory : EntityObject
     {
-        public Guid ListLaboratoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AccessionTrackingLaboratory { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool AllowCancelOrders { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }

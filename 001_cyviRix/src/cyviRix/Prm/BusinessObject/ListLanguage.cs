@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListLanguage : EntityObject
     {
-        public Guid ListLanguageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid LanguageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

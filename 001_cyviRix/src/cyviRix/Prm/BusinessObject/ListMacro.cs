@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListMacro : EntityObject
     {
-        public Guid ListMacroUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ActionAQN { get { return GetValue<string>(); } set { SetValue(value); } }
         public DataContexts DataContext { get { return GetValue<DataContexts>(); } set { SetValue(value); } }
         public DataSources DataSource { get { return GetValue<DataSources>(); } set { SetValue(value); } }

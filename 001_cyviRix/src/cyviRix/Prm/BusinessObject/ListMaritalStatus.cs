@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListMaritalStatus : EntityObject
     {
-        public Guid ListMaritalStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ANSICode { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid MaritalStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

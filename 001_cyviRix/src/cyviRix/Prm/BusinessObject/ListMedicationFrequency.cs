@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListMedicationFrequency : EntityObject
     {
-        public Guid ListMedicationFrequencyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Description { get { return GetValue<string>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public string DosesPerDay { get { return GetValue<string>(); } set { SetValue(value); } }

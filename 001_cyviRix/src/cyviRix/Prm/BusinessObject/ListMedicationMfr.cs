@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListMedicationMfr : EntityObject
     {
-        public Guid ListMedicationMfrUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid MedicationMfrUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListMedicationPRNReason : EntityObject
     {
-        public Guid ListMedicationPRNReasonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid MedicationPRNReasonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListMessageSubType : EntityObject
     {
-        public Guid ListMessageSubTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid MessageSubTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid MessageTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

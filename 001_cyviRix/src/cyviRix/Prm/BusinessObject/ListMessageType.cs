@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListMessageType : EntityObject
     {
-        public Guid ListMessageTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid MessageTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
     }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListPQRIMeasure : EntityObject
     {
-        public Guid ListPQRIMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListPatientCondition : EntityObject
     {
-        public Guid ListPatientConditionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int Color { get { return GetValue<int>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListPharmacy : EntityObject
     {
-        public Guid ListPharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public MasterPharmacy MasterPharmacy { get { return GetRelatedObject<MasterPharmacy>("MasterPharmacyUid"); } set { SetRelatedObject("MasterPharmacyUid", value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListPharmacyClearinghouse : EntityObject
     {
-        public Guid ListPharmacyClearinghouseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AssemblyQualifiedName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ClinicMailboxName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ClinicName { get { return GetValue<string>(); } set { SetValue(value); } }

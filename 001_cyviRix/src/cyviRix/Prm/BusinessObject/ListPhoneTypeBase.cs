@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class ListPhoneTypeBase : EntityObject
     {
-        public Guid ListPhoneTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PhoneTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListProblemStatus : EntityObject
     {
-        public Guid ListProblemStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ActiveStatus { get { return GetValue<string>(); } set { SetValue(value); } }
         public DurationTypes DurationType { get { return GetValue<DurationTypes>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -8,7 +8,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListProcedure : EntityObject
     {
-        public Guid ListProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool DefaultDontClaim { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }

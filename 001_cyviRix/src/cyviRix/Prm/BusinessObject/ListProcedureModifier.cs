@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListProcedureModifier : EntityObject
     {
-        public Guid ListProcedureModifierUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ANSICode { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ProcedureModifierUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class ListProductParameterBase : EntityObject
     {
-        public Guid ListProductParameterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool BoolValue { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool? BoolValueNull { get { return GetValue<bool?>("BoolValue"); } set { SetValue(value, "BoolValue"); } }
         public DateTime DateTimeValue { get { return GetValue<DateTime>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListQuestion : EntityObject
     {
-        public Guid ListQuestionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool AllowMultiple { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid AnswerGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Colwidth { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListRace : EntityObject
     {
-        public Guid ListRaceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ANSICode { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid RaceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

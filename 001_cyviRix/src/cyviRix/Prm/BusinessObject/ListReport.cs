@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListReport : EntityObject
     {
-        public Guid ListReportUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsExcel { get { return GetValue<bool>(); } set { SetValue(value); } }
         public IEntityObjectList<ListReportRdl> ListReportRdlReport { get { return GetRelatedObjects<ListReportRdl>("ReportUid"); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListReportRdl : EntityObject
     {
-        public Guid ListReportRdlUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool ExcelReport { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IncludePracticeNameParameter { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsUserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListSIGQuantityUnitOfMeasure : EntityObject
     {
-        public Guid ListSIGQuantityUnitOfMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public string NCItCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

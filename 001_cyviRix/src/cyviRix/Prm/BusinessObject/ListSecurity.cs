@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListSecurity : EntityObject
     {
-        public Guid ListSecurityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SecurityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class ListServiceSiteBase : EntityObject
     {
-        public Guid ListServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
         public string Email1 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Email2 { get { return GetValue<string>(); } set { SetValue(value); } }

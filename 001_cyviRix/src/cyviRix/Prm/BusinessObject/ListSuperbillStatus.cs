@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListSuperbillStatus : EntityObject
     {
-        public Guid ListSuperbillStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid SuperbillStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListTileConfiguration : EntityObject
     {
-        public Guid ListTileConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Data { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid TileConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid TileTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListTimeFrame : EntityObject
     {
-        public Guid ListTimeFrameUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime AddToDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public int DefaultValue { get { return GetValue<int>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

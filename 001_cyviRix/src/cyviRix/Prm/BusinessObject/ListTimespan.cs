@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListTimespan : EntityObject
     {
-        public Guid ListTimespanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string DataXml { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid TimespanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

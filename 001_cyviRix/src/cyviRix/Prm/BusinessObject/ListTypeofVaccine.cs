@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListTypeofVaccine : EntityObject
     {
-        public Guid ListTypeofVaccineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListCVXCode CVXCode { get { return GetRelatedObject<ListCVXCode>("CVXCodeUid"); } set { SetRelatedObject("CVXCodeUid", value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public IEntityObjectList<RelProcedureTypeofVaccine> RelProcedureTypeofVaccineTypeofVaccine { get { return GetRelatedObjects<RelProcedureTypeofVaccine>("TypeofVaccineUid"); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListUserDefinedData : EntityObject
     {
-        public Guid ListUserDefinedDataUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FindTableUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListVFCEligibility : EntityObject
     {
-        public Guid ListVFCEligibilityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VFCEligibilityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

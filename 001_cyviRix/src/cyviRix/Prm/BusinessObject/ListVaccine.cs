@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListVaccine : EntityObject
     {
-        public Guid ListVaccineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid VaccineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

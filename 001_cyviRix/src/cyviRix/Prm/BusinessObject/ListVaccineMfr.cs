@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListVaccineMfr : EntityObject
     {
-        public Guid ListVaccineMfrUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VaccineMfrUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

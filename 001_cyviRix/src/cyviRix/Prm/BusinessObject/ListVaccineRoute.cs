@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListVaccineRoute : EntityObject
     {
-        public Guid ListVaccineRouteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid VaccineRouteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListVaccineSite : EntityObject
     {
-        public Guid ListVaccineSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid VaccineSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

@@ -6,7 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListeRxMessageType : EntityObject
     {
-        public Guid ListeRxMessageTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid MapPatient { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid eRxMessageTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
