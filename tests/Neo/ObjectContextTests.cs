@@ -101,6 +101,8 @@ namespace FrameworkBO.Tests.Neo
             Assert.True(NeoDate.Today > new DateTime(2000, 1, 1));
             Assert.True(new DateTime(2000, 1, 1) < NeoDate.Today);
             Assert.False(NeoDate.Today == null);
+            DateTime? noDate = null;
+            Assert.False(noDate != NeoDate.Null);
         }
 
         [Fact]

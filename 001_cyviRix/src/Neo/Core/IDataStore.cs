@@ -64,6 +64,9 @@ namespace Neo.Core
             PrimaryKey = primaryKey;
         }
 
+        /// <summary>The id of the object over <paramref name="row"/> (a deleted row by its original key).</summary>
+        public ObjectId(DataRow row) : this(row.Table.TableName, row[ObjectContext.EntityMapFactory.GetMap(row.Table.TableName).PrimaryKeyColumn, row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Default]) { }
+
         public string TableName { get; private set; }
         public object PrimaryKey { get; private set; }
         public object[] PkValues { get { return new[] { PrimaryKey }; } }

@@ -43,6 +43,8 @@ namespace Neo.Core
         public static bool operator !=(NeoDate a, DateTime b) { return Compare(a, b) != 0; }
         public static bool operator ==(DateTime a, NeoDate b) { return Compare(a, b) == 0; }
         public static bool operator !=(DateTime a, NeoDate b) { return Compare(a, b) != 0; }
+        public static bool operator ==(DateTime? a, NeoDate b) { return Compare(a, b) == 0; }
+        public static bool operator !=(DateTime? a, NeoDate b) { return Compare(a, b) != 0; }
         public static bool operator <(NeoDate a, NeoDate b) { return Compare(a, b) < 0; }
         public static bool operator >(NeoDate a, NeoDate b) { return Compare(a, b) > 0; }
         public static bool operator <=(NeoDate a, NeoDate b) { return Compare(a, b) <= 0; }

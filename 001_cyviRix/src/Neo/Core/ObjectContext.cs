@@ -267,6 +267,16 @@ namespace Neo.Core
             };
         }
 
+        /// <summary>Calls <paramref name="handler"/> when <paramref name="columnName"/> of <paramref name="entity"/>'s row changes.</summary>
+        public void RegisterForColumnChanges(ColumnChangeBroker.ColumnChangeHandler handler, string columnName, IEntityObject entity)
+        {
+            RegisterForColumnChanges((sender, e) =>
+            {
+                if (e.Row == entity.Row)
+                    handler(sender, e);
+            }, entity.EntityMap.TableName, columnName);
+        }
+
         public void RegisterForRowChanges(DataRowChangeEventHandler handler, string tableName)
         {
             TableFor(EntityMapFactory.GetMap(tableName)).RowChanged += handler;

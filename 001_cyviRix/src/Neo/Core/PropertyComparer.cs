@@ -21,8 +21,8 @@ namespace Neo.Core
 
         public int Compare(object x, object y)
         {
-            var a = PathValue(x, Property);
-            var b = PathValue(y, Property);
+            var a = ValueOf(x);
+            var b = ValueOf(y);
             bool ignoreCase = SortDirection == SortDirection.AscendingCaseInsensitive || SortDirection == SortDirection.DescendingCaseInsensitive;
             int result = CompareValues(a, b, ignoreCase);
             return SortDirection == SortDirection.Descending || SortDirection == SortDirection.DescendingCaseInsensitive ? -result : result;
@@ -42,7 +42,12 @@ namespace Neo.Core
             return ((IComparable)a).CompareTo(b);
         }
 
-        static object PathValue(object obj, string path)
+        protected virtual object ValueOf(object obj)
+        {
+            return PathValue(obj, Property);
+        }
+
+        internal static object PathValue(object obj, string path)
         {
             foreach (var part in path.Split('.'))
             {
@@ -57,6 +62,29 @@ namespace Neo.Core
         internal static Comparer<T> Combine<T>(PropertyComparer[] comparers)
         {
             return Comparer<T>.Create((x, y) => comparers.Select(c => c.Compare(x, y)).FirstOrDefault(r => r != 0));
+        }
+    }
+
+    /// <summary>
+    /// Sorts by a column of a table joined in the fetch (FetchSpecificationJoin): the object's own column when the
+    /// table is its own, else the column of its to-one relation named like the table; objects without such a
+    /// relation keep their order (the joined rows stay in the data store).
+    /// </summary>
+    public class JoinPropertyComparer : PropertyComparer
+    {
+        public JoinPropertyComparer(string tableName, string property, SortDirection direction) : base(property, direction)
+        {
+            TableName = tableName;
+        }
+
+        public string TableName { get; private set; }
+
+        protected override object ValueOf(object obj)
+        {
+            var entity = (IEntityObject)obj;
+            if (entity.EntityMap.TableName == TableName)
+                return entity.GetProperty(Property);
+            return entity.EntityMap.HasRelation(TableName) ? PathValue(obj, TableName + "." + Property) : null;
         }
     }
 }
