@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.Appointments;
 
 namespace AppService.Core.Models.AppointmentQueue
 {
@@ -37,6 +38,6 @@ namespace AppService.Core.Models.AppointmentQueue
         public Guid? ServiceSiteId { get; set; }
         public object UnsubmittedChargeCapture { get; set; }
         public Guid VisitId { get; set; }
-        public List<AppService.Core.Models.Appointments.VisitNoteSummaryDto> VisitNoteSummaries { get; set; }
+        public List<VisitNoteSummaryDto> VisitNoteSummaries { get; set; }
     }
 }

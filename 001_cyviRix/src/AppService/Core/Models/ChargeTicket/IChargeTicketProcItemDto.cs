@@ -1,3 +1,5 @@
+using AppService.Core.Models.FND.History;
+
 namespace AppService.Core.Models.ChargeTicket
 {
     public interface IChargeTicketProcItemDto
@@ -15,7 +17,7 @@ namespace AppService.Core.Models.ChargeTicket
         string Notes { get; set; }
         string ProcedureId { get; set; }
         string ProcedurePanelId { get; set; }
-        AppService.Core.Models.FND.History.ProcedureTypeofVaccineDto ProcedureTypeofVaccine { get; set; }
+        ProcedureTypeofVaccineDto ProcedureTypeofVaccine { get; set; }
         object Qty { get; set; }
         string ShortDescription { get; set; }
     }

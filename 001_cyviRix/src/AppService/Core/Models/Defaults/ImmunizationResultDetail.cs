@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using AppService.Core.Models.FND.History;
 using cyviRix.Prm.BusinessObject;
 
 namespace AppService.Core.Models.Defaults
@@ -7,7 +8,7 @@ namespace AppService.Core.Models.Defaults
     {
         public string ErrorDescription { get; set; }
         public List<ImmunizationHistory> ImmzHist { get; set; }
-        public AppService.Core.Models.FND.History.ImmunizationHistoryDto ImmzHistDto { get; set; }
+        public ImmunizationHistoryDto ImmzHistDto { get; set; }
         public bool Success { get; set; }
     }
 }

@@ -1,7 +1,9 @@
+using AppService.Core.Models.FND.ActiveProblem;
+
 namespace AppService.Core.Models.FNC
 {
     public class ColumnItemDto<T>
     {
-        public AppService.Core.Models.FND.ActiveProblem.ActiveProblemColumns ColumnName { get; set; }
+        public ActiveProblemColumns ColumnName { get; set; }
     }
 }

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
+using AppService.Core.Models.FND.ActiveProblem;
 
 namespace AppService.Core.Models.FNC
 {
     public class SaveDiagnosesResultDto
     {
-        public AppService.Core.Models.FND.ActiveProblem.ActiveProblemItemDto NewProblemItem { get; set; }
+        public ActiveProblemItemDto NewProblemItem { get; set; }
         public bool ShouldRunDrugScreening { get; set; }
         public List<DxDto> dxs { get; set; }
     }

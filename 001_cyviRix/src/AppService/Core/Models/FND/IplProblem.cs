@@ -1,8 +1,10 @@
+using AppService.Core.Models.FND.ActiveProblem;
+
 namespace AppService.Core.Models.FND
 {
     public class IplProblem
     {
-        public ActiveProblem.ActiveProblemItemDto ActiveProblemItem { get; set; }
+        public ActiveProblemItemDto ActiveProblemItem { get; set; }
         public string Code { get; set; }
         public IplSortOrder SortOrder { get; set; }
     }

@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.Fnd.Attachments;
 
 namespace AppService.Core.Models.FacilityPortal
 {
     public class CreateFacilityPortalMessageDto
     {
-        public List<AppService.Core.Models.Fnd.Attachments.FndAttachmentDto> Attachments { get; set; }
+        public List<FndAttachmentDto> Attachments { get; set; }
         public string Body { get; set; }
         public DateTime? DueDate { get; set; }
         public Guid MessageSubTypeId { get; set; }

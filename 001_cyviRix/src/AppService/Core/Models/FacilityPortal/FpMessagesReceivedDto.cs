@@ -1,4 +1,5 @@
 using System;
+using AppService.Core.Models.Attachments;
 
 namespace AppService.Core.Models.FacilityPortal
 {
@@ -16,6 +17,6 @@ namespace AppService.Core.Models.FacilityPortal
         public Guid PatientId { get; set; }
         public string PatientLastName { get; set; }
         public int UnreadMessageCount { get; set; }
-        public AppService.Core.Models.Attachments.UrgencyDto Urgency { get; set; }
+        public UrgencyDto Urgency { get; set; }
     }
 }

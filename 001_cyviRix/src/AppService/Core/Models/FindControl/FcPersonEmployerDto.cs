@@ -1,4 +1,5 @@
 using System;
+using AppService.Core.Models.Common;
 
 namespace AppService.Core.Models.FindControl
 {
@@ -11,7 +12,7 @@ namespace AppService.Core.Models.FindControl
         public string EmploymentStatusName { get; set; }
         public Guid EmploymentStatusUid { get; set; }
         public DateTime EndDate { get; set; }
-        public AppService.Core.Models.Common.TimeFrameTypeDto EndFuzzyDate { get; set; }
+        public TimeFrameTypeDto EndFuzzyDate { get; set; }
         public string IndustryName { get; set; }
         public Guid IndustryUid { get; set; }
         public string OccupationName { get; set; }
@@ -19,6 +20,6 @@ namespace AppService.Core.Models.FindControl
         public string PersonName { get; set; }
         public Guid PersonUid { get; set; }
         public DateTime StartDate { get; set; }
-        public AppService.Core.Models.Common.TimeFrameTypeDto StartFuzzyDate { get; set; }
+        public TimeFrameTypeDto StartFuzzyDate { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using AppService.Core.Models.FNC.Rx;
 
 namespace AppService.Core.Models.Medication
 {
@@ -15,7 +16,7 @@ namespace AppService.Core.Models.Medication
             public string Url { get; set; }
         }
 
-        public List<AppService.Core.Models.FNC.Rx.PmlGroup> Groups { get; set; }
+        public List<PmlGroup> Groups { get; set; }
         public bool PrintGroupLabels { get; set; }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.Common;
 using AppService.Core.Models.Lists;
 using AppService.Core.Models.Lists.Medications;
+using AppService.Core.Models.Patients;
 
 namespace AppService.Core.Models.Medication
 {
@@ -23,7 +25,7 @@ namespace AppService.Core.Models.Medication
             public MedicationActionDto Action { get; set; }
             public int? Days { get; set; }
             public string DosageQuantity { get; set; }
-            public AppService.Core.Models.Lists.Medications.MedicationUnitDto DosageUnit { get; set; }
+            public MedicationUnitDto DosageUnit { get; set; }
             public string EndText { get; set; }
             public MedicationFrequencyDto Frequency { get; set; }
             public string InternalNote { get; set; }
@@ -67,10 +69,10 @@ namespace AppService.Core.Models.Medication
         public MedicationSiteDto MedicationSite { get; set; }
         public PatienteRxElgibilityDto PatienteRxEligibility { get; set; }
         public VisitMedicationItem.PharmacyItem Pharmacy { get; set; }
-        public MedicationCategoryDto Prescriber { get; set; }
+        public ProviderDto Prescriber { get; set; }
         public Guid PreviousMedicationSigUid { get; set; }
         public MedicationPrnReasonDto PrnReason { get; set; }
-        public List<AppService.Core.Models.Patients.PatientProblemDiagnosisDto> Problems { get; set; }
+        public List<PatientProblemDiagnosisDto> Problems { get; set; }
         public ProcedureDto Procedure { get; set; }
         public int? RefillQuantity { get; set; }
         public Guid? RelVisitMedicationId { get; set; }

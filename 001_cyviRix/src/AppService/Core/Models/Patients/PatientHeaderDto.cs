@@ -1,4 +1,5 @@
 using System;
+using AppService.Core.Models.FND.Allergies;
 
 namespace AppService.Core.Models.Patients
 {
@@ -36,7 +37,7 @@ namespace AppService.Core.Models.Patients
         public int PatientConditionColor { get; set; }
         public string PatientContactEmail { get; set; }
         public string PatientContactPhoneNumber { get; set; }
-        public AppService.Core.Models.FND.Allergies.PatientAllergyStatusEnum PatientDrugAllergyStatus { get; set; }
+        public PatientAllergyStatusEnum PatientDrugAllergyStatus { get; set; }
         public Guid PatientId { get; set; }
         public object Pharmacies { get; set; }
         public string PharmacyName { get; set; }

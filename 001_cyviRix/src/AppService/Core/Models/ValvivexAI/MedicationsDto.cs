@@ -1,3 +1,6 @@
+using AppService.Core.Models.Lists.Medications;
+using AppService.Core.Models.Medication.DosingConditionDto;
+
 namespace AppService.Core.Models.ValvivexAI
 {
     public class MedicationsDto
@@ -10,9 +13,9 @@ namespace AppService.Core.Models.ValvivexAI
         public string Frequency { get; set; }
         public string FrequencyAbbreviation { get; set; }
         public string Instructions { get; set; }
-        public AppService.Core.Models.Lists.Medications.MedicationAction MedicationAction { get; set; }
+        public MedicationAction MedicationAction { get; set; }
         public bool PrescribeAsNeeded { get; set; }
-        public AppService.Core.Models.Medication.DosingConditionDto.DosingSuggestionDto ProcessedDosingSuggestion { get; set; }
+        public DosingSuggestionDto ProcessedDosingSuggestion { get; set; }
         public string QuantityPerAction { get; set; }
         public string RelPatientMedId { get; set; }
         public string StrengthUnits { get; set; }

@@ -1,8 +1,10 @@
+using AppService.Core.Models.Lists;
+
 namespace AppService.Core.Models.VisitProcedures
 {
     public class VisitProcedureCreateRequestDto
     {
         public VisitProcedureCreateDto CreateDto { get; set; }
-        public AppService.Core.Models.Lists.ProcedureDto Procedure { get; set; }
+        public ProcedureDto Procedure { get; set; }
     }
 }

@@ -1,9 +1,11 @@
+using AppService.Core.Models.Lists;
+
 namespace AppService.Core.Models.VisitProcedures
 {
     public class VisitProcedureCreateValidationRequestDto
     {
         public bool IsAllowDuplicates { get; set; }
         public bool IsServicePerformed { get; set; }
-        public AppService.Core.Models.Lists.ProcedureDto Procedure { get; set; }
+        public ProcedureDto Procedure { get; set; }
     }
 }

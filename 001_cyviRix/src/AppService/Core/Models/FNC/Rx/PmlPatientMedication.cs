@@ -1,4 +1,5 @@
 using System;
+using AppService.Core.Models.Medication;
 
 namespace AppService.Core.Models.FNC.Rx
 {
@@ -17,7 +18,7 @@ namespace AppService.Core.Models.FNC.Rx
         public bool CanShowPdr { get; set; }
         public string DrugDescription { get; set; }
         public bool HasStopDate { get; set; }
-        public AppService.Core.Models.Medication.GroupedPatientMedicationList.InfoButtonData InfoButtonData { get; set; }
+        public GroupedPatientMedicationList.InfoButtonData InfoButtonData { get; set; }
         public bool IsActive { get; set; }
         public bool IsDeleted { get; set; }
         public bool IsHazardousDrug { get; set; }

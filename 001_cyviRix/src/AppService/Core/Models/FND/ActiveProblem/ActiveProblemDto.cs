@@ -1,9 +1,11 @@
+using AppService.Core.Models.FNC;
+
 namespace AppService.Core.Models.FND.ActiveProblem
 {
     public class ActiveProblemDto
     {
         public ActiveProblemItemDto[] ActiveProblemItems { get; set; }
-        public AppService.Core.Models.FNC.ColumnItemDto<ActiveProblemColumns>[] ColumnItems { get; set; }
+        public ColumnItemDto<ActiveProblemColumns>[] ColumnItems { get; set; }
         public object ContainsSuspected { get; set; }
         public decimal HCCActiveHistoryTotal { get; set; }
         public decimal HCCDiseaseTotal { get; set; }

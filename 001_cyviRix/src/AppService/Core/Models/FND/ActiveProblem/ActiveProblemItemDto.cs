@@ -27,7 +27,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public Guid Pk { get; set; }
         public DstDxTextDto PreviousAssessment { get; set; }
         public DstDxTextDto PreviousDxPlan { get; set; }
-        public AppService.Core.Models.FND.DST.DstDxTextDto PreviousDxPlanSameNoteType { get; set; }
+        public DstDxTextDto PreviousDxPlanSameNoteType { get; set; }
         public ProblemStatusItemDto ProblemStatus { get; set; }
         public string ProblemStory { get; set; }
         public string ProviderId { get; set; }

@@ -1,11 +1,12 @@
 using System;
+using AppService.Core.Models.FND.FndPatientCarePlan;
 
 namespace AppService.Core.Models.FND.DST
 {
     public class DstObservationDto
     {
         public string AbnormalFlagCode { get; set; }
-        public AppService.Core.Models.FND.FndPatientCarePlan.FndObservationGoalDto Goal { get; set; }
+        public FndObservationGoalDto Goal { get; set; }
         public bool IsBloodPressure { get; set; }
         public bool IsVitals { get; set; }
         public string ObservationName { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AppService.Core.Models.FND.FndVisitProcedure;
 
 namespace AppService.Core.Models.FND.DST
 {
@@ -42,8 +43,8 @@ namespace AppService.Core.Models.FND.DST
         public int Qty { get; set; }
         public string ShortDescription { get; set; }
         public Guid? TypeOfVaccineId { get; set; }
-        public List<AppService.Core.Models.FND.FndVisitProcedure.UserDefinedTemplateDto> UserDefinedTemplateList { get; set; }
+        public List<UserDefinedTemplateDto> UserDefinedTemplateList { get; set; }
         public Guid UserDefinedTemplateUid { get; set; }
-        public List<AppService.Core.Models.FND.FndVisitProcedure.VisitProcedureDXAssociationDto> VisitProcedureDXAssociation { get; set; }
+        public List<VisitProcedureDXAssociationDto> VisitProcedureDXAssociation { get; set; }
     }
 }

@@ -1,10 +1,11 @@
 using System;
+using AppService.Core.Models.CarePlan;
 
 namespace AppService.Core.Models.FND.FndPatientCarePlan
 {
     public class FndObservationGoalDto
     {
-        public AppService.Core.Models.CarePlan.GoalObservationValueDto GoalObservationValue { get; set; }
+        public GoalObservationValueDto GoalObservationValue { get; set; }
         public Guid ObservationItemUid { get; set; }
         public Guid PatientGoalHistoryUid { get; set; }
     }

@@ -1,12 +1,14 @@
 using System;
+using AppService.Core.Models.FND.DST;
+using AppService.Core.Models.IMO.ImoProblem.Results;
 
 namespace AppService.Core.Models.FND.FndVisitProcedure
 {
     public class DstAddVisitProcedureDxDto
     {
         public DxDto Dx { get; set; }
-        public AppService.Core.Models.FND.DST.OrderServiceDetailDto OrderServiceDetail { get; set; }
-        public AppService.Core.Models.IMO.ImoProblem.Results.ImoTermDto.ImoDiagnosisDto PrimaryDiagnosis { get; set; }
+        public OrderServiceDetailDto OrderServiceDetail { get; set; }
+        public ImoTermDto.ImoDiagnosisDto PrimaryDiagnosis { get; set; }
         public Guid VisitId { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using AppService.Core.Models.Medication;
 
 namespace AppService.Core.Models.FND.VisitAssessment
 {
@@ -6,7 +7,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
     {
         public bool AssessmentDeleted { get; set; }
         public List<string> Errors { get; set; }
-        public AppService.Core.Models.Medication.NormalizedSeverityLevel OverallSeverityLevel { get; set; }
+        public NormalizedSeverityLevel OverallSeverityLevel { get; set; }
         public bool ProcedureDeleted { get; set; }
         public bool VaccineDeleted { get; set; }
         public List<string> Warnings { get; set; }

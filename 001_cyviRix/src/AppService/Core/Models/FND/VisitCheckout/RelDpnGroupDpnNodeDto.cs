@@ -10,7 +10,7 @@ namespace AppService.Core.Models.FND.VisitCheckout
     {
         public string Default { get; set; }
         public int DisplayOrder { get; set; }
-        public AppService.Core.Models.FND.Favorite.DpnNodeDto DpnNode { get; set; }
+        public DpnNodeDto DpnNode { get; set; }
         public bool IsMultiSelect { get; set; }
         public bool IsNodeLeaf { get; set; }
         public int NodeLevel { get; set; }

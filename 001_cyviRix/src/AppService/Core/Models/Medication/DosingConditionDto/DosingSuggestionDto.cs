@@ -1,12 +1,14 @@
+using AppService.Core.Models.Lists.Medications;
+
 namespace AppService.Core.Models.Medication.DosingConditionDto
 {
     public class DosingSuggestionDto
     {
-        public AppService.Core.Models.Lists.Medications.MedicationActionDto Action { get; set; }
+        public MedicationActionDto Action { get; set; }
         public string Description { get; set; }
         public string Duration { get; set; }
         public string EndText { get; set; }
-        public AppService.Core.Models.Lists.Medications.MedicationFrequencyDto Frequency { get; set; }
+        public MedicationFrequencyDto Frequency { get; set; }
         public object PostAction { get; set; }
         public object PostDosage { get; set; }
         public string PostFrequency { get; set; }
@@ -17,6 +19,6 @@ namespace AppService.Core.Models.Medication.DosingConditionDto
         public string PrnReason { get; set; }
         public string Quantity { get; set; }
         public string StartText { get; set; }
-        public AppService.Core.Models.Lists.Medications.MedicationUnitDto Units { get; set; }
+        public MedicationUnitDto Units { get; set; }
     }
 }

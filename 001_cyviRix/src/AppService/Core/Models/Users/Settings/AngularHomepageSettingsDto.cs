@@ -1,7 +1,9 @@
+using AppService.Core.Models.AddIn;
+
 namespace AppService.Core.Models.Users.Settings
 {
     public class AngularHomepageSettingsDto
     {
-        public AppService.Core.Models.AddIn.AngularHomepageFavoritesDto Favorites { get; set; }
+        public AngularHomepageFavoritesDto Favorites { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using AppService.Core.Models.ValvivexAI;
 
 namespace AppService.Core.Models.ValvivexAI.FND
 {
@@ -7,7 +8,7 @@ namespace AppService.Core.Models.ValvivexAI.FND
         public class SoapNoteDto
         {
             public int ConfidenceLevel { get; set; }
-            public List<AppService.Core.Models.ValvivexAI.MedicationsDto> Medications { get; set; }
+            public List<MedicationsDto> Medications { get; set; }
         }
 
         public SoapNoteResponseDto.SoapNoteDto SoapNote { get; set; }

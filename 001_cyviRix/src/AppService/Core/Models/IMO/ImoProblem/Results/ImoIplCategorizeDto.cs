@@ -1,10 +1,12 @@
+using AppService.Core.Models.FND;
+
 namespace AppService.Core.Models.IMO.ImoProblem.Results
 {
     public class ImoIplCategorizeDto
     {
-        public AppService.Core.Models.FND.IplCategories[] Categories { get; set; }
-        public AppService.Core.Models.FND.IplDuplicates[] Duplicates { get; set; }
-        public AppService.Core.Models.FND.IplLapsed[] Lapsed { get; set; }
-        public AppService.Core.Models.FND.IplRelated[] Related { get; set; }
+        public IplCategories[] Categories { get; set; }
+        public IplDuplicates[] Duplicates { get; set; }
+        public IplLapsed[] Lapsed { get; set; }
+        public IplRelated[] Related { get; set; }
     }
 }
