@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Neo.Core;
 using Neo.Framework;
 
@@ -18,6 +19,15 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PatienteRxEligibilityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string PersonBalanceAll { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        public ListRelationship ResponsiblePartyRelationship { get { return GetRelatedObject<ListRelationship>("ResponsiblePartyRelationshipUid"); } set { SetRelatedObject("ResponsiblePartyRelationshipUid", value); } }
+        public Guid ResponsiblePartyRelationshipUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>The account period in effect on the date.</summary>
+        public AccountPeriod GetAccountPeriod(DateTime date)
+        {
+            return AccountPeriodAccount.FirstOrDefault(ap => ap.EffectiveDate <= date && date <= ap.ExpirationDate);
+        }
     }
 
     public class AccountFactory : ObjectFactory<Account>

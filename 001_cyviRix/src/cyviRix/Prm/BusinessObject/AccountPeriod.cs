@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Neo.Core;
 using Neo.Framework;
 
@@ -20,5 +21,11 @@ namespace cyviRix.Prm.BusinessObject
         public Guid RegionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Account Account { get { return GetRelatedObject<Account>("AccountUid"); } set { SetRelatedObject("AccountUid", value); } }
         public Guid AccountUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>The primary insurance of the period (display order 1).</summary>
+        public AccountInsurance GetPrimaryInsurance()
+        {
+            return AccountInsuranceAccountPeriod.FirstOrDefault(ai => ai.DisplayOrder == 1);
+        }
     }
 }

@@ -15,6 +15,18 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime StartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime StartDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? StartDateTimeNull { get { return GetValue<DateTime?>("StartDateTime"); } set { SetValue(value, "StartDateTime"); } }
+
+        public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>Fills this history row with the person's current (first) address, starting now.</summary>
+        public void NewAddressHistory(Person person)
+        {
+            PersonUid = person.PersonUid;
+            StartDateTimeNull = DateTime.Now;
+            if (Address1 == null)
+                Address1 = Context.CreateObject<Address>();
+            Address1.CopyFrom(person.Address1);
+        }
     }
 
     public class AddressHistoryFactory : ObjectFactory<AddressHistory>

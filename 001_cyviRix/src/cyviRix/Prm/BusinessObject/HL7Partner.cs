@@ -1,6 +1,8 @@
 using System;
 using Neo.Core;
 using Neo.Framework;
+using System.Linq;
+using System.Xml.Linq;
 
 namespace cyviRix.Prm.BusinessObject
 {
@@ -43,6 +45,23 @@ namespace cyviRix.Prm.BusinessObject
         public string WSUsername { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string TransmissionSettings { get { return GetValue<string>(); } set { SetValue(value); } }
+
+        /// <summary>The value of the named setting in RestTabXML (the first element of that name); "" when absent.</summary>
+        public string GetRestTabValue(string name)
+        {
+            if (string.IsNullOrEmpty(RestTabXML))
+                return "";
+            XElement element = XElement.Parse(RestTabXML).DescendantsAndSelf(name).FirstOrDefault();
+            return element != null ? element.Value : "";
+        }
+
+        /// <summary>"13,10" -> { '\r', '\n' }: the characters of a comma separated list of byte values.</summary>
+        public static char[] ConvertCommaByteListToCharArray(string byteList)
+        {
+            if (string.IsNullOrEmpty(byteList))
+                return new char[0];
+            return byteList.Split(',').Where(b => b.Trim().Length > 0).Select(b => (char)byte.Parse(b.Trim())).ToArray();
+        }
     }
 
     public class HL7PartnerFactory : ObjectFactory<HL7Partner>

@@ -52,6 +52,12 @@ namespace cyviRix.Prm.BusinessObject
         public VisitProcedure VisitProcedure { get { return GetRelatedObject<VisitProcedure>("VisitProcedureUid"); } set { SetRelatedObject("VisitProcedureUid", value); } }
         public Guid VisitProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>A new history row in the same context with this row's values (but its key).</summary>
+        public ImmunizationHistory Clone()
+        {
+            return EntityCopy.Clone(this, Context, null);
+        }
     }
 
     public class ImmunizationHistoryFactory : ObjectFactory<ImmunizationHistory>

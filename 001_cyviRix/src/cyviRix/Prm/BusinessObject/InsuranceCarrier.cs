@@ -17,6 +17,10 @@ namespace cyviRix.Prm.BusinessObject
         public ListReimbursementRule ReimbursementRule { get { return GetRelatedObject<ListReimbursementRule>("ReimbursementRuleUid"); } set { SetRelatedObject("ReimbursementRuleUid", value); } }
         public Guid ReimbursementRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListEligibilityPayer EligibilityPayer { get { return GetRelatedObject<ListEligibilityPayer>("EligibilityPayerUid"); } set { SetRelatedObject("EligibilityPayerUid", value); } }
+
+        public Guid? AmountAllowedFeeScheduleUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
+        public bool EligibleAPCM { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool EligibleCCM_CPO { get { return GetValue<bool>(); } set { SetValue(value); } }
     }
 
     public class InsuranceCarrierFactory : ObjectFactory<InsuranceCarrier>

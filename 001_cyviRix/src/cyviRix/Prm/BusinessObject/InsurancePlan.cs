@@ -1,6 +1,7 @@
 using System;
 using Neo.Core;
 using Neo.Framework;
+using AppService.Core.Models.PatientResponsibilityEstimator.Partner;
 
 namespace cyviRix.Prm.BusinessObject
 {
@@ -20,6 +21,19 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ReimbursementRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool UseCarrierAddress { get { return GetValue<bool>(); } set { SetValue(value); } }
+
+        public Guid? AmountAllowedFeeScheduleUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
+        public bool EligibleAPCM { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool EligibleCCM_CPO { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool UseCarrierEligibleAPCM { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool UseCarrierEligibleCCM_CPO { get { return GetValue<bool>(); } set { SetValue(value); } }
+
+        /// <summary>InNetwork when the provider is linked in network with this plan; null otherwise.</summary>
+        public InsurancePlanProviderNetworkStatus? GetNetworkStatus(Guid providerUid)
+        {
+            bool inNetwork = new RelInsurancePlanProviderInNetworkStatusFactory(Context).FindFirst("InsurancePlanUid = {0} AND ProviderUid = {1}", InsurancePlanUid, providerUid) != null;
+            return inNetwork ? InsurancePlanProviderNetworkStatus.InNetwork : (InsurancePlanProviderNetworkStatus?)null;
+        }
     }
 
     public class InsurancePlanFactory : ObjectFactory<InsurancePlan>

@@ -50,4 +50,25 @@ namespace cyviRix.Prm.BusinessObject
     {
         public SuperbillFactory(ObjectContext context) : base(context) { }
     }
+
+    /// <summary>Copies of entity rows (the Clone methods of the entities).</summary>
+    internal static class EntityCopy
+    {
+        /// <summary>A new T in <paramref name="context"/> with the source's column values (but its key), then the values given.</summary>
+        internal static T Clone<T>(T source, ObjectContext context, System.Collections.Generic.IDictionary<string, object> values) where T : EntityObject
+        {
+            T copy = context.CreateObject<T>();
+            foreach (string column in source.EntityMap.Columns)
+            {
+                if (column != source.EntityMap.PrimaryKeyColumn)
+                    copy.Row[column] = source.Row[column];
+            }
+            if (values != null)
+            {
+                foreach (var value in values)
+                    copy.SetProperty(value.Key, value.Value);
+            }
+            return copy;
+        }
+    }
 }

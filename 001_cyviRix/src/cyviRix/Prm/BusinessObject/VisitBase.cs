@@ -54,11 +54,11 @@ namespace cyviRix.Prm.BusinessObject
         public ListClinicalNoteType ClinicalNoteType { get { return GetRelatedObject<ListClinicalNoteType>("ClinicalNoteTypeUid"); } set { SetRelatedObject("ClinicalNoteTypeUid", value); } }
         public const string CurrentEntityName = "Visit";
         public IEntityObjectList<ImmunizationHistory> ImmunizationHistoryVisit { get { return GetRelatedObjects<ImmunizationHistory>("VisitUid"); } }
-        public Visit ObservationOrderVisit { get { return GetRelatedObject<Visit>("ObservationOrderVisitUid"); } set { SetRelatedObject("ObservationOrderVisitUid", value); } }
+        public IEntityObjectList<ObservationOrder> ObservationOrderVisit { get { return GetRelatedObjects<ObservationOrder>("VisitUid"); } }
         public IEntityObjectList<ObservationValue> ObservationValueVisit { get { return GetRelatedObjects<ObservationValue>("VisitUid"); } }
         public Patient Patient { get { return GetRelatedObject<Patient>("PatientUid"); } set { SetRelatedObject("PatientUid", value); } }
         public PatientCase PatientCase { get { return GetRelatedObject<PatientCase>("PatientCaseUid"); } set { SetRelatedObject("PatientCaseUid", value); } }
-        public Visit PatientProblemDiagnosisHistoryVisit { get { return GetRelatedObject<Visit>("PatientProblemDiagnosisHistoryVisitUid"); } set { SetRelatedObject("PatientProblemDiagnosisHistoryVisitUid", value); } }
+        public IEntityObjectList<PatientProblemDiagnosisHistory> PatientProblemDiagnosisHistoryVisit { get { return GetRelatedObjects<PatientProblemDiagnosisHistory>("VisitUid"); } }
         public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
         public ProviderSignature ProviderSignature { get { return GetRelatedObject<ProviderSignature>("ProviderSignatureUid"); } set { SetRelatedObject("ProviderSignatureUid", value); } }
         public IEntityObjectList<RelAttachmentGroup> RelAttachmentGroupVisit { get { return GetRelatedObjects<RelAttachmentGroup>("VisitUid"); } }
@@ -72,10 +72,10 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<VisitCoSign> VisitCoSignVisit { get { return GetRelatedObjects<VisitCoSign>("VisitUid"); } }
         public IEntityObjectList<VisitComment> VisitCommentExtensionVisit { get { return GetRelatedObjects<VisitComment>("ExtensionVisitUid"); } }
         public IEntityObjectList<VisitComment> VisitCommentVisit { get { return GetRelatedObjects<VisitComment>("VisitUid"); } }
-        public Visit VisitComplexityVisit { get { return GetRelatedObject<Visit>("VisitComplexityVisitUid"); } set { SetRelatedObject("VisitComplexityVisitUid", value); } }
+        public VisitComplexity VisitComplexityVisit { get { return GetInverseObject<VisitComplexity>("VisitUid"); } }
         public IEntityObjectList<VisitDiagnosis> VisitDiagnosisVisit { get { return GetRelatedObjects<VisitDiagnosis>("VisitUid"); } }
         public IEntityObjectList<VisitEduForm> VisitEduFormVisit { get { return GetRelatedObjects<VisitEduForm>("VisitUid"); } }
-        public Visit VisitHpiVisit { get { return GetRelatedObject<Visit>("VisitHpiVisitUid"); } set { SetRelatedObject("VisitHpiVisitUid", value); } }
+        public IEntityObjectList<VisitHpi> VisitHpiVisit { get { return GetRelatedObjects<VisitHpi>("VisitUid"); } }
         public IEntityObjectList<VisitPE> VisitPEVisit { get { return GetRelatedObjects<VisitPE>("VisitUid"); } }
         public IEntityObjectList<VisitPlan> VisitPlanVisitPreferred { get { return GetRelatedObjects<VisitPlan>("VisitPreferredUid"); } }
         public IEntityObjectList<VisitProcedure> VisitProcedureVisit { get { return GetRelatedObjects<VisitProcedure>("VisitUid"); } }

@@ -22,4 +22,9 @@ namespace cyviRix.Prm.BusinessObject
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
     }
+
+    public class VisitEduFormFactory : ObjectFactory<VisitEduForm>
+    {
+        public VisitEduFormFactory(ObjectContext context) : base(context) { }
+    }
 }

@@ -18,6 +18,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsAddendum { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public const string CurrentEntityName = "VisitHpi";
