@@ -36,6 +36,9 @@ namespace cyviRix.Prm.BusinessObject
             return phone == null ? null : phone.Xml;
         }
 
+        /// <summary>The owner's context.</summary>
+        public ObjectContext Context { get { return owner.Context; } }
+
         /// <summary>The owner's column as it stands, null when empty.</summary>
         public string Xml
         {
