@@ -2,7 +2,7 @@ using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.MessageRxRefillData;
+using static cyviRix.Prm.BusinessObject.MessageRxRefillData;
 using Neo.Core;
 using Neo.Extensions;
 using AppService.Core.Models.PatientPortal;

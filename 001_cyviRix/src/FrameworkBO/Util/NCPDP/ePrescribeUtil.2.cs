@@ -21,7 +21,6 @@ using ListMedicationRoute = cyviRix.Prm.BusinessObject.ListMedicationRoute;
 using ListMedicationUnit = cyviRix.Prm.BusinessObject.ListMedicationUnit;
 using ListMedicationFrequency = cyviRix.Prm.BusinessObject.ListMedicationFrequency;
 using AppService.Core.Util.Date;
-using RxFillIndicator = cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script.RxFillIndicator;
 using AppService.Core.Models.Patient;
 using cyviRix.FrameworkBO.Interfaces;
 #endregion required using statements

@@ -2,7 +2,7 @@ using AppService.Core.Models.Medication;
 using AppService.Core.Models.Patients;
 using AppService.Frameworks.Core.Extensions;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.MessageChangeRxData;
+using static cyviRix.Prm.BusinessObject.MessageChangeRxData;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
 using Neo.Core;
 using Neo.Core.Qualifiers;

@@ -13,7 +13,6 @@ using AppService.Core.Utilities;
 using AppService.Frameworks.Validation;
 using cyviRix.FrameworkBO.Interfaces.FacilityPortal;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.MessageFacilityPortalData;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
 using Neo.Core;
 using Neo.Core.Qualifiers;

@@ -5,7 +5,7 @@ using cyviRix.FrameworkInterfaces.DispatchQueue.Exception;
 using cyviRix.FrameworkInterfaces.DispatchQueue.Medication;
 using cyviRix.FrameworkInterfaces.DispatchQueue.Order;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.MessageChangeRxData;
+using static cyviRix.Prm.BusinessObject.MessageChangeRxData;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Fhir;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;

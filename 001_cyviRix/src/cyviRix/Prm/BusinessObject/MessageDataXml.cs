@@ -1,0 +1,70 @@
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Xml.Serialization;
+using Neo.Core;
+
+namespace cyviRix.Prm.BusinessObject
+{
+    /// <summary>
+    /// The XML data of a message row (its MessageDataXML column) as an object: read from the column once per row,
+    /// changed in place, and written back to the column by <see cref="SetChanged"/>.
+    /// </summary>
+    public abstract class MessageDataXml
+    {
+        private static readonly ConditionalWeakTable<EntityObject, MessageDataXml> Loaded = new ConditionalWeakTable<EntityObject, MessageDataXml>();
+        private EntityObject owner;
+        private string column;
+
+        /// <summary>The data of the row's column, read from its XML (or new when the column is empty).</summary>
+        public static T Get<T>(EntityObject owner, string column = "MessageDataXML") where T : MessageDataXml, new()
+        {
+            MessageDataXml data;
+            if (!Loaded.TryGetValue(owner, out data))
+            {
+                string xml = owner.IsDBNullValue(column) ? null : owner.GetProperty(column) as string;
+                data = string.IsNullOrEmpty(xml) ? new T() : (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml));
+                data.owner = owner;
+                data.column = column;
+                Loaded.Add(owner, data);
+            }
+            return (T)data;
+        }
+
+        /// <summary>The data of the row as read so far, or null when it was not read.</summary>
+        public static MessageDataXml Find(EntityObject owner)
+        {
+            MessageDataXml data;
+            return Loaded.TryGetValue(owner, out data) ? data : null;
+        }
+
+        /// <summary>Writes the data back to the row's column when <paramref name="changed"/> is true.</summary>
+        public void SetChanged(bool changed = true)
+        {
+            if (changed && owner != null)
+            {
+                owner.SetProperty(column, ToXml());
+            }
+        }
+
+        /// <summary>Writes this data (of <paramref name="child"/>) into the same column of <paramref name="parent"/>, the row in the parent context.</summary>
+        public void CopyToParentContext(EntityObject child, EntityObject parent)
+        {
+            SetChanged();
+            MessageDataXml parentData;
+            if (Loaded.TryGetValue(parent, out parentData))
+            {
+                Loaded.Remove(parent);
+            }
+            parent.SetProperty(column ?? "MessageDataXML", ToXml());
+        }
+
+        public string ToXml()
+        {
+            using (StringWriter writer = new StringWriter())
+            {
+                new XmlSerializer(GetType()).Serialize(writer, this);
+                return writer.ToString();
+            }
+        }
+    }
+}
