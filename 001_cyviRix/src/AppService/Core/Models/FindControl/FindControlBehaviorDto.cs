@@ -14,7 +14,7 @@ namespace AppService.Core.Models.FindControl
         public int MaxRows { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public cyviRix.Prm.BusinessObject.ListFindTable.Prepopulates Prepopulate { get; set; }
+        public cyviRix.Prm.BusinessObject.ListFindControlBehaviorBase.Prepopulates Prepopulate { get; set; }
         public Guid? SecurityGroupUid { get; set; }
     }
 }
