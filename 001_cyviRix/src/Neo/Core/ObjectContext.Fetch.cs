@@ -55,6 +55,7 @@ namespace Neo.Core
 
         public T GetLocalObject<T>(object primaryKey) { return (T)GetObject(EntityMapFactory.GetMap(typeof(T)), primaryKey, LoadRules.LocalOnly); }
         public T GetLocalObject<T>(IFetchSpecification fetchSpec) { return GetLocalObjects<T>(fetchSpec).FirstOrDefault(); }
+        public IEntityObject GetLocalObject(Type type, object primaryKey) { return GetObject(EntityMapFactory.GetMap(type), primaryKey, LoadRules.LocalOnly); }
         public T GetLocalObject<T>(FetchSpecification<T> fetchSpec) { return GetLocalObjects<T>(fetchSpec).FirstOrDefault(); }
         public IEntityObject GetLocalObject(IFetchSpecification fetchSpec) { return (IEntityObject)GetLocalObjects(fetchSpec).Cast<object>().FirstOrDefault(); }
         public IEntityObject GetObjectForRow(DataRow row) { var map = EntityMapFactory.GetMap(row.Table.TableName); return Find(map, KeyOf(map, row)); }

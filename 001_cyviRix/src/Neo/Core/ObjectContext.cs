@@ -70,6 +70,12 @@ namespace Neo.Core
             return new ObjectContext(this, false);
         }
 
+        /// <summary>A child context; <paramref name="name"/> names the caller for traces.</summary>
+        public ObjectContext CreateChildContext(string name)
+        {
+            return CreateChildContext();
+        }
+
         /// <summary>A child context while this one has unsaved changes (disposed with the scope), else this context itself.</summary>
         public ContextScope CreateChildContextIfNecessary(string caller)
         {

@@ -81,6 +81,12 @@ namespace Neo.Core.Util
             return new EntityObjectList<T>();
         }
 
+        internal static bool IsEntityName(string name)
+        {
+            Type type;
+            return SharedInstance.typesByTable.TryGetValue(name, out type) && type != null || FindType(name) != null;
+        }
+
         static Type FindType(string tableName)
         {
             return AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes)
