@@ -29,6 +29,13 @@ namespace TXTextControl
     public enum ClipboardFormat { Text, Bitmap, RichText }
     public enum TextFieldPosition { InsideTextField, OutsideTextField }
 
+    /// <summary>A text font by name and size in points; the code names the type only.</summary>
+    public class Font
+    {
+        public string Name { get; set; }
+        public float Size { get; set; }
+    }
+
     public static class ControlChars
     {
         public const char NewLine = '\n';
