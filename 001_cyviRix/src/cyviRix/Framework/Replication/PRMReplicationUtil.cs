@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
+using cyviRix.Prm.BusinessObject;
 using log4net;
 using Neo.Core;
 
@@ -22,6 +24,30 @@ namespace cyviRix.Framework.Replication
 
         /// <summary>The database these helpers work on.</summary>
         public IDBContext DBContext { get; }
+
+        private DateTime? _firstInstallDate;
+
+        /// <summary>
+        /// When the database was first installed (the Replication.FirstInstallDate setting): the sync date of a
+        /// table never synchronised; 1980-01-01 when none is recorded.
+        /// </summary>
+        public DateTime FirstInstallDate
+        {
+            get
+            {
+                if (!_firstInstallDate.HasValue)
+                {
+                    using (ObjectContext oc = DBContext.GetObjectContext(GetType().ToString(), true))
+                    {
+                        ReplicationSettings setting = new ReplicationSettingsFactory(oc).FindFirst("Name = {0}", "Replication.FirstInstallDate");
+                        DateTime recorded;
+                        _firstInstallDate = setting != null && DateTime.TryParse(setting.XMLValue, CultureInfo.InvariantCulture, DateTimeStyles.None, out recorded)
+                            ? recorded : DateTime.Parse(ReplicationConstants._FirstInstallDate, CultureInfo.InvariantCulture);
+                    }
+                }
+                return _firstInstallDate.Value;
+            }
+        }
 
         public static PRMReplicationUtil Instance(IDBContext dbContext)
         {
