@@ -22,7 +22,8 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsPatientInput { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string MetaData { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>Attribute names of a patient medication in the prescription XML.</summary>
+        public static class MetaData { public const string eRxAppVersion = "eRxAppVersion"; public const string eRxApplicationName = "eRxApplicationName"; public const string eRxVendorName = "eRxVendorName"; public const string OrderDate = "OrderDate"; public const string OrderNumber = "OrderNumber"; }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime OverallStartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime OverallStopDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }

@@ -38,7 +38,7 @@ namespace cyviRix.Prm.BusinessObject
         public string SpoRequest { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SpoResponse { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SpoStatus { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Status { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Statuss Status { get { return GetValue<Statuss>(); } set { SetValue(value); } }
         public string StatusMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid VisitProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

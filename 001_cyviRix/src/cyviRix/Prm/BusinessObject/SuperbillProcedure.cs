@@ -1,6 +1,8 @@
 using System;
 using Neo.Core;
 using Neo.Framework;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace cyviRix.Prm.BusinessObject
 {
@@ -33,6 +35,7 @@ namespace cyviRix.Prm.BusinessObject
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public bool DontClaim { get { return GetValue<bool>(); } set { SetValue(value); } }
         public decimal? FixedCopayAmountNull { get { return GetValue<decimal?>("FixedCopayAmount"); } set { SetValue(value, "FixedCopayAmount"); } }
+        public decimal? FeeNull { get { return GetValue<decimal?>("Fee"); } set { SetValue(value, "Fee"); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsVoid { get { return GetValue<bool>(); } set { SetValue(value); } }
         public decimal PatientBalance { get { return GetValue<decimal>(); } set { SetValue(value); } }
@@ -52,6 +55,41 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<RelSuperbillCombinedServices> RelSuperbillCombinedServicesSourceSuperbillProcedure { get { return GetRelatedObjects<RelSuperbillCombinedServices>("SourceSuperbillProcedureUid"); } }
         public Superbill Superbill { get { return GetRelatedObject<Superbill>("SuperbillUid"); } set { SetRelatedObject("SuperbillUid", value); } }
         public IEntityObjectList<SuperbillProcedureModifier> SuperbillProcedureModifierSuperbillProcedure { get { return GetRelatedObjects<SuperbillProcedureModifier>("SuperbillProcedureUid"); } }
+
+        /// <summary>A new procedure row in the context with this row's values (but its key), then the values given.</summary>
+        public SuperbillProcedure Clone(ObjectContext context, Dictionary<string, object> values)
+        {
+            return EntityCopy.Clone(this, context, values);
+        }
+
+        /// <summary>The ledger line charging this procedure (its debit line), or null.</summary>
+        public AR_LedgerDetail GetChargeDetail(Deposit deposit)
+        {
+            return new AR_LedgerDetailFactory(deposit.Context).Find("SuperbillProcedureUid = {0}", SuperbillProcedureUid).FirstOrDefault(d => !d.IsCredit);
+        }
+
+        /// <summary>
+        /// The batch a new charge goes to: the proposed batch while it takes entries, else the user's first batch that
+        /// does; with <paramref name="createIfNone"/> a new batch of the user when there is none.
+        /// </summary>
+        public static ARBatch GetAutoAssignedBatchForNewSuperbillProcedure(ObjectContext context, Guid userUid, Guid proposedARBatchUid, FinancialCenter financialCenter, ref bool didCreateBatch, bool createIfNone)
+        {
+            ARBatch batch = proposedARBatchUid == Guid.Empty ? null : new ARBatchFactory(context).FindObject(proposedARBatchUid);
+            if (batch != null && batch.IsAvailable)
+                return batch;
+            bool created;
+            batch = ARBatch.GetValidARBatch(userUid, context, null, out created, createIfNone, null);
+            didCreateBatch = created;
+            return batch;
+        }
+
+        /// <summary>The user's batch for new charges (created when there is none); a batch never counts as full here.</summary>
+        public static ARBatch GetAutoAssignedBatchForNewSuperbillProcedure(ObjectContext context, Guid userUid, Guid personUid, FinancialCenter financialCenter, out bool batchIsFull)
+        {
+            bool created = false;
+            batchIsFull = false;
+            return GetAutoAssignedBatchForNewSuperbillProcedure(context, userUid, Guid.Empty, financialCenter, ref created, true);
+        }
     }
 
     public class SuperbillProcedureFactory : ObjectFactory<SuperbillProcedure>

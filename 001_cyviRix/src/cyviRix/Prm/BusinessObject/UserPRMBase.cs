@@ -19,7 +19,6 @@ namespace cyviRix.Prm.BusinessObject
         public int LogonCount { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Settings { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string SettingsXml { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid UserSettingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public static class PropertyNames { public const string PersonUid = "PersonUid"; }

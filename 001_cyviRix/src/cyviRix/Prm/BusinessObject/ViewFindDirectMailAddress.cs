@@ -16,5 +16,16 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid TransmissionConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>The direct mail addresses a provider can send from.</summary>
+        public static IEntityObjectList<ViewFindDirectMailAddress> FindFromAddressForProvider(ObjectContext context, Guid providerUid)
+        {
+            return new ViewFindDirectMailAddressFactory(context).Find("ProviderUid = {0}", providerUid);
+        }
+    }
+
+    public class ViewFindDirectMailAddressFactory : ObjectFactory<ViewFindDirectMailAddress>
+    {
+        public ViewFindDirectMailAddressFactory(ObjectContext context) : base(context) { }
     }
 }

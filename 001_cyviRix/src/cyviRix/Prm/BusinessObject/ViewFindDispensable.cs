@@ -1,6 +1,7 @@
 using System;
 using Neo.Core;
 using Neo.Framework;
+using System.Linq;
 
 namespace cyviRix.Prm.BusinessObject
 {
@@ -60,6 +61,61 @@ namespace cyviRix.Prm.BusinessObject
         public string StrengthUnits { get { return GetValue<string>(); } set { SetValue(value); } }
         public string StrengthUnitsKey { get { return GetValue<string>(); } set { SetValue(value); } }
         public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
+
+        public enum AKAIndicatorEnum { None = 0, AKA = 1 }
+        public enum EPrescribeIndicatorEnum { Yes = 0, NDCRequired = 1 }
+
+        /// <summary>A medication unit: its list uid and name.</summary>
+        public class UnitDto
+        {
+            public Guid? Uid { get; set; }
+            public string Name { get; set; }
+        }
+
+        /// <summary>Words of a dose form -> medication unit, its name and the SIG quantity unit of measure.</summary>
+        static readonly Tuple<string[], Guid, string, Guid?>[] DoseFormUnits =
+        {
+            Tuple.Create(new[] { "tablet" }, SystemGuid.MedicationUnit_Tablets, "Tablets", (Guid?)SystemGuid.SIGQtyUOM_Tablet),
+            Tuple.Create(new[] { "capsule" }, SystemGuid.MedicationUnit_Capsules, "Capsules", (Guid?)SystemGuid.SIGQtyUOM_Capsule),
+            Tuple.Create(new[] { "suppositor" }, SystemGuid.MedicationUnit_Suppository, "Suppository", (Guid?)SystemGuid.SIGQtyUOM_Suppository),
+            Tuple.Create(new[] { "cream", "ointment", "gel", "powder", "gram" }, SystemGuid.MedicationUnit_Grams, "Grams", (Guid?)SystemGuid.SIGQtyUOM_Gram),
+            Tuple.Create(new[] { "solution", "suspension", "syrup", "liquid", "elixir", "milliliter" }, SystemGuid.MedicationUnit_Milliliters, "Milliliters", (Guid?)SystemGuid.SIGQtyUOM_Milliliter),
+            Tuple.Create(new[] { "drop" }, SystemGuid.MedicationUnit_Drops, "Drops", (Guid?)null),
+            Tuple.Create(new[] { "spray" }, SystemGuid.MedicationUnit_Spray, "Spray", (Guid?)null),
+            Tuple.Create(new[] { "inhal", "aerosol", "puff" }, SystemGuid.MedicationUnit_Puffs, "Puffs", (Guid?)null),
+        };
+
+        static Tuple<string[], Guid, string, Guid?> DoseFormUnit(string doseForm)
+        {
+            string form = (doseForm ?? "").ToLowerInvariant();
+            return DoseFormUnits.FirstOrDefault(u => u.Item1.Any(form.Contains));
+        }
+
+        /// <summary>The medication unit a dose form is dosed in (empty when unknown).</summary>
+        public static UnitDto GetUnit(string doseForm)
+        {
+            var unit = DoseFormUnit(doseForm);
+            return unit == null ? new UnitDto() : new UnitDto { Uid = unit.Item2, Name = unit.Item3 };
+        }
+
+        public static UnitDto GetDosageUnit(ViewSearchDrugsAndSigs drug) { return GetUnit(drug.DoseForm); }
+
+        public static Guid? GetMedicationUnitUid(string dosageUnitOfMeasure) { return GetUnit(dosageUnitOfMeasure).Uid; }
+
+        /// <summary>The SIG quantity unit of measure of a dose form, or null.</summary>
+        public static Guid? GetUnitOfMeasure(string doseForm) { return DoseFormUnit(doseForm)?.Item4; }
+
+        /// <summary>AKA when the drug type description names an alternate (AKA) name.</summary>
+        public static AKAIndicatorEnum AKAIndicator(string drugTypeDesc)
+        {
+            return drugTypeDesc != null && drugTypeDesc.IndexOf("AKA", StringComparison.OrdinalIgnoreCase) >= 0 ? AKAIndicatorEnum.AKA : AKAIndicatorEnum.None;
+        }
+
+        /// <summary>NDCRequired when the drug type description says an NDC is required for e-prescribing.</summary>
+        public static EPrescribeIndicatorEnum EPrescribeIndicator(string drugTypeDesc)
+        {
+            return drugTypeDesc != null && drugTypeDesc.Contains("NDC Required") ? EPrescribeIndicatorEnum.NDCRequired : EPrescribeIndicatorEnum.Yes;
+        }
     }
 
     public class ViewFindDispensableFactory : ObjectFactory<ViewFindDispensable>

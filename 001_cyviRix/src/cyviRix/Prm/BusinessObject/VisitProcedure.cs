@@ -1,6 +1,9 @@
 using System;
 using Neo.Core;
 using Neo.Framework;
+using System.Collections.Generic;
+using System.Linq;
+using cyviRix.Prm.BusinessObject.Interfaces;
 
 namespace cyviRix.Prm.BusinessObject
 {
@@ -68,6 +71,52 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<RelReimbursementRuleEnforced> RelReimbursementRuleEnforcedVisitProcedure { get { return GetRelatedObjects<RelReimbursementRuleEnforced>("VisitProcedureUid"); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
         public IEntityObjectList<VisitProcedureDiagnosis> VisitProcedureDiagnosisVisitProcedure { get { return GetRelatedObjects<VisitProcedureDiagnosis>("VisitProcedureUid"); } }
+
+        /// <summary>Takes code, key and names of the procedure.</summary>
+        public void SetProcedure(IProcedure procedure)
+        {
+            Code = procedure.Code;
+            ListProcedure listProcedure = procedure as ListProcedure;
+            if (listProcedure == null)
+                return;
+            ProcedureUid = listProcedure.ProcedureUid;
+            Name = listProcedure.ShortDescription;
+            Description = listProcedure.LongDescription ?? listProcedure.ShortDescription;
+        }
+
+        /// <summary>The procedure's modifiers 1 to 4 that are set.</summary>
+        public List<ListProcedureModifier> ProcedureModifierList
+        {
+            get
+            {
+                var factory = new ListProcedureModifierFactory(Context);
+                return new[] { ProcedureModifier1Uid, ProcedureModifier2Uid, ProcedureModifier3Uid, ProcedureModifier4Uid }
+                    .Where(uid => uid != Guid.Empty).Select(uid => factory.FindObject(uid)).Where(m => m != null).ToList();
+            }
+        }
+
+        /// <summary>Marks the procedure's orders as created (none left unsent).</summary>
+        public void CreateOrder()
+        {
+            OrderInfo_HasUnsentOrders = false;
+            LastModifiedDate = DateTime.Now;
+        }
+
+        public void UpdateCompleted()
+        {
+            LastModifiedDate = DateTime.Now;
+        }
+
+        /// <summary>Whether a (not deleted) procedure of the visit is ordered from a laboratory without the laboratory's order code; the refs name the first one.</summary>
+        public static bool OrderInfo_FlagProceduresWithoutBillCode(Visit visit, ref string laboratoryName, ref string procedureCode)
+        {
+            VisitProcedure flagged = visit.VisitProcedureVisit.FirstOrDefault(vp => !vp.IsDelete && !string.IsNullOrEmpty(vp.OrderInfo_LaboratoryName) && string.IsNullOrEmpty(vp.OrderInfo_LaboratoryOrderCode));
+            if (flagged == null)
+                return false;
+            laboratoryName = flagged.OrderInfo_LaboratoryName;
+            procedureCode = flagged.Code;
+            return true;
+        }
     }
 
     public class VisitProcedureFactory : ObjectFactory<VisitProcedure>
