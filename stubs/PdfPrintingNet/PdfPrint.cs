@@ -29,7 +29,14 @@ namespace PdfPrintingNet
             if (string.IsNullOrEmpty(documentName)) return Status.FileNameNotSet;
             if (pdf == null || pdf.Length < 5 || System.Text.Encoding.ASCII.GetString(pdf, 0, 5) != "%PDF-") return Status.InvalidPdf;
             if (printerSettings == null) return Status.InvalidPrinterProperties;
-            if (!printerSettings.IsValid) return Status.PrinterDoesntExist;
+            try
+            {
+                if (!printerSettings.IsValid) return Status.PrinterDoesntExist;
+            }
+            catch (Exception)
+            {
+                return Status.PrinterPropertiesUnavailable;
+            }
             PDFiumSharp.PdfDocument document;
             try
             {

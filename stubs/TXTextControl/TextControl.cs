@@ -128,6 +128,7 @@ namespace TXTextControl
             foreach (Table t in Tables.Items) if (t.TextPosition > start) t.TextPosition = Math.Max(start, t.TextPosition + delta);
             foreach (Image i in Images.Items) if (i.TextPosition > start) i.TextPosition = Math.Max(start, i.TextPosition + delta);
             inputPosition = start + value.Length;
+            selection = null;
         }
 
         internal int InsertAtInput(string value) { int at = Math.Min(inputPosition, text.Length); Replace(at, 0, value); return at; }
@@ -234,7 +235,7 @@ namespace TXTextControl
         public Color ForeColor { get; set; }
         public ParagraphFormat ParagraphFormat { get; set; } = new ParagraphFormat();
 
-        /// <summary>The selected text; setting it replaces the selection, which then covers the new text.</summary>
+        /// <summary>The selected text; setting it replaces the selection, and the control's caret then follows the new text.</summary>
         public string Text
         {
             get { return Owner == null ? "" : Owner.Text.Substring(Math.Min(Start, Owner.text.Length), Math.Max(0, Math.Min(Length, Owner.text.Length - Math.Min(Start, Owner.text.Length)))); }
