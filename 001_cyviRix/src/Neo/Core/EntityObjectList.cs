@@ -69,6 +69,13 @@ namespace Neo.Core
             return GetSortedList(new PropertyComparer(propertyName, direction));
         }
 
+        public IEntityObjectList<T> GetSortedList(IComparer comparer)
+        {
+            var sorted = new EntityObjectList<T>(Items);
+            sorted.Sort(comparer);
+            return sorted;
+        }
+
         public IEntityObjectList<T> GetSortedList(params PropertyComparer[] comparers)
         {
             var sorted = new EntityObjectList<T>(Items);

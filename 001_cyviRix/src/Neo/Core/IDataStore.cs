@@ -67,9 +67,23 @@ namespace Neo.Core
         /// <summary>The id of the object over <paramref name="row"/> (a deleted row by its original key).</summary>
         public ObjectId(DataRow row) : this(row.Table.TableName, row[ObjectContext.EntityMapFactory.GetMap(row.Table.TableName).PrimaryKeyColumn, row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Default]) { }
 
+        public ObjectId(IEntityObject entity) : this(entity.EntityMap.TableName, entity.GetPrimaryKeyValue()) { }
+
         public string TableName { get; private set; }
         public object PrimaryKey { get; private set; }
         public object[] PkValues { get { return new[] { PrimaryKey }; } }
+
+        /// <summary>Two ids of the same table and key are equal (ids are kept in lists and sets).</summary>
+        public override bool Equals(object obj)
+        {
+            var other = obj as ObjectId;
+            return other != null && string.Equals(TableName, other.TableName, StringComparison.OrdinalIgnoreCase) && Equals(PrimaryKey, other.PrimaryKey);
+        }
+
+        public override int GetHashCode()
+        {
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(TableName ?? "") ^ (PrimaryKey == null ? 0 : PrimaryKey.GetHashCode());
+        }
     }
 
     [Serializable]

@@ -31,6 +31,7 @@ namespace Neo.Core
         void AddRange(IEnumerable<T> items);
         IEntityObjectList<T> GetSortedList(string propertyName, SortDirection direction = SortDirection.Ascending);
         IEntityObjectList<T> GetSortedList(params PropertyComparer[] comparers);
+        IEntityObjectList<T> GetSortedList(IComparer comparer);
         IEntityObjectList<T> GetReadOnlyList();
         new void Sort(params PropertyComparer[] comparers);
         void Sort(Comparison<T> comparison);
