@@ -41,6 +41,12 @@ namespace cyviRix.Framework.NeoWrapper
         /// <summary>The cached tables (entity maps held in a cache) the rows came from, and whether rows of them were deleted.</summary>
         public List<DefaultEntityMapFactory.CacheTableInfo> CachedTableNames { get; } = new List<DefaultEntityMapFactory.CacheTableInfo>();
 
+        /// <summary>Adds one table's rows to the set.</summary>
+        public void AddDataTable(IPrmDataTableSerializer table)
+        {
+            _dataSet.Tables.Add(table.ToDataTable());
+        }
+
         public DataSet LoadIntoNewDataSet()
         {
             return _dataSet.Copy();

@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
@@ -34,7 +36,37 @@ namespace cyviRix.Framework.Xml
             return ConvertValue(GetAttributeValue(element, attributeName), defaultValue);
         }
 
-        public static bool HasAttribute(XElement element, string attributeName)
+        /// <summary>The descendants (and the element itself) whose attribute attributeName has the given value.</summary>
+        public static IEnumerable<XElement> GetElementsWithAttribute(this XElement element, string attributeName, string attributeValue)
+        {
+            return element.DescendantsAndSelf().Where(e => (string)e.Attribute(attributeName) == attributeValue);
+        }
+
+        /// <summary>The attribute of the first descendant named elementName that has it; defaultValue when none has.</summary>
+        public static string GetElementWithAttributeValue(this XElement element, string elementName, string attributeName, string defaultValue)
+        {
+            XAttribute attribute = element.Descendants(elementName).Select(e => e.Attribute(attributeName)).FirstOrDefault(a => a != null);
+            return attribute == null ? defaultValue : attribute.Value;
+        }
+
+        /// <summary>The element's content as XML text, without the element's own tags.</summary>
+        public static string InnerXml(this XElement element)
+        {
+            return string.Concat(element.Nodes().Select(n => n.ToString(SaveOptions.DisableFormatting)));
+        }
+
+        /// <summary>The element as an XmlDocument element.</summary>
+        public static XmlElement ToXmlElement(this XElement element)
+        {
+            XmlDocument document = new XmlDocument();
+            using (XmlReader reader = element.CreateReader())
+            {
+                document.Load(reader);
+            }
+            return document.DocumentElement;
+        }
+
+        public static bool HasAttribute(this XElement element, string attributeName)
         {
             return element?.Attribute(attributeName) != null;
         }
