@@ -70,8 +70,9 @@ namespace Neo.Core
 
         /// <summary>
         /// The key of a class without a &lt;ClassName&gt;Uid column: the longest Guid column &lt;X&gt;Uid whose X ends the
-        /// class name or, plural, is it without its s, and names no other entity (X or ListX: then it is a foreign key)
-        /// (ListAppointmentType: AppointmentTypeUid; CreditCardErrorLog: ErrorLogUid; downloadedFiles: downloadedFileUid).
+        /// class name or, plural, is it without its s, and (unless the class is ListX) names no other entity (X or ListX:
+        /// then it is a foreign key) (ListAppointmentType: AppointmentTypeUid; CreditCardErrorLog: ErrorLogUid;
+        /// downloadedFiles: downloadedFileUid).
         /// A link table Rel&lt;A&gt;&lt;B&gt; has no such key.
         /// </summary>
         string KeyOtherwiseNamed(string className)
@@ -81,7 +82,7 @@ namespace Neo.Core
             return columnTypes.Where(c => c.Value == typeof(Guid) && c.Key.Length > 3 && c.Key.EndsWith("Uid", StringComparison.Ordinal))
                 .Select(c => c.Key.Substring(0, c.Key.Length - 3))
                 .Where(x => className.EndsWith(x, StringComparison.Ordinal) || className == x + "s")
-                .Where(x => !new[] { x, "List" + x }.Any(name => name != className && Util.DefaultEntityMapFactory.IsEntityName(name)))
+                .Where(x => className == "List" + x || !new[] { x, "List" + x }.Any(name => name != className && Util.DefaultEntityMapFactory.IsEntityName(name)))
                 .OrderByDescending(x => x.Length).Select(x => x + "Uid").FirstOrDefault();
         }
 

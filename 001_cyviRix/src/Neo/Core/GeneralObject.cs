@@ -17,6 +17,7 @@ namespace Neo.Core
         public bool HasChanges { get { return Row.RowState != DataRowState.Unchanged; } }
         public object PrimaryKey { get { return ReadRaw(EntityMap.PrimaryKeyColumn); } }
         public object[] PrimaryKeyValues { get { return new[] { PrimaryKey }; } }
+        public string[] PrimaryKeyColumns { get { return EntityMap.PrimaryKeyColumns; } }
         public object GetPrimaryKeyValue() { return PrimaryKey; }
         public T GetPrimaryKeyValue<T>() { return (T)ObjectContext.ConvertTo(PrimaryKey, typeof(T)); }
 
