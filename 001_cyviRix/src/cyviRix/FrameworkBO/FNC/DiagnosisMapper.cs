@@ -1,7 +1,7 @@
 using AutoMapper;
 using System.Collections.Generic;
 using System.Linq;
-using AppService.Core.Models.IMO.ImoProblem.Results.ImoTermDto;
+using static AppService.Core.Models.IMO.ImoProblem.Results.ImoTermDto;
 using cyviRix.FrameworkBO.Mappers;
 using cyviRix.FrameworkBO.Mappers.ValueConverters;
 using cyviRix.Prm.BusinessObject;

@@ -6,7 +6,7 @@ using System.Xml.XPath;
 using AppService.Core.Models.AddIn;
 using AppService.Core.Models.Settings;
 using AppService.Core.Models.Users;
-using AppService.Core.Models.Users.CurrentUser;
+using static AppService.Core.Models.Users.CurrentUser;
 using AppService.Core.Models.Users.Settings;
 using AppService.Core.Security;
 using AppService.Core.Security.Authorization.Group;

@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace cyviRix.FrameworkBO.Interfaces.SendDocuments.DPN
 {
-    using AppService.Core.Models.Users.CurrentUser;
+    using static AppService.Core.Models.Users.CurrentUser;
     using Framework.Context;
 
     /// <summary>

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-using AppService.Core.Models.Users.CurrentUser;
+using static AppService.Core.Models.Users.CurrentUser;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Exceptions;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using cyviRix.Framework.Context;
 using cyviRix.FrameworkBO.Services.SendDocuments.Interfaces;
 using cyviRix.FrameworkBO.Util.DisclosureReason;
-using AppService.Core.Models.Users.CurrentUser;
+using static AppService.Core.Models.Users.CurrentUser;
 
 namespace cyviRix.FrameworkBO.Services.SendDocuments.Models
 {

@@ -1,6 +1,6 @@
 using System;
 
-using AppService.Core.Models.Users.CurrentUser;
+using static AppService.Core.Models.Users.CurrentUser;
 using cyviRix.Prm.BusinessObject;
 
 namespace cyviRix.FrameworkBO.Services.SendDocuments.Models

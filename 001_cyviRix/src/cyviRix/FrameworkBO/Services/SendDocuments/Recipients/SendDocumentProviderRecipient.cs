@@ -8,7 +8,7 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments.Recipients {
     using FrameworkBO.Interfaces.SendDocuments;
     using Models;
     using Prm.BusinessObject.NonEntityObjects;
-    using AppService.Core.Models.Users.CurrentUser;
+    using static AppService.Core.Models.Users.CurrentUser;
 
     /// <summary>
     /// Recipient for an internal provider, the only type here that can use direct messaging as well
