@@ -1,9 +1,5 @@
 using AppService.Caching.InMemory;
-using AppService.Core.Cryptography;
-using AppService.Core.Services.AWS;
-using AppService.Core.Services.Imaging;
 using AppService.Core.Services.Users;
-using AppService.Frameworks.Email;
 using FormattingPX;
 using FrameworkBO.FormattingTemplates;
 using FrameworkBO.MedSpa.Documents.ConsentForms;

@@ -1,6 +1,5 @@
 #region
 
-using AppService.Core.Mappers;
 using AppService.Core.Models.ChargeTicket;
 using AppService.Core.Models.FindControl;
 using AppService.Core.Models.FND.History;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppService.Core.Extensions;
 using AppService.Core.Models.ChargeTicket;
 using AppService.Core.Models.FND.DST;
 using AppService.Core.Models.FND.FndVisitProcedure;

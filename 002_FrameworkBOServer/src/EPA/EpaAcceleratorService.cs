@@ -1,5 +1,4 @@
 using System;
-using AppService.Core.Extensions;
 using AppService.Core.Models.EPA;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces.EPA;

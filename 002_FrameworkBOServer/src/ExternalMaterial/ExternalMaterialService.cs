@@ -4,14 +4,12 @@ using System.Threading.Tasks;
 using AutoMapper;
 using Ardalis.GuardClauses;
 using AppService.Core.Models.ExternalMaterial;
-using AppService.Core.Mappers.ExternalMaterial;
 using FrameworkBO.Server.Interfaces.ExternalMaterial;
 using Neo.Core;
 using AppService.Frameworks.Validation;
 using cyviRix.Prm.BusinessObject;
 using System.Linq;
 using AppService.Frameworks.Core.Mappers;
-using AppService.Frameworks.Validation.Compilation;
 using FrameworkBO.Server.ExternalMaterial.Strategies;
 using static FrameworkBO.Server.Interfaces.ExternalMaterial.ExternalMaterialServiceArguments;
 

@@ -17,7 +17,6 @@ using AppService.Core.Models.Users.Settings;
 using AppService.Frameworks;
 using AppService.Frameworks.Core.Mappers;
 using AppService.Frameworks.Validation;
-using AppService.Frameworks.Validation.Exceptions;
 using FrameworkBO.MobileLogging;
 using FrameworkBO.Server.Enumerations;
 using FrameworkBO.Server.FND;

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Xml;
-using AppService.Core.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using Neo.Core;
 

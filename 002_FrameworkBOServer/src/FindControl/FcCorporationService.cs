@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppService.Core.Extensions;
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Validation;
 using cyviRix.Prm.BusinessObject;

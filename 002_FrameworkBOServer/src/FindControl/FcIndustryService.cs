@@ -1,5 +1,4 @@
 using System;
-using AppService.Core.Constants;
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Core.Mappers;
 using AppService.Frameworks.Validation;

@@ -1,11 +1,9 @@
 using System.Dynamic;
 using AppService.Frameworks.Core;
-using AppService.Frameworks.Identities;
 using AppService.Frameworks.Validation;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Newtonsoft.Json.Linq;
-using AppService.Frameworks.Tables;
 
 namespace FrameworkBO.Server.FindControl
 {

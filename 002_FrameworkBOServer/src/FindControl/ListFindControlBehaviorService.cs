@@ -1,8 +1,6 @@
 using Neo.Core;
 using Neo.Framework;
 using AppService.Core.Models.FindControl;
-using AppService.Core.Services.Validation;
-using AppService.Frameworks.Logging;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces.FindControl;
 using cyviRix.Prm.BusinessObject;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using AppService.Core.Constants;
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces;

@@ -1,4 +1,3 @@
-using AppService.Core.Extensions;
 using AppService.Core.Models.Identity;
 using AppService.Frameworks.Core.Extensions;
 using AutoMapper;

@@ -1,5 +1,4 @@
 using System;
-using AppService.Core.Constants;
 using AppService.Core.Models.FND.Metric;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces.Merge;

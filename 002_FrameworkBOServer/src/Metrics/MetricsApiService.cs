@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using AppService.Core.Constants;
 using AppService.Core.Models.FND.Metric;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces.Metrics;

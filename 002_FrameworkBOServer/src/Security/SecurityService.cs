@@ -8,7 +8,6 @@ using System.Security.Principal;
 using AppService.Frameworks.Core.Native;
 using AppService.Core.Security;
 using AppService.Frameworks.Core.Extensions;
-using AppService.Frameworks.Core.Logging;
 using Microsoft.Extensions.Caching.Memory;
 using FrameworkBO.MobileLogging;
 using FrameworkBO.Server.Interfaces.Security;

@@ -1,5 +1,4 @@
 using AppService.Core.Models.Users.Settings;
-using AppService.Frameworks.Core.Linq;
 using FrameworkBO.Server.Interfaces.UserSettings;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.Interfaces;

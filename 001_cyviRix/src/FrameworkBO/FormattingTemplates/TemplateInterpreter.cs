@@ -69,7 +69,6 @@ using TXTextControl;
 using TXTextControl.Windows.Forms.DocumentObjectModel;
 using Leadtools;
 using Leadtools.Codecs;
-using AppService.Core.Services.ServiceClients;
 using Font = System.Drawing.Font;
 using cyviRix.FrameworkBO.OPS;
 using cyviRix.FrameworkBO.Util.PatientIdentityDetails.GetModel;

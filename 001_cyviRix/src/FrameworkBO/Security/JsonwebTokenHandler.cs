@@ -6,7 +6,6 @@ using System.Security.Claims;
 using System.Text;
 using AppService.Core.Configuration;
 using AppService.Core.Exceptions;
-using AppService.Core.Extensions;
 using AppService.Core.Models.Configuration;
 using AppService.Core.Models.Security;
 using AppService.Core.Models.Users;

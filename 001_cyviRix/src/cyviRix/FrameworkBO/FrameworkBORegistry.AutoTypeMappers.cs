@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppService.Core.Interfaces;
 using AppService.Frameworks.Core.Mappers;
 using AutoMapper;
 using AutoMapper.Configuration.Internal;

@@ -1,6 +1,5 @@
 using System;
 using System.Net.Http;
-using AppService.Core.Interfaces;
 using FrameworkBO.WebServices;
 using cyviRix.FrameworkBO.BatchProcessHandlers.CombinedUDS.Interfaces;
 using cyviRix.FrameworkBO.BatchProcessHandlers.CombinedUDS.Pipeline.Sequence;
@@ -40,7 +39,6 @@ using AppService.Core.Models.BatchProcess;
 using cyviRix.FrameworkBO.HomeDashboard.Sorting.Handlers.Interfaces;
 using cyviRix.FrameworkBO.InteliChart.Messages;
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
-using AppService.Frameworks.Core.Util;
 using BoldReports.Web;
 using cyviRix.FrameworkBO.EventDrivenData.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Util;

@@ -1,4 +1,3 @@
-using AppService.Frameworks.Core.Operations;
 using FrameworkBO.Server.AiDocumentLinking.Interfaces;
 using FrameworkBO.Server.AiDocumentLinking.Models;
 using FrameworkBO.Server.AiDocumentLinking.Services;

@@ -1,7 +1,6 @@
 using FrameworkBO.Server.DravaTo.Infrastructure;
 using System;
 using System.ComponentModel.DataAnnotations;
-using AppService.Core.ValidationHandling;
 using FrameworkBO.Server.DravaTo.Reflection;
 using FrameworkBO.Data;
 

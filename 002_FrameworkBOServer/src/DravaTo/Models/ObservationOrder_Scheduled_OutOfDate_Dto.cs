@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using AppService.Core.ValidationHandling;
 using FrameworkBO.Server.DravaTo.Reflection;
 using FrameworkBO.Data;
 

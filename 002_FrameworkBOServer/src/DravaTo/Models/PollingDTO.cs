@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using AppService.Core.ValidationHandling;
 using System.ComponentModel.DataAnnotations;
 using FrameworkBO.Data.Constants;
 using FrameworkBO.Server.DravaTo.Reflection;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppService.Frameworks.Validation;
-using AppService.Frameworks.Validation.CommandResults;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Qualifier = Neo.Core.Qualifier;

@@ -11,7 +11,6 @@ using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 using cyviRix.Prm.BusinessObject;
 using AppService.Core.BusinessObjects.Extensions;
-using AppService.Frameworks.Interfaces;
 using Neo.Extensions;
 
 namespace FrameworkBO.Server.InteliChart.PayloadsPolling

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AppService.Core.BusinessObjects.Extensions;
-using AppService.Frameworks.Interfaces;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Caching;
 using FrameworkBO.Server.Exceptions;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
-using AppService.Core.Helpers;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;

@@ -9,7 +9,6 @@ using cyviRix.Prm.BusinessObject;
 using FrameworkBO.CachedStatic;
 using Neo.Core;
 using Neo.Framework;
-using AppService.Interfaces;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters;
 using FrameworkBO.Util.Observation;
 

@@ -2,7 +2,6 @@ namespace FrameworkBO.Util.DataFormatters
 {
     #region Using Directives
     using AppService.Caching;
-    using AppService.Core.DataFormatters;
     using FrameworkBO;
     using FrameworkBO.Properties;
     using FrameworkBO.Util;

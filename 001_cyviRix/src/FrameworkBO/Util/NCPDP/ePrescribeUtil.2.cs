@@ -15,12 +15,10 @@ using Neo.Framework;
 using cyviRix.Framework.NeoWrapper;
 using System.Web.Hosting;
 using AppService.Core.Models.Lists.Insurance;
-using AppService.Core.Util.Enumeration;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP;
 using ListMedicationRoute = cyviRix.Prm.BusinessObject.ListMedicationRoute;
 using ListMedicationUnit = cyviRix.Prm.BusinessObject.ListMedicationUnit;
 using ListMedicationFrequency = cyviRix.Prm.BusinessObject.ListMedicationFrequency;
-using AppService.Core.Util.Date;
 using AppService.Core.Models.Patient;
 using cyviRix.FrameworkBO.Interfaces;
 #endregion required using statements

@@ -1,4 +1,3 @@
-using AppService.Core.Mappers;
 using AppService.Core.Models.ChargeTicket;
 using AppService.Core.Models.FND.DST;
 using AppService.Core.Models.FND.FndVisitProcedure;

@@ -1,6 +1,3 @@
-using AppService.Common.Logging;
-using AppService.Core.Logging.Loggers;
-using AppService.Core.Logging.Result;
 using AppService.Core.Models.FND.VisitInformation;
 using AppService.Frameworks.Validation;
 using cyviRix.FrameworkBO.Interfaces.FND;

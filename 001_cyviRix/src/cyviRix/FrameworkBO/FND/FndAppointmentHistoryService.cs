@@ -1,7 +1,4 @@
-using AppService.Common.Logging;
 using AppService.Core.Utilities;
-using AppService.Core.Logging.Loggers;
-using AppService.Core.Logging.Result;
 using AppService.Core.Models.FND.AppointmentHistory;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;

@@ -1,8 +1,6 @@
-using AppService.Common.Models;
 using AppService.Core.Models.FND.Macros;
 using AppService.Frameworks.Core;
 using AppService.Frameworks.Core.Extensions;
-using AppService.Frameworks.Models.Authorization;
 using AppService.Frameworks.Validation;
 using cyviRix.FrameworkBO.Interfaces.FND;
 using cyviRix.Prm.BusinessObject;

@@ -4,7 +4,6 @@ using AppService.Core.Models.FND.PatientVitals;
 using AppService.Core.Models.Patients.Results;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;
-using AppService.Frameworks.Validation.Extensions;
 using FluentValidation;
 using cyviRix.Framework.Types;
 using cyviRix.FrameworkBO.Extensions;

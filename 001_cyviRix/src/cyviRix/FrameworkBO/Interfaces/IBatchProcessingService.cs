@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AppService.Core.Enums;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;

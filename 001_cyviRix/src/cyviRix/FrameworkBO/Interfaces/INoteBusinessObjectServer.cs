@@ -6,7 +6,6 @@ using cyviRix.Framework.Context;
 using PRM = cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO;
 using Neo.Core;
-using AppService.Core.Repositories.FNC.Dx;
 using AppService.Core.Models.FNC;
 using AppService.Core.Models.IMO.ImoProblem.Results;
 using static AppService.Core.Models.IMO.ImoProblem.Results.ImoTermDto;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AppService.Core.Ef;
 using AppService.Core.Models.FNC.Rx;
 using AppService.Core.Models.Medication;
 using AppService.Core.Repositories.Medication;

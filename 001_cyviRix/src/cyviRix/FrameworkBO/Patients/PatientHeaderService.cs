@@ -4,7 +4,6 @@ using System.Linq;
 using AppService.Core.BusinessObjects.Extensions;
 using AppService.Core.Models.Common;
 using AppService.Core.Models.Patients;
-using AppService.Frameworks.Core.Wrappers;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Extensions;

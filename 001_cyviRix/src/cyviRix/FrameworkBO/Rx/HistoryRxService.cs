@@ -1,7 +1,6 @@
 using AppService.Core.Models.FNC.Rx;
 using AppService.Core.Models.Medication;
 using AppService.Core.Repositories.Medication;
-using AppService.Core.Util;
 using AppService.Frameworks.Validation;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util;

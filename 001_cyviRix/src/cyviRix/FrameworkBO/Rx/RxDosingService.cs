@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using AppService.Core.Components;
 using AppService.Core.Exceptions;
 using AppService.Core.Models.Dosing;
 using Neo.Core;

@@ -3,7 +3,6 @@ using FrameworkBO.Server.DravaTo.PatientInteraction;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using Newtonsoft.Json;
-using AppService.Frameworks.Core.Commands;
 using AppService.Frameworks.Validation;
 using Neo.Core;
 using System;

@@ -1,4 +1,3 @@
-using AppService.Caching.Extensions;
 using cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceFormatters.Comparers;
 using cyviRix.FrameworkBO.FormattingTemplates.Utilities;
 using cyviRix.Prm.BusinessObject;

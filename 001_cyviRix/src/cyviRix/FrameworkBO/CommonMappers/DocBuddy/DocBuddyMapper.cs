@@ -1,7 +1,6 @@
 using AutoMapper;
 using cyviRix.Prm.BusinessObject;
 using AppService.Core.Models.DocBuddy;
-using AppService.Core.Extensions;
 using cyviRix;
 
 namespace cyviRix.FrameworkBO.CommonMappers.DocBuddy

@@ -1,4 +1,3 @@
-using AppService.Core.Interfaces;
 using AppService.Core.Models.FindControl;
 using AutoMapper;
 using cyviRix.Prm.BusinessObject;

@@ -1,6 +1,5 @@
 using System;
 using AppService.Core.Models.Lists;
-using AppService.Frameworks.Core.AutoMapper;
 using AutoMapper;
 using cyviRix.Prm.BusinessObject;
 

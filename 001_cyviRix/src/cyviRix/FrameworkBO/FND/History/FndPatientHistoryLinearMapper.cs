@@ -1,6 +1,5 @@
 using cyviRix.Prm.BusinessObject;
 using AutoMapper;
-using AppService.Core.Interface;
 using AppService.Core.Models.FND.History;
 using System;
 

@@ -1,4 +1,3 @@
-using AppService.Core.Util;
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Models;

@@ -1,6 +1,5 @@
 using System;
 using AppService.Core;
-using AppService.Session.Core;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using Neo.Core;

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using AppService.Core;
 using AppService.Frameworks.Core;
 using AppService.Frameworks.Validation;
-using AppService.Session.Core;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Core.Qualifiers;

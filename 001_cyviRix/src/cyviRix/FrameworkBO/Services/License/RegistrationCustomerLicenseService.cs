@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using ApplicationServer.Interfaces;
-using AppService.Core.Pattern;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Models;
 using cyviRix.FrameworkBO.Services.License.Interfaces;

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppService.Core.Extensions;
-using AppService.Core.Interfaces.Common;
-using AppService.Core.Interfaces.Nursing;
-using AppService.Core.Interfaces.Orders;
 using AppService.Core.Models.Adt;
 using AppService.Core.Models.Appointments;
 using AppService.Core.Models.Lists;

@@ -1,17 +1,10 @@
 using System;
 using System.Linq;
-using AppService.Core.Extensions;
-using AppService.Core.Mappers.Medication;
 using AppService.Core.Models.Common;
 using AppService.Core.Models.Discharge;
 using AppService.Core.Models.Imports;
 using AppService.Core.Models.Medication;
-using AppService.Core.Repositories.Lists;
 using AppService.Core.Repositories.Medication;
-using AppService.Core.Repositories.NCPDP;
-using AppService.Core.Repositories.Patient;
-using AppService.Core.Repositories.Securities;
-using AppService.Core.Repositories.SFDecryption;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Context;

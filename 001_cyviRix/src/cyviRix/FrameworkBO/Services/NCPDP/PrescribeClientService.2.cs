@@ -5,7 +5,6 @@ using AppService.Core.Models.Medication;
 using AppService.Core.Models.Patients;
 using AppService.Core.Models.ProblemLists;
 using AppService.Core.Models.Users;
-using AppService.Core.Services.Shared;
 using AppService.Frameworks.Core.Extensions;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.FrameworkServices;

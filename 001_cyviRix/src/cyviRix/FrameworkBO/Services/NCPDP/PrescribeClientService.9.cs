@@ -5,7 +5,6 @@ using AppService.Core.Repositories.Medication;
 using Neo.Core;
 using Neo.Core.Qualifiers;
 using AppService.Frameworks.Validation;
-using AppService.Shared.DataSource.Extensions;
 using cyviRix.FrameworkBO.DomainInterfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Models.Medication;

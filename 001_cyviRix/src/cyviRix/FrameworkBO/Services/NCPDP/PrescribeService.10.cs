@@ -9,7 +9,6 @@ using System.Web;
 using Neo.Core.Qualifiers;
 using System.Text.RegularExpressions;
 using AppService.Core.Models.Measurement;
-using AppService.Core.Providers.ObservationValue;
 using cyviRix.Prm.BusinessObject.Dto;
 using Neo.Framework.Transaction;
 using Neo.Framework.Transaction.Manage;

@@ -20,9 +20,7 @@ using FrameworkBO.Utilities;
 using System.Transactions;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
-using AppService.Core.DataAccess;
 using System.IO.Compression;
-using AppService.Core.Enum;
 
 namespace cyviRix.FrameworkBO.Services.NCPDP
 {

@@ -1,4 +1,3 @@
-using AppService.Core.Extensions;
 using AppService.Core.Models.Medication;
 using cyviRix.Framework.Xml;
 using cyviRix.Prm.BusinessObject;

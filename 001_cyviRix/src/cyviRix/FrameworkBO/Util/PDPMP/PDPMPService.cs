@@ -18,7 +18,6 @@ using Neo.Framework;
 using Neo.Extensions;
 using ApprissCredentials = cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth.DTO.ApprissCredentials;
 using LogicoyCredentials = cyviRix.FrameworkBO.WebServices.RestClients.LogiCoy.DTO.LogicoyCredentials;
-using AppService.Exceptions.BusinessLogicExceptions;
 
 namespace cyviRix.FrameworkBO.Util.PDPMP
 {

@@ -1,5 +1,3 @@
-using AppService.Core.Norsavia.SendGrid;
-using AppService.Core.Managers;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests;
 using cyviRix.Framework.Reporting;
 using cyviRix.FrameworkBO.Repositories.Models;

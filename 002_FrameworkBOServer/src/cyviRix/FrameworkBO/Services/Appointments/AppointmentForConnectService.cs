@@ -1,8 +1,6 @@
 using AppService.Core.Models.Crypto.EncryptionObjects.Connect.Server;
 using AppService.Core.Models.Crypto.EncryptionObjects.Framework;
 using AppService.Core.Models.Security;
-using AppService.Core.Utilities.Configuration;
-using AppService.Frameworks.Core.Attributes;
 using AppService.Frameworks.Core.Mappers;
 using FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities;
 using cyviRix.FrameworkBO.Models.Logging;

@@ -5,7 +5,6 @@ using Neo.Framework;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Framework.CustomAttributes;
 using AppService.Core.Models.FND.Macros;
-using AppService.Frameworks.Core.DateTimes;
 
 namespace cyviRix.FrameworkBO.FND.Macros.Actions
 {

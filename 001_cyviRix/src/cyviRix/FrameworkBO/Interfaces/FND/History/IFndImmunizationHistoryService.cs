@@ -1,5 +1,4 @@
 using AppService.Core.Models.FND.History;
-using AppService.Core.Tasks;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Reporting;

@@ -1,6 +1,3 @@
-using AppService.Core.Extensions;
-using AppService.Frameworks.Core.Utils;
-using AppService.Frameworks.Logging;
 using FluentValidation.Results;
 using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;

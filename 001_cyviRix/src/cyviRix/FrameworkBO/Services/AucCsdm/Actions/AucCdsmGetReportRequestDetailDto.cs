@@ -2,7 +2,6 @@ using AppService.Core.Models.AucCdsm;
 using AppService.Core.Models.General;
 using AppService.Core.Models.Users.Settings;
 using AppService.Core.Models.VisitProcedures;
-using AppService.Frameworks.Actions;
 using FluentValidation;
 using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;

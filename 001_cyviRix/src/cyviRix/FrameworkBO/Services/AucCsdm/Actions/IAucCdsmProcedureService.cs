@@ -1,5 +1,4 @@
 using AppService.Frameworks.Validation;
-using AppService.Frameworks.Validation.Interfaces;
 using cyviRix.FrameworkBO.Services.AucCsdm.Interfaces;
 using cyviRix.FrameworkBO.Services.Cdsm.Persivia.Requests;
 using cyviRix.FrameworkBO.Util.Procedure;
