@@ -41,14 +41,14 @@ namespace cyviRix.ApplicationServer.Images
                             {
                                 PdfDictionary pageDictionary = reader.GetPageN(pageNum + 1);
                                 int rotation = (int)rotationOption;
-                                PdfNumber rotate = pageDictionary.GetAsNumber(PdfName.ROTATE);
+                                PdfNumber rotate = pageDictionary.GetAsNumber(PdfName.Rotate);
                                 if (rotate != null)
                                 {
                                     rotation += rotate.IntValue;
                                     rotation %= 360;
                                 }
 
-                                pageDictionary.Put(PdfName.ROTATE, new PdfNumber(rotation));
+                                pageDictionary.Put(PdfName.Rotate, new PdfNumber(rotation));
                             }
                             stamper.Close();
                             rawAttachment.AttachmentContent = memoryStream.ToArray();

@@ -12,7 +12,6 @@ namespace cyviRix.Prm.BusinessObject
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string FormalName { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string GetPrimaryPhone { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Phone Phone1 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }

@@ -8,7 +8,6 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ListUserGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
-        public bool HasUserInGroup { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -17,7 +17,6 @@ namespace cyviRix.Prm.BusinessObject
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid? MainAddressUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public Guid? BillingAddressUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
-        public Guid? MainPhoneUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public int InTimeZoneAdj { get { return GetValue<int>(); } set { SetValue(value); } }
         public bool ObserveDaylightSavings { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid DefaultSystemARBatchOwnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -42,7 +41,7 @@ namespace cyviRix.Prm.BusinessObject
 
         public Address MainAddress { get { return GetRelatedObject<Address>("MainAddressUid"); } set { SetRelatedObject("MainAddressUid", value); } }
         public Address BillingAddress { get { return GetRelatedObject<Address>("BillingAddressUid"); } set { SetRelatedObject("BillingAddressUid", value); } }
-        public Phone MainPhone { get { return GetRelatedObject<Phone>("MainPhoneUid"); } set { SetRelatedObject("MainPhoneUid", value); } }
+        public Phone MainPhone { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
 
         /// <summary>
         /// The practice settings row of this context. With <paramref name="useCache"/> the row already read
