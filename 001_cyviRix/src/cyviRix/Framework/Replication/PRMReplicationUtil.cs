@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
 using System.Globalization;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
+using cyviRix.Framework.NeoWrapper;
 using cyviRix.Prm.BusinessObject;
 using log4net;
 using Neo.Core;
@@ -64,6 +68,58 @@ namespace cyviRix.Framework.Replication
         public static PRMReplicationUtil Instance(ObjectContext context)
         {
             return Instance(new DBContext(context.DbDataStore.DatabaseServer, context.DbDataStore.Database));
+        }
+
+        /// <summary>The tables whose rows must carry an external id, with the column that holds it (EnsureExternalID in the rule config).</summary>
+        public Dictionary<string, string> TablesThatMustHaveExternalIds
+        {
+            get
+            {
+                XmlDocument config = ReplicationRuleConfig.GetReplicationRuleConfig(DBContext, false);
+                return config.SelectNodes(ReplicationConstants._selectEnsureExternalID_XPATH).OfType<XmlElement>()
+                    .ToDictionary(e => e.GetAttribute(ReplicationConstants._tableNameAttributeTag), e => e.GetAttribute(ReplicationConstants._ensureExternalIDAttributeTag), StringComparer.OrdinalIgnoreCase);
+            }
+        }
+
+        /// <summary>The table's place in the replication order (its Sequence); the root table's -1 when it has none.</summary>
+        public int GetTableSequence(XmlElement tableElement)
+        {
+            int sequence;
+            return int.TryParse(tableElement.GetAttribute(ReplicationConstants._sequenceAttributeTag), out sequence) ? sequence : ReplicationConstants._rootTableSequence;
+        }
+
+        /// <summary>Whether the rule config lists the table and doesn't mark it NeverReplicate.</summary>
+        public bool IsTableReplicable(string tableName)
+        {
+            XmlElement table = ReplicationRuleConfig.GetReplicationRuleConfig(DBContext, false).SelectNodes("tables/table").OfType<XmlElement>()
+                .FirstOrDefault(e => string.Equals(e.GetAttribute(ReplicationConstants._tableNameAttributeTag), tableName, StringComparison.OrdinalIgnoreCase));
+            return table != null && !ToBool(table.GetAttribute(ReplicationConstants._neverReplicateAttributeTag));
+        }
+
+        /// <summary>The cache machine registered for the machine name; Guid.Empty when there is none.</summary>
+        public Guid GetMachineUid(string machineName, DBContext dbContext)
+        {
+            using (ReplicationUtilities utilities = new ReplicationUtilities())
+            {
+                return utilities.GetCacheMachineUid(dbContext, machineName, null);
+            }
+        }
+
+        public Guid GetMachineUid(string machineName, ObjectContext context)
+        {
+            return GetMachineUid(machineName, new DBContext(context.DbDataStore.DatabaseServer, context.DbDataStore.Database));
+        }
+
+        /// <summary>The cache machine's row (ViewListCacheMachine), in a context of its own; null when there is none.</summary>
+        public ViewListCacheMachine GetCacheMachine(DBContext dbContext, Guid cacheMachineUid)
+        {
+            return new ViewListCacheMachineFactory(dbContext.GetObjectContext(GetType().ToString())).FindFirst("CacheMachineUid = {0}", cacheMachineUid);
+        }
+
+        /// <summary>The practice's settings row, in a context of its own.</summary>
+        public PracticeSettings GetPracticeSettings(DBContext dbContext)
+        {
+            return new PracticeSettingsFactory(dbContext.GetObjectContext(GetType().ToString())).FindAllObjects().Cast<PracticeSettings>().FirstOrDefault();
         }
 
         /// <summary>Whether the exception, or one of its inner exceptions, is of the given type.</summary>
