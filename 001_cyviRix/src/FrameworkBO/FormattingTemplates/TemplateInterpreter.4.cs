@@ -11,7 +11,6 @@ using System.Collections.Generic;
 
 using TXTextControl;
 
-using cyviRix.Framework.DataInterface;
 using cyviRix.Framework.Xml;
 
 using FrameworkBO.Util.DataFormatters.ContentSourceUtils;

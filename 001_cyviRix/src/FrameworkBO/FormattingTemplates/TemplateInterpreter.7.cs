@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using cyviRix.Framework.Xml.Serialization;
 using cyviRix.Framework.Util;
 using FrameworkBO.Permanent.Serializable;
 using System.Xml;

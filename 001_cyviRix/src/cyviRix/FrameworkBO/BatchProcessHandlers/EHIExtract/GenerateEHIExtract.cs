@@ -9,7 +9,6 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using cyviRix.Framework.Exceptions;
-using cyviRix.Framework.Exporting;
 using cyviRix.Framework.Util;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.ExportHandlers.Formats.Xml;
