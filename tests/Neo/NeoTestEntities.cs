@@ -13,7 +13,7 @@ namespace FrameworkBO.Tests.Neo
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime? BirthDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public IEntityObjectList<TVisit> TVisitPatient { get { return GetRelatedObjects<TVisit>("TPatientUid"); } }
-        public TErrorLogRelation TErrorLogPatient { get { return GetRelatedObjects<TErrorLog, TErrorLogRelation>("TPatientUid"); } }
+        public IEntityObjectList<TErrorLog> TErrorLogPatient { get { return GetRelatedObjects<TErrorLog>("TPatientUid"); } }
     }
 
     public class TVisit : EntityObject
