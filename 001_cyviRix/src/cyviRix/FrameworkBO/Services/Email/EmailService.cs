@@ -7,7 +7,7 @@ using cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses;
 using cyviRix.FrameworkBO.Repositories.Models;
 using cyviRix.FrameworkBO.Services.License.Interfaces;
 using Newtonsoft.Json;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.IntegrationPartner.Interfaces;
 using cyviRix.FrameworkBO.Services.IntegrationPartner;
@@ -74,7 +74,7 @@ namespace cyviRix.FrameworkBO.Services.Email
             _dBContextProvider = dBContextProvider;
         }
 
-        public EmailSendResponse Send(Email email, Notifications.NotificationEvents.Models.NotificationEventCallbackDefinition notificationEventCallbackDefinition)
+        public EmailSendResponse Send(Email email, Notifications.Models.NotificationEventCallbackDefinition notificationEventCallbackDefinition)
         {
             // When the provider is not set up, activation runs first, always with the SendGrid
             // partner and test mode off. Its result is not checked, so the send goes ahead either

@@ -4,7 +4,6 @@ using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.SendGrid;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
 
 namespace cyviRix.FrameworkBO.Services.Email
 {

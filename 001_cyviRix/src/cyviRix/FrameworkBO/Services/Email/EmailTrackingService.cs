@@ -1,5 +1,5 @@
 using cyviRix.FrameworkBO.Repositories.Interfaces;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 using Newtonsoft.Json;
 using System;
 

@@ -2,7 +2,6 @@ namespace cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing
 {
     using System;
 
-    using cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing.Models;
 
     using cyviRix.FrameworkBO.Services.Notifications.Models;
     using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;

@@ -9,9 +9,7 @@ namespace cyviRix.FrameworkBO.Services.Notifications.NotificationSending
     using cyviRix.FrameworkBO.Repositories.Models;
     using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
     using cyviRix.FrameworkBO.Services.Notifications.Models;
-    using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
     using cyviRix.FrameworkBO.Services.DocumentGeneration.Models;
-    using cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing.Models;
 
     /// <summary>
     /// Class used to create the <see cref="NotificationRequest"/> to be passed to <see cref="INotificationSendingService.SendNotification"/>

@@ -11,9 +11,7 @@ namespace cyviRix.FrameworkBO.Services.Notifications.OutboundNotificationSending
     using cyviRix.FrameworkBO.Services.Email.Interfaces;
     using cyviRix.FrameworkBO.Services.Email.Models;
     using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
-    using cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing.Models;
     using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces;
-    using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
     using cyviRix.FrameworkBO.Services.Notifications.Models;
     using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
 

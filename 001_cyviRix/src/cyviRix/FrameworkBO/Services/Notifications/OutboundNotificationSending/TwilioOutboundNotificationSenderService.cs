@@ -9,9 +9,7 @@ namespace cyviRix.FrameworkBO.Services.Notifications.OutboundNotificationSending
     using cyviRix.Framework.Types;
     using cyviRix.FrameworkBO.Repositories.Models;
     using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
-    using cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing.Models;
     using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces;
-    using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
     using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
     using cyviRix.FrameworkBO.Util.Notifications.Twilio;
     using cyviRix.FrameworkBO.Util.SMSServices;

@@ -11,7 +11,6 @@ using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Models;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing.Models;
 using cyviRix.FrameworkBO.Services.Notifications.PersonNotification.Interfaces;
 using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
 

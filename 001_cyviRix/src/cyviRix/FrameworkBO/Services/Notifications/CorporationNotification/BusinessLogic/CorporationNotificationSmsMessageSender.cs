@@ -9,7 +9,6 @@ using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Models;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing.Models;
 using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.CorporationNotification.BusinessLogic

@@ -1,4 +1,4 @@
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing.BusinessLogic
 {

@@ -1,7 +1,6 @@
 using System;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
 using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.ApplicationEvents

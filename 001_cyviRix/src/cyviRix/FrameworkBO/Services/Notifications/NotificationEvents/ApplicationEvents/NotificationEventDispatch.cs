@@ -1,7 +1,7 @@
 using System;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.ApplicationEvents
 {

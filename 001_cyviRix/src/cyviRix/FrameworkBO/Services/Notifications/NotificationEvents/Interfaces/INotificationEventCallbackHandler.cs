@@ -1,5 +1,4 @@
 using cyviRix.FrameworkBO.Services.Notifications.Models;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
 using System;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces

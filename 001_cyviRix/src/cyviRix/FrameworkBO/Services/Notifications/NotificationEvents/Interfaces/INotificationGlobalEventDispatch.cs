@@ -1,4 +1,4 @@
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces
 {
