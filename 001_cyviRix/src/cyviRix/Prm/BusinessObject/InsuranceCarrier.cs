@@ -21,6 +21,9 @@ namespace cyviRix.Prm.BusinessObject
         public Guid? AmountAllowedFeeScheduleUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public bool EligibleAPCM { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool EligibleCCM_CPO { get { return GetValue<bool>(); } set { SetValue(value); } }
+
+        public Guid ClaimStatusPayerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListElectronicPayer ClaimStatusPayer { get { return GetRelatedObject<ListElectronicPayer>("ClaimStatusPayerUid"); } set { SetRelatedObject("ClaimStatusPayerUid", value); } }
     }
 
     public class InsuranceCarrierFactory : ObjectFactory<InsuranceCarrier>

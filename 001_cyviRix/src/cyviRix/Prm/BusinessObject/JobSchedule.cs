@@ -1,6 +1,9 @@
 using System;
 using Neo.Core;
 using Neo.Framework;
+using System.IO;
+using System.Xml.Serialization;
+using AppService.Core.Models.FindControl;
 
 namespace cyviRix.Prm.BusinessObject
 {
@@ -24,6 +27,18 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<ListFilter> ListFilterJobSchedule { get { return GetRelatedObjects<ListFilter>("JobScheduleUid"); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool RunImmediately { get { return GetValue<bool>(); } set { SetValue(value); } }
+
+        public string MethodParams { get { return GetValue<string>(); } set { SetValue(value); } }
+
+        /// <summary>Stores the report parameters of a scheduled report (as XML) in MethodParams.</summary>
+        public void SetMethodParamsForScheduledReport(ScheduledReportMethodParamsObject methodParams)
+        {
+            using (StringWriter writer = new StringWriter())
+            {
+                new XmlSerializer(typeof(ScheduledReportMethodParamsObject)).Serialize(writer, methodParams);
+                MethodParams = writer.ToString();
+            }
+        }
     }
 
     public class JobScheduleFactory : ObjectFactory<JobSchedule>

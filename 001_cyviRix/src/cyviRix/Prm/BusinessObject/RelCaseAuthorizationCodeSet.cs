@@ -13,6 +13,6 @@ namespace cyviRix.Prm.BusinessObject
         public Guid RelCaseAuthorizationCodeSetUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Units { get { return GetValue<string>(); } set { SetValue(value); } }
         public IEntityObjectList<RelCaseAuthorizationDxCodeSet> RelCaseAuthorizationDxCodeSetRelCaseAuthorizationCodeSet { get { return GetRelatedObjects<RelCaseAuthorizationDxCodeSet>("RelCaseAuthorizationCodeSetUid"); } }
-        public RelCaseAuthorizationCodeSet RelProcedureCaseAuthorizationCodeSetRelCaseAuthorizationCodeSet { get { return GetRelatedObject<RelCaseAuthorizationCodeSet>("RelProcedureCaseAuthorizationCodeSetRelCaseAuthorizationCodeSetUid"); } set { SetRelatedObject("RelProcedureCaseAuthorizationCodeSetRelCaseAuthorizationCodeSetUid", value); } }
+        public IEntityObjectList<RelProcedureCaseAuthorizationCodeSet> RelProcedureCaseAuthorizationCodeSetRelCaseAuthorizationCodeSet { get { return GetRelatedObjects<RelProcedureCaseAuthorizationCodeSet>("RelCaseAuthorizationCodeSetUid"); } }
     }
 }

@@ -9,10 +9,11 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CorporationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? EffectiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public string ExpirationDate { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string InsurancePayerContact { get { return GetValue<string>(); } set { SetValue(value); } }
+        public InsurancePayerContact InsurancePayerContact { get { return GetRelatedObject<InsurancePayerContact>("InsurancePayerContactUid"); } set { SetRelatedObject("InsurancePayerContactUid", value); } }
         public Guid InsurancePayerContactUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid InsurancePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RelEmployerInsurancePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public InsurancePlan InsurancePlan { get { return GetRelatedObject<InsurancePlan>("InsurancePlanUid"); } set { SetRelatedObject("InsurancePlanUid", value); } }
     }
 
     public class RelEmployerInsurancePlanFactory : ObjectFactory<RelEmployerInsurancePlan>

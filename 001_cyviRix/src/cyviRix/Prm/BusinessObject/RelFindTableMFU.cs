@@ -10,6 +10,8 @@ namespace cyviRix.Prm.BusinessObject
         public Guid FindControlBehaviorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid FindTableUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid UserUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        public Guid Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelFindTableMFUFactory : ObjectFactory<RelFindTableMFU>

@@ -7,5 +7,6 @@ namespace cyviRix.Prm.BusinessObject
     public class RelFormTitleUserSetting : EntityObject
     {
         public string Prefix { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Columns { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

@@ -6,5 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelPatientCareManagementDiagnosis : EntityObject
     {
+        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 }

@@ -13,7 +13,7 @@ namespace cyviRix.Prm.BusinessObject
         public string SecurityUserGroupUid { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid UserGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid UserPRMUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public SecurityMask Permission { get { return GetValue<SecurityMask>(); } set { SetValue(value); } }
+        public SecurityMask Permission { get { return new SecurityMask(GetValue<int>()); } set { SetValue(value.Mask); } }
     }
 
     public class SecurityUserGroupFactory : ObjectFactory<SecurityUserGroup>

@@ -19,5 +19,10 @@ namespace cyviRix.Prm.BusinessObject
         public string Status { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool SyncInitialized { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string TableName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string MergeOriginalName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid MergeNewObjectUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string MergeNewName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool ObjectExist { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool MergeNewObjectExist { get { return GetValue<bool>(); } set { SetValue(value); } }
     }
 }

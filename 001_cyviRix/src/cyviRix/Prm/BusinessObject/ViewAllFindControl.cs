@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewAllFindControl : EntityObject
     {
+        public Guid Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ViewAllFindControlFactory : ObjectFactory<ViewAllFindControl>

@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ViewOutstandingOrders : EntityObject
     {
         public int ForeignKeyIndex { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Guid Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ViewOutstandingOrdersFactory : ObjectFactory<ViewOutstandingOrders>

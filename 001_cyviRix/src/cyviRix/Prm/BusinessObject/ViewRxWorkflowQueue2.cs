@@ -18,6 +18,8 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        public Guid Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ViewRxWorkflowQueue2Factory : ObjectFactory<ViewRxWorkflowQueue2>

@@ -50,6 +50,12 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime StopDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string Strength { get { return GetValue<string>(); } set { SetValue(value); } }
         public string StrengthUnits { get { return GetValue<string>(); } set { SetValue(value); } }
+
+        /// <summary>The medication unit of a dosing suggestion's unit text (Guid.Empty when unknown).</summary>
+        public static Guid MedicationUnitUid_SearchDosingSuggestion(string unitText)
+        {
+            return ViewFindDispensable.GetUnit(unitText).Uid ?? Guid.Empty;
+        }
     }
 
     public class ViewSearchDrugsAndSigsFactory : ObjectFactory<ViewSearchDrugsAndSigs>

@@ -7,7 +7,8 @@ namespace cyviRix.Prm.BusinessObject
     public class ViewSecurityPermission : EntityObject
     {
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public SecurityMask PermissionMask { get { return GetValue<SecurityMask>(); } set { SetValue(value); } }
+        public SecurityMask PermissionMask { get { return new SecurityMask(GetValue<int>()); } set { SetValue(value.Mask); } }
+        public Guid Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ViewSecurityPermissionFactory : ObjectFactory<ViewSecurityPermission>

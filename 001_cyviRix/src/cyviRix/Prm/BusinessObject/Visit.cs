@@ -3,6 +3,7 @@ using System.Linq;
 using System.Security;
 using Neo.Core;
 using Neo.Framework;
+using cyviRix.FrameworkBO.Util.ChartAccess;
 
 namespace cyviRix.Prm.BusinessObject
 {
@@ -119,6 +120,15 @@ namespace cyviRix.Prm.BusinessObject
         public static void RemovePatientMonograph(Guid visitUid, MedicationSIG medicationSig)
         {
             GetPatientMonograph(visitUid, medicationSig)?.Delete();
+        }
+
+        /// <summary>False when the user's chart restrictions (loaded from the database) hide the visit's patient or the visit.</summary>
+        public bool DoesUserHaveAccessToVisit(Guid userUid)
+        {
+            RestrictedPatientList restrictions = new RestrictedPatientList();
+            restrictions.LoadRestrictions(Context, userUid, new[] { PatientUid }, false, false);
+            RestrictedPatient restricted = restrictions.GetRestrictedPatient(PatientUid);
+            return restricted == null || (!restricted.IsRestrictedPatient && !restricted.IsRestrictedVisitUid(VisitUid));
         }
     }
 

@@ -37,5 +37,12 @@ namespace cyviRix.Prm.BusinessObject
         public enum BasedOnTypeIDs { ComplexityBasedOnTimeUserEntered = 0, ComplexityBasedOnTimeAutomatic = 1, VisitTypeandTimeAsMeds = 2, DocumentMDMSelected = 3 }
         public enum TypeOfServices { Counseling = 0, InpatientOutpatientNewHospitalCare = 1, InpatientOutpatientSubsequentHospitalCare = 2, InpatientOutpatientConsultation = 3, HospitalEmergencyCareServices = 4, HospitalEmergencyCriticalCare = 5, HospitalObservationCarePCS = 6, NursingFacilityCareIC = 7, NursingFacilityCareSC = 8, CustodialCareNFNewPatient = 9, CustodialCareNFEstablishedPatient = 10, CustodialCareAssistedLiving = 11, HomeCareDomiciliary = 12, EncounterOutpatient = 13, EncounterHospitalBed = 14, EncounterOtherNonOffice = 15, EncounterNursingFacility = 16, EncounterOtherHealthFacility = 17, OfficeOutpatientNew = 18, OfficeOutpatientEstablished = 19, OfficeOutpatientPreventiveIndividual = 20, InpatientOutpatientInitial = 21, InpatientOutpatientSubsequent = 22 }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
+
+        public BasedOnTypeIDs BasedOnTypeID { get { return GetValue<BasedOnTypeIDs>(); } set { SetValue(value); } }
+        public DateTime? CounselingTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public int DocumentMdmSelect { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int? DocumentMdmSelectNull { get { return GetValue<int?>("DocumentMdmSelect"); } set { SetValue(value, "DocumentMdmSelect"); } }
+        public int LevelOfCare { get { return GetValue<int>(); } set { SetValue(value); } }
+        public bool TransitionOfCare { get { return GetValue<bool>(); } set { SetValue(value); } }
     }
 }

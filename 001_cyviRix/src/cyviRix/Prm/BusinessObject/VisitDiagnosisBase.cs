@@ -36,6 +36,7 @@ namespace cyviRix.Prm.BusinessObject
         public const string CurrentEntityName = "VisitDiagnosis";
         public ListDiagnosis Diagnosis { get { return GetRelatedObject<ListDiagnosis>("DiagnosisUid"); } set { SetRelatedObject("DiagnosisUid", value); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
-        public VisitDiagnosis VisitProcedureDiagnosisVisitDiagnosis { get { return GetRelatedObject<VisitDiagnosis>("VisitProcedureDiagnosisVisitDiagnosisUid"); } set { SetRelatedObject("VisitProcedureDiagnosisVisitDiagnosisUid", value); } }
+        public IEntityObjectList<VisitProcedureDiagnosis> VisitProcedureDiagnosisVisitDiagnosis { get { return GetRelatedObjects<VisitProcedureDiagnosis>("VisitDiagnosisUid"); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

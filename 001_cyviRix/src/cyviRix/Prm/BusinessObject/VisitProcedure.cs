@@ -63,6 +63,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid UserDefinedTemplateUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int GlobalPeriodDays { get { return GetValue<int>(); } set { SetValue(value); } }
         public const string CurrentEntityName = "VisitProcedure";
         public IEntityObjectList<ImmunizationHistory> ImmunizationHistoryVisitProcedure { get { return GetRelatedObjects<ImmunizationHistory>("VisitProcedureUid"); } }
         public IEntityObjectList<ObservationOrder> ObservationOrderVisitProcedure { get { return GetRelatedObjects<ObservationOrder>("VisitProcedureUid"); } }
@@ -117,6 +118,7 @@ namespace cyviRix.Prm.BusinessObject
             procedureCode = flagged.Code;
             return true;
         }
+
     }
 
     public class VisitProcedureFactory : ObjectFactory<VisitProcedure>
