@@ -16,22 +16,4 @@ namespace cyviRix.FrameworkBO.Services.Financials.Models
 
         public string PayerName { get; set; }
     }
-
-    [Serializable]
-    public class ProcessClaimStatusRequest
-    {
-        public ClaimStatusCheckDetails ClaimStatusPayerCheckDetails { get; set; }
-    }
-
-    [Serializable]
-    public class ProcessClaimStatusResponse
-    {
-        public bool Success { get; set; }
-
-        public string Message { get; set; }
-
-        public string SuperbillExternalId { get; set; }
-
-        public string FormattedHTML { get; set; }
-    }
 }

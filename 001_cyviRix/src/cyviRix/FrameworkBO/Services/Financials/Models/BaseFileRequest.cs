@@ -31,26 +31,4 @@ namespace cyviRix.FrameworkBO.Services.Financials.Models
 
         public string SubmitterId { get; set; }
     }
-
-    public abstract class EmedixClaimRequest : BaseFileRequest { }
-
-    public class RequestDirectoryListRequest : BaseFileRequest { }
-
-    public class RequestFileRequest : BaseFileRequest { }
-
-    public class ArchiveFileRequest : BaseFileRequest { }
-
-    public class SendFileRequest : BaseFileRequest { }
-
-    public class SendFileStatementRequest : BaseFileRequest { }
-
-    public class EmedixArchiveResponseRequest : BaseFileRequest { }
-
-    public class RequestResponseRequest : BaseFileRequest { }
-
-    public class RequestComplianceRequest : BaseFileRequest { }
-
-    public class EmedixSendClaimStatusRequest : EmedixClaimRequest { }
-
-    public class EmedixGetCsiReportRequest : EmedixClaimRequest { }
 }

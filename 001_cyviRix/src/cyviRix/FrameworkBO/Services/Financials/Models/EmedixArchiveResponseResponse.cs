@@ -1,0 +1,6 @@
+using cyviRix.FrameworkBO.TransactionPortal;
+
+namespace cyviRix.FrameworkBO.Services.Financials.Models
+{
+    public class EmedixArchiveResponseResponse : TransactionPortalResponseBase { }
+}

@@ -1,0 +1,9 @@
+using cyviRix.FrameworkBO.TransactionPortal;
+
+namespace cyviRix.FrameworkBO.Services.Financials.Models
+{
+    public class EmedixSendClaimStatusResponse : TransactionPortalResponseBase
+    {
+        public string RetVal { get; set; }
+    }
+}

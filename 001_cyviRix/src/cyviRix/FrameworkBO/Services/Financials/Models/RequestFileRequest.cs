@@ -1,0 +1,4 @@
+namespace cyviRix.FrameworkBO.Services.Financials.Models
+{
+    public class RequestFileRequest : BaseFileRequest { }
+}
