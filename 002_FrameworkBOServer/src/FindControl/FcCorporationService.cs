@@ -5,7 +5,6 @@ using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Validation;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
-using Neo.Core.Extensions;
 using Neo.Core.Qualifiers;
 using Newtonsoft.Json.Linq;
 

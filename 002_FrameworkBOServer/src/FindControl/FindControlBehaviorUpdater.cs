@@ -14,8 +14,6 @@ using AppService.Frameworks.Core.Mappers;
 using System.Xml;
 using System.Xml.Linq;
 using Newtonsoft.Json;
-using Neo.ApplicationService;
-using Neo.ApplicationService.Server;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using FrameworkBO.Server.Interfaces.UserSettings;
 using cyviRix.Prm.BusinessObject.Utilities.Prm;

@@ -63,7 +63,6 @@ using cyviRix.Prm.BusinessObject.USCDINoteType;
 using Ionic.Zip;
 using Ionic.Zlib;
 using Neo.Core;
-using Neo.Selnelio.Schema.Complex;
 using SimpleConvertFramework.Util;
 using TXTextControl;
 using TXTextControl.Windows.Forms.DocumentObjectModel;

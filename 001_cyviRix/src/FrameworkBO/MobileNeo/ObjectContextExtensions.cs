@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Neo.Core;
-using Neo.Core.ObjectModel;
 using Neo.Core.Qualifiers;
 
 namespace FrameworkBO.MobileNeo

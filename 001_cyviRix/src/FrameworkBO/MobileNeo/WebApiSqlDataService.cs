@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Neo.Core;
 using Neo.Database;
 using Neo.Framework;
-using Neo.SqlClient;
 using Neo.Core.Util;
 using cyviRix.Framework.Audit;
 using cyviRix.Framework.DB;

@@ -13,7 +13,6 @@ using AppService.Core.Security;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;
 using Microsoft.IdentityModel.Tokens;
-using Neo.Core.ObjectModel;
 using Newtonsoft.Json;
 using FrameworkBO.MobileLogging;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Neo.Core;
 using Neo.Core.Qualifiers;
-using Neo.Data;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Framework.Context;
 

@@ -16,7 +16,6 @@ using Neo.Core;
 using Neo.Core.Qualifiers;
 using Neo.Core.Util;
 using Neo.Framework;
-using Neo.Framework.Plugin;
 
 namespace cyviRix.FrameworkBO
 {

@@ -1,6 +1,5 @@
 using Neo.Core;
 using Neo.Framework;
-using Neo.Framework.BusinessObject;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using cyviRix.Framework;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;  // all business objects for the prm package
 using log4net;
-using Neo.Core.Composite;
 using FrameworkBO.Util;
 using cyviRix.Framework.Interfaces;
 using static cyviRix.Prm.Util.sp_PreProcessing;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppService.Core.Services.Auditing;
 using Neo.Core;
-using Neo.Core.Patterns.Factory;
 using Neo.Core.Qualifiers;
 using AppService.Core.Models.FND.FndPatientCarePlan;
 using cyviRix.FrameworkBO.FND;

@@ -9,7 +9,6 @@ using Neo.Core;
 using System;
 using System.Linq;
 using Neo.Framework;
-using Neo.Core.NeoSql;
 
 namespace FrameworkBO.Server.InteliChart.Payloads
 {

@@ -5,7 +5,6 @@ using System.Reflection;
 using Neo.Core;
 using cyviRix.Prm.BusinessObject;
 using Neo.Framework;
-using Neo.Core.Model;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.EventDrivenData;
 

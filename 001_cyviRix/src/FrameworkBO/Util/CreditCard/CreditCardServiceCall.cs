@@ -1,6 +1,5 @@
 using System;
 using FrameworkBO.CardProc;
-using Neo.ApplicationFramework.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Core.Qualifiers;

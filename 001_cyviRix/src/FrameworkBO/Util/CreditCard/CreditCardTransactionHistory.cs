@@ -10,7 +10,6 @@ using FrameworkBO.CardProc;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
-using Neo.Core.DataAccess.Criteria;
 using DSResponse = Apollo.Core.Messaging.Query.Text.QueryResponse;
 using DSQuery = Apollo.Core.Messaging.Query.Text.QueryRequest;
 using QueryResponse = Apollo.Core.Messaging.Query.Text.QueryResponse;

@@ -8,7 +8,6 @@ using cyviRix.Prm.BusinessObject.NonEntityObjects.History;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.Util;
-using Neo.Core.Extension;
 using System.Linq;
 
 namespace FrameworkBO.Util.DataFormatters

@@ -17,8 +17,6 @@ using Neo.Core.Qualifiers;
 using Neo.Core.Util;
 using Neo.Database;
 using Neo.Framework;
-using Neo.Framework.FND;
-using Neo.Framework.cyviRixSecurity;
 using cyviRix.Framework.NeoWrapper;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Exceptions;
@@ -32,7 +30,6 @@ using cyviRix.FrameworkBO.FND;
 using cyviRix.FrameworkBO.FND.BusinessObjects;
 using cyviRix.FrameworkBO.FND.Dtos;
 using cyviRix.FrameworkBO.Interfaces;
-using Neo.Core.Services;
 
 namespace FrameworkBO.Util.DataFormatters
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Linq;
 using Neo.Core;
-using Neo.Core.Xml;
-using Neo.Data;
 using Neo.Framework;
 using cyviRix.Framework;
 using cyviRix.Prm.BusinessObject;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Neo.Core;
-using Neo.Core.Xml;
-using Neo.Data;
 using Neo.Framework;
 using cyviRix.FrameworkBO.Abstract;
 using cyviRix.FrameworkBO.Util.SystemConfigurationManagement;
@@ -14,7 +12,6 @@ using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.CoreBusinessObject;
 using cyviRix.Framework;
 using cyviRix.Framework.Xml;
-using Neo.Api;
 
 namespace FrameworkBO.Util.DataFormatters
 {

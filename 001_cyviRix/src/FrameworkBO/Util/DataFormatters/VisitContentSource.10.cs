@@ -8,9 +8,6 @@ using cyviRix.Prm.BusinessObject;
 
 using Neo.Core;
 using Neo.Framework;
-using Neo.Persistence;
-using Neo.Persistence.Common;
-using Neo.Framework.PersistenceFascade;
 
 using log4net;
 

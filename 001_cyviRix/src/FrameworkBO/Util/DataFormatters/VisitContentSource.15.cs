@@ -6,11 +6,7 @@ using System.Linq;
 
 using Neo;
 using Neo.Core;
-using Neo.Caching;
 using Neo.Framework;
-using Neo.Data;
-using Neo.ApplicationManager;
-using Neo.ApplicationManager.Core;
 
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Util.MasterFacility;

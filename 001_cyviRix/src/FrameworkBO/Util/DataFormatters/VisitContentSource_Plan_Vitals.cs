@@ -8,7 +8,6 @@ using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
 using cyviRix.Prm.Security;
 using Neo.Core;
-using Neo.Core.Utility;
 using Neo.Database;
 using Neo.Framework;
 using System.Windows.Forms;

@@ -6,7 +6,6 @@ using cyviRix.Prm.BusinessObject.QueryObjects;
 using FrameworkBO.Data;
 using Neo.Core;
 using Neo.Framework;
-using Neo.Security;
 
 namespace FrameworkBO.Util.NCPDP
 {

@@ -1,7 +1,6 @@
 using cyviRix.Framework;
 using cyviRix.Framework.Xml;
 using Neo.Core;
-using Neo.Framework.NeoHelper;
 using System;
 using System.Linq;
 using Neo.Core.Qualifiers;
@@ -23,9 +22,7 @@ using cyviRix.Framework.Exceptions;
 using cyviRix.Prm.BusinessObject.DictionaryTerm;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using log4net;
-using Neo.Core.Action;
 using Neo.Framework;
-using Neo.Framework.Configuration;
 
 namespace FrameworkBO.Util.NCPDP
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Neo.Core;
-using Neo.Creator;
 using Neo.Framework;
 
 using System.Xml.Serialization;

@@ -3,29 +3,21 @@ using System.Linq;
 using System.Collections.Generic;
 
 using Neo;
-using Neo.ApplicationFramework;
-using Neo.ApplicationFramework.Interfaces;
-using Neo.Reporting;
 using Neo.Framework;
-using Neo.Integration;
 
 using cyviRix;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
-using Neo.ApplicationFramework.Controls.Advanced;
-using Neo.ApplicationFramework.Core;
 using Newtonsoft.Json;
 using System.Net;
 using AutoMapper;
 using cyviRix.AppService.Core;
-using Neo.AppService.Core;
 using cyviRix.Prm.DataTransferObject;
 using ApplicationServer.Interfaces;
 using System.ServiceModel;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using eTPKCS11DotNet;
-using Neo.AppService.Frameworks.Validation;
 using AppService.Frameworks.Core;
 using StructureMap;
 using System.ServiceModel.Channels;
@@ -34,7 +26,6 @@ using System.ServiceModel.Description;
 using System.Web.Services.Description;
 using Text = cyviRix.Prm.BusinessObject.Text;
 using System.Net.Mail;
-using Neo.ApplicationFramework.Controls;
 
 namespace FrameworkBO.Util.NCPDP
 {

@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using Neo.Core;
 using System.Collections.Generic;
 using Neo.Database;
-using Neo.Database.AppProviderCommand;
 using cyviRix.Framework.Interfaces;
 using System;
 using ApplicationServer.Interfaces;

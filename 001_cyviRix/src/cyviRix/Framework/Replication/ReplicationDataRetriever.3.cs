@@ -8,7 +8,6 @@ using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Replication;
 using cyviRix.Prm.BusinessObject;
 using log4net;
-using Neo.Core.Data;
 using Neo.Core.Util;
 using Newtonsoft.Json;
 using System;

@@ -17,7 +17,6 @@ using cyviRix.Prm.BusinessObject.Interfaces;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory;
 using Neo.Core;
-using Neo.Core.Global.Object.Method;
 using Neo.Core.Qualifiers;
 using Neo.Extensions;
 using Neo.Framework;

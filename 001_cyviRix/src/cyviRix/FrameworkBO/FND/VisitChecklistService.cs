@@ -3,7 +3,6 @@ using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;
 using cyviRix.FrameworkBO.Interfaces.FND;
 using cyviRix.Prm.BusinessObject;
-using Neo.Commons.Logging;
 using Neo.Core;
 using Neo.Extensions;
 using Newtonsoft.Json;

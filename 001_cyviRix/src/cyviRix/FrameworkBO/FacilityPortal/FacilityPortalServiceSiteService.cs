@@ -4,16 +4,12 @@ using cyviRix.FrameworkBO.Interfaces.FacilityPortal;
 using cyviRix.Prm.BusinessObject;
 using Neo;
 using Neo.Core;
-using Neo.Core.ObjectLoader;
 using Neo.Core.Qualifiers;
 using Neo.Framework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Neo.Core.Transactions;
-using Neo.Core.Validation;
 using Neo.Extensions;
-using Neo.Data;
 
 
 namespace cyviRix.FrameworkBO.FacilityPortal

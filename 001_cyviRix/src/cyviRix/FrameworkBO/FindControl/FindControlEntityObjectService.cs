@@ -1,7 +1,6 @@
 using Neo.Framework;
 using Neo.Core;
 using Neo.Core.Qualifiers;
-using Neo.Enums.ObjectContext;
 using Ardalis.GuardClauses;
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Core.Mappers;

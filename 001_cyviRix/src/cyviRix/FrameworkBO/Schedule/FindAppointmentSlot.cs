@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using cyviRix.Prm.BusinessObject;
-using Neo.Core.Interfaces;
 using Neo.Core.Qualifiers;
 using Neo.Core.Util;
 using Neo.Core;

@@ -1,7 +1,5 @@
 using Neo.Core;
-using Neo.Core.Objects;
 using Neo.Framework;
-using Neo.Framework.Objects;
 using System.Xml.Serialization;
 
 namespace cyviRix.FrameworkBO.USCDI

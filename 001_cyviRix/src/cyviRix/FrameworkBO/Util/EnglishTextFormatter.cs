@@ -9,7 +9,6 @@ using System.Xml;
 
 using Neo.Core;
 using Neo.Core.Qualifiers;
-using Neo.Generation.BusinessObject;
 
 using cyviRix.Framework;
 using cyviRix.Framework.Interfaces;

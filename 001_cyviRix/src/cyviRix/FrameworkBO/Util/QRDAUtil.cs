@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Neo.Core;
 using Neo.Database;
-using Neo.Util;
 
 
 using System.Xml;

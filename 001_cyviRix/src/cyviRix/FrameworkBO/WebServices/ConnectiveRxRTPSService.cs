@@ -6,8 +6,6 @@ using cyviRix.Framework.Types;
 using cyviRix.Prm.BusinessObject;
 using log4net;
 using Neo.Framework;
-using Neo.Framework.Repository;
-using Neo.Framework.Repository.FormFramework;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -4,7 +4,6 @@ namespace FrameworkBO.Server.Financials.Clearinghouse.eMedix
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Neo.ApplicationFramework.Interfaces;
     using Neo.Core;
     using Neo.Framework;
 

@@ -6,7 +6,6 @@ using cyviRix.FrameworkBO.Models.Partner.Statements.Models;
 using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
-using Neo.Core.Commands;
 
 namespace FrameworkBO.Server.Partner.Statements.Interfaces
 {

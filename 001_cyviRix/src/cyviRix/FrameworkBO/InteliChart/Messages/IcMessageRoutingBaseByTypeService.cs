@@ -5,7 +5,6 @@ using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Messages;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
-using Neo.Core.Filtering;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using AppService.Frameworks.Core.Extensions;

@@ -4,7 +4,6 @@ using cyviRix.FrameworkBO.Models;
 using cyviRix.FrameworkBO.Security;
 using cyviRix.FrameworkBO.Setup;
 using cyviRix.Prm.BusinessObject;
-using Neo.Application;
 using Neo.Core;
 using Neo.Framework;
 using Newtonsoft.Json;

@@ -10,7 +10,6 @@ using cyviRix.FrameworkBO.PhoneNumberValidation;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.LdmBridge;
 using Neo.Core;
-using Neo.Core.Filtering;
 using Neo.Framework;
 using System;
 using System.Linq;

@@ -6,7 +6,6 @@ using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Core.Qualifiers;
-using Neo.Data;
 using Neo.Framework;
 
 namespace cyviRix.FrameworkBO.InteliChart.Messages

@@ -8,7 +8,6 @@ using cyviRix.Framework.NeoWrapper;
 using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;
 using Neo.Framework;
-using Neo.Framework.ObjectCriteria;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using AppService.Core.Repositories.Medication;

@@ -19,7 +19,6 @@ using AppService.Core.BusinessObjects.Extensions;
 using AppService.Core.Models.Request;
 using AppService.Core.Models.Response;
 using cyviRix.DomainServices;
-using Neo.Core.Enumeration;
 using cyviRix.Framework.NeoWrapper;
 using DateTime = System.DateTime;
 using cyviRix.FrameworkBO.CrossReference;

@@ -10,8 +10,6 @@ using Neo.Core.Qualifiers;
 using System.Text.RegularExpressions;
 using AppService.Core.Models.Measurement;
 using cyviRix.Prm.BusinessObject.Dto;
-using Neo.Framework.Transaction;
-using Neo.Framework.Transaction.Manage;
 using AppService.Core.Models;
 using AppService.Core.Models.Medication;
 using AppService.Core.Models.Patients;

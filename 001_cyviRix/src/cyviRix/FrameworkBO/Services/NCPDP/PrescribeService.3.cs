@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using System.Xml.Serialization;
 using System.Linq;
-using Neo.Framework.ObjectWrapper;
 using cyviRix.Prm.BusinessLogic;
 using cyviRix.Prm.BusinessObject;
 using Neo.Framework;

@@ -18,7 +18,6 @@ using Neo.Core.Qualifiers;
 using System.Security.Cryptography;
 using cyviRix.Framework.Exceptions;
 
-using Neo.Core.SqlTypes;
 
 using log4net;
 using cyviRix.Framework.Util;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Neo.ApplicationFramework.Interfaces;
 using Neo.Core;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using cyviRix.Prm.BusinessObject;

@@ -22,7 +22,6 @@ using cyviRix.Prm.Interfaces;
 using Neo.Core;
 using Neo.Database;
 using Neo.Framework;
-using Neo.Functions;
 using Newtonsoft.Json;
 
 namespace cyviRix.FrameworkBO.Services.Users

@@ -11,7 +11,6 @@ using Neo.Core;
 using System.Text.RegularExpressions;
 using Neo.Extensions;
 using Match = System.Text.RegularExpressions.Match;
-using Neo.Core.TypeConverters;
 using static cyviRix.Framework.Types.Constants;
 using static System.Net.WebRequestMethods;
 using AutoMapper;

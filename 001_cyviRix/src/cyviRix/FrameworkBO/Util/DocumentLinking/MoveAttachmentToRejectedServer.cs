@@ -1,4 +1,3 @@
-using Neo.Core.Interfaces;
 using System;
 using Neo.Core;
 using Neo.Core.Qualifiers;

@@ -2,7 +2,6 @@ using AppService.Core.Models.Notifications;
 using AppService.Frameworks.Validation;
 using Neo.Core;
 using Neo.Framework;
-using Neo.Framework.XmlProperty;
 using System;
 using System.Collections.ObjectModel;
 using System.Text;

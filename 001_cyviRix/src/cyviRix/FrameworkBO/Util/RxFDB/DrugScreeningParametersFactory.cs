@@ -7,7 +7,6 @@ using cyviRix.Prm.BusinessObject.NonEntityObjects.DrugScreening;
 using Neo.Core;
 using Neo.Core.Util;
 using Neo.Framework;
-using Neo.Model;
 
 namespace cyviRix.FrameworkBO.Util.RxFDB
 {

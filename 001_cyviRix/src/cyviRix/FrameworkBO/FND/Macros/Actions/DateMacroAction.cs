@@ -1,6 +1,5 @@
 using System;
 using Neo.Core;
-using Neo.Core.Common;
 using Neo.Framework;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Framework.CustomAttributes;

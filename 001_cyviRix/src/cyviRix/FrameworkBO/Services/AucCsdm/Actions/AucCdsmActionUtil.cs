@@ -14,8 +14,6 @@ using cyviRix.Prm.Services.Helpers;
 using cyviRix.Prm.Services.Intefaces.VisitProcedure;
 using cyviRix.Prm.Services.Json.Objects;
 using cyviRix.Prm.Services.Json.Objects.Orders;
-using Neo.ApplicationFramework.Common;
-using Neo.ApplicationFramework.Interfaces;
 using Neo.Core;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using cyviRix.Prm.BusinessObject.NonEntityObjects.Features;
 
 using Neo.Core;
 using Neo.Framework;
-using Neo.Session;
 using System.Xml.Linq;
 using System.Threading.Tasks;
 

@@ -5,7 +5,6 @@ using AppService.Core.Models.Surescripts;
 using AppService.Core.Models.Surescripts.RFS;
 using Neo.Core;
 using Neo.Framework;
-using Neo.Framework.Context;
 using Newtonsoft.Json;
 using DTOs = AppService.Core.Models.Surescripts.RFS;
 using System.Threading.Tasks;

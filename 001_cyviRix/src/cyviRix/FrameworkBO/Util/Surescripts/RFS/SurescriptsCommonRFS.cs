@@ -6,7 +6,6 @@ using cyviRix.FrameworkBO.CommonMappers;
 using cyviRix.Prm.BusinessObject;
 using log4net;
 using Neo.Core;
-using Neo.Core.BusinessRule;
 using Neo.Core.Qualifiers;
 using Neo.Database;
 using System;

@@ -4,8 +4,6 @@ using System.Data;
 using System.Globalization;
 using Neo.Core;
 using Neo.Framework;
-using Neo.Services.Core;
-using Neo.Services.Core.Interface;
 using cyviRix.Prm.BusinessObject;
 
 namespace cyviRix.FrameworkBO.WebServices.SoapClients.Quest.MessageGenerator
