@@ -11,7 +11,7 @@ using AppService.Caching.InMemory;
 using AppService.Core.Http;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces.Identity;
-using cyviRix.Framework.Util.Logging;
+using static cyviRix.Framework.Util.Logging;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Models;

@@ -5,7 +5,7 @@ using Neo;
 using Neo.Core;
 using Neo.Database;
 using cyviRix.Framework.NeoWrapper;
-using cyviRix.Framework.Util.Logging;
+using static cyviRix.Framework.Util.Logging;
 using cyviRix.Framework.Util;
 using System.Data.SqlClient;
 using BO = cyviRix.Framework.BO;

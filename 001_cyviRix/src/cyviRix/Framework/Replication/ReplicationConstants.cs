@@ -4,7 +4,7 @@ using System.Web;
 using cyviRix.Prm.BusinessObject;
 using BO = cyviRix.Framework.BO;
 using cyviRix.Framework.Util;
-using cyviRix.Framework.Util.Logging;
+using static cyviRix.Framework.Util.Logging;
 
 namespace cyviRix.Framework.Replication
 {

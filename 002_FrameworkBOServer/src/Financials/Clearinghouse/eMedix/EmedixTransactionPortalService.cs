@@ -1,5 +1,5 @@
 using cyviRix.FrameworkBO.TransactionPortal;
-using cyviRix.Framework.Util.Logging;
+using static cyviRix.Framework.Util.Logging;
 using cyviRix.FrameworkBO.Services.Financials.Interfaces;
 using cyviRix.FrameworkBO.Services.Financials.Models;
 using log4net;

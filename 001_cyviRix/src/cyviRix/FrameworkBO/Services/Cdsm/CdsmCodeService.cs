@@ -4,7 +4,7 @@ using System.Linq;
 using Neo.Core;
 using Neo.Database;
 using cyviRix.FrameworkBO.Interfaces.Cdsm;
-using cyviRix.Framework.Util.Logging;
+using static cyviRix.Framework.Util.Logging;
 
 using cyviRix.FrameworkBO.Services.Cdsm.Models;
 using AppService.Core.Models.AucCdsm;
