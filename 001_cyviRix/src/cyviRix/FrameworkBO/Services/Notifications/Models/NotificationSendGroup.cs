@@ -12,6 +12,18 @@ namespace cyviRix.FrameworkBO.Services.Notifications.Models
         [Description("Patient Marketing")] PatientMarketing,
         [Description("Patient Statement")] PatientStatements,
         [Description("Patient Portal Message")] PatientPortalMessage,
-        [Description("Patient Message")] PatientMessage
+        [Description("Patient Message")] PatientMessage,
+        [Description("Unknown")] Unknown,
+        [Description("None")] None,
+        [Description("Undetermined")] Undetermined,
+        [Description("Global Unsubscribe")] GlobalUnsubscribe,
+        [Description("Patient")] Patient,
+        [Description("Responsible Party")] ResponsibleParty,
+        [Description("Prm Entity")] PrmEntity,
+        [Description("Member")] Member,
+        [Description("Investigation Center")] InvestigationCenter,
+        [Description("Country Sponsor")] CountrySponsor,
+        [Description("Ready For Email Notification")] ReadyForEmailNotification,
+        [Description("Test Patient Portal")] TestPatientPortal
     }
 }

@@ -5,11 +5,15 @@ namespace cyviRix.FrameworkBO.Services.Notifications.Models
     public static class NotificationSendGroupExtensions
     {
         /// <summary>
-        /// A send group is valid when it is a defined group other than Undefined.
+        /// A send group is valid when it is a defined group that names an actual group (not Undefined, Unknown, None or Undetermined).
         /// </summary>
         public static bool IsValid(this NotificationSendGroup sendGroup)
         {
-            return sendGroup != NotificationSendGroup.Undefined && Enum.IsDefined(typeof(NotificationSendGroup), sendGroup);
+            return Enum.IsDefined(typeof(NotificationSendGroup), sendGroup)
+                && sendGroup != NotificationSendGroup.Undefined
+                && sendGroup != NotificationSendGroup.Unknown
+                && sendGroup != NotificationSendGroup.None
+                && sendGroup != NotificationSendGroup.Undetermined;
         }
     }
 }
