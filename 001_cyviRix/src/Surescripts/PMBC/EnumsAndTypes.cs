@@ -1,6 +1,6 @@
 using System;
 
-namespace Surescripts.PMBC
+namespace Surescripts.RFS
 {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://ecl.services.pmbc.com")]
     [Serializable()]
