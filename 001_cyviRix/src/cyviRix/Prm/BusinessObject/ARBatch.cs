@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ARBatch : EntityObject
     {
-        public string ARBatchState { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ARBatchStateEnum ARBatchState { get { return GetValue<ARBatchStateEnum>(); } set { SetValue(value); } }
         public Guid ARBatchUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsClosed { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -86,5 +86,10 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ARBatchUid { get; set; }
         public string Name { get; set; }
+    }
+
+    public enum ARBatchStateEnum
+    {
+        Open = 0
     }
 }

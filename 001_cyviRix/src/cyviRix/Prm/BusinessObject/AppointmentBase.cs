@@ -31,7 +31,7 @@ namespace cyviRix.Prm.BusinessObject
         public Patient Patient { get { return GetRelatedObject<Patient>("PatientUid"); } set { SetRelatedObject("PatientUid", value); } }
         public PatientCase PatientCase { get { return GetRelatedObject<PatientCase>("PatientCaseUid"); } set { SetRelatedObject("PatientCaseUid", value); } }
         public Guid PatientCaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public Phone Phone { get { return GetRelatedObject<Phone>("PhoneUid"); } set { SetRelatedObject("PhoneUid", value); } }
+        public Phone Phone { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Reason { get { return GetValue<string>(); } set { SetValue(value); } }

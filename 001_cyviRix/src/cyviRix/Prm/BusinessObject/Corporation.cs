@@ -12,10 +12,10 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CorporationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Email1 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Email2 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Phone Phone1 { get { return GetRelatedObject<Phone>("Phone1Uid"); } set { SetRelatedObject("Phone1Uid", value); } }
-        public Phone Phone2 { get { return GetRelatedObject<Phone>("Phone2Uid"); } set { SetRelatedObject("Phone2Uid", value); } }
-        public Phone Phone3 { get { return GetRelatedObject<Phone>("Phone3Uid"); } set { SetRelatedObject("Phone3Uid", value); } }
-        public Phone Phone4 { get { return GetRelatedObject<Phone>("Phone4Uid"); } set { SetRelatedObject("Phone4Uid", value); } }
+        public Phone Phone1 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone2 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone3 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone4 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public string PrimaryContact { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SecondaryContact { get { return GetValue<string>(); } set { SetValue(value); } }
         public int UserDefined { get { return GetValue<int>(); } set { SetValue(value); } }

@@ -13,10 +13,10 @@ namespace cyviRix.Prm.BusinessObject
         public Guid InsuranceCarrierUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid InsurancePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string OrderDefaults { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Phone Phone { get { return GetRelatedObject<Phone>("PhoneUid"); } set { SetRelatedObject("PhoneUid", value); } }
-        public Phone Phone2 { get { return GetRelatedObject<Phone>("Phone2Uid"); } set { SetRelatedObject("Phone2Uid", value); } }
-        public Phone Phone3 { get { return GetRelatedObject<Phone>("Phone3Uid"); } set { SetRelatedObject("Phone3Uid", value); } }
-        public Phone Phone4 { get { return GetRelatedObject<Phone>("Phone4Uid"); } set { SetRelatedObject("Phone4Uid", value); } }
+        public Phone Phone { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone2 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone3 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone4 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public ListReimbursementRule ReimbursementRule { get { return GetRelatedObject<ListReimbursementRule>("ReimbursementRuleUid"); } set { SetRelatedObject("ReimbursementRuleUid", value); } }
         public Guid ReimbursementRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
