@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.IO;
-using Ldm.Bridge.Dicom.Configuration;
-using Ldm.Bridge.Dicom;
 
-using cyviRix.Framework.BusinessServices;
 using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
