@@ -722,7 +722,7 @@ namespace FrameworkBO.FormattingTemplates
 				{
 					textControl.Selection.Italic = true;
 				}
-				if (markup.Underline != UnderlineStyle.Default)
+				if (markup.Underline != FontUnderlineStyle.None)
 				{
 					textControl.Selection.Underline = markup.Underline;
 				}
