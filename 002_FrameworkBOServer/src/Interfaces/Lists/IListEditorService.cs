@@ -1,0 +1,20 @@
+using AppService.Core.Models.Lists;
+using cyviRix.FrameworkBO.Services.Prm.Lists;
+using cyviRix.Prm.BusinessObject;
+using AppService.Core.Models.Security;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using FrameworkBO.Repositories.Getters.Lists;
+using Neo.Core;
+using Neo.Core.Qualifiers;
+using Neo.Framework;
+using System.Linq;
+using FrameworkBO.Server.Lists;
+
+namespace FrameworkBO.Server.Interfaces.Lists
+{
+    public interface IListEditorService
+    {
+        Task<IList<FindTableDto>> GetListEditorLists(ObjectContext objectContext);
+    }
+}
