@@ -10,7 +10,7 @@ using cyviRix.Framework.Util;
 using cyviRix.Framework.Xml;
 using cyviRix.Prm.BusinessObject;
 using TXTextControl;
-using TXTextControlUtil;
+using static FrameworkBO.FormattingTemplates.TXTextControlUtil;
 using Image = System.Drawing.Image;
 #endregion
 namespace FrameworkBO.FormattingTemplates

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using Font = System.Drawing.Font;
 
 using cyviRix.Framework.Xml;
 
@@ -135,7 +136,7 @@ namespace FrameworkBO.FormattingTemplates.TXTextControlServices
         /// Stamps a centered watermark bitmap on every page. Documents that are null or have no
         /// pages are skipped.
         /// </summary>
-        public void InsertWatermark(ITextControl textControl, TXTextControlServicesDtos.WatermarkDto dto)
+        public void InsertWatermark(ITextControl textControl, Util.TXTextControlServices.TXTextControlServicesDtos.WatermarkDto dto)
         {
             if (textControl == null)
                 return;
@@ -184,15 +185,15 @@ namespace FrameworkBO.FormattingTemplates.TXTextControlServices
         /// <summary>
         /// A null dto becomes a fresh default dto; other settings are only replaced field by field.
         /// </summary>
-        protected void ValidateWatermarkDto(ref TXTextControlServicesDtos.WatermarkDto dto)
+        protected void ValidateWatermarkDto(ref Util.TXTextControlServices.TXTextControlServicesDtos.WatermarkDto dto)
         {
             if (dto == null)
             {
-                dto = new TXTextControlServicesDtos.WatermarkDto();
+                dto = new Util.TXTextControlServices.TXTextControlServicesDtos.WatermarkDto();
                 return;
             }
 
-            var defaultDto = new TXTextControlServicesDtos.WatermarkDto();
+            var defaultDto = new Util.TXTextControlServices.TXTextControlServicesDtos.WatermarkDto();
             if (string.IsNullOrEmpty(dto.WatermarkText))
                 dto.WatermarkText = defaultDto.WatermarkText;
             if (string.IsNullOrEmpty(dto.GeneratedOnWatermarkText))
@@ -208,7 +209,7 @@ namespace FrameworkBO.FormattingTemplates.TXTextControlServices
         }
 
 
-        protected Bitmap CreateWatermarkImage(string watermarkText, int width, int height, TXTextControlServicesDtos.FontDto fontDto, TXTextControlServicesDtos.SolidBrushDto solidBrushDto, TXTextControlServicesDtos.WatermarkOrientation orientation)
+        protected Bitmap CreateWatermarkImage(string watermarkText, int width, int height, Util.TXTextControlServices.TXTextControlServicesDtos.FontDto fontDto, Util.TXTextControlServices.TXTextControlServicesDtos.SolidBrushDto solidBrushDto, Util.TXTextControlServices.TXTextControlServicesDtos.WatermarkOrientation orientation)
         {
             Bitmap bmp = new Bitmap(width, height);
             using (Graphics g = Graphics.FromImage(bmp))
@@ -229,7 +230,7 @@ namespace FrameworkBO.FormattingTemplates.TXTextControlServices
                             // Text is drawn around the center so the rotation pivots on the middle
                             // of the page.
                             g.TranslateTransform(gSize.Width / 2, gSize.Height / 2);
-                            if (orientation == TXTextControlServicesDtos.WatermarkOrientation.Diagonal)
+                            if (orientation == Util.TXTextControlServices.TXTextControlServicesDtos.WatermarkOrientation.Diagonal)
                                 g.RotateTransform(-45);
                             else
                                 g.RotateTransform(0);

@@ -15,7 +15,6 @@ namespace FrameworkBO.Util.DataFormatters
 		#region Private Methods
 
 		// The root node in the tree must be setup before use
-		private PETreeNode root;
 
 		// Locate the system nodes in tree -- one for left if bilateral one for right if bilateral
 		private void LocateParentSystemNode( VisitPE visitPE, out PETreeNode leftParentSystem, out PETreeNode rightParentSystem )

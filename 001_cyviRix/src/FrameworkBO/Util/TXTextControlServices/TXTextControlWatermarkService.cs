@@ -7,6 +7,7 @@ namespace FrameworkBO.Util.TXTextControlServices
     using System.Drawing.Drawing2D;
     using TXTextControl;
     using Image = TXTextControl.Image;
+    using Font = System.Drawing.Font;
 
     public class TXTextControlWatermarkService
     {
