@@ -54,5 +54,6 @@ namespace cyviRix.Prm.BusinessObject
         public ScheduleTypes ScheduleType { get { return GetValue<ScheduleTypes>(); } set { SetValue(value); } }
         public DateTime? StartDateTimeUtc { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public Guid CalendarUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
     }
 }

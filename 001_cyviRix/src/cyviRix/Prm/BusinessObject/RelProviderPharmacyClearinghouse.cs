@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelProviderPharmacyClearinghouse : EntityObject
     {
+        public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelProviderPharmacyClearinghouseFactory : ObjectFactory<RelProviderPharmacyClearinghouse>

@@ -150,4 +150,10 @@ namespace cyviRix.Prm.BusinessObject
     {
         public SIGDetailFactory(ObjectContext context) : base(context) { }
     }
+
+    /// <summary>The entity map of SIGDetail (its columns and key).</summary>
+    public class SIGDetailMap : EntityMap
+    {
+        public SIGDetailMap() : base(typeof(SIGDetail)) { }
+    }
 }
