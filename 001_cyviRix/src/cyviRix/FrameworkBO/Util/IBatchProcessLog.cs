@@ -1,6 +1,6 @@
 using System;
 
-namespace cyviRix.FrameworkBO.Util
+namespace cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging
 {
     /// <summary>
     /// Logging for batch processes, with level checks to skip costly message formatting.

@@ -2,7 +2,7 @@ using System;
 using Neo.Framework;
 using Neo.Core;
 
-namespace cyviRix.FrameworkBO.Util.BatchProcessLogging
+namespace cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging
 {
     /// <summary>
     /// Process-wide holder of the batch log; callers log through Current.

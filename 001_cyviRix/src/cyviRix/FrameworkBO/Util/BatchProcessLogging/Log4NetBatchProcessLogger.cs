@@ -7,7 +7,7 @@ using cyviRix.Prm.BusinessObject;
 using Neo.Framework;
 using log4net.Core;
 
-namespace cyviRix.FrameworkBO.Util.BatchProcessLogging
+namespace cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging
 {
     /// <summary>
     /// Batch log backed by the log4net logger named BatchProcessLogging.

@@ -6,7 +6,7 @@ using cyviRix.Prm.BusinessObject.NonEntityObjects.GenericBusinessObject;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Exceptions;
 using cyviRix.FrameworkBO.Interfaces;
-using cyviRix.FrameworkBO.Util.BatchProcessLogging;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 
 namespace cyviRix.FrameworkBO.Util.Email
 {

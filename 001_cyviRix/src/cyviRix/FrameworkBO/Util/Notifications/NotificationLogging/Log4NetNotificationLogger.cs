@@ -6,7 +6,7 @@ using log4net;
 using log4net.Core;
 using Neo.Core;
 
-namespace cyviRix.FrameworkBO.Util.Notifications.NotificationLogging
+namespace cyviRix.FrameworkBO.ServerLogging.NotificationLogging
 {
     /// <summary>
     /// Every call resolves the logger by the fixed name, whatever name was passed when setting the

@@ -1,6 +1,6 @@
 using System;
 
-namespace cyviRix.FrameworkBO.Util.Notifications.NotificationLogging
+namespace cyviRix.FrameworkBO.ServerLogging.NotificationLogging
 {
     /// <summary>
     /// Process-wide logger holder. Until Current is set, calls go to a silent default.

@@ -1,4 +1,4 @@
-using cyviRix.FrameworkBO.Services.Notifications.NotificationLogging;
+using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using FrameworkBO.MobileNeo;

@@ -2,7 +2,7 @@ using cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth.DTO;
 using System.Linq;
 using System.Xml.Linq;
 
-namespace cyviRix.FrameworkBO.WebServices.RestClient.ApprissHealth
+namespace cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth
 {
     /// <summary>
     /// Builds gateway request elements and reads its replies. Every element uses the same v5

@@ -1,11 +1,11 @@
-using cyviRix.FrameworkBO.WebServices.RestClient.ApprissHealth.DTO;
+using cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth.DTO;
 using Newtonsoft.Json;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 
-namespace cyviRix.FrameworkBO.WebServices.RestClient.ApprissHealth
+namespace cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth
 {
     /// <summary>
     /// Posts one monitoring lookup for a location, patient, provider and states, and returns the

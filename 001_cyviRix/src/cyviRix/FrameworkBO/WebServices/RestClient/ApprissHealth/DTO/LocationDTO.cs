@@ -1,4 +1,4 @@
-namespace cyviRix.FrameworkBO.WebServices.RestClient.ApprissHealth.DTO
+namespace cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth.DTO
 {
     /// <summary>
     /// Location block of the lookup; every field is serialized as a string under its property name.

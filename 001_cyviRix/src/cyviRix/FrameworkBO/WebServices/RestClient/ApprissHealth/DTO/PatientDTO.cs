@@ -1,4 +1,4 @@
-namespace cyviRix.FrameworkBO.WebServices.RestClient.ApprissHealth.DTO
+namespace cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth.DTO
 {
     /// <summary>
     /// Patient block of the lookup; Birthdate is a string, so its format is whatever the caller

@@ -1,4 +1,4 @@
-namespace cyviRix.FrameworkBO.WebServices.RestClient.ApprissHealth.DTO
+namespace cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth.DTO
 {
     /// <summary>
     /// Provider block of the lookup, serialized under these exact property names.

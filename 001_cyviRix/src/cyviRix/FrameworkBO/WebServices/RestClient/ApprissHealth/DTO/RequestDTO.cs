@@ -1,4 +1,4 @@
-namespace cyviRix.FrameworkBO.WebServices.RestClient.ApprissHealth.DTO
+namespace cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth.DTO
 {
     /// <summary>
     /// Lower-case property names become the JSON keys as written, so renaming one changes the wire

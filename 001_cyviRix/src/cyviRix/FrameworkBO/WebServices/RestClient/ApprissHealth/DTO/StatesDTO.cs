@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace cyviRix.FrameworkBO.WebServices.RestClient.ApprissHealth.DTO
+namespace cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth.DTO
 {
     /// <summary>
     /// Wraps the list so it serializes as an object holding a "states" array.

@@ -98,7 +98,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.Statements
 			statementDto.IsSuccess = false;
 			statementDto.ErrorSummary = errorSummary;
 			statementDto.ErrorDetails = errorDetails;
-			cyviRix.FrameworkBO.Util.BatchProcessLogging.BatchProcessLogger.Current
+			cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging.BatchProcessLogger.Current
 				.Error($"ClearGage Statement Error - ExternalId: {statementDto.ResponsiblePartyExternalId}" +
 				       $"  {statementDto.BatchProcessDetailUid} {errorSummary}, {errorDetails}");
 		}

@@ -4,7 +4,7 @@ using FrameworkBO.BatchProcessHandlers;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
-using cyviRix.FrameworkBO.Util.BatchProcessLogging;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 using cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.DTO;
 using Neo.Core;
 

@@ -55,7 +55,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.Statements
 			// without business rules.
 			objectContext.SaveChanges(bypassBusinessRules: true);
 
-			cyviRix.FrameworkBO.Util.BatchProcessLogging.BatchProcessLogger.Current.Info($"ClearGage BatchProcess Created Name: {batchProcess.Name} BatchProcessUid: {batchProcess.BatchProcessUid}");
+			cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging.BatchProcessLogger.Current.Info($"ClearGage BatchProcess Created Name: {batchProcess.Name} BatchProcessUid: {batchProcess.BatchProcessUid}");
 			return new Tuple<Guid, string>(batchProcess.BatchProcessUid, batchProcess.Name);
 		}
 
