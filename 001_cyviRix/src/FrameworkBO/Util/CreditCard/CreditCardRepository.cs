@@ -1,5 +1,4 @@
 using FrameworkBO.Util.CreditCard.RequestResponseSchema;
-using FrameworkBO.Util.CreditCard.RequestResponseSchema.Results.Query;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Reporting;
 using cyviRix.Prm.BusinessObject;
@@ -9,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using AppServerCreditCardRequest = Framework.CreditCard.RequestResponseSchema.AppServerCreditCardRequest;
+using AppServerCreditCardRequest = FrameworkBO.Util.CreditCard.RequestResponseSchema.AppServerCreditCardRequest;
 
 namespace FrameworkBO.Util.CreditCard
 {

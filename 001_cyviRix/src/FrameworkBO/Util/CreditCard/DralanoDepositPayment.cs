@@ -51,12 +51,12 @@ namespace FrameworkBO.Util.CreditCard
                 this.InitializeWorkFlowLog(Request, "Apply Payment To Dralano");
 
                 //convert the payment source to the CreditCardTransactionSourceOfPayment enum
-                CreditCardTransactionHistory.SourceOfPayments eSourceOfPayment = CreditCardTransactionHistory.SourceOfPayments.BACKOFFICE;
+                CreditCardTransactionHistoryBase.SourceOfPayments eSourceOfPayment = CreditCardTransactionHistoryBase.SourceOfPayments.BACKOFFICE;
                 // Any failure converting ApplicationSubmittingPayment is swallowed, so the source
                 // stays BACKOFFICE.
                 try
                 {
-                    eSourceOfPayment = (CreditCardTransactionHistory.SourceOfPayments)Request.ApplicationSubmittingPayment;
+                    eSourceOfPayment = (CreditCardTransactionHistoryBase.SourceOfPayments)Request.ApplicationSubmittingPayment;
                 }
                 catch { }
 
@@ -65,7 +65,7 @@ namespace FrameworkBO.Util.CreditCard
                 if (!this.IsCreditCardError())
                 {
                     //if portal submits full amount, log where the payment amount note
-                    if (eSourceOfPayment == CreditCardTransactionHistory.SourceOfPayments.PORTAL)
+                    if (eSourceOfPayment == CreditCardTransactionHistoryBase.SourceOfPayments.PORTAL)
                         Request.Notes = Request.Notes + "\r\n" + "Portal payment amount was accepted by the credit card vendor.";
 
                     decimal decPaymentAmount = Request.PaymentAmount;

@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkBO.CardProc
+{
+    [System.Runtime.Serialization.DataContract(Name = "api_Amounts", Namespace = "http://schemas.datacontract.org/2004/07/EP.Enterprise.API")]
+    public class api_Amounts
+    {
+    }
+}

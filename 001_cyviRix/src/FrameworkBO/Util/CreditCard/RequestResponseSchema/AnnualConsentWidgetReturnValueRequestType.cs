@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class AnnualConsentWidgetReturnValueRequestType
+    {
+        public string DelimitedPaymentResponse { get; set; }
+    }
+}

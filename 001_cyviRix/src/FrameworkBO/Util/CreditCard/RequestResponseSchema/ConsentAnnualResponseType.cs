@@ -1,0 +1,10 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class ConsentAnnualResponseType
+    {
+        public string RespPartyFirstName { get; set; }
+        public string RespPartyLastName { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class CreateSettlementBatchSelectiveRequestType
+    {
+        public int NumRecords { get; set; }
+        public string TransactionIDs { get; set; }
+    }
+}

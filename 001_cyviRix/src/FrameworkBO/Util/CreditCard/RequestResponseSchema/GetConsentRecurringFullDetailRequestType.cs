@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class GetConsentRecurringFullDetailRequestType
+    {
+        public int ConsentID { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class GetCreditCardErrorLogRequestType
+    {
+        public string ErrorLogUid { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class GetCreditCardServiceCallRequestType
+    {
+        public string CreditCardServiceCallUid { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class GetNewSessionKeyRequestType
+    {
+        public string PersonUid { get; set; }
+    }
+}

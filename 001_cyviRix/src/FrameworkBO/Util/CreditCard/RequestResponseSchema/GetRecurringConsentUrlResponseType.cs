@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class GetRecurringConsentUrlResponseType
+    {
+        public string URL { get; set; }
+    }
+}

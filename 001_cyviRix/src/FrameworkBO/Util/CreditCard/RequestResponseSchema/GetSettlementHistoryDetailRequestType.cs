@@ -1,0 +1,11 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class GetSettlementHistoryDetailRequestType
+    {
+        public int BatchLogID { get; set; }
+        public string TxStatusName { get; set; }
+        public string TxTypeName { get; set; }
+    }
+}

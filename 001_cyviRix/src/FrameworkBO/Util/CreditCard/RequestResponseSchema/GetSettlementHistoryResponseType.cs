@@ -1,0 +1,8 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class GetSettlementHistoryResponseType
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class GetTransactionStatusRequestType
+    {
+        public int TxID { get; set; }
+    }
+}

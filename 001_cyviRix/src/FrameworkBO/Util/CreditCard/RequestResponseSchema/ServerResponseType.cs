@@ -1,0 +1,10 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class ServerResponseType
+    {
+        public ServerErrorType Error { get; set; }
+        public ResultsType Results { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkBO.Util.CreditCard
+{
+    public class TransactionVoidRequestType
+    {
+        public string DepositUid { get; set; }
+    }
+}
