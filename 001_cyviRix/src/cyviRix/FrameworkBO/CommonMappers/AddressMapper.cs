@@ -1,4 +1,5 @@
 using AppService.Core.Models.Common;
+using FrameworkBO.MobileModels.Common;
 using AutoMapper;
 using cyviRix.Prm.BusinessObject;
 

@@ -1,6 +1,5 @@
 using AppService.Frameworks.Core.Extensions;
 using AutoMapper;
-using FrameworkInterfaces.Common;
 using cyviRix.FrameworkBO.DTO.Common;
 using cyviRix.Prm.BusinessObject;
 using SearchParameter = AppService.Core.Models.FindControl.SearchParameter;
