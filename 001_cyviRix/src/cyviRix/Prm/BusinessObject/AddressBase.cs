@@ -16,7 +16,8 @@ namespace cyviRix.Prm.BusinessObject
         public string CountyCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CountyName { get { return GetValue<string>(); } set { SetValue(value); } }
         public static class DatabaseMetaData { public const string DbTableName = "Address"; public const string Address1 = "Address1"; public const string Address2 = "Address2"; public const string City = "City"; public const string State = "State"; public const string Zip = "Zip"; public const string Country = "Country"; }
-        public string RootName { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>The name of the owner column an address is stored under by default.</summary>
+        public const string RootName = "Address";
         public string State { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Zip { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FullAddress { get { return GetValue<string>(); } set { SetValue(value); } }
