@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Font = System.Drawing.Font;
 using FrameworkBO.FormattingTemplates;
 using FrameworkBO.FormattingTemplates.TXTextControlServices;
 using cyviRix.Framework.Util;
