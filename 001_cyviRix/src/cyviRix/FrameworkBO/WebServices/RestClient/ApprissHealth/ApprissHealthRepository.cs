@@ -11,7 +11,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth
     /// Posts one monitoring lookup for a location, patient, provider and states, and returns the
     /// raw response body.
     /// </summary>
-    public class ApprissHealthRepository
+    public partial class ApprissHealthRepository
     {
         private string _baseUrl;
         private HttpClient httpClient;

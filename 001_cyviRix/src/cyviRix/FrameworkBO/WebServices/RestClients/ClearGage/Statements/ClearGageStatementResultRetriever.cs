@@ -4,7 +4,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.Statements
     using System.Collections.Generic;
 
     using Framework.CustomAttributes;
-    using Util.BatchProcessLogging;
+    using Util.BatchProcessing.BatchProcessLogging;
     using DTO;
     using Neo.Core;
 
