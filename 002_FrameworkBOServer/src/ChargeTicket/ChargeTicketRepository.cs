@@ -5,7 +5,7 @@ using AppService.Core.Models.FindControl;
 using AppService.Core.Models.FND.History;
 using AppService.Core.Models.Security;
 using AppService.Frameworks.Core.Mappers;
-using FrameworkBO.Server.Interfaces.ChargeTicket;
+using cyviRix.FrameworkBO.Interfaces.ChargeTicket;
 using FrameworkBO.Server.Interfaces.FindControl;
 using cyviRix.Framework.Context;
 using cyviRix.FrameworkBO.ChargeTicket;

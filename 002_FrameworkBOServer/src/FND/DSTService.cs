@@ -20,7 +20,7 @@ using AppService.Frameworks.Validation;
 using FrameworkBO.MobileLogging;
 using FrameworkBO.Server.Enumerations;
 using FrameworkBO.Server.FND;
-using FrameworkBO.Server.Interfaces.FND;
+using cyviRix.FrameworkBO.Interfaces.FND;
 using cyviRix.Framework;
 using cyviRix.Framework.Context;
 using cyviRix.FrameworkBO.Interfaces;

@@ -8,7 +8,6 @@ using AppService.Core.Models.FND.PatientVitals;
 using AppService.Core.Models.Patients.Results;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;
-using FrameworkBO.Server.Interfaces.FND;
 using cyviRix.FrameworkBO.Interfaces.FND;
 using cyviRix.FrameworkBO.Interfaces.Patients;
 using cyviRix.Framework.Types;

@@ -1,7 +1,5 @@
-using AppService.Core.Models.ApiInformation;
 using AppService.Core.Models.FindControl;
 
-using FrameworkBO.Server.Interfaces.ApiInformation;
 using FrameworkBO.Server.Interfaces.FindControl;
 
 

@@ -14,8 +14,8 @@ namespace FrameworkBO.Server.Interfaces.PatientResponsibilityEstimator
     public interface IPatientEligibilityRepository
     {
         EligibilityRequest CreateRequest(ObjectContext oc, Guid personInsurancePlanUid, Guid providerUid);
-        PatientEligibilityDto GetCurrentEligibility(Guid personInsurancePlanUid, Guid providerUid, int maxEligibilityDays = MaximumAllowedEligibilityDays);
-        PatientEligibilityDto GetEligibility(Guid personInsurancePlanUid, Guid providerUid, int maxEligibilityDays = MaximumAllowedEligibilityDays);
+        PatientEligibilityDto GetCurrentEligibility(Guid personInsurancePlanUid, Guid providerUid, int maxEligibilityDays = 3);
+        PatientEligibilityDto GetEligibility(Guid personInsurancePlanUid, Guid providerUid, int maxEligibilityDays = 3);
         void GetEligibilityWaitTime(ref int maxLoopCount, ref int maxPauseSeconds);
         PatientEligibilityDto RenewEligibility(Guid personInsurancePlanUid, Guid providerUid);
         JobSchedule ValidateJobSchedule(ObjectContext oc, ref PatientEligibilityDto preDto);
