@@ -12,6 +12,7 @@ using cyviRix.Prm.BusinessObject;
 using TXTextControl;
 using static FrameworkBO.FormattingTemplates.TXTextControlUtil;
 using Image = System.Drawing.Image;
+using Font = System.Drawing.Font;
 #endregion
 namespace FrameworkBO.FormattingTemplates
 {
