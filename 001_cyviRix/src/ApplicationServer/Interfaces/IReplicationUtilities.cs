@@ -17,6 +17,7 @@ namespace ApplicationServer.Interfaces
     {
         [OperationContract] string GetContractVersion(string contractVersionXML);
         [OperationContract] void VersionCheck(string versionCheckXML, string upgradeXML, string product, string component, out string resultXML);
+        [OperationContract(Name = "VersionCheckOfDatabase")] void VersionCheck(IDBContext dbContext, out string upgradeXML);
         [OperationContract] void DoVersionCheck(IDBContext dbContext, string machineName, bool? checkSCTEnabled, string BusinessObjectVersion, string FrameworkVersion, string PRMDBVersion, ref string UpgradeXML);
         [OperationContract] bool IsReplicatedDB(IDBContext dbContext, string machineName);
         [OperationContract] bool ValidateCacheMachineConfig(IDBContext dbContext, string machineName, string cacheMachineConfig, out string errorMsg);

@@ -33,7 +33,7 @@ namespace Framework.Activation
             return Activator.CreateInstance(GetTypeWithPartialName(typeName, true));
         }
 
-        public static object CreateInstance(string typeName, object[] args)
+        public static object CreateInstance(string typeName, params object[] args)
         {
             return Activator.CreateInstance(GetTypeWithPartialName(typeName, true), args);
         }

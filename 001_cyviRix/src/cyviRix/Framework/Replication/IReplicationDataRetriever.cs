@@ -16,6 +16,8 @@ using ApplicationServer.Interfaces;
 using cyviRix.Framework;
 namespace cyviRix.Framework.Replication
 {
+    using ApplicationServer = global::ApplicationServer;
+
     #region IReplicationDataRetriever
 
     /// <summary>

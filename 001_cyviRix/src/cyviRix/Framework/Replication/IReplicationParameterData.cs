@@ -7,6 +7,8 @@ using cyviRix.Framework.NeoWrapper;
 using cyviRix.Prm.BusinessObject;
 namespace cyviRix.Framework.Replication
 {
+    using ApplicationServer = global::ApplicationServer;
+
     #region IReplicationParameterData
 
     /// <summary>

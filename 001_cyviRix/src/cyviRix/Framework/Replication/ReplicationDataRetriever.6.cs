@@ -15,6 +15,8 @@ using cyviRix.Framework.Xml;
 
 namespace cyviRix.Framework.Replication
 {
+    using ApplicationServer = global::ApplicationServer;
+
     public abstract partial class ReplicationDataRetriever : IReplicationDataRetriever
     {
 

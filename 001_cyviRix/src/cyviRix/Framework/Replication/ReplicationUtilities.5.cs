@@ -1,4 +1,3 @@
-using ApplicationServer.Interfaces;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Net;
@@ -24,7 +23,7 @@ namespace cyviRix.Framework.Replication
     using Neo.Database;
     using System.Net.Http;
     using System.ServiceModel;
-    using ApplicationServer.Interfaces;
+    using global::ApplicationServer.Interfaces;
 
     #region Replicaton Utilities class
 

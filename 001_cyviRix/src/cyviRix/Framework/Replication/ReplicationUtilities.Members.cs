@@ -73,6 +73,23 @@ namespace cyviRix.Framework.Replication
             }
         }
 
+        /// <summary>
+        /// This server's versions for a caller to compare with its own: the business object, framework and database
+        /// (of dbContext) versions as &lt;VersionCheck BusinessObject="" Framework="" Database=""/&gt;.
+        /// </summary>
+        void IReplicationUtilities.VersionCheck(IDBContext dbContext, out string upgradeXML)
+        {
+            ServerRuntimeContext context = ServerRuntimeContext.CurrentRuntimeContext;
+            if (context == null)
+            {
+                throw new ApplicationException("Failed to get server runtime context in Replication VersionCheck");
+            }
+            upgradeXML = new XElement("VersionCheck",
+                new XAttribute("BusinessObject", context.GetAssemblyVersion("cyviRix.Prm.BusinessObject.dll") ?? string.Empty),
+                new XAttribute("Framework", context.GetAssemblyVersion("Framework.dll") ?? string.Empty),
+                new XAttribute("Database", context.GetPRMDBVersion(dbContext) ?? string.Empty)).ToString(SaveOptions.DisableFormatting);
+        }
+
         public void GetCacheMachineXML(IDBContext dbContext, string machineName, out Guid cacheMachineUid, out string cacheMachineXML)
         {
             cacheMachineUid = GetCacheMachineUid(dbContext, machineName, null);

@@ -1,4 +1,5 @@
 using System;
+using cyviRix.Framework.Interfaces;
 
 namespace cyviRix.Framework.Service
 {
@@ -14,13 +15,16 @@ namespace cyviRix.Framework.Service
             Arguments = arguments;
         }
 
+        /// <summary>A task over one context, with no method name of its own.</summary>
+        public TaskBase(Type taskType, IContext context) : this(taskType, null, context) { }
+
         public Type TaskType { get; }
         public string TaskName { get; }
         public object[] Arguments { get; }
 
         public override string ToString()
         {
-            return TaskType?.Name + "." + TaskName;
+            return TaskName == null ? TaskType?.Name : TaskType?.Name + "." + TaskName;
         }
     }
 }

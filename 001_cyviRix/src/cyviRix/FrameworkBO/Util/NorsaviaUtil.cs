@@ -13,6 +13,8 @@ using cyviRix.Prm.BusinessObject;
 
 namespace cyviRix.FrameworkBO.Util
 {
+    using ApplicationServer = global::ApplicationServer;
+
     public class NorsaviaClientUtil : INorsaviaClientUtil
     {
         public string SendSyncNorsaviaMessage(cyviRix.Framework.Context.IClientRuntimeContext context, string transmissionType, string outboundMsg)
