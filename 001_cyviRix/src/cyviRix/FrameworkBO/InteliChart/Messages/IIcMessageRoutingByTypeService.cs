@@ -1,4 +1,5 @@
 using Neo.Core;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 

@@ -1,5 +1,6 @@
 using System.Xml.Linq;
 using Neo.Core;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 
 namespace cyviRix.FrameworkBO.InteliChart.Messages

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

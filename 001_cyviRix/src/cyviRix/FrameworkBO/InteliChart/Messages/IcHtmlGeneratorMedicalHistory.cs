@@ -4,6 +4,7 @@ using System.Text;
 using Neo.Core;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 
 namespace cyviRix.FrameworkBO.InteliChart.Messages

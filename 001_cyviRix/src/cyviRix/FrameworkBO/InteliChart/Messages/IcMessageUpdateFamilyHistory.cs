@@ -1,4 +1,5 @@
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Prm.BusinessObject;
 using log4net.Core;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 
 namespace cyviRix.FrameworkBO.InteliChart.Polling

@@ -1,5 +1,6 @@
 using Neo.Core;
 using System;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Prm.BusinessObject;
 

@@ -1,6 +1,7 @@
 using Neo.Core;
 
 using cyviRix.Prm.BusinessObject;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 
 namespace cyviRix.FrameworkBO.InteliChart.Polling

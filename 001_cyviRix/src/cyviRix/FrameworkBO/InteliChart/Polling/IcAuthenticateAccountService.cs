@@ -5,6 +5,7 @@ using Neo.Core;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.InteliChart.ClientServices;
 using cyviRix.FrameworkBO.InteliChart.Helpers;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.ServerLogging;
 

@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.Xml.Linq;
 using cyviRix.Framework.Xml;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 
 namespace cyviRix.FrameworkBO.InteliChart.Polling

@@ -1,6 +1,7 @@
 using System;
 using AppService.Core;
 using cyviRix.Framework.Xml;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using Neo.Core;
 

@@ -1,5 +1,6 @@
 using System;
 using Neo.Core;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Framework.Xml;
 

@@ -1,4 +1,5 @@
 using cyviRix.FrameworkBO.InteliChart.ClientServices;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using Neo.Core;
 using Newtonsoft.Json;

@@ -1,4 +1,5 @@
 using System;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Framework.Xml;
 

@@ -1,5 +1,6 @@
 using Neo.Core;
 using cyviRix.FrameworkBO.ServerLogging;
+using cyviRix.FrameworkBO.DravaTo.Models;
 
 namespace cyviRix.FrameworkBO.InteliChart.Polling;
 

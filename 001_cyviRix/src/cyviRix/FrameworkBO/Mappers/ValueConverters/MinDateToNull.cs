@@ -1,4 +1,3 @@
-using AppService.Core.Models.Accounts;
 using AutoMapper;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
