@@ -7,13 +7,13 @@ namespace cyviRix.Prm.BusinessObject
     public abstract class RelVisitMedicationBase : EntityObject
     {
         public string AddendumNotes { get { return GetValue<string>(); } set { SetValue(value); } }
-        public int CustomerNumber { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string CustomerNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DigitalSignatureDigestValue { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DigitalSignatureSignatureValue { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DigitalSignatureX509Data { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FormularyXML { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime FulfillmentDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string FulfillmentMethod { get { return GetValue<string>(); } set { SetValue(value); } }
+        public FulfillmentMethods FulfillmentMethod { get { return GetValue<FulfillmentMethods>(); } set { SetValue(value); } }
         public bool HasSignature { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsAddendum { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -37,7 +37,7 @@ namespace cyviRix.Prm.BusinessObject
         public string SigningInstance { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SpoRequest { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SpoResponse { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string SpoStatus { get { return GetValue<string>(); } set { SetValue(value); } }
+        public SpoStatuss SpoStatus { get { return GetValue<SpoStatuss>(); } set { SetValue(value); } }
         public Statuss Status { get { return GetValue<Statuss>(); } set { SetValue(value); } }
         public string StatusMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid VisitProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

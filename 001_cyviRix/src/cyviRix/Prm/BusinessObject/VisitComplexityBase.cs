@@ -32,7 +32,7 @@ namespace cyviRix.Prm.BusinessObject
         public int SocialChecked { get { return GetValue<int>(); } set { SetValue(value); } }
         public int SpecialtyQAChecked { get { return GetValue<int>(); } set { SetValue(value); } }
         public int SurgeryChecked { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string TypeOfService { get { return GetValue<string>(); } set { SetValue(value); } }
+        public TypeOfServices TypeOfService { get { return GetValue<TypeOfServices>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public enum BasedOnTypeIDs { ComplexityBasedOnTimeUserEntered = 0, ComplexityBasedOnTimeAutomatic = 1, VisitTypeandTimeAsMeds = 2, DocumentMDMSelected = 3 }
         public enum TypeOfServices { Counseling = 0, InpatientOutpatientNewHospitalCare = 1, InpatientOutpatientSubsequentHospitalCare = 2, InpatientOutpatientConsultation = 3, HospitalEmergencyCareServices = 4, HospitalEmergencyCriticalCare = 5, HospitalObservationCarePCS = 6, NursingFacilityCareIC = 7, NursingFacilityCareSC = 8, CustodialCareNFNewPatient = 9, CustodialCareNFEstablishedPatient = 10, CustodialCareAssistedLiving = 11, HomeCareDomiciliary = 12, EncounterOutpatient = 13, EncounterHospitalBed = 14, EncounterOtherNonOffice = 15, EncounterNursingFacility = 16, EncounterOtherHealthFacility = 17, OfficeOutpatientNew = 18, OfficeOutpatientEstablished = 19, OfficeOutpatientPreventiveIndividual = 20, InpatientOutpatientInitial = 21, InpatientOutpatientSubsequent = 22 }
