@@ -6,7 +6,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.Statements
     using DTO;
     using Neo.Core;
     using Interfaces;
-    using Util.BatchProcessLogging;
+    using Util.BatchProcessing.BatchProcessLogging;
 
     public class ClearGageStatementService : IClearGageStatementService
     {
