@@ -13,6 +13,7 @@ using System.Linq;
 using System.Text;
 using TXTextControl;
 using TXTextControl.DocumentServer;
+using Image = System.Drawing.Image;
 
 namespace cyviRix.FrameworkBO.PDFAttachment
 {

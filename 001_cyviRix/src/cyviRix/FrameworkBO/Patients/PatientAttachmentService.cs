@@ -1,7 +1,6 @@
 using AppService.Core.Models.Fnd.Attachments;
 using AppService.Frameworks.Validation;
 using Neo.Framework;
-using cyviRix.FrameworkBO.Extensions;
 using cyviRix.FrameworkBO.Interfaces.Patients;
 using cyviRix.Prm.BusinessObject;
 using System;

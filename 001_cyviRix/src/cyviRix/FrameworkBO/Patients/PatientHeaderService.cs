@@ -6,7 +6,6 @@ using AppService.Core.Models.Common;
 using AppService.Core.Models.Patients;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Util;
-using cyviRix.FrameworkBO.Extensions;
 using cyviRix.FrameworkBO.Interfaces.FND;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

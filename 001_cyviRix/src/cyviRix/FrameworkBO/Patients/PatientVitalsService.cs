@@ -1,7 +1,6 @@
 using AppService.Core.Models.FND.FndPatientVitals;
 using AppService.Core.Models.Patients.Results;
 using AppService.Frameworks.Validation;
-using cyviRix.FrameworkBO.Extensions;
 using cyviRix.FrameworkBO.Interfaces.Patients;
 using cyviRix.FrameworkBO.Patients.Mappers;
 using cyviRix.Framework.Util;

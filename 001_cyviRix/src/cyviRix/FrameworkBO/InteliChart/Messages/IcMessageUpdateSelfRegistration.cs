@@ -53,7 +53,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
                 objectContext.ExtendedProperties.Add("ForceUpdate", true);
                 // Nothing is persisted before this call; if any earlier step throws, the catch
                 // returns false and none of the edits are saved.
-                ObjectContextUtil.SaveChangesWithAudit(objectContext, nameof(IcPolling), "Self-Registration demographics update");
+                ObjectContextUtil.SaveChangesWithAudit(objectContext, "IcPolling", "Self-Registration demographics update");
                 return (true, patientUid);
             }
             catch 
