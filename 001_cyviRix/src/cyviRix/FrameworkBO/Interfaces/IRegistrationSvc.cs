@@ -4,7 +4,6 @@ using ApplicationServer.Interfaces;
 using Neo.Core;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
-using FrameworkBO.Util.Registration;
 
 namespace cyviRix.FrameworkBO.Interfaces
 {
