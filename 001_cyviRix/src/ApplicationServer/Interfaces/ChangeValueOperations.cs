@@ -10,6 +10,9 @@ namespace ApplicationServer.Interfaces
         Delete = 2,
         INSERT = Insert,
         UPDATE = Update,
-        DELETE = Delete
+        DELETE = Delete,
+        Add = Insert,
+        Inserted = Insert,
+        Updated = Update
     }
 }

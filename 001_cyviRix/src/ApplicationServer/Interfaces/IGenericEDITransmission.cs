@@ -25,6 +25,9 @@ namespace ApplicationServer.Interfaces
         /// <summary>One download attempt, without the transmitter's retries.</summary>
         bool DownloadDataNoRetries(IDBContext dbContext, Guid claimClearinghouseUid, ref string errMsg);
 
+        /// <summary>One quick download attempt of what is waiting now (no retries, no waits), for callers that poll.</summary>
+        bool DownloadDataNoRetriesFast(IDBContext dbContext, Guid claimClearinghouseUid, ref string errMsg);
+
         /// <summary>Downloads the clearinghouse's pending reports.</summary>
         void DownloadReports(IDBContext dbContext, Guid claimClearinghouseUid);
     }

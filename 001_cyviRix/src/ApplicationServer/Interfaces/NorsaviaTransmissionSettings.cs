@@ -3,8 +3,8 @@ using cyviRix.Prm.BusinessObject;
 namespace ApplicationServer.Interfaces
 {
     /// <summary>
-    /// The settings a Norsavia transmitter sends with: the transmission configuration (mailbox, credentials, URL)
-    /// it was made from.
+    /// The settings a Norsavia transmitter sends with: the transmission configuration (mailbox, credentials, URL,
+    /// connections) it was made from.
     /// </summary>
     public class NorsaviaTransmissionSettings
     {
@@ -14,5 +14,11 @@ namespace ApplicationServer.Interfaces
         }
 
         public TransmissionConfiguration TransmissionConfiguration { get; }
+
+        /// <summary>Whether the configuration names its own inbound connection and the transmitter that serves it.</summary>
+        public bool HasOverrideInboundConnection => !string.IsNullOrEmpty(TransmissionConfiguration.NorsaviaInboundConnectionID) && !string.IsNullOrEmpty(TransmissionConfiguration.NorsaviaSenderAQN);
+
+        /// <summary>The assembly-qualified name of the configuration's transmitter.</summary>
+        public string TransmissionAQN => TransmissionConfiguration.NorsaviaSenderAQN;
     }
 }

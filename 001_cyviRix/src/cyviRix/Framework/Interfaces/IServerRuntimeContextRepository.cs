@@ -10,5 +10,8 @@ namespace cyviRix.Framework.Interfaces
     {
         ServerRuntimeContext CurrentRuntimeContext { get; }
         Guid CurrentUser { get; }
+
+        /// <summary>The current call's user with its login.</summary>
+        CurrentUserDto LoggedInUser { get; }
     }
 }

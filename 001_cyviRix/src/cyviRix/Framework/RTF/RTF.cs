@@ -11,6 +11,12 @@ namespace cyviRix.Framework.RTF
         /// <summary>Destinations whose content is no document text (font and colour tables, pictures, ...).</summary>
         private static readonly Regex SkippedDestination = new Regex("^(fonttbl|colortbl|stylesheet|info|pict|object|header|footer|headerl|headerr|footerl|footerr|themedata|colorschememapping|datastore|latentstyles|listtable|listoverridetable|rsidtbl|generator|xmlnstbl|mmathPr)$");
 
+        /// <summary>Whether the text is an RTF document (starts with "{\rtf").</summary>
+        public static bool IsRtf(string text)
+        {
+            return text != null && text.TrimStart().StartsWith(@"{\rtf");
+        }
+
         /// <summary>A one-paragraph-per-line RTF document of the text; \, { and } and non-ASCII characters escaped.</summary>
         public static string Text2Rtf(string text)
         {

@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Xml;
 using System.Globalization;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.NeoWrapper;
+using cyviRix.FrameworkBO.Replication;
 using cyviRix.Prm.BusinessObject;
 using log4net;
 using Neo.Core;
@@ -62,6 +65,50 @@ namespace cyviRix.Framework.Replication
         public static PRMReplicationUtil Instance(PRMServerPairContext servers)
         {
             return Instance(servers.CacheServer.PrmDatabase);
+        }
+
+        /// <summary>The helpers of the database the connection is open on.</summary>
+        public static PRMReplicationUtil Instance(SqlConnection connection)
+        {
+            return Instance(new DBContext(connection.DataSource, connection.Database));
+        }
+
+        /// <summary>Whether the database is a root server's (a master's): no cache database this server replicates.</summary>
+        public bool IsRootServer(IDBContext dbContext)
+        {
+            DBContext database = dbContext as DBContext;
+            return database == null || !database.IsReplicatedDB();
+        }
+
+        /// <summary>
+        /// The row's last change as replication sees it: the latest of LastModifiedDate, LastModifiedAtLastSync and
+        /// LastReplicationDate (ReplicationConstants.MaxChangeDate in SQL); DateTime.MinValue when it has none.
+        /// </summary>
+        public static DateTime GetMaxModifiedDate(DataRow row)
+        {
+            DateTime max = DateTime.MinValue;
+            foreach (string column in new[] { ReplicationConstants.LastModifiedDate, ReplicationConstants.LastModifiedAtLastSync, "LastReplicationDate" })
+            {
+                if (row.Table.Columns.Contains(column) && row[column] is DateTime && (DateTime)row[column] > max)
+                {
+                    max = (DateTime)row[column];
+                }
+            }
+            return max;
+        }
+
+        /// <summary>
+        /// Logs a replication failure (upload or download) and puts its message into status; a fatal failure (out
+        /// of memory, aborted thread, ...) also switches the scheduler to terminate.
+        /// </summary>
+        public static void LogReplicationException(bool isUpload, Exception exception, ref string status, ref ReplicationSchedulerState state, ILog logger)
+        {
+            status = (isUpload ? "Upload failed: " : "Download failed: ") + exception.Message;
+            if (ReplicationExceptionUtil.IsFatalException(exception))
+            {
+                state = ReplicationSchedulerState.terminate;
+            }
+            logger.Error(status, exception);
         }
 
         /// <summary>The helpers of the database the object context's data store reads.</summary>

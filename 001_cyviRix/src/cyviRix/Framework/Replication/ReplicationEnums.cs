@@ -28,6 +28,7 @@ namespace cyviRix.Framework.Replication
     public enum ReplicationSchedulerState : int
     {
         run = 0,
+        start = run,
         terminate = 1
     }
 }

@@ -31,6 +31,12 @@ namespace cyviRix.Framework.Types
 
         public PrmEntityBaseIdentifier PrmEntityBaseIdentifier { get; set; }
 
+        /// <summary>The patient's key when this names a patient; Guid.Empty otherwise.</summary>
+        public Guid GetPatientUid()
+        {
+            return PrmEntityType == PrmEntityIdentifierType.Patient ? Uid : Guid.Empty;
+        }
+
         /// <summary>True when no entity is named (no key).</summary>
         public bool IsUndefined()
         {

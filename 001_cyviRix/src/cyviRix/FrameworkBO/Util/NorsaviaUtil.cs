@@ -14,6 +14,7 @@ using cyviRix.Prm.BusinessObject;
 namespace cyviRix.FrameworkBO.Util
 {
     using ApplicationServer = global::ApplicationServer;
+    using Framework = global::Framework;
 
     public class NorsaviaClientUtil : INorsaviaClientUtil
     {
