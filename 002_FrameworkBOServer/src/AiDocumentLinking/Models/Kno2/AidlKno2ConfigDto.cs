@@ -1,4 +1,4 @@
-using cyviRix.FrameworkBO.Util.IntegrationPartners.Kno2DocumentLinkingCredentialsConfig;
+using static cyviRix.FrameworkBO.Util.IntegrationPartners.Kno2DocumentLinkingCredentialsConfig;
 
 namespace FrameworkBO.Server.AiDocumentLinking.Models.Kno2
 {
