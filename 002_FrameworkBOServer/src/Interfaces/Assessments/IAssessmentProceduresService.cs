@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppService.Core.Models.Lists;
 using AppService.Core.Models.FND.VisitAssessment;
-using cyviRix.FrameworkBO.Models.Assessments;
 using Neo.Core;
 using AppService.Core.Models.VisitProcedures;
 using cyviRix.FrameworkBO.Interfaces;

@@ -4,7 +4,6 @@ using AppService.Frameworks.Validation;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.EPA;
-using cyviRix.FrameworkBO.Interfaces.License;
 using cyviRix.FrameworkBO.Interfaces.Util;
 using cyviRix.FrameworkBO.Util.Surescripts.Epa;
 using cyviRix.Prm.BusinessObject;

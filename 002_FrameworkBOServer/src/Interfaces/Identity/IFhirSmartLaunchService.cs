@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Neo.Core;
 using System.Text;
-using cyviRix.Framework.Tools;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.WebServices.RestClients.PlatformServices.DTO;
 using cyviRix.FrameworkBO.Repositories.Interfaces;

@@ -1,6 +1,5 @@
 using AppService.Core.Models.PatientResponsibilityEstimate;
 using FrameworkBO.Server.Interfaces;
-using FrameworkBO.Server.Interfaces.Infrastructure.Domain;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

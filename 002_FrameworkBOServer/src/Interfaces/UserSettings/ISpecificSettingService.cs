@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using AppService.Core.Models.Users.Settings;
 using AppService.Core.Services.Users;
 using AppService.Frameworks.Validation;

@@ -3,7 +3,6 @@ using System.Data.SqlClient;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using Dapper;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.Features;
 using FrameworkBO.Server.Versions;
 
 namespace FrameworkBO.Server.Interfaces.Versions
