@@ -1,6 +1,6 @@
-using FrameworkBO.Server.DravaTo.Infrastructure;
+using FrameworkBO.Server.InteliChart.Infrastructure;
 
-namespace FrameworkBO.Server.DravaTo.Extensions
+namespace FrameworkBO.Server.InteliChart.Extensions
 {
     public static class IHaveAPatientExtension
     {

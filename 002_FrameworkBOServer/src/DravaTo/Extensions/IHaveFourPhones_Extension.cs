@@ -1,7 +1,7 @@
 using System;
-using FrameworkBO.Server.DravaTo.Infrastructure;
+using FrameworkBO.Server.InteliChart.Infrastructure;
 
-namespace FrameworkBO.Server.DravaTo.Extensions
+namespace FrameworkBO.Server.InteliChart.Extensions
 {
     /// <summary>
     /// Phone type Guids compared against the PhoneType1..4 slots; slots are always scanned in order

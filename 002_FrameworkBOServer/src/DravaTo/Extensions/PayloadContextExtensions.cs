@@ -1,6 +1,6 @@
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Models;
 
-namespace FrameworkBO.Server.DravaTo.Extensions
+namespace FrameworkBO.Server.InteliChart.Extensions
 {
     public static class PayloadContextExtensions
     {

@@ -1,4 +1,4 @@
-namespace FrameworkBO.Server.DravaTo.Messages
+namespace FrameworkBO.Server.InteliChart.Messages
 {
     using System;
     using System.Linq;
@@ -18,7 +18,7 @@ namespace FrameworkBO.Server.DravaTo.Messages
     /// rewrites the content of a pending one with the same encrypted value, so repeated submissions
     /// do not pile up as separate messages.
     /// </summary>
-    public class DravaToMessageService : IDravaToMessageService
+    public class InteliChartMessageService : IInteliChartMessageService
     {
         /// <summary>
         /// Only these subtypes pass validation; a subtype missing here is rejected before any
@@ -38,10 +38,10 @@ namespace FrameworkBO.Server.DravaTo.Messages
         private readonly IMessageSurveyCreator _messageSurveyCreator;
         private readonly MessageUserService _messageUserService;
         private readonly IMessageUrgencyService _messageUrgencyService;
-        private readonly IDravaToLogger _logger;
+        private readonly IInteliChartLogger _logger;
 
-        public DravaToMessageService(
-            IDravaToLogger logger, 
+        public InteliChartMessageService(
+            IInteliChartLogger logger, 
             IIcMessageLookupService messageLookupService, 
             IIcMessageRoutingService messageRoutingService, 
             IMessageSurveyCreator messageSurveyCreator, 

@@ -5,7 +5,7 @@ using cyviRix.Prm.BusinessObject;
 using Neo.Extensions;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 
-namespace FrameworkBO.Server.DravaTo.Messages
+namespace FrameworkBO.Server.InteliChart.Messages
 {
     /// <summary>
     /// Read-only queries for portal messages of a patient; every query spans the message and its
@@ -13,9 +13,9 @@ namespace FrameworkBO.Server.DravaTo.Messages
     /// </summary>
     public class IcMessageLookupService : IIcMessageLookupService
     {
-        private readonly IDravaToLogger _logger;
+        private readonly IInteliChartLogger _logger;
 
-        public IcMessageLookupService(IDravaToLogger logger)
+        public IcMessageLookupService(IInteliChartLogger logger)
         {
             this._logger = logger;
         }

@@ -1,4 +1,4 @@
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     public class ApplyResultOptions
     {

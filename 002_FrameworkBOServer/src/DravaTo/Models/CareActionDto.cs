@@ -1,7 +1,7 @@
-using FrameworkBO.Server.DravaTo.Reflection;
+using FrameworkBO.Server.InteliChart.Reflection;
 using System.ComponentModel.DataAnnotations;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// One planned action in a care plan. The enum fields are nullable apart from Status, which

@@ -1,7 +1,7 @@
-using FrameworkBO.Server.DravaTo.Reflection;
+using FrameworkBO.Server.InteliChart.Reflection;
 using System.ComponentModel.DataAnnotations;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Payload asking the partner to delete one clinical record of the kind named by EntityType.

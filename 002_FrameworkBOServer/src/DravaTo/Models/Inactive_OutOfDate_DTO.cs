@@ -1,10 +1,10 @@
-using FrameworkBO.Server.DravaTo.Infrastructure;
+using FrameworkBO.Server.InteliChart.Infrastructure;
 using System;
 using System.ComponentModel.DataAnnotations;
-using FrameworkBO.Server.DravaTo.Reflection;
+using FrameworkBO.Server.InteliChart.Reflection;
 using FrameworkBO.Data;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Row naming a record to be deleted at the partner, with up to two related records in other

@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Lookup row for sync; IsDeleted lets removed types propagate instead of vanishing.

@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Per-person communication opt-out row for sync.

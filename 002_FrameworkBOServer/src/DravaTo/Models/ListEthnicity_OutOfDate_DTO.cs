@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Lookup row carrying name, ANSI code and external id.

@@ -1,10 +1,10 @@
-using FrameworkBO.Server.DravaTo.Infrastructure;
+using FrameworkBO.Server.InteliChart.Infrastructure;
 using System;
 using System.ComponentModel.DataAnnotations;
-using FrameworkBO.Server.DravaTo.Reflection;
+using FrameworkBO.Server.InteliChart.Reflection;
 using FrameworkBO.Data;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Row for a pending lab order due to be sent again. It is field for field the same as the

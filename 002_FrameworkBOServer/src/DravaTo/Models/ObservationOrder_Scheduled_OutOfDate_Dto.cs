@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using FrameworkBO.Server.DravaTo.Reflection;
+using FrameworkBO.Server.InteliChart.Reflection;
 using FrameworkBO.Data;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Row for a scheduled lab order. Unlike its siblings it implements no IHaveAPatient and

@@ -1,9 +1,9 @@
 using System.Net.Http;
 using System.ComponentModel.DataAnnotations;
 using AppService.Core;
-using FrameworkBO.Server.DravaTo.Reflection;
+using FrameworkBO.Server.InteliChart.Reflection;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Plain username and password pair; it has the same shape as AuthenticationCredentials.

@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Pairs a patient with the responsible-party account whose number needs resyncing.

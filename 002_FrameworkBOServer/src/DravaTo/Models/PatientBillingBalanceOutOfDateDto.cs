@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     public class PatientBillingBalanceOutOfDateDto
     {

@@ -4,9 +4,9 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.ComponentModel.DataAnnotations;
 using FrameworkBO.Data.Constants;
-using FrameworkBO.Server.DravaTo.Reflection;
+using FrameworkBO.Server.InteliChart.Reflection;
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Tells which kind of update was checked in a poll and how that check came out.

@@ -1,13 +1,13 @@
 using FrameworkBO.Data.Constants;
 using FrameworkBO.Data.Models;
-using FrameworkBO.Server.DravaTo.Infrastructure;
-using FrameworkBO.Server.DravaTo.Reflection;
+using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Reflection;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 
 
-namespace FrameworkBO.Server.DravaTo.Models
+namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
     /// Field names must match the partner's payload keys, since these are public fields and not

@@ -1,11 +1,11 @@
 using System;
 using AppService.Frameworks.Validation;
-using FrameworkBO.Server.DravaTo.Extensions;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Extensions;
+using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 
-namespace FrameworkBO.Server.DravaTo.PatientInteraction
+namespace FrameworkBO.Server.InteliChart.PatientInteraction
 {
     public class AppointmentStatusUpdateService : IAppointmentStatusUpdateService
     {

@@ -7,9 +7,9 @@ using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Schedule;
 using Neo.Extensions;
-using FrameworkBO.Server.DravaTo.Infrastructure;
+using FrameworkBO.Server.InteliChart.Infrastructure;
 
-namespace FrameworkBO.Server.DravaTo.PatientInteraction
+namespace FrameworkBO.Server.InteliChart.PatientInteraction
 {
     /// <summary>
     /// Searches provider calendars for open slots over a date window capped at MAX_DAYS_TO_SEARCH

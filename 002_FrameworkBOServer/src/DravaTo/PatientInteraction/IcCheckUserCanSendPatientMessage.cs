@@ -1,10 +1,10 @@
 using System;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
 using FrameworkBO.Server.Interfaces.DravaTo;
 using cyviRix.FrameworkBO.DravaTo.Models;
 
-namespace FrameworkBO.Server.DravaTo.PatientInteraction
+namespace FrameworkBO.Server.InteliChart.PatientInteraction
 {
     /// <summary>
     /// Decides whether a portal user may message a patient, combining a check on the user account

@@ -10,7 +10,7 @@ using Neo.Framework;
 using log4net;
 using cyviRix.Framework.Util;
 
-namespace FrameworkBO.Server.DravaTo.PatientInteraction
+namespace FrameworkBO.Server.InteliChart.PatientInteraction
 {
     public class NewSelfRegisteredAccountService : INewSelfRegisteredAccountService
     {

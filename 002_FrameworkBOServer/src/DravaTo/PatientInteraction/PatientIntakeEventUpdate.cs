@@ -2,14 +2,14 @@ using System;
 using System.Net.Http;
 using AppService.Frameworks.Validation;
 using FluentValidation;
-using FrameworkBO.Server.DravaTo.Extensions;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Extensions;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util.ValidatorUtils;
 using Neo.Core;
 
-namespace FrameworkBO.Server.DravaTo.PatientInteraction
+namespace FrameworkBO.Server.InteliChart.PatientInteraction
 {
     public class PatientIntakeEventUpdate : IPatientIntakeEventUpdate
     {
@@ -17,13 +17,13 @@ namespace FrameworkBO.Server.DravaTo.PatientInteraction
         private readonly IcPollIntakeEventValidator _pollIntakeEventValidator;
         private readonly IAppServerDbContext _dbContextProvider;
         private readonly IForceResendOfSavePayload _forceResendOfSavePayload;
-        private readonly IDravaToIcMessageLogger _dravaToIcMessageLogger;
+        private readonly IInteliChartIcMessageLogger _dravaToIcMessageLogger;
 
         public PatientIntakeEventUpdate(IAppointmentStatusUpdateService appointmentStatusUpdateService,
             IAppServerDbContext dbContextProvider,
             IcPollIntakeEventValidator pollIntakeEventValidator,
             IForceResendOfSavePayload forceResendOfSavePayload,
-            IDravaToIcMessageLogger dravaToIcMessageLogger)
+            IInteliChartIcMessageLogger dravaToIcMessageLogger)
         {
             _pollIntakeEventValidator = pollIntakeEventValidator;
             _dbContextProvider = dbContextProvider;

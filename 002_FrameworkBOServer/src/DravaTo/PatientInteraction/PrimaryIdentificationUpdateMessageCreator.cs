@@ -2,26 +2,26 @@ using System;
 using System.Net.Http;
 using AppService.Frameworks.Validation;
 using FluentValidation;
-using FrameworkBO.Server.DravaTo.Extensions;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Messages;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Extensions;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Messages;
+using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.Util.ValidatorUtils;
 using Neo.Core;
 
-namespace FrameworkBO.Server.DravaTo.PatientInteraction
+namespace FrameworkBO.Server.InteliChart.PatientInteraction
 {
     public class PrimaryIdentificationUpdateMessageCreator : IPrimaryIdentificationUpdateMessageCreator
     {
         private readonly IcPollPrimaryIdentificationDataValidator _pollPrimaryIdentificationDataValidator;
-        private readonly IDravaToMessageService _dravaToMessageService;
+        private readonly IInteliChartMessageService _dravaToMessageService;
         private readonly IForceResendOfSavePayload _forceResendOfSavePayload;
-        private readonly IDravaToIcMessageLogger _dravaToIcMessageLogger;
+        private readonly IInteliChartIcMessageLogger _dravaToIcMessageLogger;
 
-        public PrimaryIdentificationUpdateMessageCreator(IDravaToMessageService dravaToMessageService,
-            IcPollPrimaryIdentificationDataValidator pollPrimaryIdentificationDataValidator, IForceResendOfSavePayload forceResendOfSavePayload, IDravaToIcMessageLogger dravaToIcMessageLogger)
+        public PrimaryIdentificationUpdateMessageCreator(IInteliChartMessageService dravaToMessageService,
+            IcPollPrimaryIdentificationDataValidator pollPrimaryIdentificationDataValidator, IForceResendOfSavePayload forceResendOfSavePayload, IInteliChartIcMessageLogger dravaToIcMessageLogger)
         {
             _pollPrimaryIdentificationDataValidator = pollPrimaryIdentificationDataValidator;
             _dravaToMessageService = dravaToMessageService;

@@ -7,7 +7,7 @@ using Neo.Core;
 using AppService.Frameworks.Validation;
 using Neo.Extensions;
 
-namespace FrameworkBO.Server.DravaTo.PatientInteraction
+namespace FrameworkBO.Server.InteliChart.PatientInteraction
 {
     /// <summary>
     /// Books a patient-requested appointment once the patient, location, type, calendar and date

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Models;
 using Newtonsoft.Json;
 
-namespace FrameworkBO.Server.DravaTo.Payloads
+namespace FrameworkBO.Server.InteliChart.Payloads
 {
     /// <summary>
     /// Shared base for processors that turn JSON replies into response objects derived from

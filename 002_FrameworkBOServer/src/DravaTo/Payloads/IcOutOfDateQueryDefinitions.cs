@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using FrameworkBO.Server.Caching;
 using FrameworkBO.Server.Interfaces.Caching;
-using FrameworkBO.Server.DravaTo.Infrastructure;
-using FrameworkBO.Server.DravaTo.Interfaces;
+using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Interfaces;
 using cyviRix.Framework.Exceptions;
 
-namespace FrameworkBO.Server.DravaTo.Payloads
+namespace FrameworkBO.Server.InteliChart.Payloads
 {
     /// <summary>
     /// Maps each payload name to the database view holding its not-yet-sent rows, and builds the

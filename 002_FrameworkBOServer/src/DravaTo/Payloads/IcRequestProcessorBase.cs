@@ -1,9 +1,9 @@
 using System;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 
-namespace FrameworkBO.Server.DravaTo.Payloads
+namespace FrameworkBO.Server.InteliChart.Payloads
 {
     /// <summary>
     /// Base for processors that build one payload, send it through the web client, and can mark the
@@ -11,11 +11,11 @@ namespace FrameworkBO.Server.DravaTo.Payloads
     /// </summary>
     public abstract class IcRequestProcessorBase : CommonProcessorBase
     {
-        private readonly IDravaToWebClient _dravaToWebClient;
-        protected readonly IDravaToLogger Logger;
+        private readonly IInteliChartWebClient _dravaToWebClient;
+        protected readonly IInteliChartLogger Logger;
         private readonly IIcReviewDateService _reviewDateService;
 
-        protected IcRequestProcessorBase(IDravaToWebClient dravaToWebClient, IDravaToLogger logger, IIcReviewDateService reviewDateService)
+        protected IcRequestProcessorBase(IInteliChartWebClient dravaToWebClient, IInteliChartLogger logger, IIcReviewDateService reviewDateService)
         {
             _dravaToWebClient = dravaToWebClient;
             Logger = logger;

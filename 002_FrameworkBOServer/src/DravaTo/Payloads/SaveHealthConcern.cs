@@ -1,28 +1,28 @@
-using FrameworkBO.Server.DravaTo.Extensions;
-using FrameworkBO.Server.DravaTo.Infrastructure;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Extensions;
+using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 using System;
 
-namespace FrameworkBO.Server.DravaTo.Payloads
+namespace FrameworkBO.Server.InteliChart.Payloads
 {
     /// <summary>
     /// Builds save payloads for out-of-date health concern history rows; each row becomes one
     /// PayloadContext in the send result.
     /// </summary>
-    public class SaveHealthConcern : PayloadsBaseWithLoopErrorHandling, IDravaToPayloads, IServiceInstanceWithInstanceId
+    public class SaveHealthConcern : PayloadsBaseWithLoopErrorHandling, IInteliChartPayloads, IServiceInstanceWithInstanceId
     {
         private readonly IVendorPracticeIdService _vendorPracticeIdService;
 
         public SaveHealthConcern(
             IAppServerDbContext dbContextProvider,
             IPayloadBaseService payloadBaseService,
-            IDravaToLogger logger,
+            IInteliChartLogger logger,
             IVendorPracticeIdService vendorPracticeIdService,
-            IDravaToIcMessageLogger dravaToIcMessageLogger)
+            IInteliChartIcMessageLogger dravaToIcMessageLogger)
             : base(dbContextProvider, payloadBaseService, logger, dravaToIcMessageLogger)
         {
             _vendorPracticeIdService = vendorPracticeIdService;
@@ -32,7 +32,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
         /// Used when mapping a row throws: the row is still reported, with no payload and marked
         /// locally rejected, so it is not silently dropped.
         /// </summary>
-        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, DravaToSendResultDetails srd, T viewObject)
+        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
             var item = viewObject as HealthConcern_OutOfDate_DTO;
 
@@ -56,7 +56,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
         public override void MapAndAddPayload<T>(
             IcProcessorDto icProcessorDto, 
             IcDeleteProcessorDto icDeleteProcessorDto, 
-            DravaToSendResultDetails srd, 
+            InteliChartSendResultDetails srd, 
             T viewObject)
         {
             // The cast yields null for any other type, and the member accesses below would then
@@ -91,7 +91,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
             srd.PayloadContexts.Add(payloadContext);
         }
 
-        public override DravaToSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
+        public override InteliChartSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
         {
             var (healthConcerns, srd) = GetOutOfDateList<HealthConcern_OutOfDate_DTO>(icProcessorDto);
             // An empty or missing list returns the result unchanged, with no payloads added.

@@ -1,33 +1,33 @@
-using FrameworkBO.Server.DravaTo.Extensions;
-using FrameworkBO.Server.DravaTo.Infrastructure;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Extensions;
+using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 using System;
 
-namespace FrameworkBO.Server.DravaTo.Payloads
+namespace FrameworkBO.Server.InteliChart.Payloads
 {
     /// <summary>
     /// Builds save payloads for out-of-date imaging result attachments.
     /// </summary>
-    public class SaveImagingResult : PayloadsBaseWithLoopErrorHandling, IDravaToPayloads, IServiceInstanceWithInstanceId
+    public class SaveImagingResult : PayloadsBaseWithLoopErrorHandling, IInteliChartPayloads, IServiceInstanceWithInstanceId
     {
         private readonly IVendorPracticeIdService _vendorPracticeIdService;
 
         public SaveImagingResult(
             IAppServerDbContext dbContextProvider, 
             IPayloadBaseService payloadBaseService,
-            IDravaToLogger logger,
+            IInteliChartLogger logger,
             IVendorPracticeIdService vendorPracticeIdService, 
-            IDravaToIcMessageLogger dravaToIcMessageLogger)
+            IInteliChartIcMessageLogger dravaToIcMessageLogger)
             : base(dbContextProvider, payloadBaseService, logger, dravaToIcMessageLogger)
         {
             _vendorPracticeIdService = vendorPracticeIdService;
         }
 
-        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, DravaToSendResultDetails srd, T viewObject)
+        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
             var item = viewObject as Attachment_OutOfDate_DTO;
 
@@ -51,7 +51,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
         public override void MapAndAddPayload<T>(
             IcProcessorDto icProcessorDto, 
             IcDeleteProcessorDto icDeleteProcessorDto, 
-            DravaToSendResultDetails srd, 
+            InteliChartSendResultDetails srd, 
             T viewObject)
         {
             var item = viewObject as Attachment_OutOfDate_DTO;
@@ -114,7 +114,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
             srd.PayloadContexts.Add(payloadContext);
         }
 
-        public override DravaToSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
+        public override InteliChartSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
         {
             var (imagingResults, srd) = GetOutOfDateList<Attachment_OutOfDate_DTO>(icProcessorDto);
             if (imagingResults == null || imagingResults.Count == 0)

@@ -1,33 +1,33 @@
-using FrameworkBO.Server.DravaTo.Extensions;
-using FrameworkBO.Server.DravaTo.Infrastructure;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Extensions;
+using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 using System;
 
-namespace FrameworkBO.Server.DravaTo.Payloads
+namespace FrameworkBO.Server.InteliChart.Payloads
 {
     /// <summary>
     /// Builds save payloads for out-of-date immunization history rows.
     /// </summary>
-    public class SaveImmunization : PayloadsBaseWithLoopErrorHandling, IDravaToPayloads, IServiceInstanceWithInstanceId
+    public class SaveImmunization : PayloadsBaseWithLoopErrorHandling, IInteliChartPayloads, IServiceInstanceWithInstanceId
     {
         private readonly IVendorPracticeIdService _vendorPracticeIdService;
 
         public SaveImmunization(
             IAppServerDbContext dbContextProvider,
             IPayloadBaseService payloadBaseService,
-            IDravaToLogger logger,
+            IInteliChartLogger logger,
             IVendorPracticeIdService vendorPracticeIdService,
-            IDravaToIcMessageLogger dravaToIcMessageLogger)
+            IInteliChartIcMessageLogger dravaToIcMessageLogger)
             : base(dbContextProvider, payloadBaseService, logger, dravaToIcMessageLogger)
         {
             _vendorPracticeIdService = vendorPracticeIdService;
         }
 
-        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, DravaToSendResultDetails srd, T viewObject)
+        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
             // VendorImmunizationId is both the message object id and the transacted identifier,
             // matching the success path.
@@ -51,7 +51,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
         public override void MapAndAddPayload<T>(
             IcProcessorDto icProcessorDto, 
             IcDeleteProcessorDto icDeleteProcessorDto, 
-            DravaToSendResultDetails srd, 
+            InteliChartSendResultDetails srd, 
             T viewObject)
         {
             var item = viewObject as ImmunizationHistory_OutOfDate_DTO;
@@ -99,7 +99,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
             srd.PayloadContexts.Add(payload);
         }
 
-        public override DravaToSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
+        public override InteliChartSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
         {
             // An empty or missing list returns the result unchanged, with no payloads added.
             var (immunizations, srd) = GetOutOfDateList<ImmunizationHistory_OutOfDate_DTO>(icProcessorDto);

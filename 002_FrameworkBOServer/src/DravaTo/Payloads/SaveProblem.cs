@@ -1,31 +1,31 @@
 using FluentValidation;
-using FrameworkBO.Server.DravaTo.Extensions;
-using FrameworkBO.Server.DravaTo.Infrastructure;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Models;
-using FrameworkBO.Server.DravaTo.Validation.SaveValidationRules;
+using FrameworkBO.Server.InteliChart.Extensions;
+using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
+using FrameworkBO.Server.InteliChart.Validation.SaveValidationRules;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 using DravaToMessage;
 using System;
-using static FrameworkBO.Server.DravaTo.Validation.SaveValidationRules.SaveValidations.SaveProblemDtoRuleSet;
+using static FrameworkBO.Server.InteliChart.Validation.SaveValidationRules.SaveValidations.SaveProblemDtoRuleSet;
 
-namespace FrameworkBO.Server.DravaTo.Payloads
+namespace FrameworkBO.Server.InteliChart.Payloads
 {
     /// <summary>
     /// Turns out-of-date problem diagnosis records into save messages. Each record is keyed by its
     /// grouping id for tracking, and one failed record is added as a local rejection instead of
     /// stopping the batch.
     /// </summary>
-    public class SaveProblem : PayloadsBaseWithLoopErrorHandling, IDravaToPayloads, IServiceInstanceWithInstanceId
+    public class SaveProblem : PayloadsBaseWithLoopErrorHandling, IInteliChartPayloads, IServiceInstanceWithInstanceId
     {
         private readonly IVendorPracticeIdService _vendorPracticeIdService;
-        public SaveProblem(IAppServerDbContext dbContextProvider, IPayloadBaseService payloadBaseService, IDravaToLogger logger, IVendorPracticeIdService vendorPracticeIdService, IDravaToIcMessageLogger dravaToIcMessageLogger) : base(dbContextProvider, payloadBaseService, logger, dravaToIcMessageLogger)
+        public SaveProblem(IAppServerDbContext dbContextProvider, IPayloadBaseService payloadBaseService, IInteliChartLogger logger, IVendorPracticeIdService vendorPracticeIdService, IInteliChartIcMessageLogger dravaToIcMessageLogger) : base(dbContextProvider, payloadBaseService, logger, dravaToIcMessageLogger)
         {
             _vendorPracticeIdService = vendorPracticeIdService;
         }
-        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, DravaToSendResultDetails srd, T viewObject)
+        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
             // The cast gives null when viewObject is not a Problem_OutOfDate_DTO, and the next
             // line would then throw.
@@ -48,7 +48,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
         /// one grouping therefore update the same problem on the remote side, while MessageObjectId
         /// still names the single history row.
         /// </summary>
-        public override void MapAndAddPayload<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, DravaToSendResultDetails srd, T viewObject)
+        public override void MapAndAddPayload<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
             var problem = viewObject as Problem_OutOfDate_DTO;
 
@@ -84,7 +84,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
             srd.PayloadContexts.Add(payloadContext);
         }
 
-        public override DravaToSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
+        public override InteliChartSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
         {
             // An empty or null list returns the result details unchanged, with no payload contexts
             // added.

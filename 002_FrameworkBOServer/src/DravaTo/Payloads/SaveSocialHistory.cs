@@ -1,9 +1,9 @@
 using FluentValidation;
-using FrameworkBO.Server.DravaTo.Extensions;
-using FrameworkBO.Server.DravaTo.Infrastructure;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Models;
-using FrameworkBO.Server.DravaTo.Validation.SaveValidationRules;
+using FrameworkBO.Server.InteliChart.Extensions;
+using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
+using FrameworkBO.Server.InteliChart.Validation.SaveValidationRules;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
@@ -11,22 +11,22 @@ using DravaToMessage;
 using log4net.Repository.Hierarchy;
 using System;
 using System.Web.UI.WebControls;
-using static FrameworkBO.Server.DravaTo.Validation.SaveValidationRules.SaveValidations.SaveSocialHistoryDtoRuleSet;
+using static FrameworkBO.Server.InteliChart.Validation.SaveValidationRules.SaveValidations.SaveSocialHistoryDtoRuleSet;
 
-namespace FrameworkBO.Server.DravaTo.Payloads
+namespace FrameworkBO.Server.InteliChart.Payloads
 {
     /// <summary>
     /// Turns out-of-date social history into one save message per patient. The message is keyed and
     /// tracked by PersonUid, so there is no separate social history row id.
     /// </summary>
-    public class SaveSocialHistory : PayloadsBaseWithLoopErrorHandling, IDravaToPayloads, IServiceInstanceWithInstanceId
+    public class SaveSocialHistory : PayloadsBaseWithLoopErrorHandling, IInteliChartPayloads, IServiceInstanceWithInstanceId
     {
         private readonly IVendorPracticeIdService _vendorPracticeIdService;
-        public SaveSocialHistory(IAppServerDbContext dbContextProvider, IPayloadBaseService payloadBaseService, IDravaToLogger logger, IVendorPracticeIdService vendorPracticeIdService, IDravaToIcMessageLogger dravaToIcMessageLogger) : base(dbContextProvider, payloadBaseService, logger, dravaToIcMessageLogger)
+        public SaveSocialHistory(IAppServerDbContext dbContextProvider, IPayloadBaseService payloadBaseService, IInteliChartLogger logger, IVendorPracticeIdService vendorPracticeIdService, IInteliChartIcMessageLogger dravaToIcMessageLogger) : base(dbContextProvider, payloadBaseService, logger, dravaToIcMessageLogger)
         {
             _vendorPracticeIdService = vendorPracticeIdService;
         }
-        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, DravaToSendResultDetails srd, T viewObject)
+        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
             // The cast gives null for any other type, and the PersonUid read below would then
             // throw.
@@ -48,7 +48,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
         /// Most fields are copied as they are. Only the ids, the dates, the encounter id and
         /// TobaccoYears are converted.
         /// </summary>
-        public override void MapAndAddPayload<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, DravaToSendResultDetails srd, T viewObject)
+        public override void MapAndAddPayload<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
             var socialHistory = viewObject as SocialHistory_OutOfDate_DTO;
 
@@ -130,7 +130,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
             srd.PayloadContexts.Add(payloadContext);
         }
 
-        public override DravaToSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
+        public override InteliChartSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
         {
             // An empty or null list returns the result details unchanged.
             var (socialHistoryList, dravaToSendResultDetails) = GetOutOfDateList<SocialHistory_OutOfDate_DTO>(icProcessorDto);

@@ -1,28 +1,28 @@
 using FluentValidation;
-using FrameworkBO.Server.DravaTo.Infrastructure;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Models;
-using FrameworkBO.Server.DravaTo.Validation.SaveValidationRules;
+using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
+using FrameworkBO.Server.InteliChart.Validation.SaveValidationRules;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 using DravaToMessage;
-using static FrameworkBO.Server.DravaTo.Validation.SaveValidationRules.SaveValidations.SaveUserDtoRuleSet;
+using static FrameworkBO.Server.InteliChart.Validation.SaveValidationRules.SaveValidations.SaveUserDtoRuleSet;
 
-namespace FrameworkBO.Server.DravaTo.Payloads
+namespace FrameworkBO.Server.InteliChart.Payloads
 {
     /// <summary>
     /// Turns out-of-date staff users into save messages tied to this practice only. A user who is
     /// missing a first or last name is still added, but marked as locally rejected.
     /// </summary>
-    public class SaveUser : PayloadsBaseWithLoopErrorHandling, IDravaToPayloads, IServiceInstanceWithInstanceId
+    public class SaveUser : PayloadsBaseWithLoopErrorHandling, IInteliChartPayloads, IServiceInstanceWithInstanceId
     {
         private readonly IVendorPracticeIdService _vendorPracticeIdService;
-        public SaveUser(IAppServerDbContext dbContextProvider, IPayloadBaseService payloadBaseService, IDravaToLogger logger, IVendorPracticeIdService vendorPracticeIdService, IDravaToIcMessageLogger dravaToIcMessageLogger) : base(dbContextProvider, payloadBaseService, logger, dravaToIcMessageLogger)
+        public SaveUser(IAppServerDbContext dbContextProvider, IPayloadBaseService payloadBaseService, IInteliChartLogger logger, IVendorPracticeIdService vendorPracticeIdService, IInteliChartIcMessageLogger dravaToIcMessageLogger) : base(dbContextProvider, payloadBaseService, logger, dravaToIcMessageLogger)
         {
             _vendorPracticeIdService = vendorPracticeIdService;
         }
-        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, DravaToSendResultDetails srd, T viewObject)
+        public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
             // The cast gives null for any other type, and the read of PersonUid would then throw.
             var user = viewObject as UserPRM_OutOfDate_DTO;
@@ -37,7 +37,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
             srd.PayloadContexts.Add(payloadContext);
         }
 
-        public override void MapAndAddPayload<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, DravaToSendResultDetails srd, T viewObject)
+        public override void MapAndAddPayload<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
             var user = viewObject as UserPRM_OutOfDate_DTO;
             var saveUserDto = new SaveUserDto
@@ -71,7 +71,7 @@ namespace FrameworkBO.Server.DravaTo.Payloads
             srd.PayloadContexts.Add(payloadContext);
         }
 
-        public override DravaToSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
+        public override InteliChartSendResultDetails CreatePayloads(IcProcessorDto icProcessorDto)
         {
             // An empty or null list returns the result details unchanged.
             var (users, dravaToSendResultDetails) = GetOutOfDateList<UserPRM_OutOfDate_DTO>(icProcessorDto);

@@ -1,5 +1,5 @@
 using cyviRix.FrameworkBO.DravaTo.Models;
-using FrameworkBO.Server.DravaTo.PatientInteraction;
+using FrameworkBO.Server.InteliChart.PatientInteraction;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using Newtonsoft.Json;
@@ -7,10 +7,10 @@ using AppService.Frameworks.Validation;
 using Neo.Core;
 using System;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
-using FrameworkBO.Server.DravaTo.Infrastructure;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Models;
 
-namespace FrameworkBO.Server.DravaTo.Messages.Importing
+namespace FrameworkBO.Server.InteliChart.Messages.Importing
 {
     /// <summary>
     /// Imports a demographics update JSON payload as an inbox message for the patient found by
@@ -18,7 +18,7 @@ namespace FrameworkBO.Server.DravaTo.Messages.Importing
     /// </summary>
     public class IcDemographicUpdateImporter : IIcMessageUpdateImporter, cyviRix.FrameworkBO.Util.ServiceUtils.IServiceInstanceWithInstanceId
     {
-        private readonly IDravaToLogger _logger;
+        private readonly IInteliChartLogger _logger;
         private readonly IDemographicUpdateMessageCreator _demographicUpdateMessageCreator;
         private readonly IAppServerDbContext _dbContextProvider;
 
@@ -27,7 +27,7 @@ namespace FrameworkBO.Server.DravaTo.Messages.Importing
         public IcDemographicUpdateImporter(
             IAppServerDbContext dbContextProvider,
             IDemographicUpdateMessageCreator demographicUpdateMessageCreator,
-            IDravaToLogger logger)
+            IInteliChartLogger logger)
         {
             this._demographicUpdateMessageCreator = demographicUpdateMessageCreator;
             this._dbContextProvider = dbContextProvider;

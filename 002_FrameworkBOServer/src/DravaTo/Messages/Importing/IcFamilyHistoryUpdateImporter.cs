@@ -1,5 +1,5 @@
 using cyviRix.FrameworkBO.DravaTo.Models;
-using FrameworkBO.Server.DravaTo.PatientInteraction;
+using FrameworkBO.Server.InteliChart.PatientInteraction;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using Newtonsoft.Json;
@@ -7,10 +7,10 @@ using AppService.Frameworks.Validation;
 using Neo.Core;
 using System;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
-using FrameworkBO.Server.DravaTo.Infrastructure;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Models;
 
-namespace FrameworkBO.Server.DravaTo.Messages.Importing
+namespace FrameworkBO.Server.InteliChart.Messages.Importing
 {
     /// <summary>
     /// Imports a family history update JSON payload as an inbox message for the patient found by
@@ -20,13 +20,13 @@ namespace FrameworkBO.Server.DravaTo.Messages.Importing
     {
         private readonly IFamilyHistoryUpdateMessageCreator _familyHistoryUpdateMessageCreator;
         private readonly IAppServerDbContext _dbContextProvider;
-        private readonly IDravaToLogger _logger;
+        private readonly IInteliChartLogger _logger;
 
         public string InstanceId => "FamilyHistoryUpdateImporter";
 
         public IcFamilyHistoryUpdateImporter(IAppServerDbContext dbContextProvider, 
             IFamilyHistoryUpdateMessageCreator familyHistoryUpdateMessageCreator,
-            IDravaToLogger logger)
+            IInteliChartLogger logger)
         {
             this._familyHistoryUpdateMessageCreator = familyHistoryUpdateMessageCreator;
             this._dbContextProvider = dbContextProvider;

@@ -1,19 +1,19 @@
 using cyviRix.FrameworkBO.DravaTo.Models;
-using FrameworkBO.Server.DravaTo.PatientInteraction;
+using FrameworkBO.Server.InteliChart.PatientInteraction;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using Newtonsoft.Json;
 using Neo.Core;
 using System;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
-using FrameworkBO.Server.DravaTo.Infrastructure;
+using FrameworkBO.Server.InteliChart.Infrastructure;
 using AppService.Frameworks.Validation;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 
 
 
-namespace FrameworkBO.Server.DravaTo.Messages.Importing
+namespace FrameworkBO.Server.InteliChart.Messages.Importing
 {
     /// <summary>
     /// Receives a self registered account in json, looks for a matching active patient
@@ -21,14 +21,14 @@ namespace FrameworkBO.Server.DravaTo.Messages.Importing
     /// </summary>
     public class IcSelfRegisteredAccountUpdateImporter : IIcMessageUpdateImporter, IServiceInstanceWithInstanceId
     {
-        private readonly IDravaToLogger _logger;
+        private readonly IInteliChartLogger _logger;
         private readonly IAppServerDbContext _dbContextProvider;
         private readonly INewSelfRegisteredAccountUpdateMessageCreator _selfRegisteredAccountMessageCreator;
         private readonly INewSelfRegisteredAccountService _selfRegisteredAccountService;
 
         public string InstanceId => "SelfRegistrationUpdateImporter";
 
-        public IcSelfRegisteredAccountUpdateImporter(IAppServerDbContext dbContextProvider, INewSelfRegisteredAccountUpdateMessageCreator selfRegisteredAccountMessageCreator, IDravaToLogger logger, INewSelfRegisteredAccountService selfRegisteredAccountService)
+        public IcSelfRegisteredAccountUpdateImporter(IAppServerDbContext dbContextProvider, INewSelfRegisteredAccountUpdateMessageCreator selfRegisteredAccountMessageCreator, IInteliChartLogger logger, INewSelfRegisteredAccountService selfRegisteredAccountService)
         {
             this._logger = logger;
             this._dbContextProvider = dbContextProvider;

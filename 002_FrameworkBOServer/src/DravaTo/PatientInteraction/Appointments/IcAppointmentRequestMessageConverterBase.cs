@@ -8,7 +8,7 @@ using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Extensions;
 
-namespace FrameworkBO.Server.DravaTo.PatientInteraction.Appointments
+namespace FrameworkBO.Server.InteliChart.PatientInteraction.Appointments
 {
     /// <summary>
     /// Lookups cache the loaded entity on the parameters object, so a second call with a different

@@ -3,11 +3,11 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using cyviRix.FrameworkBO.DravaTo.Messages;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Models;
 using Neo.Core;
 
 
-namespace FrameworkBO.Server.DravaTo.PatientInteraction.Appointments
+namespace FrameworkBO.Server.InteliChart.PatientInteraction.Appointments
 {
     public class IcAppointmentRequestToMessageConverter:IcAppointmentRequestMessageConverterBase ,IIcAppointmentRequestToMessageConverter
     { 

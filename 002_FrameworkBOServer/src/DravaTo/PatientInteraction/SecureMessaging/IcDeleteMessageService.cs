@@ -1,9 +1,9 @@
 using FrameworkBO.Server.Interfaces.DravaTo;
-using FrameworkBO.Server.DravaTo.Interfaces;
-using FrameworkBO.Server.DravaTo.Models;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.FrameworkBO.DravaTo.Models;
 
-namespace FrameworkBO.Server.DravaTo.PatientInteraction.SecureMessaging
+namespace FrameworkBO.Server.InteliChart.PatientInteraction.SecureMessaging
 {
     public class IcDeleteMessageService : IIcDeleteMessageEndpointService,IIcDeleteMessageService
     {
