@@ -14,6 +14,11 @@ namespace cyviRix.Framework.Context
             Database = database;
         }
 
+        /// <summary>A database named by its DBContextString ("server:database").</summary>
+        public DBContext(string dbContextString) : this(dbContextString.Substring(0, dbContextString.LastIndexOf(':')), dbContextString.Substring(dbContextString.LastIndexOf(':') + 1))
+        {
+        }
+
         public string Database { get; set; }
 
         public string ConnectString
