@@ -8,5 +8,8 @@ namespace cyviRix.FrameworkBO.Services.Financials.Models
         Undefined      = 0x0
       , Claim          = 0x1
       , Statement      = 0x2      
+      , ClaimClearingHouse = 0x3
+      , EmedixClaimMgmtEmail = 0x4
+      , HttpClaimClearinghouseCredential = 0x5
     }
 }
