@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.ServerLogging;
+using NotificationLogging = cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 

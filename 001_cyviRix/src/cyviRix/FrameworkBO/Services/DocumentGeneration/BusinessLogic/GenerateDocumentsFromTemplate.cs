@@ -11,7 +11,7 @@ using FrameworkBO.MobileNeo;
 using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Types;
 using cyviRix.FrameworkBO.Services.DocumentGeneration.Interfaces;
-using NotificationLogging = cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
+using NotificationLogging = cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.GenericBusinessObject;
 

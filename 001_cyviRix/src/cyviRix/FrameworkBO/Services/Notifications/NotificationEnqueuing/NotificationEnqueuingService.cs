@@ -5,6 +5,7 @@ namespace cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing
 
     using cyviRix.FrameworkBO.Services.Notifications.Models;
     using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
+    using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 
     using cyviRix.FrameworkBO.Services.Notifications.NotificationEnqueuing.BusinessLogic;
     using cyviRix.FrameworkBO.Services.Notifications.Interfaces;

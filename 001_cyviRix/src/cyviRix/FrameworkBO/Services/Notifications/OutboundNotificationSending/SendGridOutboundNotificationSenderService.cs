@@ -14,6 +14,7 @@ namespace cyviRix.FrameworkBO.Services.Notifications.OutboundNotificationSending
     using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces;
     using cyviRix.FrameworkBO.Services.Notifications.Models;
     using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
+    using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 
     using EmailAddress = cyviRix.FrameworkBO.Services.Email.Models.EmailAddress;
     using Email = cyviRix.FrameworkBO.Services.Email.Models.Email;

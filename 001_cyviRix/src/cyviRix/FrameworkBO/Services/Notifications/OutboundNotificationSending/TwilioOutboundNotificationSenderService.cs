@@ -11,6 +11,7 @@ namespace cyviRix.FrameworkBO.Services.Notifications.OutboundNotificationSending
     using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
     using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces;
     using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
+    using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
     using cyviRix.FrameworkBO.Util.Notifications.Twilio;
     using cyviRix.FrameworkBO.Util.SMSServices;
 

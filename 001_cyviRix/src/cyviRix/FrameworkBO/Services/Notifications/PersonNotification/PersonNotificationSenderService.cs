@@ -6,6 +6,7 @@ using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Services.Notifications.PersonNotification.Interfaces;
 using cyviRix.Framework.Types;
 using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
+using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.PersonNotification
 {

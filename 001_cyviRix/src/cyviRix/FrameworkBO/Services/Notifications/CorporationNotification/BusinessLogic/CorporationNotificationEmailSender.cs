@@ -13,6 +13,7 @@ using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.
 using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Models;
 using cyviRix.FrameworkBO.Services.Notifications.PersonNotification.Interfaces;
 using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
+using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.CorporationNotification.BusinessLogic
 {

@@ -10,6 +10,7 @@ using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Models;
 using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
+using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.CorporationNotification.BusinessLogic
 {

@@ -2,6 +2,7 @@ using System;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces;
 using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
+using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.ApplicationEvents
 {
