@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class AddressHistory : EntityObject
     {
-        public Address Address1 { get { return GetRelatedObject<Address>("Address1Uid"); } set { SetRelatedObject("Address1Uid", value); } }
+        public Address Address1 { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public Guid AddressTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime EndDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime EndDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
@@ -23,8 +23,6 @@ namespace cyviRix.Prm.BusinessObject
         {
             PersonUid = person.PersonUid;
             StartDateTimeNull = DateTime.Now;
-            if (Address1 == null)
-                Address1 = Context.CreateObject<Address>();
             Address1.CopyFrom(person.Address1);
         }
     }

@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class Corporation : EntityObject
     {
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
+        public Address Address { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public string CorpNotes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid CorporationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Email1 { get { return GetValue<string>(); } set { SetValue(value); } }

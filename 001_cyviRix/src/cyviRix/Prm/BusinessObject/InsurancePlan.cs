@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class InsurancePlan : EntityObject
     {
-        public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
+        public Address Address { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public ChcInsurancePlan ChcInsurancePlanInsurancePlan { get { return GetInverseObject<ChcInsurancePlan>("InsurancePlanUid"); } }
         public InsuranceCarrier InsuranceCarrier { get { return GetRelatedObject<InsuranceCarrier>("InsuranceCarrierUid"); } set { SetRelatedObject("InsuranceCarrierUid", value); } }
         public Guid InsuranceCarrierUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

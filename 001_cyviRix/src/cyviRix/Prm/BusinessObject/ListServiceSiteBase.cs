@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class ListServiceSiteBase : EntityObject
     {
-        public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
+        public Address Address { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public string Email1 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Email2 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }

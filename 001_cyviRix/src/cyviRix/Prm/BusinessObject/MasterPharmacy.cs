@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     public class MasterPharmacy : EntityObject
     {
         public Guid MasterPharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
+        public Address Address { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public int BINLocationNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public string CrossStreet { get { return GetValue<string>(); } set { SetValue(value); } }
         public int DEANumber { get { return GetValue<int>(); } set { SetValue(value); } }

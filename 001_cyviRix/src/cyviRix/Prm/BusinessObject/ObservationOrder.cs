@@ -11,16 +11,16 @@ namespace cyviRix.Prm.BusinessObject
         public string AbnormalFlagCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public string AddendumNotes { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime ApproveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string ApproveProvider { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Provider ApproveProvider { get { return GetRelatedObject<Provider>("ApproveProviderUid"); } set { SetRelatedObject("ApproveProviderUid", value); } }
         public Guid ApproveProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListAttachmentType AttachmentType { get { return GetRelatedObject<ListAttachmentType>("AttachmentTypeUid"); } set { SetRelatedObject("AttachmentTypeUid", value); } }
         public Guid AttachmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CaseTypePhaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CreatedBy { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime CreatedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public int CyvirixAccessionNumber { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string CyvirixAccessionNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime? ExtractDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public DateTime? ExtractDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate ExtractDateTime { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDetached { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid LabSourceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -30,22 +30,22 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<MessageHL7> MessageHL7ObservationOrder { get { return GetRelatedObjects<MessageHL7>("ObservationOrderUid"); } }
         public ListMessageUrgency MessageUrgency { get { return GetRelatedObject<ListMessageUrgency>("MessageUrgencyUid"); } set { SetRelatedObject("MessageUrgencyUid", value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Observation { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListObservationItem Observation { get { return GetRelatedObject<ListObservationItem>("ObservationUid"); } set { SetRelatedObject("ObservationUid", value); } }
         public Guid ObservationOrderResultStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ObservationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public IEntityObjectList<ObservationValue> ObservationValueObservationOrder { get { return GetRelatedObjects<ObservationValue>("ObservationOrderUid"); } }
-        public DateTime? OrderDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public string OrderProvider { get { return GetValue<string>(); } set { SetValue(value); } }
+        public NeoDate OrderDateTime { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
+        public Provider OrderProvider { get { return GetRelatedObject<Provider>("OrderProviderUid"); } set { SetRelatedObject("OrderProviderUid", value); } }
         public Guid OrderProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime PerformDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public DateTime? PerformDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate PerformDateTime { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public Guid PerformProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime? ReceiveDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate ReceiveDateTime { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public IEntityObjectList<RelAttachmentGroup> RelAttachmentGroupObservationOrder { get { return GetRelatedObjects<RelAttachmentGroup>("ObservationOrderUid"); } }
-        public DateTime? ResultDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate ResultDateTime { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public int ResultStatusID { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string ResultStatusIDNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int? ResultStatusIDNull { get { return GetValue<int?>("ResultStatusID"); } set { SetValue(value, "ResultStatusID"); } }
         public Guid ResultingDpnGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ResultingDpnXml { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ResultingUserDefinedProcedureNoteText { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -10,8 +10,8 @@ namespace cyviRix.Prm.BusinessObject
         public string AuthorizationCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CaseNum { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CaseNumNull { get { return GetValue<string>(); } set { SetValue(value); } }
-        public int CaseType { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string CaseTypePhase { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMisc CaseType { get { return GetRelatedObject<ListMisc>("CaseTypeUid"); } set { SetRelatedObject("CaseTypeUid", value); } }
+        public ListMisc CaseTypePhase { get { return GetRelatedObject<ListMisc>("CaseTypePhaseUid"); } set { SetRelatedObject("CaseTypePhaseUid", value); } }
         public Guid CaseTypePhaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CaseTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime EndDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }

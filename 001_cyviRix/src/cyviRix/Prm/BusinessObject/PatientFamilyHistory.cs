@@ -8,8 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid PatientFamilyHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string BirthTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string DeathTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public TimeFrame BirthTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
+        public TimeFrame DeathTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public ListHxRelationship HxRelationship { get { return GetRelatedObject<ListHxRelationship>("HxRelationshipUid"); } set { SetRelatedObject("HxRelationshipUid", value); } }
         public Guid HxRelationshipUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime InactiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }

@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid PatientFamilyHistoryDiseaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string AgeAtOnsetTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public TimeFrame AgeAtOnsetTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public bool Denies { get { return GetValue<bool>(); } set { SetValue(value); } }
         public ListDisease Disease { get { return GetRelatedObject<ListDisease>("DiseaseUid"); } set { SetRelatedObject("DiseaseUid", value); } }
         public Guid DiseaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

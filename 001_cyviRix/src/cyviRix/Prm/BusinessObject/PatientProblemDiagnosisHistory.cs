@@ -39,7 +39,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime OnsetDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string OnsetTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public TimeFrame OnsetTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public string PK { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListProblemStatus ProblemStatus { get { return GetRelatedObject<ListProblemStatus>("ProblemStatusUid"); } set { SetRelatedObject("ProblemStatusUid", value); } }
@@ -48,7 +48,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? RecordDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public DateTime? RecordDateTimeNull { get { return GetValue<DateTime?>("RecordDateTime"); } set { SetValue(value, "RecordDateTime"); } }
-        public string ResolvedTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public TimeFrame ResolvedTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public int Sequence { get { return GetValue<int>(); } set { SetValue(value); } }
         public string SnomedCTConceptIdNull { get { return GetValue<string>(); } set { SetValue(value); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }

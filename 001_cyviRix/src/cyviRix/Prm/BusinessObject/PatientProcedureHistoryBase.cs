@@ -12,11 +12,11 @@ namespace cyviRix.Prm.BusinessObject
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid HistoryGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string NegationReason { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMisc NegationReason { get { return GetRelatedObject<ListMisc>("NegationReasonUid"); } set { SetRelatedObject("NegationReasonUid", value); } }
         public Guid NegationReasonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PatientProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string PerformTimeFrame { get { return GetValue<string>(); } set { SetValue(value); } }
+        public TimeFrame PerformTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public string ShortDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public string TermName { get { return GetValue<string>(); } set { SetValue(value); } }
         public static class FieldNames { public const string FullDescription = "FullDescription"; public const string Notes = "Notes"; public const string PerformTimeFrame = "PerformTimeFrame"; }

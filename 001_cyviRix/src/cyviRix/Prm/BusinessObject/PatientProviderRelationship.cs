@@ -15,7 +15,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public IEntityObjectList<PatientReferral> PatientReferralPatientProviderRelationship { get { return GetRelatedObjects<PatientReferral>("PatientProviderRelationshipUid"); } }
         public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
-        public int ProviderCareType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public ListMisc ProviderCareType { get { return GetRelatedObject<ListMisc>("ProviderCareTypeUid"); } set { SetRelatedObject("ProviderCareTypeUid", value); } }
         public Guid ProviderCareTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ServiceSite ServiceSite { get { return GetRelatedObject<ServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }

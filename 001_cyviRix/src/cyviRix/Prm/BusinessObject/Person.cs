@@ -8,8 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public IEntityObjectList<Account> AccountPerson { get { return GetRelatedObjects<Account>("PersonUid"); } }
-        public string Address1 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Address Address2 { get { return GetRelatedObject<Address>("Address2Uid"); } set { SetRelatedObject("Address2Uid", value); } }
+        public Address Address1 { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
+        public Address Address2 { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public string Age { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid AgeGroup { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int AgeInDays { get { return GetValue<int>(); } set { SetValue(value); } }

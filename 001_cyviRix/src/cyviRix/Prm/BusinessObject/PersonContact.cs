@@ -8,7 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid PersonContactUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ContactPerson { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ContactRelationship { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMisc ContactRelationship { get { return GetRelatedObject<ListMisc>("ContactRelationshipUid"); } set { SetRelatedObject("ContactRelationshipUid", value); } }
+        public Guid ContactRelationshipUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public const string CurrentEntityName = "PersonContact";
     }

@@ -11,18 +11,18 @@ namespace cyviRix.Prm.BusinessObject
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public Employer Employer { get { return GetRelatedObject<Employer>("EmployerUid"); } set { SetRelatedObject("EmployerUid", value); } }
         public Guid EmployerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string EmploymentStatus { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMisc EmploymentStatus { get { return GetRelatedObject<ListMisc>("EmploymentStatusUid"); } set { SetRelatedObject("EmploymentStatusUid", value); } }
         public Guid EmploymentStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? EndDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public DateTime EndFuzzyDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public TimeFrame EndFuzzyDate { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public ListIndustry Industry { get { return GetRelatedObject<ListIndustry>("IndustryUid"); } set { SetRelatedObject("IndustryUid", value); } }
         public Guid IndustryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string Occupation { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMisc Occupation { get { return GetRelatedObject<ListMisc>("OccupationUid"); } set { SetRelatedObject("OccupationUid", value); } }
         public Guid OccupationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? StartDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public DateTime StartFuzzyDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public TimeFrame StartFuzzyDate { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
     }
 
     public class PersonEmployerFactory : ObjectFactory<PersonEmployer>

@@ -15,8 +15,6 @@ namespace cyviRix.Prm.BusinessObject
 
         public Guid PracticeSettingsUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Guid? MainAddressUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
-        public Guid? BillingAddressUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public int InTimeZoneAdj { get { return GetValue<int>(); } set { SetValue(value); } }
         public bool ObserveDaylightSavings { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid DefaultSystemARBatchOwnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -39,8 +37,8 @@ namespace cyviRix.Prm.BusinessObject
         /// <summary>The XML column of message routing, read as its routing entries; null when the column is empty.</summary>
         public PatientMessagesToUserGroup RoutePatientMessages { get { return PatientMessagesToUserGroup.FromXml(GetValue<string>()); } set { SetValue(value?.ToString()); } }
 
-        public Address MainAddress { get { return GetRelatedObject<Address>("MainAddressUid"); } set { SetRelatedObject("MainAddressUid", value); } }
-        public Address BillingAddress { get { return GetRelatedObject<Address>("BillingAddressUid"); } set { SetRelatedObject("BillingAddressUid", value); } }
+        public Address MainAddress { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
+        public Address BillingAddress { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public Phone MainPhone { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
 
         /// <summary>

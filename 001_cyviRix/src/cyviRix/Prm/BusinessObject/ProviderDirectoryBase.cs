@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public string AccountID { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime ActiveEndTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime ActiveStartTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
+        public Address Address { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public string BackupPortalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CertificateToPrescribe { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ClinicName { get { return GetValue<string>(); } set { SetValue(value); } }

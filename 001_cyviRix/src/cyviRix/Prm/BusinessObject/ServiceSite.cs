@@ -12,13 +12,13 @@ namespace cyviRix.Prm.BusinessObject
         public string FromEmail { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FromName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone1 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone2 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone3 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone4 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Phone Phone1 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone2 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone3 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone4 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public ListServiceSiteType ServiceSiteType { get { return GetRelatedObject<ListServiceSiteType>("ServiceSiteTypeUid"); } set { SetRelatedObject("ServiceSiteTypeUid", value); } }
         public Guid ServiceSiteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public Address Address { get { return GetRelatedObject<Address>("AddressUid"); } set { SetRelatedObject("AddressUid", value); } }
+        public Address Address { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
     }
 }

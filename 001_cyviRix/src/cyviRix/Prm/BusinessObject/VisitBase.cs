@@ -21,7 +21,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime? FaceToFaceTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public string FinancialCenter { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string Historian { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMisc Historian { get { return GetRelatedObject<ListMisc>("HistorianUid"); } set { SetRelatedObject("HistorianUid", value); } }
         public string HistorianRepName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid HistorianUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool IsComplete { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public abstract class VisitPEBase : EntityObject
     {
         public string AddendumNotes { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string BilateralityValue { get { return GetValue<string>(); } set { SetValue(value); } }
+        public BilateralityValues BilateralityValue { get { return GetValue<BilateralityValues>(); } set { SetValue(value); } }
         public int? BilateralityValueNull { get { return GetValue<int?>("BilateralityValue"); } set { SetValue(value, "BilateralityValue"); } }
         public string DisplaySort { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -34,7 +34,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string NegationReason { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMisc NegationReason { get { return GetRelatedObject<ListMisc>("NegationReasonUid"); } set { SetRelatedObject("NegationReasonUid", value); } }
         public Guid NegationReasonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public string OrderInfo { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -43,13 +43,13 @@ namespace cyviRix.Prm.BusinessObject
         public string OrderInfo_LaboratoryOrderCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PQRIMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProcedureCategoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ProcedureModifier1 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedureModifier ProcedureModifier1 { get { return GetRelatedObject<ListProcedureModifier>("ProcedureModifier1Uid"); } set { SetRelatedObject("ProcedureModifier1Uid", value); } }
         public Guid ProcedureModifier1Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ProcedureModifier2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedureModifier ProcedureModifier2 { get { return GetRelatedObject<ListProcedureModifier>("ProcedureModifier2Uid"); } set { SetRelatedObject("ProcedureModifier2Uid", value); } }
         public Guid ProcedureModifier2Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ProcedureModifier3 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedureModifier ProcedureModifier3 { get { return GetRelatedObject<ListProcedureModifier>("ProcedureModifier3Uid"); } set { SetRelatedObject("ProcedureModifier3Uid", value); } }
         public Guid ProcedureModifier3Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ProcedureModifier4 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedureModifier ProcedureModifier4 { get { return GetRelatedObject<ListProcedureModifier>("ProcedureModifier4Uid"); } set { SetRelatedObject("ProcedureModifier4Uid", value); } }
         public Guid ProcedureModifier4Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProcedurePanelUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
