@@ -1,0 +1,257 @@
+// Stands in for the integration hub (the Dralano vault sync URL) and, behind it, SendGrid's v3 API.
+// The product posts one JSON RequestDto per call (Service, Method, Resource, Body, Headers, QueryParams)
+// to the hub's base URL; the hub forwards it to the provider and hands back the provider's answer.
+// This stand-in listens on 127.0.0.1, keeps every request it took, and answers SendGrid calls itself:
+// mail/send is kept as a sent message (202 Accepted, X-Message-Id), suppressions and the event-webhook
+// settings are held in memory. Anything else gets 404.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization.Json;
+using System.Text;
+using System.Threading;
+using System.Xml;
+using System.Xml.Linq;
+
+namespace Stubs.IntegrationHub
+{
+    /// <summary>One request as the hub took it.</summary>
+    public class HubRequest
+    {
+        public string Service { get; set; }
+        public string Method { get; set; }
+        public string Resource { get; set; }
+        public string Body { get; set; }
+        public string NorsaviaId { get; set; }
+        public Dictionary<string, string> Headers { get; set; }
+        public int StatusCode { get; set; }
+    }
+
+    /// <summary>A message the provider accepted on mail/send.</summary>
+    public class HubSentMessage
+    {
+        public string MessageId { get; set; }
+        public string Body { get; set; }
+        public List<string> To { get; set; }
+        public string From { get; set; }
+        public string Subject { get; set; }
+    }
+
+    public class IntegrationHubStandIn : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly object _lock = new object();
+        private readonly Dictionary<string, long> _globalSuppressions = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<int, Dictionary<string, long>> _groupSuppressions = new Dictionary<int, Dictionary<string, long>>();
+        private string _eventSettings = "{\"enabled\":false,\"url\":\"\"}";
+        private Thread _thread;
+
+        public List<HubRequest> Requests { get; } = new List<HubRequest>();
+        public List<HubSentMessage> SentMessages { get; } = new List<HubSentMessage>();
+
+        /// <summary>The base URL the product posts to (its DralanoVaultSyncUrl / TransmissionConfiguration.DralanoVaultURL).</summary>
+        public string Url { get; private set; }
+
+        public IntegrationHubStandIn(int port = 0)
+        {
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Url = "http://127.0.0.1:" + port + "/";
+            _listener.Prefixes.Add(Url);
+        }
+
+        public IntegrationHubStandIn Start()
+        {
+            _listener.Start();
+            _thread = new Thread(Loop) { IsBackground = true, Name = "IntegrationHubStandIn" };
+            _thread.Start();
+            return this;
+        }
+
+        public void Dispose()
+        {
+            try { _listener.Close(); } catch (ObjectDisposedException) { }
+        }
+
+        private void Loop()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = _listener.GetContext(); }
+                catch (Exception) { return; }
+                try { Handle(context); }
+                catch (Exception ex) { Write(context.Response, 500, ex.Message, null); }
+            }
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            string json;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) { json = reader.ReadToEnd(); }
+            var dto = ParseJson(json);
+            var request = new HubRequest
+            {
+                Service = Text(dto, "Service"),
+                Method = (Text(dto, "Method") ?? "GET").ToUpperInvariant(),
+                Resource = (Text(dto, "Resource") ?? string.Empty).Trim('/'),
+                Body = Text(dto, "Body"),
+                NorsaviaId = Text(dto, "NorsaviaId"),
+                Headers = (dto.Element("Headers")?.Elements() ?? Enumerable.Empty<XElement>())
+                    .GroupBy(h => Text(h, "Key") ?? string.Empty).ToDictionary(g => g.Key, g => Text(g.Last(), "Value"))
+            };
+            string messageId = null;
+            string answer = null;
+            int status;
+            lock (_lock)
+            {
+                status = string.Equals(request.Service, "SENDGRID", StringComparison.OrdinalIgnoreCase)
+                    ? SendGrid(request, out answer, out messageId)
+                    : 404;
+                request.StatusCode = status;
+                Requests.Add(request);
+            }
+            Write(context.Response, status, answer, messageId);
+        }
+
+        private int SendGrid(HubRequest request, out string answer, out string messageId)
+        {
+            answer = null;
+            messageId = null;
+            var parts = request.Resource.Split('/');
+            var now = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+            if (request.Resource == "mail/send" && request.Method == "POST")
+            {
+                var mail = ParseJson(request.Body);
+                messageId = Guid.NewGuid().ToString("N");
+                SentMessages.Add(new HubSentMessage
+                {
+                    MessageId = messageId,
+                    Body = request.Body,
+                    From = Text(mail.Element("from"), "email"),
+                    Subject = Text(mail, "subject"),
+                    To = (mail.Element("personalizations")?.Elements() ?? Enumerable.Empty<XElement>())
+                        .SelectMany(p => p.Element("to")?.Elements() ?? Enumerable.Empty<XElement>())
+                        .Select(t => Text(t, "email")).ToList()
+                });
+                return 202;
+            }
+            if (request.Resource == "user/webhooks/event/settings")
+            {
+                if (request.Method == "PATCH") { _eventSettings = request.Body; }
+                answer = _eventSettings;
+                return 200;
+            }
+            if (request.Resource == "suppression/unsubscribes" && request.Method == "GET")
+            {
+                answer = "[" + string.Join(",", _globalSuppressions.Select(s => "{\"email\":" + Quote(s.Key) + ",\"created\":" + s.Value + "}")) + "]";
+                return 200;
+            }
+            if (request.Resource == "asm/suppressions" && request.Method == "GET")
+            {
+                answer = "[" + string.Join(",", _groupSuppressions.SelectMany(g => g.Value.Select(s =>
+                    "{\"email\":" + Quote(s.Key) + ",\"group_id\":" + g.Key + ",\"group_name\":" + Quote("Group " + g.Key) + ",\"created_at\":" + s.Value + "}"))) + "]";
+                return 200;
+            }
+            if (parts.Length >= 3 && parts[0] == "asm" && parts[1] == "suppressions" && parts[2] == "global")
+            {
+                var list = _globalSuppressions;
+                return Suppression(request, list, parts.Length == 4 ? parts[3] : null, now, out answer);
+            }
+            if (parts.Length >= 3 && parts[0] == "asm" && parts[1] == "suppressions" && request.Method == "GET")
+            {
+                answer = "{\"suppressions\":[" + string.Join(",", _groupSuppressions.Select(g =>
+                    "{\"id\":" + g.Key + ",\"name\":" + Quote("Group " + g.Key) + ",\"suppressed\":" + (g.Value.ContainsKey(parts[2]) ? "true" : "false") + "}")) + "]}";
+                return 200;
+            }
+            int groupId;
+            if (parts.Length >= 4 && parts[0] == "asm" && parts[1] == "groups" && parts[3] == "suppressions" && int.TryParse(parts[2], out groupId))
+            {
+                Dictionary<string, long> list;
+                if (!_groupSuppressions.TryGetValue(groupId, out list))
+                {
+                    list = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
+                    _groupSuppressions.Add(groupId, list);
+                }
+                if (request.Method == "GET" && parts.Length == 4)
+                {
+                    answer = "[" + string.Join(",", list.Keys.Select(Quote)) + "]";
+                    return 200;
+                }
+                return Suppression(request, list, parts.Length == 5 ? parts[4] : null, now, out answer);
+            }
+            return 404;
+        }
+
+        /// <summary>POST adds the body's recipient_emails (201), GET reads one address (200), DELETE removes it (204).</summary>
+        private static int Suppression(HubRequest request, Dictionary<string, long> list, string email, long now, out string answer)
+        {
+            answer = null;
+            if (request.Method == "POST" && email == null)
+            {
+                var emails = (ParseJson(request.Body).Element("recipient_emails")?.Elements() ?? Enumerable.Empty<XElement>()).Select(e => e.Value).ToList();
+                foreach (var added in emails) { list[added] = now; }
+                answer = "{\"recipient_emails\":[" + string.Join(",", emails.Select(Quote)) + "]}";
+                return 201;
+            }
+            if (request.Method == "GET" && email != null)
+            {
+                answer = list.ContainsKey(email) ? "{\"recipient_email\":" + Quote(email) + "}" : "{}";
+                return 200;
+            }
+            if (request.Method == "DELETE" && email != null)
+            {
+                list.Remove(email);
+                return 204;
+            }
+            return 404;
+        }
+
+        private static void Write(HttpListenerResponse response, int status, string body, string messageId)
+        {
+            response.StatusCode = status;
+            if (messageId != null) { response.AddHeader("X-Message-Id", messageId); }
+            var bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
+            if (bytes.Length > 0) { response.ContentType = "application/json"; }
+            response.ContentLength64 = bytes.Length;
+            response.OutputStream.Write(bytes, 0, bytes.Length);
+            response.Close();
+        }
+
+        /// <summary>JSON as the framework's JSON-to-XML mapping (objects: elements per member; arrays: item elements).</summary>
+        private static XElement ParseJson(string json)
+        {
+            if (string.IsNullOrWhiteSpace(json)) { return new XElement("root"); }
+            using (var reader = JsonReaderWriterFactory.CreateJsonReader(Encoding.UTF8.GetBytes(json), XmlDictionaryReaderQuotas.Max))
+            {
+                return XElement.Load(reader);
+            }
+        }
+
+        private static string Text(XElement element, string name)
+        {
+            var child = element?.Element(name);
+            return child == null || (string)child.Attribute("type") == "null" ? null : child.Value;
+        }
+
+        private static string Quote(string value)
+        {
+            var sb = new StringBuilder("\"");
+            foreach (var c in value)
+            {
+                if (c == '"' || c == '\\') { sb.Append('\\').Append(c); }
+                else if (c < ' ') { sb.Append("\\u").Append(((int)c).ToString("x4")); }
+                else { sb.Append(c); }
+            }
+            return sb.Append('"').ToString();
+        }
+    }
+}
