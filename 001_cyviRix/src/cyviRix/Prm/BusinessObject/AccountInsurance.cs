@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid AccountInsuranceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public AccountPeriod AccountPeriod { get { return GetRelatedObject<AccountPeriod>("AccountPeriodUid"); } set { SetRelatedObject("AccountPeriodUid", value); } }
         public Guid AccountPeriodUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string CurrentEntityName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string CurrentEntityName = "AccountInsurance";
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public PersonInsurancePlan PersonInsurancePlan { get { return GetRelatedObject<PersonInsurancePlan>("PersonInsurancePlanUid"); } set { SetRelatedObject("PersonInsurancePlanUid", value); } }
         public Guid PersonInsurancePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -8,7 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid AppointmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Blocking { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string ChargeCancelationProcedure { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedure ChargeCancelationProcedure { get { return GetRelatedObject<ListProcedure>("ChargeCancelationProcedureUid"); } set { SetRelatedObject("ChargeCancelationProcedureUid", value); } }
+        public Guid? ChargeCancelationProcedureUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public string Color { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Duration { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -7,11 +7,12 @@ namespace cyviRix.Prm.BusinessObject
     public class ListCalendar : EntityObject
     {
         public Guid CalendarUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string CalendarUtilities { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid DefaultProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid DefaultServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string DisplayInterval { get { return GetValue<string>(); } set { SetValue(value); } }
+        public double DisplayInterval { get { return GetValue<double>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>Template and opening-hour look-ups of this calendar.</summary>
+        public CalendarUtilities CalendarUtilities { get { return new CalendarUtilities(this); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string TimeZone { get { return GetValue<string>(); } set { SetValue(value); } }
     }

@@ -7,6 +7,46 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class MedicationSIG : MedicationSIGBase
     {
+        /// <summary>The first detail of the SIG by display order, null when it has none.</summary>
+        public SIGDetail FirstSIGDetail { get { var details = AllSIGDetailGetSortedList("DisplayOrder"); return details.Count == 0 ? null : details[0]; } }
+
+        /// <summary>The SIG's details sorted by <paramref name="propertyName"/>.</summary>
+        public IEntityObjectList<SIGDetail> AllSIGDetailGetSortedList(string propertyName, SortDirection direction = SortDirection.Ascending)
+        {
+            return SIGDetailMedicationSIG.GetSortedList(propertyName, direction);
+        }
+
+        /// <summary>The earliest start and the latest stop of the SIG's details (the arguments stay as they are when no detail has one).</summary>
+        public void GetOverallStartStopDates(ref DateTime startDate, ref DateTime stopDate)
+        {
+            foreach (SIGDetail detail in SIGDetailMedicationSIG)
+            {
+                if (detail.ItemStartDate.HasValue && (startDate == DateTime.MinValue || detail.ItemStartDate.Value < startDate))
+                    startDate = detail.ItemStartDate.Value;
+                if (!detail.IsDBNullValue("ItemStopDate") && detail.ItemStopDate > stopDate)
+                    stopDate = detail.ItemStopDate;
+            }
+        }
+
+        /// <summary>
+        /// The status of the medication on <paramref name="asOfDate"/>: Refill or Discontinued once discontinued by then
+        /// (Refill when the reason is a refill), Pending before its overall start, past its overall stop Inactive
+        /// (MaintenPastStopDate for a maintenance drug), otherwise Active.
+        /// </summary>
+        public MedicationStatus GetMedicationStatus(DateTime asOfDate)
+        {
+            if (DiscontinueReasonUid != Guid.Empty && (IsDBNullValue("DiscontinueRecordDate") || DiscontinueRecordDate.Date <= asOfDate.Date))
+                return DiscontinueReasonUid == SystemGuid.DiscontinueReason_Refilled ? MedicationStatus.Refill : MedicationStatus.Discontinued;
+            DateTime start = IsDBNullValue("OverallStartDate") ? DateTime.MinValue : OverallStartDate, stop = IsDBNullValue("OverallStopDate") ? DateTime.MinValue : OverallStopDate;
+            if (start == DateTime.MinValue || stop == DateTime.MinValue)
+                GetOverallStartStopDates(ref start, ref stop);
+            if (start != DateTime.MinValue && start.Date > asOfDate.Date)
+                return MedicationStatus.Pending;
+            if (stop != DateTime.MinValue && stop.Date < asOfDate.Date)
+                return IsMaintenanceDrug ? MedicationStatus.MaintenPastStopDate : MedicationStatus.Inactive;
+            return MedicationStatus.Active;
+        }
+
         public ListMedicationRoute GetRoute() { return string.IsNullOrEmpty(Route) ? null : new ListMedicationRouteFactory(Context).FindFirst("Name = {0}", Route); }
         public void SetRoute(ListMedicationRoute route) { Route = route == null ? null : route.Name; }
 

@@ -9,7 +9,6 @@ namespace cyviRix.Prm.BusinessObject
         public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? AdministeredDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public string AllSIGDetail { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string AllSIGDetailGetSortedList { get { return GetValue<string>(); } set { SetValue(value); } }
         public string AuthorCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool BrandMedicallyNecessary { get { return GetValue<bool>(); } set { SetValue(value); } }
         public int Code2ScheduleNumber { get { return GetValue<int>(); } set { SetValue(value); } }
@@ -39,11 +38,8 @@ namespace cyviRix.Prm.BusinessObject
         public string FederalDEAClassCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FindSIGQuantityUnitOfMeasure { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string FirstRelVisitMedication { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string FirstSIGDetail { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FullTextSIG { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GetDrugId { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime GetMedicationStatus { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public DateTime GetOverallStartStopDates { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string HxProvider { get { return GetValue<string>(); } set { SetValue(value); } }
         public string HxSource { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Initials { get { return GetValue<string>(); } set { SetValue(value); } }

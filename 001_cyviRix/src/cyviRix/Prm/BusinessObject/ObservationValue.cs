@@ -17,9 +17,9 @@ namespace cyviRix.Prm.BusinessObject
         public int Length { get { return GetValue<int>(); } set { SetValue(value); } }
         public string MeasurementUnits { get { return GetValue<string>(); } set { SetValue(value); } }
         public decimal MetricValue1 { get { return GetValue<decimal>(); } set { SetValue(value); } }
-        public string MetricValue1Null { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal? MetricValue1Null { get { return GetValue<decimal?>("MetricValue1"); } set { SetValue(value, "MetricValue1"); } }
         public decimal? MetricValue2 { get { return GetValue<decimal?>(); } set { SetValue(value); } }
-        public string MetricValue2Null { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal? MetricValue2Null { get { return GetValue<decimal?>("MetricValue2"); } set { SetValue(value, "MetricValue2"); } }
         public string Modifier1Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid Modifier1Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Modifier2Name { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -17,7 +17,7 @@ namespace cyviRix.Prm.BusinessObject
         public string MedicalRecordNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public IEntityObjectList<PatientCareManagement> PatientCareManagementPatient { get { return GetRelatedObjects<PatientCareManagement>("PatientUid"); } }
         public IEntityObjectList<PatientHMRule> PatientHMRulePatient { get { return GetRelatedObjects<PatientHMRule>("PatientUid"); } }
-        public PatientHistory PatientHistoryPatient { get { return GetInverseObject<PatientHistory>("PatientUid"); } }
+        public PatientHistoryRelation PatientHistoryPatient { get { return GetRelatedObjects<PatientHistory, PatientHistoryRelation>("PatientUid"); } }
         public IEntityObjectList<PatientPharmacy> PatientPharmacyPatient { get { return GetRelatedObjects<PatientPharmacy>("PatientUid"); } }
         public IEntityObjectList<PatientProblemDiagnosisHistory> PatientProblemDiagnosisHistoryPatient { get { return GetRelatedObjects<PatientProblemDiagnosisHistory>("PatientUid"); } }
         public string PatientStory { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -60,7 +60,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PatientCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Patient PatientPerson { get { return GetInverseObject<Patient>("PersonUid"); } }
         public IEntityObjectList<PersonContact> PersonContactPerson { get { return GetRelatedObjects<PersonContact>("PersonUid"); } }
-        public IEntityObjectList<PersonEmployer> PersonEmployerPerson { get { return GetRelatedObjects<PersonEmployer>("PersonUid"); } }
+        public PersonEmployerRelation PersonEmployerPerson { get { return GetRelatedObjects<PersonEmployer, PersonEmployerRelation>("PersonUid"); } }
         public PersonWeb PersonWebPerson { get { return GetInverseObject<PersonWeb>("PersonUid"); } }
         public Phone Phone1 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public bool Phone1MessagingAllowed { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -1,11 +1,7 @@
-using System;
 using Neo.Core;
-using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class PersonEmployerRelation : EntityObject
-    {
-        public Guid PersonEmployerRelationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-    }
+    /// <summary>A to-many relation of PersonEmployer objects (Person.PersonEmployerPerson).</summary>
+    public class PersonEmployerRelation : RelatedObjectList<PersonEmployer> { }
 }

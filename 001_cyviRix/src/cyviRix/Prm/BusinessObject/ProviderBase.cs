@@ -14,7 +14,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool? AutoSendLabOrderMsgsNull { get { return GetValue<bool?>(); } set { SetValue(value); } }
         public string CTP { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool CanSignRx { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public ClaimFormatValue ClaimFormatValueProvider { get { return GetInverseObject<ClaimFormatValue>("ProviderUid"); } }
+        public IEntityObjectList<ClaimFormatValue> ClaimFormatValueProvider { get { return GetRelatedObjects<ClaimFormatValue>("ProviderUid"); } }
         public string ClinicCenter { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ClinicCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string DEA { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -40,7 +40,7 @@ namespace cyviRix.Prm.BusinessObject
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ProviderLicense { get { return GetValue<string>(); } set { SetValue(value); } }
-        public ProviderSignature ProviderSignatureProvider { get { return GetInverseObject<ProviderSignature>("ProviderUid"); } }
+        public IEntityObjectList<ProviderSignature> ProviderSignatureProvider { get { return GetRelatedObjects<ProviderSignature>("ProviderUid"); } }
         public int ROSOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public IEntityObjectList<RelProviderSupervisor> RelProviderSupervisorProvider { get { return GetRelatedObjects<RelProviderSupervisor>("ProviderUid"); } }
         public string RoutePatientMessages { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid AppointmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime Date { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public DateTime? StartTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public int StartTime { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
     public class RelCalendarTemplateHeadDaySlotExcludeFactory : ObjectFactory<RelCalendarTemplateHeadDaySlotExclude>
