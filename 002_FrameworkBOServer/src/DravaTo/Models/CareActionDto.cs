@@ -1,4 +1,3 @@
-using FrameworkBO.Server.InteliChart.Reflection;
 using System.ComponentModel.DataAnnotations;
 
 namespace FrameworkBO.Server.InteliChart.Models

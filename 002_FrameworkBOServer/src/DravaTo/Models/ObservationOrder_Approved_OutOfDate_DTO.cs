@@ -1,8 +1,6 @@
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using System;
 using System.ComponentModel.DataAnnotations;
-using FrameworkBO.Server.InteliChart.Reflection;
-using FrameworkBO.Data;
 
 namespace FrameworkBO.Server.InteliChart.Models
 {

@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using FrameworkBO.Server.InteliChart.Reflection;
-using FrameworkBO.Data;
 
 namespace FrameworkBO.Server.InteliChart.Models
 {

@@ -1,7 +1,6 @@
 using System.Net.Http;
 using System.ComponentModel.DataAnnotations;
 using AppService.Core;
-using FrameworkBO.Server.InteliChart.Reflection;
 
 namespace FrameworkBO.Server.InteliChart.Models
 {

@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.ComponentModel.DataAnnotations;
 using FrameworkBO.Data.Constants;
-using FrameworkBO.Server.InteliChart.Reflection;
 
 namespace FrameworkBO.Server.InteliChart.Models
 {

@@ -1,7 +1,6 @@
 using FrameworkBO.Data.Constants;
 using FrameworkBO.Data.Models;
 using FrameworkBO.Server.InteliChart.Infrastructure;
-using FrameworkBO.Server.InteliChart.Reflection;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

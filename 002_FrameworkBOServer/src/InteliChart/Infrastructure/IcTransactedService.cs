@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.Util.InteliChart;
 using Neo.Core;
 
 using cyviRix.Prm.BusinessObject;

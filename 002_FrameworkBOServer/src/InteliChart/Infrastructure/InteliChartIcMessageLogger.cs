@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.Util.InteliChart;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -17,7 +18,7 @@ using Neo.Database;
 using Neo.Extensions;
 using Newtonsoft.Json;
 using static cyviRix.Framework.Exceptions.ErrorMessage;
-using static cyviRix.Framework.Util.SqlHelper;
+using static cyviRix.FrameworkBO.Util.InteliChart.SqlHelper;
 using static cyviRix.Framework.Util.StringExtensions;
 
 namespace FrameworkBO.Server.InteliChart.Infrastructure

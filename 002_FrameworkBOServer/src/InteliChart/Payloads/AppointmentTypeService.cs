@@ -1,3 +1,6 @@
+using cyviRix.FrameworkBO.Util.InteliChart;
+using System;
+using System.Collections.Generic;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 
@@ -73,8 +76,8 @@ namespace FrameworkBO.Server.InteliChart.Payloads
     AND lat.AllowPatientRequest = 1
     AND lat.Inactive = 0";
 
-			(string contextName, string tableName) = cyviRix.Framework.Util.SqlHelper.GetNames(dbContext.DBContext);
-			return cyviRix.Framework.Util.SqlHelper.SelectSingleResultSet<AppointmentTypeDto>(sql, "@CalendarUid", CalendarUid, (contextName, tableName));
+			(string contextName, string tableName) = cyviRix.FrameworkBO.Util.InteliChart.SqlHelper.GetNames(dbContext.DBContext);
+			return cyviRix.FrameworkBO.Util.InteliChart.SqlHelper.SelectSingleResultSet<AppointmentTypeDto>(sql, "@CalendarUid", CalendarUid, (contextName, tableName));
 		}
 	}
 }

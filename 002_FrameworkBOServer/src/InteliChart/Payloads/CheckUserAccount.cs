@@ -1,3 +1,4 @@
+using System;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 

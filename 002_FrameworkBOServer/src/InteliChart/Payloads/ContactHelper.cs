@@ -1,3 +1,6 @@
+using cyviRix.FrameworkBO.Util.InteliChart;
+using System;
+using System.Collections.Generic;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 

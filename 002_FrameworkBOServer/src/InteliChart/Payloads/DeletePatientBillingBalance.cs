@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.Util.InteliChart;
 using cyviRix.Framework.Interfaces;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;
