@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using AppService.Core.Models.DravaTo;
+using AppService.Core.Models.InteliChart;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;

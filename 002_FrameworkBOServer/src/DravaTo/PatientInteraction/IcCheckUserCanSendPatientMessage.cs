@@ -1,7 +1,7 @@
 using System;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
-using FrameworkBO.Server.Interfaces.DravaTo;
+using FrameworkBO.Server.Interfaces.InteliChart;
 using cyviRix.FrameworkBO.DravaTo.Models;
 
 namespace FrameworkBO.Server.InteliChart.PatientInteraction

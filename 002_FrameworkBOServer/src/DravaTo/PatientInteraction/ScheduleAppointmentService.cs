@@ -1,5 +1,6 @@
 using System;
 using AppService.Core.Models.DravaTo;
+using AppService.Core.Models.InteliChart;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;

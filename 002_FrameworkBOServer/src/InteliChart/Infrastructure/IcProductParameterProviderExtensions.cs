@@ -1,4 +1,5 @@
 using FrameworkBO.Server.Interfaces.Util;
+using FrameworkBO.Server.Interfaces.Caching;
 using Neo.Core;
 using System;
 

@@ -1,4 +1,4 @@
-using FrameworkBO.Server.Interfaces.DravaTo;
+using FrameworkBO.Server.Interfaces.InteliChart;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.FrameworkBO.DravaTo.Models;

@@ -1,0 +1,10 @@
+namespace FrameworkBO.Server.InteliChart.Models
+{
+    /// <summary>
+    /// The portal's answer to a message delete, with its result code.
+    /// </summary>
+    public class DeleteMessageResponse : PollBaseResponse
+    {
+        public string ResultCode { get; set; }
+    }
+}
