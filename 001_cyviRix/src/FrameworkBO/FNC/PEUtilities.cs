@@ -1,3 +1,4 @@
+using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
