@@ -204,6 +204,5 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         List<PatientProblemDiagnosisDto> GetDefaultPatientProblemDiagnosis(Visit visit, int medidIn);
         bool NotesFreeExclusion(ObjectContext oc, string pharmacyNote);
         bool NotesMoveInclusion(ObjectContext oc, string pharmacyNote);
-        string Scrub(object obj);
     }
 }
