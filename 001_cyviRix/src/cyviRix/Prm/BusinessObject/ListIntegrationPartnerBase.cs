@@ -18,7 +18,15 @@ namespace cyviRix.Prm.BusinessObject
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool TestMode { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool TryGetProductCode { get { return GetValue<bool>(); } set { SetValue(value); } }
+        /// <summary>The licence product code the partner needs, null when it needs none.</summary>
+        public string ProductCode { get { return GetValue<string>(); } set { SetValue(value); } }
+
+        /// <summary>The licence product code the partner needs; false when it needs none.</summary>
+        public bool TryGetProductCode(out string productCode)
+        {
+            productCode = ProductCode;
+            return !string.IsNullOrEmpty(productCode);
+        }
         public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
         public const string InactiveColumn = "Inactive";
     }

@@ -6,7 +6,7 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class ListProcedure : EntityObject
+    public class ListProcedure : EntityObject, cyviRix.Prm.BusinessObject.Interfaces.IProcedure
     {
         public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool DefaultDontClaim { get { return GetValue<bool>(); } set { SetValue(value); } }

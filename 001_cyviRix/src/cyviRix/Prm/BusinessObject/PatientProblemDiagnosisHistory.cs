@@ -1,10 +1,12 @@
 using System;
 using Neo.Core;
 using Neo.Framework;
+using cyviRix.Prm.BusinessObject.Interfaces;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class PatientProblemDiagnosisHistory : EntityObject
+    /// <summary>A problem or diagnosis history row; PatientProblem and PatientDXHistory are its two kinds.</summary>
+    public class PatientProblemDiagnosisHistory : EntityObject, IProblemDiagnosisHistory
     {
         public Guid PatientProblemDiagnosisHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
@@ -30,6 +32,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsCurrentHistoryRow { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsPatientInput { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsProcessed { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsPatientProblem { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime LastDiagnosisDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -46,7 +49,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProblemStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime? RecordDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate RecordDateTime { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public DateTime? RecordDateTimeNull { get { return GetValue<DateTime?>("RecordDateTime"); } set { SetValue(value, "RecordDateTime"); } }
         public TimeFrame ResolvedTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public int Sequence { get { return GetValue<int>(); } set { SetValue(value); } }
@@ -54,6 +57,10 @@ namespace cyviRix.Prm.BusinessObject
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
         public int VisitDiagnosisType { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>The row's key.</summary>
+        public Guid ItemUid { get { return Row == null ? Guid.Empty : GetPrimaryKeyValue<Guid>(); } }
+        DateTime IProblemDiagnosisHistory.RecordDateTime { get { return RecordDateTime.HasValue ? RecordDateTime.Value : DateTime.MinValue; } }
     }
 
     public class PatientProblemDiagnosisHistoryFactory : ObjectFactory<PatientProblemDiagnosisHistory>
