@@ -1,0 +1,62 @@
+using System.Linq;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Util.NCPDP;
+
+namespace cyviRix.FrameworkBO.Services.NCPDP
+{
+    /// <summary>
+    /// The members the other PrescribeService parts call that stand in ePrescribeUtil, the static
+    /// version of this service.
+    /// </summary>
+    public partial class PrescribeService
+    {
+        /// <summary>
+        /// Cache for GetRefillResponseHoursStale: read once from the product parameter, 48 when unset.
+        /// </summary>
+        private static int? refillResponseHoursStale;
+
+        private readonly IRxParseDirectionService _rxParseDirectionService = new RxParseDirectionService();
+
+        /// <summary>
+        /// The value as written into a SCRIPT message: "" for null, "True"/"False" for bools,
+        /// otherwise its text with whitespace runs compacted (ePrescribeUtil.Scrub).
+        /// </summary>
+        public string Scrub(object obj)
+        {
+            return ePrescribeUtil.Scrub(obj);
+        }
+
+        public bool HasNotReadyToPrescribeItems(Visit vis)
+        {
+            return ePrescribeUtil.HasNotReadyToPrescribeItems(vis);
+        }
+
+        /// <summary>
+        /// A zip fits ePrescribing when it has at most 9 characters, all digits.
+        /// </summary>
+        private bool zipValidate(string zip)
+        {
+            return zip.Length <= 9 && zip.All(char.IsDigit);
+        }
+
+        /// <summary>
+        /// The NPI with its last digit replaced by the Luhn check digit over the prefix 80840 and
+        /// its first nine digits (as ePrescribeUtil computes it); empty or non-10-character input
+        /// comes back unchanged.
+        /// </summary>
+        private static string LunhCheckDigits(string npi)
+        {
+            if (string.IsNullOrEmpty(npi) || npi.Length != 10)
+            {
+                return npi;
+            }
+            int sum = 24;
+            for (int i = 0; i < npi.Length - 1; i++)
+            {
+                int digit = (npi[i] - '0') * ((i % 2 == 0) ? 2 : 1);
+                sum += digit < 10 ? digit : digit % 10 + 1;
+            }
+            return npi.Substring(0, npi.Length - 1) + ((sum % 10 == 0) ? 0 : 10 - (sum % 10));
+        }
+    }
+}
