@@ -3,6 +3,7 @@ using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 using FrameworkBO.Server.Interfaces.InteliChart;
 using cyviRix.FrameworkBO.DravaTo.Models;
+using cyviRix.FrameworkBO.InteliChart.Models;
 
 namespace FrameworkBO.Server.InteliChart.PatientInteraction
 {

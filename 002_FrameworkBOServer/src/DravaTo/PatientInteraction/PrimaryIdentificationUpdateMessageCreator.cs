@@ -8,6 +8,7 @@ using FrameworkBO.Server.InteliChart.Messages;
 using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.DravaTo.Models;
+using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Util.ValidatorUtils;
 using Neo.Core;
 

@@ -9,6 +9,6 @@ namespace FrameworkBO.Server.InteliChart.Interfaces
         /// SendOnDemand returns the payload context and the result together as a tuple.
         /// </summary>
         PayloadContext CreatePayload(IcProcessorDto icProcessorDto, IcAuthenticationPatientRequest request);
-        (PayloadContext, IcAuthenticationResult) SendOnDemand(IcProcessorDto icProcessorDto, IcAuthenticationPatientRequest request);
+        (PayloadContext payloadContext, IcAuthenticationResult result) SendOnDemand(IcProcessorDto icProcessorDto, IcAuthenticationPatientRequest request);
     }
 }

@@ -8,6 +8,6 @@ namespace FrameworkBO.Server.InteliChart.Interfaces
 		/// SendOnDemand returns the payload context together with the attachment response.
 		/// </summary>
 		PayloadContext CreatePayload(IcProcessorDto icProcessorDto, IcGetAttachmentDataRequest request);
-        (PayloadContext, IcGetAttachmentDataResponse) SendOnDemand(IcProcessorDto icProcessorDto, IcGetAttachmentDataRequest request);
+        (PayloadContext payloadContext, IcGetAttachmentDataResponse result) SendOnDemand(IcProcessorDto icProcessorDto, IcGetAttachmentDataRequest request);
     }
 }

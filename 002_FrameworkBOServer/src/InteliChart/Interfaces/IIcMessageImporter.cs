@@ -4,6 +4,6 @@ namespace FrameworkBO.Server.InteliChart.Interfaces
 {
     public interface IIcMessageImporter
     {
-        (int totalImported, int totalFailed) Import(TextFileImportConfig config);
+        (int totalProcessed, int success) Import(TextFileImportConfig config);
     }
 }

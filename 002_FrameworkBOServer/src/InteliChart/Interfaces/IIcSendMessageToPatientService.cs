@@ -5,6 +5,6 @@ namespace FrameworkBO.Server.InteliChart.Interfaces
 {
     public interface IIcSendMessageToPatientService
     {
-        (PayloadContext, IcSendMessageToPatientResponse) SendOnDemand(IcSendMessageToPatientRequest request);
+        (PayloadContext payloadContext, IcSendMessageToPatientResponse response) SendOnDemand(IcSendMessageToPatientRequest request);
     }
 }

@@ -18,7 +18,7 @@ namespace FrameworkBO.Server.InteliChart.Interfaces
 		/// </summary>
 		void PurgeIcMessageLog(int messageLogRetentionDays);
 		List<IcMessageLogDto> SelectIcMessageLog(IcMessageLogSelectionCriteria criteria);
-		(string message, bool hasErrors) CreateErrorMessage(System.Diagnostics.Stopwatch stopWatch, List<IcMessageLogResultsDto> resultsByMessageType);
+		(string message, bool isErrorMessage) CreateErrorMessage(System.Diagnostics.Stopwatch stopWatch, List<IcMessageLogResultsDto> resultsByMessageType);
 		List<IcMessageLogResultsDto> SelectIcMessageLogResultsByMessageType(DateTime sinceUtc);
 		List<ValueTuple<string, int>> GetDistinctListOfMessages();
 		int GetTotalCountOfMessages();

@@ -11,6 +11,6 @@ namespace FrameworkBO.Server.InteliChart.Interfaces
         /// The parameter is a processor config, whatever its name says.
         /// </summary>
         IInteliChartPollingProcessor GetInstance(IcProcessorDto payloadId);
-        (IInteliChartPollingProcessor pollingProcessor, IcProcessorDto icProcessorDto) GetInstance(string sendablePayload, bool includeInactive = false);
+        (IInteliChartPollingProcessor processor, IcProcessorDto processorDto) GetInstance(string sendablePayload, bool includeInactive = false);
     }
 }

@@ -13,6 +13,6 @@ namespace FrameworkBO.Server.InteliChart.Interfaces
         /// Only builds the payload; nothing is sent here.
         /// </summary>
         PayloadContext CreatePayload(IcProcessorDto icProcessorDto, IcSaveIndividualPersonOnDemandRequest request);
-        (PayloadContext payloadContext, IcSaveIndividualPersonOnDemandResult attachmentResult) SendOnDemand(IcProcessorDto icProcessorDto, string parameters);
+        (PayloadContext context, IcSaveIndividualPersonOnDemandResult result) SendOnDemand(IcProcessorDto icProcessorDto, string parameters);
     }
 }

@@ -13,6 +13,6 @@ namespace FrameworkBO.Server.InteliChart.Interfaces
         /// Only builds the payload; SendOnDemand sends and returns the portal's response.
         /// </summary>
         PayloadContext CreatePayload(IcProcessorDto icProcessorDto, IcSendMessageToPatientRequest request);
-        (PayloadContext payloadContext, IcSendMessageToPatientResponse sendMessageResponse) SendOnDemand(IcProcessorDto icProcessorDto, IcSendMessageToPatientRequest request);
+        (PayloadContext payloadContext, IcSendMessageToPatientResponse result) SendOnDemand(IcProcessorDto icProcessorDto, IcSendMessageToPatientRequest request);
     }
 }

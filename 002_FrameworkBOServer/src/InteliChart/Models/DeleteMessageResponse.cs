@@ -1,3 +1,5 @@
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace FrameworkBO.Server.InteliChart.Models
 {
     /// <summary>
@@ -5,6 +7,6 @@ namespace FrameworkBO.Server.InteliChart.Models
     /// </summary>
     public class DeleteMessageResponse : PollBaseResponse
     {
-        public string ResultCode { get; set; }
+        public DeleteMessageStatus ResultCode { get; set; }
     }
 }

@@ -119,14 +119,14 @@ namespace FrameworkBO.Server.InteliChart.Models
             }
         }
 
-        public void AddTransactedIdentifier(string apiName, string tableName, Guid uid)
+        public void AddTransactedIdentifier(string transactingTypeId, string retransactSqlLogicalName, Guid retransactObjectId)
         {
             // The check runs before the add, so a third entry throws and the first two are kept.
             if (TransactedIdentifiers.Count > 1)
             {
                 throw new System.InvalidOperationException("TransactedIdentifiers limited to 2 or less entries.");
             }
-            TransactedIdentifiers.Add(new TransactedIdentifier { ApiName = apiName, TableName = tableName, Uid = uid });
+            TransactedIdentifiers.Add(new TransactedIdentifier { ApiName = transactingTypeId, TableName = retransactSqlLogicalName, Uid = retransactObjectId });
         }
 
         /// <summary>

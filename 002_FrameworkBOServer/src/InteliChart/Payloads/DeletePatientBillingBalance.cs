@@ -1,4 +1,4 @@
-using cyviRix.FrameworkBO.Util.InteliChart;
+using SqlHelper = cyviRix.FrameworkBO.Util.InteliChart.SqlHelper;
 using cyviRix.Framework.Interfaces;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;

@@ -11,7 +11,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
 		/// <summary>
 		/// SavePayerDto has required properties to be valid based on InteliChart. If any one is missing, then report not valid.
 		/// </summary>
-		public static SavePayerDto ValidateSavePayer(SavePayerDto savePayer)
+		public static SavePayerDto ValidateSavePayer(this SavePayerDto savePayer)
 		{	
 			// Returns null for a null payer or an empty required address field, so callers can
 			// skip the payer. Otherwise the same instance is returned unchanged.

@@ -1,4 +1,4 @@
-using cyviRix.FrameworkBO.Util.InteliChart;
+using SqlHelper = cyviRix.FrameworkBO.Util.InteliChart.SqlHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,5 @@
 using cyviRix.FrameworkBO.DravaTo.Models;
+using cyviRix.FrameworkBO.InteliChart.Models;
 using FrameworkBO.Server.InteliChart.PatientInteraction;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;

@@ -3,6 +3,7 @@ using System.Linq;
 using cyviRix.Framework.Extensions;
 using cyviRix.FrameworkBO.DravaTo.Messages;
 using cyviRix.FrameworkBO.DravaTo.Models;
+using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Messages;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

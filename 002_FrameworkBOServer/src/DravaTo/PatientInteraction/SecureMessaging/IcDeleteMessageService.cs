@@ -2,6 +2,7 @@ using FrameworkBO.Server.Interfaces.InteliChart;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.FrameworkBO.DravaTo.Models;
+using cyviRix.FrameworkBO.InteliChart.Models;
 
 namespace FrameworkBO.Server.InteliChart.PatientInteraction.SecureMessaging
 {

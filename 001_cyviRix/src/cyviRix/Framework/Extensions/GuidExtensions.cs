@@ -1,0 +1,13 @@
+using System;
+
+namespace cyviRix.Framework.Extensions
+{
+    public static class GuidExtensions
+    {
+        /// <summary>The Guid's text, or null when it is missing or empty.</summary>
+        public static string ToStringIfNotNullOrEmpty(Guid? value)
+        {
+            return value == null || value == Guid.Empty ? null : value.ToString();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace cyviRix.Framework.Util
+{
+    public static class StringExtensions
+    {
+        /// <summary>
+        /// A text longer than maxLength is cut to its first maxLength - trailingLength characters
+        /// followed by its last trailingLength characters; a shorter text or null is returned as is.
+        /// </summary>
+        public static string TruncateWithTrailingCharacters(this string value, int maxLength, int trailingLength)
+        {
+            if (value == null || value.Length <= maxLength)
+                return value;
+            if (trailingLength > maxLength)
+                trailingLength = maxLength;
+            return value.Substring(0, maxLength - trailingLength) + value.Substring(value.Length - trailingLength);
+        }
+    }
+}
