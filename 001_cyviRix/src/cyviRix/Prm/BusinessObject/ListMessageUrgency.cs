@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public string HTMLColor { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid MessageUrgencyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string UrgentTypeID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int UrgentTypeID { get { return GetValue<int>(); } set { SetValue(value); } }
         public const int URGENT_TYPE_ID_URGENT = 1;
     }
 

@@ -87,7 +87,7 @@ namespace cyviRix.Prm.BusinessObject
         public string RXNORMQualifier { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ReasonForOverrideScreening { get { return GetValue<string>(); } set { SetValue(value); } }
         public int RefillQuantity { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string RefillQuantityNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int? RefillQuantityNull { get { return GetValue<int?>("RefillQuantity"); } set { SetValue(value, "RefillQuantity"); } }
         public IEntityObjectList<RelMedicationDiagnosis> RelMedicationDiagnosisMedicationSIG { get { return GetRelatedObjects<RelMedicationDiagnosis>("MedicationSIGUid"); } }
         public IEntityObjectList<RelMedicationProblem> RelMedicationProblemMedicationSIG { get { return GetRelatedObjects<RelMedicationProblem>("MedicationSIGUid"); } }
         public IEntityObjectList<RelPatientMedication> RelPatientMedicationMedicationSIG { get { return GetRelatedObjects<RelPatientMedication>("MedicationSIGUid"); } }

@@ -15,13 +15,23 @@ namespace cyviRix.Prm.BusinessObject
         private EntityObject owner;
         private string column;
 
+        /// <summary>
+        /// The data of the column named after the calling property (null while the entity map reads the class);
+        /// <paramref name="xml"/> is the column read through GetValue, which lets the entity map see the column.
+        /// Entities declare it as <c>public MessageChangeRxData MessageDataXML { get { return MessageDataXml.Of&lt;MessageChangeRxData&gt;(this, GetValue&lt;string&gt;()); } }</c>.
+        /// </summary>
+        public static T Of<T>(EntityObject owner, string xml, [CallerMemberName] string column = null) where T : MessageDataXml, new()
+        {
+            return owner.Row == null ? null : Get<T>(owner, column);
+        }
+
         /// <summary>The data of the row's column, read from its XML (or new when the column is empty).</summary>
         public static T Get<T>(EntityObject owner, string column = "MessageDataXML") where T : MessageDataXml, new()
         {
             MessageDataXml data;
             if (!Loaded.TryGetValue(owner, out data))
             {
-                string xml = owner.IsDBNullValue(column) ? null : owner.GetProperty(column) as string;
+                string xml = owner.Row[column] as string;
                 data = string.IsNullOrEmpty(xml) ? new T() : (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml));
                 data.owner = owner;
                 data.column = column;
@@ -42,7 +52,7 @@ namespace cyviRix.Prm.BusinessObject
         {
             if (changed && owner != null)
             {
-                owner.SetProperty(column, ToXml());
+                owner.Row[column] = ToXml();
             }
         }
 
@@ -55,7 +65,7 @@ namespace cyviRix.Prm.BusinessObject
             {
                 Loaded.Remove(parent);
             }
-            parent.SetProperty(column ?? "MessageDataXML", ToXml());
+            parent.Row[column ?? "MessageDataXML"] = ToXml();
         }
 
         public string ToXml()

@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class Message_Electronic_Transmission_Error : EntityObject
     {
+        public MessageElectronicTransmissionErrorData MessageDataXML { get { return MessageDataXml.Of<MessageElectronicTransmissionErrorData>(this, GetValue<string>()); } }
         public Guid Message_Electronic_Transmission_ErrorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

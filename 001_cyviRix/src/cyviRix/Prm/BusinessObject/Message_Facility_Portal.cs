@@ -10,11 +10,11 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CreatedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime CreatedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime CreatedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string DateToBeCompleted { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime? DateToBeCompleted { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public string Header { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid LastReadByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string MessageDataXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public MessageFacilityPortalData MessageDataXML { get { return MessageDataXml.Of<MessageFacilityPortalData>(this, GetValue<string>()); } }
         public ListMessageSubType MessageSubType { get { return GetRelatedObject<ListMessageSubType>("MessageSubTypeUid"); } set { SetRelatedObject("MessageSubTypeUid", value); } }
         public Guid MessageSubTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid MessageTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -13,7 +13,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime CreatedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? DateCompletedNull { get { return GetValue<DateTime?>("DateCompleted"); } set { SetValue(value, "DateCompleted"); } }
         public string Header { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string MessageDataXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public MessageRxRefillData MessageDataXML { get { return MessageDataXml.Of<MessageRxRefillData>(this, GetValue<string>()); } }
         public Guid MessageSubTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid MessageUrgencyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

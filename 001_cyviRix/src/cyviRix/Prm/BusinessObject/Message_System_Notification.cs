@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid Message_System_NotificationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Header { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string MessageDataXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public MessageSystemNotificationData MessageDataXML { get { return MessageDataXml.Of<MessageSystemNotificationData>(this, GetValue<string>()); } }
         public Guid MessageSubTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
 
         /// <summary>Assigns the message to the user or user group of the find row (a MessageUser row keyed by this message).</summary>

@@ -14,7 +14,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PatientHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListQuestion Question { get { return GetRelatedObject<ListQuestion>("QuestionUid"); } set { SetRelatedObject("QuestionUid", value); } }
         public int? QuestionDisplayOrder { get { return GetValue<int?>(); } set { SetValue(value); } }
-        public string QuestionDisplayOrderNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int? QuestionDisplayOrderNull { get { return GetValue<int?>("QuestionDisplayOrder"); } set { SetValue(value, "QuestionDisplayOrder"); } }
         public string QuestionName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid QuestionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime RecordDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }

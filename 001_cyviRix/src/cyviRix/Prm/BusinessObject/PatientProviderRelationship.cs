@@ -7,8 +7,8 @@ namespace cyviRix.Prm.BusinessObject
     public class PatientProviderRelationship : EntityObject
     {
         public Guid PatientProviderRelationshipUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string CareTypeActiveFrom { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string CareTypeActiveUntil { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime? CareTypeActiveFrom { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public DateTime? CareTypeActiveUntil { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public MedicalServicesProvider MedicalServicesProvider { get { return GetRelatedObject<MedicalServicesProvider>("MedicalServicesProviderUid"); } set { SetRelatedObject("MedicalServicesProviderUid", value); } }
         public Guid MedicalServicesProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

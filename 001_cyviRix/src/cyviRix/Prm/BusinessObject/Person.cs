@@ -19,8 +19,8 @@ namespace cyviRix.Prm.BusinessObject
         public bool BadAddress1 { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid BirthGenderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? BirthTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public DateTime Birthdate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public DateTime? Deathdate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate Birthdate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
+        public NeoDate Deathdate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public ListDominantHand DominantHand { get { return GetRelatedObject<ListDominantHand>("DominantHandUid"); } set { SetRelatedObject("DominantHandUid", value); } }
         public Guid DominantHandUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid DriverLicenseAttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

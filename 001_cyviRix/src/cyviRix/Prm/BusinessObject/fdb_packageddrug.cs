@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class fdb_packageddrug : EntityObject
     {
         public string descdisplay { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string medid { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int medid { get { return GetValue<int>(); } set { SetValue(value); } }
         public string pmid { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
