@@ -10,6 +10,7 @@ using Neo.Core;
 using Neo.Database;
 using Neo.Framework;
 using Neo.Core.Util;
+using Neo.SqlClient;
 using cyviRix.Framework.Audit;
 using cyviRix.Framework.DB;
 using cyviRix.Framework.Exceptions;

@@ -1,6 +1,7 @@
 namespace FrameworkBO.Util.ChartAccess.ClientRequest
 {
     using FrameworkBO.Util.ChartAccess.PatientPortalRequests;
+    using PatientPortalRequests = FrameworkBO.Util.ChartAccess.ClientRequest;
     using cyviRix.Framework.Interfaces;
     using System.Collections.Generic;
     using System.Xml;
@@ -66,7 +67,7 @@ namespace FrameworkBO.Util.ChartAccess.ClientRequest
                         sXMLFragment = processWriteRequest.SavePatientFamilyHistoryData(idbContext, objActionAndParams);
                         break;
                     case "GetWebWidgetParams":
-                        PatientPortalRequests.ProcessMakeAPayment getMakeAPaymentParams = new ProcessMakeAPayment();
+                        ProcessMakeAPayment getMakeAPaymentParams = new ProcessMakeAPayment();
                         sXMLFragment = getMakeAPaymentParams.GetMakeAPaymentParams(idbContext, objActionAndParams);
                         break;
                     default:
