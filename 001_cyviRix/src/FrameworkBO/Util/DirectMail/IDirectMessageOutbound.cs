@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Neo.Core;
-using FrameworkBO.SecureMessaging;
 using FrameworkBO.Util.DirectMail.Nitor;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.GenericBusinessObject;

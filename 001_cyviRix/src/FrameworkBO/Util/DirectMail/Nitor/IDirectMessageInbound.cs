@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FrameworkBO.SecureMessaging;
 using cyviRix.Framework.Interfaces;
 
 namespace FrameworkBO.Util.DirectMail.Nitor;
