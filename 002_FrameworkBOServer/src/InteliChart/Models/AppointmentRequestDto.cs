@@ -6,7 +6,7 @@ namespace FrameworkBO.Server.InteliChart.Models
     /// An appointment a patient asked for through the portal: who asked, for whom, where, with
     /// which resource and reason, when, and the patient's details as entered.
     /// </summary>
-    public class AppointmentRequestDto
+    public class AppointmentRequestDto : VendorIdBase
     {
         public string VendorPracticeId { get; set; }
         public string VendorRequesterPersonId { get; set; }

@@ -4,14 +4,12 @@ using cyviRix.FrameworkBO.Util.ServiceUtils;
 using Neo.Core;
 
 using FrameworkBO.Server.Interfaces.InteliChart;
-using FrameworkBO.Server.InteliChart.Exceptions;
 using FrameworkBO.Server.InteliChart.Models;
 using System;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using cyviRix.Prm.BusinessObject;
 
-using CommonLogger = FrameworkBO.Server.InteliChart.Logging.Logger;
 
 namespace FrameworkBO.Server.InteliChart.Payloads
 {

@@ -1,7 +1,5 @@
-using FrameworkBO.Server.InteliChart.Factories;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Models;
-using FrameworkBO.Server.InteliChart.Validators;
 using cyviRix.Prm.BusinessObject;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using cyviRix.FrameworkBO.Util.ServiceUtils;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 
-using FrameworkBO.Server.InteliChart.Settings;
 
 using System;
 using System.Drawing;

@@ -1,11 +1,8 @@
 using FrameworkBO.Server.Interfaces.InteliChart;
-using FrameworkBO.Server.InteliChart.Exceptions;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.Plugins.InternalModels.DTO;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
-using FrameworkBO.Server.InteliChart.Settings;
-using FrameworkBO.Server.Services;
 using FrameworkBO.Util.AttachmentHelper;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;

@@ -6,7 +6,6 @@ using FrameworkBO.Server.Interfaces.InteliChart;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 
-using CommonLogger = FrameworkBO.Server.InteliChart.Logging.Logger;
 
 namespace FrameworkBO.Server.InteliChart.Payloads
 {

@@ -9,7 +9,6 @@ using FrameworkBO.Server.InteliChart.Models;
 using System;
 using FrameworkBO.Server.InteliChart.Interfaces;
 
-using CommonLogger = FrameworkBO.Server.InteliChart.Logging.Logger;
 
 namespace FrameworkBO.Server.InteliChart.Payloads
 {

@@ -9,7 +9,6 @@ using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using System;
 using System.Text;
-using FrameworkBO.Server.InteliChart.Exceptions;
 using Neo.Extensions;
 
 namespace FrameworkBO.Server.InteliChart.PayloadsPolling
