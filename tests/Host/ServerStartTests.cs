@@ -1,4 +1,8 @@
 using System.IO;
+using AppService.Frameworks.Core.Dependencies;
+using cyviRix.Framework.Context;
+using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.FrameworkBO.Util.DependencyResolver;
 using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
@@ -8,12 +12,14 @@ namespace FrameworkBO.Tests.Host
     public class ServerStartTests
     {
         [Fact]
-        public void StartSetsTheDataStoreForNewContexts()
+        public void StartComposesTheServer()
         {
             var log = new StringWriter();
             using (var server = ServerHost.Start(log))
             {
                 Assert.Same(server.DataStore, new ObjectContext().DbDataStore);
+                Assert.Same(server.RuntimeContext, ServerRuntimeContext.CurrentRuntimeContext);
+                Assert.IsType<StartupTaskFactory>(DependencyService.Get<IStartupTaskFactory>());
                 Assert.Contains("started", log.ToString());
             }
         }
