@@ -9,6 +9,5 @@ namespace cyviRix.Prm.BusinessObject
         string Code10 { get; }
         string CodeDescription { get; }
         string FullDescription { get; }
-        bool IsInRange(IDiagnosisSearchDefinition definition);
     }
 }

@@ -8,8 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ListMessageRoutingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string RoutingUserGroupXML { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RoutingUserXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public UidList RoutingUserGroupXML { get { return UidList.Of(this, GetValue<string>()); } set { SetValue(UidList.XmlOf(value)); } }
+        public UidList RoutingUserXML { get { return UidList.Of(this, GetValue<string>()); } set { SetValue(UidList.XmlOf(value)); } }
     }
 
     public class ListMessageRoutingFactory : ObjectFactory<ListMessageRouting>

@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListMisc : EntityObject
     {
+        public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid MiscUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -15,7 +15,7 @@ namespace cyviRix.Prm.BusinessObject
         public string CacheServerStatus { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid CheckoutPlanTemplateUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ClinicCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ClinicalNoteTypes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public UidList ClinicalNoteTypes { get { return UidList.Of(this, GetValue<string>()); } set { SetValue(UidList.XmlOf(value)); } }
         public string DesktopAddIns { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DisplayPrinterDialog { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DockingStyle { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -41,7 +41,7 @@ namespace cyviRix.Prm.BusinessObject
         public string RequiredColor { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid RxConsentAttachmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RxConsentFormattingTemplateUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string RxConsentMedication { get { return GetValue<string>(); } set { SetValue(value); } }
+        public UidList RxConsentMedication { get { return UidList.Of(this, GetValue<string>()); } set { SetValue(UidList.XmlOf(value)); } }
         public string SelectionColor { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ShowRVUSearchingCPTUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string TryDelete { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     public class MedicationSIG : MedicationSIGBase
     {
         /// <summary>The first detail of the SIG by display order, null when it has none.</summary>
-        public SIGDetail FirstSIGDetail { get { var details = AllSIGDetailGetSortedList("DisplayOrder"); return details.Count == 0 ? null : details[0]; } }
+        public SIGDetail FirstSIGDetail { get { if (Row == null) return null; var details = AllSIGDetailGetSortedList("DisplayOrder"); return details.Count == 0 ? null : details[0]; } }
 
         /// <summary>The SIG's details sorted by <paramref name="propertyName"/>.</summary>
         public IEntityObjectList<SIGDetail> AllSIGDetailGetSortedList(string propertyName, SortDirection direction = SortDirection.Ascending)

@@ -7,7 +7,8 @@ namespace cyviRix.Prm.BusinessObject
     public class PatientCareManagement : EntityObject
     {
         public Guid PatientCareManagementUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public int? APCMLevel { get { return GetValue<int?>(); } set { SetValue(value); } }
+        public ListMisc APCMLevel { get { return GetRelatedObject<ListMisc>("APCMLevelUid"); } set { SetRelatedObject("APCMLevelUid", value); } }
+        public Guid? APCMLevelUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public string CareCoordinator { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid CareCoordinatorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CareTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,7 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelDpnGroupDpnNode : EntityObject
     {
-        public string DpnNode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListDpnNode DpnNode { get { return GetRelatedObject<ListDpnNode>("DpnNodeUid"); } set { SetRelatedObject("DpnNodeUid", value); } }
+        public Guid DpnNodeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string EffectiveConjunctor { get { return GetValue<string>(); } set { SetValue(value); } }
         public string EffectiveDefaultFlag { get { return GetValue<string>(); } set { SetValue(value); } }
         public int EffectiveDisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }

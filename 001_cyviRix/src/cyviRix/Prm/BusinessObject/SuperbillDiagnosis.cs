@@ -6,13 +6,22 @@ using System.Linq;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class SuperbillDiagnosis : EntityObject
+    public class SuperbillDiagnosis : EntityObject, IDiagnosis
     {
-        public string Diagnosis { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListDiagnosis Diagnosis { get { return GetRelatedObject<ListDiagnosis>("DiagnosisUid"); } set { SetRelatedObject("DiagnosisUid", value); } }
+        public Guid DiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public string FullDescription { get { return GetValue<string>(); } set { SetValue(value); } }
 
         public Guid SuperbillUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>The codes of the diagnosis the row names.</summary>
+        public string Code { get { return Dx == null ? null : Dx.Code; } }
+        public string Code9 { get { return Dx == null ? null : Dx.Code9; } }
+        public string Code10 { get { return Dx == null ? null : Dx.Code10; } }
+        public string CodeDescription { get { return Dx == null ? null : Dx.CodeDescription; } }
+        ListDiagnosis Dx { get { return Row == null ? null : Diagnosis; } }
+        public DiagnosisCodeType CodeType { get { return string.IsNullOrEmpty(Code10) ? DiagnosisCodeType.ICD9 : DiagnosisCodeType.ICD10; } }
 
         /// <summary>A new diagnosis row in the context with this row's values (but its key), then the values given.</summary>
         public SuperbillDiagnosis Clone(ObjectContext context, Dictionary<string, object> values)

@@ -8,12 +8,6 @@ namespace cyviRix.Prm.BusinessObject
     {
         /// <summary>ICD-10 when the row has an ICD-10 code, otherwise ICD-9.</summary>
         public DiagnosisCodeType CodeType { get { return string.IsNullOrEmpty(Code10) ? DiagnosisCodeType.ICD9 : DiagnosisCodeType.ICD10; } }
-
-        /// <summary>Whether one of the row's codes falls in the definition.</summary>
-        public bool IsInRange(IDiagnosisSearchDefinition definition)
-        {
-            return definition != null && (definition.Includes(Code) || definition.Includes(Code9) || definition.Includes(Code10));
-        }
     }
 
     public class VisitDiagnosisFactory : ObjectFactory<VisitDiagnosis>
