@@ -28,7 +28,7 @@ namespace Neo.Core
     public interface IDataStoreCommand
     {
         string CommandText { get; }
-        CommandType CommandType { get; }
+        CommandType CommandType { get; set; }
         List<IDataParameter> Parameters { get; }
         int Timeout { get; }
     }

@@ -22,7 +22,9 @@ namespace cyviRix.Framework.NeoWrapper
             _dataSet = new PrmDataSet();
         }
 
-        public PrmDataSetSerializer(DataSet dataSet) : this(true)
+        public PrmDataSetSerializer(DataSet dataSet) : this(dataSet, true) { }
+
+        public PrmDataSetSerializer(DataSet dataSet, bool useBusinessObjects) : this(useBusinessObjects)
         {
             foreach (DataTable table in dataSet.Tables)
             {
