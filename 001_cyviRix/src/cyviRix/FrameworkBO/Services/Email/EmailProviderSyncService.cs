@@ -77,7 +77,7 @@ namespace cyviRix.FrameworkBO.Services.Email
                     // The Everything group is compared using CanSend and records a plain
                     // unsubscribe or resubscribe. Every other group uses CanSendGroup and records
                     // its numeric enum value as the group.
-                    if (blockStatusState.NotificationSendGroup == NotificationSendGroupEnum.Everything)
+                    if (blockStatusState.NotificationSendGroup == Notifications.Models.NotificationSendGroup.GlobalUnsubscribe)
                     {
                         // Records are written only when the states differ, so running the sync
                         // again with unchanged data writes nothing.

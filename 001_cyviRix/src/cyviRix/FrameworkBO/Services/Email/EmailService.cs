@@ -17,6 +17,8 @@ using FrameworkBO.MobileNeo;
 
 namespace cyviRix.FrameworkBO.Services.Email
 {
+    using Email = cyviRix.FrameworkBO.Services.Email.Models.Email;
+
     /// <summary>
     /// Sends notification e-mail through the provider and keeps the local tracking and status
     /// records in step with each send. It also checks the licence, setup and activation state and

@@ -1,4 +1,5 @@
 using cyviRix.FrameworkBO.Services.Email.Models;
+using cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses;
 
 namespace cyviRix.FrameworkBO.Services.Email.Interfaces {
 	/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using cyviRix.FrameworkBO.Repositories.Models;
 using cyviRix.FrameworkBO.Services.Email.Models;
+using cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses;
 
 namespace cyviRix.FrameworkBO.Services.Email.Interfaces {
 	/// <summary>

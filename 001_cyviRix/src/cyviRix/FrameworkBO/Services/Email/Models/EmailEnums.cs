@@ -18,6 +18,8 @@ namespace cyviRix.FrameworkBO.Services.Email.Models {
 		SpamReport = 11,
 		Unsubscribe = 12,
 		Resubscribe = 13,
+		None = Undefined,
+		Unknown = Undefined,
 	}
 
 	/// <summary>

@@ -19,6 +19,8 @@ namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid
     using cyviRix.FrameworkBO.Services.HtmlTransformation;
     using cyviRix.FrameworkBO.Services.HtmlTransformation.Models;
     using EmailAddress = global::SendGrid.Helpers.Mail.EmailAddress;
+    using ISendGridNorsaviaResponse = cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses.ISendGridNorsaviaResponse;
+    using ISendGridSuppressionService = cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Interfaces.ISendGridSuppressionService;
 
     public class EventService : IEventService
     {

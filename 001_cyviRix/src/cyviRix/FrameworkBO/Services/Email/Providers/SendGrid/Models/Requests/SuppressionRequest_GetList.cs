@@ -4,7 +4,7 @@ namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Requests
 
     public class SuppressionRequest_GetList : SendGridNorsaviaRequestBase
     {
-        public SuppressionRequest_GetList(int? referenceId)
+        public SuppressionRequest_GetList(int? referenceId = null)
         {
             // With a null id this lists the global unsubscribes. With an id it lists the
             // suppressions of that one group, on a different route.
