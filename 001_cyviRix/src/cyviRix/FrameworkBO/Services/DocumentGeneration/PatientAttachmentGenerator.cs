@@ -5,7 +5,7 @@ using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces.SendDocuments;
 using cyviRix.FrameworkBO.Util.ChartAccess;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.ViewFindFormattingModelCDA;
+using static cyviRix.Prm.BusinessObject.ViewFindFormattingModelCDA;
 using Neo.Core;
 using System;
 using System.Collections.Generic;

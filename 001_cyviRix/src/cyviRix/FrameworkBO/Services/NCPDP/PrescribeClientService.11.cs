@@ -22,7 +22,7 @@ using cyviRix.Prm.BusinessObject.Message.Transactions.Db;
 using cyviRix.Prm.BusinessObject.Message.Transactions.Foundation.Db;
 using cyviRix.Prm.BusinessObject.NCPDP.RequestResponse;
 using cyviRix.Prm.BusinessObject.Tracking.Db;
-using cyviRix.Prm.BusinessObject.Visit;
+using static cyviRix.Prm.BusinessObject.Visit;
 using cyviRix.Prm.BusinessObject.Visit.Db;
 using cyviRix.Prm.BusinessObject.Visit.Db.Prescription;
 using cyviRix.Prm.BusinessObject.Visit.Rx;

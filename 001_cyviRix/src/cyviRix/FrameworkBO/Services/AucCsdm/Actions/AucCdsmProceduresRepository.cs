@@ -1,7 +1,7 @@
 using Ardalis.GuardClauses;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.FNC;
-using cyviRix.FrameworkBO.Services.Cdsm.Models.CdsmReports;
+using static cyviRix.FrameworkBO.Services.Cdsm.Models.CdsmReports;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

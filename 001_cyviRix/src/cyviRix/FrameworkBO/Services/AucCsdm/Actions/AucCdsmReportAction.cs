@@ -2,7 +2,7 @@ using cyviRix.FrameworkBO.Interfaces.Cdsm;
 using cyviRix.FrameworkBO.Services.AucCsdm.Validators;
 using cyviRix.FrameworkBO.Services.Cdsm;
 using cyviRix.FrameworkBO.Services.Cdsm.Models;
-using cyviRix.FrameworkBO.Services.Cdsm.Models.CdsmReports;
+using static cyviRix.FrameworkBO.Services.Cdsm.Models.CdsmReports;
 using cyviRix.Prm.BusinessObject;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -10,7 +10,7 @@ using cyviRix.Framework.Exceptions;
 using cyviRix.FrameworkBO.Interfaces.SendDocuments;
 using cyviRix.FrameworkBO.Util.ChartAccess;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.ViewFindFormattingModelCDA;
+using static cyviRix.Prm.BusinessObject.ViewFindFormattingModelCDA;
 using Neo.Core;
 using Neo.Framework;
 

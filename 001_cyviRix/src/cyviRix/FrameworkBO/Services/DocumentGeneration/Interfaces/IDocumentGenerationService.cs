@@ -1,5 +1,5 @@
 using cyviRix.FrameworkBO.Services.DocumentGeneration.Models;
-using FrameworkBO.FormattingTemplates.TemplateInterpreter;
+using static FrameworkBO.FormattingTemplates.TemplateInterpreter;
 
 namespace cyviRix.FrameworkBO.Services.DocumentGeneration.Interfaces {
 	/// <summary>

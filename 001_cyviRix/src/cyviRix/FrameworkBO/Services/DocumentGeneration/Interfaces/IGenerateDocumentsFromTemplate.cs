@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using FrameworkBO.FormattingTemplates.TemplateInterpreter;
+using static FrameworkBO.FormattingTemplates.TemplateInterpreter;
 using cyviRix.Framework.Types;
 
 namespace cyviRix.FrameworkBO.Services.DocumentGeneration.Interfaces

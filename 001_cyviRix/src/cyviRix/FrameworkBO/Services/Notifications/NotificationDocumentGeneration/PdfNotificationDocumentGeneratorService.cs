@@ -1,5 +1,5 @@
 using System;
-using FrameworkBO.FormattingTemplates.TemplateInterpreter;
+using static FrameworkBO.FormattingTemplates.TemplateInterpreter;
 using cyviRix.FrameworkBO.Services.DocumentGeneration.Interfaces;
 using cyviRix.FrameworkBO.Services.DocumentGeneration.Models;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Interfaces;
