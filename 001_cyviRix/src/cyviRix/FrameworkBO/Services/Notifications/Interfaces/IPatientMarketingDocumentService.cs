@@ -1,5 +1,6 @@
 using System;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
+using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Models;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.Interfaces
 {

@@ -1,4 +1,5 @@
 using cyviRix.FrameworkBO.Services.Notifications.Models;
+using cyviRix.FrameworkBO.Services.Notifications.DependencyStatus.Models;
 
 namespace cyviRix.FrameworkBO.Services.Notifications.Interfaces
 {

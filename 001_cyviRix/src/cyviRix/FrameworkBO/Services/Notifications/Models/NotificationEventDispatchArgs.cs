@@ -12,7 +12,7 @@ namespace cyviRix.FrameworkBO.Services.Notifications.Models
 
         public NotificationRecipients NotificationRecipients { get; set; }
 
-        public DateTime ProcessedTime { get; set; }
+        public DateTime? ProcessedTime { get; set; }
 
         public string Reason { get; set; }
 

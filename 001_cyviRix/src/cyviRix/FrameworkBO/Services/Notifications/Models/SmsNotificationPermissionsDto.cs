@@ -1,0 +1,12 @@
+namespace cyviRix.FrameworkBO.Services.Notifications.Models
+{
+    /// <summary>
+    /// Whether this database is a test one and whether SMS sending is enabled, for it and for test databases.
+    /// </summary>
+    public class SmsNotificationPermissionsDto
+    {
+        public bool IsTestDatabase { get; set; }
+        public bool IsSendingEnabled { get; set; }
+        public bool IsSendingEnabledForTestDatabase { get; set; }
+    }
+}
