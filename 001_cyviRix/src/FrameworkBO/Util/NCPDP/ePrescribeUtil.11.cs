@@ -1,9 +1,6 @@
 using cyviRix.Prm.BusinessObject;
 using System;
 using System.Xml;
-using cyviRix.Prm.BusinessObject.ClaimsProcessing;
-using cyviRix.Prm.BusinessObject.QueryObjects;
-using FrameworkBO.Data;
 using Neo.Core;
 using Neo.Framework;
 

@@ -19,7 +19,6 @@ using System.Runtime.Caching;
 using System.Web;
 using Dapper;
 using cyviRix.Framework.Exceptions;
-using cyviRix.Prm.BusinessObject.DictionaryTerm;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using log4net;
 using Neo.Framework;

@@ -2,24 +2,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppService.Core.Models.Errors;
-using AppService.Core.Models.Message;
 using AppService.Core.Models.Medication;
 using AppService.Core.Models.Lists.Medications;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.Settings;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.Medication;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
 using Neo.Core;
 using Neo.Framework;
 using cyviRix.Framework.NeoWrapper;
 using System.Web.Hosting;
-using AppService.Core.Models.Lists.Insurance;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP;
 using ListMedicationRoute = cyviRix.Prm.BusinessObject.ListMedicationRoute;
 using ListMedicationUnit = cyviRix.Prm.BusinessObject.ListMedicationUnit;
 using ListMedicationFrequency = cyviRix.Prm.BusinessObject.ListMedicationFrequency;
-using AppService.Core.Models.Patient;
 using cyviRix.FrameworkBO.Interfaces;
 #endregion required using statements
 

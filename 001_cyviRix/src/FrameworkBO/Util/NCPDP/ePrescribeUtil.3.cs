@@ -7,7 +7,6 @@ using AppService.Core.Models.Lists;
 using AppService.Core.Models.Lists.Medications;
 using AppService.Core.Models.Medication;
 using AppService.Core.Models.Patients;
-using AppService.Core.Models.Practitioners;
 using AppService.Frameworks.Core.Extensions;
 
 using cyviRix.FrameworkBO.Interfaces;
@@ -18,12 +17,8 @@ using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
 using Neo;
 using Neo.Core;
 
-using DeliveryMethod = AppService.Core.Models.DeliveryMethod;
-using MedicationTakenAs = AppService.Core.Models.MedicationTakenAs;
-using ProblemType = AppService.Core.Models.ProblemType;
 using RoleDto = AppService.Core.Models.Users.RoleDto;
-using SearchPatientsCriteria = AppService.Core.Models.SearchPatientsCriteria;
-using NeoUtil = cyviRix.Prm.BusinessObject.NeoUtil;
+using NeoUtil = Neo.Core.Util.NeoUtil;
 
 namespace FrameworkBO.Util.NCPDP
 {

@@ -11,7 +11,6 @@ using System.Security.Cryptography;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Status;
 
 namespace FrameworkBO.Util.NCPDP
 {

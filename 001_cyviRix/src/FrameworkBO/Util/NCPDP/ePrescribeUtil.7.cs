@@ -11,8 +11,6 @@ using Neo.Core;
 using Newtonsoft.Json;
 using System.Net;
 using AutoMapper;
-using cyviRix.AppService.Core;
-using cyviRix.Prm.DataTransferObject;
 using ApplicationServer.Interfaces;
 using System.ServiceModel;
 using System.Net.Http;
@@ -24,7 +22,6 @@ using System.ServiceModel.Channels;
 using System.ServiceModel.Configuration;
 using System.ServiceModel.Description;
 using System.Web.Services.Description;
-using Text = cyviRix.Prm.BusinessObject.Text;
 using System.Net.Mail;
 
 namespace FrameworkBO.Util.NCPDP

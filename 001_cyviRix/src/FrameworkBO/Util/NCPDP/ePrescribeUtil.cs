@@ -14,7 +14,6 @@ using System.Transactions;
 using System.Net;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Rx;
-using cyviRix.FrameworkBO.Definition;
 using cyviRix.Framework.Context;
 using cyviRix.Framework;
 using System.Runtime.Serialization.Json;
@@ -22,19 +21,12 @@ using System.Xml.Serialization;
 using AppService.Core.Repositories.Medication;
 using Leadtools;
 using System.Xml.Linq;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.Snomed;
 using System.Security.Cryptography.X509Certificates;
 using System.IdentityModel.Tokens.Jwt;
 using System.Net.Http.Headers;
-using cyviRix.FrameworkBO.NonEntityObjects;
-using FrameworkBO.Core.DTO.eRx;
 using AppService.Frameworks.Core.Extensions;
-using AppService.Frameworks.Core.JsonDeserialization;
 using AppService.Core.Models.Medication;
-using AppService.Repositories.Medication.Proxy;
 using AppService.Frameworks.Validation;
-using RestResponse = AppService.Frameworks.Validation.RestResponse;
-using cyviRix.FrameworkBO.ClearGageSSOProxy;
 
 namespace FrameworkBO.Util.NCPDP
 {
