@@ -13,6 +13,8 @@ using cyviRix.FrameworkBO.Repositories.Models;
 
 namespace cyviRix.FrameworkBO.Services.PatientCareManagement
 {
+    using PatientCareManagement = cyviRix.Prm.BusinessObject.PatientCareManagement;
+
     /// <summary>
     /// Static helpers that turn a patient's care management definitions into a monthly superbill.
     /// Each builder checks the definition for the bill month, sets the claiming, rendering and
