@@ -25,7 +25,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ProcedureCodeTypeName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ProcedureCodeTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ProcedureGroup { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMisc ProcedureGroup { get { return GetRelatedObject<ListMisc>("ProcedureGroupUid"); } set { SetRelatedObject("ProcedureGroupUid", value); } }
         public Guid ProcedureGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ProcedureModifier1 { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ProcedureModifier1Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -11,7 +11,8 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<ListReportRdl> ListReportRdlReport { get { return GetRelatedObjects<ListReportRdl>("ReportUid"); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Rdl { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ReportFolder { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListReportFolder ReportFolder { get { return GetRelatedObject<ListReportFolder>("ReportFolderUid"); } set { SetRelatedObject("ReportFolderUid", value); } }
+        public Guid ReportFolderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ReportParameters { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListReportRdl ReportRdl { get { return GetRelatedObject<ListReportRdl>("ReportRdlUid"); } set { SetRelatedObject("ReportRdlUid", value); } }
         public int ReportRdlIndex { get { return GetValue<int>(); } set { SetValue(value); } }

@@ -36,6 +36,8 @@ namespace cyviRix.Prm.BusinessObject
         public string OtherSettings { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PatientDemographicsPrint { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PatientInputColor { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListHMRule HMRule { get { return GetRelatedObject<ListHMRule>("HMRuleUid"); } set { SetRelatedObject("HMRuleUid", value); } }
+        public Guid? HMRuleUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public string ProcessHMRulesOnNoteSave { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid RPNPrintButtonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string RequiredColor { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -7,7 +7,8 @@ namespace cyviRix.Prm.BusinessObject
     public class MessageAuthorization : EntityObject
     {
         public Guid MessageAuthorizationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string CaseAuthorization { get { return GetValue<string>(); } set { SetValue(value); } }
+        public CaseAuthorization CaseAuthorization { get { return GetRelatedObject<CaseAuthorization>("CaseAuthorizationUid"); } set { SetRelatedObject("CaseAuthorizationUid", value); } }
+        public Guid CaseAuthorizationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static readonly Guid MessageType = SystemGuid.AuthorizationMessageType;
     }
 

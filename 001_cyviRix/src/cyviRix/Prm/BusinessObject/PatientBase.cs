@@ -24,7 +24,8 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<PatienteRxEligibility> PatienteRxEligibilityPatient { get { return GetRelatedObjects<PatienteRxEligibility>("PatientUid"); } }
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string PrimaryCondition { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListPatientCondition PrimaryCondition { get { return GetRelatedObject<ListPatientCondition>("PrimaryConditionUid"); } set { SetRelatedObject("PrimaryConditionUid", value); } }
+        public Guid PrimaryConditionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string RelPatientConditionPatient { get { return GetValue<string>(); } set { SetValue(value); } }

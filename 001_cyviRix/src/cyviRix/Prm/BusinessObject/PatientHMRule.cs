@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid PatientHMRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime DueDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string HMRule { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListHMRule HMRule { get { return GetRelatedObject<ListHMRule>("HMRuleUid"); } set { SetRelatedObject("HMRuleUid", value); } }
         public Guid HMRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime? LastPerformDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }

@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public string AuthorizationCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CaseAuthorizationCodeSet { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid CaseAuthorizationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CaseAuthorizationCodeSetUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime ExpirationDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid RelCaseAuthorizationCodeSetUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -7,8 +7,8 @@ namespace cyviRix.Prm.BusinessObject
     public class RelChargeTicketSP : EntityObject
     {
         public int? ColorNull { get { return GetValue<int?>("Color"); } set { SetValue(value, "Color"); } }
-        public string Panel { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ProcedurePanel { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedure Panel { get { return GetRelatedObject<ListProcedure>("ProcedurePanelUid"); } set { SetRelatedObject("ProcedurePanelUid", value); } }
+        public ListProcedure ProcedurePanel { get { return GetRelatedObject<ListProcedure>("ProcedurePanelUid"); } set { SetRelatedObject("ProcedurePanelUid", value); } }
         public Guid ProcedurePanelUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListProcedure Procedure { get { return GetRelatedObject<ListProcedure>("ProcedureUid"); } set { SetRelatedObject("ProcedureUid", value); } }

@@ -8,7 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public bool IsUserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ReportFolder { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListReportFolder ReportFolder { get { return GetRelatedObject<ListReportFolder>("ReportFolderUid"); } set { SetRelatedObject("ReportFolderUid", value); } }
+        public Guid ReportFolderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ReportUid { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }
