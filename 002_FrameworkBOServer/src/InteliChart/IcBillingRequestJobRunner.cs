@@ -1,7 +1,6 @@
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
-using cyviRix.FrameworkBO.Services.InteliChart;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Payloads;

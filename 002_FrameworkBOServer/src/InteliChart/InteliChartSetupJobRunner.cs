@@ -1,7 +1,6 @@
 using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
-using cyviRix.FrameworkBO.Services.InteliChart;
 using cyviRix.FrameworkBO.ServerLogging;
 using FrameworkBO.Server.Interfaces.InteliChart;
 using FrameworkBO.Server.InteliChart.Interfaces;

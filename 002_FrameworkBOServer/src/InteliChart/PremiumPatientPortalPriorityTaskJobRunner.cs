@@ -15,7 +15,6 @@ using Newtonsoft.Json;
 using HttpRequestMessage = System.Net.Http.HttpRequestMessage;
 using HttpResponseMessage = System.Net.Http.HttpResponseMessage;
 using Neo.Core;
-using cyviRix.FrameworkBO.Dtos.Client;
 
 namespace FrameworkBO.Server.InteliChart
 {

@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.DravaTo.Models;
 using SqlHelper = cyviRix.FrameworkBO.Util.InteliChart.SqlHelper;
 using Neo.Core;
 

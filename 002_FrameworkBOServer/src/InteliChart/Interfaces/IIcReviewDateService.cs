@@ -1,5 +1,4 @@
 using FrameworkBO.Server.InteliChart.Models;
-using cyviRix.FrameworkBO.Services.InteliChart;
 using System;
 
 namespace FrameworkBO.Server.InteliChart.Interfaces

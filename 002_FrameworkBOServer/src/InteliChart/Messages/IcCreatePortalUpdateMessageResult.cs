@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.DravaTo.Models;
 using System;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Prm.BusinessObject;

@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using System.Collections.Generic;
 

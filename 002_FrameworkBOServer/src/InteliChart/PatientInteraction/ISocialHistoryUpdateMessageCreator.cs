@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.DravaTo.Models;
 using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using Neo.Core;

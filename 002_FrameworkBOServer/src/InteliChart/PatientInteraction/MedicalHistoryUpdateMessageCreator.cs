@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Prm.BusinessObject;

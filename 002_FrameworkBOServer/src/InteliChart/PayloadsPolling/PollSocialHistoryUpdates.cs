@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.DravaTo.Models;
 using System;
 using System.ComponentModel.DataAnnotations;
 using FrameworkBO.Server.InteliChart.Extensions;

@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.DravaTo.Models;
 using System;
 using FrameworkBO.Server.InteliChart.Extensions;
 using FrameworkBO.Server.InteliChart.Infrastructure;

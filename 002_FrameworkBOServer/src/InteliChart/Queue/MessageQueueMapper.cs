@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.DravaTo.Models;
 using AutoMapper;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.InteliChart.Models;

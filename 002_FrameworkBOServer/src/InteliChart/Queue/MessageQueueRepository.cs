@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.DravaTo.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

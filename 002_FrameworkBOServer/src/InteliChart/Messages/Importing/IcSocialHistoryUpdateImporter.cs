@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces;
