@@ -61,9 +61,8 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script
         public int? GetMedId(ObjectContext objectContext)
         {
             if (string.IsNullOrEmpty(NDC)) return null;
-            ViewFindNDC found = new ViewFindNDCFactory(objectContext).FetchEntityList("LoadViewFindNDC", new object[] { "@ndc", NDC }).FirstOrDefault(n => !string.IsNullOrEmpty(n.medid));
-            int medId;
-            return found != null && int.TryParse(found.medid, out medId) ? (int?)medId : null;
+            ViewFindNDC found = new ViewFindNDCFactory(objectContext).FetchEntityList("LoadViewFindNDC", new object[] { "@ndc", NDC }).FirstOrDefault(n => n.medid.HasValue);
+            return found != null ? found.medid : null;
         }
 
         /// <summary>The SIG quantity unit whose NCI code is the quantity's unit of measure.</summary>
