@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListAddIn : EntityObject
     {
-        public Guid ListAddInUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid AddInUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AcquirerAssemblyQualifiedName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ConfigurationData { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListCalendar : EntityObject
     {
         public Guid CalendarUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Provider DefaultProvider { get { return GetRelatedObject<Provider>("DefaultProviderUid"); } set { SetRelatedObject("DefaultProviderUid", value); } }
         public Guid DefaultProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid DefaultServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public double DisplayInterval { get { return GetValue<double>(); } set { SetValue(value); } }

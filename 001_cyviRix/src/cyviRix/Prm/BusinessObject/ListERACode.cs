@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListERACode : EntityObject
     {
         public Guid ListERACodeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Description { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class ListERACodeFactory : ObjectFactory<ListERACode>

@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListFormattingTemplate : EntityObject
     {
         public Guid FormattingTemplateUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid? AuxiliaryLinkToPrimaryFormattingTemplateUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool QualifiesAsClinicalSummary { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool RequireAudit { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListProductParameter : ListProductParameterBase
     {
         public static T GetParameterValue<T>(ObjectContext context, string parameterName) { return ValueOf(Find(context, parameterName), default(T)); }
+        public DateTime? LastModifiedDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public static T GetParameterValue<T>(ObjectContext context, Guid productParameterUid) { return ValueOf(new ListProductParameterFactory(context).FindObject(productParameterUid), default(T)); }
         public static string GetParameterValueString(ObjectContext context, string parameterName) { return GetParameterValue<string>(context, parameterName); }
         public static bool GetBoolValueWithDefault(ObjectContext context, string parameterName, bool defaultValue) { return ValueOf(Find(context, parameterName), defaultValue); }

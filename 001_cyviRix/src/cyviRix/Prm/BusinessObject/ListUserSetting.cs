@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListUserSetting : EntityObject
     {
         public Guid ListUserSettingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public bool AllowCPO { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AutoCapitalization { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AutoComplete { get { return GetValue<bool>(); } set { SetValue(value); } }

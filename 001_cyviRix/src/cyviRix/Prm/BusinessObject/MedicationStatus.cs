@@ -19,6 +19,7 @@ namespace cyviRix.Prm.BusinessObject
         Pending = 13,
         Refill = 14,
         Suspended = 15,
-        SigDelete = 16
+        SigDelete = 16,
+        Removed = 17
     }
 }

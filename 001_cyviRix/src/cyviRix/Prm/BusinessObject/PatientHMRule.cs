@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class PatientHMRule : EntityObject
     {
         public Guid PatientHMRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool IsDue { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime DueDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public ListHMRule HMRule { get { return GetRelatedObject<ListHMRule>("HMRuleUid"); } set { SetRelatedObject("HMRuleUid", value); } }
         public Guid HMRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

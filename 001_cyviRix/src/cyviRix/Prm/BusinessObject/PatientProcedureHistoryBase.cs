@@ -19,6 +19,8 @@ namespace cyviRix.Prm.BusinessObject
         public TimeFrame PerformTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public string ShortDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public string TermName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int Sequence { get { return GetValue<int>(); } set { SetValue(value); } }
+        public bool IsCurrentHistoryRow { get { return GetValue<bool>(); } set { SetValue(value); } }
         public static class FieldNames { public const string FullDescription = "FullDescription"; public const string Notes = "Notes"; public const string PerformTimeFrame = "PerformTimeFrame"; }
     }
 }

@@ -19,6 +19,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ClinicCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string DEA { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid DefaultReviewerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string EMCodeReminder { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListServiceSite DefaultServiceSite { get { return GetRelatedObject<ListServiceSite>("DefaultServiceSiteUid"); } set { SetRelatedObject("DefaultServiceSiteUid", value); } }
         public Guid DefaultServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string DrugScreeningCriteria { get { return GetValue<string>(); } set { SetValue(value); } }

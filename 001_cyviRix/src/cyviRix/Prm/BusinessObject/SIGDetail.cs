@@ -11,6 +11,7 @@ namespace cyviRix.Prm.BusinessObject
     public class SIGDetail : EntityObject
     {
         public string Action { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string InternalNote { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Comment { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CommentEPrescribe { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Direction { get { return GetValue<string>(); } set { SetValue(value); } }
