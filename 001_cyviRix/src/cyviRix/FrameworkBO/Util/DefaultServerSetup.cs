@@ -23,7 +23,7 @@ namespace cyviRix.FrameworkBO.Util
             SqlLib.ServerRuntimeContext = serverRuntimeContext;
             SqlModifier.Init();
 
-            Type type = typeof(Prm.ListAgeGroup);
+            Type type = typeof(cyviRix.Prm.BusinessObject.ListAgeGroup);
             DefaultEntityMapFactory.Register();
             AutoMapperConfigureFrameworkBOServer.Init();
         }

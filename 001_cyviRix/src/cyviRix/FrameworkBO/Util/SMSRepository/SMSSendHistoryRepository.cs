@@ -1,5 +1,5 @@
 using FrameworkBO.MobileNeo;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Util.Notifications.Twilio;
 using cyviRix.Prm.BusinessObject;
 using Newtonsoft.Json;

@@ -1,5 +1,5 @@
 using cyviRix.FrameworkBO.Services.Email.Models;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 
 namespace cyviRix.FrameworkBO.Util.SMSServices
 {

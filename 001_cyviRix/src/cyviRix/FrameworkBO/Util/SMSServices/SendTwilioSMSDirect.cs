@@ -1,8 +1,5 @@
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Models;
-using cyviRix.FrameworkBO.Util.Caching;
-using cyviRix.FrameworkBO.Util.EncryptionProvider;
-using cyviRix.FrameworkBO.Util.LoanerSearch;
 using cyviRix.Prm.BusinessObject;
 using Neo.Framework;
 using System.Net.Http;

@@ -1,10 +1,11 @@
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Util.SMSServices;
 using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
 {
+    using SMSMessage = cyviRix.FrameworkBO.Util.SMSServices.SMSMessage;
 	public interface ISMSService
 	{
 		/// <summary>

@@ -1,4 +1,4 @@
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Util.SMSRepository;
 using System;
 using FrameworkBO.MobileNeo;

@@ -1,7 +1,7 @@
 using AppService.Core.Models.NotificationService;
 using FrameworkBO.MobileNeo;
 using FrameworkBO.Util.Norsavia;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Util.SMSServices;
 using Neo.Core;
 using System;
@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
 
 {
+    using SMSMessage = cyviRix.FrameworkBO.Util.SMSServices.SMSMessage;
     /// <summary>
     /// Sends through the integration engine rather than directly. The request carries the form body
     /// and headers for the gateway.

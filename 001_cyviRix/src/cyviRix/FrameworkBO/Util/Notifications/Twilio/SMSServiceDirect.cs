@@ -1,4 +1,4 @@
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Util.Notifications.Twilio;
 using cyviRix.FrameworkBO.Util.SMSServices;
 using System;
@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
 
 {
+    using SMSMessage = cyviRix.FrameworkBO.Util.SMSServices.SMSMessage;
     /// <summary>
     /// Sends straight to the gateway over HTTP, using the account id and token held by this
     /// instance.

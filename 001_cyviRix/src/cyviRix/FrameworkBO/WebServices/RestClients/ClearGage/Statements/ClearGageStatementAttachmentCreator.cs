@@ -5,7 +5,6 @@ using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
 using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
-using cyviRix.FrameworkBO.Util.PrintingServer;
 using cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.DTO;
 using Neo.Core;
 using FrameworkBO.BatchProcessHandlers;

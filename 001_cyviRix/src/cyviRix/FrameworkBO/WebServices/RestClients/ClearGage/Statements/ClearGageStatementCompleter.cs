@@ -2,7 +2,6 @@ using System;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
-using cyviRix.FrameworkBO.Util.PrintingServer;
 using cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.DTO;
 using Neo.Core;
 using FrameworkBO.BatchProcessHandlers;
