@@ -3,13 +3,11 @@ using FrameworkBO.Server.InteliChart.Extensions;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
-using FrameworkBO.Server.InteliChart.Validation.SaveValidationRules;
+using cyviRix.Framework.Extensions;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
-using DravaToMessage;
 using System;
-using static FrameworkBO.Server.InteliChart.Validation.SaveValidationRules.SaveValidations.SaveProblemDtoRuleSet;
 
 namespace FrameworkBO.Server.InteliChart.Payloads
 {

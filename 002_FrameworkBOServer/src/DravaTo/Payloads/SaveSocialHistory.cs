@@ -3,15 +3,12 @@ using FrameworkBO.Server.InteliChart.Extensions;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
-using FrameworkBO.Server.InteliChart.Validation.SaveValidationRules;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
-using DravaToMessage;
 using log4net.Repository.Hierarchy;
 using System;
 using System.Web.UI.WebControls;
-using static FrameworkBO.Server.InteliChart.Validation.SaveValidationRules.SaveValidations.SaveSocialHistoryDtoRuleSet;
 
 namespace FrameworkBO.Server.InteliChart.Payloads
 {

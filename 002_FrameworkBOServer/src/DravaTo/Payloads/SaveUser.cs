@@ -2,12 +2,9 @@ using FluentValidation;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
-using FrameworkBO.Server.InteliChart.Validation.SaveValidationRules;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
-using DravaToMessage;
-using static FrameworkBO.Server.InteliChart.Validation.SaveValidationRules.SaveValidations.SaveUserDtoRuleSet;
 
 namespace FrameworkBO.Server.InteliChart.Payloads
 {

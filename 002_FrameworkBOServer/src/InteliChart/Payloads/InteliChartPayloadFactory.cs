@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 

@@ -1,3 +1,4 @@
+using SqlHelper = cyviRix.FrameworkBO.Util.InteliChart.SqlHelper;
 namespace FrameworkBO.Server.InteliChart.Payloads
 {
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using AppService.Core.BusinessObjects.Extensions;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Caching;
+using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 using FrameworkBO.Server.Interfaces;
 using FrameworkBO.Server.Interfaces.Caching;

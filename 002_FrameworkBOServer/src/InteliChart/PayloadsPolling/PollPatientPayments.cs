@@ -5,6 +5,7 @@ using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Caching;
 using FrameworkBO.Server.Exceptions;
 using FrameworkBO.Server.InteliChart.Infrastructure;
+using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 using FrameworkBO.Server.InteliChart.Payloads.MedRefills;
 using FrameworkBO.Server.Interfaces;

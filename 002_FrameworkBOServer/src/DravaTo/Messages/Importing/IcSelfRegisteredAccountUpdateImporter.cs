@@ -44,7 +44,7 @@ namespace FrameworkBO.Server.InteliChart.Messages.Importing
         public bool Import(string importedJson)
         {
             NewSelfRegistrationDto newSelfRegistrationDto = this.ConvertToDto(importedJson);
-            if (newSelfRegistrationDto?.DravaToAccountDto == null)
+            if (newSelfRegistrationDto?.InteliChartAccountDto == null)
             {
                 return false;
             }
@@ -57,11 +57,11 @@ namespace FrameworkBO.Server.InteliChart.Messages.Importing
 
             PatientMatchTargets patientMatchTargets = new PatientMatchTargets();
 
-            patientMatchTargets.KeyValuePairs["BirthDate"] = newSelfRegistrationDto.DravaToAccountDto.BirthDate;
-            patientMatchTargets.KeyValuePairs["LastName"] = newSelfRegistrationDto.DravaToAccountDto.LastName;
-            patientMatchTargets.KeyValuePairs["FirstName"] = newSelfRegistrationDto.DravaToAccountDto.FirstName;
-            patientMatchTargets.KeyValuePairs["MiddleName"] = newSelfRegistrationDto.DravaToAccountDto.MiddleName;
-            patientMatchTargets.KeyValuePairs["Zip"] = newSelfRegistrationDto.DravaToAccountDto.Zip;
+            patientMatchTargets.KeyValuePairs["BirthDate"] = newSelfRegistrationDto.InteliChartAccountDto.BirthDate;
+            patientMatchTargets.KeyValuePairs["LastName"] = newSelfRegistrationDto.InteliChartAccountDto.LastName;
+            patientMatchTargets.KeyValuePairs["FirstName"] = newSelfRegistrationDto.InteliChartAccountDto.FirstName;
+            patientMatchTargets.KeyValuePairs["MiddleName"] = newSelfRegistrationDto.InteliChartAccountDto.MiddleName;
+            patientMatchTargets.KeyValuePairs["Zip"] = newSelfRegistrationDto.InteliChartAccountDto.Zip;
 
             using (ObjectContext oc = (ObjectContext)this._dbContextProvider.GetDefaultObjectContext(TraceLocationService.TraceLocation()))
             {
