@@ -16,7 +16,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid AppointmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AppointmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AuthorizationCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Calendar Calendar { get { return GetRelatedObject<Calendar>("CalendarUid"); } set { SetRelatedObject("CalendarUid", value); } }
+        public ListCalendar Calendar { get { return GetRelatedObject<ListCalendar>("CalendarUid"); } set { SetRelatedObject("CalendarUid", value); } }
         public Guid CallConfirmStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime CheckinDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? CheckinDateTimeNull { get { return GetValue<DateTime?>("CheckinDateTime"); } set { SetValue(value, "CheckinDateTime"); } }
@@ -39,7 +39,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime ReferringDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Provider RenderingProvider { get { return GetRelatedObject<Provider>("RenderingProviderUid"); } set { SetRelatedObject("RenderingProviderUid", value); } }
         public Guid RoomUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public ServiceSite ServiceSite { get { return GetRelatedObject<ServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
+        public ListServiceSite ServiceSite { get { return GetRelatedObject<ListServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime StartDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? StartDateTimeNull { get { return GetValue<DateTime?>("StartDateTime"); } set { SetValue(value, "StartDateTime"); } }

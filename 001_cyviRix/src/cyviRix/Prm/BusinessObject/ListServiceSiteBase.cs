@@ -6,6 +6,10 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class ListServiceSiteBase : EntityObject
     {
+        public string DefaultFromEmail { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string DefaultFromName { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FromEmail { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string FromName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Address Address { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public string Email1 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Email2 { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -18,7 +22,7 @@ namespace cyviRix.Prm.BusinessObject
         public Phone Phone2 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public Phone Phone3 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public Phone Phone4 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
-        public int ServiceSiteType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public ListServiceSiteType ServiceSiteType { get { return GetRelatedObject<ListServiceSiteType>("ServiceSiteTypeUid"); } set { SetRelatedObject("ServiceSiteTypeUid", value); } }
         public Guid ServiceSiteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static class DatabaseMetaData { public const string ServiceSiteUid = "ServiceSiteUid"; }

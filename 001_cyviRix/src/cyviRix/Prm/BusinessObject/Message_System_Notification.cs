@@ -4,12 +4,10 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class Message_System_Notification : EntityObject
+    public class Message_System_Notification : Message
     {
         public Guid Message_System_NotificationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string Header { get { return GetValue<string>(); } set { SetValue(value); } }
-        public MessageSystemNotificationData MessageDataXML { get { return MessageDataXml.Of<MessageSystemNotificationData>(this, GetValue<string>()); } }
-        public Guid MessageSubTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public new MessageSystemNotificationData MessageDataXML { get { return MessageDataXml.Of<MessageSystemNotificationData>(this, GetValue<string>()); } }
 
         /// <summary>Assigns the message to the user or user group of the find row (a MessageUser row keyed by this message).</summary>
         public void AddAssignedToUserOrGroup(ViewFindUserAndUserGroup userOrUserGroup)

@@ -32,7 +32,7 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<RelPatientMedication> RelPatientMedicationPatient { get { return GetRelatedObjects<RelPatientMedication>("PatientUid"); } }
         public IEntityObjectList<RelPatientProgram> RelPatientProgramPatient { get { return GetRelatedObjects<RelPatientProgram>("PatientUid"); } }
         public string ReportCaption { get { return GetValue<string>(); } set { SetValue(value); } }
-        public ServiceSite ServiceSite { get { return GetRelatedObject<ServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
+        public ListServiceSite ServiceSite { get { return GetRelatedObject<ListServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string UserDefinedXml { get { return GetValue<string>(); } set { SetValue(value); } }

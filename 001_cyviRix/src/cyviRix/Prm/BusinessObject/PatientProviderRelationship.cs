@@ -18,7 +18,7 @@ namespace cyviRix.Prm.BusinessObject
         public ListMisc ProviderCareType { get { return GetRelatedObject<ListMisc>("ProviderCareTypeUid"); } set { SetRelatedObject("ProviderCareTypeUid", value); } }
         public Guid ProviderCareTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public ServiceSite ServiceSite { get { return GetRelatedObject<ServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
+        public ListServiceSite ServiceSite { get { return GetRelatedObject<ListServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid UserGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public ServiceSite ServiceSite { get { return GetRelatedObject<ServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
+        public ListServiceSite ServiceSite { get { return GetRelatedObject<ListServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
         public ListUserGroup UserGroup { get { return GetRelatedObject<ListUserGroup>("UserGroupUid"); } set { SetRelatedObject("UserGroupUid", value); } }
     }
 

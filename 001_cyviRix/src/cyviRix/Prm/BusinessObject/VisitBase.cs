@@ -64,7 +64,7 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<RelAttachmentGroup> RelAttachmentGroupVisit { get { return GetRelatedObjects<RelAttachmentGroup>("VisitUid"); } }
         public IEntityObjectList<RelVisitMedication> RelVisitMedicationVisit { get { return GetRelatedObjects<RelVisitMedication>("VisitUid"); } }
         public Provider RenderingProvider { get { return GetRelatedObject<Provider>("RenderingProviderUid"); } set { SetRelatedObject("RenderingProviderUid", value); } }
-        public ServiceSite ServiceSite { get { return GetRelatedObject<ServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
+        public ListServiceSite ServiceSite { get { return GetRelatedObject<ListServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
         public IEntityObjectList<Superbill> SuperbillVisit { get { return GetRelatedObjects<Superbill>("VisitUid"); } }
         public Provider SupervisingProvider { get { return GetRelatedObject<Provider>("SupervisingProviderUid"); } set { SetRelatedObject("SupervisingProviderUid", value); } }
         public VisitComplexityBase.TypeOfServices TypeOfService { get { return GetValue<VisitComplexityBase.TypeOfServices>(); } set { SetValue(value); } }
