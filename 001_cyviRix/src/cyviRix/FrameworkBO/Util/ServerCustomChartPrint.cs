@@ -10,13 +10,13 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util.ChartAccess;
 using cyviRix.FrameworkBO.Util.DisclosureReason;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.ListCustomNotePrint;
+using static cyviRix.Prm.BusinessObject.ListCustomNotePrint;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.GenericBusinessObject;
 using Neo.Core;
 
 namespace cyviRix.FrameworkBO.Util
 {
-    public class ServerCustomChartPrint
+    public class ServerCustomChartPrint : global::FrameworkBO.Server.Interfaces.DocumentGeneration.ICustomChartPrint
     {
         protected ChartAccessUtilities _cau = new ChartAccessUtilities();    
         private string disclosureReason = null;
