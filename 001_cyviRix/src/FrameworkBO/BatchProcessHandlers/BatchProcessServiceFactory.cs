@@ -255,7 +255,7 @@ namespace FrameworkBO.BatchProcessHandlers
         public void Cancel(PRMServerContext serverContext, Guid batchProcessUid)
         {
             var batchService = GetBatchProcessService(batchProcessUid, false);
-            cyviRix.FrameworkBO.Util.BatchProcessLogging.BatchProcessLogger.Current.Warn("Cancel BatchProcess batchProcessUid {0} ", batchProcessUid);
+            cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging.BatchProcessLogger.Current.Warn("Cancel BatchProcess batchProcessUid {0} ", batchProcessUid);
 
             if (batchService != null)
             {

@@ -5,9 +5,11 @@ namespace FrameworkBO.CardProc
     [System.Runtime.Serialization.DataContract(Name = "api_BatchLogQueryResponse", Namespace = "http://schemas.datacontract.org/2004/07/EP.Enterprise.API")]
     public class api_BatchLogQueryResponse
     {
+        [System.Runtime.Serialization.DataMember] public api_BatchLog[] BatchLogs { get; set; }
         [System.Runtime.Serialization.DataMember] public int ErrCode { get; set; }
         [System.Runtime.Serialization.DataMember] public string ErrMsg { get; set; }
         [System.Runtime.Serialization.DataMember] public bool FunctionOk { get; set; }
+        [System.Runtime.Serialization.DataMember] public int NumRecords { get; set; }
         [System.Runtime.Serialization.DataMember] public string RespMsg { get; set; }
     }
 }

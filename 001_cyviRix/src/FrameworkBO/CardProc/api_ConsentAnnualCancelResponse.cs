@@ -5,6 +5,8 @@ namespace FrameworkBO.CardProc
     [System.Runtime.Serialization.DataContract(Name = "api_ConsentAnnualCancelResponse", Namespace = "http://schemas.datacontract.org/2004/07/EP.Enterprise.API")]
     public class api_ConsentAnnualCancelResponse
     {
+        [System.Runtime.Serialization.DataMember] public bool CancelSuccess { get; set; }
+        [System.Runtime.Serialization.DataMember] public int CancelledConsentID { get; set; }
         [System.Runtime.Serialization.DataMember] public int ErrCode { get; set; }
         [System.Runtime.Serialization.DataMember] public string ErrMsg { get; set; }
         [System.Runtime.Serialization.DataMember] public bool FunctionOk { get; set; }

@@ -5,6 +5,9 @@ namespace FrameworkBO.CardProc
     [System.Runtime.Serialization.DataContract(Name = "api_ConsentRecurringFullDetailResponse", Namespace = "http://schemas.datacontract.org/2004/07/EP.Enterprise.API")]
     public class api_ConsentRecurringFullDetailResponse
     {
+        [System.Runtime.Serialization.DataMember] public api_Person AccounttHolder { get; set; }
+        [System.Runtime.Serialization.DataMember] public api_ConsentRecurring ConsentRecurring { get; set; }
+        [System.Runtime.Serialization.DataMember] public api_Person EndCustomer { get; set; }
         [System.Runtime.Serialization.DataMember] public int ErrCode { get; set; }
         [System.Runtime.Serialization.DataMember] public string ErrMsg { get; set; }
         [System.Runtime.Serialization.DataMember] public bool FunctionOk { get; set; }

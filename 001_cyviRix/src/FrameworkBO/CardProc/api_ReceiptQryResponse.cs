@@ -8,6 +8,7 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public int ErrCode { get; set; }
         [System.Runtime.Serialization.DataMember] public string ErrMsg { get; set; }
         [System.Runtime.Serialization.DataMember] public bool FunctionOk { get; set; }
+        [System.Runtime.Serialization.DataMember] public string ReceiptHtml { get; set; }
         [System.Runtime.Serialization.DataMember] public string RespMsg { get; set; }
     }
 }

@@ -5,6 +5,7 @@ namespace FrameworkBO.CardProc
     [System.Runtime.Serialization.DataContract(Name = "api_SettlementResponse", Namespace = "http://schemas.datacontract.org/2004/07/EP.Enterprise.API")]
     public class api_SettlementResponse
     {
+        [System.Runtime.Serialization.DataMember] public api_BatchResult BatchResult { get; set; }
         [System.Runtime.Serialization.DataMember] public int ErrCode { get; set; }
         [System.Runtime.Serialization.DataMember] public string ErrMsg { get; set; }
         [System.Runtime.Serialization.DataMember] public bool FunctionOk { get; set; }

@@ -8,6 +8,8 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public int ErrCode { get; set; }
         [System.Runtime.Serialization.DataMember] public string ErrMsg { get; set; }
         [System.Runtime.Serialization.DataMember] public bool FunctionOk { get; set; }
+        [System.Runtime.Serialization.DataMember] public int NumRecords { get; set; }
         [System.Runtime.Serialization.DataMember] public string RespMsg { get; set; }
+        [System.Runtime.Serialization.DataMember] public api_Transaction[] Transactions { get; set; }
     }
 }

@@ -6,17 +6,11 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Text;
 
-using FrameworkBO.CardClient;
-using FrameworkBO.CardClientTransactionSearchService;
-using FrameworkBO.CardClientFullMerchResponseSearchService;
-using FrameworkBO.CardClientMerchTransactionSearchService;
 using FrameworkBO.CardProc;
 using FrameworkBO.PledgeRegistration;
-using FrameworkBO.HPPayments;
 using FrameworkBO.Util;
 
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.DAO.Imp;
 using cyviRix.Framework.Interfaces;
 using PrmDataSource.AccountResponsibleParty;
 using cyviRix.Framework;

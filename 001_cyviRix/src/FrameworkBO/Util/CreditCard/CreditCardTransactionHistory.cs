@@ -10,16 +10,6 @@ using FrameworkBO.CardProc;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
-using DSResponse = Apollo.Core.Messaging.Query.Text.QueryResponse;
-using DSQuery = Apollo.Core.Messaging.Query.Text.QueryRequest;
-using QueryResponse = Apollo.Core.Messaging.Query.Text.QueryResponse;
-using Query = Apollo.Core.Messaging.Query.Text.QueryRequest;
-using CommandResponse = Apollo.Core.Messaging.Command.Text.CommandResponse;
-using Command = Apollo.Core.Messaging.Command.Text.CommandRequest;
-using SaveResponse = Apollo.Core.Messaging.Command.Text.CommandResponse;
-using SaveRequest = Apollo.Core.Messaging.Command.Text.CommandRequest;
-using FetchModifyResponse = Apollo.Core.Messaging.Command.Text.CommandResponse;
-using FetchModify = Apollo.Core.Messaging.Command.Text.CommandRequest;
 
 #endregion
 

@@ -4,17 +4,11 @@ using System.Runtime.Serialization.Formatters;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 
-using FrameworkBO.CardClient;
-using FrameworkBO.CardClientTransactionSearchService;
-using FrameworkBO.CardClientFullMerchResponseSearchService;
-using FrameworkBO.CardClientMerchTransactionSearchService;
 using FrameworkBO.CardProc;
 using FrameworkBO.PledgeRegistration;
-using FrameworkBO.HPPayments;
 using FrameworkBO.Util;
 
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.DAO.Imp;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Reporting;
 

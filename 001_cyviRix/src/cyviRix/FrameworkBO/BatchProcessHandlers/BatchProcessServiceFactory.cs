@@ -422,12 +422,12 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers {
                 return notificationSendStatus;
             }
 
-            private Services.Notifications.NotificationEvents.Models.NotificationEventCallbackDefinition
+            private Services.Notifications.Models.NotificationEventCallbackDefinition
                 CreateCallbackHandler(Guid batchProcessDetailUid, Guid accountResponsiblePartyUid) {
                 string aqn = StatementsNotificationEventCallbackHandler.GetAqnString();
-                var size = new Services.Notifications.NotificationEvents.Models.NotificationEventCallbackDefinition {
+                var size = new Services.Notifications.Models.NotificationEventCallbackDefinition {
                     CallbackAqn = aqn,
-                    CallbackArgs = new Services.Notifications.NotificationEvents.Models.NotificationEventCallbackArgs {
+                    CallbackArgs = new Services.Notifications.Models.NotificationEventCallbackArgs {
                         Uid1 = batchProcessDetailUid,
                         Uid2 = accountResponsiblePartyUid
                     }

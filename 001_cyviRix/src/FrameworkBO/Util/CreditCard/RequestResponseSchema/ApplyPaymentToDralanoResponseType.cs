@@ -4,5 +4,6 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class ApplyPaymentToDralanoResponseType
     {
+        public string DepositUid { get; set; }
     }
 }

@@ -12,5 +12,10 @@ namespace FrameworkBO.Util.CreditCard
         public string ExternalId { get; set; }
         public bool IsEnabled { get; set; }
         public string PaymentTypeUid { get; set; }
+        public string CardTypeClearingHouse { get; set; }
+        public int ConsentId { get; set; }
+        public string ExpDate { get; set; }
+        public decimal PerChargeLimit { get; set; }
+        public decimal RemainingInConsent { get; set; }
     }
 }

@@ -4,5 +4,19 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class BatchSettleLogResponseType
     {
+        public decimal BatchAmt { get; set; }
+        public string BatchClose { get; set; }
+        public int BatchNO { get; set; }
+        public string BatchOpen { get; set; }
+        public string BatchRecs { get; set; }
+        public int Code { get; set; }
+        public string CreatedBy { get; set; }
+        public DateTime CreatedOn { get; set; }
+        public DateTime FinishedOn { get; set; }
+        public int ID { get; set; }
+        public int MerchID { get; set; }
+        public string Released { get; set; }
+        public string SettleResp { get; set; }
+        public string TxLOCK { get; set; }
     }
 }

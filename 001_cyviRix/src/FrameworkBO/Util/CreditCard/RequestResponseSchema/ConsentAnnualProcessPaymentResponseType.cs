@@ -4,5 +4,17 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class ConsentAnnualProcessPaymentResponseType
     {
+        public string AVSresult { get; set; }
+        public string CVVresult { get; set; }
+        public string DepositUid { get; set; }
+        public bool IsPartialApproval { get; set; }
+        public decimal ProcessedPaymentAmount { get; set; }
+        public string RequiresVoiceAuth { get; set; }
+        public decimal ResponseApprovedAmount { get; set; }
+        public decimal ResponseAuthorizedAmount { get; set; }
+        public decimal ResponseBalanceAmount { get; set; }
+        public string ResponseMessage { get; set; }
+        public int TransactionCode { get; set; }
+        public int TransactionID { get; set; }
     }
 }

@@ -6,5 +6,25 @@ namespace FrameworkBO.Util.CreditCard
     {
         public string RespPartyFirstName { get; set; }
         public string RespPartyLastName { get; set; }
+        public string AcctHolderFirstName { get; set; }
+        public int AcctHolderID { get; set; }
+        public string AcctHolderLastName { get; set; }
+        public int AcctNo { get; set; }
+        public string CardExpDate { get; set; }
+        public string CardExpDateMMYY { get; set; }
+        public int ConsentType { get; set; }
+        public string CreatedBy { get; set; }
+        public int CreatedByOrigin { get; set; }
+        public DateTime CreatedOn { get; set; }
+        public int CustID { get; set; }
+        public int CustRefID { get; set; }
+        public DateTime EndDate { get; set; }
+        public int ID { get; set; }
+        public bool IsEnabled { get; set; }
+        public int MerchID { get; set; }
+        public DateTime ModifiedOn { get; set; }
+        public string RPGUID { get; set; }
+        public string ServiceDescrip { get; set; }
+        public DateTime StartDate { get; set; }
     }
 }

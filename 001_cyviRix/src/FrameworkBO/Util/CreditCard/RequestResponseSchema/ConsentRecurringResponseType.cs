@@ -6,5 +6,29 @@ namespace FrameworkBO.Util.CreditCard
     {
         public string RespPartyFirstName { get; set; }
         public string RespPartyLastName { get; set; }
+        public string AcctHolderFirstName { get; set; }
+        public int AcctHolderID { get; set; }
+        public string AcctHolderLastName { get; set; }
+        public int AcctNo { get; set; }
+        public int AuthTxID { get; set; }
+        public string CreatedBy { get; set; }
+        public DateTime CreatedOn { get; set; }
+        public int CustID { get; set; }
+        public int CustRefID { get; set; }
+        public DateTime EndDate { get; set; }
+        public int ID { get; set; }
+        public bool IsEnabled { get; set; }
+        public int MerchID { get; set; }
+        public string ModifiedBy { get; set; }
+        public DateTime ModifiedOn { get; set; }
+        public decimal RAmtPaidSoFar { get; set; }
+        public decimal RLastPaymentAmt { get; set; }
+        public string RNumPayments { get; set; }
+        public decimal RPaymentAmt { get; set; }
+        public string RPeriod { get; set; }
+        public string RPGUID { get; set; }
+        public decimal RTotalAmt { get; set; }
+        public string ServiceDescrip { get; set; }
+        public DateTime StartDate { get; set; }
     }
 }

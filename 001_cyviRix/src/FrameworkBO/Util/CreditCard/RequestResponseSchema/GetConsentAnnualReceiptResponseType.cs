@@ -4,5 +4,6 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class GetConsentAnnualReceiptResponseType
     {
+        public string ReceiptHtml { get; set; }
     }
 }

@@ -4,5 +4,6 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class GetConsentExpiringQueryRequestType
     {
+        public int NumberOfDaysRemaining { get; set; }
     }
 }

@@ -14,5 +14,6 @@ namespace FrameworkBO.Util.CreditCard
         public DateTime EndDate { get; set; }
         public string RPGUID { get; set; }
         public DateTime StartDate { get; set; }
+        public string CustomerReferenceID { get; set; }
     }
 }

@@ -4,5 +4,7 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class GetPendingPaymentsResponseType
     {
+        public int NumRecords { get; set; }
+        public PendingPaymentResponseType[] Results { get; set; }
     }
 }

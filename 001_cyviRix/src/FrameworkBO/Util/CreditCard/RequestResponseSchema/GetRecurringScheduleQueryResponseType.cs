@@ -4,5 +4,7 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class GetRecurringScheduleQueryResponseType
     {
+        public int NumRecords { get; set; }
+        public RecurringSchedLineResponseType[] RecurringSchedLine { get; set; }
     }
 }

@@ -4,5 +4,6 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class GetTransactionReceiptResponseType
     {
+        public string ReceiptHtml { get; set; }
     }
 }

@@ -4,5 +4,7 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class GetTransactionsResponseType
     {
+        public int NumRecords { get; set; }
+        public TransactionLogResponseType[] TransactionLog { get; set; }
     }
 }

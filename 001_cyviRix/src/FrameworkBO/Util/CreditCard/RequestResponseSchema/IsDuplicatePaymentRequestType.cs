@@ -4,5 +4,6 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class IsDuplicatePaymentRequestType
     {
+        public int TxID { get; set; }
     }
 }

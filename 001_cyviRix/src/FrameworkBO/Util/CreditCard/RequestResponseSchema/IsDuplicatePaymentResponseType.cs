@@ -4,5 +4,6 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class IsDuplicatePaymentResponseType
     {
+        public string Result { get; set; }
     }
 }

@@ -4,5 +4,6 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class ModifyConsentAnnualResponseType
     {
+        public int ID { get; set; }
     }
 }

@@ -4,5 +4,6 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class ModifyConsentRecurringResponseType
     {
+        public int ID { get; set; }
     }
 }

@@ -4,5 +4,7 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class TransactionVoidResponseType
     {
+        public string DepositUid { get; set; }
+        public int TxID { get; set; }
     }
 }
