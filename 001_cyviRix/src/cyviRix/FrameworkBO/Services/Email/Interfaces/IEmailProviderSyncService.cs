@@ -4,6 +4,6 @@ namespace cyviRix.FrameworkBO.Services.Email.Interfaces {
 	/// replace what the provider reports.
 	/// </summary>
 	public interface IEmailProviderSyncService {
-		void SyncSendGridProvider(System.Collections.Generic.Dictionary<string, cyviRix.FrameworkBO.Services.Email.Models.EmailBlockStatus> providerBlocksOverride);
+		void SyncSendGridProvider(System.Collections.Generic.Dictionary<string, cyviRix.FrameworkBO.Services.Email.EmailBlockStatus> providerBlocksOverride);
 	}
 }
