@@ -10,7 +10,7 @@ using Neo.Core;
 
 namespace FrameworkBO.Util.NCPDP
 {
-    public class ePrescribeUtil
+    public partial class ePrescribeUtil
     {
         //************************RESPONSE RELATED**********************
         public static void GenerateResponseMessage(MessageERxRefillRequest msg, Guid authorizingPrescriberAgentUid)
@@ -259,7 +259,7 @@ namespace FrameworkBO.Util.NCPDP
         /// Allows prescriptions and orders for any non-null provider, and is used by
         /// ChangeRxVisitRxService.
         /// </summary>
-        public class ChangeRxDelegateSecurityService : cyviRix.FrameworkBO.Interfaces.IDelegateSecurityService
+        public partial class ChangeRxDelegateSecurityService : cyviRix.FrameworkBO.Interfaces.IDelegateSecurityService
         {
             public Boolean CanCreatePrescriptionAsEmrProvider(Provider provider)
             {
