@@ -32,7 +32,7 @@ namespace FrameworkBO.WebServices.RestClients.Common.CommonMappers
             return errorDto;
         }
 
-        public static ErrorDto<T> MapToErrorDto<T>(string errorText)
+        public static ErrorDto<T> MapToErrorDto<T>(this string errorText)
         {
             ErrorDto<T> errorDto = new ErrorDto<T>
             {
