@@ -5,13 +5,10 @@ using AppService.Core.Repositories.Medication;
 using Neo.Core;
 using Neo.Core.Qualifiers;
 using AppService.Frameworks.Validation;
-using cyviRix.FrameworkBO.DomainInterfaces;
 using cyviRix.FrameworkBO.Interfaces;
-using cyviRix.FrameworkBO.Models.Medication;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.Common;
 
 namespace cyviRix.FrameworkBO.Services.NCPDP
 {

@@ -25,8 +25,6 @@ using cyviRix.Framework.Util;
 
 using Leadtools;
 
-using cyviRix.Prm.BusinessObject.Stub;
-using cyviRix.Prm.BusinessObject.ExternalSystem;
 
 namespace cyviRix.FrameworkBO.Services.NCPDP
 {

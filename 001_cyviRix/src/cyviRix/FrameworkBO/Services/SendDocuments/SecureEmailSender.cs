@@ -8,7 +8,6 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.SecureEmail;
 using cyviRix.FrameworkBO.Services.SendDocuments.Interfaces;
 using cyviRix.FrameworkBO.Services.SendDocuments.Models;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.MyProtectedTrust;
 
 namespace cyviRix.FrameworkBO.Services.SendDocuments
 {

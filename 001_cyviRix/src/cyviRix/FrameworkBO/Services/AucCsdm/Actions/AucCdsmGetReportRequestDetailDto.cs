@@ -1,12 +1,9 @@
 using AppService.Core.Models.AucCdsm;
-using AppService.Core.Models.General;
 using AppService.Core.Models.Users.Settings;
 using AppService.Core.Models.VisitProcedures;
 using FluentValidation;
 using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.Services.Actions.VisitProcedure;
-using cyviRix.Prm.Services.Intefaces.VisitProcedure;
 using Neo.Core;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Neo.Core;
 using System.Threading.Tasks;
-using AppService.Core.Models.Cdsm;
 using AppService.Frameworks.Validation;
 using AppService.Core.Models.AucCdsm;
 using Ardalis.GuardClauses;

@@ -1,7 +1,4 @@
 using AppService.Frameworks.Validation;
-using cyviRix.FrameworkBO.Services.AucCsdm.Interfaces;
-using cyviRix.FrameworkBO.Services.Cdsm.Persivia.Requests;
-using cyviRix.FrameworkBO.Util.Procedure;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 

@@ -1,5 +1,4 @@
 using AppService.Core.Models.AucCdsm;
-using cyviRix.FrameworkBO.Services.AucCsdm.Models;
 using cyviRix.FrameworkBO.Services.Cdsm.Models;
 using cyviRix.Prm.BusinessObject;
 namespace cyviRix.FrameworkBO.Services.AucCsdm.Actions

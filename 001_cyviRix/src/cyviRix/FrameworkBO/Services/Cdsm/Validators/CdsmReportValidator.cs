@@ -1,10 +1,7 @@
 using FluentValidation;
 using cyviRix.Framework.Context;
-using cyviRix.FrameworkBO.Constants;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.Cdsm.Models;
-using cyviRix.FrameworkBO.Services.Cdsm.Reports;
-using cyviRix.FrameworkBO.Services.Cdsm.Utils;
 using cyviRix.FrameworkBO.WebServices.RestClients.Persivia.Cdsm;
 using static cyviRix.FrameworkBO.Services.Cdsm.Models.CdsmReports;
 

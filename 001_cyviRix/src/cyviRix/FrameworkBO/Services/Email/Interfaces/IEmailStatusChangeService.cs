@@ -1,7 +1,6 @@
 using cyviRix.FrameworkBO.Repositories;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Models;
-using cyviRix.FrameworkBO.Repositories.Models.Filters;
 using cyviRix.FrameworkBO.ServerLogging;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using log4net.Repository.Hierarchy;

@@ -1,5 +1,4 @@
 using cyviRix.FrameworkBO.Repositories.Models;
-using cyviRix.FrameworkBO.Repositories.Models.Filters;
 using System;
 using cyviRix.FrameworkBO.Services.Email.Models;
 

@@ -1,4 +1,3 @@
-using cyviRix.FrameworkBO.BusinessLogic.StatementAutomation.Common.Models;
 using cyviRix.FrameworkBO.Services.Financials.Models;
 using System;
 
