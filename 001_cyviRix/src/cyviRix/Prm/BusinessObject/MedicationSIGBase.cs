@@ -13,7 +13,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool BrandMedicallyNecessary { get { return GetValue<bool>(); } set { SetValue(value); } }
         public int Code2ScheduleNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public string ControlledScheduleTag { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string CreatedBy { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid CreatedBy { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime CreatedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public int DetailDuration { get { return GetValue<int>(); } set { SetValue(value); } }
         public string DetailFillInstructions { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -11,9 +11,9 @@ namespace cyviRix.Prm.BusinessObject
         public string AssignedToString { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool AutoComplete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool Complete { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string CompletedBy { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Person CompletedBy { get { return GetRelatedObject<Person>("CompletedByUid"); } set { SetRelatedObject("CompletedByUid", value); } }
         public Guid CompletedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string CreatedBy { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Person CreatedBy { get { return GetRelatedObject<Person>("CreatedByUid"); } set { SetRelatedObject("CreatedByUid", value); } }
         public Guid CreatedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime CreatedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime CreatedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }

@@ -44,7 +44,7 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<ProviderSignature> ProviderSignatureProvider { get { return GetRelatedObjects<ProviderSignature>("ProviderUid"); } }
         public int ROSOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public IEntityObjectList<RelProviderSupervisor> RelProviderSupervisorProvider { get { return GetRelatedObjects<RelProviderSupervisor>("ProviderUid"); } }
-        public string RoutePatientMessages { get { return GetValue<string>(); } set { SetValue(value); } }
+        public PatientMessagesToUserGroup RoutePatientMessages { get { return PatientMessagesToUserGroup.FromXml(GetValue<string>()); } set { SetValue(value?.ToString()); } }
         public string SPI { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListSpecialty Specialty { get { return GetRelatedObject<ListSpecialty>("SpecialtyUid"); } set { SetRelatedObject("SpecialtyUid", value); } }
         public Guid SpecialtyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

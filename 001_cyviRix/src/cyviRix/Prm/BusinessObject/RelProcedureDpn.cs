@@ -6,7 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelProcedureDpn : EntityObject
     {
-        public string DpnGroup { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListDpnGroup DpnGroup { get { return GetRelatedObject<ListDpnGroup>("DpnGroupUid"); } set { SetRelatedObject("DpnGroupUid", value); } }
+        public Guid DpnGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelProcedureDpnFactory : ObjectFactory<RelProcedureDpn>

@@ -6,7 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelProcedureTypeofVaccine : EntityObject
     {
-        public string Procedure { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedure Procedure { get { return GetRelatedObject<ListProcedure>("ProcedureUid"); } set { SetRelatedObject("ProcedureUid", value); } }
+        public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid TypeofVaccineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListTypeofVaccine TypeofVaccine { get { return GetRelatedObject<ListTypeofVaccine>("TypeofVaccineUid"); } set { SetRelatedObject("TypeofVaccineUid", value); } }
     }

@@ -19,7 +19,7 @@ namespace cyviRix.Prm.BusinessObject
         public int DocumentMdmSelect { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? DocumentMdmSelectNull { get { return GetValue<int?>("DocumentMdmSelect"); } set { SetValue(value, "DocumentMdmSelect"); } }
         public DateTime? FaceToFaceTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public string FinancialCenter { get { return GetValue<string>(); } set { SetValue(value); } }
+        public FinancialCenter FinancialCenter { get { return GetRelatedObject<FinancialCenter>("FinancialCenterUid"); } set { SetRelatedObject("FinancialCenterUid", value); } }
         public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListMisc Historian { get { return GetRelatedObject<ListMisc>("HistorianUid"); } set { SetRelatedObject("HistorianUid", value); } }
         public string HistorianRepName { get { return GetValue<string>(); } set { SetValue(value); } }

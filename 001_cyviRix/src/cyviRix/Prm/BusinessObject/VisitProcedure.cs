@@ -20,7 +20,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Description { get { return GetValue<string>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string DpnGroup { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListDpnGroup DpnGroup { get { return GetRelatedObject<ListDpnGroup>("DpnGroupUid"); } set { SetRelatedObject("DpnGroupUid", value); } }
         public Guid DpnGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool DpnOrderActionCloseFlag { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool DpnOrderActionCompleteFlag { get { return GetValue<bool>(); } set { SetValue(value); } }
