@@ -19,6 +19,9 @@ using cyviRix.FrameworkBO.Util.ServiceUtils;
 using StructureMap;
 using StructureMap.Configuration.DSL;
 using StructureMap.Graph;
+using INotificationEventCallbackHandler = cyviRix.FrameworkBO.Services.Notifications.Interfaces.INotificationEventCallbackHandler;
+using NullNotificationEventCallbackHandler = cyviRix.FrameworkBO.Services.Notifications.NullNotificationEventCallbackHandler;
+using CorporationNotificationSenderService = FrameworkBO.Server.Notifications.CorporationNotification.CorporationNotificationSenderService;
 
 namespace FrameworkBO
 {

@@ -10,7 +10,7 @@ using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Core.Util;
 using Neo.Framework;
-using ObjectId = Neo.Core.Util.ObjectId;
+using ObjectId = Neo.Core.ObjectId;
 
 namespace FrameworkBO.Util
 {
