@@ -67,7 +67,7 @@ namespace FrameworkBO.Server.InteliChart.Infrastructure
         /// <param name="dt"></param>
         /// <param name="replacementTime"></param>
         /// <returns></returns>
-        public static string StandardFormatNoZeroTime(this DateTime dt, string replacementTime)
+        public static string StandardFormatNoZeroTime(this DateTime dt, string replacementTime = null)
         {
             var result = StandardFormatNoMillis(dt);
 

@@ -55,7 +55,7 @@ public static class IcProductParameterProviderExtensions
         // the default.
         if (IcDefaultProductParameterValues.Values.TryGetValue(key, out var defaultValues) && defaultValues != null)
             if (defaultValues.GuidValue is { } value)
-                defaultValue = defaultValues.GuidValue;
+                defaultValue = value;
 
 
         // A Guid read never uses the default, because the getter returns the stored GuidValue

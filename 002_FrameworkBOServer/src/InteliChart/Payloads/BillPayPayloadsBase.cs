@@ -25,9 +25,9 @@ public abstract class BillPayPayloadsBase : PayloadsBaseWithLoopErrorHandling
     /// Looked up by fixed key, with Values supplying the default parameter values.
     /// </summary>
     protected string GetEasyPayAuthenticateAccountCode()
-        => _cache.GetStringValue("EasyPay AuthenticateAccountCode", Values);
+        => _cache.GetStringValue("EasyPay AuthenticateAccountCode", Infrastructure.IcDefaultProductParameterValues.Values);
 
     protected string GetEasyPayWebWidgetMerchId()
-        => _cache.GetStringValue("EasyPay WebWidgetMerchId", Values);
+        => _cache.GetStringValue("EasyPay WebWidgetMerchId", Infrastructure.IcDefaultProductParameterValues.Values);
 
 }
