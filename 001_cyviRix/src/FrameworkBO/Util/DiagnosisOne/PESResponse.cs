@@ -1,4 +1,5 @@
 using FrameworkBO.D1_PESService;
+using TYPE = FrameworkBO.D1_PESService.ACKTYPE;
 
 namespace FrameworkBO.Util.DiagnosisOne
 {
