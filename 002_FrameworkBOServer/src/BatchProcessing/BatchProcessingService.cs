@@ -12,6 +12,7 @@ using cyviRix.FrameworkBO.BatchProcessHandlers;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using cyviRix.Prm.BusinessObject;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 
 namespace FrameworkBO.Server.BatchProcessing
 {

@@ -7,6 +7,7 @@ using FrameworkBO.Server.Interfaces.Caching;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Prm.BusinessObject;
+using AppService.Caching;
 
 namespace FrameworkBO.Server.Caching
 {

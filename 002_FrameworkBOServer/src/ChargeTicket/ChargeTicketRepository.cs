@@ -17,6 +17,7 @@ using Neo.Framework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using cyviRix.FrameworkBO.Interfaces;
 
 #endregion
 

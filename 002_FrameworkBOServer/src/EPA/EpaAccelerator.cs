@@ -7,6 +7,7 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util.Surescripts.Epa;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using Neo.Core;
+using cyviRix.FrameworkBO.Interfaces.Util;
 
 namespace FrameworkBO.Server.EPA
 {

@@ -3,6 +3,7 @@ using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
+using EmailBlockStatus = cyviRix.FrameworkBO.Services.Email.EmailBlockStatus;
 
 namespace FrameworkBO.Server.Email
 {

@@ -13,6 +13,7 @@ using cyviRix.Framework.Reporting;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
 using Newtonsoft.Json;
+using SendEmailResponse = cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses.SendEmailResponse;
 
 namespace FrameworkBO.Server.Email
 {

@@ -3,6 +3,8 @@ using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
+using EmailBlockStatus = cyviRix.FrameworkBO.Services.Email.EmailBlockStatus;
+using EmailBlockStatusState = cyviRix.FrameworkBO.Services.Email.EmailBlockStatusState;
 
 namespace FrameworkBO.Server.Email
 {

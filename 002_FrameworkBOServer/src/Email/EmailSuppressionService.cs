@@ -4,6 +4,7 @@ using FrameworkBO.Server.Email.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
+using EmailBlockStatus = cyviRix.FrameworkBO.Services.Email.EmailBlockStatus;
 
 namespace FrameworkBO.Server.Email
 {

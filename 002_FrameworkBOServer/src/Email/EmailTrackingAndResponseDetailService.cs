@@ -3,6 +3,7 @@ using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Models;
 using cyviRix.FrameworkBO.Services.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
+using EmailTrackingAndResponseDetail = cyviRix.FrameworkBO.Services.Email.EmailTrackingAndResponseDetail;
 
 namespace FrameworkBO.Server.Email
 {

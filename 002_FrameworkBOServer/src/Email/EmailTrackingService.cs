@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
+using cyviRix.FrameworkBO.Services.Email;
 
 namespace FrameworkBO.Server.Email
 {

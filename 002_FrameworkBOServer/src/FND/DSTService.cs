@@ -33,6 +33,7 @@ using Neo.Core;
 using Neo.Core.Qualifiers;
 using Neo.Database;
 using Neo.Extensions;
+using RestClients.ActX.JsonObjects;
 
 namespace FrameworkBO.Server.FND
 {

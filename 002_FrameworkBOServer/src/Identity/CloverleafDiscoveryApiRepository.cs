@@ -19,6 +19,7 @@ using cyviRix.FrameworkBO.WebServices.RestClients.PlatformServices.DTO;
 using log4net;
 using Neo.Core;
 using Newtonsoft.Json;
+using cyviRix.Framework.Util;
 
 namespace FrameworkBO.Server.Identity
 {

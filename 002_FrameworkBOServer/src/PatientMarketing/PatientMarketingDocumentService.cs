@@ -6,6 +6,8 @@ using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Util.BatchProcessing.PatientMarketing;
 using FrameworkBO.Server.Notifications.NotificationDocumentGeneration.Interfaces;
 using FormattingTemplates = cyviRix.FrameworkBO.FormattingTemplates;
+using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Models;
+using cyviRix.Prm.BusinessObject.NonEntityObjects.BehavioralHealth;
 
 namespace FrameworkBO.Server.PatientMarketing
 {

@@ -10,6 +10,7 @@ using Neo.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using cyviRix.FrameworkBO.Repositories.Models;
 
 namespace FrameworkBO.Server.PatientResponsibilityEstimator
 {

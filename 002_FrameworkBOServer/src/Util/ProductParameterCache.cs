@@ -11,6 +11,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using FrameworkBO.Server.Interfaces.Caching;
 
 namespace FrameworkBO.Server.Util
 { 

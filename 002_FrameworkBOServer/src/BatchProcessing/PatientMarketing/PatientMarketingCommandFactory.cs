@@ -4,6 +4,7 @@ using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using cyviRix.FrameworkBO.Services.BatchProcessing.Interfaces;
 using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
 using cyviRix.FrameworkBO.Util.BatchProcessing.PatientMarketing;
+using BatchProcessLogger = cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging.BatchProcessLogger;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
@@ -14,6 +15,8 @@ using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.BatchProcessHandlers;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Models;
+using BatchProcessStagingRequest = FrameworkBO.Server.BatchProcessing.Models.BatchProcessStagingRequest;
+using FormattingTemplateId = cyviRix.Prm.BusinessObject.NonEntityObjects.BehavioralHealth.FormattingTemplateId;
 
 namespace FrameworkBO.Server.BatchProcessing.PatientMarketing
 {

@@ -10,6 +10,7 @@ using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.BatchProcessHandlers.Statements.Commands;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 
 namespace FrameworkBO.Server.BatchProcessing.Statements
 {

@@ -7,6 +7,7 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Server.Caching;
+using AppService.Caching;
 
 namespace FrameworkBO.Server.Interfaces.Caching
 {

@@ -3,6 +3,7 @@ using cyviRix.FrameworkBO.Repositories.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Prm.BusinessObject;
+using cyviRix.FrameworkBO.Services.Notifications.DependencyStatus.Models;
 
 namespace FrameworkBO.Server.Notifications.DependencyStatus
 {

@@ -12,6 +12,7 @@ using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Types;
 using System;
 using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
+using cyviRix.FrameworkBO.Util.Notifications.Twilio;
 
 namespace FrameworkBO.Server.Notifications.OutboundNotificationSending
 {

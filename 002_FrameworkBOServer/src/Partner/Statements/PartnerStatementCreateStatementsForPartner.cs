@@ -8,6 +8,7 @@ using cyviRix.FrameworkBO.Services.Partner.Models.Statements;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using Neo.Core;
 using ObjectContext = Neo.Core.ObjectContext;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 
 namespace FrameworkBO.Server.Partner.Statements
 {

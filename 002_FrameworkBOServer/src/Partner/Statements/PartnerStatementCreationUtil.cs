@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FrameworkBO.Server.Partner.Statements.Interfaces;
-using cyviRix.FrameworkBO.Services.Partner.Models.Statements;
+using PartnerStatementPerStatementInstanceData = cyviRix.FrameworkBO.Services.Partner.Statements.Models.PartnerStatementPerStatementInstanceData;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
+using BatchProcessLogger = cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging.BatchProcessLogger;
 
 namespace FrameworkBO.Server.Partner.Statements
 {

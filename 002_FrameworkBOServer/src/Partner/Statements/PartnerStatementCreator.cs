@@ -4,6 +4,7 @@ using Neo.Core;
 using FrameworkBO.Server.Partner.Statements.Actions;
 using FrameworkBO.Server.Partner.Statements.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 
 namespace FrameworkBO.Server.Partner.Statements
 {

@@ -15,7 +15,8 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Models.Partner.Statements.Models;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
-using cyviRix.FrameworkBO.Services.Partner.Models.Statements;
+using PartnerStatementCredentials = cyviRix.FrameworkBO.Services.Partner.Statements.Models.PartnerStatementCredentials;
+using PartnerStatementPerStatementInstanceData = cyviRix.FrameworkBO.Services.Partner.Statements.Models.PartnerStatementPerStatementInstanceData;
 using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
 using cyviRix.FrameworkBO.WebServices.RestClients.ClearGage;
 using cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.DTO;
@@ -24,6 +25,7 @@ using Neo.Core;
 using Neo.Core.Qualifiers;
 using Neo.Core.Util;
 using Neo.Framework;
+using BatchProcessLogger = cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging.BatchProcessLogger;
 
 namespace FrameworkBO.Server.Partner.Statements
 {

@@ -3,10 +3,13 @@ using AppService.Frameworks.Core.Mappers;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Partner.Statements.Interfaces;
 using FrameworkBO.Server.Interfaces.Partner.Statements;
-using cyviRix.FrameworkBO.Services.Partner.Models.Statements;
+using PartnerStatementCreateStatementXmlFileResultDto = cyviRix.FrameworkBO.Services.Partner.Statements.Models.PartnerStatementCreateStatementXmlFileResultDto;
+using PartnerStatementCreationResultDto = cyviRix.FrameworkBO.Services.Partner.Statements.Models.PartnerStatementCreationResultDto;
+using PartnerStatementRequestDto = cyviRix.FrameworkBO.Services.Partner.Statements.Models.PartnerStatementRequestDto;
 using cyviRix.FrameworkBO.Services.Partner.Models.Statements.ClearGage;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using cyviRix.Prm.BusinessObject;
+using BatchProcessLogger = cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging.BatchProcessLogger;
 
 namespace FrameworkBO.Server.Partner.Statements
 {

@@ -3,6 +3,7 @@ using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Util.BatchProcessing.PatientMarketing;
+using cyviRix.FrameworkBO.Repositories.BatchProcesses;
 
 namespace FrameworkBO.Server.Repositories.PatientMarketing
 {

@@ -4,6 +4,7 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
 using cyviRix.Framework.Xml;
+using cyviRix.FrameworkBO.Repositories.BatchProcesses;
 
 namespace FrameworkBO.Server.Repositories.Statements
 {

@@ -9,6 +9,7 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.SMSMessaging.Interfaces;
 using cyviRix.FrameworkBO.Services.SMSMessaging.Models;
+using SMSReplyResponse = cyviRix.FrameworkBO.Util.SMSServices.SMSReplyResponse;
 
 namespace FrameworkBO.Server.SMSMessaging.SMSRepository
 {

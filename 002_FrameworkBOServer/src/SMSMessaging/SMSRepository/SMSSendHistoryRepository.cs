@@ -7,6 +7,7 @@ using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Prm.BusinessObject;
 using Newtonsoft.Json;
 using System;
+using cyviRix.FrameworkBO.Util.Notifications.Twilio;
 
 namespace FrameworkBO.Server.SMSMessaging.SMSRepository
 {

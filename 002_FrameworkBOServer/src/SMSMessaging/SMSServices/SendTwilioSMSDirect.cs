@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.Util.SMSServices;
 namespace FrameworkBO.Server.SMSMessaging.SMSServices
 {
     /// <summary>

@@ -17,14 +17,14 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX
     /// Every data call gets its own token and logs it out afterwards; no token is kept between
     /// calls.
     /// </summary>
-    public class CgmConnectApiWrapper : ICgmConnectApiWrapper
+    public class CgmConnectApiWrapper : IValvivexConnectApiWrapper
     {
-        private readonly ICgmConnectUtilities _utils;
+        private readonly IValvivexConnectUtilities _utils;
         private readonly ICgmConnectSettingsService _settingsService;
 
         private CgmConnectApiSettings _apiSettings;
 
-        public CgmConnectApiWrapper(ICgmConnectSettingsService settingsService, ICgmConnectUtilities utils)
+        public CgmConnectApiWrapper(ICgmConnectSettingsService settingsService, IValvivexConnectUtilities utils)
         {
             _settingsService = settingsService;
             _utils = utils;
@@ -88,9 +88,9 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX
             return response.Success && response.HttpResponseMessage.StatusCode == HttpStatusCode.OK;
         }
 
-        public async Task<CgmAuthToken> GetCgmAuthToken()
+        public async Task<ValvivexAuthToken> GetCgmAuthToken()
         {
-            var authToken = new CgmAuthToken();
+            var authToken = new ValvivexAuthToken();
             await authToken.InitializeAsync(this);
             return authToken;
         }

@@ -9,7 +9,7 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX
     /// Thin wrapper over HttpClient, kept behind an interface so the request helpers can be given
     /// another implementation. Each call creates a new client.
     /// </summary>
-    public class CgmConnectHttpClient : ICgmConnectHttpClient
+    public class CgmConnectHttpClient : IValvivexConnectHttpClient
     {
         public async Task<HttpResponseMessage> DeleteAsync(string requestUri)
         {

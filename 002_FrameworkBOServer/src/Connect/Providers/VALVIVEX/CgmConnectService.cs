@@ -22,13 +22,13 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX
     /// </summary>
     public class CgmConnectService : IConnectProviderService
     {
-        private readonly ICgmConnectApiWrapper _apiWrapper;
+        private readonly IValvivexConnectApiWrapper _apiWrapper;
         private readonly IProductParameterRepository _productParameterRepository;
         private readonly IJobService _jobService;
         private readonly IDependenciesForConnectService _dependenciesForConnectService;
-        private readonly ICgmConnectMappingUtilities _mappingUtilities;
+        private readonly IValvivexConnectMappingUtilities _mappingUtilities;
 
-        public CgmConnectService(ICgmConnectApiWrapper apiWrapper, IProductParameterRepository productParameterRepository, ICgmConnectMappingUtilities mappingUtilities, IJobService jobService, IDependenciesForConnectService dependenciesForConnectService)
+        public CgmConnectService(IValvivexConnectApiWrapper apiWrapper, IProductParameterRepository productParameterRepository, IValvivexConnectMappingUtilities mappingUtilities, IJobService jobService, IDependenciesForConnectService dependenciesForConnectService)
         {
             _apiWrapper = apiWrapper;
             _productParameterRepository = productParameterRepository;

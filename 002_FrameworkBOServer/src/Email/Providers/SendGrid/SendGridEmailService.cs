@@ -10,6 +10,7 @@ using SendGrid.Helpers.Mail;
 using FrameworkBO.Server.Email.Interfaces;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests;
 using FrameworkBO.Util.EmailService;
+using SendEmailResponse = cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses.SendEmailResponse;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid
 {

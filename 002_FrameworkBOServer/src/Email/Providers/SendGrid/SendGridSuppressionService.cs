@@ -6,6 +6,8 @@ using cyviRix.FrameworkBO.Repositories.Models;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using System;
 using System.Collections.Generic;
+using cyviRix.FrameworkBO.Services.Email;
+using cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid
 {

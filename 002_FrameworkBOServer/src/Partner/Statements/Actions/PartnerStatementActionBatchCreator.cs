@@ -7,6 +7,7 @@ using cyviRix.Framework.CustomAttributes;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
 using Neo.Core;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 
 namespace FrameworkBO.Server.Partner.Statements.Actions
 {

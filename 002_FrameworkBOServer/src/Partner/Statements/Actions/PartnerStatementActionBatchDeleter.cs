@@ -4,6 +4,7 @@ using FrameworkBO.Server.Partner.Statements.Interfaces;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 
 namespace FrameworkBO.Server.Partner.Statements.Actions
 {

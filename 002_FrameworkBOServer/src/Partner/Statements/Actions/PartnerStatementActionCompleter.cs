@@ -3,6 +3,7 @@ using FrameworkBO.Server.Partner.Statements.Interfaces;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using Neo.Core;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 
 namespace FrameworkBO.Server.Partner.Statements.Actions
 {

@@ -5,6 +5,7 @@ using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using cyviRix.FrameworkBO.Services.Partner.Models.Statements;
 using Neo.Core;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 
 namespace FrameworkBO.Server.Partner.Statements.Actions
 {

@@ -6,6 +6,7 @@ using cyviRix.FrameworkBO.Models.Partner.Statements.Models;
 using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
+using cyviRix.FrameworkBO.Services.Partner.Statements.Models;
 
 namespace FrameworkBO.Server.Partner.Statements.Interfaces
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using cyviRix.FrameworkBO.Services.Partner.Models.Statements;
+using cyviRix.FrameworkBO.Services.Partner.Statements.Models;
 
 namespace FrameworkBO.Server.Partner.Statements.Interfaces
 {

@@ -1,5 +1,5 @@
 using AutoMapper;
-using cyviRix.FrameworkBO.Services.Partner.Models.Statements;
+using cyviRix.FrameworkBO.Services.Partner.Statements.Models;
 using cyviRix.FrameworkBO.Services.Partner.Models.Statements.ClearGage;
 
 namespace FrameworkBO.Server.Partner.Statements.Mappers

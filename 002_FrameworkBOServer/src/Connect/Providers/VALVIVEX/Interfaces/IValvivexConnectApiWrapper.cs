@@ -24,21 +24,21 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX.Interfaces
         Task<bool> GetLogout(string token);
 
         // table API
-        Task<bool> PostAppointmentTypes(ValvivexAppointmentTypeTableItem[] appointmentTypes);
+        Task<bool> PostAppointmentTypes(CgmAppointmentTypeTableItem[] appointmentTypes);
         /// <summary>
         /// Table items are sent as whole arrays, one request per table, rather than one record at a
         /// time.
         /// </summary>
-        Task<bool> PostLocations(ValvivexLocationTableItem[] locations);
-        Task<bool> PostProviders(ValvivexProviderTableItem[] providers);
+        Task<bool> PostLocations(CgmLocationTableItem[] locations);
+        Task<bool> PostProviders(CgmProviderTableItem[] providers);
 
         // events API
-        Task<bool> PostAppointment(ValvivexAppointmentRecord appointment);
+        Task<bool> PostAppointment(CgmAppointmentRecord appointment);
         /// <summary>
         /// The bulk call returns the full response rather than a bool, so the caller can examine a
         /// partial or failed batch.
         /// </summary>
-        Task<ValvivexConnectResponse> PostAppointmentBulk(ValvivexAppointmentRecord[] appointmentRecords);
+        Task<CgmConnectResponse> PostAppointmentBulk(CgmAppointmentRecord[] appointmentRecords);
         Task<string> DeleteAppointment(string recordId);
         Task<ConnectAppointmentStatus> GetAppointmentStatus(string recordId);
         /// <summary>

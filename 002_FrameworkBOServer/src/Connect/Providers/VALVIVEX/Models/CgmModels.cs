@@ -8,9 +8,9 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX.Models
     /// </summary>
     public class CgmAppointmentEvent
     {
-        public CgmAppointmentEventResult Results { get; set; }
+        public ValvivexAppointmentEventResult Results { get; set; }
         public string Time { get; set; }
-        public CgmAppointmetnEventType Type { get; set; }
+        public ValvivexAppointmetnEventType Type { get; set; }
         public string FailureReason { get; set; }
     }
 

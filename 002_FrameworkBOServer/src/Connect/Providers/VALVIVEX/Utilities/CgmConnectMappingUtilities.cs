@@ -3,7 +3,7 @@ using cyviRix.FrameworkBO.Services.Connect.Models;
 
 namespace FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities
 {
-    public class CgmConnectMappingUtilities : ICgmConnectMappingUtilities
+    public class CgmConnectMappingUtilities : IValvivexConnectMappingUtilities
     {
         /// <summary>
         /// The literal Z is appended without any conversion, so values are sent in whatever kind

@@ -13,11 +13,11 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities
     /// Builds the request URL and wraps each HTTP call. Build errors and thrown exceptions are
     /// turned into a failure message instead of propagating.
     /// </summary>
-    public class CgmConnectUtilities : ICgmConnectUtilities
+    public class CgmConnectUtilities : IValvivexConnectUtilities
     {
-        private readonly ICgmConnectHttpClient _httpClient;
+        private readonly IValvivexConnectHttpClient _httpClient;
 
-        public CgmConnectUtilities(ICgmConnectHttpClient httpClient)
+        public CgmConnectUtilities(IValvivexConnectHttpClient httpClient)
         {
             _httpClient = httpClient;
         }

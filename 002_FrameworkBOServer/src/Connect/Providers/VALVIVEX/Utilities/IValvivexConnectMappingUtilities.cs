@@ -12,12 +12,12 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities
         /// <summary>
         /// Gives one record per appointment; PostAppointmentBulk takes an array of these records.
         /// </summary>
-        ValvivexAppointmentRecord MapAppointment(AppointmentForConnect appointment);
+        CgmAppointmentRecord MapAppointment(AppointmentForConnect appointment);
 
-        ValvivexAppointmentTypeTableItem MapAppointmentType(AppointmentTypeForConnect appointmentType);
+        CgmAppointmentTypeTableItem MapAppointmentType(AppointmentTypeForConnect appointmentType);
 
-        ValvivexLocationTableItem MapServiceSite(ServiceSiteForConnect serviceSite);
+        CgmLocationTableItem MapServiceSite(ServiceSiteForConnect serviceSite);
 
-        ValvivexProviderTableItem MapProvider(ProviderForConnect provider);
+        CgmProviderTableItem MapProvider(ProviderForConnect provider);
     }
 }

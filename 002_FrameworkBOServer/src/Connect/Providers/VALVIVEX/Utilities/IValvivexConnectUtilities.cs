@@ -11,14 +11,14 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities
         /// </summary>
         BuildUrlResponse BuildUrl(string apiRootUrl, string versionTag, string token, string apiTag, Dictionary<string, string> parameters);
 
-        Task<ValvivexConnectResponse> DeleteAsync(string apiRootUrl, string versionTag, string token, string apiTag);
+        Task<CgmConnectResponse> DeleteAsync(string apiRootUrl, string versionTag, string token, string apiTag);
 
         /// <summary>
         /// The value is passed as an object, so serialising it to the request body is left to the
         /// implementation.
         /// </summary>
-        Task<ValvivexConnectResponse> PostAsync(string apiRootUrl, string versionTag, string token, string apiTag, object value);
+        Task<CgmConnectResponse> PostAsync(string apiRootUrl, string versionTag, string token, string apiTag, object value);
 
-        Task<ValvivexConnectResponse> GetAsync(string apiRootUrl, string versionTag, string token, string apiTag, Dictionary<string, string> parameters);
+        Task<CgmConnectResponse> GetAsync(string apiRootUrl, string versionTag, string token, string apiTag, Dictionary<string, string> parameters);
     }
 }

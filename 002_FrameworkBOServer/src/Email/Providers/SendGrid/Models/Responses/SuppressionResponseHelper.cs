@@ -1,5 +1,6 @@
 using cyviRix.FrameworkBO.Services.Email.Models;
 using System.Collections.Generic;
+using cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses
 {
