@@ -1,7 +1,7 @@
 namespace cyviRix.FrameworkBO.Services.Partner.Statements
 {
     using Actions;
-    using FrameworkBO.MobileNeo;
+    using global::FrameworkBO.MobileNeo;
     using cyviRix.FrameworkBO.Services.Partner.Statements.Interfaces;
     using cyviRix.FrameworkBO.Services.Partner.Statements.Models;
     using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
