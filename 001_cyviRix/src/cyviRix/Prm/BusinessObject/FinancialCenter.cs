@@ -8,6 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     public class FinancialCenter : EntityObject
     {
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid ChargeTicketSOUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ChargeTicketSPUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string MerchantId { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -9,7 +9,8 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ListFormLayoutUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Data { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string UIControl { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListUIControl UIControl { get { return GetRelatedObject<ListUIControl>("UIControlUid"); } set { SetRelatedObject("UIControlUid", value); } }
+        public Guid UIControlUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
     }
 

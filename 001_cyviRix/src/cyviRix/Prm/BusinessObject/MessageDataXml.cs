@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using Neo.Core;
@@ -6,12 +8,13 @@ using Neo.Core;
 namespace cyviRix.Prm.BusinessObject
 {
     /// <summary>
-    /// The XML data of a message row (its MessageDataXML column) as an object: read from the column once per row,
-    /// changed in place, and written back to the column by <see cref="SetChanged"/>.
+    /// The XML data of a row's column (a message's MessageDataXML, a medication's DataXML, eRxRequest or FormularyXML)
+    /// as an object: read from the column once per row and column, changed in place, and written back to the column by
+    /// <see cref="SetChanged"/>.
     /// </summary>
     public abstract class MessageDataXml
     {
-        private static readonly ConditionalWeakTable<EntityObject, MessageDataXml> Loaded = new ConditionalWeakTable<EntityObject, MessageDataXml>();
+        private static readonly ConditionalWeakTable<EntityObject, Dictionary<string, MessageDataXml>> Loaded = new ConditionalWeakTable<EntityObject, Dictionary<string, MessageDataXml>>();
         private EntityObject owner;
         private string column;
 
@@ -28,23 +31,27 @@ namespace cyviRix.Prm.BusinessObject
         /// <summary>The data of the row's column, read from its XML (or new when the column is empty).</summary>
         public static T Get<T>(EntityObject owner, string column = "MessageDataXML") where T : MessageDataXml, new()
         {
+            var loaded = Loaded.GetOrCreateValue(owner);
             MessageDataXml data;
-            if (!Loaded.TryGetValue(owner, out data))
+            if (!loaded.TryGetValue(column, out data))
             {
                 string xml = owner.Row[column] as string;
                 data = string.IsNullOrEmpty(xml) ? new T() : (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml));
                 data.owner = owner;
                 data.column = column;
-                Loaded.Add(owner, data);
+                loaded.Add(column, data);
             }
             return (T)data;
         }
 
-        /// <summary>The data of the row as read so far, or null when it was not read.</summary>
+        /// <summary>The data of the row as read so far (its MessageDataXML when several columns were read), or null when none was read.</summary>
         public static MessageDataXml Find(EntityObject owner)
         {
+            Dictionary<string, MessageDataXml> loaded;
             MessageDataXml data;
-            return Loaded.TryGetValue(owner, out data) ? data : null;
+            if (!Loaded.TryGetValue(owner, out loaded))
+                return null;
+            return loaded.TryGetValue("MessageDataXML", out data) ? data : loaded.Values.FirstOrDefault();
         }
 
         /// <summary>Writes the data back to the row's column when <paramref name="changed"/> is true.</summary>
@@ -60,10 +67,10 @@ namespace cyviRix.Prm.BusinessObject
         public void CopyToParentContext(EntityObject child, EntityObject parent)
         {
             SetChanged();
-            MessageDataXml parentData;
+            Dictionary<string, MessageDataXml> parentData;
             if (Loaded.TryGetValue(parent, out parentData))
             {
-                Loaded.Remove(parent);
+                parentData.Remove(column ?? "MessageDataXML");
             }
             parent.Row[column ?? "MessageDataXML"] = ToXml();
         }

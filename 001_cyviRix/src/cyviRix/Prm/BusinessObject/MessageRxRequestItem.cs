@@ -68,5 +68,6 @@ namespace cyviRix.Prm.BusinessObject
         public string OrderID { get; set; }
         public Guid OrderUid { get; set; }
         public DateTime? OrderDateTime { get; set; }
+        public bool? Successful { get; set; }
     }
 }

@@ -74,8 +74,10 @@ namespace cyviRix.Prm.BusinessObject
         public string PreferredContactMethod { get { return GetValue<string>(); } set { SetValue(value); } }
         public int PreferredPhoneNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public string Prefix { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string PrimaryEthnicity { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string PrimaryRace { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListEthnicity PrimaryEthnicity { get { return GetRelatedObject<ListEthnicity>("PrimaryEthnicityUid"); } set { SetRelatedObject("PrimaryEthnicityUid", value); } }
+        public Guid PrimaryEthnicityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListRace PrimaryRace { get { return GetRelatedObject<ListRace>("PrimaryRaceUid"); } set { SetRelatedObject("PrimaryRaceUid", value); } }
+        public Guid PrimaryRaceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PronounUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public IEntityObjectList<RelPersonEthnicity> RelPersonEthnicityPerson { get { return GetRelatedObjects<RelPersonEthnicity>("PersonUid"); } }
         public IEntityObjectList<RelPersonRace> RelPersonRacePerson { get { return GetRelatedObjects<RelPersonRace>("PersonUid"); } }

@@ -15,7 +15,7 @@ namespace cyviRix.Prm.BusinessObject
         public string CTP { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool CanSignRx { get { return GetValue<bool>(); } set { SetValue(value); } }
         public IEntityObjectList<ClaimFormatValue> ClaimFormatValueProvider { get { return GetRelatedObjects<ClaimFormatValue>("ProviderUid"); } }
-        public string ClinicCenter { get { return GetValue<string>(); } set { SetValue(value); } }
+        public FinancialCenter ClinicCenter { get { return GetRelatedObject<FinancialCenter>("ClinicCenterUid"); } set { SetRelatedObject("ClinicCenterUid", value); } }
         public Guid ClinicCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string DEA { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid DefaultReviewerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

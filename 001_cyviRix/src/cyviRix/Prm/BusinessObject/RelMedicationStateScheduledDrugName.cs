@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelMedicationStateScheduledDrugName : EntityObject
     {
-        public string MedicationStateScheduled { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListMedicationStateScheduled MedicationStateScheduled { get { return GetRelatedObject<ListMedicationStateScheduled>("MedicationStateScheduledUid"); } set { SetRelatedObject("MedicationStateScheduledUid", value); } }
+        public Guid MedicationStateScheduledUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

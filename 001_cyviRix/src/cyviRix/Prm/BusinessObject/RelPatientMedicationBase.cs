@@ -16,7 +16,7 @@ namespace cyviRix.Prm.BusinessObject
         public string PharmacyClearinghouseExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string RelatesToMessageID { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string DataXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public RelPatientMedicationData DataXML { get { return MessageDataXml.Of<RelPatientMedicationData>(this, GetValue<string>()); } }
         public Guid EnteredFromVisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime InactiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public bool IsPatientInput { get { return GetValue<bool>(); } set { SetValue(value); } }

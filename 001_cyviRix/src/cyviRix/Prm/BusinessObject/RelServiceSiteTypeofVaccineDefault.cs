@@ -6,7 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelServiceSiteTypeofVaccineDefault : EntityObject
     {
-        public string TypeofVaccineDefault { get { return GetValue<string>(); } set { SetValue(value); } }
+        public TypeofVaccineDefault TypeofVaccineDefault { get { return GetRelatedObject<TypeofVaccineDefault>("TypeofVaccineDefaultUid"); } set { SetRelatedObject("TypeofVaccineDefaultUid", value); } }
+        public Guid TypeofVaccineDefaultUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelServiceSiteTypeofVaccineDefaultFactory : ObjectFactory<RelServiceSiteTypeofVaccineDefault>

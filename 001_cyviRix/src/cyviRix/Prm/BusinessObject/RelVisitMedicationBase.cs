@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public string DigitalSignatureDigestValue { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DigitalSignatureSignatureValue { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DigitalSignatureX509Data { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string FormularyXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public RelVisitMedicationFormularyData FormularyXML { get { return MessageDataXml.Of<RelVisitMedicationFormularyData>(this, GetValue<string>()); } }
         public DateTime FulfillmentDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public FulfillmentMethods FulfillmentMethod { get { return GetValue<FulfillmentMethods>(); } set { SetValue(value); } }
         public bool HasSignature { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -30,7 +30,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid RelVisitMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? RxWorkflowQueuedDateTimeNull { get { return GetValue<DateTime?>("RxWorkflowQueuedDateTime"); } set { SetValue(value, "RxWorkflowQueuedDateTime"); } }
         public Guid RxWorkflowStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string RxWorkflowXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public RelVisitMedicationWorkflowData RxWorkflowXML { get { return MessageDataXml.Of<RelVisitMedicationWorkflowData>(this, GetValue<string>()); } }
         public bool ScriptSave { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ScriptSaveText { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SignerUserName { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -45,7 +45,7 @@ namespace cyviRix.Prm.BusinessObject
         public string ePAMessageID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ePAResults { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ePAStatus { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string eRxRequest { get { return GetValue<string>(); } set { SetValue(value); } }
+        public RelVisitMedicationRequestData eRxRequest { get { return MessageDataXml.Of<RelVisitMedicationRequestData>(this, GetValue<string>()); } }
         public Guid eRxStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string eRxStatusUidColumn { get { return GetValue<string>(); } set { SetValue(value); } }
         public const string CurrentEntityName = "RelVisitMedication";
