@@ -88,7 +88,7 @@ namespace cyviRix.Framework.ClinicalDocument
             {
                 return false;
             }
-            return HasTemplate(UnstructuredTemplateId) || _root.GetElementsByTagName("nonXMLBody", _root.NamespaceURI).Count > 0;
+            return HasTemplate(UnstructuredTemplateId) || _root.SelectNodes("//*[local-name()='nonXMLBody']").Count > 0;
         }
 
         /// <summary>True for the continuity-of-care kinds a Direct message may carry as a structured document (USCDI, C-CDA or C32 CCD).</summary>
