@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
 using AppService.Core.Models.PatientPortal;
+using BackgroundUpdateRequestDto = cyviRix.FrameworkBO.Util.PatientPortal.PatientPortalUtilities.BackgroundUpdateRequestDto;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;

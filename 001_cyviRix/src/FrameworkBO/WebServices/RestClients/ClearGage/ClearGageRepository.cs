@@ -37,6 +37,14 @@ namespace FrameworkBO.WebServices.RestClients.ClearGage
         }
 
         /// <summary>
+        /// The dashboard of the given patient, with its guarantor when there is one (IClearGageRepository).
+        /// </summary>
+        public string GetPatientDashboard(Patient patient, Guarantor guarantor)
+        {
+            return ssoHelper.GetPatientDashboardDialogRequestUrl(patient, guarantor);
+        }
+
+        /// <summary>
         /// Each call builds a fresh Patient from the given id and names; nothing is cached between
         /// links.
         /// </summary>
