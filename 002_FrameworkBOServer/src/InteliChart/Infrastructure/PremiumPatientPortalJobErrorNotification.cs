@@ -3,7 +3,7 @@ using FrameworkBO.Server.InteliChart.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Messages;
 using cyviRix.FrameworkBO.Messages;
-using cyviRix.FrameworkBO.Messages.TaskMessageCreator;
+using static cyviRix.FrameworkBO.Messages.TaskMessageCreator;
 using cyviRix.Prm.BusinessObject;
 using System.Linq;
 

@@ -5,7 +5,7 @@ using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Messages;
 using cyviRix.FrameworkBO.Messages;
-using cyviRix.FrameworkBO.Messages.TaskMessageCreator;
+using static cyviRix.FrameworkBO.Messages.TaskMessageCreator;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 
