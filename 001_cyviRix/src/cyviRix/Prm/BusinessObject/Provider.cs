@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
     public class Provider : ProviderBase
     {
         /// <summary>The &lt;prescriber&gt; node of an outgoing eRx message for the service site.</summary>
-        public XmlElement CreateProviderERxNode(XmlDocument doc, ListListServiceSite serviceSite)
+        public XmlElement CreateProviderERxNode(XmlDocument doc, ListServiceSite serviceSite)
         {
             return CreateERxNode(doc, "prescriber", serviceSite == null ? Guid.Empty : serviceSite.ServiceSiteUid);
         }
@@ -20,7 +20,7 @@ namespace cyviRix.Prm.BusinessObject
         }
 
         /// <summary>The &lt;supervisor&gt; node of the provider's first supervisor; null when there is none.</summary>
-        public XmlNode CreateSupervisorERxNode(XmlDocument doc, ListListServiceSite serviceSite)
+        public XmlNode CreateSupervisorERxNode(XmlDocument doc, ListServiceSite serviceSite)
         {
             RelProviderSupervisor rel = RelProviderSupervisorProvider.FirstOrDefault();
             return rel == null ? null : CreateSupervisorERxNode(doc, rel.SupervisorUid, serviceSite);
@@ -33,7 +33,7 @@ namespace cyviRix.Prm.BusinessObject
         }
 
         /// <summary>The &lt;supervisor&gt; node of the given provider; null when it is not found.</summary>
-        public XmlNode CreateSupervisorERxNode(XmlDocument doc, Guid supervisorUid, ListListServiceSite serviceSite)
+        public XmlNode CreateSupervisorERxNode(XmlDocument doc, Guid supervisorUid, ListServiceSite serviceSite)
         {
             Provider supervisor = new ProviderFactory(Context).FindObject(supervisorUid);
             return supervisor == null ? null : supervisor.CreateERxNode(doc, "supervisor", serviceSite == null ? Guid.Empty : serviceSite.ServiceSiteUid);
