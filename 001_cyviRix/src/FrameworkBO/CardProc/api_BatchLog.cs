@@ -10,7 +10,7 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public string BatchNO { get; set; }
         [System.Runtime.Serialization.DataMember] public string BatchOpen { get; set; }
         [System.Runtime.Serialization.DataMember] public string BatchRecs { get; set; }
-        [System.Runtime.Serialization.DataMember] public int Code { get; set; }
+        [System.Runtime.Serialization.DataMember] public string Code { get; set; }
         [System.Runtime.Serialization.DataMember] public string CreatedBy { get; set; }
         [System.Runtime.Serialization.DataMember] public DateTime CreatedOn { get; set; }
         [System.Runtime.Serialization.DataMember] public DateTime FinishedOn { get; set; }

@@ -18,6 +18,6 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public decimal ResponseBalanceAmount { get; set; }
         [System.Runtime.Serialization.DataMember] public bool TxApproved { get; set; }
         [System.Runtime.Serialization.DataMember] public int TxID { get; set; }
-        [System.Runtime.Serialization.DataMember] public int TxnCode { get; set; }
+        [System.Runtime.Serialization.DataMember] public string TxnCode { get; set; }
     }
 }

@@ -7,11 +7,11 @@ namespace FrameworkBO.CardProc
     {
         [System.Runtime.Serialization.DataMember] public string FirstChargeAttempt { get; set; }
         [System.Runtime.Serialization.DataMember] public int ID { get; set; }
-        [System.Runtime.Serialization.DataMember] public string IsEnabled { get; set; }
+        [System.Runtime.Serialization.DataMember] public bool IsEnabled { get; set; }
         [System.Runtime.Serialization.DataMember] public decimal LastChargeAmount { get; set; }
         [System.Runtime.Serialization.DataMember] public string LastChargeAttempt { get; set; }
         [System.Runtime.Serialization.DataMember] public decimal LastSettledAmount { get; set; }
-        [System.Runtime.Serialization.DataMember] public string LimitLifeTime { get; set; }
+        [System.Runtime.Serialization.DataMember] public decimal LimitLifeTime { get; set; }
         [System.Runtime.Serialization.DataMember] public string NumChargeAttempts { get; set; }
         [System.Runtime.Serialization.DataMember] public string NumFailed { get; set; }
         [System.Runtime.Serialization.DataMember] public string NumFailedAttempts { get; set; }
@@ -19,7 +19,7 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public string NumSettled { get; set; }
         [System.Runtime.Serialization.DataMember] public int NumTx { get; set; }
         [System.Runtime.Serialization.DataMember] public decimal RemainingInConsent { get; set; }
-        [System.Runtime.Serialization.DataMember] public string TotalDollarsOpen { get; set; }
-        [System.Runtime.Serialization.DataMember] public string TotalDollarsSettled { get; set; }
+        [System.Runtime.Serialization.DataMember] public decimal TotalDollarsOpen { get; set; }
+        [System.Runtime.Serialization.DataMember] public decimal TotalDollarsSettled { get; set; }
     }
 }

@@ -9,10 +9,10 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public string AcctLastName { get; set; }
         [System.Runtime.Serialization.DataMember] public string AcctMask { get; set; }
         [System.Runtime.Serialization.DataMember] public string CardExpDate { get; set; }
-        [System.Runtime.Serialization.DataMember] public int CardType { get; set; }
+        [System.Runtime.Serialization.DataMember] public string CardType { get; set; }
         [System.Runtime.Serialization.DataMember] public int ConsentType { get; set; }
         [System.Runtime.Serialization.DataMember] public DateTime CreatedOn { get; set; }
-        [System.Runtime.Serialization.DataMember] public int CustomerRefID { get; set; }
+        [System.Runtime.Serialization.DataMember] public string CustomerRefID { get; set; }
         [System.Runtime.Serialization.DataMember] public DateTime EndDate { get; set; }
         [System.Runtime.Serialization.DataMember] public string ExpiredConsent { get; set; }
         [System.Runtime.Serialization.DataMember] public int ID { get; set; }

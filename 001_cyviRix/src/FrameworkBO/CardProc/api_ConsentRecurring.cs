@@ -13,7 +13,7 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public string CreatedBy { get; set; }
         [System.Runtime.Serialization.DataMember] public DateTime CreatedOn { get; set; }
         [System.Runtime.Serialization.DataMember] public int CustID { get; set; }
-        [System.Runtime.Serialization.DataMember] public int CustRefID { get; set; }
+        [System.Runtime.Serialization.DataMember] public string CustRefID { get; set; }
         [System.Runtime.Serialization.DataMember] public DateTime EndDate { get; set; }
         [System.Runtime.Serialization.DataMember] public int ID { get; set; }
         [System.Runtime.Serialization.DataMember] public bool IsEnabled { get; set; }

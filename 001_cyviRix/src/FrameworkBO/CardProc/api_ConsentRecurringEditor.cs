@@ -5,10 +5,10 @@ namespace FrameworkBO.CardProc
     [System.Runtime.Serialization.DataContract(Name = "api_ConsentRecurringEditor", Namespace = "http://schemas.datacontract.org/2004/07/EP.Enterprise.API")]
     public class api_ConsentRecurringEditor
     {
-        [System.Runtime.Serialization.DataMember] public int CustomerRefID { get; set; }
+        [System.Runtime.Serialization.DataMember] public string CustomerRefID { get; set; }
         [System.Runtime.Serialization.DataMember] public string Email { get; set; }
-        [System.Runtime.Serialization.DataMember] public string ExpMonth { get; set; }
-        [System.Runtime.Serialization.DataMember] public string ExpYear { get; set; }
+        [System.Runtime.Serialization.DataMember] public int ExpMonth { get; set; }
+        [System.Runtime.Serialization.DataMember] public int ExpYear { get; set; }
         [System.Runtime.Serialization.DataMember] public string RPGUID { get; set; }
         [System.Runtime.Serialization.DataMember] public string ServiceDescrip { get; set; }
         [System.Runtime.Serialization.DataMember] public string Zip { get; set; }

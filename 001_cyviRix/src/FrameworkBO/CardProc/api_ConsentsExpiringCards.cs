@@ -16,7 +16,7 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public int CreatedByOrigin { get; set; }
         [System.Runtime.Serialization.DataMember] public DateTime CreatedOn { get; set; }
         [System.Runtime.Serialization.DataMember] public int CustID { get; set; }
-        [System.Runtime.Serialization.DataMember] public int CustomerRefID { get; set; }
+        [System.Runtime.Serialization.DataMember] public string CustomerRefID { get; set; }
         [System.Runtime.Serialization.DataMember] public DateTime EndDate { get; set; }
         [System.Runtime.Serialization.DataMember] public int ID { get; set; }
         [System.Runtime.Serialization.DataMember] public bool IsEnabled { get; set; }

@@ -17,7 +17,7 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public int PaymentNum { get; set; }
         [System.Runtime.Serialization.DataMember] public string Period { get; set; }
         [System.Runtime.Serialization.DataMember] public string RPGUID { get; set; }
-        [System.Runtime.Serialization.DataMember] public int RStatus { get; set; }
+        [System.Runtime.Serialization.DataMember] public string RStatus { get; set; }
         [System.Runtime.Serialization.DataMember] public int SchedNum { get; set; }
         [System.Runtime.Serialization.DataMember] public string Tries { get; set; }
         [System.Runtime.Serialization.DataMember] public int TxID { get; set; }

@@ -35,7 +35,7 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public bool PartialAuthApproved { get; set; }
         [System.Runtime.Serialization.DataMember] public int PreAuthID { get; set; }
         [System.Runtime.Serialization.DataMember] public decimal PrepaidBalance { get; set; }
-        [System.Runtime.Serialization.DataMember] public int REF_ID { get; set; }
+        [System.Runtime.Serialization.DataMember] public string REF_ID { get; set; }
         [System.Runtime.Serialization.DataMember] public string RPGUID { get; set; }
         [System.Runtime.Serialization.DataMember] public int RefTxID { get; set; }
         [System.Runtime.Serialization.DataMember] public decimal SALE_TAX { get; set; }
@@ -49,7 +49,7 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public DateTime TXN_TIME { get; set; }
         [System.Runtime.Serialization.DataMember] public string TxLOCK { get; set; }
         [System.Runtime.Serialization.DataMember] public string TxSTATUS { get; set; }
-        [System.Runtime.Serialization.DataMember] public int TxType { get; set; }
+        [System.Runtime.Serialization.DataMember] public string TxType { get; set; }
         [System.Runtime.Serialization.DataMember] public int UserID { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace FrameworkBO.CardProc
         [System.Runtime.Serialization.DataMember] public string ErrMsg { get; set; }
         [System.Runtime.Serialization.DataMember] public bool FunctionOk { get; set; }
         [System.Runtime.Serialization.DataMember] public string RespMsg { get; set; }
-        [System.Runtime.Serialization.DataMember] public string TxApproved { get; set; }
+        [System.Runtime.Serialization.DataMember] public bool TxApproved { get; set; }
         [System.Runtime.Serialization.DataMember] public int TxID { get; set; }
     }
 }

@@ -12,7 +12,6 @@ using FrameworkBO.Util;
 
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Framework.Interfaces;
-using PrmDataSource.AccountResponsibleParty;
 using cyviRix.Framework;
 
 namespace FrameworkBO.Util.CreditCard

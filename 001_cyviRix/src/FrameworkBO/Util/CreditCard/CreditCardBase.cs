@@ -354,14 +354,14 @@ namespace FrameworkBO.Util.CreditCard
         }
 
         /// <summary>Fills the deposit fields of each listed transaction from the recorded history.</summary>
-        public void UpdateCreditCardTransactionHistoryWithDeposits(TransactionLogResponseType[] transactions, System.Collections.Generic.List<int> transactionIds)
+        public void UpdateCreditCardTransactionHistoryWithDeposits(TransactionLogResponseType[] transactions, System.Collections.Generic.List<string> transactionIds)
         {
             if (transactions == null)
                 return;
             var factory = new CreditCardTransactionHistoryFactory(DBObjectContext);
             foreach (var tx in transactions.Where(x => x != null))
             {
-                if (!transactionIds.Contains(tx.ID))
+                if (!transactionIds.Contains(tx.ID.ToString()))
                     continue;
                 var history = factory.FindFirst("TxID = {0}", tx.ID);
                 if (history != null)

@@ -1,9 +1,6 @@
-using FrameworkBO.DataAccess;
 using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Reporting;
-using cyviRix.Prm.Final.DataAccess.Linq;
-using cyviRix.Prm.Final.Domain;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -116,7 +116,7 @@ namespace FrameworkBO.Util.CreditCard
         /// Queries annual consents with optional filters. Every null-result case is logged to the
         /// sub log, and any of them yields an empty array. The method never returns null.
         /// </summary>
-        public ConsentAnnualQueryCustomResultResponseType[] GetAnnualConsentsCustom(int? merchantId, int? consentId, Guid? accountResponsiblePartyId, WorkflowLog workflowLog)
+        public ConsentAnnualQueryCustomResultResponseType[] GetAnnualConsentsCustom(int? merchantId, int? consentId, Guid? accountResponsiblePartyId, WorkflowLog workflowLog = null)
         {
             WorkflowLog subLog = WorkflowLog.Create("CreditCardRepository.GetAnnualConsentsCustom", workflowLog);
 

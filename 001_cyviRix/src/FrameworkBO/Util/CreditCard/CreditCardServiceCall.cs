@@ -3,7 +3,6 @@ using FrameworkBO.CardProc;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Core.Qualifiers;
-using FrameworkBOResource;
 using cyviRix.Framework.Interfaces;
 
 namespace FrameworkBO.Util.CreditCard

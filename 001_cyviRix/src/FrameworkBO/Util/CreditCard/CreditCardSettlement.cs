@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using FrameworkBOResource;
 using FrameworkBO.CardProc;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Framework.Interfaces;

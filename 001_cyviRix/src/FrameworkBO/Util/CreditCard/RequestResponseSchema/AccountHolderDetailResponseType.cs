@@ -6,16 +6,16 @@ namespace FrameworkBO.Util.CreditCard
     {
         public string CardNameDralano { get; set; }
         public string PaymentTypeUid { get; set; }
-        public string AccountNum { get; set; }
+        public int AccountNum { get; set; }
         public string AcctMask { get; set; }
         public string Address1 { get; set; }
         public string Address2 { get; set; }
-        public int CardType { get; set; }
+        public string CardType { get; set; }
         public string City { get; set; }
         public string Company { get; set; }
         public DateTime CreatedOn { get; set; }
         public string Email { get; set; }
-        public string ExpDate { get; set; }
+        public DateTime ExpDate { get; set; }
         public string FirstName { get; set; }
         public int ID { get; set; }
         public string LastChanged { get; set; }

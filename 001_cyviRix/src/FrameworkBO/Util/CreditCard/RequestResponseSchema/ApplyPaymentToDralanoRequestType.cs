@@ -17,6 +17,6 @@ namespace FrameworkBO.Util.CreditCard
         public decimal PaymentAmount { get; set; }
         public string PaymentTypeUid { get; set; }
         public int TxID { get; set; }
-        public string UpdateCreditCardTransactionHistory { get; set; }
+        public bool UpdateCreditCardTransactionHistory { get; set; }
     }
 }

@@ -4,7 +4,7 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class AreConsentAnnualsOnFileResponseType
     {
-        public string AreCreditCardsOnFile { get; set; }
+        public bool AreCreditCardsOnFile { get; set; }
         public int NumRecords { get; set; }
         public AreConsentAnnualsOnFileResultResponseType[] Results { get; set; }
     }

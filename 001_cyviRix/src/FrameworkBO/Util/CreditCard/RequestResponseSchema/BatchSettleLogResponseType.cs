@@ -6,10 +6,10 @@ namespace FrameworkBO.Util.CreditCard
     {
         public decimal BatchAmt { get; set; }
         public string BatchClose { get; set; }
-        public int BatchNO { get; set; }
+        public string BatchNO { get; set; }
         public string BatchOpen { get; set; }
         public string BatchRecs { get; set; }
-        public int Code { get; set; }
+        public string Code { get; set; }
         public string CreatedBy { get; set; }
         public DateTime CreatedOn { get; set; }
         public DateTime FinishedOn { get; set; }

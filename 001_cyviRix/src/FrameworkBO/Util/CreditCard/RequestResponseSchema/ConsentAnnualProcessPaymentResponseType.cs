@@ -9,7 +9,7 @@ namespace FrameworkBO.Util.CreditCard
         public string DepositUid { get; set; }
         public bool IsPartialApproval { get; set; }
         public decimal ProcessedPaymentAmount { get; set; }
-        public string RequiresVoiceAuth { get; set; }
+        public bool RequiresVoiceAuth { get; set; }
         public decimal ResponseApprovedAmount { get; set; }
         public decimal ResponseAuthorizedAmount { get; set; }
         public decimal ResponseBalanceAmount { get; set; }

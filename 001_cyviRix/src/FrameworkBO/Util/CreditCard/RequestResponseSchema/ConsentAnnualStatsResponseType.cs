@@ -16,7 +16,7 @@ namespace FrameworkBO.Util.CreditCard
         public string NumFailedAttempts { get; set; }
         public string NumOpen { get; set; }
         public string NumSettled { get; set; }
-        public string NumTx { get; set; }
+        public int NumTx { get; set; }
         public decimal RemainingInConsent { get; set; }
         public decimal TotalDollarsOpen { get; set; }
         public decimal TotalDollarsSettled { get; set; }

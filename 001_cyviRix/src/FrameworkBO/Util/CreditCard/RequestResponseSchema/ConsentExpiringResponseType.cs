@@ -17,7 +17,7 @@ namespace FrameworkBO.Util.CreditCard
         public int CreatedByOrigin { get; set; }
         public DateTime CreatedOn { get; set; }
         public int CustID { get; set; }
-        public int CustRefID { get; set; }
+        public string CustRefID { get; set; }
         public DateTime EndDate { get; set; }
         public int ID { get; set; }
         public bool IsEnabled { get; set; }

@@ -15,14 +15,14 @@ namespace FrameworkBO.Util.CreditCard
         public string CreatedBy { get; set; }
         public DateTime CreatedOn { get; set; }
         public int CustID { get; set; }
-        public int CustomerRefID { get; set; }
+        public string CustomerRefID { get; set; }
         public DateTime EndDate { get; set; }
         public int ID { get; set; }
         public bool IsEnabled { get; set; }
         public int MerchID { get; set; }
         public string ModifiedBy { get; set; }
         public DateTime ModifiedOn { get; set; }
-        public string NumDays { get; set; }
+        public int NumDays { get; set; }
         public string RPGUID { get; set; }
         public string ServiceDescrip { get; set; }
         public DateTime StartDate { get; set; }

@@ -14,7 +14,7 @@ namespace FrameworkBO.Util.CreditCard
         public string CreatedBy { get; set; }
         public DateTime CreatedOn { get; set; }
         public int CustID { get; set; }
-        public int CustRefID { get; set; }
+        public string CustRefID { get; set; }
         public DateTime EndDate { get; set; }
         public int ID { get; set; }
         public bool IsEnabled { get; set; }

@@ -5,6 +5,6 @@ namespace FrameworkBO.Util.CreditCard
     public class CreateSettlementBatchSelectiveRequestType
     {
         public int NumRecords { get; set; }
-        public string TransactionIDs { get; set; }
+        public TransactionIDsRequestType[] TransactionIDs { get; set; }
     }
 }

@@ -13,6 +13,6 @@ namespace FrameworkBO.Util.CreditCard
         public int Code { get; set; }
         public decimal RemainingUnsettled { get; set; }
         public string ResultText { get; set; }
-        public string TxLock { get; set; }
+        public int TxLock { get; set; }
     }
 }

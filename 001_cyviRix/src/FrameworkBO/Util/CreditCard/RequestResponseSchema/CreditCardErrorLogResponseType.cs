@@ -5,7 +5,7 @@ namespace FrameworkBO.Util.CreditCard
     public class CreditCardErrorLogResponseType
     {
         public string DisplayErrorMessage { get; set; }
-        public int ErrorCode { get; set; }
+        public string ErrorCode { get; set; }
         public string ErrorLogUid { get; set; }
         public string ErrorMessage { get; set; }
         public string ExceptionMessage { get; set; }
@@ -15,7 +15,7 @@ namespace FrameworkBO.Util.CreditCard
         public string LastServiceEndPointName { get; set; }
         public string ModuleInArgs { get; set; }
         public string ModuleName { get; set; }
-        public int RemoteSessionId { get; set; }
+        public string RemoteSessionId { get; set; }
         public string ResponseMessage { get; set; }
         public string ServiceMethodCall { get; set; }
         public string StackTrace { get; set; }

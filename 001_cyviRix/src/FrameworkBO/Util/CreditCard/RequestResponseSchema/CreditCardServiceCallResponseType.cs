@@ -10,7 +10,7 @@ namespace FrameworkBO.Util.CreditCard
         public string DralanoOutArgs { get; set; }
         public string LastModifiedByUid { get; set; }
         public DateTime LastModifiedDate { get; set; }
-        public int RemoteSessionId { get; set; }
+        public string RemoteSessionId { get; set; }
         public DateTime ResponseDateTime { get; set; }
         public string ServiceCallInArgs { get; set; }
         public string ServiceCallOutArgs { get; set; }

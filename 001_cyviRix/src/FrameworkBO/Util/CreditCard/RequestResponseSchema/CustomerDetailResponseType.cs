@@ -7,7 +7,7 @@ namespace FrameworkBO.Util.CreditCard
         public string Address1 { get; set; }
         public string Address2 { get; set; }
         public string City { get; set; }
-        public int ClientRefID { get; set; }
+        public string ClientRefID { get; set; }
         public string Company { get; set; }
         public DateTime CreatedOn { get; set; }
         public string Email { get; set; }

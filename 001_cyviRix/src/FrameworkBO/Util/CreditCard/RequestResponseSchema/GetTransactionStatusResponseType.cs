@@ -10,6 +10,6 @@ namespace FrameworkBO.Util.CreditCard
         public int TxID { get; set; }
         public string TXN_CODE { get; set; }
         public DateTime TXN_DATETIME { get; set; }
-        public int TxType { get; set; }
+        public string TxType { get; set; }
     }
 }

@@ -10,9 +10,9 @@ namespace FrameworkBO.Util.CreditCard
         public string CardTypeClearingHouse { get; set; }
         public DateTime ConsentCreatedOnDate { get; set; }
         public int ConsentId { get; set; }
-        public int ConsentType { get; set; }
+        public string ConsentType { get; set; }
         public string ExpDate { get; set; }
-        public int ExternalId { get; set; }
+        public string ExternalId { get; set; }
         public bool IsCreditCardOnFile { get; set; }
         public string PaymentTypeUid { get; set; }
         public decimal PerChargeLimit { get; set; }

@@ -4,6 +4,6 @@ namespace FrameworkBO.Util.CreditCard
 {
     public class IsDuplicatePaymentResponseType
     {
-        public string Result { get; set; }
+        public bool Result { get; set; }
     }
 }

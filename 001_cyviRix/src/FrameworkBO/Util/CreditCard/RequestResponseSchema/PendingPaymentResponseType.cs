@@ -13,7 +13,7 @@ namespace FrameworkBO.Util.CreditCard
         public decimal ResponseAuthorizedAmount { get; set; }
         public string ResponsiblePartyUid { get; set; }
         public string SourceOfPayment { get; set; }
-        public DateTime TxDate { get; set; }
+        public string TxDate { get; set; }
         public int TxID { get; set; }
     }
 }

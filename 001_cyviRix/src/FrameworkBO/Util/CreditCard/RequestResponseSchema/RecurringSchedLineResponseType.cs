@@ -20,7 +20,7 @@ namespace FrameworkBO.Util.CreditCard
         public int PaymentNum { get; set; }
         public string Period { get; set; }
         public string RPGUID { get; set; }
-        public int RStatus { get; set; }
+        public string RStatus { get; set; }
         public int SchedNum { get; set; }
         public string Tries { get; set; }
         public int TxID { get; set; }

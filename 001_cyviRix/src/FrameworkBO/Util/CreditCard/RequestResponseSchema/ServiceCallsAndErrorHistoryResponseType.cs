@@ -13,7 +13,7 @@ namespace FrameworkBO.Util.CreditCard
         public string ErrorModuleName { get; set; }
         public string ErrorServiceMethodCall { get; set; }
         public DateTime LastModifiedDate { get; set; }
-        public int RemoteSessionId { get; set; }
+        public string RemoteSessionId { get; set; }
         public DateTime ResponseDateTime { get; set; }
         public string ServiceEndPointName { get; set; }
         public DateTime SubmitDate { get; set; }

@@ -40,7 +40,7 @@ namespace FrameworkBO.Util.CreditCard
         public string PAYMENT_TYPE { get; set; }
         public int PreAuthID { get; set; }
         public decimal PrepaidBalance { get; set; }
-        public int REF_ID { get; set; }
+        public string REF_ID { get; set; }
         public int RefTxID { get; set; }
         public string RESP_PARTY_FIRST_NAME { get; set; }
         public string RESP_PARTY_LAST_NAME { get; set; }
@@ -56,7 +56,7 @@ namespace FrameworkBO.Util.CreditCard
         public DateTime TXN_DATETIME { get; set; }
         public DateTime TXN_TIME { get; set; }
         public string TxSTATUS { get; set; }
-        public int TxType { get; set; }
+        public string TxType { get; set; }
         public int UserID { get; set; }
     }
 }

@@ -1,0 +1,419 @@
+// Stands in for the card processor's web service (the WCF service behind the "EasyPay AuthenticateApiCredentialsUri"
+// setting, contract ICardProcess, SOAP 1.1 over basic HTTP, actions http://tempuri.org/ICardProcess/<Op>).
+// It listens on 127.0.0.1 and does the processor's plain work on an in-memory store: sessions from Authenticate,
+// annual consents (seeded by the test with AddConsent), charges against them, transaction detail, void of open
+// transactions, credits against settled ones, and the single-letter filter queries the product sends
+// ("(A=merch)&&(B=status)&&(C>'MM/dd/yyyy')&&(D LIKE 'x%')"). Reply fields are written in ordinal order, as
+// WCF's DataContractSerializer reads them. Other operations get a SOAP fault.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml;
+using System.Xml.Linq;
+
+namespace Stubs.CardProcessor
+{
+    /// <summary>An annual card consent the processor holds.</summary>
+    public class CardConsent
+    {
+        public int ID { get; set; }
+        public int MerchID { get; set; }
+        public string RPGUID { get; set; }
+        public string CustomerRefID { get; set; }
+        public string AcctHolderFirstName { get; set; }
+        public string AcctHolderLastName { get; set; }
+        public string AcctMask { get; set; }
+        public string CardType { get; set; }
+        public string ServiceDescrip { get; set; }
+        public DateTime StartDate { get; set; }
+        public DateTime EndDate { get; set; }
+        public DateTime CreatedOn { get; set; }
+        public decimal LimitPerCharge { get; set; }
+        public decimal LimitLifeTime { get; set; }
+        public bool IsEnabled { get; set; } = true;
+    }
+
+    /// <summary>A card transaction the processor recorded. Status: 0 open, 1 settled, 2 failed, 3 void, 4 locked;
+    /// type: 0 sale, 1 auth only, 2 credit, 3 force, 4 voice, 5 adjust.</summary>
+    public class CardTransaction
+    {
+        public int ID { get; set; }
+        public int MerchID { get; set; }
+        public int ConsentID { get; set; }
+        public int RefTxID { get; set; }
+        public int BatchLogID { get; set; }
+        public decimal Amount { get; set; }
+        public int Status { get; set; }
+        public int Type { get; set; }
+        public DateTime CreatedOn { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string AcctMask { get; set; }
+        public string CardType { get; set; }
+        public string RPGUID { get; set; }
+        public string RefID { get; set; }
+    }
+
+    public class CardProcessorStandIn : IDisposable
+    {
+        private const string Api = "http://schemas.datacontract.org/2004/07/EP.Enterprise.API";
+        private static readonly string[] StatusNames = { "OPEN", "SETTLED", "FAILED", "VOID", "LOCKED" };
+        private static readonly string[] TypeNames = { "CCSALE", "CCAUTHONLY", "CCCREDIT", "CCFORCE", "CCVOICE", "CCADJUST" };
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly object _lock = new object();
+        private readonly string _acctCode;
+        private readonly string _token;
+        private readonly HashSet<string> _sessions = new HashSet<string>();
+        private Thread _thread;
+        private int _nextConsentId = 1000;
+        private int _nextTxId = 5000;
+
+        public List<CardConsent> Consents { get; } = new List<CardConsent>();
+        public List<CardTransaction> Transactions { get; } = new List<CardTransaction>();
+        /// <summary>Every operation the stand-in was asked for, in order.</summary>
+        public List<string> Calls { get; } = new List<string>();
+        /// <summary>The address to put in the "EasyPay AuthenticateApiCredentialsUri" setting.</summary>
+        public string Url { get; private set; }
+
+        /// <summary>Sessions open only for this account code and token (both null: any non-empty pair).</summary>
+        public CardProcessorStandIn(string acctCode = null, string token = null)
+        {
+            _acctCode = acctCode;
+            _token = token;
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = "http://127.0.0.1:" + port + "/CardProcess.svc";
+            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            _listener.Start();
+            _thread = new Thread(Serve) { IsBackground = true };
+            _thread.Start();
+        }
+
+        public CardConsent AddConsent(CardConsent consent)
+        {
+            lock (_lock)
+            {
+                consent.ID = consent.ID != 0 ? consent.ID : ++_nextConsentId;
+                if (consent.CreatedOn == default(DateTime)) consent.CreatedOn = DateTime.Now;
+                Consents.Add(consent);
+                return consent;
+            }
+        }
+
+        /// <summary>Settles the open transactions of a merchant, as the processor's batch close does.</summary>
+        public void Settle(int merchId, int batchLogId)
+        {
+            lock (_lock)
+                foreach (var tx in Transactions.Where(t => t.MerchID == merchId && t.Status == 0)) { tx.Status = 1; tx.BatchLogID = batchLogId; }
+        }
+
+        private void Serve()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = _listener.GetContext(); } catch { return; }
+                try { Handle(context); } catch (Exception ex) { Write(context, 500, Fault(ex.Message)); }
+            }
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            string action = (context.Request.Headers["SOAPAction"] ?? string.Empty).Trim('"');
+            string op = action.Substring(action.LastIndexOf('/') + 1);
+            XDocument request;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) request = XDocument.Parse(reader.ReadToEnd());
+            var body = request.Root.Elements().First(e => e.Name.LocalName == "Body").Elements().First();
+            var args = body.Elements().ToDictionary(e => e.Name.LocalName, e => e.Value, StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, object> result;
+            lock (_lock)
+            {
+                Calls.Add(op);
+                result = Dispatch(op, args);
+            }
+            if (result == null) { Write(context, 500, Fault("The operation '" + op + "' is not offered by the stand-in.")); return; }
+            var ns = XNamespace.Get("http://tempuri.org/");
+            XNamespace s = "http://schemas.xmlsoap.org/soap/envelope/";
+            var resultElement = new XElement(ns + (op + "Result"), new XAttribute(XNamespace.Xmlns + "a", Api), new XAttribute(XNamespace.Xmlns + "i", "http://www.w3.org/2001/XMLSchema-instance"));
+            AddFields(resultElement, result);
+            var envelope = new XElement(s + "Envelope", new XAttribute(XNamespace.Xmlns + "s", s.NamespaceName), new XElement(s + "Body", new XElement(ns + (op + "Response"), resultElement)));
+            Write(context, 200, envelope.ToString(SaveOptions.DisableFormatting));
+        }
+
+        private Dictionary<string, object> Dispatch(string op, Dictionary<string, string> a)
+        {
+            if (op == "Authenticate")
+            {
+                string code = Arg(a, "AcctCode"), token = Arg(a, "Token");
+                bool ok = _acctCode == null ? !string.IsNullOrEmpty(code) && !string.IsNullOrEmpty(token) : code == _acctCode && token == _token;
+                if (!ok) return Reply(false, 1, "Invalid credentials");
+                string key = Guid.NewGuid().ToString("N");
+                _sessions.Add(key);
+                var auth = Reply(true, 0, null);
+                auth["SessKey"] = key;
+                auth["SessExpire"] = DateTime.Now.AddMinutes(20).ToString("o", CultureInfo.InvariantCulture);
+                return auth;
+            }
+            var known = new[] { "ConsentAnnual_ProcPayment_Alt", "ConsentAnnual_ProcPayment", "Transaction_FullDetail", "Transaction_Void", "Transaction_ApplyCredit", "Transaction_Query", "ConsentAnnual_Query", "ConsentAnnual_FullDetail" };
+            if (!known.Contains(op)) return null;
+            if (!_sessions.Contains(Arg(a, "SessKey") ?? string.Empty)) return Reply(false, 2, "Invalid session key");
+            switch (op)
+            {
+                case "ConsentAnnual_ProcPayment":
+                case "ConsentAnnual_ProcPayment_Alt": return Charge(Int(a, "ConsentID"), Dec(a, "ProcessAmount"), Int(a, "AlternateMerchID"));
+                case "Transaction_FullDetail":
+                {
+                    var tx = Transactions.FirstOrDefault(t => t.ID == Int(a, "TxID"));
+                    if (tx == null) return Reply(false, 3, "Transaction not found");
+                    var r = Reply(true, 0, null); r["Transaction"] = TxFields(tx); return r;
+                }
+                case "Transaction_Void":
+                {
+                    var tx = Transactions.FirstOrDefault(t => t.ID == Int(a, "TxID"));
+                    if (tx == null) return Reply(false, 3, "Transaction not found");
+                    bool ok = tx.Status == 0;
+                    if (ok) tx.Status = 3;
+                    var r = Reply(true, 0, ok ? "VOIDED" : "Only an open transaction can be voided"); r["TxApproved"] = ok; r["TxID"] = tx.ID; return r;
+                }
+                case "Transaction_ApplyCredit":
+                {
+                    var tx = Transactions.FirstOrDefault(t => t.ID == Int(a, "TxID"));
+                    if (tx == null) return Reply(false, 3, "Transaction not found");
+                    decimal amount = Dec(a, "CreditAmout");
+                    decimal credited = Transactions.Where(t => t.RefTxID == tx.ID && t.Type == 2 && t.Status != 3).Sum(t => t.Amount);
+                    var r = Reply(true, 0, null);
+                    if (tx.Status != 1 || amount <= 0 || amount > tx.Amount - credited)
+                    {
+                        r["RespMsg"] = tx.Status != 1 ? "Only a settled transaction can be credited" : "Credit amount exceeds the amount left on the transaction";
+                        r["TxApproved"] = false; r["TxID"] = 0; return r;
+                    }
+                    var credit = NewTx(tx.MerchID, tx.ConsentID, amount, 2, tx);
+                    credit.RefTxID = tx.ID;
+                    r["RespMsg"] = "APPROVED"; r["TxApproved"] = true; r["TxID"] = credit.ID; return r;
+                }
+                case "Transaction_Query":
+                {
+                    var filter = Parse(Arg(a, "Query"));
+                    var list = Transactions.Where(t => Matches(filter, f => TxField(t, f))).Select(TxFields).ToList();
+                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Transactions"] = new ArrayOf("api_Transaction", list); return r;
+                }
+                case "ConsentAnnual_Query":
+                {
+                    var filter = Parse(Arg(a, "Query"));
+                    var list = Consents.Where(c => Matches(filter, f => ConsentField(c, f))).Select(ConsentFields).ToList();
+                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Consents"] = new ArrayOf("api_ConsentAnnual", list); return r;
+                }
+                default:
+                {
+                    var c = Consents.FirstOrDefault(x => x.ID == Int(a, "ConsentID"));
+                    if (c == null) return Reply(false, 4, "Consent not found");
+                    var r = Reply(true, 0, null);
+                    r["ConsentAnnual"] = ConsentFields(c);
+                    var holder = new Dictionary<string, object> { { "AcctMask", c.AcctMask }, { "CardType", c.CardType }, { "Firstname", c.AcctHolderFirstName }, { "LastName", c.AcctHolderLastName }, { "MerchID", c.MerchID } };
+                    r["AccounttHolder"] = holder;
+                    r["EndCustomer"] = new Dictionary<string, object> { { "ClientRefID", c.CustomerRefID }, { "MerchID", c.MerchID } };
+                    return r;
+                }
+            }
+        }
+
+        private Dictionary<string, object> Charge(int consentId, decimal amount, int alternateMerchId)
+        {
+            var c = Consents.FirstOrDefault(x => x.ID == consentId);
+            if (c == null) return Reply(false, 4, "Consent not found");
+            var r = Reply(true, 0, null);
+            decimal used = Transactions.Where(t => t.ConsentID == c.ID && t.Type == 0 && t.Status != 3 && t.Status != 2).Sum(t => t.Amount);
+            string decline = !c.IsEnabled ? "Consent is not enabled"
+                : DateTime.Now < c.StartDate || DateTime.Now.Date > c.EndDate.Date ? "Consent is not in effect"
+                : amount <= 0 ? "Invalid amount"
+                : c.LimitPerCharge > 0 && amount > c.LimitPerCharge ? "Amount exceeds the consent's limit per charge"
+                : c.LimitLifeTime > 0 && used + amount > c.LimitLifeTime ? "Amount exceeds the consent's remaining lifetime limit" : null;
+            r["IsPartialApproval"] = false;
+            r["RequiresVoiceAuth"] = false;
+            if (decline != null)
+            {
+                r["RespMsg"] = decline; r["TxApproved"] = false; r["TxnCode"] = "05"; r["TxID"] = 0;
+                r["ResponseApprovedAmount"] = 0m; r["ResponseAuthorizedAmount"] = 0m;
+                return r;
+            }
+            var tx = NewTx(alternateMerchId > 0 ? alternateMerchId : c.MerchID, c.ID, amount, 0, null);
+            tx.FirstName = c.AcctHolderFirstName; tx.LastName = c.AcctHolderLastName; tx.AcctMask = c.AcctMask; tx.CardType = c.CardType; tx.RPGUID = c.RPGUID; tx.RefID = c.CustomerRefID;
+            r["RespMsg"] = "APPROVED"; r["TxApproved"] = true; r["TxnCode"] = "00"; r["TxID"] = tx.ID;
+            r["ResponseApprovedAmount"] = amount; r["ResponseAuthorizedAmount"] = amount; r["ResponseBalanceAmount"] = 0m;
+            r["AVSresult"] = "Y"; r["CVVresult"] = "M";
+            return r;
+        }
+
+        private CardTransaction NewTx(int merchId, int consentId, decimal amount, int type, CardTransaction from)
+        {
+            var tx = new CardTransaction { ID = ++_nextTxId, MerchID = merchId, ConsentID = consentId, Amount = amount, Type = type, Status = 0, CreatedOn = DateTime.Now };
+            if (from != null) { tx.FirstName = from.FirstName; tx.LastName = from.LastName; tx.AcctMask = from.AcctMask; tx.CardType = from.CardType; tx.RPGUID = from.RPGUID; tx.RefID = from.RefID; }
+            Transactions.Add(tx);
+            return tx;
+        }
+
+        private static Dictionary<string, object> TxFields(CardTransaction t)
+        {
+            return new Dictionary<string, object>
+            {
+                { "ACCT_FIRST_NAME", t.FirstName }, { "ACCT_LAST_NAME", t.LastName }, { "ACCT_NO", t.AcctMask }, { "AMOUNT", t.Amount },
+                { "BatchLogID", t.BatchLogID }, { "CARD_TYPE", t.CardType }, { "ConsentID", t.ConsentID }, { "CreatedOn", t.CreatedOn },
+                { "ID", t.ID }, { "IsLocked", t.Status == 4 }, { "MerchID", t.MerchID }, { "REF_ID", t.RefID }, { "RPGUID", t.RPGUID },
+                { "RefTxID", t.RefTxID }, { "TXN_CODE", t.Status == 2 ? "05" : "00" }, { "TXN_DATE", t.CreatedOn.Date }, { "TXN_DATETIME", t.CreatedOn },
+                { "TxSTATUS", StatusNames[t.Status] }, { "TxType", TypeNames[t.Type] },
+            };
+        }
+
+        private static Dictionary<string, object> ConsentFields(CardConsent c)
+        {
+            return new Dictionary<string, object>
+            {
+                { "AcctHolderFirstName", c.AcctHolderFirstName }, { "AcctHolderLastName", c.AcctHolderLastName }, { "CreatedOn", c.CreatedOn },
+                { "CustomerRefID", c.CustomerRefID }, { "EndDate", c.EndDate }, { "ID", c.ID }, { "IsEnabled", c.IsEnabled },
+                { "LimitLifeTime", c.LimitLifeTime }, { "LimitPerCharge", c.LimitPerCharge }, { "MerchID", c.MerchID }, { "RPGUID", c.RPGUID },
+                { "ServiceDescrip", c.ServiceDescrip }, { "StartDate", c.StartDate },
+            };
+        }
+
+        private static object TxField(CardTransaction t, string letter)
+        {
+            switch (letter)
+            {
+                case "A": return t.MerchID; case "B": return t.Status; case "K": return t.Type; case "C": return t.CreatedOn;
+                case "D": return t.LastName; case "J": return t.FirstName; case "P": return t.ConsentID; case "F": return t.BatchLogID;
+                default: return null;
+            }
+        }
+
+        private static object ConsentField(CardConsent c, string letter)
+        {
+            switch (letter)
+            {
+                case "A": return c.MerchID; case "J": return c.RPGUID; case "B": return c.StartDate; case "C": return c.EndDate;
+                case "E": return c.CreatedOn; case "D": return c.AcctHolderLastName; case "K": return c.AcctHolderFirstName;
+                case "F": return c.CustomerRefID; case "Z": return c.ID;
+                default: return null;
+            }
+        }
+
+        private class Condition { public string Letter; public string Op; public string Value; }
+
+        private static List<Condition> Parse(string query)
+        {
+            var list = new List<Condition>();
+            foreach (Match m in Regex.Matches(query ?? string.Empty, @"\(\s*([A-Z])\s*(>=|<=|=|>|<| LIKE )\s*('(?:[^']|'')*'|[^)]*)\s*\)"))
+            {
+                string value = m.Groups[3].Value.Trim();
+                if (value.StartsWith("'")) value = value.Substring(1, value.Length - 2).Replace("''", "'");
+                list.Add(new Condition { Letter = m.Groups[1].Value, Op = m.Groups[2].Value.Trim(), Value = value });
+            }
+            return list;
+        }
+
+        /// <summary>Every condition must hold; a numeric -1 means "any" (the product's ALL).</summary>
+        private static bool Matches(List<Condition> conditions, Func<string, object> field)
+        {
+            foreach (var c in conditions)
+            {
+                object v = field(c.Letter);
+                if (c.Op == "LIKE")
+                {
+                    string prefix = c.Value.TrimEnd('%');
+                    if (!(v as string ?? string.Empty).StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) return false;
+                    continue;
+                }
+                int cmp;
+                if (v is DateTime)
+                {
+                    cmp = ((DateTime)v).CompareTo(DateTime.ParseExact(c.Value, "MM/dd/yyyy", CultureInfo.InvariantCulture));
+                }
+                else if (v is int)
+                {
+                    int n = int.Parse(c.Value, CultureInfo.InvariantCulture);
+                    if (n == -1 && c.Op == "=") continue;
+                    cmp = ((int)v).CompareTo(n);
+                }
+                else
+                {
+                    cmp = string.Compare(v as string ?? string.Empty, c.Value, StringComparison.OrdinalIgnoreCase);
+                }
+                bool ok = c.Op == "=" ? cmp == 0 : c.Op == ">" ? cmp > 0 : c.Op == "<" ? cmp < 0 : c.Op == ">=" ? cmp >= 0 : cmp <= 0;
+                if (!ok) return false;
+            }
+            return true;
+        }
+
+        private class ArrayOf
+        {
+            public ArrayOf(string itemName, List<Dictionary<string, object>> items) { ItemName = itemName; Items = items; }
+            public string ItemName; public List<Dictionary<string, object>> Items;
+        }
+
+        private static Dictionary<string, object> Reply(bool ok, int errCode, string message)
+        {
+            return new Dictionary<string, object> { { "ErrCode", errCode }, { "ErrMsg", ok ? null : message }, { "FunctionOk", ok }, { "RespMsg", ok ? message : null } };
+        }
+
+        private static void AddFields(XElement parent, Dictionary<string, object> fields)
+        {
+            XNamespace a = Api;
+            foreach (var pair in fields.OrderBy(p => p.Key, StringComparer.Ordinal))
+            {
+                if (pair.Value == null) continue;
+                var element = new XElement(a + pair.Key);
+                if (pair.Value is Dictionary<string, object>) AddFields(element, (Dictionary<string, object>)pair.Value);
+                else if (pair.Value is ArrayOf)
+                {
+                    var array = (ArrayOf)pair.Value;
+                    foreach (var item in array.Items) { var itemElement = new XElement(a + array.ItemName); AddFields(itemElement, item); element.Add(itemElement); }
+                }
+                else element.Value = Text(pair.Value);
+                parent.Add(element);
+            }
+        }
+
+        private static string Text(object value)
+        {
+            if (value is bool) return (bool)value ? "true" : "false";
+            if (value is DateTime) return XmlConvert.ToString((DateTime)value, XmlDateTimeSerializationMode.RoundtripKind);
+            if (value is decimal) return ((decimal)value).ToString(CultureInfo.InvariantCulture);
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        private static string Arg(Dictionary<string, string> a, string name) { string v; return a.TryGetValue(name, out v) ? v : null; }
+        private static int Int(Dictionary<string, string> a, string name) { int v; return int.TryParse(Arg(a, name), NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0; }
+        private static decimal Dec(Dictionary<string, string> a, string name) { decimal v; return decimal.TryParse(Arg(a, name), NumberStyles.Number, CultureInfo.InvariantCulture, out v) ? v : 0m; }
+
+        private static string Fault(string message)
+        {
+            return "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><s:Fault><faultcode>s:Client</faultcode><faultstring>"
+                + SecurityElementEscape(message) + "</faultstring></s:Fault></s:Body></s:Envelope>";
+        }
+
+        private static string SecurityElementEscape(string s) { return System.Security.SecurityElement.Escape(s); }
+
+        private static void Write(HttpListenerContext context, int status, string xml)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(xml);
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "text/xml; charset=utf-8";
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.OutputStream.Close();
+        }
+
+        public void Dispose()
+        {
+            try { _listener.Stop(); _listener.Close(); } catch { }
+        }
+    }
+}
