@@ -14,11 +14,6 @@ namespace cyviRix.Prm.BusinessObject
             return CreateERxNode(doc, "prescriber", serviceSite == null ? Guid.Empty : serviceSite.ServiceSiteUid);
         }
 
-        public XmlElement CreateProviderERxNode(XmlDocument doc, ListServiceSite serviceSite)
-        {
-            return CreateERxNode(doc, "prescriber", serviceSite == null ? Guid.Empty : serviceSite.ServiceSiteUid);
-        }
-
         /// <summary>The &lt;supervisor&gt; node of the provider's first supervisor; null when there is none.</summary>
         public XmlNode CreateSupervisorERxNode(XmlDocument doc, ListServiceSite serviceSite)
         {
@@ -26,19 +21,7 @@ namespace cyviRix.Prm.BusinessObject
             return rel == null ? null : CreateSupervisorERxNode(doc, rel.SupervisorUid, serviceSite);
         }
 
-        public XmlNode CreateSupervisorERxNode(XmlDocument doc, ListServiceSite serviceSite)
-        {
-            RelProviderSupervisor rel = RelProviderSupervisorProvider.FirstOrDefault();
-            return rel == null ? null : CreateSupervisorERxNode(doc, rel.SupervisorUid, serviceSite);
-        }
-
         /// <summary>The &lt;supervisor&gt; node of the given provider; null when it is not found.</summary>
-        public XmlNode CreateSupervisorERxNode(XmlDocument doc, Guid supervisorUid, ListServiceSite serviceSite)
-        {
-            Provider supervisor = new ProviderFactory(Context).FindObject(supervisorUid);
-            return supervisor == null ? null : supervisor.CreateERxNode(doc, "supervisor", serviceSite == null ? Guid.Empty : serviceSite.ServiceSiteUid);
-        }
-
         public XmlNode CreateSupervisorERxNode(XmlDocument doc, Guid supervisorUid, ListServiceSite serviceSite)
         {
             Provider supervisor = new ProviderFactory(Context).FindObject(supervisorUid);
