@@ -1,6 +1,5 @@
 using System;
 using Neo.Extensions;
-using cyviRix.FrameworkBO.InteliChart.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.Prm.BusinessObject;

@@ -1,5 +1,4 @@
 using System;
-using cyviRix.FrameworkBO.InteliChart.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using FrameworkBO.Server.InteliChart.Infrastructure;

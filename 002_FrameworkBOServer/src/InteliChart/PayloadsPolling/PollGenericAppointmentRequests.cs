@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using cyviRix.FrameworkBO.InteliChart.Models;
-using cyviRix.FrameworkBO.InteliChart.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;

@@ -4,7 +4,6 @@ using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Messages;
 using FrameworkBO.Server.InteliChart.Models;
 using cyviRix.Framework.Interfaces;
-using cyviRix.FrameworkBO.InteliChart.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.Prm.BusinessObject;
