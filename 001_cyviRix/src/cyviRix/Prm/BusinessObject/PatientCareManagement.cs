@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class PatientCareManagement : EntityObject
     {
+        public static class ColumnNames { public const string EFFECTIVE_DATE = "EffectiveDate"; }
         public Guid PatientCareManagementUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListMisc APCMLevel { get { return GetRelatedObject<ListMisc>("APCMLevelUid"); } set { SetRelatedObject("APCMLevelUid", value); } }
         public Guid? APCMLevelUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }

@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public Employer Employer { get { return GetRelatedObject<Employer>("EmployerUid"); } set { SetRelatedObject("EmployerUid", value); } }
         public Guid EmployerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public ListMisc EmploymentStatus { get { return GetRelatedObject<ListMisc>("EmploymentStatusUid"); } set { SetRelatedObject("EmploymentStatusUid", value); } }
+        public ListEmploymentStatus EmploymentStatus { get { return GetRelatedObject<ListEmploymentStatus>("EmploymentStatusUid"); } set { SetRelatedObject("EmploymentStatusUid", value); } }
         public Guid EmploymentStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? EndDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public TimeFrame EndFuzzyDate { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }

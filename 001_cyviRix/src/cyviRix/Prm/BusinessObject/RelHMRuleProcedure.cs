@@ -7,5 +7,6 @@ namespace cyviRix.Prm.BusinessObject
     public class RelHMRuleProcedure : EntityObject
     {
         public ListProcedure Procedure { get { return GetRelatedObject<ListProcedure>("ProcedureUid"); } set { SetRelatedObject("ProcedureUid", value); } }
+        public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }
