@@ -1,5 +1,5 @@
 using cyviRix.Framework.Util;
-using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
+using FrameworkBO.Server.BatchProcessing.Models;
 
 namespace cyviRix.FrameworkBO.Services.BatchProcessing.Interfaces {
 	/// <summary>
