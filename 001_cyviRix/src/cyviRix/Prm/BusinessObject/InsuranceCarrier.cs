@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public Corporation Corporation { get { return GetRelatedObject<Corporation>("CorporationUid"); } set { SetRelatedObject("CorporationUid", value); } }
         public Guid CorporationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListElectronicPayer ElectronicPayer { get { return GetRelatedObject<ListElectronicPayer>("ElectronicPayerUid"); } set { SetRelatedObject("ElectronicPayerUid", value); } }
-        public DateTime? ICD10Date { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate ICD10Date { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public string OrderDefaults { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListAccountType AccountType { get { return GetRelatedObject<ListAccountType>("AccountTypeUid"); } set { SetRelatedObject("AccountTypeUid", value); } }
         public Guid AccountTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

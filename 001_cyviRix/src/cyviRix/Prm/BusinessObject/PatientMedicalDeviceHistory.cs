@@ -8,8 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid PatientMedicalDeviceHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? ActiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public DateTime? DeviceActiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public DateTime? DeviceInactiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate DeviceActiveDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
+        public NeoDate DeviceInactiveDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public string GmdnPTName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? InactiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }

@@ -21,9 +21,9 @@ namespace cyviRix.Prm.BusinessObject
         public string FullDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string HccCommunityFactors { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string HccCommunityFactorsNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal? HccCommunityFactorsNull { get { return GetValue<decimal?>("HccCommunityFactors"); } set { SetValue(value, "HccCommunityFactors"); } }
         public int HccModelCat { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string HccModelCatNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int? HccModelCatNull { get { return GetValue<int?>("HccModelCat"); } set { SetValue(value, "HccModelCat"); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime? InactiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public bool IsActive { get { return GetValue<bool>(); } set { SetValue(value); } }

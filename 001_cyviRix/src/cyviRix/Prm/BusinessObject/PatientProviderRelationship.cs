@@ -7,8 +7,8 @@ namespace cyviRix.Prm.BusinessObject
     public class PatientProviderRelationship : EntityObject
     {
         public Guid PatientProviderRelationshipUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime? CareTypeActiveFrom { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public DateTime? CareTypeActiveUntil { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate CareTypeActiveFrom { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
+        public NeoDate CareTypeActiveUntil { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public MedicalServicesProvider MedicalServicesProvider { get { return GetRelatedObject<MedicalServicesProvider>("MedicalServicesProviderUid"); } set { SetRelatedObject("MedicalServicesProviderUid", value); } }
         public Guid MedicalServicesProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

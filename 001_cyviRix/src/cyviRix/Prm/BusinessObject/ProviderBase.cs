@@ -26,8 +26,8 @@ namespace cyviRix.Prm.BusinessObject
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public FinancialCenter FinancialCenter { get { return GetRelatedObject<FinancialCenter>("FinancialCenterUid"); } set { SetRelatedObject("FinancialCenterUid", value); } }
         public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string HCCDenialResponseConfigurationId { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string HCCDenialResponseConfigurationIdNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int HCCDenialResponseConfigurationId { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int? HCCDenialResponseConfigurationIdNull { get { return GetValue<int?>("HCCDenialResponseConfigurationId"); } set { SetValue(value, "HCCDenialResponseConfigurationId"); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsFaxPrescribingEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsLicensedForTelehealth { get { return GetValue<bool>(); } set { SetValue(value); } }
