@@ -27,6 +27,17 @@ namespace cyviRix.Prm.BusinessObject
             productCode = ProductCode;
             return !string.IsNullOrEmpty(productCode);
         }
+
+        /// <summary>The licence product code the partner <paramref name="integrationPartnerUid"/> needs, read from its row; false when it needs none or has no row.</summary>
+        public static bool TryGetProductCode(Guid integrationPartnerUid, out string productCode)
+        {
+            productCode = null;
+            using (var context = new ObjectContext())
+            {
+                var partner = new ListIntegrationPartnerFactory(context).FindObject(integrationPartnerUid);
+                return partner != null && partner.TryGetProductCode(out productCode);
+            }
+        }
         public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
         public const string InactiveColumn = "Inactive";
     }

@@ -42,7 +42,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool TransitionOfCare { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string VisitActionItem { get { return GetValue<string>(); } set { SetValue(value); } }
-        public DateTime VisitDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public NeoDate VisitDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public int VisitType { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid VisitTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
