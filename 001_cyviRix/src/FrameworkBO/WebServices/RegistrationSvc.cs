@@ -6,7 +6,7 @@ using System.ServiceModel;
 using System.Xml;
 using ApplicationServer.Interfaces;
 using FrameworkBO.RegistrationService;
-using cyviRix.Framework.Activation;
+using Framework.Activation;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
