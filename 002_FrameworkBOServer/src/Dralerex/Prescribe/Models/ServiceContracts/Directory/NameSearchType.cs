@@ -6,6 +6,11 @@ namespace Dralerex.Prescribe.Models.ServiceContracts.Directory
 	public enum NameSearchType
 	{
 		/// <summary>
+		/// No name search type given; requests leave it out.
+		/// </summary>
+		Undefined,
+
+		/// <summary>
 		/// Search for names that contain matching criteria.
 		/// </summary>
 		Contains,
