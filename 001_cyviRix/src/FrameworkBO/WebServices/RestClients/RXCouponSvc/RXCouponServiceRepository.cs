@@ -20,10 +20,26 @@ namespace FrameworkBO.WebServices.RestClients.RXCouponSvc
             httpClient = new HttpClient(requestHandler);
         }
 
+        /// <summary>
+        /// A repository already set to the partner's base URL and environment (as SetUrlAndEnvironment).
+        /// </summary>
+        public RXCouponServiceRepository(string baseurl, string environment) : this()
+        {
+            SetUrlAndEnvironment(baseurl, environment);
+        }
+
         public void SetUrlAndEnvironment(string baseurl, string environment)
         {
             _baseUrl = baseurl;
             _environment = environment;
+        }
+
+        /// <summary>
+        /// The coupon service's transaction confirmation: OptimizeRxTransactionRequest.
+        /// </summary>
+        public bool TransactionRequest(RequestDTO transRequest)
+        {
+            return OptimizeRxTransactionRequest(transRequest);
         }
 
         /// <summary>
