@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using FrameworkBO.Util.ChartDocParsing;
 using FrameworkBO.Util.Cat1Config;
 using cyviRix.Framework.Context;
-using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 using System.Xml.Xsl;
 using Neo.Core;
 using TXTextControl;

@@ -9,7 +9,7 @@ using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.BatchProcessHandlers;
 using cyviRix.FrameworkBO.BatchProcessHandlers.HiePatientDocuments;
 using cyviRix.FrameworkBO.Interfaces;
-using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 using cyviRix.FrameworkBO.Util.BatchProcessing.PatientDocumentBatch;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

@@ -5,7 +5,7 @@ using System.Text;
 using Neo.Core;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.NeoWrapper;
-using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 using cyviRix.FrameworkBO.Util.BatchProcessing.PatientDocumentBatch;
 using cyviRix.Framework.Xml;
 using cyviRix.Prm.BusinessObject;

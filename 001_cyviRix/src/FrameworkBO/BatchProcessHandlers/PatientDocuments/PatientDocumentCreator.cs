@@ -9,7 +9,7 @@ using System.Xml.XPath;
 using Framework.Activation;
 using FrameworkBO.FormattingTemplates;
 using cyviRix.FrameworkBO.BatchProcessHandlers;
-using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 using cyviRix.FrameworkBO.Util.BatchProcessing.PatientDocumentBatch;
 using FrameworkBO.Util.Cat1Config;
 using cyviRix.Framework.Context;

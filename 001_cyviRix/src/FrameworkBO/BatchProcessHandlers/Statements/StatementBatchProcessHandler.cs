@@ -11,7 +11,7 @@ using cyviRix.FrameworkBO.MergeData;
 using cyviRix.FrameworkBO.Services;
 using cyviRix.FrameworkBO.Services.BatchProcessing.Interfaces;
 using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
-using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
+using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
 using cyviRix.FrameworkBO.Util.MobileUtils;
 using cyviRix.FrameworkBO.Validators.Generic;

@@ -14,7 +14,7 @@ namespace FrameworkBO.Util.CreditCard
         public decimal ResponseAuthorizedAmount { get; set; }
         public decimal ResponseBalanceAmount { get; set; }
         public string ResponseMessage { get; set; }
-        public int TransactionCode { get; set; }
+        public string TransactionCode { get; set; }
         public int TransactionID { get; set; }
     }
 }
