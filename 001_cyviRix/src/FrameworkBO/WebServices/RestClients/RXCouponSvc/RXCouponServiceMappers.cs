@@ -1,14 +1,5 @@
 using FrameworkBO.WebServices.RestClients.RXCouponSvc.DTO;
-using FrameworkBO.WebServices.WebApiClients.RXCouponSvc.DTO;
 using cyviRix.FrameworkBO.WebServices.RestClients.RXCouponSvc.DTO;
-using cyviRix.FrameworkBO.WebServices.WebApiClients.RXCouponSvc;
-using cyviRix.FrameworkBO.WebServices.WebApiClients.RXCouponSvc.DTO;
-using cyviRix.FrameworkBO.WebServices.WebApiClients.RXCouponSvc.DTO.BenefitsGet;
-using cyviRix.FrameworkBO.WebServices.WebApiClients.RXCouponSvc.DTO.BenefitsGet.Grid;
-using cyviRix.FrameworkBO.WebServices.WebApiClients.RXCouponSvc.DTO.News;
-using cyviRix.FrameworkBO.WebServices.WebApiClients.RXCouponSvc.DTO.Optimize;
-using cyviRix.FrameworkBO.WebServices.WebApiClients.RXCouponSvc.DTO.UpdateBasicProfile;
-using cyviRix.FrameworkBO.WebServices.WebApiEngageClients.RXCouponSvcEngage.DTO.ShowAd;
 using System;
 
 namespace FrameworkBO.WebServices.RestClients.RXCouponSvc 
