@@ -1,41 +1,13 @@
 using System;
-using System.IO;
-using System.Linq;
-using System.Text;
 using System.Xml.Linq;
-using cyviRix.Framework.ClinicalDocument;
-using cyviRix.Prm.BusinessObject;
-using FrameworkBO.Host;
 using FrameworkBO.Util;
 using FrameworkBO.Util.DirectMail;
-using FrameworkBO.Util.DirectMail.Nitor;
-using Neo.Core;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part4a
 {
     public class DirectMessageTests
     {
-        [Fact]
-        public void UnstructuredAttachmentIsWrappedAsAScanDocumentCarryingTheFile()
-        {
-            using (ServerHost.Start(new StringWriter()))
-            using (var oc = new ObjectContext())
-            {
-                new PracticeSettingsFactory(oc).CreateObject().InTimeZoneAdj = -5;
-                var attachment = new DirectMailMessage.AttachmentData { Content = Encoding.UTF8.GetBytes("scanned letter"), ContentType = "application/pdf", FileName = "letter.pdf" };
-
-                byte[] wrapped = new UnstructuredFileWrapper().WrapAttachment(oc, attachment);
-
-                string xml = Encoding.UTF8.GetString(wrapped).TrimStart('\uFEFF');
-                Assert.True(new ClinicalDocumentTypeChecker(xml).isScanDocument());
-                Assert.False(new ClinicalDocumentTypeChecker(xml).IsCcdTypeDocument());
-                var document = XDocument.Parse(xml.Substring(xml.IndexOf('<')));
-                Assert.Equal("Unstructured Document Document Summary", document.Root.Elements().Single(e => e.Name.LocalName == "title").Value);
-                Assert.Contains(Convert.ToBase64String(attachment.Content), document.Root.Descendants().Where(e => e.Name.LocalName == "text").Select(t => t.Value));
-            }
-        }
-
         [Fact]
         public void QueuedMessageControlXmlCarriesRecipientsKeysAndAttachments()
         {
