@@ -7,6 +7,8 @@ namespace cyviRix.Prm.BusinessObject
     public abstract class PatientCP_GoalHistoryBase : EntityObject
     {
         public Guid PatientCP_GoalHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public IEntityObjectList<PatientCP_GoalReviewHistory> PatientCP_GoalReviewHistoryPatientCP_GoalHistory { get { return GetRelatedObjects<PatientCP_GoalReviewHistory>("PatientCP_GoalHistoryUid"); } }
+        public IEntityObjectList<RelPatientCP_Goal_PatientCP_Intervention> RelPatientCP_Goal_PatientCP_InterventionPatientCP_GoalHistory { get { return GetRelatedObjects<RelPatientCP_Goal_PatientCP_Intervention>("PatientCP_GoalHistoryUid"); } }
         public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool IsCurrentHistoryRow { get { return GetValue<bool>(); } set { SetValue(value); } }

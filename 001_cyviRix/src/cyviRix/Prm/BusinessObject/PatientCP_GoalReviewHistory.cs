@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class PatientCP_GoalReviewHistory : EntityObject
     {
         public Guid PatientCP_GoalReviewHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PatientCP_GoalHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

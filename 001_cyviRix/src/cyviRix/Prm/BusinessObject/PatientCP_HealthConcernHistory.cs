@@ -22,9 +22,10 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PatientCP_CarePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListQuestion Question { get { return GetRelatedObject<ListQuestion>("QuestionUid"); } set { SetRelatedObject("QuestionUid", value); } }
         public Guid QuestionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string RelPatientCP_HealthConcern_ObservationItemPatientCP_HealthConcernHistory { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RelPatientCP_HealthConcern_PatientHistoryPatientCP_HealthConcernHistory { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RelPatientCP_HealthConcern_PatientProblemDiagnosisPatientCP_HealthConcernHistory { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelPatientCP_HealthConcern_ObservationItem> RelPatientCP_HealthConcern_ObservationItemPatientCP_HealthConcernHistory { get { return GetRelatedObjects<RelPatientCP_HealthConcern_ObservationItem>("PatientCP_HealthConcernHistoryUid"); } }
+        public IEntityObjectList<RelPatientCP_HealthConcern_PatientHistory> RelPatientCP_HealthConcern_PatientHistoryPatientCP_HealthConcernHistory { get { return GetRelatedObjects<RelPatientCP_HealthConcern_PatientHistory>("PatientCP_HealthConcernHistoryUid"); } }
+        public IEntityObjectList<RelPatientCP_Goal_PatientCP_HealthConcern> RelPatientCP_Goal_PatientCP_HealthConcernPatientCP_HealthConcernHistory { get { return GetRelatedObjects<RelPatientCP_Goal_PatientCP_HealthConcern>("PatientCP_HealthConcernHistoryUid"); } }
+        public IEntityObjectList<RelPatientCP_HealthConcern_PatientProblemDiagnosis> RelPatientCP_HealthConcern_PatientProblemDiagnosisPatientCP_HealthConcernHistory { get { return GetRelatedObjects<RelPatientCP_HealthConcern_PatientProblemDiagnosis>("PatientCP_HealthConcernHistoryUid"); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
