@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Neo.Core;
 using Neo.Framework;
 
@@ -37,7 +38,8 @@ namespace cyviRix.Prm.BusinessObject
         public string FDB_RMIDNull { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FederalDEAClassCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FindSIGQuantityUnitOfMeasure { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string FirstRelVisitMedication { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>The first visit medication of the SIG, null when it has none.</summary>
+        public RelVisitMedication FirstRelVisitMedication { get { return Row == null ? null : RelVisitMedicationMedicationSIG.FirstOrDefault(); } }
         public string FullTextSIG { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GetDrugId { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string HxProvider { get { return GetValue<string>(); } set { SetValue(value); } }

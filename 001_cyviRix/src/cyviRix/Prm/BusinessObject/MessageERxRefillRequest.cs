@@ -27,7 +27,7 @@ namespace cyviRix.Prm.BusinessObject
         public int RxReferenceNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string eRxInbound { get { return GetValue<string>(); } set { SetValue(value); } }
+        public eRxInbound eRxInbound { get { return GetRelatedObject<eRxInbound>("eRxInboundUid"); } set { SetRelatedObject("eRxInboundUid", value); } }
         public Guid eRxInboundUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string eRxMessageDenyReason { get { return GetValue<string>(); } set { SetValue(value); } }
         public eRxOutbound eRxOutbound { get { return GetRelatedObject<eRxOutbound>("eRxOutboundUid"); } set { SetRelatedObject("eRxOutboundUid", value); } }

@@ -37,7 +37,7 @@ namespace cyviRix.Prm.BusinessObject
         public ListMisc NegationReason { get { return GetRelatedObject<ListMisc>("NegationReasonUid"); } set { SetRelatedObject("NegationReasonUid", value); } }
         public Guid NegationReasonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string OrderInfo { get { return GetValue<string>(); } set { SetValue(value); } }
+        public VisitProcedureOrderInfo OrderInfo { get { return MessageDataXml.Of<VisitProcedureOrderInfo>(this, GetValue<string>()); } }
         public bool OrderInfo_HasUnsentOrders { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string OrderInfo_LaboratoryName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string OrderInfo_LaboratoryOrderCode { get { return GetValue<string>(); } set { SetValue(value); } }
