@@ -60,7 +60,7 @@ namespace cyviRix.Prm.BusinessObject
         public int LotNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public ListMedicationCategory MedicationCategory { get { return GetRelatedObject<ListMedicationCategory>("MedicationCategoryUid"); } set { SetRelatedObject("MedicationCategoryUid", value); } }
         public Guid MedicationCategoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string MedicationConsentInfo { get { return GetValue<string>(); } set { SetValue(value); } }
+        public MedicationConsentInfo MedicationConsentInfo { get { return MessageDataXml.Of<MedicationConsentInfo>(this, GetValue<string>()); } }
         public ListMedicationFundingSource MedicationFundingSource { get { return GetRelatedObject<ListMedicationFundingSource>("MedicationFundingSourceUid"); } set { SetRelatedObject("MedicationFundingSourceUid", value); } }
         public Guid MedicationFundingSourceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListMedicationMfr MedicationMfr { get { return GetRelatedObject<ListMedicationMfr>("MedicationMfrUid"); } set { SetRelatedObject("MedicationMfrUid", value); } }

@@ -25,7 +25,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Prescribed { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string PreviousData { get { return GetValue<string>(); } set { SetValue(value); } }
+        public RelVisitMedicationPreviousData PreviousData { get { return MessageDataXml.Of<RelVisitMedicationPreviousData>(this, GetValue<string>()); } }
         public bool ReadyToPrescribe { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid RelVisitMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? RxWorkflowQueuedDateTimeNull { get { return GetValue<DateTime?>("RxWorkflowQueuedDateTime"); } set { SetValue(value, "RxWorkflowQueuedDateTime"); } }
