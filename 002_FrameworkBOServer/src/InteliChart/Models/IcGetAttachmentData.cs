@@ -27,7 +27,7 @@ namespace FrameworkBO.Server.InteliChart.Models
     /// <summary>
     /// Asks the portal for an attachment's data by message and attachment id.
     /// </summary>
-    public class EmrAttachmentDataRequest
+    public class EmrAttachmentDataRequest : VendorIdBase
     {
         public SecureId MessageId { get; set; }
         public SecureId AttachmentId { get; set; }

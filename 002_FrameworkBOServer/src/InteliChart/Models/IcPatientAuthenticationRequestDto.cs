@@ -3,7 +3,7 @@ namespace FrameworkBO.Server.InteliChart.Models
     /// <summary>
     /// Asks the portal to authenticate a self-registered account as a practice patient; ids go as strings.
     /// </summary>
-    public class IcPatientAuthenticationRequestDto
+    public class IcPatientAuthenticationRequestDto : VendorIdBase
     {
         public string VendorPracticeId { get; set; }
         public string VendorPersonId { get; set; }

@@ -10,6 +10,8 @@ namespace FrameworkBO.Server.InteliChart.Models
         Failure = 0,
         Success = 1,
         TryAgainLater = 100,
-        NotAuthorized = 101
+        NotAuthorized = 101,
+        AuthenticationFailed,
+        NotSent
     }
 }

@@ -2,7 +2,6 @@ using System;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 
-using cyviRix.FrameworkBO.Interfaces.InteliChart.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 

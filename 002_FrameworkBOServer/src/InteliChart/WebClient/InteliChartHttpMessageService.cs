@@ -7,12 +7,9 @@ using System.Text;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
-using cyviRix.FrameworkBO.Interfaces.ServerInterface.InteliChart.DTOs;
 using cyviRix.FrameworkBO.Interfaces.Util;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
-using cyviRix.FrameworkBO.ServerLogging.Models;
 using Newtonsoft.Json;
-using LogLevel = cyviRix.Framework.Interfaces.Utilities.Logging.LogLevel;
 
 namespace FrameworkBO.Server.InteliChart.WebClient;
 
