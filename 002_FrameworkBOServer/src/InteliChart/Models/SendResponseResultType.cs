@@ -12,6 +12,7 @@ namespace FrameworkBO.Server.InteliChart.Models
         TryAgainLater = 100,
         NotAuthorized = 101,
         AuthenticationFailed,
-        NotSent
+        NotSent,
+        None
     }
 }
