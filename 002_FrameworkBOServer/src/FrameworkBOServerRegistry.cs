@@ -35,6 +35,7 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Appointments;
 using cyviRix.FrameworkBO.Interfaces.PDFAttachment;
 using cyviRix.FrameworkBO.Interfaces.Util;
+using ServerCustomChartPrint = cyviRix.FrameworkBO.Util.ServerCustomChartPrint;
 using cyviRix.FrameworkBO.Services.Notifications;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using StructureMap;

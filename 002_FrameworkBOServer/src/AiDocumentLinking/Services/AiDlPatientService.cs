@@ -5,6 +5,7 @@ using cyviRix.Prm.BusinessObject;
 using Neo;
 using Neo.Core;
 using System.Linq;
+using PatientMatchTargets = cyviRix.FrameworkBO.PatientMatchTargets;
 
 namespace FrameworkBO.Server.AiDocumentLinking.Services
 {

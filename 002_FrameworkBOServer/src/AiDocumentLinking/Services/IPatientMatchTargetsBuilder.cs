@@ -1,4 +1,4 @@
-
+using PatientMatchTargets = cyviRix.FrameworkBO.PatientMatchTargets;
 namespace FrameworkBO.Server.AiDocumentLinking.Services
 {
 	/// <summary>

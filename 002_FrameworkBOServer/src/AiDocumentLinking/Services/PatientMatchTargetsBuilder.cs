@@ -1,3 +1,5 @@
+using PatientMatchTargets = cyviRix.FrameworkBO.PatientMatchTargets;
+
 namespace FrameworkBO.Server.AiDocumentLinking.Services
 {
     using FrameworkBO.Server.AiDocumentLinking.Interfaces;

@@ -2,6 +2,7 @@ using AppService.Core.Models.Users.Settings;
 using AppService.Core.Services.Users;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces.UserSettings;
+using System.Linq;
 
 namespace FrameworkBO.Server.UserSettings.Specific;
 
