@@ -1,6 +1,7 @@
 using FrameworkBO.Server.AiDocumentLinking.Models;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
+using Patient = cyviRix.Prm.BusinessObject.Patient;
 
 namespace FrameworkBO.Server.AiDocumentLinking.Interfaces
 {

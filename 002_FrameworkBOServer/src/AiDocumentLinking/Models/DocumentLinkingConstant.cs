@@ -11,6 +11,7 @@ namespace FrameworkBO.Server.AiDocumentLinking.Models
 	public enum AidlSendResponseResultType
 	{
 		None = 0,
+		NotSent = None,
 		Success = 1,
 		Failure = 2,
 		NotAuthorized = 101,
@@ -30,6 +31,10 @@ namespace FrameworkBO.Server.AiDocumentLinking.Models
 		/// Everything is good
 		/// </summary>
 		NoError = 0,
+		/// <summary>
+		/// No error; the same value as NoError.
+		/// </summary>
+		None = NoError,
 		/// <summary>
 		/// AIDL API Aattachment Request rejected rejected + no attachments
 		/// </summary>

@@ -13,6 +13,7 @@ using cyviRix.Prm.BusinessObject;
 using Message = cyviRix.Prm.BusinessObject.Message;
 using Neo.Core;
 using Neo.Extensions;
+using Patient = cyviRix.Prm.BusinessObject.Patient;
 
 namespace FrameworkBO.Server.AiDocumentLinking.Services
 {

@@ -5,6 +5,7 @@ namespace FrameworkBO.Server.AiDocumentLinking.Services
     using cyviRix.FrameworkBO.Messages;
     using cyviRix.Prm.BusinessObject;
     using Neo.Core;
+    using Patient = cyviRix.Prm.BusinessObject.Patient;
 
     public class AidlRecipientService : IAidlRecipientService
     {

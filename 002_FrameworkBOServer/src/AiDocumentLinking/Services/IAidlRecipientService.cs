@@ -3,6 +3,7 @@ using FrameworkBO.Server.AiDocumentLinking.Models;
 using cyviRix.FrameworkBO.Messages;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
+using Patient = cyviRix.Prm.BusinessObject.Patient;
 
 namespace FrameworkBO.Server.AiDocumentLinking.Services
 {
