@@ -1,3 +1,4 @@
+using ApplicationServer.Interfaces;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.Framework.Interfaces;
