@@ -6,7 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelFormLayoutClinicalNoteType : EntityObject
     {
-        public string FormLayout { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListFormLayout FormLayout { get { return GetRelatedObject<ListFormLayout>("FormLayoutUid"); } set { SetRelatedObject("FormLayoutUid", value); } }
+        public Guid FormLayoutUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelFormLayoutClinicalNoteTypeFactory : ObjectFactory<RelFormLayoutClinicalNoteType>
