@@ -8,7 +8,7 @@ namespace cyviRix.Framework.Util
     /// </summary>
     public class EmailAddressValidator
     {
-        public static bool IsValid(string emailAddress)
+        public bool IsValid(string emailAddress)
         {
             if (string.IsNullOrWhiteSpace(emailAddress))
             {

@@ -79,6 +79,11 @@ namespace cyviRix.Framework.Xml
             return node?.XPathSelectElement(xpath)?.Value;
         }
 
+        public static T GetElementValue<T>(XNode node, string xpath)
+        {
+            return GetElementValue(node, xpath, default(T));
+        }
+
         public static T GetElementValue<T>(XNode node, string xpath, T defaultValue)
         {
             return ConvertValue(GetElementValue(node, xpath), defaultValue);
