@@ -15,7 +15,7 @@ namespace cyviRix.Prm.BusinessObject
         }
 
         public List<ChangeRxItem> ChangeRxItems { get; set; } = new List<ChangeRxItem>();
-        public bool IsRequestOriginallyUnmatched { get; set; }
+        public bool? IsRequestOriginallyUnmatched { get; set; }
         public string PatientRxNotificationPhoneNumber { get; set; }
         public bool? PatientRxNotificationSMSChecked { get; set; }
 

@@ -31,7 +31,7 @@ namespace cyviRix.Prm.BusinessObject
         }
 
         public List<RxRefillItem> RxRefillItems { get; set; } = new List<RxRefillItem>();
-        public bool IsRequestOriginallyUnmatched { get; set; }
+        public bool? IsRequestOriginallyUnmatched { get; set; }
         public string PatientRxNotificationPhoneNumber { get; set; }
         public bool? PatientRxNotificationSMSChecked { get; set; }
         public string PhoneNumber { get; set; }

@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class PatientFamilyHistory : EntityObject
     {
         public Guid PatientFamilyHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public NeoDate ActiveDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public TimeFrame BirthTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public TimeFrame DeathTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public ListHxRelationship HxRelationship { get { return GetRelatedObject<ListHxRelationship>("HxRelationshipUid"); } set { SetRelatedObject("HxRelationshipUid", value); } }

@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class PatientMedicalDeviceHistory : EntityObject
     {
         public Guid PatientMedicalDeviceHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime? ActiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate ActiveDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public NeoDate DeviceActiveDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public NeoDate DeviceInactiveDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public string GmdnPTName { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
     public class PatientProblemDiagnosisHistory : EntityObject, IProblemDiagnosisHistory
     {
         public Guid PatientProblemDiagnosisHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public NeoDate ActiveDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Code10 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Code9 { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -24,7 +24,7 @@ namespace cyviRix.Prm.BusinessObject
         public short? DurationNull { get { return GetValue<short?>("Duration"); } set { SetValue(value, "Duration"); } }
         public string Frequency { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool IsUserDefinedDrug { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public DateTime? ItemStartDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate ItemStartDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public DateTime ItemStopDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         /// <summary>Attribute names of a SIG detail in the prescription XML.</summary>
