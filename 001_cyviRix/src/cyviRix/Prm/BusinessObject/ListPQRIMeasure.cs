@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public IEntityObjectList<PQRIDenominator> PQRIDenominatorPQRIMeasure { get { return GetRelatedObjects<PQRIDenominator>("PQRIMeasureUid"); } }
-        public string PQRIDiseaseGroup { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListPQRIDiseaseGroup PQRIDiseaseGroup { get { return GetRelatedObject<ListPQRIDiseaseGroup>("PQRIDiseaseGroupUid"); } set { SetRelatedObject("PQRIDiseaseGroupUid", value); } }
         public Guid PQRIDiseaseGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PQRIMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public IEntityObjectList<PQRINumerator> PQRINumeratorPQRIMeasure { get { return GetRelatedObjects<PQRINumerator>("PQRIMeasureUid"); } }

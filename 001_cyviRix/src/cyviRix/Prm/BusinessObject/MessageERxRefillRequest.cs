@@ -29,7 +29,8 @@ namespace cyviRix.Prm.BusinessObject
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public eRxInbound eRxInbound { get { return GetRelatedObject<eRxInbound>("eRxInboundUid"); } set { SetRelatedObject("eRxInboundUid", value); } }
         public Guid eRxInboundUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string eRxMessageDenyReason { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListeRxMessageDenyReason eRxMessageDenyReason { get { return GetRelatedObject<ListeRxMessageDenyReason>("eRxMessageDenyReasonUid"); } set { SetRelatedObject("eRxMessageDenyReasonUid", value); } }
+        public Guid eRxMessageDenyReasonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public eRxOutbound eRxOutbound { get { return GetRelatedObject<eRxOutbound>("eRxOutboundUid"); } set { SetRelatedObject("eRxOutboundUid", value); } }
         public Guid eRxOutboundUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static readonly Guid MessageType = SystemGuid.ERxRefillMessageType;

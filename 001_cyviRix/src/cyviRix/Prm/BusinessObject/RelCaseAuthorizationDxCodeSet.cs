@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelCaseAuthorizationDxCodeSet : EntityObject
     {
-        public string RelCaseAuthorizationDx { get { return GetValue<string>(); } set { SetValue(value); } }
+        public RelCaseAuthorizationDx RelCaseAuthorizationDx { get { return GetRelatedObject<RelCaseAuthorizationDx>("RelCaseAuthorizationDxUid"); } set { SetRelatedObject("RelCaseAuthorizationDxUid", value); } }
+        public Guid RelCaseAuthorizationDxUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }
