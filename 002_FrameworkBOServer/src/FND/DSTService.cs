@@ -27,7 +27,7 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.ProblemDiagnosis;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.StringConverts;
+using static cyviRix.Prm.BusinessObject.NonEntityObjects.StringConverts;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory;
 using Neo.Core;
 using Neo.Core.Qualifiers;

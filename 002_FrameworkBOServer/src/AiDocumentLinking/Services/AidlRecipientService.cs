@@ -6,6 +6,7 @@ namespace FrameworkBO.Server.AiDocumentLinking.Services
     using cyviRix.Prm.BusinessObject;
     using Neo.Core;
     using Patient = cyviRix.Prm.BusinessObject.Patient;
+    using System.Linq;
 
     public class AidlRecipientService : IAidlRecipientService
     {

@@ -5,6 +5,7 @@ namespace FrameworkBO.Server.AiDocumentLinking.Services
     using cyviRix.Prm.BusinessObject;
     using cyviRix.Prm.BusinessObject.Utilities;
     using Neo.Core;
+    using System.Linq;
 
     /// <summary>
     /// Holds the active rows of one map source in memory; LoadMappings must run before any query,

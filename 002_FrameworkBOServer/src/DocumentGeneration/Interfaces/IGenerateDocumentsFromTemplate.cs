@@ -1,4 +1,4 @@
-using FrameworkBO.FormattingTemplates.TemplateInterpreter;
+using static FrameworkBO.FormattingTemplates.TemplateInterpreter;
 using cyviRix.Framework.Types;
 using System;
 

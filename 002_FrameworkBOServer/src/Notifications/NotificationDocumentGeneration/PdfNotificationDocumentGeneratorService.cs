@@ -1,4 +1,4 @@
-using FrameworkBO.FormattingTemplates.TemplateInterpreter;
+using static FrameworkBO.FormattingTemplates.TemplateInterpreter;
 using FrameworkBO.Server.Notifications.NotificationDocumentGeneration.Interfaces;
 using cyviRix.FrameworkBO.Services.DocumentGeneration.Interfaces;
 using cyviRix.FrameworkBO.Services.DocumentGeneration.Models;
