@@ -9,6 +9,7 @@ using Xunit;
 
 namespace FrameworkBO.Tests.Host
 {
+    [Collection("Start")]
     public class ServerStartTests
     {
         [Fact]

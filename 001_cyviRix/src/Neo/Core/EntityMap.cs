@@ -179,7 +179,13 @@ namespace Neo.Core
         {
             var table = new DataTable(TableName);
             foreach (var column in columnTypes)
-                table.Columns.Add(column.Key, StorageType(column.Value));
+            {
+                // A non-nullable flag or number starts at zero, as its column default does in the database.
+                var storage = StorageType(column.Value);
+                var dataColumn = table.Columns.Add(column.Key, storage);
+                if (column.Value.IsValueType && Nullable.GetUnderlyingType(column.Value) == null && storage.IsPrimitive)
+                    dataColumn.DefaultValue = Activator.CreateInstance(storage);
+            }
             table.PrimaryKey = new[] { table.Columns[PrimaryKeyColumn] };
             return table;
         }
