@@ -55,6 +55,12 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PhoneTypeUid { get { Guid uid; return Guid.TryParse(Get(DatabaseMetaData.PhoneTypeUid), out uid) ? uid : Guid.Empty; } set { Set(DatabaseMetaData.PhoneTypeUid, value == Guid.Empty ? null : value.ToString()); } }
         public bool SmsEnabledDefault { get { return Get("SmsEnabledDefault") == "true"; } set { Set("SmsEnabledDefault", value ? "true" : null); } }
 
+        /// <summary>The number (null for no phone).</summary>
+        public static implicit operator string(Phone phone)
+        {
+            return phone == null ? null : phone.PhoneNumber;
+        }
+
         /// <summary>No number.</summary>
         public bool IsEmpty { get { return string.IsNullOrWhiteSpace(PhoneNumber); } }
 
