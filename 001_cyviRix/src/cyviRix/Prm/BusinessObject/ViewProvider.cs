@@ -6,8 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewProvider : EntityObject
     {
-        public string Address1 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Address2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Address Address1 { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
+        public Address Address2 { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public string FirstName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FullName { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
