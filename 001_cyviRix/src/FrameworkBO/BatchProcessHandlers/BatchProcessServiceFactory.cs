@@ -11,6 +11,7 @@ using cyviRix.Framework.Security;
 using cyviRix.Framework.Service;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
+using cyviRix.FrameworkBO.Interfaces;
 
 namespace FrameworkBO.BatchProcessHandlers
 {

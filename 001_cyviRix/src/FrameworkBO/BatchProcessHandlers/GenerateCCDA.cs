@@ -13,6 +13,7 @@ using cyviRix.FrameworkBO.Util;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Database;
+using cyviRix.FrameworkBO.Interfaces;
 
 namespace FrameworkBO.BatchProcessHandlers
 {

@@ -16,6 +16,7 @@ using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
+using cyviRix.FrameworkBO.Interfaces;
 
 namespace cyviRix.FrameworkBO.BatchProcessHandlers {
     /// <summary>
