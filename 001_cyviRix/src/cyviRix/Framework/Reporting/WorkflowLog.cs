@@ -48,6 +48,11 @@ namespace cyviRix.Framework.Reporting
             return new WorkflowLog(description) { Level = level };
         }
 
+        public static WorkflowLog Create(string description, int level)
+        {
+            return Create(description, (LogEventLevel)level);
+        }
+
         public static WorkflowLog Create(string description, RecordTypeEnum recordType)
         {
             return new WorkflowLog(description) { RecordType = recordType };
