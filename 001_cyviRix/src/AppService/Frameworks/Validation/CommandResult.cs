@@ -86,7 +86,7 @@ namespace AppService.Frameworks.Validation
 
         public static CommandResult<T> Success<T>(T value, ValidationResults validationResults) => new CommandResult<T>(value, true, validationResults);
 
-        public static CommandResult Failure(string errorMessage) => new CommandResult(false, ValidationResults.CreateFromError(errorMessage));
+        public static CommandResult Failure(string message) => new CommandResult(false, ValidationResults.CreateFromError(message));
 
         public static CommandResult Failure(string errorMessage, int? errorCode) => new CommandResult(false, ValidationResults.CreateFromError(errorMessage)) { ErrorCode = errorCode };
 

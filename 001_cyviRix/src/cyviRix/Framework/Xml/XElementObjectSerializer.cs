@@ -33,7 +33,7 @@ namespace cyviRix.Framework.Xml
         /// <summary>
         /// Serializes without the xsi/xsd namespace declarations.
         /// </summary>
-        public static XElement ToXElementWithoutNamespaces<T>(T value)
+        public static XElement ToXElementWithoutNamespaces<T>(this T value)
         {
             var namespaces = new XmlSerializerNamespaces();
             namespaces.Add(string.Empty, string.Empty);
