@@ -1,9 +1,6 @@
 using cyviRix.FrameworkBO.Services.Security;
 using cyviRix.FrameworkInterfaces;
 using cyviRix.FrameworkInterfaces.ApplicationSettings;
-using cyviRix.FrameworkInterfaces.DispatchQueue.Exception;
-using cyviRix.FrameworkInterfaces.DispatchQueue.Medication;
-using cyviRix.FrameworkInterfaces.DispatchQueue.Order;
 using cyviRix.Prm.BusinessObject;
 using static cyviRix.Prm.BusinessObject.MessageChangeRxData;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
@@ -19,7 +16,6 @@ using ImagingRequestMsg = cyviRix.Prm.BusinessObject.MessageRequestImaging;
 using System.Net;
 using Newtonsoft.Json;
 using cyviRix.Prm.BusinessObject.MessageNCPDP;
-using cyviRix.FrameworkInterfaces.Entities.Prescribe;
 using cyviRix.FrameworkBO.Factories;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.DrugInteraction;
 using Neo.Core;
