@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime? LastModifiedDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public static T GetParameterValue<T>(ObjectContext context, Guid productParameterUid) { return ValueOf(new ListProductParameterFactory(context).FindObject(productParameterUid), default(T)); }
         public static string GetParameterValueString(ObjectContext context, string parameterName) { return GetParameterValue<string>(context, parameterName); }
-        public static bool GetBoolValueWithDefault(ObjectContext context, string parameterName, bool defaultValue) { return ValueOf(Find(context, parameterName), defaultValue); }
+        public static bool GetBoolValueWithDefault(ObjectContext context, string parameterName, bool defaultValue = false) { return ValueOf(Find(context, parameterName), defaultValue); }
         public static int GetIntegerValueWithDefault(ObjectContext context, string parameterName, int defaultValue) { return ValueOf(Find(context, parameterName), defaultValue); }
 
         public static void SetParameterValue<T>(ObjectContext context, string parameterName, T value, bool saveChanges = false)

@@ -1,9 +1,7 @@
-using System;
-
 namespace AppService.Core.Models.DravaTo
 {
     public class AppointmentSlot
     {
-        public DateTime StartDate { get; set; }
+        public string StartDate { get; set; }
     }
 }

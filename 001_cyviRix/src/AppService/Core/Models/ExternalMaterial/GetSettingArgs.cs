@@ -4,7 +4,7 @@ namespace AppService.Core.Models.ExternalMaterial
 {
     public class GetSettingArgs
     {
-        public string SearchBuildNumber { get; set; }
+        public int SearchBuildNumber { get; set; }
         public string SearchVersion { get; set; }
         public Guid UserId { get; set; }
     }

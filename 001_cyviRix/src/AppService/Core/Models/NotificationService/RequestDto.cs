@@ -13,7 +13,7 @@ namespace AppService.Core.Models.NotificationService
         public string Method { get; set; }
         public string NorsaviaClientId { get; set; }
         public string NorsaviaId { get; set; }
-        public Guid PatientUid { get; set; }
+        public string PatientUid { get; set; }
         public string PhoneNumber { get; set; }
         public List<KeyValuePair<string, string>> QueryParams { get; set; }
         public string Resource { get; set; }
