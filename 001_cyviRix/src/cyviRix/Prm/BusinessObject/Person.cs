@@ -72,7 +72,6 @@ namespace cyviRix.Prm.BusinessObject
         public bool Phone4MessagingAllowed { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid PhotoAttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string PreferredContactMethod { get { return GetValue<string>(); } set { SetValue(value); } }
-        public int PreferredPhoneNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public string Prefix { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListEthnicity PrimaryEthnicity { get { return GetRelatedObject<ListEthnicity>("PrimaryEthnicityUid"); } set { SetRelatedObject("PrimaryEthnicityUid", value); } }
         public Guid PrimaryEthnicityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

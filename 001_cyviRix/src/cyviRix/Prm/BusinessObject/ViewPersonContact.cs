@@ -8,10 +8,10 @@ namespace cyviRix.Prm.BusinessObject
     {
         public string FullName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PersonContactUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string Phone1 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone2 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone3 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Phone4 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Phone Phone1 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone2 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone3 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
+        public Phone Phone4 { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }
         public string Relationship { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }
