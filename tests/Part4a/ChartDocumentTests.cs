@@ -10,6 +10,7 @@ using Xunit;
 
 namespace FrameworkBO.Tests.Part4a
 {
+    [Collection("Start")]
     public class ChartDocumentTests
     {
         const string Ns = "urn:hl7-org:v3";
