@@ -134,7 +134,7 @@ namespace FrameworkBO.Util.NCPDP
 		/// comes back unchanged, so the comparison in ValidatePVD_PC passes and only the separate
 		/// length check reports it.
 		/// </summary>
-		private static string LunhCheckDigits(string npi)
+		internal static string LunhCheckDigits(string npi)
 		{
 			if(string.IsNullOrEmpty(npi)) return npi;
 			if(npi.Length != 10) return npi;

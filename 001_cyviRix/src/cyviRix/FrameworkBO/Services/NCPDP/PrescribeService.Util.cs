@@ -39,24 +39,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             return zip.Length <= 9 && zip.All(char.IsDigit);
         }
 
-        /// <summary>
-        /// The NPI with its last digit replaced by the Luhn check digit over the prefix 80840 and
-        /// its first nine digits (as ePrescribeUtil computes it); empty or non-10-character input
-        /// comes back unchanged.
-        /// </summary>
-        private static string LunhCheckDigits(string npi)
-        {
-            if (string.IsNullOrEmpty(npi) || npi.Length != 10)
-            {
-                return npi;
-            }
-            int sum = 24;
-            for (int i = 0; i < npi.Length - 1; i++)
-            {
-                int digit = (npi[i] - '0') * ((i % 2 == 0) ? 2 : 1);
-                sum += digit < 10 ? digit : digit % 10 + 1;
-            }
-            return npi.Substring(0, npi.Length - 1) + ((sum % 10 == 0) ? 0 : 10 - (sum % 10));
-        }
+        /// <summary>The NPI with its last digit replaced by the Luhn check digit, as ePrescribeUtil computes it.</summary>
+        private static string LunhCheckDigits(string npi) => ePrescribeUtil.LunhCheckDigits(npi);
     }
 }
