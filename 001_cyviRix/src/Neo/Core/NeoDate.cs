@@ -20,6 +20,9 @@ namespace Neo.Core
         public bool HasValue { get { return value != null; } }
         public DateTime Value { get { return value.Value; } }
         public DateTime DateTime { get { return value.Value; } }
+        public int Year { get { return value.Value.Year; } }
+        public int Month { get { return value.Value.Month; } }
+        public int Day { get { return value.Value.Day; } }
         public DateTime? ToNullable() { return value; }
         public NeoDate AddDays(int days) { return value.HasValue ? new NeoDate(value.Value.AddDays(days)) : Null; }
 

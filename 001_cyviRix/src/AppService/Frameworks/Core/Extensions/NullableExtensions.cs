@@ -18,5 +18,10 @@ namespace AppService.Frameworks.Core.Extensions
         /// DateTime.MinValue (an unset date) becomes null.
         /// </summary>
         public static DateTime? AsNullable(this DateTime value) => value == DateTime.MinValue ? (DateTime?)null : value;
+
+        /// <summary>
+        /// A null or unset NeoDate becomes null.
+        /// </summary>
+        public static DateTime? AsNullable(this Neo.Core.NeoDate value) => Neo.Core.NeoDate.IsNullOrEmpty(value) ? (DateTime?)null : value.Value;
     }
 }
