@@ -18,7 +18,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string RawMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string Status { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Statuss Status { get { return GetValue<Statuss>(); } set { SetValue(value); } }
         public string TransmissionControlXML { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid TransmissionOutboundUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string TransmissionType { get { return GetValue<string>(); } set { SetValue(value); } }
