@@ -4,7 +4,6 @@ using System.Linq;
 using AppService.Core.Models.Lists;
 using AppService.Core.Models.FND.VisitAssessment;
 using FrameworkBO.Server.Interfaces.Assessments;
-using cyviRix.FrameworkBO.Models.Assessments;
 using Neo.Core;
 using AppService.Core.Models.VisitProcedures;
 using cyviRix.FrameworkBO.Interfaces;

@@ -5,7 +5,6 @@ using FrameworkBO.Server.Interfaces.EPA;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.EPA;
-using cyviRix.FrameworkBO.Interfaces.License;
 using cyviRix.FrameworkBO.Interfaces.Util;
 using cyviRix.FrameworkBO.Util.Surescripts.Epa;
 using cyviRix.Prm.BusinessObject;

@@ -1,19 +1,12 @@
 using AppService.Core.Models;
-using AppService.Core.Models.UserAccounts;
 using AppService.Frameworks.Validation;
 using cyviRix.FrameworkBO.Interfaces;
-using cyviRix.FrameworkBO.Server.Interfaces.Services.Email;
-using cyviRix.FrameworkBO.Server.Interfaces.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Email.Models;
-using cyviRix.FrameworkBO.Services.Email.Models.Requests;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Framework.Reporting;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses;
-using FrameworkBO.Server.Email.Providers.SendGrid.Models.Webhooks;
-using cyviRix.FrameworkBO.Server.Interfaces.Services;
-using cyviRix.FrameworkBO.Server.Services.Email.Providers.SendGrid.Models.Webhooks;
 
 using Neo.Core;
 using static cyviRix.Prm.BusinessObject.ListRecipient;

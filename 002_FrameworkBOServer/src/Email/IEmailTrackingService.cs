@@ -1,9 +1,7 @@
 using AppService.Frameworks.Validation;
-using cyviRix.FrameworkBO.Server.Interfaces.Services.Email;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Email;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses;
-using cyviRix.FrameworkBO.Server.Interfaces.Services;
 
 using Neo.Core;
 using System;

@@ -1,7 +1,5 @@
 using cyviRix.Framework.Reporting;
 using cyviRix.FrameworkBO.Repositories.Models;
-using cyviRix.FrameworkBO.Server.Interfaces.Services.Email;
-using cyviRix.FrameworkBO.Server.Interfaces.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses;

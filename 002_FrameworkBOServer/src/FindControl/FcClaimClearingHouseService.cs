@@ -6,7 +6,6 @@ using AppService.Frameworks.Core.Extensions;
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Validation;
 
-using FrameworkBO.Server.Interfaces.ApiInformation;
 using FrameworkBO.Server.Interfaces.FindControl;
 
 using cyviRix.Prm.BusinessObject;

@@ -2,7 +2,6 @@ using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Core.Mappers;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.Interfaces.FindControl;
-using FrameworkBO.Server.Services.FindControl;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Newtonsoft.Json.Linq;

@@ -1,7 +1,6 @@
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Core.Mappers;
 using AppService.Frameworks.Validation;
-using FrameworkBO.Server.FindControl.Interfaces;
 using FrameworkBO.Server.Util;
 using cyviRix.Framework.Xml;
 using cyviRix.Prm.BusinessObject;

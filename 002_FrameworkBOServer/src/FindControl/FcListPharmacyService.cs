@@ -1,7 +1,6 @@
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server;
-using FrameworkBO.Server.FindControl.Interfaces;
 using FrameworkBO.Server.FindControl;
 using FrameworkBO.Server.Util;
 using cyviRix.Prm.BusinessObject;

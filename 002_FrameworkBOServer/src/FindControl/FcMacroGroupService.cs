@@ -8,7 +8,6 @@ using AppService.Frameworks.Validation;
 using cyviRix.Prm.BusinessObject;
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Core.Mappers;
-using cyviRix.FrameworkBO.Services.Macros;
 using cyviRix.FrameworkBO.Interfaces;
 
 namespace FrameworkBO.Server.FindControl

@@ -16,7 +16,6 @@ using System.Xml.Linq;
 using Newtonsoft.Json;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using FrameworkBO.Server.Interfaces.UserSettings;
-using cyviRix.Prm.BusinessObject.Utilities.Prm;
 
 namespace FrameworkBO.Server.FindControl
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Neo.Core;
 using System.Text;
-using cyviRix.Framework.Tools;
 using FrameworkBO.Server.Interfaces.Identity;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.WebServices.RestClients.PlatformServices.DTO;

@@ -1,10 +1,8 @@
 using AppService.Core.Models.Lists;
-using cyviRix.FrameworkBO.Services.Prm.Lists;
 using cyviRix.Prm.BusinessObject;
 using AppService.Core.Models.Security;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using FrameworkBO.Repositories.Getters.Lists;
 using Neo.Core;
 using Neo.Core.Qualifiers;
 using Neo.Framework;

@@ -3,7 +3,6 @@ using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.DocumentGeneration.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
-using cyviRix.FrameworkBO.Util.BatchProcessing.PatientMarketing;
 using FrameworkBO.Server.Notifications.NotificationDocumentGeneration.Interfaces;
 using FormattingTemplates = cyviRix.FrameworkBO.FormattingTemplates;
 using cyviRix.FrameworkBO.Services.Notifications.NotificationDocumentGeneration.Models;

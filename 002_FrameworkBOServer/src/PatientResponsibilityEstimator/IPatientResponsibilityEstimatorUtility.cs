@@ -1,6 +1,5 @@
 using AppService.Core.Models.PatientResponsibilityEstimate.Service;
 using AppService.Core.Models.PatientResponsibilityEstimator.Partner;
-using FrameworkBO.Server.PatientResponsibilityEstimator.Service;
 
 namespace FrameworkBO.Server.PatientResponsibilityEstimator
 {

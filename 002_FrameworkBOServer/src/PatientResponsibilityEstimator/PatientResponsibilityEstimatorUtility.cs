@@ -1,7 +1,6 @@
 using AppService.Core.Models.PatientResponsibilityEstimate;
 using AppService.Core.Models.PatientResponsibilityEstimate.Service;
 using AppService.Core.Models.PatientResponsibilityEstimator.Partner;
-using AppService.Core.Models.Practice;
 using FrameworkBO.Server.Interfaces.Practice;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;

@@ -1,6 +1,5 @@
 using AppService.Caching;
 using cyviRix.Framework.Interfaces;
-using cyviRix.FrameworkBO.Config;
 using cyviRix.FrameworkBO.Interfaces;
 using FrameworkBO.Server.Interfaces.Util;
 using cyviRix.FrameworkBO.Util;

@@ -12,7 +12,6 @@ using Neo.Core;
 using Newtonsoft.Json;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.AiDocumentLinking.Translator;
-using FrameworkBO.Server.AiDocumentLinking.Models.Components;
 using cyviRix.Framework.Util;
 using Patient = cyviRix.Prm.BusinessObject.Patient;
 

@@ -8,7 +8,6 @@ using cyviRix.FrameworkBO.Interfaces.FND;
 using cyviRix.FrameworkBO.Interfaces.Util.HttpUtil;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.HttpUtil;
-using cyviRix.FrameworkBO.Util.ServerLog;
 using Neo.Core;
 using System;
 using System.Collections.Generic;

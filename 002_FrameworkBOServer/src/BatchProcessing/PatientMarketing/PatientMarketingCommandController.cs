@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Framework.Interfaces;
-using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
 using FrameworkBO.Server.BatchProcessing.PatientMarketing;
 using cyviRix.Framework.Util;
 using System.Threading.Tasks;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.ComponentModel.DataAnnotations;
-using FrameworkBO.Data.Constants;
 
 namespace FrameworkBO.Server.InteliChart.Models
 {

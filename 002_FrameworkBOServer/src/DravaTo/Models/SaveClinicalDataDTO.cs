@@ -1,5 +1,3 @@
-using FrameworkBO.Data.Constants;
-using FrameworkBO.Data.Models;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using System;
 using System.Collections.Generic;

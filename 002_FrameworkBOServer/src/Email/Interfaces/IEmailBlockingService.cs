@@ -1,4 +1,3 @@
-using cyviRix.FrameworkBO.Server.Interfaces.Services.Email;
 
 namespace FrameworkBO.Server.Email.Interfaces
 {

@@ -1,5 +1,4 @@
 using cyviRix.Framework.Reporting;
-using cyviRix.FrameworkBO.Server.Interfaces.Services.Email;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses;

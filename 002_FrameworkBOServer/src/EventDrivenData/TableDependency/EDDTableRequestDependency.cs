@@ -1,6 +1,4 @@
 using FrameworkBO.EventDrivenData.Interfaces;
-using FrameworkBO.Server.EventDrivenData.Cache;
-using FrameworkBO.Server.EventDrivenData.Context;
 using FrameworkBO.Server.EventDrivenData.TableModels;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;

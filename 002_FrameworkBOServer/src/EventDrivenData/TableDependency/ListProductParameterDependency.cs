@@ -1,5 +1,4 @@
 using FrameworkBO.EventDrivenData.Interfaces;
-using FrameworkBO.Server.EventDrivenData.Cache;
 using FrameworkBO.Server.EventDrivenData.TableModels;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
@@ -8,9 +7,7 @@ using System;
 using TableDependency.SqlClient;
 using TableDependency.SqlClient.Base.Enums;
 using FrameworkBO.EventDrivenData.Utils;
-using cyviRix.FrameworkBO.Utils;
 using cyviRix.FrameworkBO;
-using FrameworkBO.Server.EventDrivenData.Context;
 
 namespace FrameworkBO.Server.EventDrivenData.TableDependency
 { 

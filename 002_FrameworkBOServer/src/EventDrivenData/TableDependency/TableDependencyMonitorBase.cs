@@ -2,9 +2,7 @@ using System;
 using TableDependency.SqlClient;
 using TableDependency.SqlClient.Base.Delegates;
 using TableDependency.SqlClient.Base.Abstracts;
-using cyviRix.FrameworkBO.Utils;
 using cyviRix.FrameworkBO;
-using FrameworkBO.Server.EventDrivenData.Cache;
 using FrameworkBO.Server.EventDrivenData.TableModels;
 
 namespace FrameworkBO.Server.EventDrivenData.TableDependency

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using cyviRix.FrameworkBO;
 using cyviRix.FrameworkBO.EventDrivenData;
-using FrameworkBO.Server.EventDrivenData.ETLResultCache;
 
 namespace FrameworkBO.Server.EventDrivenData.TableModels
 {

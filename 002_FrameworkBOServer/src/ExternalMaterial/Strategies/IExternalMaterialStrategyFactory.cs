@@ -1,4 +1,3 @@
-using FrameworkBO.Server.ExternalMaterial.Strategies.Local;
 using System;
 
 namespace FrameworkBO.Server.ExternalMaterial.Strategies

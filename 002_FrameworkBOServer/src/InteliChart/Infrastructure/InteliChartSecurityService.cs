@@ -4,7 +4,6 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.InteliChart;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.FetchSpecs;
 using log4net;
 using Neo.Core;
 using Neo.Extensions;

@@ -1,5 +1,4 @@
 using cyviRix.FrameworkBO.DravaTo.Models;
-using cyviRix.FrameworkBO.Core.Exceptions;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Framework.Xml;

@@ -1,6 +1,5 @@
 using FrameworkBO.Server.Interfaces.InteliChart;
 using FrameworkBO.Server.InteliChart.Infrastructure;
-using FrameworkBO.Server.Plugins.InternalModels.DTO;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
 using FrameworkBO.Util.AttachmentHelper;

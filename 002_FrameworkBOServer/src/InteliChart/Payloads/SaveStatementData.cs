@@ -1,7 +1,6 @@
 using System;
 using System.Net.Http;
 
-using Framework.Interfaces;
 
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;

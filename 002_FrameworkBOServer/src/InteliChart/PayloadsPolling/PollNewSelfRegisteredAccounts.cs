@@ -5,7 +5,6 @@ using FrameworkBO.Server.InteliChart.Models;
 using FrameworkBO.Server.InteliChart.PatientInteraction;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
-using cyviRix.FrameworkBO.Extensions;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.InteliChart.Polling;
 using cyviRix.FrameworkBO.Interfaces;

@@ -5,7 +5,6 @@ using cyviRix.FrameworkBO.Services.DocumentGeneration.Interfaces;
 using cyviRix.FrameworkBO.Services.DocumentGeneration.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
-using cyviRix.FrameworkBO.Util.ClinicalDoc;
 using System;
 
 namespace FrameworkBO.Server.Notifications.NotificationDocumentGeneration

@@ -3,7 +3,6 @@ using FrameworkBO.Server.Notifications.NotificationDocumentGeneration.Models;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.FrameworkBO.Services.DocumentGeneration.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
-using cyviRix.FrameworkBO.Util.ClinicalDoc;
 using System;
 
 namespace FrameworkBO.Server.Notifications.NotificationDocumentGeneration

@@ -1,5 +1,4 @@
 using System;
-using cyviRix.FrameworkBO.Models.Partner.Statements.Models;
 using cyviRix.FrameworkBO.Services.Partner.Statements.Models;
 
 namespace FrameworkBO.Server.Partner.Statements

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using cyviRix.FrameworkBO.Models.Partner.Statements.Models;
 using cyviRix.FrameworkBO.Services.Partner.Statements.Models;
 
 namespace FrameworkBO.Server.Partner.Statements

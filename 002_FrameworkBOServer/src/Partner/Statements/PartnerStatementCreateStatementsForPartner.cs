@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using FrameworkBO.Server.Partner.Statements.Actions;
 using FrameworkBO.Server.Partner.Statements.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
-using cyviRix.FrameworkBO.Models.Partner.Statements.Models;
-using cyviRix.FrameworkBO.Services.Partner.Models.Statements;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using Neo.Core;
 using ObjectContext = Neo.Core.ObjectContext;

@@ -1,6 +1,5 @@
 using System;
 using AppService.Core.Models.AppointmentQueue;
-using AppService.Core.Models.Items;
 using FrameworkBO.Server.Interfaces.PatientMenu;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.PatientMenu;

@@ -8,7 +8,6 @@ using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.SMSMessaging.Interfaces;
-using cyviRix.FrameworkBO.Services.SMSMessaging.Models;
 using SMSReplyResponse = cyviRix.FrameworkBO.Util.SMSServices.SMSReplyResponse;
 
 namespace FrameworkBO.Server.SMSMessaging.SMSRepository

@@ -2,7 +2,6 @@ using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.SMSMessaging.Interfaces;
-using cyviRix.FrameworkBO.Services.SMSMessaging.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Prm.BusinessObject;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FrameworkBO.Server.Email.Providers.SendGrid.Interfaces;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses;
-using FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses.HttpClient;
 using cyviRix.FrameworkBO.Services.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.HtmlTransformation.Interfaces;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using FrameworkBO.Server.Email.Providers.SendGrid.Interfaces;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses;
-using FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses.HttpClient;
 using FrameworkBO.Server.Email.Interfaces;
 using FrameworkBO.Util.EmailService;
 using cyviRix.FrameworkBO.Services.Email.Models;

@@ -2,8 +2,6 @@ using FrameworkBO.Server.Email.Providers.SendGrid.Interfaces;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses;
 using cyviRix.Framework.Reporting;
-using cyviRix.Prm.BusinessObject.Repositories.Interfaces;
-using cyviRix.Prm.BusinessObject.Repositories.Models;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid
 {

@@ -13,10 +13,8 @@ using FrameworkBO.Util.DataFormatters;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Server.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
-using cyviRix.FrameworkBO.Server.Interfaces;
 using cyviRix.FrameworkBO.TransactionPortal;
 using cyviRix.FrameworkBO.Services.Financials.Interfaces;
-using FrameworkBO.Server.StructureMap.Model;
 using StructureMap;
 
 namespace FrameworkBO.Server.Financials.Clearinghouse.eMedix

@@ -1,6 +1,5 @@
 using Neo.Core;
 using FrameworkBO.Server.Partner.Statements.Interfaces;
-using cyviRix.FrameworkBO.Services.Partner.Models.Statements;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 
 namespace FrameworkBO.Server.Partner.Statements.Actions

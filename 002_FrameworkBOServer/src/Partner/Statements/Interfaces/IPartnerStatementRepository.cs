@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
-using cyviRix.FrameworkBO.Models.Partner.Statements.Models;
 using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

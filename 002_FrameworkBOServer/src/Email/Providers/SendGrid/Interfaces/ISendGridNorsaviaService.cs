@@ -1,7 +1,6 @@
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests;
 using cyviRix.Framework.Reporting;
 using cyviRix.FrameworkBO.Repositories.Models;
-using cyviRix.FrameworkBO.Server.Services.Email.Providers.SendGrid.Models.RoutingMessages;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Prm.BusinessObject;

@@ -1,16 +1,9 @@
-using AppService.Core.Models.Crypto.EncryptionObjects.Connect.Server;
-using AppService.Core.Models.Crypto.EncryptionObjects.Framework;
 using AppService.Core.Models.Security;
 using AppService.Frameworks.Core.Mappers;
 using FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities;
-using cyviRix.FrameworkBO.Models.Logging;
 using cyviRix.FrameworkBO.Services.Appointments;
 using cyviRix.FrameworkBO.Services.Connect;
 using cyviRix.FrameworkBO.Services.Connect.Models;
-using cyviRix.FrameworkBO.Services.Connect.Providers.VALVIVEX;
-using cyviRix.FrameworkBO.Services.Enums;
-using cyviRix.FrameworkBO.Services.Notifications.EventCallbacks;
-using cyviRix.FrameworkBO.Services.Social;
 using cyviRix.Prm.BusinessObject;
 using log4net;
 using Neo.Core;
