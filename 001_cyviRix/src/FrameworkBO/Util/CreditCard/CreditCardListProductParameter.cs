@@ -258,7 +258,7 @@ namespace FrameworkBO.Util.CreditCard
             {
                 if (string.Compare(listProductParameter.ParameterName, sParameterName, true, CultureInfo.InvariantCulture) == 0)
                 {
-                    guidValue = listProductParameter.GuidValue;
+                    guidValue = listProductParameter.GuidValue.GetValueOrDefault();
                     break;
                 }
             }

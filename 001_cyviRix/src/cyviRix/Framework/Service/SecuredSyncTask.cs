@@ -7,6 +7,10 @@ namespace cyviRix.Framework.Service
     /// </summary>
     public abstract class SecuredSyncTask
     {
-        public abstract object Start(IDBContext dbContext, params object[] parameters);
+        /// <summary>The task's default work; a task that is only called by its named methods has none.</summary>
+        public virtual object Start(IDBContext dbContext, params object[] parameters)
+        {
+            throw new System.MissingMethodException(GetType().FullName, "Start");
+        }
     }
 }

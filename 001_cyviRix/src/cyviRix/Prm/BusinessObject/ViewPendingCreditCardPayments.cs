@@ -14,9 +14,9 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int ResponseAuthorizedAmount { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid ResponsiblePartyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string SourceOfPayment { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int SourceOfPayment { get { return GetValue<int>(); } set { SetValue(value); } }
         public DateTime? TxDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public string TxID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int TxID { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
     public class ViewPendingCreditCardPaymentsFactory : ObjectFactory<ViewPendingCreditCardPayments>

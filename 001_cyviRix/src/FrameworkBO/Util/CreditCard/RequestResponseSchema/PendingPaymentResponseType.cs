@@ -12,7 +12,7 @@ namespace FrameworkBO.Util.CreditCard
         public string PersonUid { get; set; }
         public decimal ResponseAuthorizedAmount { get; set; }
         public string ResponsiblePartyUid { get; set; }
-        public string SourceOfPayment { get; set; }
+        public int SourceOfPayment { get; set; }
         public string TxDate { get; set; }
         public int TxID { get; set; }
     }
