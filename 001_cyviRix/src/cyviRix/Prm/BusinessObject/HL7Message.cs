@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid HL7PartnerMessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string RawMessage { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Status { get { return GetValue<string>(); } set { SetValue(value); } }
+        public HL7MessageStatus Status { get { return GetValue<HL7MessageStatus>(); } set { SetValue(value); } }
         public string XmlMessage { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
