@@ -2,6 +2,6 @@ namespace AppService.Core.Models.HomeDashboard.DocumentLinking
 {
     public class DocumentLinkingGetRequest
     {
-        public object FolderTypeIds { get; set; }
+        public System.Collections.Generic.List<System.Guid> FolderTypeIds { get; set; }
     }
 }
