@@ -23,8 +23,7 @@ namespace cyviRix.Prm.BusinessObject
             appointment.CalendarUid = calendarUid;
             appointment.AppointmentTypeUid = appointmentTypeUid;
             appointment.StartDateTime = startDateTime;
-            int minutes;
-            appointment.EndDateTime = startDateTime.AddMinutes(appointment.AppointmentType != null && int.TryParse(appointment.AppointmentType.Duration, out minutes) ? minutes : 0);
+            appointment.EndDateTime = startDateTime.AddMinutes(appointment.AppointmentType != null ? appointment.AppointmentType.Duration : 0);
             appointment.ScheduleType = scheduleType;
             return appointment;
         }

@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public ListProcedure ChargeCancelationProcedure { get { return GetRelatedObject<ListProcedure>("ChargeCancelationProcedureUid"); } set { SetRelatedObject("ChargeCancelationProcedureUid", value); } }
         public Guid? ChargeCancelationProcedureUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public string Color { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Duration { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int Duration { get { return GetValue<int>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

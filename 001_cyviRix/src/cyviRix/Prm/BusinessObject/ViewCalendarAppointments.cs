@@ -7,8 +7,8 @@ namespace cyviRix.Prm.BusinessObject
     public class ViewCalendarAppointments : EntityObject
     {
         public Guid CalendarUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime? EndDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public DateTime? StartDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public DateTime EndDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime StartDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public ListCalendar Calendar { get { return GetRelatedObject<ListCalendar>("CalendarUid"); } set { SetRelatedObject("CalendarUid", value); } }
     }
 
