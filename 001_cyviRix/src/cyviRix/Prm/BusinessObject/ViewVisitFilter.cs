@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid AppointmentTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AppointmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Birthdate { get { return GetValue<string>(); } set { SetValue(value); } }
-        public int ClinicalNoteType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string ClinicalNoteType { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ClinicalNoteTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string FullName { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool IsCompleted { get { return GetValue<bool>(); } set { SetValue(value); } }

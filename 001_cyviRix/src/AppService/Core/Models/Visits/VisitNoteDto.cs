@@ -9,7 +9,7 @@ namespace AppService.Core.Models.Visits
         public string AppointmentScheduleType { get; set; }
         public string AppointmentStatusId { get; set; }
         public string AppointmentTypeId { get; set; }
-        public int ClinicalNoteType { get; set; }
+        public string ClinicalNoteType { get; set; }
         public string ClinicalNoteTypeId { get; set; }
         public string LastModifiedByName { get; set; }
         public object PatientInfoDto { get; set; }

@@ -3,6 +3,7 @@ using AppService.Core.Models.Appointments;
 using AppService.Core.Models.Visits;
 using AutoMapper;
 using cyviRix.Prm.BusinessObject;
+using static cyviRix.Prm.BusinessObject.AppointmentBase;
 using Neo.Core;
 
 namespace cyviRix.FrameworkBO.HomeDashboard.VisitNotes

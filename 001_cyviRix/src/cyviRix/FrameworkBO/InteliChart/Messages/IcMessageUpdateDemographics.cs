@@ -3,7 +3,6 @@ using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Models;
 using cyviRix.FrameworkBO.Security;
-using cyviRix.FrameworkBO.Setup;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Framework;

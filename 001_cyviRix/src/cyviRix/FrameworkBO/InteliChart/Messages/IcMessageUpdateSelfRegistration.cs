@@ -1,14 +1,6 @@
-using cyviRix.FrameworkBO.ClearGageIdentity.Util;
-using cyviRix.FrameworkBO.Demographics;
-using cyviRix.FrameworkBO.InteliChart.IcAccountServices;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
-using cyviRix.FrameworkBO.Interfaces.Intelichart.Message;
-using cyviRix.FrameworkBO.Interfaces.PatientVisit;
-using cyviRix.FrameworkBO.PersonViewDataTransferObject;
-using cyviRix.FrameworkBO.PhoneNumberValidation;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.LdmBridge;
 using Neo.Core;
 using Neo.Framework;
 using System;
@@ -26,7 +18,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
         /// false, with the patient uid only if it was already read, so callers must check Result
         /// before using PatientUid.
         /// </summary>
-        public (bool Result, Guid PatientUid) ApplySelfRegistrationChanges(ObjectContext objectContext, Person localPerson, NewSelfRegistrationDto selfRegistrationDto)
+        public (bool success, Guid patientUid) ApplySelfRegistrationChanges(ObjectContext objectContext, Person localPerson, NewSelfRegistrationDto selfRegistrationDto)
         {
             var patientUid = Guid.Empty;
             try

@@ -4,7 +4,6 @@ using Neo.Core;
 
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.InteliChart.ClientServices;
-using cyviRix.FrameworkBO.InteliChart.Helpers;
 using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.ServerLogging;

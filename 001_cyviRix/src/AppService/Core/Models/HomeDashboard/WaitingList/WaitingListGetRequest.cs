@@ -6,5 +6,6 @@ namespace AppService.Core.Models.HomeDashboard.WaitingList
     {
         public bool IncludeInactive { get; set; }
         public Guid WaitingListId { get; set; }
+        public AppService.Core.Models.HomeDashboard.Sorting.HdSortOrderings SortOrderings { get; set; }
     }
 }
