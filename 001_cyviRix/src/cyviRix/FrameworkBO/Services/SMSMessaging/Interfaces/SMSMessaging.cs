@@ -1,5 +1,6 @@
 using cyviRix.FrameworkBO.Services.Notifications.Models;
-using cyviRix.FrameworkBO.Services.SMSMessaging.Models;
+using cyviRix.FrameworkBO.Util.SMSServices;
+using cyviRix.FrameworkBO.Util.Notifications.Twilio;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;

@@ -138,7 +138,7 @@ namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
             return smsSendID;
         }
 
-        private void InitializeUnsetRequiredFields()
+        internal void InitializeUnsetRequiredFields()
         {
             if (String.IsNullOrEmpty(body))
             {
