@@ -14,6 +14,7 @@ using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
 using Newtonsoft.Json;
 using SendEmailResponse = cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses.SendEmailResponse;
+using IIEmailProviderActivationService = FrameworkBO.Server.Email.Interfaces.IIEmailProviderActivationService;
 
 namespace FrameworkBO.Server.Email
 {
@@ -263,7 +264,7 @@ namespace FrameworkBO.Server.Email
             // Only the first recipient is recorded, so this assumes To holds at least one address.
             var emailAddress = email.To[0];
 
-            emailStatusRepository.CreateEmailStatus(Guid.NewGuid(), emailTrackingUid, emailAddress.Email, EmailStatusEnum.Send.ToString(), System.Convert.ToInt16(email.NotificationSendGroup).ToString(), "Sent: " + email.Subject);
+            emailStatusRepository.CreateEmailStatus(Guid.NewGuid(), emailTrackingUid, emailAddress.Email, EmailStatusEnum.Send.ToString(), System.Convert.ToInt16(email.NotificationSendGroup).ToString(), "Sent: " + email.Subject, Guid.Empty);
         }
 
         /// <summary>

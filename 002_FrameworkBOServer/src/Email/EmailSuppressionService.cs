@@ -5,6 +5,7 @@ using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using EmailBlockStatus = cyviRix.FrameworkBO.Services.Email.EmailBlockStatus;
+using IEmailProviderSuppressionService = FrameworkBO.Server.Email.Interfaces.IEmailProviderSuppressionService;
 
 namespace FrameworkBO.Server.Email
 {

@@ -4,6 +4,8 @@ using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Email.SendGrid.Interfaces;
 using Newtonsoft.Json;
 using System;
+using ISendGridWebHookResponse = cyviRix.FrameworkBO.Services.Email.SendGrid.ISendGridWebHookResponse;
+using ISendGridEmailResponseProcessingService = cyviRix.FrameworkBO.Services.Email.SendGrid.Interfaces.ISendGridEmailResponseProcessingService;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid
 {

@@ -11,6 +11,7 @@ using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.Framework.Reporting;
 using Newtonsoft.Json;
 using SendGrid.Helpers.Mail;
+using ISendGridNorsaviaResponse = cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses.ISendGridNorsaviaResponse;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid
 {

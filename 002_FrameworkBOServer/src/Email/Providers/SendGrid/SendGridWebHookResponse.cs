@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ISendGridWebHookResponse = cyviRix.FrameworkBO.Services.Email.SendGrid.ISendGridWebHookResponse;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid
 {

@@ -1,6 +1,7 @@
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.SendGrid.Interfaces;
+using ISendGridWebHookResponse = cyviRix.FrameworkBO.Services.Email.SendGrid.ISendGridWebHookResponse;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid
 {

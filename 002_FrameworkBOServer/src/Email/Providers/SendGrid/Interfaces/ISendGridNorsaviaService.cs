@@ -5,6 +5,7 @@ using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Prm.BusinessObject;
 using static cyviRix.Prm.BusinessObject.ListRecipient;
+using ISendGridNorsaviaResponse = cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses.ISendGridNorsaviaResponse;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid.Interfaces
 {

@@ -4,7 +4,7 @@ namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests
 {
     public class SuppressionRequest_GetList : SendGridNorsaviaRequestBase
     {
-        public SuppressionRequest_GetList(int? referenceId)
+        public SuppressionRequest_GetList(int? referenceId = null)
         {
             // Without a group id this lists global unsubscribes; with one it lists that group's
             // suppressions.

@@ -4,17 +4,17 @@ using System.Collections.Generic;
 namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Responses
 {
     public class UnsubscribeGroupResponse_UnsubscribeGroupList
-        : cyviRix.FrameworkBO.Services.Email.Models.SendGridNorsaviaResponse<
+        : cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses.SendGridNorsaviaResponse<
         UnsubscribeGroupResponseContent_UnsubscribeGroupList>
     { }
     
     public class UnsubscribeGroupResponse_UnsubscribeGroup
-        : cyviRix.FrameworkBO.Services.Email.Models.SendGridNorsaviaResponse<
+        : cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses.SendGridNorsaviaResponse<
         UnsubscribeGroupResponseContent_UnsubscribeGroup>
     { }
     
     public class UnsubscribeGroupResponse_UnsubscribeGroupListSuppressions
-        : cyviRix.FrameworkBO.Services.Email.Models.SendGridNorsaviaResponse<
+        : cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses.SendGridNorsaviaResponse<
         UnsubscribeGroupResponseContent_UnsubscribeGroupListSuppressions>
     { }
 
