@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Color { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Gender { get { return GetValue<string>(); } set { SetValue(value); } }
         public int MedicalRecordNumber { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string PatientDOB { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime PatientDOB { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int PreferredContactPhoneNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public string Priority { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -19,7 +19,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ServiceSiteName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime? StartDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public DateTime StartDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid WaitingListDetailUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid WaitingListPriorityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

@@ -7,11 +7,11 @@ namespace cyviRix.Prm.BusinessObject
     public class ViewMessageFilter : EntityObject
     {
         public DateTime? ApproveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public string Birthdate { get { return GetValue<string>(); } set { SetValue(value); } }
+        public NeoDate Birthdate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public Guid CompletedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? CreatedDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public int? DateCompletedNull { get { return GetValue<int?>("DateCompleted"); } set { SetValue(value, "DateCompleted"); } }
-        public string DateToBeCompleted { get { return GetValue<string>(); } set { SetValue(value); } }
+        public NeoDate DateToBeCompleted { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public string Header { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool IsCompleted { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }

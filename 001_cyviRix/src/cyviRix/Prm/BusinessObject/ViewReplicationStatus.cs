@@ -9,25 +9,25 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CacheMachineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string DownloadFailures { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DownloadPending { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string DownloadStartAt { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime DownloadStartAt { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string DownloadStatus { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DownloadTableInProgress { get { return GetValue<string>(); } set { SetValue(value); } }
         public int DownloadTotal { get { return GetValue<int>(); } set { SetValue(value); } }
-        public DateTime? InitialReplicationCompletedDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public DateTime InitialReplicationCompletedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string LastCopiedObjectInDownloadTableInProgress { get { return GetValue<string>(); } set { SetValue(value); } }
         public string LastCopiedObjectInUploadTableInProgress { get { return GetValue<string>(); } set { SetValue(value); } }
-        public DateTime? LastDownloadCompletedDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public DateTime LastDownloadCompletedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string LastDownloadCompletedFailures { get { return GetValue<string>(); } set { SetValue(value); } }
-        public DateTime? LastUploadCompletedDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public DateTime LastUploadCompletedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string LastUploadCompletedFailures { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string LogonAt { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime LogonAt { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public int? MessagesToDownloadNull { get { return GetValue<int?>("MessagesToDownload"); } set { SetValue(value, "MessagesToDownload"); } }
         public int? MessagesToUploadNull { get { return GetValue<int?>("MessagesToUpload"); } set { SetValue(value, "MessagesToUpload"); } }
         public int? PatientsToDownloadNull { get { return GetValue<int?>("PatientsToDownload"); } set { SetValue(value, "PatientsToDownload"); } }
         public int? PatientsToUploadNull { get { return GetValue<int?>("PatientsToUpload"); } set { SetValue(value, "PatientsToUpload"); } }
         public string UploadFailures { get { return GetValue<string>(); } set { SetValue(value); } }
         public string UploadPending { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string UploadStartAt { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime UploadStartAt { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string UploadStatus { get { return GetValue<string>(); } set { SetValue(value); } }
         public string UploadTableInProgress { get { return GetValue<string>(); } set { SetValue(value); } }
         public int UploadTotal { get { return GetValue<int>(); } set { SetValue(value); } }

@@ -4,11 +4,11 @@ namespace AppService.Core.Models.PromoteInterop
 {
     public class PromoteInteropSearchDto
     {
-        public object BillingProviderSelected { get; set; }
-        public DateTime EndDate { get; set; }
-        public string ProviderIds { get; set; }
+        public bool BillingProviderSelected { get; set; }
+        public DateTime? EndDate { get; set; }
+        public Guid[] ProviderIds { get; set; }
         public int StageVersion { get; set; }
-        public DateTime StartDate { get; set; }
-        public string TimespanId { get; set; }
+        public DateTime? StartDate { get; set; }
+        public Guid? TimespanId { get; set; }
     }
 }

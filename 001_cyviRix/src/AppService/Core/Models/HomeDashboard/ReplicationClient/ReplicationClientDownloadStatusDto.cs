@@ -12,7 +12,7 @@ namespace AppService.Core.Models.HomeDashboard.ReplicationClient
         public List<string> Messages { get; set; }
         public object Patients { get; set; }
         public bool Pending { get; set; }
-        public object StartAt { get; set; }
+        public DateTime? StartAt { get; set; }
         public string Status { get; set; }
         public object TableInProgress { get; set; }
         public object Total { get; set; }

@@ -7,7 +7,7 @@ namespace AppService.Core.Models.HomeDashboard.ReplicationClient
     {
         public string DownloadStatus { get; set; }
         public DateTime? InitialReplicationCompletedDate { get; set; }
-        public string LogonAt { get; set; }
+        public DateTime? LogonAt { get; set; }
         public IEnumerable<ReplicationClientOwnerDataDto> OwnerData { get; set; }
         public string ReplicationClientId { get; set; }
         public string UploadStatus { get; set; }
