@@ -12,7 +12,7 @@ namespace cyviRix.Prm.BusinessObject
         public NeoDate DeviceInactiveDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public string GmdnPTName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime? InactiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate InactiveDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid MedicalDeviceStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
