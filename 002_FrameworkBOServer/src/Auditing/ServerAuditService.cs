@@ -5,6 +5,7 @@ using cyviRix.FrameworkBO.Services.Auditing.Interfaces;
 using cyviRix.FrameworkBO.Services.Auditing.Models;
 using Neo.Core;
 using System;
+using AuditEntryDto = cyviRix.FrameworkBO.Services.Auditing.AuditEntryDto;
 namespace FrameworkBO.Server.Auditing
 {
     public class ServerAuditService : IServerAuditService

@@ -3,6 +3,7 @@ using cyviRix.FrameworkBO.Services.DocumentGeneration.Models;
 using cyviRix.Framework.Exceptions;
 using static FrameworkBO.FormattingTemplates.TemplateInterpreter;
 using FrameworkBO.Server.DocumentGeneration.Interfaces;
+using IGenerateDocumentsFromTemplate = FrameworkBO.Server.DocumentGeneration.Interfaces.IGenerateDocumentsFromTemplate;
 
 namespace FrameworkBO.Server.DocumentGeneration
 {

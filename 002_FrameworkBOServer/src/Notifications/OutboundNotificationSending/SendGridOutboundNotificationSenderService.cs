@@ -12,6 +12,7 @@ using cyviRix.FrameworkBO.Services.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
+using Email = cyviRix.FrameworkBO.Services.Email.Models.Email;
 
 namespace FrameworkBO.Server.Notifications.OutboundNotificationSending
 {

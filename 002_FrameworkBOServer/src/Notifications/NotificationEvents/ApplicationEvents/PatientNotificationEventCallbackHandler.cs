@@ -9,6 +9,7 @@ using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 using cyviRix.Prm.BusinessObject;
 using System;
 using System.Linq;
+using AuditEntryDto = cyviRix.FrameworkBO.Services.Auditing.AuditEntryDto;
 
 namespace FrameworkBO.Server.Notifications.NotificationEvents.ApplicationEvents
 {

@@ -8,6 +8,7 @@ using cyviRix.FrameworkBO.Services.Auditing.Interfaces;
 using cyviRix.FrameworkBO.Services.Auditing.Models;
 using cyviRix.FrameworkBO.Services.Notifications;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
+using AuditEntryDto = cyviRix.FrameworkBO.Services.Auditing.AuditEntryDto;
 
 namespace FrameworkBO.Server.Notifications.NotificationEvents.ApplicationEvents
 {

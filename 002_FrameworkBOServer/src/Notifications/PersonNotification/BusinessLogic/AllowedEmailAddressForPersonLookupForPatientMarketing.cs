@@ -23,7 +23,7 @@ namespace FrameworkBO.Server.Notifications.PersonNotification.BusinessLogic
         private readonly IProductParameterRepository productParameterRepository;
         private readonly IPersonContactInformationRepository personContactInformationRepository;
         private readonly IEmailStatusBlockService emailStatusBlockService;
-        private Repositories.PersonContactInformationDto personContactInformationDto;
+        private global::cyviRix.FrameworkBO.Repositories.Models.PersonContactInformationDto personContactInformationDto;
 
         public AllowedEmailAddressForPersonLookupForPatientMarketing(IPersonContactInformationRepository personContactInformationRepository,
             IEmailStatusBlockService emailStatusBlockService, IProductParameterRepository productParameterRepository)

@@ -21,7 +21,7 @@ namespace FrameworkBO.Server.Notifications.PersonNotification.BusinessLogic
     {
         private readonly IPersonContactInformationRepository personContactInformationRepository;
         private readonly IEmailStatusBlockService emailStatusBlockService;
-        private Repositories.PersonContactInformationDto personContactInformationDto;
+        private global::cyviRix.FrameworkBO.Repositories.Models.PersonContactInformationDto personContactInformationDto;
 
         public AllowedEmailAddressForPersonLookupForPatientStatements(IPersonContactInformationRepository personContactInformationRepository, IEmailStatusBlockService emailStatusBlockService)
         {

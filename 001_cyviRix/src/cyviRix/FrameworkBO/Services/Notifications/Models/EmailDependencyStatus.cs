@@ -26,7 +26,13 @@ namespace cyviRix.FrameworkBO.Services.Notifications.Models
             [Description("Notification Email Sender Job Schedule")]
             EmailSendJobSchedule = 4,
             [Description("DralanoVault Downloader Job Schedule")]
-            DralanoVaultDownloaderJob = 5
+            DralanoVaultDownloaderJob = 5,
+            // The server code names the same dependencies so.
+            [Description("License Key")] EnterpriseEmailNotificationLicense = LicenseKey,
+            [Description("Integration Partner")] IntegrationPartnerEmail = IntegrationPartner,
+            [Description("Notification Email Sender Job")] EmailSendingJob = EmailSendJob,
+            [Description("Notification Email Sender Job Schedule")] EmailSendingJobSchedule = EmailSendJobSchedule,
+            [Description("DralanoVault Downloader Job Schedule")] DralanoVaultDownloaderJobSchedule = DralanoVaultDownloaderJob
         }
     }
 }

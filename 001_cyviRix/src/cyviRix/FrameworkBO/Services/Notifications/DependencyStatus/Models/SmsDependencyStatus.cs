@@ -52,6 +52,12 @@ namespace cyviRix.FrameworkBO.Services.Notifications.DependencyStatus.Models
 			/// </summary>
 			[Description("Allow Sms Messaging")]
 			AllowSmsMessaging=6,
+			// The server code names the same dependencies so.
+			[Description("License Key")] EnterpriseEmailNotificationLicense = LicenseKey,
+			[Description("Integration Partner")] IntegrationPartnerEmail = IntegrationPartner,
+			[Description("Notification SMS Message Sender Job")] EmailSendingJob = SmsSendJob,
+			[Description("Notification SMS Message Sender Job Schedule")] EmailSendingJobSchedule = SmsSendJobSchedule,
+			[Description("DralanoVault Downloader Job Schedule")] DralanoVaultDownloaderJobSchedule = DralanoVaultDownloaderJob,
 		}
 
 		/// <summary>
