@@ -1,3 +1,4 @@
+using FrameworkBO.MobileNeo;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Repositories.SupportFunctions;
@@ -14,6 +15,16 @@ namespace cyviRix.FrameworkBO.Repositories
         {
             AppServerDbContext = appServerDbContext;
         }
+
+        /// <summary>
+        /// The repositories of the mobile layer pass their IDBContextProvider; its implementation is also the app server db context.
+        /// </summary>
+        protected RepositoryBase(IDBContextProvider dbContextProvider) : this(dbContextProvider as IAppServerDbContext)
+        {
+            DBContextProvider = dbContextProvider;
+        }
+
+        protected IDBContextProvider DBContextProvider { get; }
 
         public IAppServerDbContext AppServerDbContext { get; }
 

@@ -53,6 +53,14 @@ namespace cyviRix.FrameworkBO.Repositories.Notifications
         }
 
         /// <summary>
+        /// This version keeps no workflow log of what prevents sending.
+        /// </summary>
+        bool INotificationConfiguration.IsEmailSendingActivated(cyviRix.Framework.Reporting.WorkflowLog workflowLog)
+        {
+            return IsEmailSendingActivated();
+        }
+
+        /// <summary>
         /// Returns an empty address when there are no credentials. Credentials parsed from XML
         /// still need a non-null Site here.
         /// </summary>

@@ -1,9 +1,7 @@
 using FrameworkBO.MobileNeo;
-using cyviRix.FrameworkBO.Repositories.Exceptions;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Models;
 using cyviRix.FrameworkBO.Repositories.Transmissions;
-using cyviRix.FrameworkBO.Settings;
 using cyviRix.Framework.Xml;
 using cyviRix.Prm.BusinessObject;
 

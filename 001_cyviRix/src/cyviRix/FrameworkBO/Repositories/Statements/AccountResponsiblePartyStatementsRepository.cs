@@ -5,11 +5,11 @@ using Neo.Core.Qualifiers;
 using Neo.Database;
 
 using cyviRix.FrameworkBO.Repositories.AccountResponsibleParties;
-using cyviRix.FrameworkBO.Repositories.Models.SearchCriteria;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Util.Notifications.NotificationLogging;
+using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;
 
 using System.Collections.Generic;
 
