@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public string AccessCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid AccountResponsiblePartyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string CompletionStatus { get { return GetValue<string>(); } set { SetValue(value); } }
+        public CompletionStatuss CompletionStatus { get { return GetValue<CompletionStatuss>(); } set { SetValue(value); } }
         public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string OnDemand { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid StatementBatchDetailUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

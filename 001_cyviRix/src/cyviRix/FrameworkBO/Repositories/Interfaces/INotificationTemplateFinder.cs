@@ -3,7 +3,6 @@ using cyviRix.Framework.Reporting;
 using cyviRix.FrameworkBO.FormattingTemplates;
 using cyviRix.FrameworkBO.Repositories.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
-using cyviRix.FrameworkBO.Services.PatientNotification.Models;
 using Neo.Core;
 
 namespace cyviRix.FrameworkBO.Repositories.Interfaces

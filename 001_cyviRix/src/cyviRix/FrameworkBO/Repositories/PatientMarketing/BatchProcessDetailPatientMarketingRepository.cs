@@ -43,5 +43,10 @@ namespace cyviRix.FrameworkBO.Repositories.PatientMarketing
             var obj = xml.FromXmlString<PatientMarketingBatchDetailXml>();
             return obj;
         }
+
+        PatientMarketingBatchDetailXml IBatchProcessDetailPatientMarketingRepository.ConvertXmlToDetailXml(string xml)
+        {
+            return ConvertXmlToDetailXml(xml);
+        }
     }
 }

@@ -29,5 +29,10 @@ namespace cyviRix.FrameworkBO.Repositories.PatientMarketing
             var obj = xml.FromXmlString<PatientMarketingBatchIntermediateXml>();
             return obj;
         }
+
+        PatientMarketingBatchIntermediateXml IBatchProcessPatientMarketingRepository.ConvertXmlToIntermediateXml(string xml)
+        {
+            return ConvertXmlToIntermediateXml(xml);
+        }
     }
 }
