@@ -2,6 +2,6 @@ namespace AppService.Core.Models.InviteToCall
 {
     public class InviteToCallGetParticipantsRequestDto
     {
-        public string AppointmentId { get; set; }
+        public Guid AppointmentId { get; set; }
     }
 }

@@ -5,7 +5,7 @@ namespace AppService.Core.Models.InviteToCall
 {
     public class InviteToCallGetParticipantsResultDto
     {
-        public string AppointmentId { get; set; }
+        public Guid AppointmentId { get; set; }
         public List<Guid> AppointmentTelehealthParticipantIds { get; set; }
         public List<Guid> ContactIds { get; set; }
         public string ErrorMessage { get; set; }

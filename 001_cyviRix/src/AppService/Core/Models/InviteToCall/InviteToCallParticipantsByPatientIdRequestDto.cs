@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.InviteToCall
 {
     public class InviteToCallParticipantsByPatientIdRequestDto
     {
-        public object ContactIds { get; set; }
+        public List<Guid> ContactIds { get; set; }
         public Guid PatientId { get; set; }
-        public object ProviderIds { get; set; }
+        public List<Guid> ProviderIds { get; set; }
     }
 }

@@ -1,12 +1,13 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.InviteToCall
 {
     public class InviteToCallParticipantsRequestDto
     {
-        public string AppointmentId { get; set; }
-        public object ContactIds { get; set; }
-        public object ProviderIds { get; set; }
+        public Guid AppointmentId { get; set; }
+        public List<Guid> ContactIds { get; set; }
+        public List<Guid> ProviderIds { get; set; }
         public Guid UserId { get; set; }
     }
 }

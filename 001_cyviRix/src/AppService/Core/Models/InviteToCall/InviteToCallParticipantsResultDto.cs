@@ -5,7 +5,7 @@ namespace AppService.Core.Models.InviteToCall
 {
     public class InviteToCallParticipantsResultDto
     {
-        public dynamic AppointmentId { get; set; }
+        public Guid AppointmentId { get; set; }
         public List<Guid> ContactIds { get; set; }
         public string ErrorMessage { get; set; }
         public bool IsSuccessful { get; set; }
