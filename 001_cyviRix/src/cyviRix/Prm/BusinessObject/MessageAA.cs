@@ -18,9 +18,11 @@ namespace cyviRix.Prm.BusinessObject
         public bool Rejected { get { return GetValue<bool>(); } set { SetValue(value); } }
         public RelAttachmentGroup RelAttachmentGroup { get { return GetRelatedObject<RelAttachmentGroup>("RelAttachmentGroupUid"); } set { SetRelatedObject("RelAttachmentGroupUid", value); } }
         public Guid RelAttachmentGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public bool SetApproved { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid VoiceAttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static readonly Guid MessageType = SystemGuid.AAMessageType;
+
+        /// <summary>Approves the attachment (or withdraws the approval), recording the provider who did it.</summary>
+        public void SetApproved(bool approved, Guid providerUid) { Approved = approved; LastModifiedByUid = providerUid; }
     }
 
     public class MessageAAFactory : ObjectFactory<MessageAA>

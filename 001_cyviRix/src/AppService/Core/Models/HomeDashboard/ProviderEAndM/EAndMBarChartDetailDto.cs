@@ -5,6 +5,7 @@ namespace AppService.Core.Models.HomeDashboard.ProviderEAndM
     public class EAndMBarChartDetailDto
     {
         public string BillingProvider { get; set; }
+        public List<CareManagementLogDto> CareManagementLogs { get; set; }
         public string ComplexDecisionMaking { get; set; }
         public List<EAndMBarChartDto> Details { get; set; }
         public bool IsBHIGeneral { get; set; }

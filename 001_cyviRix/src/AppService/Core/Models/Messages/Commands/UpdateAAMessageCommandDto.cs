@@ -8,8 +8,8 @@ namespace AppService.Core.Models.Messages.Commands
     {
         public Guid ApproveProviderUid { get; set; }
         public bool Approved { get; set; }
-        public object AssignedUsers { get; set; }
-        public object AttachmentInfos { get; set; }
+        public List<AppService.Core.Models.Lists.UserGroupUserDto> AssignedUsers { get; set; }
+        public List<AttachmentInfoDto> AttachmentInfos { get; set; }
         public Guid AttachmentTypeUid { get; set; }
         public bool AutoComplete { get; set; }
         public EAndMBarChartDetailDto CCMDto { get; set; }
@@ -23,7 +23,7 @@ namespace AppService.Core.Models.Messages.Commands
         public IEnumerable<Guid> PatientReferrals { get; set; }
         public string Reason { get; set; }
         public bool Rejected { get; set; }
-        public string Status { get; set; }
+        public MessageStatus Status { get; set; }
         public bool Strikeout { get; set; }
         public string StrikeoutReason { get; set; }
         public string UrgencyId { get; set; }
