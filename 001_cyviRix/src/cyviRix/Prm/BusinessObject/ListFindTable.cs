@@ -32,7 +32,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid SecurityGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool ShowInListEditor { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool SizableFindDialog { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
         public enum AllowDeletes { NoDeleting = 0 }
         public enum Prepopulates { PrepopulateOnChange = 0 }
     }

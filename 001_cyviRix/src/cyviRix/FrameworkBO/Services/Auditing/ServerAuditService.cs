@@ -61,7 +61,7 @@ namespace cyviRix.FrameworkBO.Services.Auditing
             {
                 // An empty table name is passed as string.Empty, never null. An empty workstation
                 // falls back to the machine name.
-                Auditing.WriteAudit(dbContext,
+                Auditing.WriteAuditServer(dbContext,
                     String.IsNullOrEmpty(auditEntryDto.Workstation) ? Environment.MachineName : auditEntryDto.Workstation,
                     auditEntryDto.Message, auditEntryDto.AuditType, auditEntryDto.PatientUid, auditEntryDto.Changes, auditEntryDto.UserUid, String.IsNullOrEmpty(auditEntryDto.TableName) ? string.Empty : auditEntryDto.TableName, auditEntryDto.RowUid);
             }
