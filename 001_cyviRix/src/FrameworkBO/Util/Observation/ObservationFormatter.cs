@@ -135,7 +135,7 @@ namespace FrameworkBO.Util.Observation
         /// The review option overrides the entry-mode unit system. The "both" option keeps the
         /// entry system as primary and appends the other in parentheses.
         /// </summary>
-        public static string FormatValue(ObservationValue observationValue, bool metricEntryMode, ReviewUnitOptions reviewUnitOption)
+        public static string FormatValue(ObservationValue observationValue, bool metricEntryMode, ReviewUnitOptions reviewUnitOption = ReviewUnitOptions.Default)
         {
             bool metricReviewMode = metricEntryMode;
             bool returnBothEnglishMetric = false;

@@ -4,14 +4,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using AppService.Frameworks.Validation;
-using cyviRix.Exception;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.Interfaces.Services.Visits;
 using Neo.Core;
 using System.Text.RegularExpressions;
 using Neo.Extensions;
 using Match = System.Text.RegularExpressions.Match;
-using static cyviRix.Framework.Types.Constants;
 using static System.Net.WebRequestMethods;
 using AutoMapper;
 
