@@ -7,6 +7,7 @@ using AppService.Core.Models.Patients;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces.FND;
+using cyviRix.FrameworkBO.Util.MobileUtils;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Core.Qualifiers;

@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class Account : EntityObject
     {
-        public string AccountBalanceAll { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal AccountBalanceAll { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public IEntityObjectList<AccountPeriod> AccountPeriodAccount { get { return GetRelatedObjects<AccountPeriod>("AccountUid"); } }
         public AccountResponsibleParty AccountResponsibleParty { get { return GetRelatedObject<AccountResponsibleParty>("AccountResponsiblePartyUid"); } set { SetRelatedObject("AccountResponsiblePartyUid", value); } }
         public Guid AccountResponsiblePartyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

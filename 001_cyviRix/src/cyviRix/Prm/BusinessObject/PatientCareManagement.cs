@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PatientCareManagementUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListMisc APCMLevel { get { return GetRelatedObject<ListMisc>("APCMLevelUid"); } set { SetRelatedObject("APCMLevelUid", value); } }
         public Guid? APCMLevelUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
-        public string CareCoordinator { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Provider CareCoordinator { get { return GetRelatedObject<Provider>("CareCoordinatorUid"); } set { SetRelatedObject("CareCoordinatorUid", value); } }
         public Guid CareCoordinatorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CareTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime EffectiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }

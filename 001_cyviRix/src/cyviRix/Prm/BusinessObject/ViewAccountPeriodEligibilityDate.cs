@@ -6,6 +6,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewAccountPeriodEligibilityDate : EntityObject
     {
-        public string EligibilityStatus { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int EligibilityStatus { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 }

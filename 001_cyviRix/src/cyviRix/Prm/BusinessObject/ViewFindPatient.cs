@@ -6,8 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindPatient : EntityObject
     {
-        public string Birthdate { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Deathdate { get { return GetValue<string>(); } set { SetValue(value); } }
+        public NeoDate Birthdate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
+        public NeoDate Deathdate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Gender { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PatientCondition { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewFindPatientHeaderDetails : EntityObject
     {
-        public string Birthdate { get { return GetValue<string>(); } set { SetValue(value); } }
+        public NeoDate Birthdate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

@@ -6,8 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewPatientBanner : EntityObject
     {
-        public string Birthdate { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Deathdate { get { return GetValue<string>(); } set { SetValue(value); } }
+        public NeoDate Birthdate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
+        public NeoDate Deathdate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

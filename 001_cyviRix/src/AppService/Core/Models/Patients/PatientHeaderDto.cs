@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using AppService.Core.Models.FND.Allergies;
 
 namespace AppService.Core.Models.Patients
@@ -24,7 +25,7 @@ namespace AppService.Core.Models.Patients
         public string GenderIdentity { get; set; }
         public bool HasPatientHmRule { get; set; }
         public bool HasPortalAccount { get; set; }
-        public object HieIntegrationPartners { get; set; }
+        public List<AppService.Core.Models.Common.IntegrationPartnerDto> HieIntegrationPartners { get; set; }
         public Guid? HmRuleId { get; set; }
         public object Insurances { get; set; }
         public bool Interpreter { get; set; }
