@@ -15,7 +15,7 @@ namespace cyviRix.Framework.Xml
             return ToXElement(value, null);
         }
 
-        public static XElement ToXElement<T>(T value, XmlSerializerNamespaces namespaces)
+        public static XElement ToXElement<T>(this T value, XmlSerializerNamespaces namespaces)
         {
             var document = new XDocument();
             using (XmlWriter writer = document.CreateWriter())

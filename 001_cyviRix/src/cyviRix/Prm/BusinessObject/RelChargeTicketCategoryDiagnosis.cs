@@ -7,6 +7,6 @@ namespace cyviRix.Prm.BusinessObject
     public class RelChargeTicketCategoryDiagnosis : EntityObject
     {
         public Guid ChargeTicketDiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public RelChargeTicketCategoryDiagnosis RelChargeTicketDiagnosisRelChargeTicketCategoryDiagnosis { get { return GetRelatedObject<RelChargeTicketCategoryDiagnosis>("RelChargeTicketDiagnosisRelChargeTicketCategoryDiagnosisUid"); } set { SetRelatedObject("RelChargeTicketDiagnosisRelChargeTicketCategoryDiagnosisUid", value); } }
+        public IEntityObjectList<RelChargeTicketDiagnosis> RelChargeTicketDiagnosisRelChargeTicketCategoryDiagnosis { get { return GetRelatedObjects<RelChargeTicketDiagnosis>("RelChargeTicketCategoryDiagnosisUid"); } }
     }
 }

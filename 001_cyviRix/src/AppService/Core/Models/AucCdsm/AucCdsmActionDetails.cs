@@ -1,9 +1,10 @@
+using System.Collections.Generic;
 namespace AppService.Core.Models.AucCdsm
 {
     public class AucCdsmActionDetails
     {
-        public object DebugDetails { get; set; }
-        public object Details { get; set; }
+        public List<AucCdsmActionDetail> DebugDetails { get; set; } = new List<AucCdsmActionDetail>();
+        public List<AucCdsmActionDetail> Details { get; set; } = new List<AucCdsmActionDetail>();
         public string Error { get; set; }
         public bool HasDetails { get; set; }
     }

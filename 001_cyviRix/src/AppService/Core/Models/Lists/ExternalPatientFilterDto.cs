@@ -12,8 +12,8 @@ namespace AppService.Core.Models.Lists
 
         public string Description { get; set; }
         public string ExternalId { get; set; }
-        public string ExternalTypeId { get; set; }
+        public Guid? ExternalTypeId { get; set; }
         public string Id { get; set; }
-        public string ServiceSite { get; set; }
+        public ServiceSiteDto ServiceSite { get; set; }
     }
 }

@@ -4,6 +4,6 @@ namespace AppService.Core.Models.Persivia
 {
     public class PersiviaCareTrakDto
     {
-        public Guid VisitUid { get; set; }
+        public string VisitUid { get; set; }
     }
 }

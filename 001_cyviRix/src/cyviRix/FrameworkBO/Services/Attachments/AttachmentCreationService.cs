@@ -5,7 +5,6 @@ using Guid = System.Guid;
 using FluentValidation;
 using Neo.Core;
 using Neo.Extensions;
-using state = cyviRix.FrameworkInterfaces.State;
 using cyviRix.FrameworkBO.Services.Attachments.Interfaces;
 using cyviRix.FrameworkBO.Services.Attachments.Models;
 

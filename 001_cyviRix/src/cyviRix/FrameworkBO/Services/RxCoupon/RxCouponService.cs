@@ -1,5 +1,4 @@
 using AppService.Core.Models.RxCoupon;
-using cyviRix.FrameworkBO.Services.Pharmacy.Messaging;
 using FrameworkBO.WebServices.RestClients.RXCouponSvc;
 using FrameworkBO.WebServices.RestClients.RXCouponSvc.DTO;
 using cyviRix.FrameworkBO.Services.RxCoupon.Interfaces;
@@ -9,7 +8,6 @@ using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Core.Qualifiers;
 using Neo.Framework;
-using SSTC.XmlNs.Framework.DataManager.Base;
 using System;
 using System.Text;
 using System.Threading.Tasks;

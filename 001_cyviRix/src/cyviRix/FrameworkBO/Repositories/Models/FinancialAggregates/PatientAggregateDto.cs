@@ -1,0 +1,9 @@
+namespace cyviRix.FrameworkBO.Repositories.Models.FinancialAggregates
+{
+    /// <summary>
+    /// Balance aggregate of one patient.
+    /// </summary>
+    public class PatientAggregateDto
+    {
+    }
+}
