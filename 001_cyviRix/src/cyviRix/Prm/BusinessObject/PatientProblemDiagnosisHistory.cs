@@ -20,7 +20,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool EqualsDiagnosis { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string FullDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string HccCommunityFactors { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal HccCommunityFactors { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public decimal? HccCommunityFactorsNull { get { return GetValue<decimal?>("HccCommunityFactors"); } set { SetValue(value, "HccCommunityFactors"); } }
         public int HccModelCat { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? HccModelCatNull { get { return GetValue<int?>("HccModelCat"); } set { SetValue(value, "HccModelCat"); } }

@@ -12,9 +12,9 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime DeniedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid DeniedProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string DeniedReason { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string HccCommunityFactors { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal HccCommunityFactors { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public decimal? HccCommunityFactorsNull { get { return GetValue<decimal?>("HccCommunityFactors"); } set { SetValue(value, "HccCommunityFactors"); } }
-        public string HccModelCat { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int HccModelCat { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? HccModelCatNull { get { return GetValue<int?>("HccModelCat"); } set { SetValue(value, "HccModelCat"); } }
         public long? LexicalCodeNull { get { return GetValue<long?>("LexicalCode"); } set { SetValue(value, "LexicalCode"); } }
         public string LexicalDescription { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -15,9 +15,9 @@ namespace cyviRix.Prm.BusinessObject
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public string DxPlanHTML { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FullDescription { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string HccCommunityFactors { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal HccCommunityFactors { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public decimal? HccCommunityFactorsNull { get { return GetValue<decimal?>("HccCommunityFactors"); } set { SetValue(value, "HccCommunityFactors"); } }
-        public string HccModelCat { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int HccModelCat { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? HccModelCatNull { get { return GetValue<int?>("HccModelCat"); } set { SetValue(value, "HccModelCat"); } }
         public bool IsAddendum { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -6,6 +6,6 @@ namespace AppService.Core.Models.HCCDisease
         public string CategoryName { get; set; }
         public HCCResultDetailDto CurrentYear { get; set; }
         public bool IsSuspected { get; set; }
-        public string SuspectedDiagnosisId { get; set; }
+        public System.Guid SuspectedDiagnosisId { get; set; }
     }
 }

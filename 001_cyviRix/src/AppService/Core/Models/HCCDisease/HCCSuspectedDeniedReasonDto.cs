@@ -3,6 +3,6 @@ namespace AppService.Core.Models.HCCDisease
     public class HCCSuspectedDeniedReasonDto
     {
         public string DeniedReason { get; set; }
-        public string SuspectedDiagnosisId { get; set; }
+        public System.Guid SuspectedDiagnosisId { get; set; }
     }
 }

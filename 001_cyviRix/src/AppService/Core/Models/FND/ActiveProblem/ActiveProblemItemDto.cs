@@ -16,7 +16,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public string DiagnosisType { get; set; }
         public Guid DxTileConfigurationId { get; set; }
         public Guid GroupingId { get; set; }
-        public string HCCDiseaseDSTValue { get; set; }
+        public decimal HCCDiseaseDSTValue { get; set; }
         public string ImoCategory { get; set; }
         public DateTime InactiveDate { get; set; }
         public bool IsCompleteNote { get; set; }

@@ -13,6 +13,6 @@ namespace AppService.Core.Models.IMO.ImoProblem.Results
             public string LexCode { get; set; }
         }
 
-        public object PrimaryDiagnosis { get; set; }
+        public ImoDiagnosisDto PrimaryDiagnosis { get; set; }
     }
 }
