@@ -69,16 +69,6 @@ namespace cyviRix.FrameworkBO.Repositories.ProductParameters
             }
         }
 
-        public async System.Threading.Tasks.Task<ProductParameterDto> ReadByNameAsync(IObjectContextAsync objectContext, string productParameterName)
-        {
-            return await ProductParameterUtility.ReadByNameAsync(objectContext, productParameterName);
-        }
-
-        public async System.Threading.Tasks.Task<ListProductParameter> ReadByNameAsync2(IObjectContextAsync objectContext, string productParameterName)
-        {
-            return await ProductParameterUtility.ReadByNameAsync2(objectContext, productParameterName);
-        }
-
         /// <summary>
         /// The nullable bool and int accessors are used so that an unset value reaches the DTO as
         /// null and not as false or zero.
