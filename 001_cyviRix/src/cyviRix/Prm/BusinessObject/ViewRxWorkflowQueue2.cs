@@ -13,13 +13,15 @@ namespace cyviRix.Prm.BusinessObject
         public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public int QueueType { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid RxWorkflowStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
 
         public Guid Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>Which queue a row comes from; the view's ForeignKeyIndex holds it.</summary>
+        public enum QueueType { UnsentPrescription = 0, RefillRequest = 1, ChangePrescription = 2 }
     }
 
     public class ViewRxWorkflowQueue2Factory : ObjectFactory<ViewRxWorkflowQueue2>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.RxWorkflow
 {
@@ -12,7 +13,7 @@ namespace AppService.Core.Models.RxWorkflow
         public string PatientDisplayName { get; set; }
         public Guid? PatientId { get; set; }
         public string ProviderId { get; set; }
-        public object RxWorkflowQueueItems { get; set; }
+        public List<RxWorkflowQueueItemDto> RxWorkflowQueueItems { get; set; } = new List<RxWorkflowQueueItemDto>();
         public int TotalNumberOfPrescriptions { get; set; }
         public int TotalNumberOfPrescriptionsReadyToPrescribe { get; set; }
     }
