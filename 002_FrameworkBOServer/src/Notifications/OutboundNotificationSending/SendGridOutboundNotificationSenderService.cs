@@ -12,10 +12,10 @@ using cyviRix.FrameworkBO.Services.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
-using Email = cyviRix.FrameworkBO.Services.Email.Models.Email;
 
 namespace FrameworkBO.Server.Notifications.OutboundNotificationSending
 {
+    using Email = cyviRix.FrameworkBO.Services.Email.Models.Email;
     /// <summary>
     /// Registered under "NotificationEmail", the transmission type id the dispatcher looks up.
     /// </summary>

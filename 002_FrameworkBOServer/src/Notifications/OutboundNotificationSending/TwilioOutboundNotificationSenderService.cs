@@ -4,7 +4,7 @@ using cyviRix.FrameworkBO.Repositories.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.FrameworkBO.Services.SMSMessaging.Interfaces;
-using cyviRix.FrameworkBO.Util.SMSServices;
+using SMSMessage = cyviRix.FrameworkBO.Util.SMSServices.SMSMessage;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.Framework.Exceptions;

@@ -10,12 +10,12 @@ using FrameworkBO.Server.Email.Interfaces;
 using FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests;
 using FrameworkBO.Util.EmailService;
 using SendEmailResponse = cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Responses.SendEmailResponse;
-using Email = cyviRix.FrameworkBO.Services.Email.Models.Email;
 using EmailAddress = global::SendGrid.Helpers.Mail.EmailAddress;
 using IEmailUnsubscribeGroupReferenceIdMapper = FrameworkBO.Server.Email.Interfaces.IEmailUnsubscribeGroupReferenceIdMapper;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid
 {
+    using Email = cyviRix.FrameworkBO.Services.Email.Models.Email;
     public class SendGridEmailService : IEmailProviderService
     {
         private readonly ISendGridNorsaviaService _sendGridNorsaviaService;
