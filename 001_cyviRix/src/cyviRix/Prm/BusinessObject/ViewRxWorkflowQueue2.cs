@@ -13,6 +13,8 @@ namespace cyviRix.Prm.BusinessObject
         public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool IsReadyToPrescribe { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public DateTime RxWorkflowQueuedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid RxWorkflowStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SupervisingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -9,6 +9,7 @@ namespace AppService.Core.Models.RxWorkflow
         public string MedicationSigId { get; set; }
         public object Medid { get; set; }
         public string ProviderId { get; set; }
+        public DateTime? RxWorkflowQueuedDateTime { get; set; }
         public string RxWorkflowStatusId { get; set; }
         public Guid? ServiceSiteId { get; set; }
         public string SupervisingProviderId { get; set; }
