@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewMessageFilter : EntityObject
     {
-        public DateTime? ApproveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public DateTime ApproveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public NeoDate Birthdate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public Guid CompletedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? CreatedDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
