@@ -13,7 +13,7 @@ namespace cyviRix.FrameworkBO.Interfaces
         /// This overload takes the stored attachment.
         /// </summary>
         IDisclosableAttachmentOutput MakeReady(ObjectContext objectContext, Guid patientUid, string origFileNameWithExtension, byte[] documentBytes, 
-            string printedByName, Attachment attachment);
+            string printedByName, Prm.BusinessObject.Attachment attachment);
 
         /// <summary>
         /// This overload takes only a visit date, for documents that have no stored attachment.

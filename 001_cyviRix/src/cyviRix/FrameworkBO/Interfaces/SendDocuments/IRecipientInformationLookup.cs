@@ -3,7 +3,7 @@ using System;
 
 namespace cyviRix.FrameworkBO.Interfaces.SendDocuments
 {
-    using Services.SendDocuments.Models;
+    using cyviRix.FrameworkBO.Services.SendDocuments.Models;
 
     /// <summary>
     /// Finds recipient details by the kind of recipient.

@@ -5,7 +5,7 @@ namespace cyviRix.FrameworkBO.Interfaces.SendDocuments
 {
     using Framework.Context;
     using Prm.BusinessObject;
-    using Services.SendDocuments.Models;
+    using cyviRix.FrameworkBO.Services.SendDocuments.Models;
 
     /// <summary>
     /// Decides which direct address the current user sends from.

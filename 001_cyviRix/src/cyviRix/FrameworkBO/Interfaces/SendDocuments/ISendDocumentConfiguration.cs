@@ -4,7 +4,7 @@ using Neo.Core;
 namespace cyviRix.FrameworkBO.Interfaces.SendDocuments
 {
     using Framework.Context;
-    using Services.SendDocuments.Models;
+    using cyviRix.FrameworkBO.Services.SendDocuments.Models;
     /// <summary>
     /// Builds send data for each channel from the same setup data.
     /// </summary>

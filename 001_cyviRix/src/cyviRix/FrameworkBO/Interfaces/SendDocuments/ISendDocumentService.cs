@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace cyviRix.FrameworkBO.Interfaces.SendDocuments
 {
-    using Services.SendDocuments.Models;
+    using cyviRix.FrameworkBO.Services.SendDocuments.Models;
 
     /// <summary>
     /// Sends prepared attachments over the channel described by the send data.

@@ -4,7 +4,7 @@ using System;
 
 namespace cyviRix.FrameworkBO.Interfaces.SendDocuments
 {
-    using Services.SendDocuments.Models;
+    using cyviRix.FrameworkBO.Services.SendDocuments.Models;
 
     /// <summary>
     /// Prepares an attachment for sending.
