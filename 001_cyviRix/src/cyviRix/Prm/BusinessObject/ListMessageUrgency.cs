@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListMessageUrgency : EntityObject
     {
-        public string Color { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int Color { get { return GetValue<int>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public string HTMLColor { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid MessageUrgencyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

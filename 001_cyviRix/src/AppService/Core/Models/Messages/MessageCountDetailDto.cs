@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.Messages
 {
@@ -9,6 +10,6 @@ namespace AppService.Core.Models.Messages
         public Guid MessageFilterId { get; set; }
         public string MessageFilterName { get; set; }
         public int UnreadMessageCount { get; set; }
-        public object UrgencyDetails { get; set; }
+        public List<MessageUrgencyDetailDto> UrgencyDetails { get; set; } = new List<MessageUrgencyDetailDto>();
     }
 }

@@ -5,6 +5,6 @@ namespace AppService.Core.Models.Messages
     public class MessageCountsDto
     {
         public List<MessageCountDetailDto> MessageCountDetails { get; set; }
-        public object UrgencyLabels { get; set; }
+        public List<string> UrgencyLabels { get; set; } = new List<string>();
     }
 }
