@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 namespace FrameworkBO.Server.PatientMenu.MenuItems
 {
     /// <summary>
-    /// Base for items that yield exactly one detail. Items built with isWinFormsOnly true yield
+    /// Base for items that yield exactly one detail. Items built with isWinFormsItem true yield
     /// nothing for non-desktop clients.
     /// </summary>
     public abstract class SinglePatientMenuItemBase : PatientMenuItemBase
@@ -14,10 +14,10 @@ namespace FrameworkBO.Server.PatientMenu.MenuItems
         protected bool IsWinFormsOnly { get; }
         protected abstract ActionMenuDetailDto CreateMenuItem(PatientMenuItemCreateContext createContext);
 
-        protected SinglePatientMenuItemBase(string name, int displayOrder, bool isWinFormsOnly = false)
+        protected SinglePatientMenuItemBase(string name, int displayOrder, bool isWinFormsItem = false)
             : base(name, displayOrder)
         {
-            IsWinFormsOnly = isWinFormsOnly;
+            IsWinFormsOnly = isWinFormsItem;
         }
 
         public override Task<List<ActionMenuDetailDto>> CreateMenuItemAsync(PatientMenuItemCreateContext createContext)
