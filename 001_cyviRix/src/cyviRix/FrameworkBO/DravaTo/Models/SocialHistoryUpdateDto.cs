@@ -169,6 +169,11 @@ namespace cyviRix.FrameworkBO.DravaTo.Models
     [JsonProperty("NumberOfDaughters")]
     public int NumberOfDaughters { get; set; }
     /// <summary>
+    /// The number of children.
+    /// </summary>
+    [JsonProperty("NumberOfChildren")]
+    public int NumberOfChildren { get; set; }
+    /// <summary>
     /// The person's occupation.
     /// </summary>
     [JsonProperty("Occupation")]
