@@ -7,7 +7,6 @@ using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Util;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.BatchProcessHandlers;
-using cyviRix.FrameworkBO.BatchProcessHandlers.HiePatientDocuments;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 using cyviRix.FrameworkBO.Util.BatchProcessing.PatientDocumentBatch;

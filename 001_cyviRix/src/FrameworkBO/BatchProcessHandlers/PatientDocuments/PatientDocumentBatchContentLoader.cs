@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using cyviRix.Framework.Extensions;
-using cyviRix.Framework.ExtensionMethods;
 using Neo.Core;
 using cyviRix.Framework.NeoWrapper;
 using cyviRix.Framework.Xml;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.StatementBatch;
+using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
 using Neo.Core;
 
 namespace FrameworkBO.BatchProcessHandlers.Statements

@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid AttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public CompletionStatuss CompletionStatus { get { return GetValue<CompletionStatuss>(); } set { SetValue(value); } }
         public Guid FinancialCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string OnDemand { get { return GetValue<string>(); } set { SetValue(value); } }
+        public OnDemands OnDemand { get { return GetValue<OnDemands>(); } set { SetValue(value); } }
         public Guid StatementBatchDetailUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid StatementBatchUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? StatementDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }

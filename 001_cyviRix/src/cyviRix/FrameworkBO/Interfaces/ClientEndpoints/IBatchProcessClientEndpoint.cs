@@ -1,5 +1,5 @@
 using cyviRix.Framework.CustomAttributes;
-using cyviRix.FrameworkBO.BatchProcessHandlers.BatchProcessService;
+using static cyviRix.FrameworkBO.BatchProcessHandlers.BatchProcessService;
 using cyviRix.Prm.BusinessObject;
 using System;
 

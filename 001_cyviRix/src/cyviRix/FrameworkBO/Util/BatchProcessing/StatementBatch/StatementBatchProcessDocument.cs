@@ -3,8 +3,8 @@ using System;
 namespace cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch
 {
     /// <summary>
-    /// One statement a statement batch generated, kept as the detail's DetailXml: whom it is for, its name and
-    /// file name, its content (base64, until the attachment is made) and how long its steps took.
+    /// The statement one batch detail generated, kept as the detail's DetailXml: whom it is for, its names, its content
+    /// (base64, until the attachment is made) and how long the steps took.
     /// </summary>
     public class StatementBatchProcessDocument
     {
@@ -21,19 +21,19 @@ namespace cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch
         public Guid AccountResponsiblePartyUid { get; set; }
         public Guid FinancialCenterUid { get; set; }
         public string FinancialCenterName { get; set; }
-        public Guid PersonUid { get; set; }
-        public Guid CorporationUid { get; set; }
         public DateTime CreationTime { get; set; }
         public string ResponsiblePartyName { get; set; }
         public string ResponsiblePartyFirstName { get; set; }
         public string ResponsiblePartyLastName { get; set; }
         public string ResponsiblePartyMiddleName { get; set; }
+        public Guid PersonUid { get; set; }
+        public Guid CorporationUid { get; set; }
         public string FullFileName { get; set; }
         public string FileNameExtension { get; set; }
         public string ContentType { get; set; }
         public string MimeType { get; set; }
         public string Document { get; set; }
-        public StatementBatchDebugInformation Debug { get; set; } = new StatementBatchDebugInformation();
+        public StatementBatchProcessDebugInformation Debug { get; set; } = new StatementBatchProcessDebugInformation();
 
         /// <summary>The content as bytes (null when none is held).</summary>
         public byte[] DocumentAsBase64() { return string.IsNullOrEmpty(Document) ? null : Convert.FromBase64String(Document); }
@@ -43,7 +43,7 @@ namespace cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch
     }
 
     /// <summary>How long the steps of making the statement took.</summary>
-    public class StatementBatchDebugInformation
+    public class StatementBatchProcessDebugInformation
     {
         public string XmlCreationTimeElapsed { get; set; }
         public string DocumentCreationTimeElapsed { get; set; }
