@@ -2,6 +2,6 @@ namespace AppService.Core.Models.Messages.RxChange
 {
     public class RxChangeCompareMessageDto
     {
-        public string Value { get; set; }
+        public string[] Value { get; set; }
     }
 }
