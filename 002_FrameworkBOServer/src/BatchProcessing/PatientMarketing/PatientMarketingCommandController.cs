@@ -18,7 +18,7 @@ namespace FrameworkBO.Server.BatchProcessing.PatientMarketing
         /// </summary>
         public async Task<ActionResult> SendMessageToSelectedPatients(
             IDBContext dbContext,
-            cyviRix.FrameworkBO.Services.BatchProcessing.Models.SendMessagesToSelectedPatientsCommandDto commandDto,
+            cyviRix.FrameworkBO.BatchProcessHandlers.PatientMarketing.Commands.SendMessagesToSelectedPatientsCommandDto commandDto,
             string serverUri)
         {
             // Only the detail uids are forwarded; any other data on the selected patients is not

@@ -9,6 +9,7 @@ using cyviRix.Framework.Types;
 using cyviRix.Prm.BusinessObject;
 using System;
 using System.Collections.Generic;
+using IStatementNotificationSenderService = cyviRix.FrameworkBO.BatchProcessHandlers.Statements.IStatementNotificationSenderService;
 
 namespace FrameworkBO.Server.BatchProcessing.Statements
 {
@@ -62,7 +63,7 @@ namespace FrameworkBO.Server.BatchProcessing.Statements
                 Guid.Empty,
                 NotificationSendGroup.ReadyForEmailNotification,
                 callbackHandler,
-                serializeableInstanceUidWithObjectTypes: serializeableInstanceUidWithObjectTypes);
+                instanceUids: serializeableInstanceUidWithObjectTypes);
 
             return notificationSendingService.SendNotification(notificationRequest);
         }

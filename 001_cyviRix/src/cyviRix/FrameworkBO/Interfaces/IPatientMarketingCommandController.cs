@@ -2,6 +2,7 @@ using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
 using System.Threading.Tasks;
+using SendMessagesToSelectedPatientsCommandDto = cyviRix.FrameworkBO.BatchProcessHandlers.PatientMarketing.Commands.SendMessagesToSelectedPatientsCommandDto;
 
 namespace cyviRix.FrameworkBO.Interfaces
 {
