@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace FrameworkBO.Server.PDF
 {
-    public class ServerFoxitServiceFactory : IPdfUtilFactory
+    public partial class ServerFoxitServiceFactory : IPdfUtilFactory
     {
         private readonly ILPPCache _lppCache;
         private readonly IAppServerDbContext _appServerDbContext;
