@@ -10,6 +10,6 @@ namespace AppService.Core.Models.Persivia
         public string Token { get; set; }
         public string Url { get; set; }
         public string UrlWithQueryParams { get; set; }
-        public Guid VisitUid { get; set; }
+        public string VisitUid { get; set; }
     }
 }

@@ -8,7 +8,6 @@ using cyviRix.Framework.Context;
 using cyviRix.Framework.DB;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Utility;
-using cyviRix.FrameworkBO.EFormTraining;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.Partner.Statements.ClearGage;
 using cyviRix.FrameworkBO.Services.Partner.Statements.Interfaces;
