@@ -14,7 +14,7 @@ namespace Microsoft.Ink
 {
     public enum PersistenceFormat { InkSerializedFormat, Base64InkSerializedFormat, Gif, Base64Gif }
     [Flags] public enum InkClipboardFormats { None = 0, InkSerializedFormat = 1, Bitmap = 0x40, EnhancedMetafile = 0x20, Default = 0x67 }
-    public enum InkClipboardModes { Copy, Cut, ExtractOnly, DelayedCopy }
+    public enum InkClipboardModes { Default = Copy, Copy = 0, Cut, ExtractOnly, DelayedCopy }
 
     public class Strokes : List<Point[]>
     {

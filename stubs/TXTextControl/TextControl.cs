@@ -374,8 +374,9 @@ namespace TXTextControl
         protected PartCollection(TextPart owner) { Owner = owner; }
         internal TextPart Owner { get; }
         public int Count => Items.Count;
-        public IEnumerator<T> GetEnumerator() { return Items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return Items.GetEnumerator(); }
+        /// <summary>Enumerates a snapshot, so the document may change (fields filled, templates inserted) while it is walked, as the real control allows.</summary>
+        public IEnumerator<T> GetEnumerator() { return Items.ToList().GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class TextFieldCollection : PartCollection<TextField>
@@ -507,6 +508,10 @@ namespace TXTextControl
         public int Column { get; internal set; }
         public string Text { get; set; } = "";
         public TableCellFormat CellFormat { get; set; } = new TableCellFormat();
+        internal Table Table { get; set; }
+
+        /// <summary>Makes the cell's text the selection of the part that holds its table.</summary>
+        public void Select() { if (Table?.Owner != null) Table.Owner.Selection = new Selection(Table.TextPosition, Text.Length); }
     }
 
     public class TableColumn
@@ -568,7 +573,7 @@ namespace TXTextControl
             Columns = new TableColumnCollection();
             int width = owner is ServerTextControl tx ? (int)((tx.PageSize.Width - tx.PageMargins.Left - tx.PageMargins.Right) / Math.Max(1, columns)) : 1440;
             for (int c = 1; c <= columns; c++) Columns.Items.Add(new TableColumn { Column = c, Width = width });
-            for (int r = 1; r <= rows; r++) for (int c = 1; c <= columns; c++) Cells2.Add(new TableCell { Row = r, Column = c });
+            for (int r = 1; r <= rows; r++) for (int c = 1; c <= columns; c++) Cells2.Add(new TableCell { Row = r, Column = c, Table = this });
         }
 
         internal TextPart Owner { get; set; }
@@ -579,14 +584,21 @@ namespace TXTextControl
         public TableColumnCollection Columns { get; }
         public TableRowCollection Rows { get; }
 
-        /// <summary>Joins the cells of each row into its first cell.</summary>
+        private Rectangle? selectedCells;
+
+        /// <summary>Selects the cells from (startRow, startColumn) to (endRow, endColumn) for MergeCells.</summary>
+        public void Select(int startRow, int startColumn, int endRow, int endColumn) { selectedCells = Rectangle.FromLTRB(startColumn, startRow, endColumn, endRow); }
+
+        /// <summary>Joins the selected cells (all cells when none are selected) of each row into its first cell.</summary>
         public bool MergeCells()
         {
-            foreach (var row in Cells2.GroupBy(c => c.Row).ToList())
+            Rectangle? range = selectedCells;
+            selectedCells = null;
+            foreach (var row in Cells2.Where(c => range == null || (c.Row >= range.Value.Top && c.Row <= range.Value.Bottom && c.Column >= range.Value.Left && c.Column <= range.Value.Right)).GroupBy(c => c.Row).ToList())
             {
                 TableCell first = row.OrderBy(c => c.Column).First();
                 first.Text = string.Join(" ", row.OrderBy(c => c.Column).Select(c => c.Text).Where(t => t.Length > 0));
-                Cells2.RemoveAll(c => c.Row == first.Row && c != first);
+                Cells2.RemoveAll(c => row.Contains(c) && c != first);
             }
             return true;
         }
@@ -734,6 +746,9 @@ namespace TXTextControl
         /// <summary>The page in twips, at its place in the document.</summary>
         public Rectangle Bounds => new Rectangle(0, (Number - 1) * Owner.PageSize.Height, Owner.PageSize.Width, Owner.PageSize.Height);
         public Rectangle TextBounds => new Rectangle((int)Owner.PageMargins.Left, (int)Owner.PageMargins.Top, (int)(Owner.PageSize.Width - Owner.PageMargins.Left - Owner.PageMargins.Right), (int)(Owner.PageSize.Height - Owner.PageMargins.Top - Owner.PageMargins.Bottom));
+
+        /// <summary>Makes the page's text the control's selection.</summary>
+        public void Select() { Owner.Selection = new Selection(Start, Length); }
 
         /// <summary>Draws the page's lines (and, with Images, its images) at the given resolution in dpi.</summary>
         public Bitmap GetImage(int resolution, PageContent content)

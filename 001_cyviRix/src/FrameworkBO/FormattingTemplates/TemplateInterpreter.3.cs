@@ -699,7 +699,7 @@ namespace FrameworkBO.FormattingTemplates
                         {
                             // h5383 - Use the client ObjectContext instance here...
                             ListGraphicNote graphicNote = new ListGraphicNoteFactory(localContext).FindObject(guid);
-                            using (System.Drawing.Image combined = CombineImageAndInk((ObjectContext?)null, graphicNote, ink))
+                            using (System.Drawing.Image combined = CombineImageAndInk(null, graphicNote, ink))
                             {
                                 string rtfValue = ImageToRTFString(combined);
                                 if (embeddedValueData != null && embeddedValueData.Length > 0)

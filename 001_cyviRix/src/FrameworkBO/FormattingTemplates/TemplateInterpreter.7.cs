@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using cyviRix.Framework.Util;
-using FrameworkBO.Permanent.Serializable;
 using System.Xml;
 using TXTextControl;
 using Marshal = System.Runtime.InteropServices.Marshal;
@@ -41,7 +40,7 @@ namespace FrameworkBO.FormattingTemplates
 		/// All of the ui parameters, for dynamic generation, must be isolated in this structure.  It's easier to remove 
 		/// and resolve when that becomes possible.
 		/// </summary>
-		public struct UIParameters
+		public class UIParameters
 		{
 			public PRMServerContext ServerContext;
 			/// <summary>

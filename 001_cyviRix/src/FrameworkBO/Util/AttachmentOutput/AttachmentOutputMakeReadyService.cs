@@ -1,4 +1,5 @@
 using FrameworkBO.FormattingTemplates;
+using Neo.Core;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Util.AttachmentOutput;
 using cyviRix.Prm.BusinessObject;

@@ -13,15 +13,10 @@ using cyviRix.Framework.NeoWrapper;
 using cyviRix.Framework.Xml;
 using System.Xml.Linq;
 using System.DirectoryServices.AccountManagement;
-using FrameworkBO.FormattingTemplates.TemplateInterpreter;
-using cyviRix.FrameworkBO.Util.DataFormatters.RxLogInstructions;
+using static FrameworkBO.FormattingTemplates.TemplateInterpreter;
 using AppService.Frameworks.Core.Extensions;
 using System.Xml;
-using cyviRix.FrameworkBO.Util.DataFormatters.VitalSignFormatter;
-using cyviRix.FrameworkBO.Util.DataFormatters.Util;
 using System.Windows.Forms;
-using FrameworkBO.FormattingTemplates.TemplateInterpreter.Util;
-using FrameworkBO.Util.DataFormatters.Util;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.GenericBusinessObject;
 
 namespace FrameworkBO.Util.DataFormatters
@@ -53,7 +48,7 @@ namespace FrameworkBO.Util.DataFormatters
         protected List<string> mappedFields = new List<string>();
         protected DateTime generateAsOf = DateTime.MinValue;
 
-        protected const string dateFormatMdy = "MMMM dd, yyyy";
+        protected readonly string dateFormatMdy = "MMMM dd, yyyy";
 		protected const string dateFormatNumbersTime = "MM/dd/yyyy hh:mm tt";
 		protected const string dateFormatNumbersTimeSecs = "MM/dd/yyyy hh:mm:ss tt";
 		protected const string dateFormatNumbers = "MM/dd/yyyy";
@@ -62,14 +57,14 @@ namespace FrameworkBO.Util.DataFormatters
 		private bool removeDeletedText = true;
         protected IEnumerable<GenericBusinessObject> _subObjects;
 
-        public const string newlineInXml = "<newline/>";
+        public readonly string newlineInXml = "<newline/>";
 		public const string tableSeparator = "<tab/>";
 		protected const string privateBanner = "(Information from Private Visit).  ";
 		protected const string hyperLink = "hyperlink";
 		protected const string dynamicId = "DynamicId";
 		protected const string _completedRx = "Completed Rx";
 		protected const string _pendingRx = "Pending Rx";
-		protected const string _fieldName = "Name";
+		protected readonly string _fieldName = "Name";
         protected bool useEncoding = false;
         private bool noReads = false;
         private bool nested = false;
@@ -838,6 +833,11 @@ namespace FrameworkBO.Util.DataFormatters
         /// Input already starting with "(" is not wrapped again. Null or empty input is returned as
         /// it is, without the leading space.
         /// </summary>
+        protected string Parenthesize(string input)
+        {
+            return Parenthesize(input, true);
+        }
+
         protected string Parenthesize(string input, bool leadingSpace)
 		{
 			if (input == null || input.Length == 0)

@@ -8,7 +8,6 @@ using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.Util.ChartAccess;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters.FormatterDtos;
 using cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceFormatters;
-using cyviRix.FrameworkBO.Util.DataFormatters;
 using System.Data;
 using cyviRix.FrameworkBO;
 using System.Xml.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using Neo.Core;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.FrameworkData;
 using cyviRix.FrameworkBO.Util.ChartAccess;
 using cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceFormatters;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters.FormatterDtos;

@@ -8,7 +8,6 @@ using System.Data.SqlClient;
 using System.Data;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters;
 using cyviRix.Prm.BusinessObject;
-using AppService.Core.Util.CodeSystem;
 using Neo.Framework;
 
 namespace FrameworkBO.Util.DataFormatters

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using Neo.Core;
 using Neo.Core.Util;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.History;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.Util;

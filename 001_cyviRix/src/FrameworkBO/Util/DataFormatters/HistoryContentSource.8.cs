@@ -9,9 +9,7 @@ using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Security;
 using cyviRix.FrameworkBO.Util;
-using cyviRix.FrameworkBO.Util.DHTMLEditUtility;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.Dictionary;
 using Neo.Core;
 
 namespace FrameworkBO.Util.DataFormatters

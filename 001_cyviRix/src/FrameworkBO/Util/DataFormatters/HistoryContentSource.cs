@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using cyviRix.FrameworkBO.Constants;
 using cyviRix.FrameworkBO.Util.ChartAccess;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters.FormatterDtos;
@@ -20,15 +19,9 @@ using Neo.Framework;
 using cyviRix.Framework.NeoWrapper;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Exceptions;
-using cyviRix.Prm.BusinessObject.Reports;
-using cyviRix.Prm.BusinessObject.Accounting.Epic;
-using cyviRix.Reporting.ReportProviders.Interfaces.PatientIndex;
 using System.ServiceModel;
-using cyviRix.Reporting.ReportProviders.FND.PatientIndex;
 using System.Linq.Expressions;
 using cyviRix.FrameworkBO.FND;
-using cyviRix.FrameworkBO.FND.BusinessObjects;
-using cyviRix.FrameworkBO.FND.Dtos;
 using cyviRix.FrameworkBO.Interfaces;
 
 namespace FrameworkBO.Util.DataFormatters

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using FrameworkBO.FormattingTemplates.TemplateInterpreter;
+using static FrameworkBO.FormattingTemplates.TemplateInterpreter;
 using cyviRix.FrameworkBO.Util.ChartAccess;
 using Neo.Core;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.GenericBusinessObject;

@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using System.Xml;
 using Neo.Core;
 using Neo.Framework;
-using cyviRix.FrameworkBO.Abstract;
-using cyviRix.FrameworkBO.Util.SystemConfigurationManagement;
-using cyviRix.FrameworkBO.Util.StoredProcedures;
 using cyviRix.FrameworkBO.Util.ChartAccess;
-using cyviRix.FrameworkBO.Util.SessionManagement;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.CoreBusinessObject;
 using cyviRix.Framework;
 using cyviRix.Framework.Xml;
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
 using System.Web;
-using cyviRix.ApplicationService.BoundaryGlass.BusinessObject;
-using cyviRix.Domain.Logging.BusinessObject;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Framework;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using cyviRix.Prm.BusinessObject;
-using FrameworkBO.CachedStatic;
 using Neo.Core;
 using Neo.Framework;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters;

@@ -9,7 +9,6 @@ using Neo.Core;
 using Neo.Framework;
 
 using cyviRix.Prm.BusinessObject;
-using FrameworkBO.Util.MasterFacility;
 
 namespace FrameworkBO.Util.DataFormatters
 {

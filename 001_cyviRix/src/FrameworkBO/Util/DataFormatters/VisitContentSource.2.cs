@@ -3,14 +3,8 @@ namespace FrameworkBO.Util.DataFormatters
     #region Using Directives
     using AppService.Caching;
     using FrameworkBO;
-    using FrameworkBO.Properties;
     using FrameworkBO.Util;
     using cyviRix.Prm.BusinessObject;
-    using cyviRix.Prm.BusinessObject.Cachable;
-    using cyviRix.Prm.BusinessObject.Util;
-    using cyviRix.Prm.BusinessObject.Util.Services;
-    using cyviRix.Prm.Common;
-    using cyviRix.Prm.Common.OrderSets;
     using Neo.Core;
     using Neo.Core.Qualifiers;
     using Neo.Database;

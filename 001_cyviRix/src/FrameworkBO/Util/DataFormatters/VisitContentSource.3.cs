@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using FrameworkBO;
-using FrameworkBO.Util.EventStoreSearchFormatters.ExtensionMethods;
 using cyviRix.Prm.BusinessObject;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

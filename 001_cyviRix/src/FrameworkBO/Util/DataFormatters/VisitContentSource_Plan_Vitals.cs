@@ -6,7 +6,6 @@ using FrameworkBO.Util.Observation;
 using cyviRix.FrameworkBO.Services.Plan.Models;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
-using cyviRix.Prm.Security;
 using Neo.Core;
 using Neo.Database;
 using Neo.Framework;
@@ -14,8 +13,6 @@ using System.Windows.Forms;
 using frameworkProperties = FrameworkBO.Util.Configuration.Settings.ApplicationProperties.Framework;
 using visitFieldNames = FrameworkBO.Util.DataFormatters.VisitContentSource.FieldNames;
 using System.Xml;
-using cyviRix.FrameworkBO.Services.DocStore.Models;
-using cyviRix.FrameworkBO.Services.ProcedureNoteDocument;
 using System.Threading.Tasks;
 
 namespace FrameworkBO.Util.DataFormatters

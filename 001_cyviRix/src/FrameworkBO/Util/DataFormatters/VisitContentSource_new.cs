@@ -234,7 +234,7 @@ namespace FrameworkBO.Util.DataFormatters
 
             // The patient and care plan sections are loaded only when the caller asked for
             // specific fields; with no requested fields neither nested source runs.
-            if (!visit.IsDBNullValue("PatientUid") && !string.IsNullOrEmpty(base.requestedFields))
+            if (!visit.IsDBNullValue("PatientUid") && !string.IsNullOrEmpty(requestedFields))
             {
 
                 string checkfields;
@@ -248,11 +248,11 @@ namespace FrameworkBO.Util.DataFormatters
                     // sources from emitting referring provider fields; those are written together
                     // by the provider source further down, which is handed the unaltered field
                     // list.
-                    checkfields = base.requestedFields.Replace("ReferredBy", "Refxxxxxxx");
+                    checkfields = requestedFields.Replace("ReferredBy", "Refxxxxxxx");
                 }
                 else
                 {
-                    checkfields = base.requestedFields;
+                    checkfields = requestedFields;
                 }
 
                 // patient specified as field . . .
@@ -747,7 +747,7 @@ namespace FrameworkBO.Util.DataFormatters
                 // Several patient fax numbers are joined into one element with the XML newline
                 // separator, e.g. two numbers give one value on two lines; with none the element
                 // is left out.
-                List<string> phoneNumbers = this.GetPhoneNumbers(this.patient.Person, "fax");
+                List<string> phoneNumbers = GetPhoneNumbers(this.patient.Person, "fax");
                 if (phoneNumbers?.Count > 0)
                 {
                     FormatElementNoPrefix(FieldNames.FaxToPatient.ToString(), string.Join(newlineInXml, phoneNumbers));

@@ -6,7 +6,6 @@ using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.ProblemDiagnosis;
 using Neo.Core.Qualifiers;
 using cyviRix.Prm.BusinessObject.Interfaces;
-using cyviRix.Prm.ServiceInterfaces;
 using System.Collections;
 using cyviRix.Framework.Exceptions;
 

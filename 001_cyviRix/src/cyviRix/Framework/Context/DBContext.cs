@@ -46,5 +46,11 @@ namespace cyviRix.Framework.Context
         {
             return new ObjectContext(ObjectContext.DefaultDataStore);
         }
+
+        /// <summary>A new object context of type T (e.g. ObjectContextCache) over the process's data store.</summary>
+        public T GetObjectContext<T>(string manager) where T : ObjectContext, new()
+        {
+            return new T();
+        }
     }
 }

@@ -12,5 +12,6 @@ namespace cyviRix.Framework.Interfaces
         string ConnectString { get; }
         string DBContextString { get; }
         ObjectContext GetObjectContext(string manager, bool updateable = false, ICompositionRoot compositionRoot = null);
+        T GetObjectContext<T>(string manager) where T : ObjectContext, new();
     }
 }

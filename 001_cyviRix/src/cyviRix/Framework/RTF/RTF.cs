@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -10,6 +11,34 @@ namespace cyviRix.Framework.RTF
 
         /// <summary>Destinations whose content is no document text (font and colour tables, pictures, ...).</summary>
         private static readonly Regex SkippedDestination = new Regex("^(fonttbl|colortbl|stylesheet|info|pict|object|header|footer|headerl|headerr|footerl|footerr|themedata|colorschememapping|datastore|latentstyles|listtable|listoverridetable|rsidtbl|generator|xmlnstbl|mmathPr)$");
+
+        private static readonly Regex InkGroup = new Regex(@"\{\\\*\\prmink\s+(?<uid>[0-9a-fA-F-]{36})\s+(?<ink>[A-Za-z0-9+/=\s]*)\}");
+
+        /// <summary>
+        /// Reads the handwriting a note keeps in its RTF: the hidden group {\*\prmink graphic-note-uid base64-ink}.
+        /// embeddedValueData is the RTF with that group taken out (the typed part of the note). False when the RTF
+        /// carries no ink.
+        /// </summary>
+        public static bool GetInkFromRtf(string rtf, ref byte[] ink, ref Guid graphicNoteUid, ref string embeddedValueData)
+        {
+            Match match = rtf == null ? Match.Empty : InkGroup.Match(rtf);
+            if (!match.Success)
+            {
+                return false;
+            }
+            try
+            {
+                ink = Convert.FromBase64String(Regex.Replace(match.Groups["ink"].Value, @"\s", ""));
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+            graphicNoteUid = new Guid(match.Groups["uid"].Value);
+            string rest = rtf.Remove(match.Index, match.Length);
+            embeddedValueData = Rtf2Text(rest).Trim().Length == 0 ? null : rest;
+            return true;
+        }
 
         /// <summary>Whether the text is an RTF document (starts with "{\rtf").</summary>
         public static bool IsRtf(string text)

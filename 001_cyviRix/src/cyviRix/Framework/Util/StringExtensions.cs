@@ -14,5 +14,13 @@ namespace cyviRix.Framework.Util
                 trailingLength = maxLength;
             return value.Substring(0, maxLength - trailingLength) + value.Substring(value.Length - trailingLength);
         }
+
+        /// <summary>
+        /// The value with every occurrence of text removed; the value itself when text is empty.
+        /// </summary>
+        public static string RemoveCharacters(this string value, string text)
+        {
+            return value == null || string.IsNullOrEmpty(text) ? value : value.Replace(text, string.Empty);
+        }
     }
 }

@@ -25,7 +25,7 @@ namespace cyviRix.Framework.Xml
             return document.Root;
         }
 
-        public static XElement ToXElement(XmlNode node)
+        public static XElement ToXElement(this XmlNode node)
         {
             return XElement.Parse(node.OuterXml);
         }

@@ -36,6 +36,24 @@ namespace cyviRix.Framework.Xml
             return ConvertValue(GetAttributeValue(element, attributeName), defaultValue);
         }
 
+        /// <summary>The attribute's value converted to type, or null when it is missing, empty or can't be converted.</summary>
+        public static object GetAttributeValue(XElement element, Type type, string attributeName)
+        {
+            string text = GetAttributeValue(element, attributeName);
+            if (string.IsNullOrEmpty(text) || type == typeof(string))
+            {
+                return text;
+            }
+            try
+            {
+                return TypeDescriptor.GetConverter(type).ConvertFromInvariantString(text);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         /// <summary>The descendants (and the element itself) whose attribute attributeName has the given value.</summary>
         public static IEnumerable<XElement> GetElementsWithAttribute(this XElement element, string attributeName, string attributeValue)
         {

@@ -17,7 +17,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public PatienteRxEligibility PatienteRxEligibility { get { return GetRelatedObject<PatienteRxEligibility>("PatienteRxEligibilityUid"); } set { SetRelatedObject("PatienteRxEligibilityUid", value); } }
         public Guid PatienteRxEligibilityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string PersonBalanceAll { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal PersonBalanceAll { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
 
         public ListRelationship ResponsiblePartyRelationship { get { return GetRelatedObject<ListRelationship>("ResponsiblePartyRelationshipUid"); } set { SetRelatedObject("ResponsiblePartyRelationshipUid", value); } }

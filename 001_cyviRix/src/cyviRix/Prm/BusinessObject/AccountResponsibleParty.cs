@@ -26,11 +26,12 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsPerson { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime LastStatementDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string OverridePaymentAmount { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal OverridePaymentAmount { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public bool OverrideSufficient { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime? PaymentsLastProcessed { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ReportCaption { get { return GetValue<string>(); } set { SetValue(value); } }
         public int ScheduledPayCardExpirationMonth { get { return GetValue<int>(); } set { SetValue(value); } }
         public int ScheduledPayCardExpirationYear { get { return GetValue<int>(); } set { SetValue(value); } }
         public string ScheduledPayCardholderName { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -8,6 +8,40 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ListCustomNotePrintUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string LoadParametersFromXml { get { return GetValue<string>(); } set { SetValue(value); } }
+
+        /// <summary>
+        /// What a custom note (chart) print includes: the templates per part (uids of ListFormattingTemplate), the
+        /// header and page numbering, the stricken items to include and where attachments go.
+        /// </summary>
+        [Serializable]
+        public class CustomNoteParameters
+        {
+            public string CustomNoteName;
+            public Guid ProviderUid;
+            public Guid headerTemplate;
+            public string pageNumberLocation;
+            public string pageNumberStyle;
+            public bool excludeLogo;
+            public string alternateHeaderRoot;
+            public Guid alternateHeaderUid;
+            public Guid summaryTemplate;
+            public Guid visitTemplate;
+            public Guid visitTemplatesDefinedIn;
+            public Guid appointmentTemplate;
+            public Guid attachmentTemplate;
+            public Guid messageTemplate;
+            public Guid resultsTemplate;
+            public Guid onlyVisitUid;
+            public Guid onlyAppointmentUid;
+            public bool includeStrickenVisits;
+            public bool includeStrickenMessages;
+            public bool includeStrickenAttachments;
+            public bool outputToFile;
+            public bool embedAttachments;
+            public string outputFolder;
+            public bool isEHIExtract;
+            public Guid batchProcessDetailUid;
+        }
     }
 
     public class ListCustomNotePrintFactory : ObjectFactory<ListCustomNotePrint>

@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListGraphicNote : EntityObject
     {
         public Guid ListGraphicNoteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string AttachmentContent { get { return GetValue<string>(); } set { SetValue(value); } }
+        public byte[] AttachmentContent { get { return GetValue<byte[]>(); } set { SetValue(value); } }
     }
 
     public class ListGraphicNoteFactory : ObjectFactory<ListGraphicNote>

@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListProblemStatus : EntityObject
     {
-        public string ActiveStatus { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool ActiveStatus { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DurationTypes DurationType { get { return GetValue<DurationTypes>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ProblemStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

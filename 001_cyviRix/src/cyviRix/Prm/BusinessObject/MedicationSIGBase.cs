@@ -35,7 +35,7 @@ namespace cyviRix.Prm.BusinessObject
         public int FDB_MEDID { get { return GetValue<int>(); } set { SetValue(value); } }
         public int FDB_MNID { get { return GetValue<int>(); } set { SetValue(value); } }
         public int FDB_RMID { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string FDB_RMIDNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int? FDB_RMIDNull { get { return GetValue<int?>("FDB_RMID"); } set { SetValue(value, "FDB_RMID"); } }
         public string FederalDEAClassCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FindSIGQuantityUnitOfMeasure { get { return GetValue<Guid>(); } set { SetValue(value); } }
         /// <summary>The first visit medication of the SIG, null when it has none.</summary>
@@ -57,7 +57,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsSupply { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string LookupSIGQuantityUnitOfMeasure { get { return GetValue<string>(); } set { SetValue(value); } }
-        public int LotNumber { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string LotNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListMedicationCategory MedicationCategory { get { return GetRelatedObject<ListMedicationCategory>("MedicationCategoryUid"); } set { SetRelatedObject("MedicationCategoryUid", value); } }
         public Guid MedicationCategoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public MedicationConsentInfo MedicationConsentInfo { get { return MessageDataXml.Of<MedicationConsentInfo>(this, GetValue<string>()); } }

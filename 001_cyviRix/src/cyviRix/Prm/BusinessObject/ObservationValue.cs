@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ObservationValueUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AbnormalFlagCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string DateTimeValue { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime DateTimeValue { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? DateTimeValueNull { get { return GetValue<DateTime?>("DateTimeValue"); } set { SetValue(value, "DateTimeValue"); } }
         public Guid EnteredByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string GetAbnormalFlag { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -18,7 +18,7 @@ namespace cyviRix.Prm.BusinessObject
         public string MeasurementUnits { get { return GetValue<string>(); } set { SetValue(value); } }
         public decimal MetricValue1 { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public decimal? MetricValue1Null { get { return GetValue<decimal?>("MetricValue1"); } set { SetValue(value, "MetricValue1"); } }
-        public decimal? MetricValue2 { get { return GetValue<decimal?>(); } set { SetValue(value); } }
+        public decimal MetricValue2 { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public decimal? MetricValue2Null { get { return GetValue<decimal?>("MetricValue2"); } set { SetValue(value, "MetricValue2"); } }
         public string Modifier1Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid Modifier1Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }

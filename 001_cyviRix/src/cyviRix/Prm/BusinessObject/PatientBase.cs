@@ -28,7 +28,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PrimaryConditionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Provider Provider { get { return GetRelatedObject<Provider>("ProviderUid"); } set { SetRelatedObject("ProviderUid", value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string RelPatientConditionPatient { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelPatientCondition> RelPatientConditionPatient { get { return GetRelatedObjects<RelPatientCondition>("PatientUid"); } }
         public IEntityObjectList<RelPatientMedication> RelPatientMedicationPatient { get { return GetRelatedObjects<RelPatientMedication>("PatientUid"); } }
         public IEntityObjectList<RelPatientProgram> RelPatientProgramPatient { get { return GetRelatedObjects<RelPatientProgram>("PatientUid"); } }
         public string ReportCaption { get { return GetValue<string>(); } set { SetValue(value); } }

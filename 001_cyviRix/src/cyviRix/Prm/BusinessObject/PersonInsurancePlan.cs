@@ -8,9 +8,9 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid PersonInsurancePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AuthorizeAssignment { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string CopayOther { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string CopayPrimary { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string CopaySpecialist { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal CopayOther { get { return GetValue<decimal>(); } set { SetValue(value); } }
+        public decimal CopayPrimary { get { return GetValue<decimal>(); } set { SetValue(value); } }
+        public decimal CopaySpecialist { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public InsurancePlan InsurancePlan { get { return GetRelatedObject<InsurancePlan>("InsurancePlanUid"); } set { SetRelatedObject("InsurancePlanUid", value); } }
         public string InsurancePlanName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }

@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class RawAttachment : EntityObject
     {
         public byte[] AttachmentContent { get { return GetValue<byte[]>(); } set { SetValue(value); } }
-        public string InkImage { get { return GetValue<string>(); } set { SetValue(value); } }
+        public byte[] InkImage { get { return GetValue<byte[]>(); } set { SetValue(value); } }
         public Attachment Attachment { get { return GetRelatedObject<Attachment>("AttachmentUid"); } set { SetRelatedObject("AttachmentUid", value); } }
     }
 

@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelAttachmentGroup : EntityObject
     {
-        public string AccountResponsibleParty { get { return GetValue<string>(); } set { SetValue(value); } }
+        public AccountResponsibleParty AccountResponsibleParty { get { return GetRelatedObject<AccountResponsibleParty>("AccountResponsiblePartyUid"); } set { SetRelatedObject("AccountResponsiblePartyUid", value); } }
         public Guid AccountResponsiblePartyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid AttachmentGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -11,8 +11,8 @@ namespace cyviRix.Prm.BusinessObject
         public string LastName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string MedicalRecordNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public string MiddleName { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string OldestSuperbillDateEnteredCollections { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string PersonBalance { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime OldestSuperbillDateEnteredCollections { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public decimal PersonBalance { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public string Prefix { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Suffix { get { return GetValue<string>(); } set { SetValue(value); } }
     }

@@ -12,10 +12,10 @@ namespace cyviRix.Prm.BusinessObject
         public string MedicalRecordNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public string MiddleName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Prefix { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ServiceDateEnd { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ServiceDateStart { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime ServiceDateEnd { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime ServiceDateStart { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string Suffix { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string SuperbillBalance { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal SuperbillBalance { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public decimal? SuperbillBalanceNull { get { return GetValue<decimal?>("SuperbillBalance"); } set { SetValue(value, "SuperbillBalance"); } }
     }
 

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
+
 namespace AppService.Core.Models.CarePlan
 {
     public class CarePlanDto
     {
-        public object Goals { get; set; }
-        public object HealthConcerns { get; set; }
-        public object Interventions { get; set; }
+        public List<GoalDto> Goals { get; set; }
+        public List<HealthConcernDto> HealthConcerns { get; set; }
+        public List<InterventionDto> Interventions { get; set; }
     }
 }

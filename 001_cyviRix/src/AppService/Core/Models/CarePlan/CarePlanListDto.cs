@@ -1,7 +1,9 @@
+using System.Collections.Generic;
+
 namespace AppService.Core.Models.CarePlan
 {
     public class CarePlanListDto
     {
-        public object CarePlans { get; set; }
+        public List<CarePlanListItemDto> CarePlans { get; set; }
     }
 }

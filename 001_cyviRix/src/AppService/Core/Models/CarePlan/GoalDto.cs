@@ -24,7 +24,7 @@ namespace AppService.Core.Models.CarePlan
         public string QuestionUid { get; set; }
         public string ReasonForDelete { get; set; }
         public List<Guid> RelatedHealthConcernGroupingUids { get; set; }
-        public object Reviews { get; set; }
+        public List<GoalReviewDto> Reviews { get; set; }
         public TimeFrameTypeDto StartDateTimeFrame { get; set; }
         public GoalObservationValueDto Values { get; set; }
         public DateTime? VisitDate { get; set; }

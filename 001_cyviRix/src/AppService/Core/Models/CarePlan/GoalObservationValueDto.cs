@@ -4,7 +4,7 @@ namespace AppService.Core.Models.CarePlan
     {
         public string GoalValue { get; set; }
         public cyviRix.Prm.BusinessObject.PatientCP_GoalHistoryBase.Operators Operator { get; set; }
-        public string Value1 { get; set; }
-        public string Value2 { get; set; }
+        public double? Value1 { get; set; }
+        public double? Value2 { get; set; }
     }
 }

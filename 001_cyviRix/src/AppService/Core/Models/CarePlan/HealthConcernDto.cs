@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.CarePlan
 {
@@ -14,7 +15,7 @@ namespace AppService.Core.Models.CarePlan
         public Guid PatientUid { get; set; }
         public string ReasonForDelete { get; set; }
         public object RelatedPatientHistory { get; set; }
-        public object RelatedPatientProblemDiagnoses { get; set; }
+        public List<PatientProblemDiagnosisItemDto> RelatedPatientProblemDiagnoses { get; set; }
         public Guid StatusUid { get; set; }
         public Guid TableId { get; set; }
         public string TableName { get; set; }

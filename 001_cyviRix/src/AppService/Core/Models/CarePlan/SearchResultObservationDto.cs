@@ -6,6 +6,7 @@ namespace AppService.Core.Models.CarePlan
     {
         public Guid ControlTypeUid { get; set; }
         public bool IsBloodpressure { get; set; }
+        public string UnitOfMeasure { get; set; }
         public Guid ObservationItemUid { get; set; }
     }
 }

@@ -23,5 +23,15 @@ namespace AppService.Frameworks.Core.Extensions
         /// A null or unset NeoDate becomes null.
         /// </summary>
         public static DateTime? AsNullable(this Neo.Core.NeoDate value) => Neo.Core.NeoDate.IsNullOrEmpty(value) ? (DateTime?)null : value.Value;
+
+        /// <summary>
+        /// The date as DateTime.ToShortDateString writes it; empty when there is none.
+        /// </summary>
+        public static string ToShortDateString(this DateTime? value) => value.HasValue ? value.Value.ToShortDateString() : string.Empty;
+
+        /// <summary>
+        /// The time as DateTime.ToShortTimeString writes it; empty when there is none.
+        /// </summary>
+        public static string ToShortTimeString(this DateTime? value) => value.HasValue ? value.Value.ToShortTimeString() : string.Empty;
     }
 }

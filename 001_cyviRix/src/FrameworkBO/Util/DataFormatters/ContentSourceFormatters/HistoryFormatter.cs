@@ -1,8 +1,5 @@
 using cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceFormatters.Comparers;
-using cyviRix.FrameworkBO.FormattingTemplates.Utilities;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.Common;
-using cyviRix.Prm.Util;
 using log4net;
 using Neo.Core;
 using System;

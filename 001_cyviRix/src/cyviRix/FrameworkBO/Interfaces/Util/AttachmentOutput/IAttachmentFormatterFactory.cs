@@ -43,8 +43,8 @@ namespace cyviRix.FrameworkBO.Interfaces.Util.AttachmentOutput
         /// <summary>
         /// The byte-array and string overloads load content of the given string stream type.
         /// </summary>
-        AttachmentOutputFormatting CreateForNonPdf(NameValueCollection headerAndFooterData, byte[] attachmentContent, StringStreamType stringStreamType, BinaryStreamType? endStreamType);
+        AttachmentOutputFormatting CreateForNonPdf(NameValueCollection headerAndFooterData, byte[] attachmentContent, StringStreamType stringStreamType, BinaryStreamType? endStreamType = null);
 
-        AttachmentOutputFormatting CreateForNonPdf(NameValueCollection headerAndFooterData, string buffer, StringStreamType stringStreamType, BinaryStreamType? endStreamType);
+        AttachmentOutputFormatting CreateForNonPdf(NameValueCollection headerAndFooterData, string buffer, StringStreamType stringStreamType, BinaryStreamType? endStreamType = null);
     }
 }
