@@ -1,4 +1,4 @@
-namespace FrameworkBO.MobileModels.Common
+namespace AppService.Core.Models.Common
 {
     /// <summary>
     /// Postal address. Address2 holds a second street line and may be empty.

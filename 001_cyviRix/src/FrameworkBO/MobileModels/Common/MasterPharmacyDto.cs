@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.MobileModels.Common
+namespace AppService.Core.Models.Common
 {
     /// <summary>
     /// Master pharmacy record with its clearinghouse settings, address and contact numbers.
@@ -72,5 +72,8 @@ namespace FrameworkBO.MobileModels.Common
         public PhoneNumberDto Phone3 { get; set; }
 
         public string Email { get; set; }
+        public string CrossStreet { get; set; }
+        public bool IsMailOrder { get; set; }
+        public int SigDirectionsMaxLength { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.MobileModels.Common
+namespace AppService.Core.Models.Common
 {
     /// <summary>
     /// Clearinghouse that routes prescriptions to a pharmacy.

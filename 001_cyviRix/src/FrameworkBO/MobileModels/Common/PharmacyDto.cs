@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.MobileModels.Common
+namespace AppService.Core.Models.Common
 {
     /// <summary>
     /// Pharmacy as offered for a prescription. The master record holds the shared details.
@@ -31,5 +31,6 @@ namespace FrameworkBO.MobileModels.Common
         /// </summary>
         /// <value><c> true </c> if inactive; otherwise, <c> false </c>.</value>
         public bool Inactive { get; set; }
+        public bool IsMailOrder { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.MobileModels.Common
+namespace AppService.Core.Models.Common
 {
     /// <summary>
     /// Phone number with its type given both by name and by id.

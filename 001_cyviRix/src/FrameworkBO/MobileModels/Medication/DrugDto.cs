@@ -1,7 +1,7 @@
 using cyviRix.Prm.BusinessObject;
 using System;
 
-namespace FrameworkBO.MobileModels.Medication
+namespace AppService.Core.Models.Surescripts.Medication
 {
     /// <summary>
     /// Drug details shared by the formulary and pricing results. The nullable ids stay null when

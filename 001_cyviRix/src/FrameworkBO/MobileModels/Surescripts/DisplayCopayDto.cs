@@ -1,4 +1,4 @@
-namespace FrameworkBO.MobileModels.Surescripts
+namespace AppService.Core.Models.Surescripts
 {
     /// <summary>
     /// One copay line shown to the user, in short and full forms, per pharmacy.

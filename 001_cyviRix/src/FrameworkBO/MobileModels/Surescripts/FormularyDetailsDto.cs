@@ -1,6 +1,6 @@
-using FrameworkBO.MobileModels.Surescripts.PMBC;
+using AppService.Core.Models.Surescripts.PMBC;
 
-namespace FrameworkBO.MobileModels.Surescripts
+namespace AppService.Core.Models.Surescripts
 {
     /// <summary>
     /// Holds both formulary results, pricing and coverage, and the RFS formulary. Either one may be

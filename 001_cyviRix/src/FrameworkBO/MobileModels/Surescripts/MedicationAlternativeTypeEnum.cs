@@ -1,4 +1,4 @@
-namespace FrameworkBO.MobileModels.Surescripts
+namespace AppService.Core.Models.Surescripts
 {
     /// <summary>
     /// Role of a medication among the choices offered.

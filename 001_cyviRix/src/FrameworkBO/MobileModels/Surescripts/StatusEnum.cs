@@ -1,4 +1,4 @@
-namespace FrameworkBO.MobileModels.Surescripts
+namespace AppService.Core.Models.Surescripts
 {
     /// <summary>
     /// Lowercase member names are kept as they stand.

@@ -1,4 +1,4 @@
-namespace FrameworkBO.MobileModels.Surescripts
+namespace AppService.Core.Models.Surescripts
 {
     /// <summary>
     /// Transmission outcome for a request. RequestError and DenyStatus describe failed or denied

@@ -163,7 +163,7 @@ namespace FrameworkBO.Util.DiagnosisOne
         {
             List<XmlDocument> retVal = new List<XmlDocument>();
 
-            using (ZipFile zipFile = ZipFile.Read(zipped))
+            using (ZipFile zipFile = ZipFile.Read(new MemoryStream(zipped)))
             {
                 foreach (ZipEntry entry in zipFile)
                 {

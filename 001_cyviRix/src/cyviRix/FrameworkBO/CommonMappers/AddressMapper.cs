@@ -1,5 +1,4 @@
 using AppService.Core.Models.Common;
-using FrameworkBO.MobileModels.Common;
 using AutoMapper;
 using cyviRix.Prm.BusinessObject;
 

@@ -1,6 +1,5 @@
 using AutoMapper;
 using AppService.Core.Models.Common;
-using FrameworkBO.MobileModels.Common;
 using cyviRix.Prm.BusinessObject;
 
 using AppService.Frameworks.Core.Extensions;

@@ -28,6 +28,12 @@ namespace cyviRix.FrameworkBO.Rx
             _prescribeService = prescribeService;
         }
 
+        /// <summary>The service as the e-prescribing utility creates it, from the sig writer only.</summary>
+        public RxDiscontinueCancelService(ISigwriterService sigwriterService)
+            : this(new FNC.DrugCommonUtility(), sigwriterService, new Services.NCPDP.PrescribeService())
+        {
+        }
+
         public string FormatPatientMedicationDescription(RelPatientMedication relPatientMedication)
         {
             var description = _drugCommonUtility.GetMedicationInstruction(relPatientMedication.MedicationSIG, 0, true);

@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public bool ChangeDetected { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string TableModelType { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int TableModelType { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
     public class EDDTableRequestFactory : ObjectFactory<EDDTableRequest>

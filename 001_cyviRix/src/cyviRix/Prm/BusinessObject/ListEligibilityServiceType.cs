@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ListEligibilityServiceTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Copay { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public ListEligibilityStatus EligibilityStatus { get { return GetRelatedObject<ListEligibilityStatus>("EligibilityStatusUid"); } set { SetRelatedObject("EligibilityStatusUid", value); } }
+        public bool EligibilityStatus { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool OtherCopay { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool SpecialtyCopay { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -6,7 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListMedicationFrequency : EntityObject
     {
-        public string Description { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>The SNOMED description of the frequency's concept (SnomedConceptID); null when it has none.</summary>
+        public MasterSnomedDescription Description { get { return string.IsNullOrEmpty(SnomedConceptID) ? null : new MasterSnomedDescriptionFactory(Context).FindFirst("conceptId = {0}", SnomedConceptID); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public string DosesPerDay { get { return GetValue<string>(); } set { SetValue(value); } }
         public int? DosesPerDayNull { get { return GetValue<int?>("DosesPerDay"); } set { SetValue(value, "DosesPerDay"); } }

@@ -8,6 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MasterSnomedDescriptionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid DescriptionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string conceptId { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string term { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class MasterSnomedDescriptionFactory : ObjectFactory<MasterSnomedDescription>

@@ -37,7 +37,7 @@ namespace cyviRix.Prm.BusinessObject
         {
             if (DiscontinueReasonUid != Guid.Empty && (IsDBNullValue("DiscontinueRecordDate") || DiscontinueRecordDate.Date <= asOfDate.Date))
                 return DiscontinueReasonUid == SystemGuid.DiscontinueReason_Refilled ? MedicationStatus.Refill : MedicationStatus.Discontinued;
-            DateTime start = IsDBNullValue("OverallStartDate") ? DateTime.MinValue : OverallStartDate, stop = IsDBNullValue("OverallStopDate") ? DateTime.MinValue : OverallStopDate;
+            DateTime start = IsDBNullValue("OverallStartDate") ? DateTime.MinValue : (DateTime)OverallStartDate, stop = IsDBNullValue("OverallStopDate") ? DateTime.MinValue : OverallStopDate;
             if (start == DateTime.MinValue || stop == DateTime.MinValue)
                 GetOverallStartStopDates(ref start, ref stop);
             if (start != DateTime.MinValue && start.Date > asOfDate.Date)
@@ -59,7 +59,7 @@ namespace cyviRix.Prm.BusinessObject
             double quantity;
             if (!double.TryParse(DetailQuantity, NumberStyles.Float, CultureInfo.InvariantCulture, out quantity))
                 return 0;
-            double days = (OverallStopDate - OverallStartDate).TotalDays;
+            double days = (OverallStopDate - (DateTime)OverallStartDate).TotalDays;
             if (days <= 0 || DateTime.Today <= OverallStartDate)
                 return quantity;
             double left = (OverallStopDate - DateTime.Today).TotalDays / days;
@@ -77,6 +77,53 @@ namespace cyviRix.Prm.BusinessObject
         public static void PreloadHazardousDrug(Patient patient)
         {
             patient.Context.FetchEntityList("LoadPatientHazardousDrug", "@p_PatientUid", patient.PatientUid);
+        }
+
+        /// <summary>NCPDP DEA schedule codes (NCI Thesaurus) of schedules I to V.</summary>
+        private static readonly string[] DeaScheduleCodes = { "C48672", "C48675", "C48676", "C48677", "C48679" };
+        private static readonly string[] ScheduleNumerals = { "I", "II", "III", "IV", "V" };
+
+        /// <summary>
+        /// The schedule number (1-5) of a DEA schedule given as its NCPDP code (C48675), its term (Schedule II) or its
+        /// number or numeral (2, CII, C-II); 0 when it names no schedule.
+        /// </summary>
+        public static int Code2ScheduleNumber(string code)
+        {
+            if (string.IsNullOrWhiteSpace(code))
+                return 0;
+            string value = code.Trim().ToUpperInvariant();
+            int index = Array.IndexOf(DeaScheduleCodes, value);
+            if (index >= 0)
+                return index + 1;
+            if (value.StartsWith("SCHEDULE "))
+                value = value.Substring(9).Trim();
+            else if (value.StartsWith("C-") || (value.StartsWith("C") && value.Length > 1 && "IV12345".IndexOf(value[1]) >= 0))
+                value = value.Substring(value[1] == '-' ? 2 : 1);
+            int number;
+            if (int.TryParse(value, out number))
+                return number >= 1 && number <= 5 ? number : 0;
+            return Array.IndexOf(ScheduleNumerals, value) + 1;
+        }
+
+        /// <summary>The NCPDP DEA schedule code of a controlled schedule tag (2, CII, C48675, ...); empty when the tag names no schedule.</summary>
+        public static string ScheduleTag2Code(string scheduleTag)
+        {
+            int number = Code2ScheduleNumber(scheduleTag);
+            return number == 0 ? string.Empty : DeaScheduleCodes[number - 1];
+        }
+
+        /// <summary>
+        /// The SIG quantity unit of measure for a dose form: the unit whose name or prescription text is the dose form
+        /// (Guid.Empty when none is). <paramref name="errorLevel"/> is 0 when a unit was found, 1 otherwise, and
+        /// <paramref name="unitOfMeasureUid"/> gets the unit found. The drug's own dose-form data (by MedId) is in SQL Server.
+        /// </summary>
+        public static Guid FindSIGQuantityUnitOfMeasure(ObjectContext context, string doseForm, int medId, ref int errorLevel, ref Guid unitOfMeasureUid)
+        {
+            ListSIGQuantityUnitOfMeasure unit = string.IsNullOrEmpty(doseForm) ? null
+                : new ListSIGQuantityUnitOfMeasureFactory(context).FindFirst("Name = {0} or PrescriptionText = {0}", doseForm);
+            errorLevel = unit == null ? 1 : 0;
+            unitOfMeasureUid = unit == null ? Guid.Empty : unit.SIGQuantityUnitOfMeasureUid;
+            return unitOfMeasureUid;
         }
 
         /// <summary>After the SIGs were loaded into the context: later finds of MedicationSIG are answered from it.</summary>

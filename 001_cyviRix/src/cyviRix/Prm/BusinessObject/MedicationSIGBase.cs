@@ -12,7 +12,6 @@ namespace cyviRix.Prm.BusinessObject
         public string AllSIGDetail { get { return GetValue<string>(); } set { SetValue(value); } }
         public string AuthorCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool BrandMedicallyNecessary { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public int Code2ScheduleNumber { get { return GetValue<int>(); } set { SetValue(value); } }
         public string ControlledScheduleTag { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid CreatedBy { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime CreatedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
@@ -37,7 +36,6 @@ namespace cyviRix.Prm.BusinessObject
         public int FDB_RMID { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? FDB_RMIDNull { get { return GetValue<int?>("FDB_RMID"); } set { SetValue(value, "FDB_RMID"); } }
         public string FederalDEAClassCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Guid FindSIGQuantityUnitOfMeasure { get { return GetValue<Guid>(); } set { SetValue(value); } }
         /// <summary>The first visit medication of the SIG, null when it has none.</summary>
         public RelVisitMedication FirstRelVisitMedication { get { return Row == null ? null : RelVisitMedicationMedicationSIG.FirstOrDefault(); } }
         public string FullTextSIG { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -71,7 +69,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid MedicationSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string NDC { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public DateTime OverallStartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public NeoDate OverallStartDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public DateTime OverallStopDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public PatienteRxEligibility PatienteRxEligibility { get { return GetRelatedObject<PatienteRxEligibility>("PatienteRxEligibilityUid"); } set { SetRelatedObject("PatienteRxEligibilityUid", value); } }
         public Guid PatienteRxEligibilityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -88,8 +86,8 @@ namespace cyviRix.Prm.BusinessObject
         public string RXNORMCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public string RXNORMQualifier { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ReasonForOverrideScreening { get { return GetValue<string>(); } set { SetValue(value); } }
-        public int RefillQuantity { get { return GetValue<int>(); } set { SetValue(value); } }
-        public int? RefillQuantityNull { get { return GetValue<int?>("RefillQuantity"); } set { SetValue(value, "RefillQuantity"); } }
+        public short RefillQuantity { get { return GetValue<short>(); } set { SetValue(value); } }
+        public short? RefillQuantityNull { get { return GetValue<short?>("RefillQuantity"); } set { SetValue(value, "RefillQuantity"); } }
         public IEntityObjectList<RelMedicationDiagnosis> RelMedicationDiagnosisMedicationSIG { get { return GetRelatedObjects<RelMedicationDiagnosis>("MedicationSIGUid"); } }
         public IEntityObjectList<RelMedicationProblem> RelMedicationProblemMedicationSIG { get { return GetRelatedObjects<RelMedicationProblem>("MedicationSIGUid"); } }
         public IEntityObjectList<RelPatientMedication> RelPatientMedicationMedicationSIG { get { return GetRelatedObjects<RelPatientMedication>("MedicationSIGUid"); } }
@@ -99,7 +97,6 @@ namespace cyviRix.Prm.BusinessObject
         public ListSIGQuantityUnitOfMeasure SIGQuantityUnitOfMeasure { get { return GetRelatedObject<ListSIGQuantityUnitOfMeasure>("SIGQuantityUnitOfMeasureUid"); } set { SetRelatedObject("SIGQuantityUnitOfMeasureUid", value); } }
         public Guid SIGQuantityUnitOfMeasureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ScheduleEPCS { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ScheduleTag2Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Strength { get { return GetValue<string>(); } set { SetValue(value); } }
         public string StrengthUnits { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid SupervisingProviderDirectoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -45,10 +45,10 @@ namespace cyviRix.Prm.BusinessObject
             {
                 get
                 {
-                    List<RxMedication> requested = Request?.MedicationRequested;
-                    if (requested == null || requested.Count == 0) return null;
+                    RxMedication[] requested = Request?.MedicationRequested;
+                    if (requested == null || requested.Length == 0) return null;
                     int index = AcceptChangeRequestIndex ?? 0;
-                    return index >= 0 && index < requested.Count ? requested[index] : requested[0];
+                    return index >= 0 && index < requested.Length ? requested[index] : requested[0];
                 }
             }
 

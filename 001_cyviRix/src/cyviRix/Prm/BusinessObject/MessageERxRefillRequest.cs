@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using Neo.Core;
 using Neo.Framework;
 
@@ -16,15 +17,16 @@ namespace cyviRix.Prm.BusinessObject
         public Message Message { get { return GetRelatedObject<Message>("MessageUid"); } set { SetRelatedObject("MessageUid", value); } }
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string MessageXML { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string PatientElement { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>The Patient element of the pharmacy's request (MessageXML); null when it has none.</summary>
+        public XmlNode PatientElement { get { if (string.IsNullOrEmpty(MessageXML)) return null; var doc = new XmlDocument(); doc.LoadXml(MessageXML); return doc.SelectSingleNode("//*[local-name()='Patient']"); } }
         public string PrescriberOrderNumberFromXML { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RefillQuantity { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int RefillQuantity { get { return GetValue<int>(); } set { SetValue(value); } }
         public int RefillQuantityFromXML { get { return GetValue<int>(); } set { SetValue(value); } }
         public RelVisitMedication RelVisitMedication { get { return GetRelatedObject<RelVisitMedication>("RelVisitMedicationUid"); } set { SetRelatedObject("RelVisitMedicationUid", value); } }
         public Guid RelVisitMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RespondingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ResponseComment { get { return GetValue<string>(); } set { SetValue(value); } }
-        public int RxReferenceNumber { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string RxReferenceNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public eRxInbound eRxInbound { get { return GetRelatedObject<eRxInbound>("eRxInboundUid"); } set { SetRelatedObject("eRxInboundUid", value); } }

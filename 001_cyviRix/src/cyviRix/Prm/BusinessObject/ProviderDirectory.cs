@@ -17,6 +17,12 @@ namespace cyviRix.Prm.BusinessObject
             return (organization == null ? null : factory.FindFirst("ProviderUid = {0} and OrganizationID = {1} and Inactive = 0", provider.PersonUid, organization.OrganizationID))
                 ?? factory.FindFirst("ProviderUid = {0} and Inactive = 0", provider.PersonUid);
         }
+
+        /// <summary>True when the practice prescribes through the provider directory: it holds an active entry.</summary>
+        public static bool IsProviderDirectoryEnabled(ObjectContext context)
+        {
+            return new ProviderDirectoryFactory(context).FindFirst("Inactive = 0") != null;
+        }
     }
 
     public class ProviderDirectoryFactory : ObjectFactory<ProviderDirectory>

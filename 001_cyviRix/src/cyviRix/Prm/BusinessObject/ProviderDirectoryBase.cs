@@ -8,8 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ProviderDirectoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AccountID { get { return GetValue<string>(); } set { SetValue(value); } }
-        public DateTime ActiveEndTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public DateTime ActiveStartTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string ActiveEndTime { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ActiveStartTime { get { return GetValue<string>(); } set { SetValue(value); } }
         public Address Address { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public string BackupPortalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CertificateToPrescribe { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -34,7 +34,6 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsEPAEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsEPCSEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsNewRxEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool IsProviderDirectoryEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsRefillRxEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsSPIValid { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string LastName { get { return GetValue<string>(); } set { SetValue(value); } }

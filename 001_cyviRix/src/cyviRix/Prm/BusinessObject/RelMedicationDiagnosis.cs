@@ -18,7 +18,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsDetached { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string MetaData { get { return GetValue<string>(); } set { SetValue(value); } }
+        public static class MetaData { public const string DiagnosisCode = "DiagnosisCode"; public const string DiagnosisCodeType = "DiagnosisCodeType"; public const string Description = "Description"; }
         public Guid RelMedicationDiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static class DatabaseMetaData { public const string DbTableName = "RelMedicationDiagnosis"; public const string RelMedicationDiagnosisUid = "RelMedicationDiagnosisUid"; public const string DiagnosisCode9 = "DiagnosisCode9"; public const string Inactive = "Inactive"; public const string IsDelete = "IsDelete"; }
         public ListDiagnosis Diagnosis { get { return GetRelatedObject<ListDiagnosis>("DiagnosisUid"); } set { SetRelatedObject("DiagnosisUid", value); } }

@@ -13,7 +13,8 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PersonContactUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public enum Inactives { ActiveIsPortal = 0, Inactive = 1, PatientIsAdult = 2, N = 3 }
-        public Patient Patient { get { return GetRelatedObject<Patient>("PatientUid"); } set { SetRelatedObject("PatientUid", value); } }
+        /// <summary>The patient's person (PatientUid holds the patient's PersonUid).</summary>
+        public Person Patient { get { return GetRelatedObject<Person>("PatientUid"); } set { SetRelatedObject("PatientUid", value); } }
     }
 
     public class RelPatientPersonWebFactory : ObjectFactory<RelPatientPersonWeb>

@@ -6,7 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewAccountPersonInsurancePlan : EntityObject
     {
-        public string AccountInsurance { get { return GetValue<string>(); } set { SetValue(value); } }
+        public AccountInsurance AccountInsurance { get { return GetRelatedObject<AccountInsurance>("AccountInsuranceUid"); } set { SetRelatedObject("AccountInsuranceUid", value); } }
+        public Guid AccountInsuranceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string PayerName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PlanAddress1 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PlanCity { get { return GetValue<string>(); } set { SetValue(value); } }

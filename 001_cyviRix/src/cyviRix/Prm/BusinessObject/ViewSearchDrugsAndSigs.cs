@@ -21,7 +21,7 @@ namespace cyviRix.Prm.BusinessObject
         public string GenericDescDisplay { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GenericDispensableUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string GenericDrugName { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string GenericId { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int GenericId { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? GenericIdNull { get { return GetValue<int?>("GenericId"); } set { SetValue(value, "GenericId"); } }
         public int? GenericMnIdNull { get { return GetValue<int?>("GenericMnId"); } set { SetValue(value, "GenericMnId"); } }
         public string GenericNdc { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -37,7 +37,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PKUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ProviderDefaultSIGName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid RelPatientMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string RmId { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int RmId { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? RmIdNull { get { return GetValue<int?>("RmId"); } set { SetValue(value, "RmId"); } }
         public string Route { get { return GetValue<string>(); } set { SetValue(value); } }
         public string RxNormCode { get { return GetValue<string>(); } set { SetValue(value); } }

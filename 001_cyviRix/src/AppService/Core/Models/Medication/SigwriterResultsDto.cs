@@ -36,9 +36,9 @@ namespace AppService.Core.Models.Medication
             public string PostFrequencyText { get; set; }
             public string PostPrnText { get; set; }
             public string PostRouteText { get; set; }
-            public DateTime StartDate { get; set; }
+            public DateTime? StartDate { get; set; }
             public string StartText { get; set; }
-            public DateTime StopDate { get; set; }
+            public DateTime? StopDate { get; set; }
             public string TotalQuantity { get; set; }
         }
 
@@ -68,7 +68,7 @@ namespace AppService.Core.Models.Medication
         public Guid MedicationSigUid { get; set; }
         public MedicationSiteDto MedicationSite { get; set; }
         public PatienteRxElgibilityDto PatienteRxEligibility { get; set; }
-        public VisitMedicationItem.PharmacyItem Pharmacy { get; set; }
+        public PharmacyDto Pharmacy { get; set; }
         public ProviderDto Prescriber { get; set; }
         public Guid PreviousMedicationSigUid { get; set; }
         public MedicationPrnReasonDto PrnReason { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using AppService.Core.Models.Security;
 
 namespace AppService.Core.Models.Users
@@ -20,7 +21,7 @@ namespace AppService.Core.Models.Users
         public string DeviceId { get; set; }
         public string DeviceInformation { get; set; }
         public string Email { get; set; }
-        public string[] Features { get; set; }
+        public IList<string> Features { get; set; }
         public bool IsPRMUser { get; set; }
         public bool IsReplicationDatabase { get; set; }
         public TokenType TokenType { get; set; }

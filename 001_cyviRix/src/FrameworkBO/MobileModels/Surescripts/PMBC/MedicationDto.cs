@@ -1,6 +1,6 @@
-using FrameworkBO.MobileModels.Medication;
+using AppService.Core.Models.Surescripts.Medication;
 
-namespace FrameworkBO.MobileModels.Surescripts.PMBC
+namespace AppService.Core.Models.Surescripts.PMBC
 {
     /// <summary>
     /// One pricing and benefit entry for a drug. Dates and quantities are strings as received and

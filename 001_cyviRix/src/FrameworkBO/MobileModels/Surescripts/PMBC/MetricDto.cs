@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.MobileModels.Surescripts.PMBC
+namespace AppService.Core.Models.Surescripts.PMBC
 {
     /// <summary>
     /// Timing and identifiers for one pricing and benefit request, used for metrics. Nullable flags

@@ -1,6 +1,6 @@
-using FrameworkBO.MobileModels.Common;
+using AppService.Core.Models.Common;
 
-namespace FrameworkBO.MobileModels.Surescripts.PMBC
+namespace AppService.Core.Models.Surescripts.PMBC
 {
     /// <summary>
     /// Price and coverage at one pharmacy. Amounts are strings as received and are not parsed.

@@ -1,6 +1,6 @@
-using FrameworkBO.MobileModels.Surescripts.RFS;
+using AppService.Core.Models.Surescripts.RFS;
 
-namespace FrameworkBO.MobileModels.Surescripts.PMBC
+namespace AppService.Core.Models.Surescripts.PMBC
 {
     /// <summary>
     /// Pricing and benefit reply. It reuses the RFS status and transmit types and has its own

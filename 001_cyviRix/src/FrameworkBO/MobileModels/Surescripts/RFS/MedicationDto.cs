@@ -1,6 +1,6 @@
-using FrameworkBO.MobileModels.Medication;
+using AppService.Core.Models.Surescripts.Medication;
 
-namespace FrameworkBO.MobileModels.Surescripts.RFS
+namespace AppService.Core.Models.Surescripts.RFS
 {
     /// <summary>
     /// One RFS formulary entry for the prescribed drug or one of its alternatives, with status,

@@ -1,6 +1,6 @@
 using System;
 
-namespace FrameworkBO.MobileModels.Surescripts.RFS
+namespace AppService.Core.Models.Surescripts.RFS
 {
     /// <summary>
     /// Represents metric details, e.g. response time, etc...

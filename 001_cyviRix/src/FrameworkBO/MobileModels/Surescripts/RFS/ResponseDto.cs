@@ -1,4 +1,4 @@
-namespace FrameworkBO.MobileModels.Surescripts.RFS
+namespace AppService.Core.Models.Surescripts.RFS
 {
     /// <summary>
     /// RFS formulary reply. Medications may include both the prescribed drug and its alternatives,

@@ -1,9 +1,11 @@
+using System;
+
 namespace AppService.Core.Models.Lists.Medications
 {
     public class MedicationPrnReasonDto
     {
         public string ExternalID { get; set; }
-        public string Id { get; set; }
+        public Guid? Id { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
         public string SnomedConceptId { get; set; }

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using FrameworkBO.MobileModels.Surescripts;
-using FrameworkBO.MobileModels.Surescripts.RFS;
+using AppService.Core.Models.Surescripts;
+using AppService.Core.Models.Surescripts.RFS;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Interfaces;

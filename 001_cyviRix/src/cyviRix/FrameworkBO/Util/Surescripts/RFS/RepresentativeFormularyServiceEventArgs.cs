@@ -1,5 +1,5 @@
 using System;
-using FrameworkBO.MobileModels.Surescripts;
+using AppService.Core.Models.Surescripts;
 
 namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 {

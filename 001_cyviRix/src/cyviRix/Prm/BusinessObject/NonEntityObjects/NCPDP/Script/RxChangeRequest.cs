@@ -15,7 +15,7 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script
         public RxProvider Supervisor { get; set; }
         public RxMedication MedicationPrescribed { get; set; }
         public RxMedication MedicationDispensed { get; set; }
-        public List<RxMedication> MedicationRequested { get; set; } = new List<RxMedication>();
+        public RxMedication[] MedicationRequested { get; set; }
 
         public string GetChangeRequestType()
         {

@@ -20,7 +20,8 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script
         /// <summary>NCPDP (NCI) code of the quantity unit of measure.</summary>
         public string QuantityUnitOfMeasure { get; set; }
         public string DaysSupply { get; set; }
-        public string NumberOfRefills { get; set; }
+        /// <summary>The number of refills; the first value is the one read.</summary>
+        public string[] NumberOfRefills { get; set; }
         /// <summary>The refills the pharmacy asks for (renewal requests).</summary>
         public string[] PharmacyRequestedRefills { get; set; }
         /// <summary>The RxNorm code of the drug, when the message gives one.</summary>
@@ -45,16 +46,16 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script
         public string GetDEASchedule() { return RxMessageCodes.NCPDP_DEASchedule(DEASchedule); }
         public bool GetDispenseAsWritten() { return Substitutions == "1"; }
 
-        public int? GetDaysSupply()
+        public short? GetDaysSupply()
         {
             decimal days;
-            return decimal.TryParse(DaysSupply, out days) ? (int?)days : null;
+            return decimal.TryParse(DaysSupply, out days) ? (short?)days : null;
         }
 
         public short? GetRefillQuantity()
         {
             short refills;
-            return short.TryParse(NumberOfRefills, out refills) ? (short?)refills : null;
+            return short.TryParse(NumberOfRefills?.FirstOrDefault(), out refills) ? (short?)refills : null;
         }
 
         /// <summary>The FDB MEDID of the medication's NDC, or null when the NDC is unknown.</summary>
