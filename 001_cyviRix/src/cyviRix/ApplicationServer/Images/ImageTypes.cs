@@ -17,7 +17,7 @@ namespace cyviRix.ApplicationServer.Images
         Png,
         Tif,
         TIF = Tif,
-        TifG,
+        TifG4,
     }
 
     /// <summary>

@@ -1,9 +1,7 @@
 using Neo.Core;
-using AppServices.Core.DataAccessServices;
 using cyviRix.Framework.Reporting;
 using Neo.Framework;
 using cyviRix.Framework.NeoWrapper;
-using cyviRix.Partner.Integrations.Prm;
 using System.Collections.ObjectModel;
 using cyviRix.Prm.BusinessObject;
 using System;
