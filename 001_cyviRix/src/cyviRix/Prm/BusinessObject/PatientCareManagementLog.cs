@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class PatientCareManagementLog : EntityObject
     {
+        public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid PatientCareManagementLogUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool BHICOCM { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool BHIGeneral { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -22,6 +22,6 @@ namespace cyviRix.Prm.BusinessObject
         public long? ParentLexicalCodeNull { get { return GetValue<long?>("ParentLexicalCode"); } set { SetValue(value, "ParentLexicalCode"); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public long? SnomedCTConceptIdNull { get { return GetValue<long?>("SnomedCTConceptId"); } set { SetValue(value, "SnomedCTConceptId"); } }
-        public string SuspectedDiagnosisUid { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid SuspectedDiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

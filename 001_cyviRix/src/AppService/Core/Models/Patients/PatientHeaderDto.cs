@@ -10,7 +10,7 @@ namespace AppService.Core.Models.Patients
         public Guid? AdvancedDirectiveAttachmentGroupId { get; set; }
         public string AdvancedDirectiveName { get; set; }
         public string Age { get; set; }
-        public decimal Balance { get; set; }
+        public string Balance { get; set; }
         public string BirthGender { get; set; }
         public string CDSRule { get; set; }
         public object CDSRuleProcedureList { get; set; }

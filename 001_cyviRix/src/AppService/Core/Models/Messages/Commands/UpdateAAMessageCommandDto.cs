@@ -15,7 +15,7 @@ namespace AppService.Core.Models.Messages.Commands
         public EAndMBarChartDetailDto CCMDto { get; set; }
         public string DocumentName { get; set; }
         public DateTime? DueDate { get; set; }
-        public string Id { get; set; }
+        public Guid Id { get; set; }
         public Guid MessageSubTypeId { get; set; }
         public string Notes { get; set; }
         public IEnumerable<Guid> ObservationOrders { get; set; }
