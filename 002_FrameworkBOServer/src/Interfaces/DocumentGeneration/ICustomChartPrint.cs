@@ -12,6 +12,7 @@ using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.GenericBusinessObject;
 using Neo.Core;
 using cyviRix.FrameworkBO.Util;
+using static cyviRix.Prm.BusinessObject.ListCustomNotePrint;
 
 namespace FrameworkBO.Server.Interfaces.DocumentGeneration
 {
