@@ -14,5 +14,8 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.LogiCoy.DTO
         public string State { get; set; }
         public string City { get; set; }
         public string Zip { get; set; }
+        public string Street { get; set; }
+        public string StateCode { get; set; }
+        public string ZipCode { get; set; }
     }
 }

@@ -10,5 +10,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.LogiCoy.DTO
         public string LastName { get; set; }
         public string DEANumber { get; set; }
         public string NPI { get; set; }
+        public string StateLicense { get; set; }
+        public string StateLicenseState { get; set; }
     }
 }
