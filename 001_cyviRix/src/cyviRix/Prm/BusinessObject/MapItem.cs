@@ -7,9 +7,10 @@ namespace cyviRix.Prm.BusinessObject
     public class MapItem : EntityObject
     {
         public Guid MapItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
+        public short DisplayOrder { get { return GetValue<short>(); } set { SetValue(value); } }
         public Guid FindTableFromItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid FindTableToItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string MapItemFromName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string MapItemToName { get { return GetValue<string>(); } set { SetValue(value); } }
         public MapSource MapSource { get { return GetRelatedObject<MapSource>("MapSourceUid"); } set { SetRelatedObject("MapSourceUid", value); } }

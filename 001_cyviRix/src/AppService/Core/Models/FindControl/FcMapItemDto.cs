@@ -4,7 +4,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcMapItemDto
     {
-        public int DisplayOrder { get; set; }
+        public short DisplayOrder { get; set; }
         public Guid FindTableToItemUid { get; set; }
         public string MapItemToName { get; set; }
         public Guid MapItemUid { get; set; }
