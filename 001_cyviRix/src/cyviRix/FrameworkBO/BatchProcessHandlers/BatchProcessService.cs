@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -85,8 +86,9 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers
         }
 
         /// <summary>
-        /// Hands each selected detail that has no result yet to the handler, saving after each, until all are done, the handler
-        /// answers false or the run is cancelled; then the handler completes the batch. Returns true: the run ends within this call.
+        /// Hands each selected detail that has no result yet to the handler (its answer is that detail's outcome), saving after
+        /// each, until all are done or the run is cancelled; then the handler completes the batch. Returns true: the run ends
+        /// within this call.
         /// </summary>
         public bool GenerateDetail(PRMServerContext serverContext, Guid batchProcessUid)
         {
@@ -106,13 +108,12 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers
                             BatchProcessLogger.Current.Warn("BatchProcess {0} cancelled after {1} of {2} details", batchProcessUid, done, total);
                             return;
                         }
-                        bool goOn = handler.GenerateDetailInfo(detail);
+                        if (!handler.GenerateDetailInfo(detail))
+                        {
+                            BatchProcessLogger.Current.Warn("BatchProcess {0} detail {1} did not succeed", batchProcessUid, detail.BatchProcessDetailUid);
+                        }
                         objectContext.SaveChanges();
                         done++;
-                        if (!goOn)
-                        {
-                            return;
-                        }
                     }
                     handler.CompletedDetailGeneration(batchProcess);
                 });
@@ -133,8 +134,7 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers
                 }
                 Run(RunningStatuses.Staging, batchProcess, () =>
                 {
-                    batchProcess.RunApplicationServer = serverUri;
-                    objectContext.SaveChanges();
+                    Mark(batchProcess, bp => bp.RunApplicationServer = serverUri);
                     total = batchProcessDetailUids.Count;
                     foreach (Guid detailUid in batchProcessDetailUids)
                     {
@@ -228,38 +228,54 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers
         }
 
         /// <summary>
-        /// Runs one step with the batch marked as running on this server; the batch is saved afterwards with the server cleared,
-        /// and with the error message when the step throws (the exception goes on to the caller).
+        /// Runs one step with the batch marked as running on this server, then saves what the step changed in the batch's
+        /// context and clears the mark; when the step throws, the batch keeps the error message (the exception goes on).
         /// </summary>
         private void Run(RunningStatuses status, BatchProcess batchProcess, Action step)
         {
             RunningStatus = status;
             total = 0;
             done = 0;
-            ObjectContext objectContext = batchProcess.Context;
+            string localServer = new BatchProcessServerUtil().GetLocalServerUri();
             try
             {
-                if (string.IsNullOrEmpty(batchProcess.RunApplicationServer))
-                {
-                    batchProcess.RunApplicationServer = new BatchProcessServerUtil().GetLocalServerUri();
-                }
-                batchProcess.Error = null;
-                objectContext.SaveChanges();
+                Mark(batchProcess, bp => { bp.RunApplicationServer = string.IsNullOrEmpty(bp.RunApplicationServer) ? localServer : bp.RunApplicationServer; bp.Error = null; });
                 step();
-                batchProcess.RunApplicationServer = null;
-                objectContext.SaveChanges();
+                batchProcess.Context.SaveChanges();
+                Mark(batchProcess, bp => bp.RunApplicationServer = null);
             }
             catch (Exception e)
             {
                 BatchProcessLogger.Current.Error("BatchProcess " + batchProcess.BatchProcessUid + " " + status, e);
-                batchProcess.Error = e.Message;
-                batchProcess.RunApplicationServer = null;
-                objectContext.SaveChanges();
+                Mark(batchProcess, bp => { bp.Error = e.Message; bp.RunApplicationServer = null; });
                 throw;
             }
             finally
             {
                 RunningStatus = RunningStatuses.Idle;
+            }
+        }
+
+        /// <summary>
+        /// Changes the batch's run columns as stored now (through a sibling context, so what a handler saved of the batch
+        /// in its own context stays), and the same in the batch object without making its row pending.
+        /// </summary>
+        private static void Mark(BatchProcess batchProcess, Action<BatchProcess> change)
+        {
+            using (ObjectContext sibling = batchProcess.Context.CreateSiblingContext())
+            {
+                BatchProcess stored = sibling.GetObjectFromTable<BatchProcess>(batchProcess.BatchProcessUid);
+                if (stored != null)
+                {
+                    change(stored);
+                    sibling.SaveChanges();
+                }
+            }
+            bool unchanged = batchProcess.Row.RowState == DataRowState.Unchanged;
+            change(batchProcess);
+            if (unchanged)
+            {
+                batchProcess.Row.AcceptChanges();
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using Neo.Core;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.DocumentGeneration;
 
 namespace cyviRix.FrameworkBO.BatchProcessHandlers.Statements
 {

@@ -1,6 +1,7 @@
 using ApplicationServer.Interfaces;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
 using System.Threading;
 
 namespace cyviRix.FrameworkBO.BatchProcessHandlers.Statements.Commands
