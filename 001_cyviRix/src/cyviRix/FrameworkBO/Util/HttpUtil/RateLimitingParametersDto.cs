@@ -21,6 +21,10 @@ namespace cyviRix.FrameworkBO.Util.HttpUtil
         public int TooManyRequestMinDelayInSeconds { get; }
         public int TooManyRequestMaxDelayInSeconds { get; }
         public int MaxMessageTimeoutInSeconds { get; }
+        /// <summary>
+        /// The same limit under the name the document linking senders read.
+        /// </summary>
+        public int MaxMessageTimeout => MaxMessageTimeoutInSeconds;
         public string ClientId { get; }
     }
 }
