@@ -13,7 +13,7 @@ namespace cyviRix.Framework.Context
     /// The running application server: its host, port, service name, database and settings. The current one is kept
     /// in the application domain's "RuntimeContext" data slot.
     /// </summary>
-    public class ServerRuntimeContext : ServerContext
+    public class ServerRuntimeContext : ServerContext, IServerRuntimeContext
     {
         public ServerRuntimeContext(string server, int port) : base(server, port) { }
 
@@ -37,6 +37,7 @@ namespace cyviRix.Framework.Context
 
         /// <summary>The product database this server serves.</summary>
         public DBContext DBConnection { get; set; }
+        IDBContext IServerRuntimeContext.DBConnection => DBConnection;
 
         /// <summary>The cache servers that replicate with this server.</summary>
         public List<PRMServerPairContext> ReplicationClients { get; } = new List<PRMServerPairContext>();

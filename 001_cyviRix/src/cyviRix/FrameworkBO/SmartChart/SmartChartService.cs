@@ -1,14 +1,12 @@
 using System;
-using cyviRix.FrameworkBO.Interfaces.Prm;
 using cyviRix.FrameworkBO.Interfaces.SmartChart;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Newtonsoft.Json;
-using AppService.Core.Models.CgmAI.Dto;
-using AppService.Core.Models.CgmAI.FND;
+using AppService.Core.Models.ValvivexAI.FND;
 using AppService.Frameworks.Validation;
 using ObjectFactory = Neo.Framework.ObjectFactory;
-using AppService.Core.Models.CgmAI;
+using AppService.Core.Models.ValvivexAI;
 
 namespace cyviRix.FrameworkBO.SmartChart
 {

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppService.Core.Models.CgmAI;
-using AppService.Core.Models.CgmAI.Dto;
+using AppService.Core.Models.ValvivexAI;
 using AppService.Frameworks.Core.Mappers;
 using cyviRix.FrameworkBO.Interfaces.SmartChart;
 using cyviRix.Prm.BusinessObject;

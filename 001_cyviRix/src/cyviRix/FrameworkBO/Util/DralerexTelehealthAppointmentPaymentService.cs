@@ -4,7 +4,6 @@ using FrameworkBO.WebServices;
 using cyviRix.Framework.Context;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.Appointments;
-using cyviRix.FrameworkBO.Services.Encounters;
 using cyviRix.FrameworkBO.Services.FinancialAggregates;
 using cyviRix.FrameworkBO.Services.Insurance;
 using cyviRix.FrameworkBO.Util.MobileUtils;

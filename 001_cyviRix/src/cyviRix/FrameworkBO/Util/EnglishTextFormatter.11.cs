@@ -31,7 +31,12 @@ namespace cyviRix.FrameworkBO.Util
             Provider,
             Visit,
             VisitRPN,
-            VisitProcedure
+            VisitProcedure,
+            /// <summary>
+            /// The name some paths use for NotSet: no style chosen, as when a Server method is
+            /// called directly instead of through Start.
+            /// </summary>
+            Unknown = NotSet
         }
 
         /// <summary>

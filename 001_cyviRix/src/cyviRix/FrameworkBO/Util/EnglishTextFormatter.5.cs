@@ -15,21 +15,8 @@ using static FrameworkBO.Util.DataFormatters.VisitContentSource;
 #region "FrameworkBO namespace"
 namespace cyviRix.FrameworkBO.Util
 {
-    [WcfDependencyInjection]
     public partial class EnglishTextFormatter : SecuredSyncTask
     {
-        private Guid patientUid;
-        private Guid providerUid;
-        private Guid appointmentUid;
-        private ObjectContext objectContext;
-        private bool visitForRPN = false;
-
-        /// <summary>
-        /// When used - saves xml files for the call of each content source, for debugging.
-        /// Should be off for general use!
-        /// </summary>
-        private bool saveFiles = false;
-
         /// <summary>
         /// Fills the provider merge fields from the provider standard data. It does nothing when no
         /// provider was chosen.

@@ -19,8 +19,6 @@ using Neo.Framework;
 using cyviRix.Framework.Service;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Framework;
-using cyviRix.Prm.BusinessObject.Custom;
-using cyviRix.Prm.BusinessObject.Custom.Document;
 
 namespace cyviRix.FrameworkBO.Util
 {

@@ -1,4 +1,5 @@
 using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.DravaTo.Messages;
 using cyviRix.Framework.Service;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

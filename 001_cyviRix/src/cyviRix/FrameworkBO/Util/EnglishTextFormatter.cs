@@ -17,14 +17,10 @@ using cyviRix.Prm.BusinessObject;
 
 using cyviRix.Framework.Service;
 using cyviRix.Framework.Utility;
-using cyviRix.FrameworkBO.Ldm;
 using Newtonsoft.Json;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.FrameworkBO.Services.NCPDP;
 using Msg = cyviRix.Prm.BusinessObject.Message;
-using Med = cyviRix.Prm.BusinessObject.Medication;
-using MessageWGInfo = Neo.Generation.BusinessObject.Message;
-using PftCashFlow = Neo.Generation.BusinessObject.PftCashFlow;
 
 namespace cyviRix.FrameworkBO.Util
 {

@@ -49,7 +49,7 @@ namespace cyviRix.FrameworkBO.Util
                 webRequest.ContentLength = b.Length;
                 webRequest.ContentType = "application/x-www-form-urlencoded";
                 webRequest.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.BypassCache);
-                webRequest.Proxy = Framework.Net.PRMWebProxy.GetConfigWebProxy();
+                webRequest.Proxy = global::Framework.Net.PRMWebProxy.GetConfigWebProxy();
 
                 using (System.IO.Stream stream = webRequest.GetRequestStream())
                     stream.Write(b, 0, b.Length);

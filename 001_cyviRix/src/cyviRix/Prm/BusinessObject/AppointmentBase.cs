@@ -20,7 +20,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CallConfirmStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime CheckinDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? CheckinDateTimeNull { get { return GetValue<DateTime?>("CheckinDateTime"); } set { SetValue(value, "CheckinDateTime"); } }
-        public string ClaimingProviderCopayColumnTypeID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int ClaimingProviderCopayColumnTypeID { get { return GetValue<int>(); } set { SetValue(value); } }
         public DateTime DischargeDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? DischargeDateTimeNull { get { return GetValue<DateTime?>("DischargeDateTime"); } set { SetValue(value, "DischargeDateTime"); } }
         public DateTime EndDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }

@@ -7,7 +7,8 @@ namespace cyviRix.Prm.BusinessObject
     public class MessageInstantMessage : EntityObject
     {
         public Guid MessageInstantMessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string InstantMessage { get { return GetValue<string>(); } set { SetValue(value); } }
+        public InstantMessage InstantMessage { get { return GetRelatedObject<InstantMessage>("InstantMessageUid"); } set { SetRelatedObject("InstantMessageUid", value); } }
+        public Guid InstantMessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static readonly Guid MessageType = SystemGuid.InstantMessageMessageType;
     }
 

@@ -17,7 +17,6 @@ namespace cyviRix.Prm.BusinessObject
         public string DSMAxis { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListDisease Disease { get { return GetRelatedObject<ListDisease>("DiseaseUid"); } set { SetRelatedObject("DiseaseUid", value); } }
         public Guid DiseaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public bool EqualsDiagnosis { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string FullDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public decimal HccCommunityFactors { get { return GetValue<decimal>(); } set { SetValue(value); } }
@@ -59,6 +58,13 @@ namespace cyviRix.Prm.BusinessObject
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
 
         /// <summary>The row's key.</summary>
+        /// <summary>Whether the other row is the same diagnosis: same ICD-10 code, or same ICD-9 code where either has no ICD-10 one.</summary>
+        public bool EqualsDiagnosis(PatientProblemDiagnosisHistory other)
+        {
+            if (!string.IsNullOrEmpty(Code10) && !string.IsNullOrEmpty(other.Code10))
+                return Code10 == other.Code10;
+            return !string.IsNullOrEmpty(Code9) && Code9 == other.Code9;
+        }
         public Guid ItemUid { get { return Row == null ? Guid.Empty : GetPrimaryKeyValue<Guid>(); } }
         DateTime IProblemDiagnosisHistory.RecordDateTime { get { return RecordDateTime.HasValue ? RecordDateTime.Value : DateTime.MinValue; } }
     }

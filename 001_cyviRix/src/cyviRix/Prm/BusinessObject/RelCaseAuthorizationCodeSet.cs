@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class RelCaseAuthorizationCodeSet : EntityObject
     {
         public string AuthorizationCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string CaseAuthorizationCodeSet { get { return GetValue<string>(); } set { SetValue(value); } }
+        public CaseAuthorizationCodeSet CaseAuthorizationCodeSet { get { return GetRelatedObject<CaseAuthorizationCodeSet>("CaseAuthorizationCodeSetUid"); } set { SetRelatedObject("CaseAuthorizationCodeSetUid", value); } }
         public Guid CaseAuthorizationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CaseAuthorizationCodeSetUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime ExpirationDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }

@@ -17,7 +17,7 @@ namespace cyviRix.Prm.BusinessObject
         public string MessageSid { get { return GetValue<string>(); } set { SetValue(value); } }
         public short NumMedia { get { return GetValue<short>(); } set { SetValue(value); } }
         public short NumSegments { get { return GetValue<short>(); } set { SetValue(value); } }
-        public Guid? SMSReplyHistoryUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
+        public Guid SMSReplyHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string SmsSid { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SmsStatus { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ToCity { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Data { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid SmartChartActionTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SmartChartActionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string Status { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Statuss Status { get { return GetValue<Statuss>(); } set { SetValue(value); } }
         public Guid VisitSmartChartUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         [Flags] public enum Statuss { Applied = 1, Changed = 2 }
     }

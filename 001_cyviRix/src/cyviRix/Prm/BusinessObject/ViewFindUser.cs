@@ -14,6 +14,6 @@ namespace cyviRix.Prm.BusinessObject
         public string Login { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public int Type { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string Type { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 }

@@ -1,10 +1,12 @@
+using System;
+
 namespace AppService.Core.Models.ValvivexAI
 {
     public class SmartChartActionBaseDto
     {
-        public object Applied { get; set; }
-        public object Changed { get; set; }
-        public string SmartChartActionId { get; set; }
-        public string SmartChartActionTypeId { get; set; }
+        public bool Applied { get; set; }
+        public bool Changed { get; set; }
+        public Guid SmartChartActionId { get; set; }
+        public Guid SmartChartActionTypeId { get; set; }
     }
 }

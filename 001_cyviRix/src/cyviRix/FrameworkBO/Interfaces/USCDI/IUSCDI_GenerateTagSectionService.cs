@@ -1,5 +1,5 @@
 using FrameworkBO.FormattingTemplates;
-using FrameworkBO.FormattingTemplates.TemplateInterpreter;
+using static FrameworkBO.FormattingTemplates.TemplateInterpreter;
 using cyviRix.Framework.Reporting;
 using cyviRix.FrameworkBO.Repositories.FormattingTemplate;
 using cyviRix.FrameworkBO.USCDI;

@@ -1,8 +1,6 @@
 using AppService.Core.Models.OptOut;
-using cyviRix.FrameworkBO.Components.Services.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.SPF.Interfaces;
 using Neo.Core;
 using System.Linq;
 

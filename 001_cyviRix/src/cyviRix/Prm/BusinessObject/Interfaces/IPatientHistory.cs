@@ -1,9 +1,10 @@
 using System;
+using Neo.Core;
 
 namespace cyviRix.Prm.BusinessObject.Interfaces
 {
     /// <summary>A patient history row as the history comparers order it.</summary>
-    public interface IPatientHistory
+    public interface IPatientHistory : IEntityObject
     {
         Guid HistoryGroupUid { get; }
         Guid QuestionUid { get; }

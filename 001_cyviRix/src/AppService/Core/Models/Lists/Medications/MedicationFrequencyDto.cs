@@ -5,7 +5,7 @@ namespace AppService.Core.Models.Lists.Medications
     public class MedicationFrequencyDto
     {
         public int DisplayOrder { get; set; }
-        public int? DosesPerDay { get; set; }
+        public decimal? DosesPerDay { get; set; }
         public string ExternalID { get; set; }
         public Guid Id { get; set; }
         public string Name { get; set; }

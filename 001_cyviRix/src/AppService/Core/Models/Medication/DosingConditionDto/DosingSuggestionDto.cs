@@ -6,7 +6,7 @@ namespace AppService.Core.Models.Medication.DosingConditionDto
     {
         public MedicationActionDto Action { get; set; }
         public string Description { get; set; }
-        public string Duration { get; set; }
+        public int? Duration { get; set; }
         public string EndText { get; set; }
         public MedicationFrequencyDto Frequency { get; set; }
         public object PostAction { get; set; }

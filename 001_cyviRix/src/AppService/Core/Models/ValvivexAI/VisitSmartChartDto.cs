@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace AppService.Core.Models.CgmAI.Dto
+namespace AppService.Core.Models.ValvivexAI
 {
     public class VisitSmartChartDto
     {

@@ -1,6 +1,0 @@
-namespace AppService.Core.Models.CgmAI.Dto
-{
-    public class SmartChartDiagnosisDto
-    {
-    }
-}
