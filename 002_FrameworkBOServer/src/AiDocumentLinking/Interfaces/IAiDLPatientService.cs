@@ -10,6 +10,6 @@ namespace FrameworkBO.Server.AiDocumentLinking.Interfaces
 	/// </summary>
 	public interface IAiDlPatientService
 	{
-		(Patient patient, string matchNote) GetPatientByMatchingValues(ObjectContext objectContext, AidlDocumentContext documentContext);
+		(Patient PatientObject, string NotFoundReason) GetPatientByMatchingValues(ObjectContext objectContext, AidlDocumentContext documentContext);
 	}
 }

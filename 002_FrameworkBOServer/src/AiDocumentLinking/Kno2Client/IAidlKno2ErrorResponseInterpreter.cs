@@ -8,6 +8,6 @@ namespace FrameworkBO.Server.AiDocumentLinking.Kno2Client
 		/// <summary>
 		/// Converts a failed HTTP response into an error type and a readable error message.
 		/// </summary>
-		Task<(string ErrorType, string ErrorMessage)> InterpretError(HttpResponseMessage sendResult, string descriptionText);
+		Task<(string error, string content)> InterpretError(HttpResponseMessage sendResult, string descriptionText);
 	}
 }

@@ -13,6 +13,6 @@ namespace FrameworkBO.Server.AiDocumentLinking.Interfaces.Kno2
 		/// <summary>
 		/// Returns the downloaded document data together with the exchange context for that call.
 		/// </summary>
-		Task<(AidlDocumentData documentData, AidlKno2Context content)> DownloadAttachmentAsync(Kno2Attachment attachment, AidlKno2ConfigDto configDto);
+		Task<(AidlDocumentData documentData, AidlKno2Context kno2Context)> DownloadAttachmentAsync(Kno2Attachment attachment, AidlKno2ConfigDto configDto);
 	}
 }
