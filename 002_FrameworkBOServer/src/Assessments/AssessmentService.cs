@@ -8,6 +8,7 @@ using AppService.Core.Models.FND.VisitAssessment;
 using AppService.Frameworks.Core.Mappers;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Interfaces;
+using cyviRix.FrameworkBO.Assessments;
 using cyviRix.FrameworkBO.FormattingTemplates;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

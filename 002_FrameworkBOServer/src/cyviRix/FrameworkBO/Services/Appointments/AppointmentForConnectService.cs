@@ -1,6 +1,7 @@
 using AppService.Core.Models.Security;
 using AppService.Frameworks.Core.Mappers;
 using FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities;
+using cyviRix.FrameworkBO.Services.Connect.Providers.VALVIVEX;
 using cyviRix.FrameworkBO.Services.Appointments;
 using cyviRix.FrameworkBO.Services.Connect;
 using cyviRix.FrameworkBO.Services.Connect.Models;
