@@ -10,9 +10,9 @@ namespace cyviRix.FrameworkBO.Interfaces
     public interface IMailMessageHandler
     {
         /// <summary>
-        /// Attachments are keyed by name and hold raw bytes. isTestActive defaults to false.
+        /// Attachments are keyed by name and hold raw bytes. isTest defaults to false.
         /// </summary>
         void Send(List<string> to, string from, string subject, string body, Dictionary<string, Byte[]> attachments, string url, 
-            string username, string password, int port, bool isTestActive = false);
+            string username, string password, int port, bool isTest = false);
     }
 }

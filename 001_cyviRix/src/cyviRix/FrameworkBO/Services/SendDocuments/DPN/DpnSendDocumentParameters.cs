@@ -1,13 +1,14 @@
 using System;
 using System.Xml;
 
-using Prm = cyviRix.Prm.BusinessObject;
 using cyviRix.Framework.Context;
 using RecipientTypes = cyviRix.Prm.BusinessObject.RecordDisclosureAuditBase.RecipientTypes;
 using cyviRix.Framework.Xml;
 
 namespace cyviRix.FrameworkBO.Services.SendDocuments.DPN
 {
+    using Prm = global::cyviRix.Prm.BusinessObject;
+
     /// <summary>
     /// Send settings read from the XML of an order action.
     /// </summary>

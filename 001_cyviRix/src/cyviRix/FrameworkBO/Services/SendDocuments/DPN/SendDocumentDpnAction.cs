@@ -13,10 +13,11 @@ using cyviRix.FrameworkBO.ServerLogging;
 using cyviRix.FrameworkBO.Services.SendDocuments.Models;
 using cyviRix.FrameworkBO.Util.DisclosureReason;
 using Neo.Core;
-using Prm = cyviRix.Prm.BusinessObject;
 
 namespace cyviRix.FrameworkBO.Services.SendDocuments.DPN
 {
+    using Prm = global::cyviRix.Prm.BusinessObject;
+
     /// <summary>
     /// Sends documents for an order action: it parses the settings, sets up the send data, then
     /// sends by attachment group.

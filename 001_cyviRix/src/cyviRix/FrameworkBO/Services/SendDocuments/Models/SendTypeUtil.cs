@@ -5,7 +5,7 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments.Models
     /// <summary>
     /// Text forms of SendType for display and for the audit record.
     /// </summary>
-    public class SendTypeUtil
+    public static class SendTypeUtil
     {
         /// <summary>
         /// Display text. Any value without a case, including one added to the enum later, gives
@@ -38,7 +38,7 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments.Models
         /// Audit text. None and DefaultPreference have no case here and give "unknown", just as
         /// values with no case do.
         /// </summary>
-        public static String AsAuditText(SendType sendType)
+        public static String AsAuditText(this SendType sendType)
         {
             switch (sendType)
             {

@@ -11,7 +11,9 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.DirectMessage
         public bool Inactive { get; set; }
         public string Version { get; set; }
         public string Subdomain { get; set; }
-        public bool IsSubdomainActive { get; set; }
-        public bool IsSubdomainCertificateRequired { get; set; }
+        public bool SubdomainActive { get; set; }
+        public bool SubdomainCertificateRequired { get; set; }
+        public bool IsSubdomainActive() { return SubdomainActive; }
+        public bool IsSubdomainCertificateRequired() { return SubdomainCertificateRequired; }
     }
 }

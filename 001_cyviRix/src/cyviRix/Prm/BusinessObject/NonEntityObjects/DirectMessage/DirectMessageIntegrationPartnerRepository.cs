@@ -32,8 +32,8 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.DirectMessage
                 XElement root = XElement.Parse(configuration.AdditionalOutboundXML);
                 result.Version = (string)root.Attribute("Version");
                 result.Subdomain = (string)root.Attribute("Subdomain");
-                result.IsSubdomainActive = IsTrue((string)root.Attribute("SubdomainActive"));
-                result.IsSubdomainCertificateRequired = IsTrue((string)root.Attribute("SubdomainCertificateRequired"));
+                result.SubdomainActive = IsTrue((string)root.Attribute("SubdomainActive"));
+                result.SubdomainCertificateRequired = IsTrue((string)root.Attribute("SubdomainCertificateRequired"));
             }
             return result;
         }
