@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.Superbills
 {
@@ -16,7 +17,8 @@ namespace AppService.Core.Models.Superbills
         public Guid? ChargeCaptureId { get; set; }
         public bool IsSuperbill { get; set; }
         public Guid PatientId { get; set; }
-        public object Procedures { get; set; }
+        public List<ChargeCaptureDiagnosis> Diagnoses { get; set; }
+        public List<ChargeCaptureProcedure> Procedures { get; set; }
         public Guid ProviderId { get; set; }
     }
 }
