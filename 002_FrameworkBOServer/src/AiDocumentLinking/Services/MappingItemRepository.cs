@@ -3,7 +3,6 @@ namespace FrameworkBO.Server.AiDocumentLinking.Services
     using FrameworkBO.Server.AiDocumentLinking.Interfaces;
     using FrameworkBO.Server.AiDocumentLinking.Models;
     using cyviRix.Prm.BusinessObject;
-    using cyviRix.Prm.BusinessObject.Utilities;
     using Neo.Core;
     using System.Linq;
 

@@ -18,7 +18,6 @@ using cyviRix.FrameworkBO.Repositories.Models;
 using BatchProcessStagingRequest = FrameworkBO.Server.BatchProcessing.Models.BatchProcessStagingRequest;
 using FormattingTemplateId = cyviRix.Prm.BusinessObject.NonEntityObjects.BehavioralHealth.FormattingTemplateId;
 using IPatientMarketingCommandFactory = cyviRix.FrameworkBO.Services.BatchProcessing.Interfaces.IPatientMarketingCommandFactory;
-using BatchProcessStagingRequest = FrameworkBO.Server.BatchProcessing.Models.BatchProcessStagingRequest;
 
 namespace FrameworkBO.Server.BatchProcessing.PatientMarketing
 {

@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public int ForeignKeyIndex { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid UId { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string UserGroupType { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
