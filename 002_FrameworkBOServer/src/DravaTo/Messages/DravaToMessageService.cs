@@ -10,7 +10,7 @@ namespace FrameworkBO.Server.InteliChart.Messages
     using cyviRix.FrameworkBO.DravaTo.Models;
     using cyviRix.FrameworkBO.Interfaces.Messages;
     using cyviRix.FrameworkBO.ServerLogging.Interfaces;
-    using cyviRix.FrameworkBO.Interfaces.Dravato;
+    using cyviRix.FrameworkBO.Interfaces.Intelichart;
     using Neo.Core;
 
     /// <summary>
