@@ -5,6 +5,7 @@ namespace FrameworkBO.Server.InteliChart.Models
     /// </summary>
     public enum IcAppointmentIntakeEventType
     {
+        NotSet = 0,
         PatientAuthentication = 1,
         PatientComplete = 2,
         PracticeComplete = 3,

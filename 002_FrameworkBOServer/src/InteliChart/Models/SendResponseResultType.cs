@@ -13,6 +13,7 @@ namespace FrameworkBO.Server.InteliChart.Models
         NotAuthorized = 101,
         AuthenticationFailed,
         NotSent,
-        None
+        None,
+        SuccessUnverified
     }
 }

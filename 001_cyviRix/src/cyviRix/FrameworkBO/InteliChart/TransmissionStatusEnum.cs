@@ -16,7 +16,10 @@ namespace cyviRix.FrameworkBO.InteliChart
         /// <summary>
         /// Return all status messages
         /// </summary>
-        Both
+        Both,
+        // The message log's selection criteria name the same choices so.
+        Either = Both,
+        SuccessfullyTransmitted = SuccessOnly
     }
 
 }
