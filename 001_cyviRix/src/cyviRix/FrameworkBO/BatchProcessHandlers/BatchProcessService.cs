@@ -65,9 +65,9 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers
             using (ObjectContext objectContext = serverContext.PrmDatabase.GetObjectContext("BatchProcessService.GenerateSummary", true))
             {
                 BatchProcess batchProcess = Load(objectContext, batchProcessUid);
-                IBatchProcessHandlers handler = CreateHandler(objectContext, batchProcess.BatchProcessTypeUid);
                 Run(RunningStatuses.GeneratingSummary, batchProcess, () =>
                 {
+                    IBatchProcessHandlers handler = CreateHandler(objectContext, batchProcess.BatchProcessTypeUid);
                     var generator = handler as IGenerateBatchProcessDetailHandlers;
                     if (generator != null)
                     {
@@ -95,9 +95,9 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers
             using (ObjectContext objectContext = serverContext.PrmDatabase.GetObjectContext("BatchProcessService.GenerateDetail", true))
             {
                 BatchProcess batchProcess = Load(objectContext, batchProcessUid);
-                IBatchProcessHandlers handler = CreateHandler(objectContext, batchProcess.BatchProcessTypeUid);
                 Run(RunningStatuses.GeneratingDetail, batchProcess, () =>
                 {
+                    IBatchProcessHandlers handler = CreateHandler(objectContext, batchProcess.BatchProcessTypeUid);
                     List<BatchProcessDetail> details = new BatchProcessDetailFactory(objectContext).Find("BatchProcessUid = {0}", batchProcessUid)
                         .Where(d => d.Selected && d.DetailXml == null).ToList();
                     total = details.Count;
@@ -127,13 +127,13 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers
             using (ObjectContext objectContext = dbContext.GetObjectContext("BatchProcessService.StageByBatchProcessDetail", true))
             {
                 BatchProcess batchProcess = Load(objectContext, batchProcessUid);
-                var handler = CreateHandler(objectContext, batchProcess.BatchProcessTypeUid) as IGenerateBatchProcessDetailStagingHandler;
-                if (handler == null)
-                {
-                    throw new InvalidOperationException("BatchProcess " + batchProcessUid + " - its type has no staging actions.");
-                }
                 Run(RunningStatuses.Staging, batchProcess, () =>
                 {
+                    var handler = CreateHandler(objectContext, batchProcess.BatchProcessTypeUid) as IGenerateBatchProcessDetailStagingHandler;
+                    if (handler == null)
+                    {
+                        throw new InvalidOperationException("BatchProcess " + batchProcessUid + " - its type has no staging actions.");
+                    }
                     Mark(batchProcess, bp => bp.RunApplicationServer = serverUri);
                     total = batchProcessDetailUids.Count;
                     foreach (Guid detailUid in batchProcessDetailUids)
@@ -162,9 +162,9 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers
             using (ObjectContext objectContext = serverContext.PrmDatabase.GetObjectContext("BatchProcessService.ResetBatchProcess", true))
             {
                 BatchProcess batchProcess = Load(objectContext, batchProcessUid);
-                IBatchProcessHandlers handler = CreateHandler(objectContext, batchProcess.BatchProcessTypeUid);
                 Run(RunningStatuses.Resetting, batchProcess, () =>
                 {
+                    IBatchProcessHandlers handler = CreateHandler(objectContext, batchProcess.BatchProcessTypeUid);
                     foreach (BatchProcessDetail detail in new BatchProcessDetailFactory(objectContext).Find("BatchProcessUid = {0}", batchProcessUid))
                     {
                         detail.DetailXml = null;
@@ -228,7 +228,7 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers
         }
 
         /// <summary>
-        /// Runs one step with the batch marked as running on this server, then saves what the step changed in the batch's
+        /// Runs one step (it makes the type's handler) with the batch marked as running on this server, then saves what the step changed in the batch's
         /// context and clears the mark; when the step throws, the batch keeps the error message (the exception goes on).
         /// </summary>
         private void Run(RunningStatuses status, BatchProcess batchProcess, Action step)
