@@ -20,5 +20,11 @@ namespace cyviRix.Framework.Util
             string name = timeZone.IsDaylightSavingTime(dateTime) ? timeZone.DaylightName : timeZone.StandardName;
             return new string(name.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Where(w => char.IsLetter(w[0])).Select(w => char.ToUpperInvariant(w[0])).ToArray());
         }
+
+        /// <summary>The short name of the calendar's zone, given by its id, at that time.</summary>
+        public static string GetShortTimeZoneName(string timeZoneId, DateTime dateTime)
+        {
+            return GetShortTimeZoneName(TimeZoneInfo.FindSystemTimeZoneById(timeZoneId), dateTime);
+        }
     }
 }

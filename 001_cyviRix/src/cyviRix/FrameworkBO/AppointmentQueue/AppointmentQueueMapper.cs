@@ -5,6 +5,7 @@ using AppService.Frameworks.Core.Extensions;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.Interfaces;
+using static cyviRix.Prm.BusinessObject.AppointmentBase;
 using AutoMapper;
 using System;
 

@@ -8,7 +8,6 @@ using AppService.Frameworks.Validation;
 using cyviRix.FrameworkBO.Interfaces.AppointmentQueue;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.Interfaces;
-using cyviRix.Prm.BusinessObject.Queries;
 using Neo.Core;
 using Neo.Extensions;
 using AppService.Core.Models.HomeDashboard;

@@ -1,6 +1,5 @@
 using AutoMapper;
 using FluentValidation;
-using FluentValidation.Attributes;
 using cyviRix.Prm.BusinessObject;
 using AppService.Core.Models.Appointments;
 using AppService.Core.Models.Providers;

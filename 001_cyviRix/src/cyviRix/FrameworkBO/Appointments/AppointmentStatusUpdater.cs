@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using AppService.Core.Models.Appointments.SubTypes;
-using AppService.Core.Models.Room;
 using AppService.Frameworks.Core.Mappers;
 using AppService.Frameworks.Validation;
 using cyviRix.FrameworkBO.Appointments;

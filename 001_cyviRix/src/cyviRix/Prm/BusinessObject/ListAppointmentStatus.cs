@@ -9,6 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid AppointmentStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public decimal ChargeCancelationFee { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public int Color { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsCanceledStatus { get { return GetValue<bool>(); } set { SetValue(value); } }

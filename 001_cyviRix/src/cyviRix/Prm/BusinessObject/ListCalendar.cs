@@ -1,10 +1,11 @@
 using System;
 using Neo.Core;
 using Neo.Framework;
+using cyviRix.Prm.BusinessObject.Interfaces;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class ListCalendar : EntityObject
+    public class ListCalendar : EntityObject, ICalendar
     {
         public Guid CalendarUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Provider DefaultProvider { get { return GetRelatedObject<Provider>("DefaultProviderUid"); } set { SetRelatedObject("DefaultProviderUid", value); } }

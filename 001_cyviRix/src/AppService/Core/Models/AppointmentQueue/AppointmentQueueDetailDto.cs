@@ -7,7 +7,7 @@ namespace AppService.Core.Models.AppointmentQueue
     public class AppointmentQueueDetailDto
     {
         public string AccountId { get; set; }
-        public string AppointmentId { get; set; }
+        public Guid AppointmentId { get; set; }
         public string AppointmentReason { get; set; }
         public string AppointmentStatus { get; set; }
         public string AppointmentTime { get; set; }
@@ -36,7 +36,7 @@ namespace AppService.Core.Models.AppointmentQueue
         public string Room { get; set; }
         public string ScheduleType { get; set; }
         public Guid? ServiceSiteId { get; set; }
-        public object UnsubmittedChargeCapture { get; set; }
+        public ChargeCaptureDto UnsubmittedChargeCapture { get; set; }
         public Guid VisitId { get; set; }
         public List<VisitNoteSummaryDto> VisitNoteSummaries { get; set; }
     }

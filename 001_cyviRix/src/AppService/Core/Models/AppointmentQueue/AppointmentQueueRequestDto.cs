@@ -1,17 +1,17 @@
 using System;
-using AppService.Core.Models.FND.VisitCheckout;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.AppointmentQueue
 {
     public class AppointmentQueueRequestDto
     {
-        public object AppointmentStatusIds { get; set; }
-        public object AppointmentTypeIds { get; set; }
-        public object CalendarIds { get; set; }
-        public DateTime EndDate { get; set; }
+        public List<Guid> AppointmentStatusIds { get; set; }
+        public List<Guid> AppointmentTypeIds { get; set; }
+        public List<Guid> CalendarIds { get; set; }
+        public DateTime? EndDate { get; set; }
         public bool FetchAll { get; set; }
-        public object RoomIds { get; set; }
-        public FndCheckoutOrdersPanelDto SortOrders { get; set; }
-        public DateTime StartDate { get; set; }
+        public List<Guid> RoomIds { get; set; }
+        public AppointmentQueueSortOrdersDto SortOrders { get; set; }
+        public DateTime? StartDate { get; set; }
     }
 }

@@ -1,7 +1,9 @@
+using System;
+
 namespace AppService.Core.Models.AppointmentQueue
 {
     public class VisitAppointmentChangedDto
     {
-        public string AppointmentId { get; set; }
+        public Guid AppointmentId { get; set; }
     }
 }

@@ -2,6 +2,6 @@ namespace AppService.Core.Models.Appointments
 {
     public class RoomRequestDto
     {
-        public string RoomType { get; set; }
+        public int? RoomType { get; set; }
     }
 }
