@@ -8,7 +8,7 @@ namespace AppService.Core.Models.Users.Settings
         public class UserSettingsFndConfigurationDto
         {
             public int DisplayOrder { get; set; }
-            public string Id { get; set; }
+            public Guid Id { get; set; }
             public string Name { get; set; }
         }
 
