@@ -20,7 +20,7 @@ namespace cyviRix.Prm.BusinessObject
         public string DesktopAddIns { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DisplayPrinterDialog { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DockingStyle { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string FHIRClientAddIns { get { return GetValue<string>(); } set { SetValue(value); } }
+        public UidList FHIRClientAddIns { get { return UidList.Of(this, GetValue<string>()); } set { SetValue(UidList.XmlOf(value)); } }
         public Guid FormattingTemplateUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool HomepageDisplayAgeYearsMonths { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IncludeEMInMFU { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -35,7 +35,7 @@ namespace cyviRix.Prm.BusinessObject
         public string NoteSingleColumn { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid OPSPrintButtonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string OtherSettings { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string PatientDemographicsPrint { get { return GetValue<string>(); } set { SetValue(value); } }
+        public UidList PatientDemographicsPrint { get { return UidList.Of(this, GetValue<string>()); } set { SetValue(UidList.XmlOf(value)); } }
         public string PatientInputColor { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListHMRule HMRule { get { return GetRelatedObject<ListHMRule>("HMRuleUid"); } set { SetRelatedObject("HMRuleUid", value); } }
         public Guid? HMRuleUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
