@@ -31,5 +31,18 @@ namespace cyviRix.FrameworkBO.Services.IntegrationPartner
         /// </summary>
         [Description("FHIR Registration Completed")]
         FHIRRegistrationCompleted = 6,
+
+        [Description("Courier Configuration Saved To Webshare")]
+        Save_Courier_Config_To_Webshare_Completed = 7,
+
+        [Description("Courier Configuration Generation Skipped")]
+        Generation_Of_Courier_Config_Skipped = 8,
+
+        // The FHIR registration service names the steps above so.
+        [Description("Identity Registered")] Identity_Registration_Completed = IdentityRegistered,
+        [Description("Api Resource Registered")] Identity_API_Registration_Completed = ApiResourceRegistered,
+        [Description("FHIR Licensed")] Licence_For_FHIR_Completed = FHIRLicensed,
+        [Description("Cloverleaf Discovery Registered")] Remote_Discovery_Registration_Completed = CloverleafDiscoveryRegistered,
+        [Description("Courier Configuration Generated")] Generation_Of_Courier_Config_Completed = CourierConfigurationGenerated,
     }
 }

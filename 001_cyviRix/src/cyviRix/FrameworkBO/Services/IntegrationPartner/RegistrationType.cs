@@ -10,5 +10,15 @@ namespace cyviRix.FrameworkBO.Services.IntegrationPartner
         Courier = 1,
 
         Direct = 2,
+
+        /// <summary>
+        /// Development registrations: an internal one generates its courier configuration, a test
+        /// one skips it.
+        /// </summary>
+        InternalDev = 3,
+
+        TestDev = 4,
+
+        NotSet = NotSelected,
     }
 }
