@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using AppService.Core.Models.Attachments;
+using AppService.Core.Models.HCCDisease;
+using AppService.Core.Models.InviteToCall;
+using cyviRix.FrameworkBO.HCCDisease;
+using cyviRix.FrameworkBO.InviteToCall;
+using cyviRix.FrameworkBO.PDFAttachment;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using Neo.Core;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part6
+{
+    /// <summary>
+    /// Part 6's jobs on data the tests make in the start's data store: HCC risk scoring, telehealth call
+    /// invitations and converting an attachment to PDF.
+    /// </summary>
+    [Collection("Start")]
+    public class Part6JobTests
+    {
+        const string HccConfiguration =
+            "{\"HCCYear\":[{\"Year\":2020,\"Version\":\"V24\",\"Description\":\"CMS-HCC\",\"rules\":[" +
+            "{\"name\":\"Diabetes\",\"method\":\"MAX(HCC18,HCC19)\"}," +
+            "{\"name\":\"Heart\",\"method\":\"MAX(HCC85)\"}," +
+            "{\"name\":\"Interaction\",\"method\":\"(DIABETES+HEART)*0.5\"}," +
+            "{\"name\":\"Disease HCC Total\",\"method\":\"SUM_ALL\"}]," +
+            "\"categories\":[{\"Description\":\"Diabetes with complications\",\"HccModelCat\":18}]}]}";
+
+        [Fact]
+        public void HccScoreTakesEachRulesMaximumAndSumsTheRulesFromTheStoredConfiguration()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                new ListProductParameterFactory(context).CreateObject(SystemGuid.HCCDiseaseConfigurationUid).StringValue = HccConfiguration;
+                context.SaveChanges();
+
+                HCCDiseaseCalculator.HCCDiseaseConfiguration = "";
+                var calculator = new HCCDiseaseCalculator();
+                calculator.LoadHCCDiseaseConfiguration(new ObjectContext());
+                var result = calculator.CalculateDiseaseHCC(new List<HCC_Dto>
+                {
+                    new HCC_Dto { Category = "HCC18", HCC = 0.302, HccModelCat = 18, DxDetail = new DxDto { Code10 = "E11.22" } },
+                    new HCC_Dto { Category = "HCC19", HCC = 0.105, HccModelCat = 19, DxDetail = new DxDto { Code10 = "E11.9" } },
+                    new HCC_Dto { Category = "HCC85", HCC = 0.331, HccModelCat = 85, DxDetail = new DxDto { Code10 = "I50.9" } }
+                }, 2024);
+
+                Assert.Equal(2020, result.Year);
+                Assert.Equal(0.302, result.ResultValues["DIABETES"].Value, 6);
+                Assert.Equal("E11.22", result.ResultValues["DIABETES"].DxDetail.Code10);
+                Assert.Equal(0.3165, result.ResultValues["INTERACTION"].Value, 6);
+                Assert.Equal(0.302 + 0.331 + 0.3165, result.DiseaseHCCTotal, 6);
+                Assert.Equal(2, result.HccCategoryTotal);
+                Assert.Equal("Diabetes with complications", calculator.GetCategoryName(18, "HCC18"));
+            }
+        }
+
+        [Fact]
+        public void CallParticipantsAreSplitIntoContactsAndProvidersLeavingOutTheUninvited()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var appointment = new AppointmentFactory(context).CreateObject();
+                appointment.PatientUid = Guid.NewGuid();
+                Guid contact = Guid.NewGuid(), provider = Guid.NewGuid(), uninvited = Guid.NewGuid();
+                var participants = new AppointmentTelehealthParticipantFactory(context);
+                foreach (var (uid, type, isUninvited) in new[] { (contact, ParticipantTypes.Contact, false), (provider, ParticipantTypes.Provider, false), (uninvited, ParticipantTypes.Contact, true) })
+                {
+                    var participant = participants.CreateObject();
+                    participant.AppointmentUid = appointment.AppointmentUid;
+                    participant.ParticipantUid = uid;
+                    participant.ParticipantType = type;
+                    participant.IsUninvited = isUninvited;
+                }
+                context.SaveChanges();
+
+                var service = new InviteToCallService();
+                var result = service.GetParticipants(new ObjectContext(), new InviteToCallGetParticipantsRequestDto { AppointmentId = appointment.AppointmentUid }).Result;
+
+                Assert.True(result.GetSuccess);
+                Assert.Equal(appointment.PatientUid, result.PatientId);
+                Assert.Equal(new[] { contact }, result.ContactIds);
+                Assert.Equal(new[] { provider }, result.ProviderIds);
+                Assert.Equal(2, result.AppointmentTelehealthParticipantIds.Count);
+
+                var missing = service.GetParticipants(new ObjectContext(), new InviteToCallGetParticipantsRequestDto { AppointmentId = Guid.NewGuid() }).Result;
+                Assert.False(missing.GetSuccess);
+            }
+        }
+
+        [Fact]
+        public void TextAttachmentIsConvertedToPdf()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var converted = new ConvertAttachmentToPDF().ConvertAttachment(
+                    new AttachmentContentsDto { Extension = "txt", FileName = "note.txt", Data = Encoding.UTF8.GetBytes("Blood pressure 120/80") },
+                    new ObjectContext(), Guid.NewGuid().ToString());
+
+                Assert.Equal(".pdf", converted.Extension);
+                Assert.Equal("%PDF", Encoding.ASCII.GetString(converted.Data, 0, 4));
+                Assert.Throws<Exception>(() => new ConvertAttachmentToPDF().ConvertAttachment(
+                    new AttachmentContentsDto { Extension = "xyz", FileName = "a.xyz", Data = new byte[1] }, new ObjectContext(), ""));
+            }
+        }
+    }
+}
