@@ -13,7 +13,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsDefault { get { return GetValue<bool>(); } set { SetValue(value); } }
         public int IsOrganization { get { return GetValue<int>(); } set { SetValue(value); } }
         public int IsProvider { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string ProviderLicense { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int ProviderLicense { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RelSenderDirectAddressUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
