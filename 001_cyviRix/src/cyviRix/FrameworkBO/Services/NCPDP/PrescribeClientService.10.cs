@@ -1,26 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppService.Core.Models.Adt;
 using AppService.Core.Models.Appointments;
 using AppService.Core.Models.Lists;
 using AppService.Core.Models.Medication;
-using AppService.Core.Models.NCPDP;
 using AppService.Core.Models.Patients;
 using AppService.Core.Models.Security;
-using AppService.Core.Models.Security.IdentityProvider;
 using AppService.Core.Models.Visits;
 using FrameworkBO;
-using FrameworkBO.Extensions;
-using FrameworkBO.Interfaces;
-using cyviRix.Api.Models;
-using cyviRix.Api.ObjectMappers.Medications;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using TXTextControl;
 using AppService.Core.Exceptions;
 using Newtonsoft.Json;
-using RelVisitMedicationDomain = cyviRix.Api.Models.Medications.RelVisitMedicationDomain;
 
 namespace cyviRix.FrameworkBO.Services.NCPDP
 {

@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppService.Core.Models.Common;
-using AppService.Core.Models.EL;
-using AppService.Core.Models.NCPDP;
 using AppService.Core.Models.Patients;
-using AppService.Core.Models.Scheduling;
-using AppService.Core.Models.System;
-using AppService.Core.Models.System.Responses;
 using AppService.Frameworks.Core.Extensions;
 using FrameworkBO.Util.NCPDPD;
 using cyviRix.Prm.BusinessObject;
@@ -16,8 +11,6 @@ using Neo.Core.Qualifiers;
 using Neo.Framework;
 using StructureMap;
 using IContainer = StructureMap.IContainer;
-using NCPDPHelper = cyviRix.Prm.BusinessObject.NCPDPHelper;
-using ePrescriptionCodedValue = cyviRix.Prm.BusinessObject.ePrescriptionCodedValue;
 
 namespace cyviRix.FrameworkBO.Services.NCPDP
 {

@@ -1,27 +1,16 @@
-using cyviRix.FrameworkBO.Services.Security;
-using cyviRix.FrameworkInterfaces;
-using cyviRix.FrameworkInterfaces.ApplicationSettings;
 using cyviRix.Prm.BusinessObject;
 using static cyviRix.Prm.BusinessObject.MessageChangeRxData;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Fhir;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
 using System;
 using System.Collections.Generic;
 
-using FileUtils = cyviRix.FrameworkBO.Services.Utils.FileUtils;
 using LabRequestMsg = cyviRix.Prm.BusinessObject.MessageRequestLab;
 using RefRequestMsg = cyviRix.Prm.BusinessObject.MessageRequestReferral;
 using ImagingRequestMsg = cyviRix.Prm.BusinessObject.MessageRequestImaging;
 using System.Net;
 using Newtonsoft.Json;
-using cyviRix.Prm.BusinessObject.MessageNCPDP;
-using cyviRix.FrameworkBO.Factories;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.DrugInteraction;
 using Neo.Core;
-using RoleType = cyviRix.Prm.BusinessObject.SystemEnum.RoleType;
-using FilterCodeIdType = cyviRix.Prm.BusinessObject.SystemEnum.FilterCodeIdType;
-using RefillType = cyviRix.Prm.BusinessObject.SystemEnum.RefillType;
 
 namespace cyviRix.FrameworkBO.Services.NCPDP
 {

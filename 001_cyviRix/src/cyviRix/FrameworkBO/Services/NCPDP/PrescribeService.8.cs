@@ -1,14 +1,12 @@
 using cyviRix.Framework;
 using cyviRix.Framework.Xml;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.Exceptions;
 using Neo.Core;
 using Neo.Framework;
 using System;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using static cyviRix.Prm.BusinessObject.FirstDataBankMonographCDSMessage;
 
 namespace cyviRix.FrameworkBO.Services.NCPDP
 {
