@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class BatchProcessBase : EntityObject
     {
+        public bool Archive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AutoStartDetail { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid BatchProcessTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid BatchProcessUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
