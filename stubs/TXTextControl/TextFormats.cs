@@ -20,7 +20,7 @@ namespace TXTextControl
             data = data ?? "";
             switch (type)
             {
-                case StringStreamType.RichTextFormat: part.Replace(0, 0, ReadRtf(data)); break;
+                case StringStreamType.RichTextFormat: ReadRtfWithFields(part, data); break;
                 case StringStreamType.HTMLFormat: part.Replace(0, 0, ReadHtml(data)); break;
                 case StringStreamType.XMLFormat: ReadXml(part, XDocument.Parse(data)); break;
                 default: part.Replace(0, 0, data.Replace("\r\n", "\n")); break;
@@ -181,6 +181,64 @@ namespace TXTextControl
                 }
             });
             return sb.Append('}').ToString();
+        }
+
+        private const char FieldStart = '\uE000', FieldEnd = '\uE001';
+
+        /// <summary>
+        /// The text of an RTF document with its fields ({\field{\*\fldinst [MERGEFIELD ]name}{\fldrslt text}}) as text fields
+        /// named by their instruction, holding their result text.
+        /// </summary>
+        private static void ReadRtfWithFields(TextPart part, string rtf)
+        {
+            var names = new System.Collections.Generic.List<string>();
+            var sb = new StringBuilder();
+            int at = 0, open;
+            while ((open = rtf.IndexOf("{\\field", at, StringComparison.Ordinal)) >= 0)
+            {
+                int close = GroupEnd(rtf, open);
+                string field = rtf.Substring(open, close - open + 1);
+                string instruction = InnerGroup(field, "\\fldinst"), result = InnerGroup(field, "\\fldrslt");
+                string name = ReadRtf("{\\rtf1 " + instruction + "}").Trim();
+                if (name.StartsWith("MERGEFIELD ", StringComparison.Ordinal)) name = name.Substring(11).Trim();
+                names.Add(name);
+                sb.Append(rtf, at, open - at).Append("\\u57344?").Append(result).Append("\\u57345?");
+                at = close + 1;
+            }
+            string text = ReadRtf(sb.Append(rtf, at, rtf.Length - at).ToString());
+            var fields = new System.Collections.Generic.List<TextField>();
+            var plain = new StringBuilder();
+            int index = 0, start = -1;
+            foreach (char c in text)
+            {
+                if (c == FieldStart) start = plain.Length;
+                else if (c == FieldEnd && start >= 0) { fields.Add(new TextField { Name = names[index++], Start = start, Length = plain.Length - start }); start = -1; }
+                else plain.Append(c);
+            }
+            part.Replace(0, 0, plain.ToString());
+            foreach (TextField f in fields) { f.Owner = part; part.TextFields.Items.Add(f); }
+        }
+
+        private static int GroupEnd(string rtf, int open)
+        {
+            int depth = 0;
+            for (int i = open; i < rtf.Length; i++)
+            {
+                if (rtf[i] == '\\') { i++; continue; }
+                if (rtf[i] == '{') depth++;
+                else if (rtf[i] == '}' && --depth == 0) return i;
+            }
+            return rtf.Length - 1;
+        }
+
+        /// <summary>The content of the first group in field that starts with the control word (after an optional \*).</summary>
+        private static string InnerGroup(string field, string word)
+        {
+            int w = field.IndexOf(word, StringComparison.Ordinal);
+            if (w < 0) return "";
+            int open = field.LastIndexOf('{', w);
+            int close = GroupEnd(field, open);
+            return field.Substring(w + word.Length, close - w - word.Length).TrimStart(' ');
         }
 
         /// <summary>The text of an RTF document: destinations are skipped, paragraph and tab marks and escapes kept.</summary>

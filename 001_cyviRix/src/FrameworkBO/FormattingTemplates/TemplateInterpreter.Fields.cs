@@ -206,6 +206,8 @@ namespace FrameworkBO.FormattingTemplates
                 contentSource.RPNOptions = userRPNOptions;
                 contentSource.TemplateParameters = tpParameters;
                 contentSource.VisitAssessmentFormUid = VisitAssessmentFormUid;
+                // A dynamic (client) generation works on the objects its context already holds.
+                contentSource.UseContextObjects = uiParameters != null && uiParameters.UseContextObjects;
                 ContentSourceBase sourceBase = contentSource as ContentSourceBase;
                 if (sourceBase != null && restrictedPatientItems != null)
                 {

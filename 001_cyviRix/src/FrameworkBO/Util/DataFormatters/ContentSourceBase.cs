@@ -57,7 +57,7 @@ namespace FrameworkBO.Util.DataFormatters
 		private bool removeDeletedText = true;
         protected IEnumerable<GenericBusinessObject> _subObjects;
 
-        public readonly string newlineInXml = "<newline/>";
+        public const string newlineInXml = "<newline/>";
 		public const string tableSeparator = "<tab/>";
 		protected const string privateBanner = "(Information from Private Visit).  ";
 		protected const string hyperLink = "hyperlink";

@@ -662,7 +662,7 @@ namespace FrameworkBO.Util.DataFormatters
                 }
                 if (notesContent.Length > 0)
                 {
-                    this.FormatElement(VisitContentSource.FieldNames.Attachment.ToString(), notesContent.ToString().Replace("\n", this.newlineInXml), attrList);
+                    this.FormatElement(VisitContentSource.FieldNames.Attachment.ToString(), notesContent.ToString().Replace("\n", newlineInXml), attrList);
                 }
                 else
                 {

@@ -665,7 +665,7 @@ namespace FrameworkBO.Util.DataFormatters
             // that produces no text also returns "".
             if (sbResult.Length > 0)
             {
-                sbResult.Append(this.newlineInXml);
+                sbResult.Append(newlineInXml);
             }
 
             return sbResult.ToString();

@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class AccountResponsibleParty : EntityObject
     {
         public Guid AccountResponsiblePartyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string CalculatedPaymentAmount { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal CalculatedPaymentAmount { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public DateTime CollectionStatusExpirationDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid CollectionStatusLevelUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CollectionStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

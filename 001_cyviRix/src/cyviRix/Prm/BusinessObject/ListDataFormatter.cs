@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid DataFormatterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string FieldDefinition { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public int RootObjectType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string RootObjectType { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class ListDataFormatterFactory : ObjectFactory<ListDataFormatter>

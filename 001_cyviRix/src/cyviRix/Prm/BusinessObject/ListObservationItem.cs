@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListObservationItem : EntityObject
     {
+        public IEntityObjectList<ObservationValue> ObservationValueObservationItem { get { return GetRelatedObjects<ObservationValue>("ObservationItemUid"); } }
         public Guid ListObservationItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ControlTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid? GetUnitOfMeasure { get { return GetValue<Guid?>(); } set { SetValue(value); } }

@@ -8,8 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid PatientCaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string AuthorizationCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string CaseNum { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string CaseNumNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int CaseNum { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int? CaseNumNull { get { return GetValue<int?>("CaseNum"); } set { SetValue(value, "CaseNum"); } }
         public ListMisc CaseType { get { return GetRelatedObject<ListMisc>("CaseTypeUid"); } set { SetRelatedObject("CaseTypeUid", value); } }
         public ListMisc CaseTypePhase { get { return GetRelatedObject<ListMisc>("CaseTypePhaseUid"); } set { SetRelatedObject("CaseTypePhaseUid", value); } }
         public Guid CaseTypePhaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

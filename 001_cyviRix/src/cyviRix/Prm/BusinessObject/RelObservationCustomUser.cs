@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class RelObservationCustomUser : EntityObject
     {
         public string LabelText { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ObservationItem { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListObservationItem ObservationItem { get { return GetRelatedObject<ListObservationItem>("ObservationItemUid"); } set { SetRelatedObject("ObservationItemUid", value); } }
         public Guid ObservationItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

@@ -12,7 +12,7 @@ namespace cyviRix.Prm.BusinessObject
         public string DXComment { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DXCommentHTML { get { return GetValue<string>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string DisplayOrderProperty { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string DisplayOrderProperty = "DisplayOrder";
         public string EduFormCommentHTML { get { return GetValue<string>(); } set { SetValue(value); } }
         public string GeneralComment { get { return GetValue<string>(); } set { SetValue(value); } }
         public string GeneralCommentHTML { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -22,7 +22,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string PEComment { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PECommentHTML { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string PECommentProperty { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string PECommentProperty = "PEComment";
         public string PatientInstruction { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PatientInstructionHTML { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PhysicianComment { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -33,7 +33,7 @@ namespace cyviRix.Prm.BusinessObject
         public string RXCommentHTML { get { return GetValue<string>(); } set { SetValue(value); } }
         public string RosComment { get { return GetValue<string>(); } set { SetValue(value); } }
         public string RosCommentHTML { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RosCommentProperty { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string RosCommentProperty = "RosComment";
         public string SOComment { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SOCommentHTML { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SPComment { get { return GetValue<string>(); } set { SetValue(value); } }

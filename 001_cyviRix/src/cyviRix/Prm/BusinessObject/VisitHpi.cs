@@ -11,7 +11,9 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CCSymptomUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CCSystemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Denies { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public string DisplaySort { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>The sort-key column's name, as the code sorts by it; the column itself is DisplaySortKey.</summary>
+        public const string DisplaySort = "DisplaySort";
+        public string DisplaySortKey { get { return GetValue<string>(DisplaySort); } set { SetValue(value, DisplaySort); } }
         public string HpiCategoryName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid HpiCategoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string HpiName { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -9,7 +9,9 @@ namespace cyviRix.Prm.BusinessObject
         public string AddendumNotes { get { return GetValue<string>(); } set { SetValue(value); } }
         public BilateralityValues BilateralityValue { get { return GetValue<BilateralityValues>(); } set { SetValue(value); } }
         public int? BilateralityValueNull { get { return GetValue<int?>("BilateralityValue"); } set { SetValue(value, "BilateralityValue"); } }
-        public string DisplaySort { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>The sort-key column's name, as the code sorts by it; the column itself is DisplaySortKey.</summary>
+        public const string DisplaySort = "DisplaySort";
+        public string DisplaySortKey { get { return GetValue<string>(DisplaySort); } set { SetValue(value, DisplaySort); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsPEParentSystemBilateral { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsPESymptomBilateral { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -11,10 +11,10 @@ namespace AppService.Core.Models.CarePlan
         public string Notes { get; set; }
         public Guid PatientCarePlanUid { get; set; }
         public Guid PatientHealthConcernsHistoryUid { get; set; }
-        public object PatientObservationItems { get; set; }
+        public List<PatientObservationValueDto> PatientObservationItems { get; set; }
         public Guid PatientUid { get; set; }
         public string ReasonForDelete { get; set; }
-        public object RelatedPatientHistory { get; set; }
+        public List<PatientHistoryItemDto> RelatedPatientHistory { get; set; }
         public List<PatientProblemDiagnosisItemDto> RelatedPatientProblemDiagnoses { get; set; }
         public Guid StatusUid { get; set; }
         public Guid TableId { get; set; }

@@ -7,7 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using static FrameworkBO.Util.DataFormatters.ContentSourceFormatters.FormatterDtos;
+using FrameworkBO.Util.DataFormatters.ContentSourceFormatters.FormatterDtos;
 
 namespace FrameworkBO.Util.DataFormatters.ContentSourceFormatters
 {
