@@ -1,6 +1,0 @@
-namespace AppService.Core.Models.Identity
-{
-    public class UsersRegistrationResponseDto
-    {
-    }
-}
