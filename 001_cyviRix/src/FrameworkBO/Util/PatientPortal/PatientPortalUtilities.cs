@@ -10,6 +10,7 @@ using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util;
+using ErrorReport = cyviRix.FrameworkBO.Util.ErrorReport;
 using cyviRix.FrameworkBO.Util.MobileUtils;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

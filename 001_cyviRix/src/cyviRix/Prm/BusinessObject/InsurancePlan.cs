@@ -11,6 +11,8 @@ namespace cyviRix.Prm.BusinessObject
         public ChcInsurancePlan ChcInsurancePlanInsurancePlan { get { return GetInverseObject<ChcInsurancePlan>("InsurancePlanUid"); } }
         public InsuranceCarrier InsuranceCarrier { get { return GetRelatedObject<InsuranceCarrier>("InsuranceCarrierUid"); } set { SetRelatedObject("InsuranceCarrierUid", value); } }
         public Guid InsuranceCarrierUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public ListPayerTypologySource PayerTypologySource { get { return GetRelatedObject<ListPayerTypologySource>("PayerTypologySourceUid"); } set { SetRelatedObject("PayerTypologySourceUid", value); } }
+        public Guid PayerTypologySourceUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid InsurancePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string OrderDefaults { get { return GetValue<string>(); } set { SetValue(value); } }
         public Phone Phone { get { return Phone.Of(this, GetValue<string>()); } set { SetValue(Phone.XmlOf(value)); } }

@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListEligibilityStatus : EntityObject
     {
+        public string ANSICode { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid EligibilityStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

@@ -16,7 +16,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public bool LimitedTimePassword { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Password { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string PatientSecurityAnswerList { get { return GetValue<string>(); } set { SetValue(value); } }
+        public PatientPortalSecurityAnswers PatientSecurityAnswerList { get { return PatientPortalSecurityAnswers.Of(this, GetValue<string>()); } set { SetValue(PatientPortalSecurityAnswers.XmlOf(value)); } }
         public bool PatientWebAccess { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -12,7 +12,7 @@ namespace cyviRix.Prm.BusinessObject
     public class PracticeSettings : EntityObject
     {
         private static readonly ConditionalWeakTable<ObjectContext, PracticeSettings> cache = new ConditionalWeakTable<ObjectContext, PracticeSettings>();
-        public string PatientEmails { get { return GetValue<string>(); } set { SetValue(value); } }
+        public PatientInternetEmails PatientEmails { get { return PatientInternetEmails.Of(this, GetValue<string>()); } }
         public bool RequireDiagnosisBeforeOrdersCanBeSent { get { return GetValue<bool>(); } set { SetValue(value); } }
 
         public Guid PracticeSettingsUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

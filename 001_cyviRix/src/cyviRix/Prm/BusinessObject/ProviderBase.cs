@@ -37,7 +37,7 @@ namespace cyviRix.Prm.BusinessObject
         public string NPI { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ParticipantID { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string PatientEmails { get { return GetValue<string>(); } set { SetValue(value); } }
+        public PatientInternetEmails PatientEmails { get { return PatientInternetEmails.Of(this, GetValue<string>()); } }
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ProviderLicense { get { return GetValue<string>(); } set { SetValue(value); } }

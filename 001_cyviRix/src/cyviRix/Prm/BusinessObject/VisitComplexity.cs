@@ -27,4 +27,9 @@ namespace cyviRix.Prm.BusinessObject
             return false;
         }
     }
+
+    public class VisitComplexityFactory : ObjectFactory<VisitComplexity>
+    {
+        public VisitComplexityFactory(ObjectContext context) : base(context) { }
+    }
 }
