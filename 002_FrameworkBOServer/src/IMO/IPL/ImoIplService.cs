@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
-using AppService.Core.Models.IMO.ImoProblem.Request;
 using AppService.Core.Models.IMO.ImoProblem.Results;
 using AppService.Core.Models.Users;
 using AppService.Core.Services.Users;

@@ -1,7 +1,0 @@
-namespace AppService.Core.Models.FND
-{
-    public enum RequestMode
-    {
-        CleanUp
-    }
-}
