@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid CacheMachineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string DownloadFailures { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string DownloadPending { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool DownloadPending { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime DownloadStartAt { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string DownloadStatus { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DownloadTableInProgress { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -26,7 +26,7 @@ namespace cyviRix.Prm.BusinessObject
         public int? PatientsToDownloadNull { get { return GetValue<int?>("PatientsToDownload"); } set { SetValue(value, "PatientsToDownload"); } }
         public int? PatientsToUploadNull { get { return GetValue<int?>("PatientsToUpload"); } set { SetValue(value, "PatientsToUpload"); } }
         public string UploadFailures { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string UploadPending { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool UploadPending { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime UploadStartAt { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string UploadStatus { get { return GetValue<string>(); } set { SetValue(value); } }
         public string UploadTableInProgress { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -5,16 +5,16 @@ namespace AppService.Core.Models.HomeDashboard.ReplicationClient
 {
     public class ReplicationClientDownloadStatusDto
     {
-        public object Failures { get; set; }
+        public string Failures { get; set; }
         public DateTime? LastCompletedDate { get; set; }
-        public object LastCompletedFailures { get; set; }
-        public object LastCopiedObjectInProgress { get; set; }
-        public List<string> Messages { get; set; }
-        public object Patients { get; set; }
+        public string LastCompletedFailures { get; set; }
+        public string LastCopiedObjectInProgress { get; set; }
+        public int? Messages { get; set; }
+        public int? Patients { get; set; }
         public bool Pending { get; set; }
         public DateTime? StartAt { get; set; }
         public string Status { get; set; }
-        public object TableInProgress { get; set; }
-        public object Total { get; set; }
+        public string TableInProgress { get; set; }
+        public int Total { get; set; }
     }
 }

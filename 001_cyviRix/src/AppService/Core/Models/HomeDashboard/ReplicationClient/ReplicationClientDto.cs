@@ -5,11 +5,11 @@ namespace AppService.Core.Models.HomeDashboard.ReplicationClient
 {
     public class ReplicationClientDto
     {
-        public string DownloadStatus { get; set; }
+        public ReplicationClientDownloadStatusDto DownloadStatus { get; set; }
         public DateTime? InitialReplicationCompletedDate { get; set; }
         public DateTime? LogonAt { get; set; }
         public IEnumerable<ReplicationClientOwnerDataDto> OwnerData { get; set; }
         public string ReplicationClientId { get; set; }
-        public string UploadStatus { get; set; }
+        public ReplicationClientUploadStatusDto UploadStatus { get; set; }
     }
 }
