@@ -13,7 +13,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid EmployerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListEmploymentStatus EmploymentStatus { get { return GetRelatedObject<ListEmploymentStatus>("EmploymentStatusUid"); } set { SetRelatedObject("EmploymentStatusUid", value); } }
         public Guid EmploymentStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime EndDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public NeoDate EndDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public TimeFrame EndFuzzyDate { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public ListIndustry Industry { get { return GetRelatedObject<ListIndustry>("IndustryUid"); } set { SetRelatedObject("IndustryUid", value); } }
         public Guid IndustryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
@@ -21,7 +21,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid OccupationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime StartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public NeoDate StartDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public TimeFrame StartFuzzyDate { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
     }
 

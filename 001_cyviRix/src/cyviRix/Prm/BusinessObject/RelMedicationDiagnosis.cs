@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Code10 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Code9 { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CodeDescription { get { return GetValue<string>(); } set { SetValue(value); } }
-        public int CodeType { get { return GetValue<int>(); } set { SetValue(value); } }
+        public DiagnosisCodeType CodeType { get { return GetValue<DiagnosisCodeType>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -44,7 +44,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ePAMessageID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ePAResults { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ePAStatus { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ePAStatuss ePAStatus { get { return GetValue<ePAStatuss>(); } set { SetValue(value); } }
         public RelVisitMedicationRequestData eRxRequest { get { return MessageDataXml.Of<RelVisitMedicationRequestData>(this, GetValue<string>()); } }
         public Guid eRxStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string eRxStatusUidColumn { get { return GetValue<string>(); } set { SetValue(value); } }

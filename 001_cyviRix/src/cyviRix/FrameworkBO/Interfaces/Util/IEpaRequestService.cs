@@ -22,7 +22,7 @@ namespace cyviRix.FrameworkBO.Interfaces.Util
             Func<
                 RelVisitMedication,
                 ObjectContext,
-                (bool, EpaInitiation, EpaInitiation.EPAInitiationMessage)>
+                (bool isValid, EpaInitiation epaInitiation, EpaInitiation.EPAInitiationMessage message)>
                 createAndValidate, PRMServerContext serverFromPrm = null);
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace cyviRix.FrameworkBO.Interfaces.Util
         CommandResult<EpaResultDto> SendSpoAndEpaRequest(
             ObjectContext objectContext,
             RelVisitMedication relVisitMedication,
-            Func<RelVisitMedication, ObjectContext, (bool, EpaInitiation, EpaInitiation.EPAInitiationMessage)> createAndValidate, PRMServerContext serverFromPrm = null);
+            Func<RelVisitMedication, ObjectContext, (bool isValid, EpaInitiation epaInitiation, EpaInitiation.EPAInitiationMessage message)> createAndValidate, PRMServerContext serverFromPrm = null);
 
         /// <summary>
         /// Sends only the EPA request for an initiation the caller already has.

@@ -287,7 +287,7 @@ namespace cyviRix.FrameworkBO.Util.Voice
 						visit.VisitDate = visitDate ;
 
 						//check if the ClinicalNoteTypeUid value in the ListProductParameter table exists, if it does not, set to FNC
-						visit.ClinicalNoteTypeUid = string.IsNullOrWhiteSpace( alwaysImportTranscription.GuidValue.ToString() ) ? SystemGuid.ClinicalNoteType_FNC : alwaysImportTranscription.GuidValue;
+						visit.ClinicalNoteTypeUid = string.IsNullOrWhiteSpace( alwaysImportTranscription.GuidValue.ToString() ) ? SystemGuid.ClinicalNoteType_FNC : alwaysImportTranscription.GuidValue.Value;
 					}
 
 					// This link is how the merge step later finds the visit for the attachment.

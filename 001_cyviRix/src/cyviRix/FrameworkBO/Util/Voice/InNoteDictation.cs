@@ -9,7 +9,6 @@ using Neo.Core;
 using Neo.Core.Qualifiers;
 using Neo.Framework;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.FrameworkBO.UI;
 using System.Windows.Forms;
 
 namespace cyviRix.FrameworkBO.Util.Voice

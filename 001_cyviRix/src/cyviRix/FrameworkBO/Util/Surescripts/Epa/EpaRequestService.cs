@@ -1,5 +1,4 @@
 using System;
-using FrameworkInterfaces;
 using Neo.Core;
 using AppService.Core.Exceptions;
 using AppService.Core.Models.Medication.Epa;
