@@ -5,6 +5,10 @@ namespace cyviRix.FrameworkBO.Services.Financials.Models
     /// </summary>
     public enum SubmissionModeEnum
     {
-        Inactive, Production, Testing
+        Inactive, Production, Testing,
+        /// <summary>Production that sends the test file data (the demo payer) through the live portal.</summary>
+        ProductionTestFileDataLoop,
+        NotActive = Inactive,
+        Claimtest = Testing
     }
 }
