@@ -2,6 +2,7 @@ using AutoMapper;
 
 using AppService.Core.Models.Common;
 using AppService.Core.BusinessObjects.Extensions;
+using cyviRix.FrameworkBO.Util.MobileUtils;
 
 using cyviRix.Prm.BusinessObject;
 using AppService.Frameworks.Core.Extensions;

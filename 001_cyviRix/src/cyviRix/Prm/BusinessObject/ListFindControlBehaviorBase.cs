@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public abstract class ListFindControlBehaviorBase : EntityObject
     {
-        public Guid? AddInUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
+        public Guid AddInUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public AllowDeletes AllowDelete { get { return GetValue<AllowDeletes>(); } set { SetValue(value); } }
         public bool AllowExport { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AllowImport { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -34,10 +34,10 @@ namespace cyviRix.Prm.BusinessObject
         public Prepopulates Prepopulate { get { return GetValue<Prepopulates>(); } set { SetValue(value); } }
         public string RequiredSearchParameters { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SearchColumns { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Guid? SecurityGroupUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
+        public Guid SecurityGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ServiceAQN { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool ShowInListEditor { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
         public string ValidationConfig { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ValidationIndicator { get { return GetValue<string>(); } set { SetValue(value); } }
         public enum AllowDeletes { AllowDelete = 0, AllowDestroy = 1, Mergeable = 2 }

@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Gender { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PatientCondition { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string PatientConditionColor { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int PatientConditionColor { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid PatientConditionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int PhoneNumber { get { return GetValue<int>(); } set { SetValue(value); } }

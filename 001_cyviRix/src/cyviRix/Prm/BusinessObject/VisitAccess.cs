@@ -6,8 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class VisitAccess : EntityObject
     {
-        public string User { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string UserGroup { get { return GetValue<string>(); } set { SetValue(value); } }
+        public UserPRM User { get { return GetRelatedObject<UserPRM>("UserUid"); } set { SetRelatedObject("UserUid", value); } }
+        public ListUserGroup UserGroup { get { return GetRelatedObject<ListUserGroup>("UserGroupUid"); } set { SetRelatedObject("UserGroupUid", value); } }
         public Guid UserGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid UserUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

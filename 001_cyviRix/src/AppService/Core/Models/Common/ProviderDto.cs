@@ -9,10 +9,10 @@ namespace AppService.Core.Models.Common
         public string Email1 { get; set; }
         public string Email2 { get; set; }
         public string ExternalId { get; set; }
-        public string FinancialCenterId { get; set; }
+        public Guid? FinancialCenterId { get; set; }
         public string FirstName { get; set; }
         public string FullName { get; set; }
-        public string Id { get; set; }
+        public Guid Id { get; set; }
         public bool IsLicensedForAMBI { get; set; }
         public string LastName { get; set; }
         public string ProviderLicense { get; set; }

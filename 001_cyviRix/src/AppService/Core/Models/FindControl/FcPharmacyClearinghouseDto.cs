@@ -4,9 +4,19 @@ namespace AppService.Core.Models.FindControl
     {
         public class InterfaceDetailsDto
         {
-            public object ProductionModeSettings { get; set; }
+            public class ModeSettings
+            {
+                public string GatewayLoginID { get; set; }
+                public string GatewayPassword { get; set; }
+                public string GatewayUrl { get; set; }
+                public string MailboxName { get; set; }
+                public string MailboxPassword { get; set; }
+                public string MailboxUrl { get; set; }
+            }
+
+            public ModeSettings ProductionModeSettings { get; set; }
             public bool TestMode { get; set; }
-            public object TestModeSettings { get; set; }
+            public ModeSettings TestModeSettings { get; set; }
         }
 
         public string ClinicName { get; set; }

@@ -1,6 +1,6 @@
 namespace cyviRix.FrameworkBO.CommonMappers.Lists
 {
-    using AppService.Core.Models.Lists;
+    using AppService.Core.Models.Appointments.SubTypes;
     using AppService.Core.Utilities;
     using AutoMapper;
     using cyviRix.Prm.BusinessObject;
