@@ -16,13 +16,13 @@ namespace AppService.Core.Models.FNC.Rx
         public string DrugName { get; set; }
         public bool IsDrugOnPatientAllergyList { get; set; }
         public bool IsFutureStartDate { get; set; }
-        public object Pharmacy { get; set; }
-        public Guid PharmacyId { get; set; }
-        public string ProviderId { get; set; }
+        public AppService.Core.Models.Common.PharmacyDto Pharmacy { get; set; }
+        public Guid? PharmacyId { get; set; }
+        public Guid? ProviderId { get; set; }
         public Guid RelPatientMedicationId { get; set; }
         public Guid? ServiceSiteId { get; set; }
         public DateTime StartDate { get; set; }
         public DateTime StopDate { get; set; }
-        public string SupervisingProviderId { get; set; }
+        public Guid? SupervisingProviderId { get; set; }
     }
 }
