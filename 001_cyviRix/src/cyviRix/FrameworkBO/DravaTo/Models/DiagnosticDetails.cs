@@ -1,4 +1,5 @@
 using cyviRix.Framework.Xml;
+using cyviRix.FrameworkBO.InteliChart.Models;
 using System.Xml.Serialization;
 
 namespace cyviRix.FrameworkBO.DravaTo.Models

@@ -1,4 +1,5 @@
 using cyviRix.FrameworkBO.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

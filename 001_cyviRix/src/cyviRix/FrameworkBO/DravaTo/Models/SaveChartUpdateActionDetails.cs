@@ -1,4 +1,5 @@
 using System;
+using cyviRix.FrameworkBO.InteliChart.Models;
 
 namespace cyviRix.FrameworkBO.DravaTo.Models
 {
