@@ -10,6 +10,6 @@ namespace cyviRix.FrameworkBO.TransactionPortal
 	{
 		public string Status { get; set; }
 		public string Message { get; set; }
-		public string RetVal { get; set; }
+		public byte[] RetVal { get; set; }
 	}
 }

@@ -10,7 +10,7 @@ namespace cyviRix.FrameworkBO.TransactionPortal
 	{
 		public string Status { get; set; }
 		public string Message { get; set; }
-		public string RetVal { get; set; }
-		public string Report { get; set; }
+		public byte[] RetVal { get; set; }
+		public byte[] Report { get; set; }
 	}
 }

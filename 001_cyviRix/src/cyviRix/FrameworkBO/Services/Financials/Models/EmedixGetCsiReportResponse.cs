@@ -4,8 +4,8 @@ namespace cyviRix.FrameworkBO.Services.Financials.Models
 {
     public class EmedixGetCsiReportResponse : TransactionPortalResponseBase
     {
-        public string RetVal { get; set; }
+        public byte[] RetVal { get; set; }
 
-        public string FormattedResponse { get; set; }
+        public byte[] FormattedResponse { get; set; }
     }
 }

@@ -4,6 +4,6 @@ namespace cyviRix.FrameworkBO.Services.Financials.Models
 {
     public class EmedixSendClaimStatusResponse : TransactionPortalResponseBase
     {
-        public string RetVal { get; set; }
+        public byte[] RetVal { get; set; }
     }
 }
