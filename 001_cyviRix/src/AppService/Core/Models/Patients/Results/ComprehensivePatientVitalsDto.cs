@@ -10,12 +10,12 @@ namespace AppService.Core.Models.Patients.Results
             public VitalColumnDto Column { get; set; }
             public string FormattedDescription { get; set; }
             public bool IsInRange { get; set; }
-            public decimal MetricValue1 { get; set; }
-            public decimal? MetricValue2 { get; set; }
+            public double? MetricValue1 { get; set; }
+            public double? MetricValue2 { get; set; }
             public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier1 { get; set; }
             public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier2 { get; set; }
             public ComprehensivePatientVitalsDto.ObservationModifierDto Modifier3 { get; set; }
-            public string ObservationItemId { get; set; }
+            public Guid? ObservationItemId { get; set; }
             public Guid? ObservationValueId { get; set; }
             public string StringValue { get; set; }
         }
@@ -27,6 +27,6 @@ namespace AppService.Core.Models.Patients.Results
         }
 
         public List<VitalColumnDto> Columns { get; set; }
-        public object Rows { get; set; }
+        public List<VitalRowDto<VitalObservation>> Rows { get; set; }
     }
 }

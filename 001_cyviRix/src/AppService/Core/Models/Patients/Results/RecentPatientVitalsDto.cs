@@ -12,6 +12,6 @@ namespace AppService.Core.Models.Patients.Results
         }
 
         public List<VitalColumnDto> Columns { get; set; }
-        public int Rows { get; set; }
+        public List<VitalRowDto<VitalObservation>> Rows { get; set; }
     }
 }

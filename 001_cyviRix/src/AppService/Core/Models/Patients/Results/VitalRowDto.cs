@@ -10,7 +10,7 @@ namespace AppService.Core.Models.Patients.Results
         public bool HasObservationValues { get; set; }
         public string Name { get; set; }
         public Guid ObservationItemId { get; set; }
-        public List<RecentPatientVitalsDto.VitalObservation> Observations { get; set; }
+        public List<T> Observations { get; set; }
         public ObservationSettingDto Setting1 { get; set; }
         public ObservationSettingDto Setting2 { get; set; }
         public ObservationSettingDto Setting3 { get; set; }
