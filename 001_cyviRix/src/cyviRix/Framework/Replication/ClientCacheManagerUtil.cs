@@ -9,7 +9,7 @@ using ApplicationServer.Interfaces;
 using Neo.Core;
 using cyviRix.Framework.Types;
 using cyviRix.FrameworkBO.Replication;
-using cyviRix.FrameworkBO.Replication.ClientCacheManager;
+using static cyviRix.FrameworkBO.Replication.ClientCacheManager;
 
 namespace cyviRix.Framework.Replication
 {

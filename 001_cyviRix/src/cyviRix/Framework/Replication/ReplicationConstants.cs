@@ -2,7 +2,6 @@ using System;
 using System.Xml.XPath;
 using System.Web;
 using cyviRix.Prm.BusinessObject;
-using BO = cyviRix.Framework.BO;
 using cyviRix.Framework.Util;
 using static cyviRix.Framework.Util.Logging;
 

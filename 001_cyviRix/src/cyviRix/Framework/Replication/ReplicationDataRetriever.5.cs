@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml;
 using ApplicationServer.Interfaces;
 using cyviRix.FrameworkBO.Replication;
-using cyviRix.FrameworkBO.Replication.ClientCacheManager;
+using static cyviRix.FrameworkBO.Replication.ClientCacheManager;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Xml;
 using cyviRix.Framework.Context;
