@@ -1,8 +1,11 @@
 namespace AppService.Core.Models.Licenses
 {
-    public enum RegistrationCustomerLicenseNames
+    /// <summary>
+    /// Names of the assets a customer licence file can carry.
+    /// </summary>
+    public static class RegistrationCustomerLicenseNames
     {
-        InteliChartPatientPortal,
-        TinyMce
+        public const string InteliChartPatientPortal = "InteliChartPatientPortal";
+        public const string TinyMce = "TinyMce";
     }
 }
