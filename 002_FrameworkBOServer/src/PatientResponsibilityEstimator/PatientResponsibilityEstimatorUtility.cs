@@ -1,6 +1,7 @@
 using AppService.Core.Models.PatientResponsibilityEstimate;
 using AppService.Core.Models.PatientResponsibilityEstimate.Service;
 using AppService.Core.Models.PatientResponsibilityEstimator.Partner;
+using AppService.Core.Models.Practice;
 using FrameworkBO.Server.Interfaces.Practice;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
@@ -10,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using cyviRix.FrameworkBO.Repositories.Models;
+using PracticeSettingsDto = AppService.Core.Models.Practice.PracticeSettingsDto;
 
 namespace FrameworkBO.Server.PatientResponsibilityEstimator
 {

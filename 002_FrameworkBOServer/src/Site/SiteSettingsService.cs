@@ -1,5 +1,6 @@
 using AppService.Core.Models.Common;
 using AppService.Core.Models.ExternalMaterial;
+using AppService.Core.Models.Practice;
 using AppService.Core.Models.Site;
 using AppService.Core.Services.Users;
 using FrameworkBO.Server.Interfaces.ExternalMaterial;
