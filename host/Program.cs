@@ -5,6 +5,7 @@ using AppService.Frameworks.Core.Dependencies;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.FrameworkBO.Util;
 using cyviRix.FrameworkBO.Util.DependencyResolver;
 using Neo.Core;
 using StructureMap;
@@ -48,6 +49,9 @@ namespace FrameworkBO.Host
             server.RuntimeContext = new ServerRuntimeContext("127.0.0.1", 8000) { ServiceName = "FrameworkBO", DBConnection = new DBContext("127.0.0.1", "cyviRix") };
             ServerRuntimeContext.CurrentRuntimeContext = server.RuntimeContext;
             log.WriteLine("Runtime context: " + server.RuntimeContext.GetURI);
+
+            DefaultServerSetup.Initialize(server.RuntimeContext);
+            log.WriteLine("Server setup: SQL library, entity maps, AutoMapper profiles.");
 
             // The registries keep the two task factories out of their scan; the start registers them.
             server.Container = new Container(c =>

@@ -21,6 +21,7 @@ namespace FrameworkBO.Tests.Host
                 Assert.Same(server.DataStore, new ObjectContext().DbDataStore);
                 Assert.Same(server.RuntimeContext, ServerRuntimeContext.CurrentRuntimeContext);
                 Assert.IsType<StartupTaskFactory>(DependencyService.Get<IStartupTaskFactory>());
+                Assert.NotEmpty(AutoMapper.Mapper.Configuration.GetAllTypeMaps());
                 Assert.Contains("started", log.ToString());
             }
         }
