@@ -6,7 +6,7 @@ namespace AppService.Core.Models.Security
     {
         public Guid Id { get; set; }
         public Guid? ParentId { get; set; }
-        public AppService.Core.Security.Permission Permission { get; set; }
-        public string SecurityMaskNumber { get; set; }
+        public AppService.Core.Security.Permission? Permission { get; set; }
+        public int SecurityMaskNumber { get; set; }
     }
 }
