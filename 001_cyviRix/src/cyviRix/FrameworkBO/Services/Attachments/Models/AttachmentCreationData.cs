@@ -25,6 +25,16 @@ public class AttachmentCreationData
         return attachmentCreationData;
     }
 
+    /// <summary>
+    /// The portal's form of the factory: an image by its file name and extension (without the period);
+    /// the extension also names the content type. Its callers name the arguments; the content comes second so
+    /// that no positional call of the factory above can bind here.
+    /// </summary>
+    public static AttachmentCreationData CreateAttachmentCreationData(Guid attachmentTypeUid, byte[] imageBytes, string filename, string fileExtension)
+    {
+        return CreateAttachmentCreationData(attachmentTypeUid, fileExtension, filename + "." + fileExtension, imageBytes);
+    }
+
     public Guid AttachmentTypeUid { get; set; }
     public string AttachmentContentType { get; set; }
     public string FullFileName { get; set; }

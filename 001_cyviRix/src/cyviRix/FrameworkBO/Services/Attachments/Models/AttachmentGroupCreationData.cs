@@ -30,6 +30,16 @@ public class AttachmentGroupCreationData
     }
     
     /// <summary>
+    /// The portal's form of the factory: the group belongs to refUid's person and, when given, the encounter
+    /// (visit). patientUid and isOthersGroup have no counterpart here. Its callers name the arguments; notes
+    /// comes fourth so that no positional call of the factory above can bind here.
+    /// </summary>
+    public static AttachmentGroupCreationData CreateAttachmentGroupCreationData(Guid attachmentTypeUid, string attachmentGroupName, Guid refUid, string notes, Guid? patientUid, Guid? encounterUid, bool isOthersGroup)
+    {
+        return CreateAttachmentGroupCreationData(attachmentTypeUid, attachmentGroupName, refUid, encounterUid, null, notes);
+    }
+
+    /// <summary>
     /// When false, a group may be created with neither owner set, and the link then carries only
     /// the group and optional visit.
     /// </summary>
