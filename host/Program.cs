@@ -71,6 +71,7 @@ namespace FrameworkBO.Host
         public void Dispose()
         {
             Container.Dispose();
+            AutoMapper.Mapper.Reset(); // the static mapper is set up once per start
             ServerRuntimeContext.CurrentRuntimeContext = null;
         }
     }
