@@ -2,6 +2,6 @@ namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class VisitAssessmentDtos
     {
-        public object VisitAssessmentsDto { get; set; }
+        public System.Collections.Generic.List<VisitAssessmentDto> VisitAssessmentsDto { get; set; } = new System.Collections.Generic.List<VisitAssessmentDto>();
     }
 }
