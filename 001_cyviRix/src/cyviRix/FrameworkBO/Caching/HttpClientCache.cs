@@ -1,4 +1,5 @@
 using System;
+using System.Net.Http;
 using System.Threading.Tasks;
 using AppService.Core.Http;
 using AppService.Caching.InMemory;

@@ -4,6 +4,7 @@ using AppService.Core.Models.FND.DST;
 using AppService.Core.Models.FNC;
 using AppService.Core.Models.HCCDisease;
 using AppService.Core.Repositories;
+using FrameworkBO.Server.Interfaces.UserSettings;
 using AppService.Frameworks.Core.Mappers;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Context;

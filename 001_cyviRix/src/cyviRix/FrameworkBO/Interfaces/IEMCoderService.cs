@@ -3,7 +3,7 @@ using AppService.Core.Models.Users.Settings;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.ProviderBase;
+using static cyviRix.Prm.BusinessObject.ProviderBase;
 using Neo.Core;
 
 namespace cyviRix.FrameworkBO.Interfaces

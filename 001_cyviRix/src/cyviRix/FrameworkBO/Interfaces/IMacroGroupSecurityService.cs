@@ -17,7 +17,7 @@ namespace cyviRix.FrameworkBO.Interfaces
         /// <param name="objectContext">The object contetxt.</param>
         /// <param name="macroGroupSecurityDto">The macro group security dto.</param>
         /// <returns>Validation results.</returns>
-        ValidationResults SaveMacroGroupSecurity(ObjectContext objectContext, Services.Macros.MacroGroupSecurityDto macroGroupSecurityDto);
+        ValidationResults SaveMacroGroupSecurity(ObjectContext objectContext, AppService.Core.Models.Common.MacroGroupSecurityDto macroGroupSecurityDto);
 
         /// <summary>
         /// Add default macro group security for the new macro groups.

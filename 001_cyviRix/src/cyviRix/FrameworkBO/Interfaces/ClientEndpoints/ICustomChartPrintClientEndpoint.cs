@@ -3,7 +3,7 @@ using cyviRix.Framework.CustomAttributes;
 using cyviRix.Framework.Security;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.FrameworkBO.Util.DisclosureReason;
-using cyviRix.Prm.BusinessObject.ListCustomNotePrint;
+using static cyviRix.Prm.BusinessObject.ListCustomNotePrint;
 using System;
 
 namespace cyviRix.FrameworkBO.Interfaces.ClientEndpoints

@@ -2,7 +2,7 @@ using cyviRix.FrameworkBO.Services.Email.Models;
 using System;
 using System.Collections.Generic;
 using cyviRix.Framework.CustomAttributes;
-using cyviRix.FrameworkBO.DAOs;
+using cyviRix.FrameworkBO.Services.Email;
 using cyviRix.FrameworkBO.Repositories.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 

@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.Services.Notifications.DependencyStatus.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Framework.CustomAttributes;
 

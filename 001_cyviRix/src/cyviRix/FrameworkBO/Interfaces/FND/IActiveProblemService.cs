@@ -1,6 +1,7 @@
 using AppService.Core.Models.FND.ActiveProblem;
 using AppService.Core.Models.FNC;
 using AppService.Core.Repositories;
+using FrameworkBO.Server.Interfaces.UserSettings;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;

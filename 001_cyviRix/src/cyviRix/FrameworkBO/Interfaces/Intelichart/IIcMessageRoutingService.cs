@@ -1,4 +1,5 @@
 using cyviRix.FrameworkBO.InteliChart.Models;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using Neo.Core;
 
 namespace cyviRix.FrameworkBO.Interfaces.Intelichart
