@@ -10,14 +10,12 @@ using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Services.License.Interfaces;
 using cyviRix.FrameworkBO.Services.License.Models;
 using cyviRix.FrameworkBO.Util.Survey;
-using cyviRixPrm.Prm.Services.PatientAttachmentService.Models.Service;
 using log4net;
 using Neo.Core;
 using Newtonsoft.Json;
 using System;
 using System.Threading.Tasks;
 using cyviRix.Prm.BusinessObject;
-using Object = Neo.Core.Object;
 
 namespace FrameworkBO.Server.PatientResponsibilityEstimator
 {

@@ -15,7 +15,6 @@ using Newtonsoft.Json;
 using System;
 using System.Threading.Tasks;
 using cyviRix.Prm.BusinessObject;
-using Object = Neo.Core.Object;
 using FrameworkBO.Server.PatientResponsibilityEstimator;
 
 namespace FrameworkBO.Server.Interfaces.PatientResponsibilityEstimator
