@@ -20,6 +20,6 @@ namespace AppService.Core.Models.PatientResponsibilityEstimate
         public string Content { get; set; }
         public Guid EligibilityRequestUid { get; set; }
         public DateTime EligibiltyDate { get; set; }
-        public string Status { get; set; }
+        public PREstatus Status { get; set; }
     }
 }
