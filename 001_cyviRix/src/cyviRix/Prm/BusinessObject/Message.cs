@@ -7,7 +7,22 @@ namespace cyviRix.Prm.BusinessObject
     public class Message : EntityObject
     {
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public bool AddAssignedToUserOrGroup { get { return GetValue<bool>(); } set { SetValue(value); } }
+        /// <summary>Assigns the message to a user (or, when no user has that uid, to the user group) by a MessageUser row.</summary>
+        public void AddAssignedToUserOrGroup(Guid userOrUserGroupUid)
+        {
+            AddAssignedToUserOrGroup(userOrUserGroupUid, new UserPRMFactory(Context).FindObject(userOrUserGroupUid) != null);
+        }
+
+        /// <summary>Assigns the message to the user or user group by a MessageUser row.</summary>
+        public void AddAssignedToUserOrGroup(Guid userOrUserGroupUid, bool isUser)
+        {
+            MessageUser messageUser = Context.CreateObject<MessageUser>();
+            messageUser.MessageUid = MessageUid;
+            if (isUser)
+                messageUser.UserUid = userOrUserGroupUid;
+            else
+                messageUser.UserGroupUid = userOrUserGroupUid;
+        }
         public string AssignedToString { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool AutoComplete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool Complete { get { return GetValue<bool>(); } set { SetValue(value); } }

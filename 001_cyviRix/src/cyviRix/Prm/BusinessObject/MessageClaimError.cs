@@ -7,7 +7,11 @@ namespace cyviRix.Prm.BusinessObject
     public class MessageClaimError : EntityObject
     {
         public Guid MessageClaimErrorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string AppendNote { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>Adds a line to the claim error's notes.</summary>
+        public void AppendNote(string note)
+        {
+            Notes = string.IsNullOrEmpty(Notes) ? note : Notes + Environment.NewLine + note;
+        }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid SuperbillUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static readonly Guid MessageType = SystemGuid.ClaimErrorMessageType;
