@@ -11,6 +11,6 @@ namespace cyviRix.FrameworkBO.TransactionPortal
 		public string User { get; set; }
 		public string Pass { get; set; }
 		public string Dsn { get; set; }
-		public string ResponseId { get; set; }
+		public long? ResponseId { get; set; }
 	}
 }

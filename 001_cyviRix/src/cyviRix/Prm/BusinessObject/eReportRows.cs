@@ -14,7 +14,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid patientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string payerName { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Guid providerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string providerUid { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid superbillUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

@@ -25,7 +25,7 @@ namespace cyviRix.FrameworkBO.Services.Financials.Models
 
         public string FileId { get; set; }
 
-        public string ResponseId { get; set; }
+        public long? ResponseId { get; set; }
 
         public string PayerCode { get; set; }
 

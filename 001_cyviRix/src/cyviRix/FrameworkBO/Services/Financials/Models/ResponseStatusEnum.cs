@@ -6,6 +6,7 @@ namespace cyviRix.FrameworkBO.Services.Financials.Models
     public enum ResponseStatusEnum
     {
         ALL           = 0x0,
+        All           = ALL,
         ACCEPTED           = 0x1,
         REJECTED           = 0x2,
         PENDING            = 0x3,
