@@ -5,6 +5,6 @@ namespace AppService.Core.Models.FindControl
     public class FindControlAdditionalSearchParametersDto
     {
         public List<FindControlSearchParameterItemDto> AdditionalSearchParameters { get; set; }
-        public int? Type { get; set; }
+        public FindControlAdditionalSearchParametersType? Type { get; set; }
     }
 }
