@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewSenderDirectAddress : EntityObject
     {
-        public string AdditionalConfigurationXML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public SenderDirectAddressConfiguration AdditionalConfigurationXML { get { return MessageDataXml.Of<SenderDirectAddressConfiguration>(this, GetValue<string>()); } }
         public string DirectAddress { get { return GetValue<string>(); } set { SetValue(value); } }
         public string FriendlyName { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool IsDefault { get { return GetValue<bool>(); } set { SetValue(value); } }
