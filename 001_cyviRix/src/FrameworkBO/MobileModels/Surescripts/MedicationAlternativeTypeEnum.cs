@@ -9,5 +9,15 @@ namespace AppService.Core.Models.Surescripts
         Alternative,
         AlternativeSubstitute,
         SubstituteNonFormulary,
+        Requested,
+        RequestedGeneric,
+        Generic,
+        GenericBrandUndetermined,
+        Preferred,
+        Unspecified,
+        /// <summary>The formulary's codes for the same roles: ALT an alternative, GEN the generic, TA a therapeutic alternative.</summary>
+        ALT = Alternative,
+        GEN = Generic,
+        TA = AlternativeSubstitute,
     }
 }

@@ -15,5 +15,11 @@ namespace cyviRix.FrameworkBO.Util
         {
             return Task.Run(() => cyviRix.Prm.BusinessObject.ErrorReport.ReportException(dbContext, ex, stackTrace, notes, userName, source, additionalInformation));
         }
+
+        /// <summary>As above, for a caller that holds its database context as a plain context (the Web API's error logging).</summary>
+        public static Task ReportException(IContext context, Exception ex, StackTrace stackTrace, string notes, string userName = null, string source = null, string additionalInformation = null)
+        {
+            return ReportException((IDBContext)context, ex, stackTrace, notes, userName, source, additionalInformation);
+        }
     }
 }

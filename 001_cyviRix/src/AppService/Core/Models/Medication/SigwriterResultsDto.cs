@@ -50,7 +50,7 @@ namespace AppService.Core.Models.Medication
         public DrugDto Drug { get; set; }
         public string DrugWaste { get; set; }
         public DateTime ExpirationDate { get; set; }
-        public object FormularyResults { get; set; }
+        public AppService.Core.Models.Surescripts.FormularyDetailsDto FormularyResults { get; set; }
         public bool FromDesktop { get; set; }
         public bool IncludeMonograph { get; set; }
         public string Initials { get; set; }

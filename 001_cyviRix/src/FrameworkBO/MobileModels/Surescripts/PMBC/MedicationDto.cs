@@ -6,7 +6,7 @@ namespace AppService.Core.Models.Surescripts.PMBC
     /// One pricing and benefit entry for a drug. Dates and quantities are strings as received and
     /// are not parsed.
     /// </summary>
-    public class MedicationDto
+    public class MedicationDto : CyviRixtionAlternative
     {
         public MedicationAlternativeTypeEnum MedicationAlternativeType { get; set; }
 

@@ -6,7 +6,7 @@ namespace AppService.Core.Models.Surescripts.RFS
     /// One RFS formulary entry for the prescribed drug or one of its alternatives, with status,
     /// copay display text and drug details.
     /// </summary>
-    public class MedicationDto
+    public class MedicationDto : CyviRixtionAlternative
     {
         /// <summary>
         /// Gets or sets the medication alternative type.
