@@ -7,7 +7,7 @@ namespace cyviRix.Framework.Interfaces
     /// </summary>
     public interface IObjectContextCreator
     {
-        ObjectContext GetDefaultObjectContext(string applicationComponent, ICompositionRoot contextContainer = null);
+        ObjectContext GetDefaultObjectContext(string applicationComponent = null, ICompositionRoot contextContainer = null);
         IDisposableLazy<ObjectContext> GetLazyDefaultObjectContext(string applicationComponent, ICompositionRoot contextContainer = null);
     }
 }
