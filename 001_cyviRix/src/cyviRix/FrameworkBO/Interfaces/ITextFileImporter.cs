@@ -7,6 +7,6 @@ namespace cyviRix.FrameworkBO.Interfaces
     /// </summary>
     public interface ITextFileImporter
     {
-        (int insertCount, int updateCount) Import(TextFileImportConfig importConfig, ITextFileImportAction importAction);
+        (int processedCount, int importedSuccessfully) Import(TextFileImportConfig importConfig, ITextFileImportAction importAction);
     }
 }

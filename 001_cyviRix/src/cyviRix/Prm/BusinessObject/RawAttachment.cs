@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public byte[] AttachmentContent { get { return GetValue<byte[]>(); } set { SetValue(value); } }
         public byte[] InkImage { get { return GetValue<byte[]>(); } set { SetValue(value); } }
+        public Guid AttachmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Attachment Attachment { get { return GetRelatedObject<Attachment>("AttachmentUid"); } set { SetRelatedObject("AttachmentUid", value); } }
     }
 

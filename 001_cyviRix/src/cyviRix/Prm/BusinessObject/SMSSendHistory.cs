@@ -6,11 +6,11 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class SMSSendHistory : EntityObject
     {
-        public int FromNumber { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string FromNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ListenerAqn { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ListenerArgs { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid SMSSendHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public int ToNumber { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string ToNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public string account_sid { get { return GetValue<string>(); } set { SetValue(value); } }
         public string body { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime date_created { get { return GetValue<DateTime>(); } set { SetValue(value); } }

@@ -1,4 +1,3 @@
-using FrameworkBO.Crypto;
 using FrameworkBO.Util;
 using cyviRix.FrameworkBO.WebServices.RestClients.PointClickCare.DTO;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using cyviRix.FrameworkBO.WebServices.RestClients.Common;
 using cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO;
 using Newtonsoft.Json;
 using RestClients.ActX.JsonObjects;
