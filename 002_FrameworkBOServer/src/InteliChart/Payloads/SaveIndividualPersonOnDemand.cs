@@ -1,9 +1,7 @@
-using cyviRix.Framework.DatabaseOptions.Interfaces;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
-using cyviRix.FrameworkBO.Util.SaveRouter;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
@@ -15,7 +13,6 @@ using System.Linq;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Models;
-using FrameworkBO.Server.InteliChart.Models.PatientAccountAdministration;
 using FrameworkBO.Server.InteliChart.Payloads;
 
 namespace FrameworkBO.Server.InteliChart.Payloads
