@@ -7,10 +7,10 @@ namespace cyviRix.Prm.BusinessObject
     public class IcMessageLog : EntityObject
     {
         public string DiagnosticMessage { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string HttpStatusCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int? HttpStatusCode { get { return GetValue<int?>(); } set { SetValue(value); } }
         public Guid IcMessageLogUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string MessageName { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string MessageObjectId { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid? MessageObjectId { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public string RawReturn { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime RepliedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public bool SuccessfullyTransmitted { get { return GetValue<bool>(); } set { SetValue(value); } }
