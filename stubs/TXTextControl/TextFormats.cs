@@ -169,6 +169,11 @@ namespace TXTextControl
         private static string WriteRtf(TextPart part)
         {
             var sb = new StringBuilder("{\\rtf1\\ansi\\ansicpg1252\\deff0{\\fonttbl{\\f0 " + part.Font.Name + ";}}\\f0\\fs" + (int)(part.Font.SizeInPoints * 2) + " ");
+            if (part is ServerTextControl tx)
+            {
+                foreach (HeaderFooter hf in tx.HeadersAndFooters.Where(h => h.Type == HeaderFooterType.Header || h.Type == HeaderFooterType.Footer))
+                    sb.Append(hf.Type == HeaderFooterType.Header ? "{\\header " : "{\\footer ").Append(RtfEscape(hf.Text)).Append('}');
+            }
             Walk(part, s => sb.Append(RtfEscape(s)), t =>
             {
                 foreach (var row in t.Cells2.GroupBy(c => c.Row))
@@ -191,6 +196,20 @@ namespace TXTextControl
         /// </summary>
         private static void ReadRtfWithFields(TextPart part, string rtf)
         {
+            if (part is ServerTextControl tx)
+            {
+                // The document's header and footer groups become its header and footer.
+                foreach (var type in new[] { HeaderFooterType.Header, HeaderFooterType.Footer })
+                {
+                    string word = type == HeaderFooterType.Header ? "{\\header" : "{\\footer";
+                    int groupStart = rtf.IndexOf(word, StringComparison.Ordinal);
+                    if (groupStart < 0 || char.IsLetter(rtf[groupStart + word.Length])) continue;
+                    int groupEnd = GroupEnd(rtf, groupStart);
+                    tx.HeadersAndFooters.Add(type);
+                    ReadRtfWithFields(tx.HeadersAndFooters.GetItem(type), "{\\rtf1 " + rtf.Substring(groupStart + word.Length, groupEnd - groupStart - word.Length) + "}");
+                    rtf = rtf.Remove(groupStart, groupEnd - groupStart + 1);
+                }
+            }
             var names = new System.Collections.Generic.List<string>();
             var sb = new StringBuilder();
             int at = 0, open;

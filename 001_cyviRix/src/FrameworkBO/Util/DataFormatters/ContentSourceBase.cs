@@ -1863,6 +1863,14 @@ namespace FrameworkBO.Util.DataFormatters
         /// comma-joined line and the lines are joined with semicolons. Otherwise the full-text SIG
         /// or the name is returned alone, with no association, completion or addendum text added.
         /// </summary>
+        /// <summary>
+        /// The medication as an item's name: the short form, without association or notes.
+        /// </summary>
+        protected string FormatMedication(MedicationSIG medSIG, RelVisitMedication relVisitMedication, bool isDeleted)
+        {
+            return FormatMedication(medSIG, relVisitMedication, isDeleted, false, null, true);
+        }
+
         protected string FormatMedication(MedicationSIG medSIG, RelVisitMedication relVisitMedication, bool isDeleted, bool needAssociation, string notes, bool shortForm, MedicationStatus currentMedStatus = MedicationStatus.Pending, bool withAddendum = false)
 		{
             StringBuilder sb = new StringBuilder("");

@@ -18,12 +18,7 @@ using Neo.Core;
 using Neo.Database;
 using SendGrid.Helpers.Mail;
 using PatientClinicalReferral = cyviRix.Prm.BusinessObject.PatientClinicalReferral;
-using BioMetricReadingGoal = cyviRix.Prm.BusinessObject.BioMetricReadingGoal;
 using cyviRix.Prm.BusinessObject;
-using BioMetricReadingGoalBase = cyviRix.Prm.BusinessObject.BioMetricReadingGoalBase;
-using BodyLocationBase = cyviRix.Prm.BusinessObject.BodyLocationBase;
-using BodyLocationSide = cyviRix.Prm.BusinessObject.BodyLocationSide;
-using BodySide = cyviRix.Prm.BusinessObject.BodySide;
 
 namespace FrameworkBO.Util.DataFormatters
 {

@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CosignSignatureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CosignUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime ForwardDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public bool IsApproved { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public IsApproveds IsApproved { get { return GetValue<IsApproveds>(); } set { SetValue(value); } }
         public bool IsCompleted { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsMessage { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
