@@ -21,9 +21,13 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime LastUploadCompletedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string LastUploadCompletedFailures { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime LogonAt { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public int MessagesToDownload { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? MessagesToDownloadNull { get { return GetValue<int?>("MessagesToDownload"); } set { SetValue(value, "MessagesToDownload"); } }
+        public int MessagesToUpload { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? MessagesToUploadNull { get { return GetValue<int?>("MessagesToUpload"); } set { SetValue(value, "MessagesToUpload"); } }
+        public int PatientsToDownload { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? PatientsToDownloadNull { get { return GetValue<int?>("PatientsToDownload"); } set { SetValue(value, "PatientsToDownload"); } }
+        public int PatientsToUpload { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? PatientsToUploadNull { get { return GetValue<int?>("PatientsToUpload"); } set { SetValue(value, "PatientsToUpload"); } }
         public string UploadFailures { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool UploadPending { get { return GetValue<bool>(); } set { SetValue(value); } }
