@@ -10,6 +10,7 @@ using cyviRix.Prm.BusinessObject.NonEntityObjects.BehavioralHealth;
 
 namespace FrameworkBO.Server.PatientMarketing
 {
+    using FormattingTemplates = cyviRix.FrameworkBO.FormattingTemplates;
     /// <summary>
     /// Builds a PDF preview of one patient marketing notice, using the batch's send parameters and
     /// the detail record's patient. Failures come back in the returned content, not as exceptions,

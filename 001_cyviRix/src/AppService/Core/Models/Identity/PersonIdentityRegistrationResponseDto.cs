@@ -8,7 +8,7 @@ namespace AppService.Core.Models.Identity
         public object ChallengeAnswer { get; set; }
         public object ChallengeQuestion { get; set; }
         public Guid PersonId { get; set; }
-        public string Type { get; set; }
+        public cyviRix.Prm.BusinessObject.RelPersonIdentitySubjectBase.Types Type { get; set; }
         public string VerificationMessage { get; set; }
         public string VerificationUrl { get; set; }
     }
