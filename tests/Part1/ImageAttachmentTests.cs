@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using cyviRix.ApplicationServer.Images;
+using cyviRix.Framework.Context;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using Neo.Core;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part1
+{
+    [Collection("Start")]
+    public class ImageAttachmentTests
+    {
+        // A 40 x 20 PNG, red.
+        private const string Png40x20 = "iVBORw0KGgoAAAANSUhEUgAAACgAAAAUCAIAAABwJOjsAAAAJElEQVR42mM4ISc3IIhh1OJRi0ctHrV41OJRi0ctHrV45FgMAFLhLK5O4QWwAAAAAElFTkSuQmCC";
+
+        // The image service reads a stored attachment's image (size, pages, format), makes its thumbnail, and rotating
+        // it a quarter turn saves the attachment turned: 20 x 40.
+        [Fact]
+        public void AttachmentImageIsMeasuredThumbnailedAndSavedRotated()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                AttachmentGroup group = new AttachmentGroupFactory(context).CreateObject();
+                group.Name = "Scans";
+                Attachment attachment = new AttachmentFactory(context).CreateObject();
+                attachment.AttachmentGroupUid = group.AttachmentGroupUid;
+                byte[] png = Convert.FromBase64String(Png40x20);
+                attachment.AttachmentContentSize = png.Length;
+                RawAttachment raw = new RawAttachmentFactory(context).CreateObject(attachment.AttachmentUid);
+                raw.AttachmentContent = png;
+                context.SaveChanges();
+                var database = new DBContext("127.0.0.1", "cyviRix");
+
+                using (var images = new PrmImageUtilities(database))
+                {
+                    Assert.True(images.GetImageInformationEx(attachment.AttachmentUid));
+                    IImageInformation information = images.GetImageInformation();
+                    Assert.Equal(40, information.Width);
+                    Assert.Equal(20, information.Height);
+                    Assert.Equal(1, information.PageCount);
+                    Assert.Equal("Scans", information.Name);
+                    Assert.NotEmpty(images.GetThumbnailImage(1));
+
+                    images.RotateImage(attachment.AttachmentUid, RotationOption.Rotate90);
+                }
+
+                using (var images = new PrmImageUtilities(database))
+                {
+                    Assert.True(images.GetImageInformationEx(attachment.AttachmentUid));
+                    Assert.Equal(20, images.GetImageInformation().Width);
+                    Assert.Equal(40, images.GetImageInformation().Height);
+                }
+            }
+        }
+    }
+}
