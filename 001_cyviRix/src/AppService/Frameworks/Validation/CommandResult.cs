@@ -94,6 +94,8 @@ namespace AppService.Frameworks.Validation
 
         public static CommandResult Failure(ValidationResults validationResults, string errorMessage) => new CommandResult(false, AddError(validationResults, errorMessage));
 
+        public static CommandResult<T> Failure<T>() => new CommandResult<T>(default(T), false, new ValidationResults());
+
         public static CommandResult<T> Failure<T>(string errorMessage) => new CommandResult<T>(default(T), false, ValidationResults.CreateFromError(errorMessage));
 
         public static CommandResult<T> Failure<T>(string errorMessage, int? errorCode) => new CommandResult<T>(default(T), false, ValidationResults.CreateFromError(errorMessage)) { ErrorCode = errorCode };

@@ -1,4 +1,5 @@
 using AppService.Core.Models.FND.Macros;
+using AppService.Core.Models.Macros;
 using AppService.Frameworks.Core;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;

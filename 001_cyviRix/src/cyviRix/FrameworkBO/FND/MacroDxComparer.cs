@@ -1,4 +1,5 @@
 using AppService.Core.Models.FND.Macros;
+using AppService.Core.Models.Macros;
 using System.Collections.Generic;
 
 namespace cyviRix.FrameworkBO.FND

@@ -1,4 +1,5 @@
 using AppService.Core.Models.FND.Macros;
+using AppService.Core.Models.Macros;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;
 using cyviRix.FrameworkBO.Interfaces.FND.Macros;
@@ -12,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using cyviRix.FrameworkBO.ServerLogging;
-using cyviRix.FrameworkBO.ICD;
 
 namespace cyviRix.FrameworkBO.FND.Macros
 {

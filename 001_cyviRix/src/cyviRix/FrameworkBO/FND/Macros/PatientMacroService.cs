@@ -1,3 +1,4 @@
+using AppService.Core.Models.FND.Macros;
 using AppService.Core.Models.Macros;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;

@@ -1,7 +1,9 @@
+using System;
+
 namespace AppService.Core.Models.FND.Observation
 {
     public class FndRelObservationCustomUserDto
     {
-        public string ObservationItemId { get; set; }
+        public Guid ObservationItemId { get; set; }
     }
 }

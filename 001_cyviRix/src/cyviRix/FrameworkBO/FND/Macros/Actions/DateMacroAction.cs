@@ -4,6 +4,7 @@ using Neo.Framework;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Framework.CustomAttributes;
 using AppService.Core.Models.FND.Macros;
+using AppService.Core.Models.Macros;
 
 namespace cyviRix.FrameworkBO.FND.Macros.Actions
 {

@@ -1,5 +1,4 @@
 using cyviRix.Prm.BusinessObject;
-using cyviRix.BizInterfaces.Interfaces;
 using cyviRix.Framework.CustomAttributes;
 
 namespace cyviRix.FrameworkBO.FND.Macros.Actions
