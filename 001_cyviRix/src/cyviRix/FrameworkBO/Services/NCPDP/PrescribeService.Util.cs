@@ -31,6 +31,12 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             return ePrescribeUtil.HasNotReadyToPrescribeItems(vis);
         }
 
+        /// <summary>The visit's medications ready to prescribe and not yet prescribed (ePrescribeUtil.UnprescribedCount).</summary>
+        public int UnprescribedCount(Visit vis)
+        {
+            return ePrescribeUtil.UnprescribedCount(vis);
+        }
+
         /// <summary>
         /// A zip fits ePrescribing when it has at most 9 characters, all digits.
         /// </summary>
