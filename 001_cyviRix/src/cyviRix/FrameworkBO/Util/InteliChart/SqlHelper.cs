@@ -14,7 +14,7 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
     /// Maps rows of a single result set onto typed objects by matching column names to public
     /// properties, with per-SQL-type conversion and null substitution.
     /// </summary>
-    internal static class SqlHelper
+    internal static partial class SqlHelper
     {
         /// <summary>
         /// Returns empty strings for both names when no context is given, so a connection string
