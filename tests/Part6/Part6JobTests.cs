@@ -4,13 +4,19 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using AppService.Core.Models.Attachments;
+using AppService.Core.Models.HomeDashboard.ReplicationClient;
 using AppService.Core.Models.HCCDisease;
 using AppService.Core.Models.InviteToCall;
+using AutoMapper;
 using cyviRix.FrameworkBO.HCCDisease;
+using cyviRix.FrameworkBO.HomeDashboard.ReplicationClient;
 using cyviRix.FrameworkBO.InviteToCall;
+using cyviRix.FrameworkBO.Mappers;
 using cyviRix.FrameworkBO.PDFAttachment;
+using cyviRix.FrameworkBO.Repositories.Transmissions;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
+using FrameworkBO.MobileNeo;
 using Neo.Core;
 using Xunit;
 
@@ -18,7 +24,7 @@ namespace FrameworkBO.Tests.Part6
 {
     /// <summary>
     /// Part 6's jobs on data the tests make in the start's data store: HCC risk scoring, telehealth call
-    /// invitations and converting an attachment to PDF.
+    /// invitations, a home dashboard tile, a configuration repository and converting an attachment to PDF.
     /// </summary>
     [Collection("Start")]
     public class Part6JobTests
@@ -91,6 +97,68 @@ namespace FrameworkBO.Tests.Part6
 
                 var missing = service.GetParticipants(new ObjectContext(), new InviteToCallGetParticipantsRequestDto { AppointmentId = Guid.NewGuid() }).Result;
                 Assert.False(missing.GetSuccess);
+            }
+        }
+
+        [Fact]
+        public void ReplicationClientTileShowsTheMachinesStatusWithUnsetDatesAsNull()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var status = context.CreateObject<ViewReplicationStatus>();
+                var machine = Guid.NewGuid();
+                status.CacheMachineUid = machine;
+                status.DownloadStartAt = DateTime.MinValue;
+                status.LogonAt = new DateTime(2024, 5, 1, 8, 30, 0);
+                status.DownloadTotal = 7;
+                status.DownloadPending = true;
+                status.PatientsToDownloadNull = 3;
+                status.DownloadStatus = "Running";
+                context.SaveChanges();
+
+                var mapper = new MapperConfiguration(c => c.AddProfile<HdReplicationClientMapper>()).CreateMapper();
+                var service = new HdReplicationClientService(new HdGetReplicationClient(), new HdGetReplicationClientOwnerData(),
+                    new AutoTypeMapper<ViewReplicationStatus, ReplicationClientDto>(mapper));
+                var tile = service.GetReplicationClientAsync(new ObjectContext(), machine).Result;
+
+                Assert.True(tile.IsSuccess);
+                Assert.Equal(machine.ToString(), tile.Result.ReplicationClientId);
+                Assert.Equal(new DateTime(2024, 5, 1, 8, 30, 0), tile.Result.LogonAt);
+                Assert.Null(tile.Result.DownloadStatus.StartAt);
+                Assert.Equal(7, tile.Result.DownloadStatus.Total);
+                Assert.Equal(3, tile.Result.DownloadStatus.Patients);
+                Assert.True(tile.Result.DownloadStatus.Pending);
+                Assert.Equal("Running", tile.Result.DownloadStatus.Status);
+                Assert.Empty(tile.Result.OwnerData);
+                Assert.True(service.GetReplicationClientAsync(new ObjectContext(), Guid.NewGuid()).Result.IsFailure);
+            }
+        }
+
+        [Fact]
+        public void TransmissionConfigurationRepositoryReadsAndUpdatesExistingConfigurationsOnly()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var configuration = new TransmissionConfigurationFactory(context).CreateObject();
+                configuration.TransmissionType = "FAX";
+                configuration.MaxSendAttempts = 3;
+                configuration.NorsaviaClientID = "client-1";
+                context.SaveChanges();
+
+                var repository = new TransmissionConfigurationRepository(new DBContextProvider());
+                var dto = repository.Read(configuration.TransmissionConfigurationUid);
+                Assert.Equal("FAX", dto.TransmissionType);
+                Assert.Equal("client-1", dto.NorsaviaClientId);
+
+                dto.MaxSendAttempts = 5;
+                repository.Save(dto, null);
+                Assert.Equal(5, repository.Read(configuration.TransmissionConfigurationUid).MaxSendAttempts);
+
+                dto.TransmissionConfigurationUid = Guid.NewGuid();
+                repository.Save(dto, null);
+                Assert.Null(repository.Read(dto.TransmissionConfigurationUid));
             }
         }
 
