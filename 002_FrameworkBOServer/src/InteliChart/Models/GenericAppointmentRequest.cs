@@ -9,6 +9,7 @@ namespace FrameworkBO.Server.InteliChart.Models
     /// </summary>
     public class GenericAppointmentRequest
     {
+        public SecureId Id { get; set; }
         public string VendorPracticeId { get; set; }
         public string VendorRequesterPersonId { get; set; }
         public string VendorAppointmentForPersonId { get; set; }

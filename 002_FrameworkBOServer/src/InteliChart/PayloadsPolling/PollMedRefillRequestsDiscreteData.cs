@@ -12,6 +12,7 @@ using cyviRix.FrameworkBO.Util.ServiceUtils;
 using cyviRix.Prm.BusinessObject;
 using AppService.Core.BusinessObjects.Extensions;
 using Neo.Extensions;
+using cyviRix.FrameworkBO.Util.MobileUtils;
 
 namespace FrameworkBO.Server.InteliChart.PayloadsPolling
 {

@@ -16,7 +16,6 @@ using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 using cyviRix.Prm.BusinessObject;
 using Newtonsoft.Json;
-using UpdateResult = FrameworkBO.Server.InteliChart.Models.UpdateResult;
 using Neo.Extensions;
 
 namespace FrameworkBO.Server.InteliChart.PayloadsPolling
