@@ -112,7 +112,7 @@ namespace FrameworkBO.Server.InteliChart.Messages {
                     return "Attachment Approval";
                 }
 
-                string description = cyviRix.FrameworkBO.InteliChart.Messages.IcMessageContentFilter.FilterAttachmentApprovalMessageContent(aaCreationDto.Content);
+                string description = cyviRix.FrameworkBO.DravaTo.Messages.IcMessageContentFilter.FilterAttachmentApprovalMessageContent(aaCreationDto.Content);
                 if (!string.IsNullOrWhiteSpace(description)) {
                     return description;
                 }

@@ -374,7 +374,7 @@ namespace FrameworkBO.Server.InteliChart.Messages
 
         private void SetMessageDateTime(IcMessageDto messageDto, IcPatientPortalMessageDto patientPortalMessageDto)
         {
-            if (messageDto.CreateDate is null or DateTime.MinValue)
+            if (messageDto.CreateDate is null || messageDto.CreateDate == DateTime.MinValue)
             {
                 var createDate = DateTime.Now;
                 var localDate = createDate.ToLocalTime();
