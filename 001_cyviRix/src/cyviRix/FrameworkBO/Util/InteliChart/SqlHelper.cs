@@ -34,7 +34,7 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
 
             return server_dbName;
         }
-        public static (string Server, string Database) GetNames(ObjectContext _objectContext)
+        public static (string Server, string Database) GetNames(this ObjectContext _objectContext)
         {
             var server_dbName = (Server: string.Empty, Database: string.Empty);
             if (_objectContext != null)
