@@ -1,0 +1,123 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
+using System.IO;
+using System.Text;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.FormattingTemplates;
+using FrameworkBO.Host;
+using FrameworkBO.Util;
+using FrameworkBO.Util.AttachmentOutput;
+using FrameworkBO.Util.DocumentLinking;
+using FrameworkBO.Util.Observation;
+using Neo.Core;
+using TXTextControl;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part3
+{
+    [Collection("Start")]
+    public class DocumentTests
+    {
+        [Fact]
+        public void RtfNoteIsMadeReadyAsAPdfCarryingThePatientsDisclosureHeader()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                Patient patient = new PatientFactory(oc).CreateObject();
+                patient.ReportCaption = "Lovelace, Ada";
+                oc.SaveChanges();
+                byte[] note = Encoding.UTF8.GetBytes(@"{\rtf1\ansi Knee pain improving with therapy.\par}");
+
+                var ready = new AttachmentOutputMakeReadyService().MakeReady(oc, patient.PatientUid, "note.rtf", note, "Dr Jones", new NeoDate(2026, 5, 4));
+
+                Assert.Equal("note.pdf", ready.FileNameWithExtension);
+                Assert.Equal("%PDF-", Encoding.ASCII.GetString(ready.AttachmentBytes, 0, 5));
+                using (var pdf = new PrmServerTextControl())
+                {
+                    pdf.Load(ready.AttachmentBytes, BinaryStreamType.AdobePDF);
+                    Assert.Contains("Lovelace, Ada vd 05-04-2026", pdf.Text);
+                    Assert.Contains("Knee pain improving with therapy.", pdf.Text);
+                }
+            }
+        }
+
+        [Fact]
+        public void AttachmentFiledIntoDocumentLinkingGetsAThumbnailAndAnUnlinkedDocument()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                Attachment attachment = new AttachmentFactory(oc).CreateObject();
+                RawAttachment raw = new RawAttachmentFactory(oc).CreateObject();
+                raw.Attachment = attachment;
+                raw.AttachmentContent = Png(400, 200);
+                Guid folder = Guid.NewGuid();
+
+                Guid unlinkedUid = new SendAttachmentToDocumentLinking().SendAttachment(oc, attachment, folder);
+
+                UnlinkedDocument unlinked = new UnlinkedDocumentFactory(oc).FindObject(unlinkedUid);
+                Assert.Equal(attachment.AttachmentUid, unlinked.AttachmentUid);
+                Assert.Equal(folder, unlinked.DocumentLinkingFolderTypeUid);
+                using (var thumbnail = new Bitmap(new MemoryStream(attachment.ThumbnailAttachmentContent)))
+                {
+                    Assert.Equal(new Size(96, 48), thumbnail.Size);
+                }
+            }
+        }
+
+        [Fact]
+        public void PrintingRefusesContentThatIsNoPdfAndNamesWhy()
+        {
+            var result = PDFPrintingNet.Print(Encoding.ASCII.GetBytes("not a pdf"), new PrinterSettings(), "chart.pdf");
+
+            Assert.False(result.IsSuccess);
+            Assert.Equal("PDFPrintingNet Print error code InvalidPdf Invalid pdf", result.ResultMessage);
+        }
+
+        [Fact]
+        public void VitalsAndProcedureNotesAreWrittenForDisplay()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                Assert.Equal("120/80 mmHg", ObservationFormatter.FormatValue(Vital(oc, SystemGuid.Control_Type_Blood_Pressure, 120m, 80m), false, true, false, false));
+                Assert.Equal("80 kg (176 lbs 5.9 oz)", ObservationFormatter.FormatValue(Vital(oc, SystemGuid.Control_Type_Weight, 80m, null), true, true, false, true));
+            }
+
+            string dpn = "<Dpn><current>"
+                + "<Node Level=\"1\" Name=\"Knee injection\" Notes=\"left\"><Node Level=\"2\" Name=\"Medication\" SelectionDisplayValue=\"Kenalog\"/></Node>"
+                + "<Node Level=\"1\" Name=\"Internal\" NodeType=\"" + SystemGuid.DpnNodeTypePlanInternalNotesUid + "\" SelectionDisplayValue=\"billing\"/>"
+                + "</current></Dpn>";
+            Assert.Equal("Knee injection (left): Medication: Kenalog<newline/>", DpnTextFormatter.GetDynamicProcedureNote(dpn, false, false, true));
+            Assert.Equal("", DpnTextFormatter.GetDynamicProcedureNote(dpn, true, false, true));
+        }
+
+        static ObservationValue Vital(ObjectContext oc, Guid controlType, decimal value1, decimal? value2)
+        {
+            ListObservationItem item = new ListObservationItemFactory(oc).CreateObject();
+            item.ControlTypeUid = controlType;
+            ObservationValue value = new ObservationValueFactory(oc).CreateObject();
+            value.ObservationItemUid = item.ListObservationItemUid;
+            value.MetricValue1Null = value1;
+            value.MetricValue2Null = value2;
+            return value;
+        }
+
+        static byte[] Png(int width, int height)
+        {
+            using (var bitmap = new Bitmap(width, height))
+            using (var ms = new MemoryStream())
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    g.Clear(Color.SteelBlue);
+                }
+                bitmap.Save(ms, ImageFormat.Png);
+                return ms.ToArray();
+            }
+        }
+    }
+}
