@@ -6,7 +6,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Models
     /// The patient's primary identification (driver's licence) as read from the portal: the person's details on it,
     /// the card images and a patient photo. Every field is optional.
     /// </summary>
-    public class IcPrimaryIdentificationInfoDto
+    public class IcPrimaryIdentificationInfoDto : IIcPatientIntakeUpdateDto
     {
         public string VendorPersonId { get; set; }
         public string VendorPracticeId { get; set; }
