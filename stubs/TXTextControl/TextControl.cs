@@ -183,6 +183,8 @@ namespace TXTextControl
         public void Create() { Clear(); }
         public void Dispose() { }
 
+        public void Append(string data, StringStreamType type) { Append(data, type, AppendSettings.None); }
+
         public void Append(string data, StringStreamType type, AppendSettings settings)
         {
             var part = new ServerTextControl();

@@ -54,6 +54,7 @@ namespace FrameworkBO.FormattingTemplates
         void Save(out string data, StringStreamType type, SaveSettings settings);
         void Save(out byte[] data, BinaryStreamType type);
         void Save(out byte[] data, BinaryStreamType type, SaveSettings settings);
+        void Append(string data, StringStreamType type);
         void Append(string data, StringStreamType type, AppendSettings settings);
         void Append(byte[] data, BinaryStreamType type, AppendSettings settings);
     }

@@ -1,7 +1,6 @@
 using System.Xml.Linq;
 using Neo.Core;
 using TXTextControl;
-using AppService.Core.Models.Documents;
 using cyviRix.Framework;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.FormattingTemplates;

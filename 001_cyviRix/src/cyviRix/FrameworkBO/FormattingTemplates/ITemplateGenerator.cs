@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using Neo.Core;
-using AppService.Core.Models.Documents;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework;
 using cyviRix.Framework.Interfaces;
