@@ -62,7 +62,7 @@ namespace FrameworkBO.Server.Caching
           (config, defaultValue) => config.DateTimeValue != null ? config.DateTimeValue.Value : defaultValue
         },
         {
-          typeof(Neo.Core.NeoDate?),
+          typeof(Neo.Core.NeoDate),
           (config, defaultValue) => config.DateValue != null ? config.DateValue.Value : defaultValue
         }
       };
