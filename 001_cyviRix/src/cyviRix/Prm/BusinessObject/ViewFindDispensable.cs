@@ -8,58 +8,58 @@ namespace cyviRix.Prm.BusinessObject
     public class ViewFindDispensable : EntityObject
     {
         public string ClassDescription { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ClassDescriptionKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string ClassDescriptionKey = "ClassDescription";
         public int ClassID { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string ClassIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string ClassIDKey = "ClassID";
         public int? ClassIDNull { get { return GetValue<int?>("ClassID"); } set { SetValue(value, "ClassID"); } }
         public Guid ClassUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ClassUidKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string ClassUidKey = "ClassUid";
         public string DescDisplay { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string DescDisplayKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string DescDisplayKey = "DescDisplay";
         public Guid DispensableUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string DoseForm { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string DoseFormKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string DoseFormKey = "DoseForm";
         public string DrugName { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string DrugNameKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string DrugNameKey = "DrugName";
         public string DrugTypeDesc { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ExternalIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string ExternalIDKey = "ExternalID";
         public string FederalDEAClassCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string FederalDEAClassCodeKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string FederalDEAClassCodeKey = "FederalDEAClassCode";
         public int GCNSeqNo { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string GCNSeqNoKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string GCNSeqNoKey = "GCNSeqNo";
         public int? GCNSeqNoNull { get { return GetValue<int?>("GCNSeqNo"); } set { SetValue(value, "GCNSeqNo"); } }
         public string GenericDrugName { get { return GetValue<string>(); } set { SetValue(value); } }
         public int GenericDrugNameID { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string GenericDrugNameIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string GenericDrugNameKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string GenericDrugNameIDKey = "GenericDrugNameID";
+        public const string GenericDrugNameKey = "GenericDrugName";
         public int HICL { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string HICLKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string HICLKey = "HICL";
         public int? HICLNull { get { return GetValue<int?>("HICL"); } set { SetValue(value, "HICL"); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public int MEDID { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string MEDIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string MEDIDKey = "MEDID";
         public int MNID { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string MNIDKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string MNIDKey = "MNID";
         public int? MNIDNull { get { return GetValue<int?>("MNID"); } set { SetValue(value, "MNID"); } }
         public string NDC { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string NDCKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string NDCKey = "NDC";
         public string NameTypeCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string NameTypeCodeKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string NameTypeCodeKey = "NameTypeCode";
         public string RMID { get { return GetValue<string>(); } set { SetValue(value); } }
         public int? RMIDNull { get { return GetValue<int?>("RMID"); } set { SetValue(value, "RMID"); } }
         public string RXNORMCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RXNORMCodeKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string RXNORMCodeKey = "RXNORMCode";
         public string RXNORMQualifier { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RXNORMQualifierKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string RXNORMQualifierKey = "RXNORMQualifier";
         public string Route { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RouteKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string RouteKey = "Route";
         public string StatusCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string StatusCodeKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string StatusCodeKey = "StatusCode";
         public string Strength { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string StrengthKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string StrengthKey = "Strength";
         public string StrengthUnits { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string StrengthUnitsKey { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string StrengthUnitsKey = "StrengthUnits";
         public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
 
         public enum AKAIndicatorEnum { None = 0, AKA = 1 }

@@ -20,9 +20,6 @@ using cyviRix.FrameworkBO.Util.Email;
 
 using cyviRix.FrameworkBO.Util.DisclosureReason;
 using cyviRix.Prm.BusinessObject;
-using Criteria=Neo.Core.Criteria;
-using ExpressionList=Neo.Core.ExpressionList;
-using Factory=Neo.Core.Factory;
 
 namespace cyviRix.FrameworkBO.Util.ChartAccess
 {
