@@ -1,7 +1,9 @@
+using System.Collections.Generic;
+
 namespace AppService.Core.Models.FND.AppointmentHistory
 {
     public class AppointmentHistoryDtos
     {
-        public object AppointmentHistoriesDto { get; set; }
+        public List<AppointmentHistoryDto> AppointmentHistoriesDto { get; set; }
     }
 }

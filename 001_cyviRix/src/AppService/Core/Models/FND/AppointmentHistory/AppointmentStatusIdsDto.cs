@@ -1,7 +1,10 @@
+using System;
+using System.Collections.Generic;
+
 namespace AppService.Core.Models.FND.AppointmentHistory
 {
     public class AppointmentStatusIdsDto
     {
-        public object AppointmentStatusIds { get; set; }
+        public List<Guid> AppointmentStatusIds { get; set; }
     }
 }

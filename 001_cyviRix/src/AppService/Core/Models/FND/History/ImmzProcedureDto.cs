@@ -4,7 +4,7 @@ namespace AppService.Core.Models.FND.History
     {
         public string Code { get; set; }
         public int MedId { get; set; }
-        public string ProcedureId { get; set; }
+        public System.Guid? ProcedureId { get; set; }
         public string ShortDescription { get; set; }
     }
 }

@@ -4,8 +4,8 @@ namespace AppService.Core.Models.FND.IncompleteVisits
 {
     public class VisitUpdateProviderDto
     {
-        public string BillingProviderId { get; set; }
-        public string RenderingProviderId { get; set; }
+        public Guid? BillingProviderId { get; set; }
+        public Guid? RenderingProviderId { get; set; }
         public Guid? VisitId { get; set; }
     }
 }
