@@ -38,7 +38,7 @@ namespace cyviRix.Prm.BusinessObject
                 return partner != null && partner.TryGetProductCode(out productCode);
             }
         }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
         public const string InactiveColumn = "Inactive";
     }
 }

@@ -13,7 +13,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid LabBillCodeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
     }
 
     public class ListLabBillCodeFactory : ObjectFactory<ListLabBillCode>

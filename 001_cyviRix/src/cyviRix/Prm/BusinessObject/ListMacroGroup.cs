@@ -12,7 +12,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public RelMacroGroupSecurity RelMacroGroupSecurityMacroGroup { get { return GetInverseObject<RelMacroGroupSecurity>("MacroGroupUid"); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
     }
 
     public class ListMacroGroupFactory : ObjectFactory<ListMacroGroup>
