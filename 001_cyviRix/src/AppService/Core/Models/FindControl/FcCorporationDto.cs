@@ -2,7 +2,7 @@ namespace AppService.Core.Models.FindControl
 {
     public class FcCorporationDto
     {
-        public string Address { get; set; }
+        public FcAddressDto Address { get; set; }
         public string Email1 { get; set; }
         public string Email2 { get; set; }
         public string ExternalID { get; set; }

@@ -7,7 +7,7 @@ namespace AppService.Core.Models.FindControl
     {
         public FcCorporationDto Corporation { get; set; }
         public Guid CorporationUid { get; set; }
-        public string Id { get; set; }
+        public Guid Id { get; set; }
         public bool Inactive { get; set; }
         public string Notes { get; set; }
         public List<FcRelEmployerInsurancePlanDto> RelEmployerInsurancePlan { get; set; }

@@ -26,7 +26,7 @@ namespace AppService.Core.Models.FindControl
         public Guid GenderIdentityUid { get; set; }
         public Guid GenderUid { get; set; }
         public bool Hispanic { get; set; }
-        public string Id { get; set; }
+        public Guid Id { get; set; }
         public bool Inactive { get; set; }
         public bool InterpreterRequired { get; set; }
         public Guid LanguageUid { get; set; }

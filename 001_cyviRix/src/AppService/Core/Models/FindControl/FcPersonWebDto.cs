@@ -6,7 +6,7 @@ namespace AppService.Core.Models.FindControl
     {
         public DateTime ExpirationDate { get; set; }
         public bool FacilityPortalWebAccess { get; set; }
-        public string Id { get; set; }
+        public Guid Id { get; set; }
         public bool LimitedTimePassword { get; set; }
         public string Password { get; set; }
         public bool PatientWebAccess { get; set; }
