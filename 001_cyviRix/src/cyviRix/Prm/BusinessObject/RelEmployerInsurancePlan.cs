@@ -8,7 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid CorporationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? EffectiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public string ExpirationDate { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime? ExpirationDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public InsurancePayerContact InsurancePayerContact { get { return GetRelatedObject<InsurancePayerContact>("InsurancePayerContactUid"); } set { SetRelatedObject("InsurancePayerContactUid", value); } }
         public Guid InsurancePayerContactUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid InsurancePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
