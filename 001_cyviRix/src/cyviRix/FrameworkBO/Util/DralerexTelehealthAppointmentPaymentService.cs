@@ -5,6 +5,7 @@ using cyviRix.Framework.Context;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Services.Appointments;
 using cyviRix.FrameworkBO.Services.FinancialAggregates;
+using cyviRix.FrameworkBO.Repositories.Models.FinancialAggregates;
 using cyviRix.FrameworkBO.Services.Insurance;
 using cyviRix.FrameworkBO.Util.MobileUtils;
 using cyviRix.Prm.BusinessObject;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util.NotificationService;
 using FrameworkBO.Util.NotificationService;
+using EmailService = cyviRix.FrameworkBO.Util.NotificationService.EmailService;
 using System.Threading.Tasks;
 using Neo.Core;
 
