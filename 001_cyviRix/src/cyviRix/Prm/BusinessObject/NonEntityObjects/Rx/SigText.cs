@@ -5,7 +5,7 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.Rx
     /// <summary>
     /// The free-text parts of a SIG as its detail's XML_SIG stores them: one child element per text box of the
     /// SIG writer (tbStartText, tbPostAction, tbPostDosage, tbPostUnit, tbPostRoute, tbPostFrequency, tbPostPRN,
-    /// tbEndText). A part the XML lacks has null text; every part is there to read.
+    /// tbEndText, and the value boxes tbAction, tbDosage, tbUnit, tbRoute, tbFrequency, tbPrn, tbPrnReason, tbVariableDosingConfiguration). A part the XML lacks has null text; every part is there to read.
     /// </summary>
     public class SigText
     {
@@ -20,6 +20,14 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.Rx
             tbPostFrequency = Part(root, nameof(tbPostFrequency));
             tbPostPRN = Part(root, nameof(tbPostPRN));
             tbEndText = Part(root, nameof(tbEndText));
+            tbAction = Part(root, nameof(tbAction));
+            tbDosage = Part(root, nameof(tbDosage));
+            tbUnit = Part(root, nameof(tbUnit));
+            tbRoute = Part(root, nameof(tbRoute));
+            tbFrequency = Part(root, nameof(tbFrequency));
+            tbPrn = Part(root, nameof(tbPrn));
+            tbPrnReason = Part(root, nameof(tbPrnReason));
+            tbVariableDosingConfiguration = Part(root, nameof(tbVariableDosingConfiguration));
         }
 
         public SigTextPart tbStartText { get; }
@@ -30,6 +38,14 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.Rx
         public SigTextPart tbPostFrequency { get; }
         public SigTextPart tbPostPRN { get; }
         public SigTextPart tbEndText { get; }
+        public SigTextPart tbAction { get; }
+        public SigTextPart tbDosage { get; }
+        public SigTextPart tbUnit { get; }
+        public SigTextPart tbRoute { get; }
+        public SigTextPart tbFrequency { get; }
+        public SigTextPart tbPrn { get; }
+        public SigTextPart tbPrnReason { get; }
+        public SigTextPart tbVariableDosingConfiguration { get; }
 
         private static SigTextPart Part(XElement root, string name)
         {
