@@ -31,8 +31,9 @@ namespace cyviRix.Prm.BusinessObject
         public Guid RelPatientMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RelVisitMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Statuss Status { get { return GetValue<Statuss>(); } set { SetValue(value); } }
-        public string StatusColumn { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string StatusMessageColumn { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string StatusMessage { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string StatusColumn = "Status";
+        public const string StatusMessageColumn = "StatusMessage";
         public static class DatabaseMetaData { public const string DbTableName = "RelPatientMedication"; public const string RelPatientMedicationUid = "RelPatientMedicationUid"; public const string RxReferenceNumber = "RxReferenceNumber"; public const string eRxOutboundUid = "eRxOutboundUid"; public const string eRxMessageTypeUid = "eRxMessageTypeUid"; public const string AuthorizingPrescriberAgentUid = "AuthorizingPrescriberAgentUid"; public const string MessageType = "MessageType"; public const string PharmacyClearinghouseUid = "PharmacyClearinghouseUid"; public const string PharmacyClearinghouse = "PharmacyClearinghouse"; public const string PharmacyClearinghouseExternalID = "PharmacyClearinghouseExternalID"; public const string RelatesToMessageID = "RelatesToMessageID"; }
         public Visit EnteredFromVisit { get { return GetRelatedObject<Visit>("EnteredFromVisitUid"); } set { SetRelatedObject("EnteredFromVisitUid", value); } }
         public MedicationSIG MedicationSIG { get { return GetRelatedObject<MedicationSIG>("MedicationSIGUid"); } set { SetRelatedObject("MedicationSIGUid", value); } }

@@ -47,7 +47,7 @@ namespace cyviRix.Prm.BusinessObject
         public ePAStatuss ePAStatus { get { return GetValue<ePAStatuss>(); } set { SetValue(value); } }
         public RelVisitMedicationRequestData eRxRequest { get { return MessageDataXml.Of<RelVisitMedicationRequestData>(this, GetValue<string>()); } }
         public Guid eRxStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string eRxStatusUidColumn { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string eRxStatusUidColumn = "eRxStatusUid";
         public const string CurrentEntityName = "RelVisitMedication";
         public enum FulfillmentMethods { NewPrescription = 0, Fax = 1, Electronic = 2, SentElectronically = 3, ElectronicPrescription = 4 }
         public MedicationSIG MedicationSIG { get { return GetRelatedObject<MedicationSIG>("MedicationSIGUid"); } set { SetRelatedObject("MedicationSIGUid", value); } }

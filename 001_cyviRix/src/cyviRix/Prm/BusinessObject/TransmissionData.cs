@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public string LastError { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool MessageProcessed { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string RequestId { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RequestIdColumn { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string RequestIdColumn = "RequestId";
         public DateTime TransmissionReceivedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string RawMessage { get { return GetValue<string>(); } set { SetValue(value); } }
     }

@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Description { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime EnqueuedTimestamp { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid ForeignObjectUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ForeignObjectUidColumn { get { return GetValue<string>(); } set { SetValue(value); } }
+        public const string ForeignObjectUidColumn = "ForeignObjectUid";
         public string LastError { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime NextSendAttempt { get { return GetValue<DateTime>(); } set { SetValue(value); } }
