@@ -9,7 +9,6 @@ using Neo.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using cyviRix.XmlHandler;
 
 namespace cyviRix.FrameworkBO.FND
 {

@@ -9,7 +9,6 @@ using Neo.Extensions;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
-using AppService.Core.Models.IO;
 using cyviRix.Framework.Interfaces;
 using AppService.Core.Models.Common;
 using Newtonsoft.Json;

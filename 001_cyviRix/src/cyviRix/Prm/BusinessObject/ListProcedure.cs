@@ -27,17 +27,17 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ProcedureCodeTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListMisc ProcedureGroup { get { return GetRelatedObject<ListMisc>("ProcedureGroupUid"); } set { SetRelatedObject("ProcedureGroupUid", value); } }
         public Guid ProcedureGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ProcedureModifier1 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedureModifier ProcedureModifier1 { get { return GetRelatedObject<ListProcedureModifier>("ProcedureModifier1Uid"); } set { SetRelatedObject("ProcedureModifier1Uid", value); } }
         public Guid ProcedureModifier1Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ProcedureModifier2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedureModifier ProcedureModifier2 { get { return GetRelatedObject<ListProcedureModifier>("ProcedureModifier2Uid"); } set { SetRelatedObject("ProcedureModifier2Uid", value); } }
         public Guid ProcedureModifier2Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ProcedureModifier3 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedureModifier ProcedureModifier3 { get { return GetRelatedObject<ListProcedureModifier>("ProcedureModifier3Uid"); } set { SetRelatedObject("ProcedureModifier3Uid", value); } }
         public Guid ProcedureModifier3Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string ProcedureModifier4 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public ListProcedureModifier ProcedureModifier4 { get { return GetRelatedObject<ListProcedureModifier>("ProcedureModifier4Uid"); } set { SetRelatedObject("ProcedureModifier4Uid", value); } }
         public Guid ProcedureModifier4Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string RelProcedureCategoryProcedure { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string RelProcedureLaboratoryOrderProcedure { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<RelProcedureCategory> RelProcedureCategoryProcedure { get { return GetRelatedObjects<RelProcedureCategory>("ProcedureUid"); } }
+        public IEntityObjectList<RelProcedureLaboratoryOrder> RelProcedureLaboratoryOrderProcedure { get { return GetRelatedObjects<RelProcedureLaboratoryOrder>("ProcedureUid"); } }
         public IEntityObjectList<RelProcedureTypeofVaccine> RelProcedureTypeofVaccineProcedure { get { return GetRelatedObjects<RelProcedureTypeofVaccine>("ProcedureUid"); } }
         public bool RequireDpn { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ShortDescription { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
         public Guid UserGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

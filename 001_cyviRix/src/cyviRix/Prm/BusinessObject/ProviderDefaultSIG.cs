@@ -8,6 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ProviderDefaultSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>True while the row is new and not yet saved.</summary>
+        public bool IsCreated { get { return Row.RowState == System.Data.DataRowState.Added; } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid? KdbConfigurationUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -11,4 +11,9 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ReimbursementRuleTriggerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
+
+    public class RelReimbursementRuleEnforcedFactory : ObjectFactory<RelReimbursementRuleEnforced>
+    {
+        public RelReimbursementRuleEnforcedFactory(ObjectContext context) : base(context) { }
+    }
 }

@@ -8,11 +8,11 @@ namespace cyviRix.Prm.BusinessObject
     {
         public int? BasedOnTypeIDNull { get { return GetValue<int?>("BasedOnTypeID"); } set { SetValue(value, "BasedOnTypeID"); } }
         public string CounselingDescription { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string DocumentMdmData7 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int DocumentMdmData7 { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? DocumentMdmData7Null { get { return GetValue<int?>("DocumentMdmData7"); } set { SetValue(value, "DocumentMdmData7"); } }
-        public string DocumentMdmDx5 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int DocumentMdmDx5 { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? DocumentMdmDx5Null { get { return GetValue<int?>("DocumentMdmDx5"); } set { SetValue(value, "DocumentMdmDx5"); } }
-        public string DocumentMdmRisk { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int DocumentMdmRisk { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? DocumentMdmRiskNull { get { return GetValue<int?>("DocumentMdmRisk"); } set { SetValue(value, "DocumentMdmRisk"); } }
         public int DrugAllergyChecked { get { return GetValue<int>(); } set { SetValue(value); } }
         public int EnvtAllergyChecked { get { return GetValue<int>(); } set { SetValue(value); } }

@@ -1,4 +1,3 @@
-using AppService.Core.Models.FND.ObservationValue;
 using AppService.Core.Models.LabResults;
 using AppService.Frameworks.Validation;
 using Neo.Core;

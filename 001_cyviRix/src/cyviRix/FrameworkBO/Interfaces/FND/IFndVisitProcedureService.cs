@@ -4,15 +4,11 @@ using System.Collections.Generic;
 #endregion
 
 #region other
-using AppService.Core.Models.Dto;
 using AppService.Core.Models.FND.DST;
 using AppService.Core.Models.FND.FndVisitProcedure;
 using AppService.Core.Models.FND.VisitCheckout;
-using AppService.Core.Models.Justification;
 using AppService.Core.Models.Security;
 using AppService.Core.Models.Users.Settings;
-using AppService.Core.Models.Vaccine;
-using AppService.Core.Models.Visit;
 using AppService.Frameworks.Validation;
 using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;
