@@ -32,7 +32,7 @@ namespace Neo.Core
         /// <summary>Relations to load with the objects; relations here are read on use, so spans only name them.</summary>
         public string[] Spans { get; set; }
         public bool NoLock { get; set; }
-        public bool IncludeLargeProperties { get; set; }
+        public string[] IncludeLargeProperties { get; set; }
         public FetchSpecificationJoin[] Joins { get; set; }
         public string Option { get; set; }
         public object[] eMapArgs { get { return new object[0]; } }
@@ -100,8 +100,9 @@ namespace Neo.Core
 
         public ObjectContext Context { get; set; }
 
-        public IEntityObjectList<T> GetObjects() { return GetObjects(false); }
-        public IEntityObjectList<T> GetObjects(bool replace) { return (IEntityObjectList<T>)Context.GetObjects(this, replace); }
+        public IEntityObjectList<T> GetObjects() { return (IEntityObjectList<T>)Context.GetObjects(this); }
+        /// <summary>This layer keeps no cache of fetch results: every fetch reads the store, whichever <paramref name="cacheEnabled"/> asks.</summary>
+        public IEntityObjectList<T> GetObjects(bool cacheEnabled) { return GetObjects(); }
         public T GetObject() { return GetObjects().FirstOrDefault(); }
         public IEntityObjectList<T> GetLocalObjects() { return Context.GetLocalObjects<T>(this); }
     }

@@ -1,0 +1,15 @@
+using System.Linq;
+
+namespace Neo.Core.Util
+{
+    /// <summary>The objects of one entity class in a context, grouped by the value of one of their columns.</summary>
+    public class ObjectIndex<T> where T : IEntityObject
+    {
+        readonly ILookup<object, T> index;
+
+        public ObjectIndex(ObjectContext context, string column)
+        {
+            index = new FetchSpecification<T>(context).GetObjects().ToLookup(entity => entity.Row[column]);
+        }
+    }
+}
