@@ -12,6 +12,7 @@ namespace Neo.Core
         public NeoDate() { }
         public NeoDate(DateTime value) { this.value = value; }
         public NeoDate(int year, int month, int day) : this(new DateTime(year, month, day)) { }
+        public NeoDate(string text) { if (!string.IsNullOrEmpty(text)) value = DateTime.Parse(text, CultureInfo.CurrentCulture); }
 
         public static readonly NeoDate Null = new NeoDate();
         public static NeoDate Today { get { return new NeoDate(DateTime.Today); } }
@@ -37,7 +38,7 @@ namespace Neo.Core
         public static implicit operator DateTime(NeoDate date) { return date.Value; }
         public static implicit operator DateTime?(NeoDate date) { return ReferenceEquals(date, null) ? null : date.value; }
         public static implicit operator string(NeoDate date) { return ReferenceEquals(date, null) ? null : date.ToString(); }
-        public static implicit operator NeoDate(string text) { return string.IsNullOrEmpty(text) ? Null : new NeoDate(DateTime.Parse(text, CultureInfo.CurrentCulture)); }
+        public static implicit operator NeoDate(string text) { return string.IsNullOrEmpty(text) ? Null : new NeoDate(text); }
 
         // Equality treats a null reference and NeoDate.Null alike; the mixed forms keep comparisons with DateTime unambiguous.
         public static bool operator ==(NeoDate a, NeoDate b) { return Compare(a, b) == 0; }
