@@ -40,6 +40,8 @@ namespace Neo.Framework
         public IEntityObject CreateObject() { return Context.CreateObject(ObjectType); }
         public IEntityObject CreateObject(object primaryKey) { return Context.CreateObject(ObjectType, primaryKey); }
         public IEntityObjectList FetchEntityList(string storedProcedure, params object[] parameters) { return Context.FetchEntityList(storedProcedure, parameters); }
+        /// <summary>The objects a stored procedure returns; its parameters come as name, value pairs.</summary>
+        public IEntityObjectList FindStoredProcedure(string storedProcedure, params object[] parameters) { return FetchEntityList(storedProcedure, parameters); }
     }
 
     /// <summary>The finders of T (the read-only part of its factory; a view's factory is used as one).</summary>
@@ -57,6 +59,7 @@ namespace Neo.Framework
         public new T FindFirst(Qualifier qualifier) { return (T)base.FindFirst(qualifier); }
         public new T FindUnique(string qualifierFormat, params object[] parameters) { return (T)base.FindUnique(qualifierFormat, parameters); }
         public new IEntityObjectList<T> FetchEntityList(string storedProcedure, params object[] parameters) { return (IEntityObjectList<T>)base.FetchEntityList(storedProcedure, parameters); }
+        public new IEntityObjectList<T> FindStoredProcedure(string storedProcedure, params object[] parameters) { return (IEntityObjectList<T>)base.FindStoredProcedure(storedProcedure, parameters); }
     }
 
     /// <summary>The factory of T; every XFactory derives from it with only the constructor.</summary>
