@@ -1,8 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.ChargeTicket
 {
     public class ChargeTicketModifierDto
     {
-        public string Id { get; set; }
+        public Guid Id { get; set; }
         public string Name { get; set; }
     }
 }

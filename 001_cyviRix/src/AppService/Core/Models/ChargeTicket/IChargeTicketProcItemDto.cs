@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using AppService.Core.Models.FND.History;
 
 namespace AppService.Core.Models.ChargeTicket
@@ -13,10 +15,10 @@ namespace AppService.Core.Models.ChargeTicket
         object Lab { get; set; }
         string LaboratoryId { get; set; }
         int MedId { get; set; }
-        object Modifiers { get; set; }
+        List<ChargeTicketModifierDto> Modifiers { get; set; }
         string Notes { get; set; }
-        string ProcedureId { get; set; }
-        string ProcedurePanelId { get; set; }
+        Guid ProcedureId { get; set; }
+        Guid ProcedurePanelId { get; set; }
         ProcedureTypeofVaccineDto ProcedureTypeofVaccine { get; set; }
         object Qty { get; set; }
         string ShortDescription { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.ChargeTicket
 {
@@ -12,13 +13,13 @@ namespace AppService.Core.Models.ChargeTicket
         bool IsPerformed { get; set; }
         bool IsStrikeoutLabOrder { get; set; }
         string LaboratoryId { get; set; }
-        object Modifiers { get; set; }
+        List<ChargeTicketModifierDto> Modifiers { get; set; }
         string NegationReasonId { get; set; }
         Guid Pk { get; set; }
         string ProcedureCategoryId { get; set; }
         Guid ProcedureId { get; set; }
         string ProcedurePanelId { get; set; }
         string ShortDescription { get; set; }
-        string TypeOfVaccineId { get; set; }
+        Guid? TypeOfVaccineId { get; set; }
     }
 }
