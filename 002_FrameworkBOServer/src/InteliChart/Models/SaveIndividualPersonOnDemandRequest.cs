@@ -4,7 +4,7 @@ namespace FrameworkBO.Server.InteliChart.Models
     /// The person sent to the portal when a patient is saved in the practice system: name,
     /// address, birth and death, language, races and ethnicities, phones and e-mail.
     /// </summary>
-    public class SaveIndividualPersonOnDemandRequest
+    public class SaveIndividualPersonOnDemandRequest : PayloadMessageBase
     {
         public string VendorPersonId { get; set; }
         public string VendorPracticeId { get; set; }

@@ -4,7 +4,7 @@ namespace FrameworkBO.Server.InteliChart.Models
     /// A patient's practice account data sent to the portal: who changed it and the primary and
     /// emergency contacts.
     /// </summary>
-    public class SaveIndividualPracticePersonOnDemandRequest
+    public class SaveIndividualPracticePersonOnDemandRequest : PayloadMessageBase
     {
         public string VendorPersonId { get; set; }
         public string VendorPracticeId { get; set; }
