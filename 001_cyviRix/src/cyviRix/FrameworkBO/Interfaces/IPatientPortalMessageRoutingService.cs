@@ -37,7 +37,7 @@ namespace cyviRix.FrameworkBO.Interfaces
         /// <param name="providerOrServiceSiteId">The provider or service site identifier.</param>
         /// <param name="calendarId">The calendar identifier.</param>
         /// <returns>Users and groups list.</returns>
-        PatientPortalMessageUsersAndGroupsDto GetPatientPortalMessageRoutingUsersAndGroups(ObjectContext objectContext, Guid patientId, Guid messageSubTypeId, Guid? providerOrServiceSiteId, Guid? calendarId);
+        PatientPortalMessageUsersAndGroupsDto GetPatientPortalMessageRoutingUsersAndGroups(ObjectContext objectContext, Guid patientId, Guid messageSubTypeId, Guid? providerOrServiceSiteId, Guid? calendarId = null);
 
         /// <summary>
         /// Get the message routing type.
