@@ -4,7 +4,7 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class VisitComment : EntityObject
+    public class VisitComment : VisitCommentBase
     {
         public string CCComment { get { return GetValue<string>(); } set { SetValue(value); } }
         public string CCCommentHTML { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -19,7 +19,6 @@ namespace cyviRix.Prm.BusinessObject
         public string HpiComment { get { return GetValue<string>(); } set { SetValue(value); } }
         public string HpiCommentHTML { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string PEComment { get { return GetValue<string>(); } set { SetValue(value); } }
         public string PECommentHTML { get { return GetValue<string>(); } set { SetValue(value); } }
         public const string PECommentProperty = "PEComment";
