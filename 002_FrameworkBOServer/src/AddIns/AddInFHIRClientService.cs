@@ -15,7 +15,7 @@ namespace FrameworkBO.Server.AddIns
     /// Loads FHIR client add-in configurations, which are stored as XML on each active add-in of
     /// the FHIR client type.
     /// </summary>
-    public class AddInFHIRClientService : Interfaces.AddIns.IAddInFHIRClientService
+    public class AddInFHIRClientService : cyviRix.FrameworkBO.Interfaces.IAddInFHIRClientService
     {
         public List<FHIRClientConfiguration> SelectFHIRClientConfigurations(ObjectContext objectContext, bool patientContext, bool visitContext, Guid[] addInUIds = null)
         {
