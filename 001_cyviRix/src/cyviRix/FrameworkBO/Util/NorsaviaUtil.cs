@@ -105,6 +105,8 @@ namespace cyviRix.FrameworkBO.Util
             PracticeInsightEligibility,
             EmedixEligibility,
             PracticeInsightClaims,
+            /// <summary>A mailbox for no one exchange in particular (e-mail and SMS partners).</summary>
+            Generic,
             Unknown = 99
         };
 

@@ -6,7 +6,7 @@ namespace AppService.Core.Models.SystemStatus
     {
         public List<SystemStatusOutageDetail> Caution { get; set; }
         public List<SystemStatusOutageDetail> Critical { get; set; }
-        public object CurrentOutage { get; set; }
+        public SystemStatusOutageType CurrentOutage { get; set; }
         public List<SystemStatusOutageDetail> Restored { get; set; }
     }
 }

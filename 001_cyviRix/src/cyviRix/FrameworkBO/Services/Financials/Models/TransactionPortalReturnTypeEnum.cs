@@ -54,5 +54,6 @@ namespace cyviRix.FrameworkBO.Services.Financials.Models
         , FtpRejectedClaimNak999
         , FtpRejectedClaimNakReport
         , FtpResponseAck999
+        , Result_Code
     }
 }
