@@ -95,6 +95,62 @@ namespace FrameworkBO.Tests.Part3
             Assert.Equal("", DpnTextFormatter.GetDynamicProcedureNote(dpn, true, false, true));
         }
 
+        [Fact]
+        public void TextDocumentsConvertBetweenHtmlRtfAndTextAndCarryHyperlinks()
+        {
+            string rtf = TXTextControlUtil.ConvertHtmlToRtf("<p>Take two tablets</p><p>after meals</p>");
+            Assert.StartsWith(@"{\rtf1", rtf);
+            Assert.Equal(new[] { "Take two tablets", "after meals" }, Lines(cyviRix.Framework.RTF.RTF.Rtf2Text(rtf)));
+            Assert.Contains("<p>Take two tablets</p>", TXTextControlUtil.ConvertRtfToHtml(rtf));
+            Assert.Equal("", TXTextControlUtil.ConvertTextToRtf(null));
+            Assert.Equal(new[] { "Line one", "Line two" }, Lines(cyviRix.Framework.RTF.RTF.Rtf2Text(TXTextControlUtil.ConvertTextToRtf("Line one\nLine two"))));
+
+            using (var textControl = new PrmServerTextControl())
+            {
+                textControl.Create();
+                textControl.Text = "See [link] for details";
+                textControl.Select(4, 6);
+                new FrameworkBO.FormattingTemplates.TXTextControlServices.TXTextControlFormattingService().InsertHyperLink(textControl, "the portal", "https://portal.example/visit");
+                Assert.Equal("See the portal for details", textControl.Text);
+                Assert.Equal("https://portal.example/visit", Assert.Single(textControl.HypertextLinks).Target);
+            }
+        }
+
+        [Fact]
+        public void InkIsDrawnOntoTheAttachmentImageAndThumbnailsFitTheMobileSize()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                Attachment attachment = new AttachmentFactory(oc).CreateObject();
+                RawAttachment raw = new RawAttachmentFactory(oc).CreateObject();
+                raw.Attachment = attachment;
+                raw.AttachmentContent = Png(200, 100, Color.White);
+                raw.InkImage = Encoding.ASCII.GetBytes("ink:0,1000 5000,1000");
+
+                using (var combined = (Bitmap)new FrameworkBO.Util.AttachmentHelper.CombineImageAndInk().Combine(attachment, 96f))
+                {
+                    Assert.Equal(new Size(200, 100), combined.Size);
+                    bool inked = false;
+                    for (int y = 34; y <= 42; y++)
+                    {
+                        inked |= combined.GetPixel(100, y).GetBrightness() < 0.5f;
+                    }
+                    Assert.True(inked);
+                    Assert.True(combined.GetPixel(100, 80).GetBrightness() > 0.9f);
+                }
+                using (System.Drawing.Image thumbnail = MobileAccess.CreateThumbnail(Png(300, 600, Color.White)))
+                {
+                    Assert.Equal(new Size(48, 96), thumbnail.Size);
+                }
+            }
+        }
+
+        static string[] Lines(string text)
+        {
+            return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Select(text.Split('\n'), l => l.Trim()), l => l.Length > 0));
+        }
+
         static ObservationValue Vital(ObjectContext oc, Guid controlType, decimal value1, decimal? value2)
         {
             ListObservationItem item = new ListObservationItemFactory(oc).CreateObject();
@@ -106,14 +162,14 @@ namespace FrameworkBO.Tests.Part3
             return value;
         }
 
-        static byte[] Png(int width, int height)
+        static byte[] Png(int width, int height, Color? color = null)
         {
             using (var bitmap = new Bitmap(width, height))
             using (var ms = new MemoryStream())
             {
                 using (Graphics g = Graphics.FromImage(bitmap))
                 {
-                    g.Clear(Color.SteelBlue);
+                    g.Clear(color ?? Color.SteelBlue);
                 }
                 bitmap.Save(ms, ImageFormat.Png);
                 return ms.ToArray();
