@@ -10,7 +10,6 @@ using Neo.Core;
 using Neo.Database;
 using Neo.Framework;
 using System.Windows.Forms;
-using frameworkProperties = FrameworkBO.Util.Configuration.Settings.ApplicationProperties.Framework;
 using visitFieldNames = FrameworkBO.Util.DataFormatters.VisitContentSource.FieldNames;
 using System.Xml;
 using System.Threading.Tasks;

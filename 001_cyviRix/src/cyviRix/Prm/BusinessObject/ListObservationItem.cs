@@ -12,7 +12,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid? GetUnitOfMeasure { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public bool IsVitals { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public int UserDefined { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
     public class ListObservationItemFactory : ObjectFactory<ListObservationItem>

@@ -70,14 +70,16 @@ namespace cyviRix.Prm.BusinessObject
         public VisitComplexityBase.TypeOfServices TypeOfService { get { return GetValue<VisitComplexityBase.TypeOfServices>(); } set { SetValue(value); } }
         public IEntityObjectList<VisitCC> VisitCCVisit { get { return GetRelatedObjects<VisitCC>("VisitUid"); } }
         public IEntityObjectList<VisitCoSign> VisitCoSignVisit { get { return GetRelatedObjects<VisitCoSign>("VisitUid"); } }
-        public IEntityObjectList<VisitComment> VisitCommentExtensionVisit { get { return GetRelatedObjects<VisitComment>("ExtensionVisitUid"); } }
+        public VisitCommentExtension VisitCommentExtensionVisit { get { return GetInverseObject<VisitCommentExtension>("VisitUid"); } }
         public IEntityObjectList<VisitComment> VisitCommentVisit { get { return GetRelatedObjects<VisitComment>("VisitUid"); } }
         public VisitComplexity VisitComplexityVisit { get { return GetInverseObject<VisitComplexity>("VisitUid"); } }
         public IEntityObjectList<VisitDiagnosis> VisitDiagnosisVisit { get { return GetRelatedObjects<VisitDiagnosis>("VisitUid"); } }
         public IEntityObjectList<VisitEduForm> VisitEduFormVisit { get { return GetRelatedObjects<VisitEduForm>("VisitUid"); } }
         public IEntityObjectList<VisitHpi> VisitHpiVisit { get { return GetRelatedObjects<VisitHpi>("VisitUid"); } }
         public IEntityObjectList<VisitPE> VisitPEVisit { get { return GetRelatedObjects<VisitPE>("VisitUid"); } }
-        public IEntityObjectList<VisitPlan> VisitPlanVisitPreferred { get { return GetRelatedObjects<VisitPlan>("VisitPreferredUid"); } }
+        public VisitPlan VisitPlanVisitPreferred { get { return GetInverseObject<VisitPlan>("VisitUid"); } }
+        public IEntityObjectList<VisitExercise> VisitExerciseVisit { get { return GetRelatedObjects<VisitExercise>("VisitUid"); } }
+        public IEntityObjectList<VisitDiet> VisitDietVisit { get { return GetRelatedObjects<VisitDiet>("VisitUid"); } }
         public IEntityObjectList<VisitProcedure> VisitProcedureVisit { get { return GetRelatedObjects<VisitProcedure>("VisitUid"); } }
         public IEntityObjectList<VisitRos> VisitRosVisit { get { return GetRelatedObjects<VisitRos>("VisitUid"); } }
         public VoiceAttachment VoiceAttachment { get { return GetRelatedObject<VoiceAttachment>("VoiceAttachmentUid"); } set { SetRelatedObject("VoiceAttachmentUid", value); } }
