@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using FrameworkBO;
 using cyviRix.Prm.BusinessObject;
+using cyviRix.FrameworkBO.Services.Plan.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
