@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Neo.Core;
-using cyviRix.FrameworkBO.Interfaces.Dravato;
+using cyviRix.FrameworkBO.Interfaces.Intelichart;
 using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.Prm.BusinessObject;
 
@@ -13,6 +13,9 @@ using cyviRix.Prm.BusinessObject;
 /// By not checking for IsSuccess when calling the function, the error tables are still shown in the gui, however the message shouldn't be automatically accepted in this scenario
 /// This generator expects only one family member header row in the entire message, opposite to PatientHealthMaintenance... Which must accept multiple header rows
 /// </summary>
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Messages
 {
     //A header row of FamilyHistory is created when such is detected

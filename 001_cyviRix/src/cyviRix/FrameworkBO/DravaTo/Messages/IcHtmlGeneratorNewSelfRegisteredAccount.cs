@@ -3,7 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using Neo.Core;
-using cyviRix.FrameworkBO.Interfaces.Dravato;
+using cyviRix.FrameworkBO.Interfaces.Intelichart;
 using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.Prm.BusinessObject;
 
@@ -12,6 +12,9 @@ using cyviRix.Prm.BusinessObject;
 /// If this builder fails, each step in the build process may add to Errors, thus giving more indication to the user of the error
 /// By not checking for IsSuccess when calling the function, the error tables are still shown in the gui, however the message shouldn't be automatically accepted in this scenario
 /// </summary>
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Messages
 {
     /// <summary>
@@ -26,12 +29,22 @@ namespace cyviRix.FrameworkBO.DravaTo.Messages
         private const string UpdateExistingPatientString = "Accept to update the patient.";
         private const string MatchedMultiplePatientsString = "Matched to multiple patients, please fix the duplication and re-open the message.";
 
+        /// <summary>
+        /// Without an object context nothing can be matched, so no html is generated (as the other
+        /// generators do).
+        /// </summary>
+        public IcGenerateHtmlResults GenerateHtml(Person localPerson, NewSelfRegistrationDto selfRegistrationDto)
+        {
+            IcHtmlGenerationDetails htmlGenerationDetails = new IcHtmlGenerationDetails();
+            return new IcGenerateHtmlResults(htmlGenerationDetails.IsSuccess, null, 0);
+        }
+
         public IcGenerateHtmlResults GenerateHtml(ObjectContext objectContext, Person localPerson, NewSelfRegistrationDto selfRegistrationDto)
         {
             IcHtmlGenerationDetails htmlGenerationDetails = new IcHtmlGenerationDetails();
             // A missing registration or a registration without an account produces no html and
             // zero rows.
-            IcDravaToAccountDto updateDto = selfRegistrationDto?.DravaToAccountDto;
+            IcInteliChartAccountDto updateDto = selfRegistrationDto?.InteliChartAccountDto;
             if (updateDto == null)
                 return new IcGenerateHtmlResults(htmlGenerationDetails.IsSuccess, null, 0);
             string generalChangesHtml = "";
@@ -77,7 +90,7 @@ namespace cyviRix.FrameworkBO.DravaTo.Messages
             return new IcGenerateHtmlResults(htmlGenerationDetails.IsSuccess, selfRegistrationHtml.ToString(), htmlGenerationDetails.GeneratedRowCount);
         }
 
-        private string GenerateSelfRegisteredAccountHtml(ObjectContext objectContext, Person localPerson, IcDravaToAccountDto updateDto, IcHtmlGenerationDetails htmlGenerationDetails)
+        private string GenerateSelfRegisteredAccountHtml(ObjectContext objectContext, Person localPerson, IcInteliChartAccountDto updateDto, IcHtmlGenerationDetails htmlGenerationDetails)
         {
             StringBuilder accountChanges = new StringBuilder("");
             accountChanges.Append(GenerateDemographicsHtml(objectContext, localPerson, updateDto, htmlGenerationDetails));
@@ -85,7 +98,7 @@ namespace cyviRix.FrameworkBO.DravaTo.Messages
             return accountChanges.ToString();
         }
 
-        private string GenerateDemographicsHtml(ObjectContext objectContext, Person localPerson, IcDravaToAccountDto updateDto, IcHtmlGenerationDetails htmlGenerationDetails)
+        private string GenerateDemographicsHtml(ObjectContext objectContext, Person localPerson, IcInteliChartAccountDto updateDto, IcHtmlGenerationDetails htmlGenerationDetails)
         {
             StringBuilder demographicChangesHtml = new StringBuilder("");
             // Only non-blank incoming fields produce rows. Old values are null-propagated, so a
@@ -110,7 +123,7 @@ namespace cyviRix.FrameworkBO.DravaTo.Messages
             return demographicChangesHtml.ToString();
         }
 
-        private string GenerateAddressHtml(Person localPerson, IcDravaToAccountDto updateDto, IcHtmlGenerationDetails htmlGenerationDetails)
+        private string GenerateAddressHtml(Person localPerson, IcInteliChartAccountDto updateDto, IcHtmlGenerationDetails htmlGenerationDetails)
         {
             StringBuilder addressChangesHtml = new StringBuilder("");
             if (!String.IsNullOrWhiteSpace(updateDto.AddressLine1))
@@ -139,7 +152,7 @@ namespace cyviRix.FrameworkBO.DravaTo.Messages
         }
 
         //Get listgender row that matches column and has value, if value is empty, return a new null
-        private ListGender GetListGender(ObjectContext objectContext, IcDravaToAccountDto updateDto)
+        private ListGender GetListGender(ObjectContext objectContext, IcInteliChartAccountDto updateDto)
         {
             // Blank gender skips the lookup, so no gender row is produced.
             if (String.IsNullOrWhiteSpace(updateDto.Gender))

@@ -1,6 +1,9 @@
 using System;
 using System.Text.RegularExpressions;
 
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Messages
 {
     /// <summary>

@@ -10,6 +10,9 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Messages
 {
     /// <summary>
@@ -18,8 +21,8 @@ namespace cyviRix.FrameworkBO.DravaTo.Messages
     /// </summary>
     public class IcMessageRoutingByServiceSiteService : IcMessageRoutingBaseByTypeService, IIcMessageRoutingByTypeService, IServiceInstanceWithInstanceId
     {
-        private readonly IDravaToLogger _logger;
-        public IcMessageRoutingByServiceSiteService(IDravaToLogger logger)
+        private readonly IInteliChartLogger _logger;
+        public IcMessageRoutingByServiceSiteService(IInteliChartLogger logger)
         {
             _logger = logger;
         }

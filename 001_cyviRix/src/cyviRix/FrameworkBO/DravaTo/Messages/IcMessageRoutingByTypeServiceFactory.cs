@@ -2,6 +2,9 @@ using cyviRix.Framework.Exceptions;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
 using cyviRix.FrameworkBO.DravaTo.Models;
 
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Messages
 {
     /// <summary>

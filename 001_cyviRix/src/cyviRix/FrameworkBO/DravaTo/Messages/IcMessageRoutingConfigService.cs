@@ -6,6 +6,9 @@ using System;
 using System.Xml.Linq;
 using System.Xml.XPath;
 
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Messages
 {
     public class IcMessageRoutingConfigService : IIcMessageRoutingConfigService

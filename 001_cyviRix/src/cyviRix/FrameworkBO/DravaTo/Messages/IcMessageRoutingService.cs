@@ -1,12 +1,15 @@
 using Neo.Core;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
-using cyviRix.FrameworkBO.Interfaces.Dravato;
+using cyviRix.FrameworkBO.Interfaces.Intelichart;
 using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.Framework.Exceptions;
 using cyviRix.FrameworkBO.ServerLogging;
 using cyviRix.FrameworkBO.Messages;
 using cyviRix.Prm.BusinessObject;
+
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
 
 namespace cyviRix.FrameworkBO.DravaTo.Messages
 {
@@ -14,11 +17,11 @@ namespace cyviRix.FrameworkBO.DravaTo.Messages
     {
         private readonly IIcMessageRoutingByTypeServiceFactory _icMessageRoutingByTypeServiceFactory;
         private readonly IIcMessageRoutingConfigService _icMessageRoutingConfigService;
-        private readonly DravaToLogger _logger;
+        private readonly InteliChartLogger _logger;
         private const string RouteNotFoundText = "Unable to find a route for Premium Portal Message, Routing to Clinical Administrators PatientId {0} MessageSubType {1} MessageRoutingId: {2} Provider: {3} ServiceSite: {4}";
 
         public IcMessageRoutingService(IIcMessageRoutingByTypeServiceFactory icMessageRoutingByTypeServiceFactory,
-                                       IIcMessageRoutingConfigService icMessageRoutingConfigService, DravaToLogger logger)
+                                       IIcMessageRoutingConfigService icMessageRoutingConfigService, InteliChartLogger logger)
         {
             _icMessageRoutingByTypeServiceFactory = icMessageRoutingByTypeServiceFactory;
             _icMessageRoutingConfigService = icMessageRoutingConfigService;

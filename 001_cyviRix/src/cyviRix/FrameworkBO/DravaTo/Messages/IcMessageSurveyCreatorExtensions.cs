@@ -6,6 +6,9 @@ using cyviRix.Prm.BusinessObject;
 using System;
 using Message = cyviRix.Prm.BusinessObject.Message;
 
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Messages
 {
     /// <summary>

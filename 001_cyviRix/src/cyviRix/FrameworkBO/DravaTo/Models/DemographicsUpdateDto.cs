@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Models
 {
     /// <summary>

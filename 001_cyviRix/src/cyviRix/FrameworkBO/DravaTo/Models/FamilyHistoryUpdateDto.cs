@@ -1,6 +1,9 @@
 using Newtonsoft.Json;
 using System;
 
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Models
 {
   /// <summary>

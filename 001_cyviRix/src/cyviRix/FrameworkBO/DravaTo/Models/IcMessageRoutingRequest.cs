@@ -1,6 +1,9 @@
 using cyviRix.FrameworkBO.Messages;
 using System;
 
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Models
 {
   /// <summary>

@@ -1,5 +1,8 @@
 using System;
 
+using cyviRix.FrameworkBO.InteliChart.Messages;
+using cyviRix.FrameworkBO.InteliChart.Models;
+
 namespace cyviRix.FrameworkBO.DravaTo.Models
 {
     /// <summary>
