@@ -6,6 +6,7 @@ using cyviRix.FrameworkBO.Util.AngularFindControl;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using StructureMap;
+using IFindControlService = FrameworkBO.Server.Interfaces.FindControl.IFindControlService;
 
 namespace FrameworkBO.Server.FindControl
 {
