@@ -6,7 +6,7 @@ namespace AppService.Core.Models.FindControl
     public class FcAccountResponsiblePartyDto
     {
         public Guid AccountResponsiblePartyUid { get; set; }
-        public string CalculatedPaymentAmount { get; set; }
+        public decimal CalculatedPaymentAmount { get; set; }
         public DateTime CollectionStatusExpirationDate { get; set; }
         public Guid CollectionStatusLevelUid { get; set; }
         public Guid CollectionStatusUid { get; set; }
@@ -20,10 +20,10 @@ namespace AppService.Core.Models.FindControl
         public bool DunningOn { get; set; }
         public bool ExcludeFromAutomatedCollections { get; set; }
         public string ExternalID { get; set; }
-        public string Id { get; set; }
+        public Guid Id { get; set; }
         public bool Inactive { get; set; }
         public bool IsCollectionExpireDayOfMonth { get; set; }
-        public string OverridePaymentAmount { get; set; }
+        public decimal OverridePaymentAmount { get; set; }
         public bool OverrideSufficient { get; set; }
         public DateTime? PaymentsLastProcessed { get; set; }
         public FcPersonDto Person { get; set; }
