@@ -28,7 +28,7 @@ namespace AppService.Core.Utilities
         /// <summary>
         /// A stored ARGB integer given as text, as "#RRGGBB".
         /// </summary>
-        public static string FromIntToHex(string argb)
+        public static string FromIntToHex(this string argb)
         {
             var value = int.Parse(argb, CultureInfo.InvariantCulture);
             return "#" + (value & 0xFFFFFF).ToString("X6", CultureInfo.InvariantCulture);
@@ -37,7 +37,7 @@ namespace AppService.Core.Utilities
         /// <summary>
         /// "#RRGGBB" (opaque) or "#AARRGGBB" as an ARGB integer.
         /// </summary>
-        public static int FromHexToInt(string hex)
+        public static int FromHexToInt(this string hex)
         {
             var digits = hex.Trim().TrimStart('#');
             var value = uint.Parse(digits, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
