@@ -14,7 +14,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PatientProgramUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ToolbarText { get { return GetValue<string>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
     }
 
     public class ListPatientProgramFactory : ObjectFactory<ListPatientProgram>

@@ -32,7 +32,7 @@ namespace cyviRix.Prm.BusinessObject
         public string QAPlatformRxUrl { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SenderID { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool TestMode { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
         public const string InactiveColumn = "Inactive";
     }
 

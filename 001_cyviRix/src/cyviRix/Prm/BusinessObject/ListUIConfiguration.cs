@@ -12,6 +12,6 @@ namespace cyviRix.Prm.BusinessObject
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid UIConfigurationDataTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid UIConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
     }
 }
