@@ -1,7 +1,6 @@
 using Neo.Core;
 using AppService.Core.Models.BatchProcess;
 using cyviRix.FrameworkBO.BatchProcessHandlers.BehavioralHealth.Commands;
-using cyviRix.Prm.BusinessObject.BehavioralHealth;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.BehavioralHealth;
 
 namespace cyviRix.FrameworkBO.Interfaces

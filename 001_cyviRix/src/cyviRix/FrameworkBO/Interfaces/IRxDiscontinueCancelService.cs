@@ -1,4 +1,3 @@
-using cyviRix.FrameworkBO.Services.FNC.DrugNormalization;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using AppService.Core.Models.FNC.Rx;

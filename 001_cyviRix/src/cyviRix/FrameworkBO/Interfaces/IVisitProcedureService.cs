@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using cyviRix.FrameworkBO.FNC;
-using cyviRix.FrameworkBO.Extentions;
 using AppService.Core.Models.VisitProcedures;
 using AppService.Frameworks.Validation;
 using cyviRix.Prm.BusinessObject;

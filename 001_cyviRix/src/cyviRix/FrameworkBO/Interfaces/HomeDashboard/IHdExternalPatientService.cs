@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using cyviRix.Prm.BusinessObject;
 using AppService.Frameworks.Validation;
-using AppService.Core.Models.HomeDashboard.ExternalPatient;
 using AppService.Core.Models.Visits;
 
 namespace cyviRix.FrameworkBO.Interfaces.HomeDashboard

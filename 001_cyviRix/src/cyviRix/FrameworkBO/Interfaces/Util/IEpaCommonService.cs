@@ -1,6 +1,5 @@
 using System;
 using AppService.Core.Models.Security;
-using cyviRix.Prm.BusinessObject.Claim;
 
 namespace cyviRix.FrameworkBO.Interfaces.Util
 {
