@@ -156,7 +156,7 @@ namespace FrameworkBO.Tests.Part3
             ListObservationItem item = new ListObservationItemFactory(oc).CreateObject();
             item.ControlTypeUid = controlType;
             ObservationValue value = new ObservationValueFactory(oc).CreateObject();
-            value.ObservationItemUid = item.ListObservationItemUid;
+            value.ObservationItemUid = item.ObservationItemUid;
             value.MetricValue1Null = value1;
             value.MetricValue2Null = value2;
             return value;

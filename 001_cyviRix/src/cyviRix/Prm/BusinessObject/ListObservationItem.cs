@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListObservationItem : EntityObject
     {
         public IEntityObjectList<ObservationValue> ObservationValueObservationItem { get { return GetRelatedObjects<ObservationValue>("ObservationItemUid"); } }
-        public Guid ListObservationItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid ObservationItemUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ControlTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid? GetUnitOfMeasure { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public bool IsVitals { get { return GetValue<bool>(); } set { SetValue(value); } }
