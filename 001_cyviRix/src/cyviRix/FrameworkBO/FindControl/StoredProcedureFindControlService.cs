@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Core.Mappers;
 using AppService.Frameworks.Validation;
-using cyviRix.FrameworkBO.Interfaces.FindControl;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using Neo.Core;

@@ -9,5 +9,11 @@ namespace cyviRix.FrameworkBO.Interfaces
     public interface IDynamicFindControlService
     {
         ListFindControlBehavior GetListFindControlBehavior(ObjectContext oc, string Id);
+
+        /// <summary>
+        /// True for a behavior built on the fly from its list find table rather than read from the
+        /// database.
+        /// </summary>
+        bool IsDynamicFindControlBehavior(ListFindControlBehavior find);
     }
 }
