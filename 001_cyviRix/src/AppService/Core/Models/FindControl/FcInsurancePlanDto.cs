@@ -28,7 +28,7 @@ namespace AppService.Core.Models.FindControl
         public FcPhoneDto Phone2 { get; set; }
         public FcPhoneDto Phone3 { get; set; }
         public FcPhoneDto Phone4 { get; set; }
-        public object PreferredLaboratoriesUid { get; set; }
+        public System.Collections.Generic.List<System.Guid> PreferredLaboratoriesUid { get; set; }
         public bool ReferralRequired { get; set; }
         public Guid ReimbursementRuleUid { get; set; }
         public bool UseCarrierAddress { get; set; }

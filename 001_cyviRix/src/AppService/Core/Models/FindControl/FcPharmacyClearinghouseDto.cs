@@ -26,7 +26,7 @@ namespace AppService.Core.Models.FindControl
         public bool Inactive { get; set; }
         public FcPharmacyClearinghouseDto.InterfaceDetailsDto InterfaceDetails { get; set; }
         public string Notes { get; set; }
-        public object Providers { get; set; }
+        public System.Guid[] Providers { get; set; }
         public string SenderID { get; set; }
     }
 }

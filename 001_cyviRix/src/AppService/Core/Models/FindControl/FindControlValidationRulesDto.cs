@@ -6,9 +6,9 @@ namespace AppService.Core.Models.FindControl
         public bool? IsRequired { get; set; }
         public bool IsUnique { get; set; }
         public int? Max { get; set; }
-        public object MaxLength { get; set; }
+        public int? MaxLength { get; set; }
         public int? Min { get; set; }
-        public object MinLength { get; set; }
+        public int? MinLength { get; set; }
         public string RegExp { get; set; }
     }
 }
