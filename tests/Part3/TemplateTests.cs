@@ -1,6 +1,3 @@
-// Runs once TemplateInterpreter is in the build: it needs ContentProvider, which stays out while FrameworkBO.csproj
-// references both Portable.BouncyCastle and (through iTextSharp.LGPLv2.Core) BouncyCastle.Cryptography. Drop the #if then.
-#if TEMPLATE_INTERPRETER_IN_BUILD
 using System;
 using System.IO;
 using cyviRix.FrameworkBO.Util;
@@ -58,4 +55,3 @@ namespace FrameworkBO.Tests.Part3
         }
     }
 }
-#endif
