@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class RelAppointmentConnect : EntityObject
     {
         public Guid AppointmentUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string OptOut { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool OptOut { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string RecordXml { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 

@@ -10,7 +10,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RelPersonIdentitySubjectUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SubjectUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public int Type { get { return GetValue<int>(); } set { SetValue(value); } }
+        public Types Type { get { return GetValue<Types>(); } set { SetValue(value); } }
         public string VerificationMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public string VerificationUrl { get { return GetValue<string>(); } set { SetValue(value); } }
         public enum Types { FhirPerson = 0, FhirPractitioner = 1, FhirPatient = 2 }
