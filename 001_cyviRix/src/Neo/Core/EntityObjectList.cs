@@ -42,7 +42,8 @@ namespace Neo.Core
         public T FindObject(object primaryKey) { return Items.FirstOrDefault(i => Equals(((IEntityObject)i).GetPrimaryKeyValue(), ObjectContext.ConvertTo(primaryKey, typeof(Guid)))); }
         IEntityObject IEntityObjectList.FindObject(object primaryKey) { return (IEntityObject)FindObject(primaryKey); }
         public IEntityObjectList<T> GetReadOnlyList() { return new EntityObjectList<T>(Items); }
-        public IEntityObjectList RelatedEntityObjects { get { return new EntityObjectList<T>(Items); } }
+        public IEntityObjectList<T> RelatedEntityObjects { get { return new EntityObjectList<T>(Items); } }
+        IEntityObjectList IEntityObjectList.RelatedEntityObjects { get { return RelatedEntityObjects; } }
         public T First() { return Items.First(); }
         public static EntityObjectList<T> CreateEmptyList() { return new EntityObjectList<T>(); }
 

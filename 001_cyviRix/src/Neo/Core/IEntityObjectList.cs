@@ -41,5 +41,6 @@ namespace Neo.Core
         /// <summary>The items matching the qualifier format, evaluated on the items themselves.</summary>
         IEntityObjectList<T> Find(string qualifierFormat, params object[] parameters);
         T FindFirst(string qualifierFormat, params object[] parameters);
+        new IEntityObjectList<T> RelatedEntityObjects { get; }
     }
 }
