@@ -14,6 +14,6 @@ namespace AppService.Core.Models.FindControl
         public bool Inactive { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public System.Collections.Generic.List<AppService.Core.Models.Common.MacroGroupSecurityDto> RelMacroGroupSecurityList { get; set; }
+        public System.Collections.Generic.List<RelMacroGroupSecurityDto> RelMacroGroupSecurityList { get; set; }
     }
 }
