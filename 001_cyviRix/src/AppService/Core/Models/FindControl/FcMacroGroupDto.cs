@@ -6,7 +6,15 @@ namespace AppService.Core.Models.FindControl
     {
         public class RelMacroGroupSecurityDto
         {
-            public Guid UserOrUserGroupUid { get; set; }
+            public string MacroGroupSecurityUid { get; set; }
+            public string MacroGroupUid { get; set; }
+            /// <summary>The user group's uid, or the user's when the row is for a user.</summary>
+            public string UserOrUserGroupUid { get; set; }
+            public bool NewAllowed { get; set; }
+            public bool ModifyAllowed { get; set; }
+            public bool DeleteAllowed { get; set; }
+            public bool IsLockedBySystem { get; set; }
+            public bool UserDefined { get; set; }
         }
 
         public string ExternalID { get; set; }
