@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using AppService.Core.Models.FND.ActiveProblem;
 
+using cyviRix.Prm.BusinessObject;
+
 namespace AppService.Core.Models.FNC
 {
     public class SaveDiagnosesResultDto

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 
+using cyviRix.Prm.BusinessObject;
+
 namespace AppService.Core.Models.FND.DST
 {
     public class DstDxTextDto

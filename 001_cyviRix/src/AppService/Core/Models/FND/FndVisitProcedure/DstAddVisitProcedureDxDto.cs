@@ -2,6 +2,8 @@ using System;
 using AppService.Core.Models.FND.DST;
 using AppService.Core.Models.IMO.ImoProblem.Results;
 
+using cyviRix.Prm.BusinessObject;
+
 namespace AppService.Core.Models.FND.FndVisitProcedure
 {
     public class DstAddVisitProcedureDxDto
