@@ -5,7 +5,7 @@ namespace AppService.Core.Models.FND.History
     public class ImmzVisitProcedureDto
     {
         public ImmzProcedureDto Procedure { get; set; }
-        public Guid VisitProcedureId { get; set; }
+        public Guid? VisitProcedureId { get; set; }
         public Guid VisitUid { get; set; }
     }
 }
