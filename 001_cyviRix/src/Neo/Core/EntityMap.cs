@@ -195,6 +195,14 @@ namespace Neo.Core
             return (IEntityObjectList)Activator.CreateInstance(typeof(EntityObjectList<>).MakeGenericType(ObjectType));
         }
 
+        public IEntityObjectList CreateEntityList(IEnumerable<IEntityObject> items)
+        {
+            var list = CreateEntityList();
+            foreach (var item in items ?? Enumerable.Empty<IEntityObject>())
+                list.Add(item);
+            return list;
+        }
+
         internal static Type StorageType(Type type)
         {
             type = Nullable.GetUnderlyingType(type) ?? type;

@@ -45,6 +45,8 @@ namespace Neo.Core
         Type GetPropertyType(string column);
         DataTable CreateTable();
         IEntityObjectList CreateEntityList();
+        /// <summary>A list of this map's class holding <paramref name="items"/> (none when null).</summary>
+        IEntityObjectList CreateEntityList(IEnumerable<IEntityObject> items);
     }
 
     /// <summary>

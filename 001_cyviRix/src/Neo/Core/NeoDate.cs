@@ -47,6 +47,15 @@ namespace Neo.Core
         public static bool operator !=(NeoDate a, DateTime b) { return Compare(a, b) != 0; }
         public static bool operator ==(DateTime a, NeoDate b) { return Compare(a, b) == 0; }
         public static bool operator !=(DateTime a, NeoDate b) { return Compare(a, b) != 0; }
+        public static bool operator ==(NeoDate a, DateTime? b) { return Compare(a, b) == 0; }
+        public static bool operator !=(NeoDate a, DateTime? b) { return Compare(a, b) != 0; }
+        // A null literal fits the NeoDate and the DateTime? forms alike; the forms over NullLiteral, the type of nothing
+        // but null, take it first.
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)] public static bool operator ==(NeoDate a, NullLiteral b) { return Compare(a, null) == 0; }
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)] public static bool operator !=(NeoDate a, NullLiteral b) { return Compare(a, null) != 0; }
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)] public static bool operator ==(NullLiteral a, NeoDate b) { return Compare(null, b) == 0; }
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)] public static bool operator !=(NullLiteral a, NeoDate b) { return Compare(null, b) != 0; }
+        public sealed class NullLiteral { NullLiteral() { } }
         public static bool operator ==(DateTime? a, NeoDate b) { return Compare(a, b) == 0; }
         public static bool operator !=(DateTime? a, NeoDate b) { return Compare(a, b) != 0; }
         public static bool operator <(NeoDate a, NeoDate b) { return Compare(a, b) < 0; }
