@@ -14,6 +14,8 @@ using Surescripts.RFS;
 
 namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 {
+    using ErrorReport = cyviRix.Prm.BusinessObject.ErrorReport;
+
     public partial class RepresentativeFormularyService: SurescriptsCommonRFS
     {
         private const string _RequestType  = "RFS";
