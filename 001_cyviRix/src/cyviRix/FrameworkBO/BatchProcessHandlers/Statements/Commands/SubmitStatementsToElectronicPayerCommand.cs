@@ -32,7 +32,8 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers.Statements.Commands
                 IEnumerable<BatchProcessDetail> details = request.BatchProcessDetailUids != null && request.BatchProcessDetailUids.Count > 0
                     ? request.BatchProcessDetailUids.Select(uid => detailFactory.FindObject(uid)).Where(d => d != null)
                     : detailFactory.Find("BatchProcessUid = {0}", request.BatchProcessUid).Where(d => d.Selected);
-                var statements = details.Select(d => new StatementBatchDetailFactory(objectContext).FindObject(d.Uid)).Where(s => s != null).ToList();
+                var statementFactory = new StatementBatchDetailFactory(objectContext);
+                var statements = details.Select(d => statementFactory.FindObject(d.Uid)).Where(s => s != null).ToList();
                 if (statements.Count == 0)
                 {
                     return new ActionResult { ResultMessage = "No statements to submit." };
