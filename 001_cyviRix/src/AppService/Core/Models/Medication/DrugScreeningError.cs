@@ -1,12 +1,15 @@
 namespace AppService.Core.Models.Medication
 {
+    /// <summary>
+    /// Why a screening ran no tests. The RTF report and the plain-text report name the same three cases two ways.
+    /// </summary>
     public enum DrugScreeningError
     {
-        NoMedications,
+        NoOptionsSelected = 1,
         NoMedicationsToScreen,
-        NoOptionsSelected,
-        NoTestsSelected,
-        NotEnoughMedicationsToTest,
-        NothingToScreen
+        NothingToScreen,
+        NoTestsSelected = NoOptionsSelected,
+        NoMedications = NoMedicationsToScreen,
+        NotEnoughMedicationsToTest = NothingToScreen
     }
 }

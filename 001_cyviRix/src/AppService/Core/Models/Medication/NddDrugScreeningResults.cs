@@ -1,8 +1,11 @@
 using System.Collections.Generic;
-using AppService.Core.Models.Common;
+using cyviRix.Prm.BusinessObject;
 
 namespace AppService.Core.Models.Medication
 {
+    /// <summary>
+    /// A drug screening's findings by category, each with its normalized severity, as the API returns them.
+    /// </summary>
     public class NddDrugScreeningResults
     {
         public class UserDefinedMedicationWarning
@@ -13,7 +16,7 @@ namespace AppService.Core.Models.Medication
         public class UserDefinedMedicationScreening
         {
             public NormalizedSeverityLevel OverallSeverityLevel { get; set; }
-            public List<string> Warnings { get; set; }
+            public List<UserDefinedMedicationWarning> Warnings { get; set; }
         }
 
         public class UserDefinedAllergyWarning
@@ -24,7 +27,7 @@ namespace AppService.Core.Models.Medication
         public class UserDefinedAllergyScreening
         {
             public NormalizedSeverityLevel OverallSeverityLevel { get; set; }
-            public List<string> Warnings { get; set; }
+            public List<UserDefinedAllergyWarning> Warnings { get; set; }
         }
 
         public class ProspectiveDrug
@@ -33,36 +36,39 @@ namespace AppService.Core.Models.Medication
             public string Name { get; set; }
         }
 
-        public class PregnancyScreening
+        /// <summary>A finding's severity: the database's level and wording, and where it stands on the normalized scale.</summary>
+        public class FindingSeverity
         {
-            public List<AppService.Core.Models.Medication.NddDrugScreeningResults.PregnancyFinding> Findings { get; set; }
-            public object OverallSeverity { get; set; }
+            public string Description { get; set; }
+            public NormalizedSeverityLevel NormalizedSeverity { get; set; }
+            public string Severity { get; set; }
+            public string ShortDescription { get; set; }
         }
 
         public class PregnancyFinding
         {
             public string MedicationName { get; set; }
-            public object Narrative { get; set; }
-            public NddDrugScreeningResults.FindingSeverity Severity { get; set; }
+            public string Narrative { get; set; }
+            public FindingSeverity Severity { get; set; }
         }
 
-        public class PediatricScreening
+        public class PregnancyScreening
         {
-            public List<AppService.Core.Models.Medication.NddDrugScreeningResults.PediatricFinding> Findings { get; set; }
-            public object OverallSeverity { get; set; }
+            public List<PregnancyFinding> Findings { get; set; }
+            public FindingSeverity OverallSeverity { get; set; }
         }
 
         public class PediatricFinding
         {
             public string MedicationName { get; set; }
-            public object Narrative { get; set; }
-            public NddDrugScreeningResults.FindingSeverity Severity { get; set; }
+            public string Narrative { get; set; }
+            public FindingSeverity Severity { get; set; }
         }
 
-        public class MedicalConditionScreening
+        public class PediatricScreening
         {
-            public List<AppService.Core.Models.Medication.NddDrugScreeningResults.MedicalConditionFinding> Findings { get; set; }
-            public object OverallSeverity { get; set; }
+            public List<PediatricFinding> Findings { get; set; }
+            public FindingSeverity OverallSeverity { get; set; }
         }
 
         public class MedicalConditionFinding
@@ -70,13 +76,13 @@ namespace AppService.Core.Models.Medication
             public string DiseaseDescription { get; set; }
             public string FdbDescription { get; set; }
             public string MedicationName { get; set; }
-            public NddDrugScreeningResults.FindingSeverity Severity { get; set; }
+            public FindingSeverity Severity { get; set; }
         }
 
-        public class LactationScreening
+        public class MedicalConditionScreening
         {
-            public List<AppService.Core.Models.Medication.NddDrugScreeningResults.LactationFinding> Findings { get; set; }
-            public object OverallSeverity { get; set; }
+            public List<MedicalConditionFinding> Findings { get; set; }
+            public FindingSeverity OverallSeverity { get; set; }
         }
 
         public class LactationFinding
@@ -85,14 +91,14 @@ namespace AppService.Core.Models.Medication
             public string EffectsOnInfant { get; set; }
             public string ExcretionPotential { get; set; }
             public string MedicationName { get; set; }
-            public NddDrugScreeningResults.FindingSeverity Severity { get; set; }
+            public FindingSeverity Severity { get; set; }
             public string SeverityDescription { get; set; }
         }
 
-        public class InteractionScreening
+        public class LactationScreening
         {
-            public List<AppService.Core.Models.Medication.NddDrugScreeningResults.InteractionFinding> Findings { get; set; }
-            public object OverallSeverity { get; set; }
+            public List<LactationFinding> Findings { get; set; }
+            public FindingSeverity OverallSeverity { get; set; }
         }
 
         public class InteractionFinding
@@ -101,29 +107,27 @@ namespace AppService.Core.Models.Medication
             public List<string> Effects { get; set; }
             public string FirstMedicationName { get; set; }
             public string SecondMedicationName { get; set; }
-            public bool Severity { get; set; }
+            public FindingSeverity Severity { get; set; }
         }
 
-        public class GeriatricScreening
+        public class InteractionScreening
         {
-            public List<AppService.Core.Models.Medication.NddDrugScreeningResults.GeriatricFinding> Findings { get; set; }
-            public object OverallSeverity { get; set; }
+            public List<InteractionFinding> Findings { get; set; }
+            public FindingSeverity OverallSeverity { get; set; }
         }
 
         public class GeriatricFinding
         {
             public List<string> DrugListNames { get; set; }
             public string MedicationName { get; set; }
-            public object Narrative { get; set; }
-            public NddDrugScreeningResults.FindingSeverity Severity { get; set; }
+            public string Narrative { get; set; }
+            public FindingSeverity Severity { get; set; }
         }
 
-        public enum FindingSeverity
+        public class GeriatricScreening
         {
-            Description,
-            NormalizedSeverity,
-            Severity,
-            ShortDescription
+            public List<GeriatricFinding> Findings { get; set; }
+            public FindingSeverity OverallSeverity { get; set; }
         }
 
         public class DuplicateTherapyWarning
@@ -136,40 +140,42 @@ namespace AppService.Core.Models.Medication
         public class DuplicateTherapyScreening
         {
             public NormalizedSeverityLevel OverallSeverityLevel { get; set; }
-            public List<AppService.Core.Models.Medication.NddDrugScreeningResults.DuplicateTherapyWarning> Warnings { get; set; }
+            public List<DuplicateTherapyWarning> Warnings { get; set; }
         }
 
         public class DuplicateIngredientWarning
         {
             public string FirstMedicationName { get; set; }
-            public object IngredientList { get; set; }
-            public int IngredientListCount { get; set; }
+            public string IngredientList { get; set; }
+            public int? IngredientListCount { get; set; }
             public string SecondMedicationName { get; set; }
         }
 
         public class DuplicateIngredientScreening
         {
             public NormalizedSeverityLevel OverallSeverityLevel { get; set; }
-            public List<AppService.Core.Models.Medication.NddDrugScreeningResults.DuplicateIngredientWarning> Warnings { get; set; }
+            public List<DuplicateIngredientWarning> Warnings { get; set; }
         }
 
         public class AllergyWarning
         {
             public string AllergenName { get; set; }
-            public object CrossSensitivity { get; set; }
-            public object InactiveIngredient { get; set; }
-            public object Ingredient { get; set; }
+            public string CrossSensitivity { get; set; }
+            public string InactiveIngredient { get; set; }
+            public string Ingredient { get; set; }
             public string MedicationName { get; set; }
-            public object SpecificAllergenGroup { get; set; }
+            public string SpecificAllergenGroup { get; set; }
         }
 
         public class AllergyScreening
         {
+            public NormalizedSeverityLevel OverallSeverityLevel { get; set; }
+            public List<AllergyWarning> Warnings { get; set; }
         }
 
         public class ActXWarning
         {
-            public object ExtendedSummary { get; set; }
+            public string ExtendedSummary { get; set; }
             public string MedicationName { get; set; }
             public string Seriousness { get; set; }
             public string ShortSummary { get; set; }
@@ -178,27 +184,28 @@ namespace AppService.Core.Models.Medication
         public class ActXScreening
         {
             public NormalizedSeverityLevel OverallSeverityLevel { get; set; }
-            public List<string> Warnings { get; set; }
+            public List<ActXWarning> Warnings { get; set; }
         }
 
-        public object ActXResult { get; set; }
-        public NddDrugScreeningResults.UserDefinedAllergyScreening AllergyResult { get; set; }
+        public ActXScreening ActXResult { get; set; }
+        public AllergyScreening AllergyResult { get; set; }
         public string DisclaimerText { get; set; }
-        public NddDrugScreeningResults.DuplicateIngredientScreening DuplicateIngredientResult { get; set; }
-        public NddDrugScreeningResults.DuplicateTherapyScreening DuplicateTherapyResult { get; set; }
-        public string Error { get; set; }
-        public object GeriatricResult { get; set; }
-        public object InteractionResult { get; set; }
-        public object LactationResult { get; set; }
-        public object MedicalConditionResult { get; set; }
-        public int OverallSeverityLevel { get; set; }
-        public object PediatricResult { get; set; }
+        public DuplicateIngredientScreening DuplicateIngredientResult { get; set; }
+        public DuplicateTherapyScreening DuplicateTherapyResult { get; set; }
+        public DrugScreeningError? Error { get; set; }
+        public GeriatricScreening GeriatricResult { get; set; }
+        public InteractionScreening InteractionResult { get; set; }
+        public LactationScreening LactationResult { get; set; }
+        public MedicalConditionScreening MedicalConditionResult { get; set; }
+        /// <summary>The highest level of any finding; null when the screening found nothing at all.</summary>
+        public NormalizedSeverityLevel? OverallSeverityLevel { get; set; }
+        public PediatricScreening PediatricResult { get; set; }
         public string PlainTextResults { get; set; }
-        public object PregnancyResult { get; set; }
-        public object ProposedDrug { get; set; }
-        public string Status { get; set; }
-        public NddDrugScreeningResults.UserDefinedAllergyScreening UserDefinedAllergyResult { get; set; }
-        public object UserDefinedMedicationResult { get; set; }
-        public AssemblyVersionDto Version { get; set; }
+        public PregnancyScreening PregnancyResult { get; set; }
+        public ProspectiveDrug ProposedDrug { get; set; }
+        public ScreeningStatus Status { get; set; }
+        public UserDefinedAllergyScreening UserDefinedAllergyResult { get; set; }
+        public UserDefinedMedicationScreening UserDefinedMedicationResult { get; set; }
+        public NDD_VersionDisclaimer Version { get; set; }
     }
 }

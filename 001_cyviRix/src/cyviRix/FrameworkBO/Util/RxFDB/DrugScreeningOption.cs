@@ -22,6 +22,14 @@ namespace cyviRix.FrameworkBO.Util.RxFDB
         WarnFDBExpired = 0x400,
         MedicalCondition = 0x800,
 
+        /// <summary>The names the screening settings give the same options.</summary>
+        NoScreening = 0,
+        DrugToDrug = Interaction,
+        Allergy = Allergies,
+        PregnancyAllergyAdviceClass = WarnCustomDrugAllergy,
+        UserDefinedDrugs = WarnUserDefinedDrug,
+        FDBAlertsWarnings = WarnFDBExpired,
+
         /// <summary>
         /// Sets bits beyond the options defined here, so test single flags with HasFlag or a mask
         /// rather than comparing a value to All.
@@ -141,5 +149,6 @@ namespace cyviRix.FrameworkBO.Util.RxFDB
         NoScreening = 0 // allow adding of drugs and drug therapies without screening
         , All = 1       // screen all the drugs before adding a drug or drug therapy
         , AddedOnly = 2 // add the drug wthout screening, screen all the drug in therapy after adding the drug.
+        , NewAdditionsOnly = AddedOnly
     }
 }

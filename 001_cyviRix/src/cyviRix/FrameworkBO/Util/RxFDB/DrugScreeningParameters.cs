@@ -30,7 +30,7 @@ namespace cyviRix.FrameworkBO.Util.RxFDB
         /// <summary>
         /// This option and AllergyMatchOption share the same default value.
         /// </summary>
-        public int DrugScreeningOption = 268435455;
+        public DrugScreeningOption DrugScreeningOption = DrugScreeningOption.All;
         /// <summary>
         /// The default allows 60 days.
         /// </summary>
@@ -39,7 +39,7 @@ namespace cyviRix.FrameworkBO.Util.RxFDB
         /// Starts empty rather than null, so callers can append to it without a null check.
         /// </summary>
         public string RTFColorTable = string.Empty;
-        public int AllergyMatchOption = 268435455;
+        public Prm.BusinessObject.NonEntityObjects.DrugScreening.AllergyMatchOptions AllergyMatchOption = Prm.BusinessObject.NonEntityObjects.DrugScreening.AllergyMatchOptions.All;
         public DrugScreeningParameters()
         {
         }

@@ -1,6 +1,5 @@
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
-using cyviRix.Framework.Interfaces.Enum;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.DrugScreening;
 using Neo.Core;
