@@ -1,6 +1,0 @@
-namespace AppService.Core.Models.Medication
-{
-    public enum ReasonAcceptNotAvailable
-    {
-    }
-}
