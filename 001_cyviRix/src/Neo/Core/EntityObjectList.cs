@@ -31,6 +31,14 @@ namespace Neo.Core
         public virtual void Add(T item) { items.Add(item); }
         public virtual bool Remove(T item) { return items.Remove(item); }
         public virtual void Clear() { items.Clear(); }
+        public void Clear(bool deleteObjects)
+        {
+            var removed = Items.ToList();
+            Clear();
+            if (deleteObjects)
+                foreach (var item in removed)
+                    ((IEntityObject)item).Delete();
+        }
         public void AddRange(IEnumerable<T> newItems) { foreach (var item in newItems.ToList()) Add(item); }
         public void Insert(int index, T item) { items.Insert(index, item); }
         public void RemoveAt(int index) { Remove(Items[index]); }

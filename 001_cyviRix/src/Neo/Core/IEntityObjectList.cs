@@ -27,6 +27,8 @@ namespace Neo.Core
         new int Count { get; }
         new T this[int index] { get; set; }
         new void Clear();
+        /// <summary>Empties the list; with deleteObjects the objects are deleted from their context too.</summary>
+        void Clear(bool deleteObjects);
         new void RemoveAt(int index);
         void AddRange(IEnumerable<T> items);
         IEntityObjectList<T> GetSortedList(string propertyName, SortDirection direction = SortDirection.Ascending);

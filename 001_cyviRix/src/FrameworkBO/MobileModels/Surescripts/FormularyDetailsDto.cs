@@ -11,5 +11,7 @@ namespace AppService.Core.Models.Surescripts
         public ResponseDto ResponsePMBC { get; set; }
 
         public RFS.ResponseDto ResponseRFS { get; set; }
+
+        public RTPS.ResponseDto ResponseRTPS { get; set; }
     }
 }

@@ -12,6 +12,13 @@ namespace AppService.Core.Models.Surescripts
         processing,
         completed,
         error,
-        disposed
+        disposed,
+        /// <summary>The names the real-time savings and formulary replies give their states.</summary>
+        Approved,
+        Info,
+        Error = error,
+        Unknown,
+        IncomingLink,
+        Pending
     }
 }

@@ -158,7 +158,7 @@ namespace FrameworkBO.Util.NCPDP
 			return(npi.Substring(0, npi.Length - 1) + ((sum % 10 == 0) ? 0 : 10 - (sum % 10)));
 		}
 
-		private static List<string> ValidatePVD_PC(ePrescribeType ePrescribeType, ProviderDirectory providerDirectory, Person authorizingPrescriberAgent, bool isControlledDrug)
+		internal static List<string> ValidatePVD_PC(ePrescribeType ePrescribeType, ProviderDirectory providerDirectory, Person authorizingPrescriberAgent, bool isControlledDrug)
 		{
 			// These four checks return a single message and stop. Everything after them may
 			// dereference Provider and Provider.Person without null checks.

@@ -237,7 +237,7 @@ namespace FrameworkBO.Util.NCPDP
         /// refill limits. It returns early only for a null SIG or one with no details. Otherwise
         /// all errors are collected.
         /// </summary>
-        private static List<string> ValidateDRU(MedicationSIG medicationSIG)
+        internal static List<string> ValidateDRU(MedicationSIG medicationSIG)
         {
             if (medicationSIG == null)
                 return new List<string> { "SIG is not valid" };

@@ -71,6 +71,22 @@ namespace Neo.Core.Util
             return GetMap(type);
         }
 
+        /// <summary>The map of the table's entity class; null for a table no class maps, unless throwIfMissing.</summary>
+        public IEntityMap GetMap(string tableName, bool throwIfMissing)
+        {
+            if (throwIfMissing)
+            {
+                return GetMap(tableName);
+            }
+            var type = typesByTable.GetOrAdd(tableName, FindType);
+            if (type == null)
+            {
+                typesByTable.TryRemove(tableName, out type);
+                return null;
+            }
+            return GetMap(type);
+        }
+
         public ICollection<IEntityMap> GetAllMaps()
         {
             return maps.Values.ToList();

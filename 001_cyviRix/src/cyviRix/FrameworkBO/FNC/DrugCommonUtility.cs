@@ -3,8 +3,6 @@ using System.Text;
 using Neo.Core;
 using Neo.Core.Util;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.BusinessObject;
-using cyviRix.Prm.XSD;
 using cyviRix.Framework.Util;
 
 namespace cyviRix.FrameworkBO.FNC

@@ -1,7 +1,6 @@
 using AppService.Core;
 using AppService.Core.Models.Common;
 using AppService.Core.Models.Dosing;
-using AppService.Core.Models.Enums;
 using AppService.Core.Models.Lists;
 using AppService.Core.Models.Lists.Medications;
 using AppService.Core.Models.Medication;
@@ -587,7 +586,7 @@ namespace cyviRix.FrameworkBO.Rx
 
         public DateTime? GetSpecialtySureScriptsDownloadDateTimeFromMedication(RelVisitMedication rvm)
         {
-            return rvm?.FormularyXML?.SpecialtySureScriptsDownloadDateTime?.HasValue == true ? rvm.FormularyXML.SpecialtySureScriptsDownloadDateTime : null;
+            return rvm?.FormularyXML?.SpecialtySureScriptsDownloadDateTime.HasValue == true ? rvm.FormularyXML.SpecialtySureScriptsDownloadDateTime : null;
         }
 
         public bool? GetSendIsSpecialtyFromMedication(SigWriterType sigType, RelVisitMedication rvm)
@@ -919,6 +918,12 @@ namespace cyviRix.FrameworkBO.Rx
             IEntityObjectList objList = objectContext.FetchEntityList("FindHighRiskDrugClsByMedID", "@medid", medId);
 
             return objList != null && objList.Count > 0;
+        }
+
+        /// <summary>Copies the sig and its details (always) without its diagnoses and problems.</summary>
+        public void ClonlanleRiationSigObject(MedicationSIG oSource, MedicationSIG oTarget, bool cloneSigDetails = true)
+        {
+            ClonlanleRiationSigObject(oSource, oTarget, false, false);
         }
 
         public void ClonlanleRiationSigObject(MedicationSIG oSource, MedicationSIG oTarget, bool cloneDx, bool cloneProblems)
@@ -2191,7 +2196,7 @@ namespace cyviRix.FrameworkBO.Rx
 
 
             sigwriterResults.SendIsSpecialty = canSendSurescriptsFlags && relVisitMedication != null && relVisitMedication.SpoStatus == RelVisitMedication.SpoStatuss.YES;
-            if (relVisitMedication?.FormularyXML?.SpecialtySureScriptsDownloadDateTime?.HasValue == true)
+            if (relVisitMedication?.FormularyXML?.SpecialtySureScriptsDownloadDateTime.HasValue == true)
                 sigwriterResults.SpecialtySureScriptsDownloadDateTime = relVisitMedication.FormularyXML.SpecialtySureScriptsDownloadDateTime;
             sigwriterResults.SendPriorAuth = canSendSurescriptsFlags && relVisitMedication != null && relVisitMedication.ePAStatus == RelVisitMedication.ePAStatuss.YES;
             sigwriterResults.UnitOfMeasure = GetUnitOfMeasureFromMedication(medSig);
@@ -2517,6 +2522,83 @@ namespace cyviRix.FrameworkBO.Rx
                 var rel = medication.RelMedicationDiagnosisMedicationSIG.FindFirst("RelMedicationDiagnosisUid = {0}", guid);
                 rel?.Delete();
             }
+        }
+
+        /// <summary>
+        /// Writes the sig writer's results into the medication: its options, quantities, refills, pharmacy,
+        /// procedure, problems and its one SIG detail with the directions, each as the sig type allows. The date,
+        /// quantity and variable dosing checks are reported in the results, not thrown.
+        /// </summary>
+        public ValidationResults PopulatlanleRiationFromSigwriterResults(SigWriterType sigType, SigwriterResultsDto sigwriterResults, MedicationSIG medication, Guid currentUserId)
+        {
+            var validationResults = new List<ValidationResult>();
+            var instruction = sigwriterResults.Instruction;
+            ValidateDate(instruction?.StartDate, validationResults);
+            ValidateDate(instruction?.StopDate, validationResults);
+            if (!string.IsNullOrEmpty(instruction?.TotalQuantity))
+                ValidateTotalQuantity(instruction.TotalQuantity, validationResults);
+            if (sigwriterResults.VariableDosing != null)
+                ValidateVariableDosing(sigwriterResults.VariableDosing, validationResults);
+
+            bool canSetMode = CanSetMode(sigType);
+            bool isAdministered = canSetMode && sigwriterResults.IsAdministered;
+            bool isSampleGiven = canSetMode && sigwriterResults.IsSampleGiven && !isAdministered;
+            medication.IsAdministered = isAdministered;
+            medication.IsSampleGiven = isSampleGiven;
+            if (isAdministered)
+                medication.AdministeredDateTime = sigwriterResults.AdministeredDateTime;
+            if (CanSetAuthorCode(sigType, isSampleGiven))
+                medication.AuthorCode = sigwriterResults.AuthorCode;
+            medication.DispenseAsWritten = sigwriterResults.DispenseAsWritten;
+            medication.BrandMedicallyNecessary = sigwriterResults.BrandMedicallyNecessary;
+            medication.IsPRN = sigwriterResults.IsPrn;
+            medication.LotNumber = sigwriterResults.LotNumber;
+            medication.Initials = sigwriterResults.Initials;
+            medication.DrugWaste = sigwriterResults.DrugWaste;
+            medication.ExpirationDate = sigwriterResults.ExpirationDate;
+            medication.RefillQuantityNull = (short?)sigwriterResults.RefillQuantity;
+            medication.ReasonForOverrideScreening = sigwriterResults.ScreeningOverride;
+            medication.DrugScreeningResult = sigwriterResults.ScreeningResult;
+            medication.MedicationCategoryUid = sigwriterResults.Category?.Id ?? Guid.Empty;
+            medication.MedicationFundingSourceUid = sigwriterResults.MedicationFundingSource?.Id ?? Guid.Empty;
+            medication.MedicationMfrUid = sigwriterResults.MedicationManufacturer?.Id ?? Guid.Empty;
+            medication.MedicationSiteUid = sigwriterResults.MedicationSite?.Id ?? Guid.Empty;
+            medication.SIGQuantityUnitOfMeasureUid = sigwriterResults.UnitOfMeasure?.Id ?? Guid.Empty;
+            if (CanSetPharmacy(sigType, isAdministered, isSampleGiven))
+                medication.PharmacyUid = sigwriterResults.Pharmacy?.Id ?? Guid.Empty;
+            if (CanAssociateProcedure(sigType, isSampleGiven))
+                AssociateProcedure(sigwriterResults.Procedure, sigType, isSampleGiven, medication, validationResults);
+            if (CanSetDxProblems(sigType) && sigwriterResults.Problems != null)
+                ProcessProblemChanges(sigType, medication, sigwriterResults.Problems, validationResults);
+
+            if (instruction != null)
+            {
+                var sigDetail = medication.FirstSIGDetail;
+                if (sigDetail == null)
+                {
+                    sigDetail = new SIGDetailFactory(medication.Context).CreateObject(Guid.NewGuid());
+                    sigDetail.DisplayOrder = 1;
+                    sigDetail.MedicationSIGUid = medication.MedicationSIGUid;
+                }
+                sigDetail.DosageQuantity = instruction.DosageQuantity;
+                sigDetail.Quantity = instruction.TotalQuantity;
+                sigDetail.DurationNull = (short?)instruction.Days;
+                sigDetail.Comment = instruction.PharmacyInstructions;
+                sigDetail.InternalNote = instruction.InternalNote;
+                if (CanSetStartDate(sigType) && instruction.StartDate.HasValue)
+                    sigDetail.ItemStartDate = instruction.StartDate.Value.Date;
+                if (CanSetStopDate(sigType) && instruction.StopDate.HasValue)
+                    sigDetail.ItemStopDate = instruction.StopDate.Value.Date;
+                string directions;
+                SIGDetail.CalculateDirections(instruction.StartText, instruction.PostActionText, instruction.PostDosageQuantityText, instruction.PostDosageUnitText,
+                    instruction.PostRouteText, instruction.PostFrequencyText, instruction.PostPrnText, instruction.EndText, instruction.Action?.Name,
+                    instruction.DosageQuantity, instruction.DosageUnit?.Name, sigwriterResults.Route?.Name, instruction.Frequency?.Name, null,
+                    sigwriterResults.IsPrn, sigwriterResults.PrnReason?.Name, out directions);
+                sigDetail.Direction = directions;
+                SetOverallStartStopDates(medication);
+            }
+
+            return new ValidationResults(validationResults);
         }
 
         public void SetEndDate(MedicationSIG medicationSig, DateTime stopDate)

@@ -41,8 +41,8 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<RelProcedureTypeofVaccine> RelProcedureTypeofVaccineProcedure { get { return GetRelatedObjects<RelProcedureTypeofVaccine>("ProcedureUid"); } }
         public bool RequireDpn { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ShortDescription { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Unit { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string UnitNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int Unit { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int? UnitNull { get { return GetValue<int?>("Unit"); } set { SetValue(value, "Unit"); } }
 
         /// <summary>The types of vaccine the procedure is linked to.</summary>
         public List<Guid> GetTypeOfVaccinesRelatedToProcedure()

@@ -54,6 +54,12 @@ namespace cyviRix.Prm.BusinessObject
         /// What is left of the prescribed quantity today: the quantity times the share of the overall start..stop span
         /// still to come (all of it before the start, none after the stop or when the quantity is not a number).
         /// </summary>
+        /// <summary>The drug's id as drug lists give it: the drug database's medication id as a Guid.</summary>
+        public Guid GetDrugId()
+        {
+            return new Guid(FDB_MEDID, 0, 0, new byte[8]);
+        }
+
         public double GetRemainingQuantity()
         {
             double quantity;
@@ -136,5 +142,11 @@ namespace cyviRix.Prm.BusinessObject
     public class MedicationSIGFactory : ObjectFactory<MedicationSIG>
     {
         public MedicationSIGFactory(ObjectContext context) : base(context) { }
+    }
+
+    /// <summary>The entity map of MedicationSIG (its columns and key).</summary>
+    public class MedicationSIGMap : EntityMap
+    {
+        public MedicationSIGMap() : base(typeof(MedicationSIG)) { }
     }
 }

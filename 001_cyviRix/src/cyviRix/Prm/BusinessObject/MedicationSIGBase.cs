@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? AdministeredDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public string AllSIGDetail { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<SIGDetail> AllSIGDetail { get { return SIGDetailMedicationSIG; } }
         public string AuthorCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool BrandMedicallyNecessary { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ControlledScheduleTag { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -39,7 +39,6 @@ namespace cyviRix.Prm.BusinessObject
         /// <summary>The first visit medication of the SIG, null when it has none.</summary>
         public RelVisitMedication FirstRelVisitMedication { get { return Row == null ? null : RelVisitMedicationMedicationSIG.FirstOrDefault(); } }
         public string FullTextSIG { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Guid GetDrugId { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string HxProvider { get { return GetValue<string>(); } set { SetValue(value); } }
         public string HxSource { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Initials { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -54,7 +53,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsSampleGiven { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsSupply { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string LookupSIGQuantityUnitOfMeasure { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid LookupSIGQuantityUnitOfMeasure { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string LotNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListMedicationCategory MedicationCategory { get { return GetRelatedObject<ListMedicationCategory>("MedicationCategoryUid"); } set { SetRelatedObject("MedicationCategoryUid", value); } }
         public Guid MedicationCategoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

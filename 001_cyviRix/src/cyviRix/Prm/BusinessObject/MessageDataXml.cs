@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -42,6 +43,22 @@ namespace cyviRix.Prm.BusinessObject
                 loaded.Add(column, data);
             }
             return (T)data;
+        }
+
+        /// <summary>Makes <paramref name="data"/> the data of the row's column and writes it to the column.</summary>
+        public static void Set(EntityObject owner, MessageDataXml data, string column)
+        {
+            var loaded = Loaded.GetOrCreateValue(owner);
+            loaded.Remove(column);
+            if (data == null)
+            {
+                owner.Row[column] = DBNull.Value;
+                return;
+            }
+            data.owner = owner;
+            data.column = column;
+            loaded.Add(column, data);
+            data.SetChanged();
         }
 
         /// <summary>The data of the row as read so far (its MessageDataXML when several columns were read), or null when none was read.</summary>

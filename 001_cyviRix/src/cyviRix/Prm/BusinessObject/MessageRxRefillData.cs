@@ -51,7 +51,7 @@ namespace cyviRix.Prm.BusinessObject
             /// <summary>The medication asked for, as written, when the request did not come electronically.</summary>
             public string ManualMedicationRequested { get; set; }
             public string ManualRequestComment { get; set; }
-            public string rmid { get; set; }
+            public int? rmid { get; set; }
             public RxMessage<RxRenewalRequest> RxMessageFromRxRefillRequest { get; set; }
 
             /// <summary>

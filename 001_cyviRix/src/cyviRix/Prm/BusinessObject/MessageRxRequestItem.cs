@@ -16,12 +16,14 @@ namespace cyviRix.Prm.BusinessObject
         public Guid RequestProviderUid { get; set; }
         public Guid RequestSupervisingProviderUid { get; set; }
         public Guid PharmacyUid { get; set; }
-        public Guid MasterPharmacyUid { get; set; }
-        public Guid PharmacyClearinghouseUid { get; set; }
+        public Guid MasterPharmacyUid;
+        public Guid PharmacyClearinghouseUid;
         public Guid RelPatientMedicationUid { get; set; }
         public Guid RelVisitMedicationUid { get; set; }
         public Guid MedicationSIGUid { get; set; }
         public Guid SubmitByUid { get; set; }
+        /// <summary>The user told when the request has been answered (Guid.Empty: nobody).</summary>
+        public Guid SendCompletionToUserGuid { get; set; }
         public Guid eRxMessageDenyReasonUid { get; set; }
         public int? medid { get; set; }
         public short? RefillQuantity { get; set; }

@@ -16,6 +16,7 @@ namespace cyviRix.Prm.BusinessObject
         public decimal? PackageQuantityNull { get; set; }
         public decimal? RxQuantityNull { get; set; }
         public Guid DosageUnitOfMeasureId { get; set; }
+        public Guid RxUnitOfMeasureId { get; set; }
 
         /// <summary>The package sizes of the medication.</summary>
         public static List<NDD_DrugPackageSizes> GetPackageSizes(ObjectContext objectContext, int medId)

@@ -19,7 +19,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CreatedBy { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime CreatedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string CyvirixAccessionNumber { get { return GetValue<string>(); } set { SetValue(value); } }
-        public DateTime? ExtractDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        public NeoDate ExtractDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public NeoDate ExtractDateTime { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDetached { get { return GetValue<bool>(); } set { SetValue(value); } }

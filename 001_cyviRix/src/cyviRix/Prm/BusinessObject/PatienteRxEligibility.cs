@@ -25,7 +25,7 @@ namespace cyviRix.Prm.BusinessObject
         public string HealthPlanName { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string InsuranceTypeCode { get { return GetValue<string>(); } set { SetValue(value); } }
-        public int InterchangeControlNumber { get { return GetValue<int>(); } set { SetValue(value); } }
+        public string InterchangeControlNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime LastDownloadedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? LastDownloadedDateTimeNull { get { return GetValue<DateTime?>("LastDownloadedDateTime"); } set { SetValue(value, "LastDownloadedDateTime"); } }
         public string LastName { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelMedicationProblem : EntityObject
     {
-        public string DiseaseUid { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid DiseaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -17,7 +17,7 @@ namespace cyviRix.Prm.BusinessObject
         {
             if (IsDeletedDrug() || MedicationSIG == null || MedicationSIG.DiscontinueReasonUid != Guid.Empty)
                 return false;
-            return OverallStartDate.Date <= date.Date && (OverallStopDate == DateTime.MinValue || date.Date <= OverallStopDate.Date);
+            return (!OverallStartDate.HasValue || OverallStartDate.DateTime.Date <= date.Date) && (!OverallStopDate.HasValue || date.Date <= OverallStopDate.DateTime.Date);
         }
 
         public bool IsMaintenanceDrug()

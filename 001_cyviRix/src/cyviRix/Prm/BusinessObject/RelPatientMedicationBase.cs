@@ -25,8 +25,8 @@ namespace cyviRix.Prm.BusinessObject
         /// <summary>Attribute names of a patient medication in the prescription XML.</summary>
         public static class MetaData { public const string eRxAppVersion = "eRxAppVersion"; public const string eRxApplicationName = "eRxApplicationName"; public const string eRxVendorName = "eRxVendorName"; public const string OrderDate = "OrderDate"; public const string OrderNumber = "OrderNumber"; }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
-        public DateTime OverallStartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public DateTime OverallStopDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public NeoDate OverallStartDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
+        public NeoDate OverallStopDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RelPatientMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RelVisitMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

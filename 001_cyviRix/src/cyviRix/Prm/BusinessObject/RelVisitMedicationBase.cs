@@ -30,7 +30,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid RelVisitMedicationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? RxWorkflowQueuedDateTimeNull { get { return GetValue<DateTime?>("RxWorkflowQueuedDateTime"); } set { SetValue(value, "RxWorkflowQueuedDateTime"); } }
         public Guid RxWorkflowStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public RelVisitMedicationWorkflowData RxWorkflowXML { get { return MessageDataXml.Of<RelVisitMedicationWorkflowData>(this, GetValue<string>()); } }
+        public RelVisitMedicationWorkflowData RxWorkflowXML { get { return MessageDataXml.Of<RelVisitMedicationWorkflowData>(this, GetValue<string>()); } set { MessageDataXml.Set(this, value, "RxWorkflowXML"); } }
         public bool ScriptSave { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ScriptSaveText { get { return GetValue<string>(); } set { SetValue(value); } }
         public string SignerUserName { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -9,6 +9,6 @@ namespace cyviRix.Prm.BusinessObject
         public Guid DiscontinueReasonUid { get; set; }
         public DateTime StopDate { get; set; }
         public string Name { get; set; }
-        public string RMID { get; set; }
+        public int? RMID { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 
 namespace cyviRix.Prm.BusinessObject
 {
@@ -8,5 +9,13 @@ namespace cyviRix.Prm.BusinessObject
         public string VisitPrescription { get; set; }
         public string SigText { get; set; }
         public Guid? ChangedToRelVisitMedicationUid { get; set; }
+        /// <summary>Where a refill answered through the workflow stands.</summary>
+        public string RefillStatus { get; set; }
+    }
+
+    /// <summary>The workflow data as the sig writer creates it for a visit medication that has none yet; stored as the same XML.</summary>
+    [XmlRoot(nameof(RelVisitMedicationWorkflowData))]
+    public class RxWorkflowXmlProperty : RelVisitMedicationWorkflowData
+    {
     }
 }

@@ -80,6 +80,25 @@ namespace cyviRix.Prm.BusinessObject
             return false;
         }
 
+        /// <summary>
+        /// Records how a medication history (or benefits) download for the patient and provider ended, for the
+        /// request given by its order number, dates and period; the database keeps it through its procedure.
+        /// </summary>
+        public static void UpdateeRxMedicationHistoryDownloadStatus(Neo.Core.ObjectContext objectContext, Guid patientUid, Guid providerUid, Guid eRxStatusUid,
+            string orderNumber, DateTime orderDateTime, DateTime? requestDateFrom, DateTime? requestDateTo, bool successful, string response)
+        {
+            objectContext.DbDataStore.FetchDataSet("eRx_UpdateMedicationHistoryDownloadStatus", "@PatientUid", patientUid, "@ProviderUid", providerUid,
+                "@eRxStatusUid", eRxStatusUid, "@OrderNumber", orderNumber, "@OrderDateTime", orderDateTime,
+                "@RequestDateFrom", (object)requestDateFrom ?? DBNull.Value, "@RequestDateTo", (object)requestDateTo ?? DBNull.Value,
+                "@Successful", successful, "@Response", response ?? string.Empty).Dispose();
+        }
+
+        /// <summary>Queues the patient's prescription benefit eligibility request for the provider, by the user, through the database's procedure.</summary>
+        public static void RetrieveEligibility(Neo.Core.ObjectContext objectContext, Guid patientUid, Guid providerUid, Guid userUid)
+        {
+            objectContext.DbDataStore.FetchDataSet("eRx_RetrieveEligibility", "@PatientUid", patientUid, "@ProviderUid", providerUid, "@UserUid", userUid).Dispose();
+        }
+
         private static void SetPart(XElement element, string name, string value)
         {
             if (!string.IsNullOrEmpty(value))

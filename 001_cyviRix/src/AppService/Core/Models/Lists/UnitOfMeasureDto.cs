@@ -3,7 +3,7 @@ namespace AppService.Core.Models.Lists
     public class UnitOfMeasureDto
     {
         public string Code { get; set; }
-        public string Id { get; set; }
+        public System.Guid Id { get; set; }
         public string NCtlCode { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }

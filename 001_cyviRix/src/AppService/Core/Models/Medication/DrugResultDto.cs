@@ -12,14 +12,14 @@ namespace AppService.Core.Models.Medication
             Household
         }
 
-        public Guid CanSkipSigwriter { get; set; }
+        public bool CanSkipSigwriter { get; set; }
         public DrugDto Drug { get; set; }
         public string ProviderDefaultSIGName { get; set; }
         public Guid? RelPatientMedicationId { get; set; }
         public DrugResultDto.DrugResultType ResultType { get; set; }
         public Guid? SigId { get; set; }
         public string SigText { get; set; }
-        public DateTime StartDate { get; set; }
-        public DateTime StopDate { get; set; }
+        public DateTime? StartDate { get; set; }
+        public DateTime? StopDate { get; set; }
     }
 }

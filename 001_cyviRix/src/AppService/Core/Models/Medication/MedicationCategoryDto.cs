@@ -4,7 +4,7 @@ namespace AppService.Core.Models.Medication
     {
         public int DisplayOrder { get; set; }
         public string ExternalID { get; set; }
-        public string Id { get; set; }
+        public System.Guid Id { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
     }

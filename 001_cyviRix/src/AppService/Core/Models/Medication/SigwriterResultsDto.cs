@@ -16,8 +16,17 @@ namespace AppService.Core.Models.Medication
             public decimal? DefaultMaximumDoseQuantity { get; set; }
             public int MaxAgeInDays { get; set; }
             public int MinAgeInDays { get; set; }
-            public object Overrides { get; set; }
+            public List<VariableDosingOverrideDto> Overrides { get; set; }
             public Guid? VariableDosingTypeId { get; set; }
+        }
+
+        /// <summary>The dose and maximum dose for patients of an age range (in days, inclusive).</summary>
+        public class VariableDosingOverrideDto
+        {
+            public int MinAgeInDays { get; set; }
+            public int MaxAgeInDays { get; set; }
+            public int? OverrideDosingQuantity { get; set; }
+            public decimal? OverrideMaximumDoseQuantity { get; set; }
         }
 
         public class InstructionDto
@@ -49,7 +58,7 @@ namespace AppService.Core.Models.Medication
         public bool DispenseAsWritten { get; set; }
         public DrugDto Drug { get; set; }
         public string DrugWaste { get; set; }
-        public DateTime ExpirationDate { get; set; }
+        public DateTime? ExpirationDate { get; set; }
         public AppService.Core.Models.Surescripts.FormularyDetailsDto FormularyResults { get; set; }
         public bool FromDesktop { get; set; }
         public bool IncludeMonograph { get; set; }

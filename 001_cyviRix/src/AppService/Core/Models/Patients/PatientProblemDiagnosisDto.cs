@@ -17,9 +17,9 @@ namespace AppService.Core.Models.Patients
         public Guid ItemId { get; set; }
         public string Name { get; set; }
         public string Notes { get; set; }
-        public object OnsetTimeFrameAnswer { get; set; }
-        public DateTime? OnsetTimeFrameDate { get; set; }
-        public string OnsetTimeFrameId { get; set; }
+        public string OnsetTimeFrameAnswer { get; set; }
+        public string OnsetTimeFrameDate { get; set; }
+        public Guid? OnsetTimeFrameId { get; set; }
         public string OnsetTimeFrameValue { get; set; }
         public Guid Uid { get; set; }
         public Guid VisitId { get; set; }

@@ -2,7 +2,7 @@ namespace AppService.Core.Models.RXDisposition
 {
     public class RxDispositionResponseDto
     {
-        public string Status { get; set; }
+        public AppService.Core.Models.Surescripts.StatusEnum Status { get; set; }
         public string statusCode { get; set; }
     }
 }

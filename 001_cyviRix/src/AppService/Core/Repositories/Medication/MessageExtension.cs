@@ -7,7 +7,7 @@ namespace AppService.Core.Repositories.Medication
         /// <summary>
         /// The message as its specific message type: itself when it already is one, else that type's object with the same key in the message's context.
         /// </summary>
-        public static T Cast<T>(EntityObject message) where T : class, IEntityObject
+        public static T Cast<T>(this EntityObject message) where T : class, IEntityObject
         {
             if (message == null || message is T)
             {

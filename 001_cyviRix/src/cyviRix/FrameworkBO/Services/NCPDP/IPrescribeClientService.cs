@@ -170,7 +170,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         /// to its new uid.
         /// </summary>
         List<RelVisitMedication> GetRxWorkflowVisitMedications(ObjectContext objectContext, List<Guid> relVisitMedicationIds, string clientId, Guid loginUid, string loginName,
-            ConsentParameters consentParameters, cyviRix.Framework.Context.PRMServerContext serverContext, out List<(Guid rvmOriginalUid, Guid rvmNewUid)> rvmIdMapping);
+            ConsentParameters consentParameters, cyviRix.Framework.Context.PRMServerContext serverContext, out List<(Guid oldRvmId, Guid newRvmId)> rvmIdMapping);
 
         #region Change RX from History
 

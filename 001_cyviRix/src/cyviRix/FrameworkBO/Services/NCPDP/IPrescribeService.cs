@@ -65,7 +65,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         /// </summary>
         void CheckForLaterDiscontinue(Guid PatientOriginalNewRXUid, RelPatientMedication _pharmacyRequestedMedication, IEntityObjectList<ViewFindNDC> ndcList, ref string warningText);
         Guid AutomapMedicationNDCConflict(RelPatientMedication _pharmacyRequestedMedication, string ndcString);
-        (bool, string) IsControlledDrug(SigwriterResultsDto visitPrescriptionDto, RxMedication selectedMedication,
+        (bool isControlled, string drugSchedule) IsControlledDrug(SigwriterResultsDto visitPrescriptionDto, RxMedication selectedMedication,
             RxPatient rxPatient,
             Patient patient);
         string ScheduleEPCS(SigwriterResultsDto visitPrescriptionDto, RxMedication selectedMedication, RxPatient rxPatient,

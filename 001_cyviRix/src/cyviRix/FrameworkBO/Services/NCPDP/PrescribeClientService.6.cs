@@ -3,25 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using AppService.Core.Repositories.Medication;
-using cyviRix.FrameworkBO.Common;
 using cyviRix.FrameworkBO.CommonMappers;
 using cyviRix.Prm.BusinessObject;
 using static cyviRix.Prm.BusinessObject.MessageChangeRxData;
 using static cyviRix.Prm.BusinessObject.MessageRxRefillData;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
-using cyviRix.Prm.BusinessObject.NonEntityObjects2;
 using Neo.Core;
 using Neo.Framework;
-using cyviRix.Prm.BusinessObject.NCPDP.SCRIPT;
-using cyviRix.Prm.BusinessObject.Prescription;
 using AppService.Core.Models.Common;
 using AppService.Core.BusinessObjects.Extensions;
-using AppService.Core.Models.Request;
-using AppService.Core.Models.Response;
-using cyviRix.DomainServices;
 using cyviRix.Framework.NeoWrapper;
 using DateTime = System.DateTime;
-using cyviRix.FrameworkBO.CrossReference;
 
 namespace cyviRix.FrameworkBO.Services.NCPDP
 {

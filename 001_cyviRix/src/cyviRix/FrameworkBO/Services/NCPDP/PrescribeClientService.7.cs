@@ -1,27 +1,19 @@
 using AppService.Core.Models;
-using AppService.Core.Models.FacilityDevice;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using AppService.Core.Models.EntityModels;
-using AppService.Core.Models.FacilityDevice.OrderEntry;
 using AppService.Core.Models.Lists;
 using AppService.Core.Models.Lists.Medications;
-using FrameworkBO.Util.ETPPOS;
 using FrameworkBO.Util.NCPDPD;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Norsavia;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
 using Neo.Core;
 using Neo.Framework;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Core.Models.Settings;
-using FrameworkBO.Util.eRxSSO;
-using FrameworkBO.Util.PDF;
-using AppService.Core.Models.Enum.Faxing;
 using cyviRix.FrameworkBO.WebServices;
 using TXTextControl;
 using Image = System.Drawing.Image;

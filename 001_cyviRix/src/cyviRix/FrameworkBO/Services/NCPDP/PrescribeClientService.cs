@@ -123,7 +123,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                         clonedSig = factoryNewMedSig.CreateObject(newSigUid);
 
                         _sigwriterService.ClonlanleRiationSigObject(relVisitMedication.MedicationSIG, clonedSig,
-                            isCopied: true, copyMetaData: true); // clone attributes from original Sig & sigDetails
+                            cloneDx: true, cloneProblems: true); // clone attributes from original Sig & sigDetails
                         // Creation audit fields are copied back from the original sig after
                         // cloning, so the copy keeps the original author and time.
                         clonedSig.CreatedBy = relVisitMedication.MedicationSIG.CreatedBy;
@@ -253,7 +253,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                     PostRouteText = sigText?.tbPostRoute?.Text,
                     StartDate = startDate,
                     StartText = sigText != null ? sigText?.tbStartText?.Text : rpm?.MedicationSIG?.FirstSIGDetail.DirectionEPrescribe,
-                    StopDate = startDate == null || instructionRefillQuantity == null || instructionDaysQuantity == null ? (DateTime?)null : _sigwriterService.CalculateSigEndDate(startDate: (DateTime)startDate, quantity: (short)instructionRefillQuantity, dayOfSupply: (short)instructionDaysQuantity),
+                    StopDate = startDate == null || instructionRefillQuantity == null || instructionDaysQuantity == null ? (DateTime?)null : _sigwriterService.CalculateSigEndDate(startDate: (DateTime)startDate, refills: (short)instructionRefillQuantity, days: (short)instructionDaysQuantity),
                     TotalQuantity = rxMedication.GetQuantity()
                 },
                 IsPrn = rpm != null && rpm.MedicationSIG != null ? rpm.MedicationSIG.IsPRN : false,

@@ -7,7 +7,6 @@ using Neo.Core.Qualifiers;
 using Neo.Core.Util;
 using cyviRix.Framework.Xml;
 using System.Xml;
-using IBRules = cyviRix.Business.Rules.Internal;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;

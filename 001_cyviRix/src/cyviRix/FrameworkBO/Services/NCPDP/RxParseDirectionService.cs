@@ -393,9 +393,9 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             // A single DaysSupply entry that parses as an int overrides any day count taken from
             // the instructions, including one cleared during merging. Several entries or a
             // non-numeric value leave it as it is.
-            if (dto != null && rxMedication.DaysSupply != null && rxMedication.DaysSupply.Length == 1)
+            if (dto != null && rxMedication.DaysSupply != null)
             {
-                if (int.TryParse(rxMedication.DaysSupply[0], out int i))
+                if (int.TryParse(rxMedication.DaysSupply, out int i))
                 {
                     dto.NumberOfDays = i;
                 }

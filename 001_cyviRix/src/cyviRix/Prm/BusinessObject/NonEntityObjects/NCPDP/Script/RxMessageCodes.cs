@@ -32,6 +32,9 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script
         /// <summary>The term of a quantity unit of measure code, or empty when the code is unknown.</summary>
         public static string NCPDP_QuantityUnitOfMeasure_Terminology(string code) { return Lookup(QuantityUnits.Value, code); }
 
+        /// <summary>The term of a quantity unit of measure kept by its identifier, or empty when it is unknown.</summary>
+        public static string NCPDP_QuantityUnitOfMeasure_Terminology(Guid unitOfMeasureUid) { return NCPDP_QuantityUnitOfMeasure_Terminology(unitOfMeasureUid.ToString()); }
+
         /// <summary>The term of a strength form code, or empty when the code is unknown.</summary>
         public static string NCPDP_StrengthForm_Terminology(string code) { return Lookup(StrengthForms.Value, code); }
 
