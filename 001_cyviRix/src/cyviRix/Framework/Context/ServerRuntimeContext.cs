@@ -42,6 +42,12 @@ namespace cyviRix.Framework.Context
         /// <summary>The cache servers that replicate with this server.</summary>
         public List<PRMServerPairContext> ReplicationClients { get; } = new List<PRMServerPairContext>();
 
+        /// <summary>This server's version for a replication partner's version check: &lt;VersionCheck Version=".."/&gt;.</summary>
+        public string VersionCheckXML
+        {
+            get { return new System.Xml.Linq.XElement("VersionCheck", new System.Xml.Linq.XAttribute("Version", typeof(IReplicationUtilities).Assembly.GetName().Version)).ToString(); }
+        }
+
         public string MobileAPIKey { get; set; }
 
         public MobileApiSettings MobileAPISettings { get; set; }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Text;
 using System.Xml;
 using System.Globalization;
 using cyviRix.Framework.Context;
@@ -128,11 +129,121 @@ namespace cyviRix.Framework.Replication
             }
         }
 
-        /// <summary>The table's place in the replication order (its Sequence); the root table's -1 when it has none.</summary>
-        public int GetTableSequence(XmlElement tableElement)
+        /// <summary>
+        /// The table's place in the replication order (its Sequence; for a reference, its table's); the root table's -1
+        /// when it has none.
+        /// </summary>
+        public static int GetTableSequence(XmlElement tableElement)
         {
+            XmlElement table = tableElement;
+            while (table != null && table.Name != "table" && table.ParentNode is XmlElement)
+            {
+                table = (XmlElement)table.ParentNode;
+            }
             int sequence;
-            return int.TryParse(tableElement.GetAttribute(ReplicationConstants._sequenceAttributeTag), out sequence) ? sequence : ReplicationConstants._rootTableSequence;
+            return int.TryParse((table ?? tableElement).GetAttribute(ReplicationConstants._sequenceAttributeTag), out sequence) ? sequence : ReplicationConstants._rootTableSequence;
+        }
+
+        private IReplicationDBInfo _dbInfo;
+
+        /// <summary>The schema and rules replication walks for this database (entity maps and the rule config).</summary>
+        public IReplicationDBInfo DBInfo
+        {
+            get { return _dbInfo ?? (_dbInfo = new ReplicationDBInfo(DBContext)); }
+        }
+
+        /// <summary>
+        /// The admin tables configured for the cache machine (the Replication.AdminTables setting of the machine:
+        /// &lt;tables&gt;&lt;table name=".." Sequence=".."/&gt;&lt;/tables&gt;), with their sequence; empty when none are configured.
+        /// </summary>
+        public Dictionary<string, int> AdminTables(IDBContext dbContext, Guid cacheMachineUid)
+        {
+            var tables = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+            using (ObjectContext oc = dbContext.GetObjectContext(GetType().ToString(), true))
+            {
+                ReplicationSettings setting = new ReplicationSettingsFactory(oc).FindFirst("Name = {0} and GuidValue = {1}", "Replication.AdminTables", cacheMachineUid);
+                if (setting == null || string.IsNullOrEmpty(setting.XMLValue))
+                {
+                    return tables;
+                }
+                XmlDocument document = new XmlDocument();
+                document.LoadXml(setting.XMLValue);
+                foreach (XmlElement table in document.SelectNodes(ReplicationConstants._selectTable_XPATH))
+                {
+                    tables[table.GetAttribute(ReplicationConstants._tableNameAttributeTag)] = GetTableSequence(table);
+                }
+            }
+            return tables;
+        }
+
+        /// <summary>Whether the table is an admin table of the cache machine (configured, else flagged EMRAdminTable in the rules).</summary>
+        private bool IsAdminTable(string tableName, IDBContext dbContext, Guid cacheMachineUid)
+        {
+            if (string.IsNullOrEmpty(tableName))
+            {
+                return false;
+            }
+            Dictionary<string, int> adminTables = AdminTables(dbContext, cacheMachineUid);
+            return adminTables.Count > 0 ? adminTables.ContainsKey(tableName) : !DBInfo.NonAdminTables.Contains(tableName) && IsTableReplicable(tableName);
+        }
+
+        /// <summary>
+        /// Whether replication follows the relation from parentTableName to tableName: only to a replicable table the
+        /// parent's rule doesn't list in ToAvoid; going back to the rows that point at a row (backwardsTo: from the
+        /// parent; backwardsFrom: from tableName) stops at admin tables, whose dependents aren't the object's.
+        /// </summary>
+        public bool ShouldFollow(string parentTableName, string tableName, bool backwardsTo, bool backwardsFrom, IDBContext dbContext, Guid cacheMachineUid)
+        {
+            if (!IsTableReplicable(tableName))
+            {
+                return false;
+            }
+            if (!string.IsNullOrEmpty(parentTableName))
+            {
+                XmlElement parent = DBInfo.RuleConfigDocument.SelectSingleNode(string.Format(ReplicationConstants._selectTableByName_XPATH, parentTableName)) as XmlElement;
+                if (parent != null && parent.GetAttribute(ReplicationConstants._toAvoidAttributeTag).Split(',').Any(t => t.Trim().Equals(tableName, StringComparison.OrdinalIgnoreCase)))
+                {
+                    return false;
+                }
+            }
+            if (backwardsTo && IsAdminTable(parentTableName, dbContext, cacheMachineUid))
+            {
+                return false;
+            }
+            return !(backwardsFrom && IsAdminTable(tableName, dbContext, cacheMachineUid));
+        }
+
+        public bool ShouldFollow(string parentTableName, string tableName, bool backwardsTo, bool backwardsFrom, SqlConnection connection, Guid cacheMachineUid)
+        {
+            return ShouldFollow(parentTableName, tableName, backwardsTo, backwardsFrom, new DBContext(connection.DataSource, connection.Database), cacheMachineUid);
+        }
+
+        /// <summary>
+        /// Writes "SELECT columns FROM [database]..[table] " for the table (keys only when asked) on the connection's
+        /// database, read without locks when noLock; the caller appends the WHERE clause. A cache client reads its
+        /// own copy, so the table's cache-client filter isn't applied here.
+        /// </summary>
+        public void BuildSelectStatement(SqlConnection connection, string table, ref StringBuilder sql, bool isCacheClient, Guid cacheClientUid, bool noLock, bool keysOnly)
+        {
+            sql.AppendFormat("SELECT {0}\r\nFROM [{1}]..[{2}]{3}\r\n", DBInfo.GetColumnsForSelectStatement(table, keysOnly),
+                ReplicationConfigUtil.GetDBForTable(connection.Database, table), table, noLock ? " WITH (NOLOCK)" : string.Empty);
+        }
+
+        /// <summary>
+        /// Puts a replication message into the context (a Message with the text as header and the details as its
+        /// XML, assigned to the user or group when one is given); the caller saves it.
+        /// </summary>
+        public void SendReplicationMessage(ObjectContext context, string message, string details, Guid assignedToUid)
+        {
+            Message replicationMessage = context.CreateObject<Message>();
+            replicationMessage.Header = message;
+            replicationMessage.MessageXML = details;
+            replicationMessage.CreatedDate = DateTime.Now;
+            replicationMessage.CreatedDateTime = DateTime.Now;
+            if (assignedToUid != Guid.Empty)
+            {
+                replicationMessage.AddAssignedToUserOrGroup(assignedToUid);
+            }
         }
 
         /// <summary>Whether the rule config lists the table and doesn't mark it NeverReplicate.</summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Xml;
-using cyviRix.Cache;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Xml;
 using ApplicationServer.Interfaces;

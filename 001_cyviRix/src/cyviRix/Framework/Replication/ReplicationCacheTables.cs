@@ -34,7 +34,7 @@ namespace cyviRix.Framework.Replication
 
 
         #region Public APIs
-        public void GetChanges(PRMServerPairContext servers, Guid cacheMachineUid, bool isUpload, ILog logger, IContext[] context)
+        public void GetChanges(PRMServerPairContext servers, Guid cacheMachineUid, bool isUpload, ILog logger, IContext[] context = null)
         {
             // Passing initRQ true rebuilds the replication queue for this direction before the
             // loop, so every job below comes from a freshly built queue.
@@ -267,7 +267,7 @@ namespace cyviRix.Framework.Replication
                                     // The returned XML writes the same IDs into the local cache so
                                     // both sides agree.
                                     if (WCFConnectionCache.Invoke<IReplicationUtilities, bool>(service =>
-                                            service.PopulateExternalIDs(cacheTables.Servers.MasterServer.PrmDatabase, Environment.MachineName, ref ctvsToProcess, ref externalIdXML),
+                                            service.PopulateExternalIDs(cacheTables.Servers.MasterServer.PrmDatabase, Environment.MachineName, ref ctvsToProcess, out externalIdXML),
                                         client))
                                     {
                                         UpdateExternalId(cacheTables.Servers.CacheServer.PrmDatabase, externalIdXML);

@@ -8,10 +8,7 @@ using cyviRix.Framework.NeoWrapper;
 using static cyviRix.Framework.Util.Logging;
 using cyviRix.Framework.Util;
 using System.Data.SqlClient;
-using BO = cyviRix.Framework.BO;
-using DO = cyviRix.Framework.Core.Data.DataObject;
 using System.Web;
-using cyviRix.Prm.BusinessObject.TableObject;
 
 namespace cyviRix.Framework.Replication
 {

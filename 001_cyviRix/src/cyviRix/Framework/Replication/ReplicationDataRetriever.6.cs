@@ -487,7 +487,7 @@ namespace cyviRix.Framework.Replication
                     {
                         // The server runtime context is required, because the master is sent a
                         // version check before it is asked to apply the deletes.
-                        PRMServerRuntimeContext srtc = ServerRuntimeContext.CurrentRuntimeContext;
+                        ServerRuntimeContext srtc = ServerRuntimeContext.CurrentRuntimeContext;
                         if (srtc == null)
                         {
                             throw new ApplicationException("Failed to get server runtime context - required for replication VersionCheck");

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Xml;
 using System.Xml.Xsl;
 using ApplicationServer.Interfaces;
-using ApplicationServer.Interfaces.WebServices;
 using Framework;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Exceptions;

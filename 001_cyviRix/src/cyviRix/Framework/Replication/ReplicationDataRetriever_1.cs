@@ -1,6 +1,5 @@
 using ApplicationServer.Interfaces;
 using cyviRix.Framework.Context;
-using cyviRix.Framework.Error;
 using cyviRix.Framework.NeoWrapper;
 using cyviRix.Framework.Replication;
 using cyviRix.Framework.Util;

@@ -963,7 +963,7 @@ namespace cyviRix.Framework.Replication
                                    srtc.GetAssemblyVersion("cyviRix.Prm.BusinessObject.dll"),
                                    srtc.GetAssemblyVersion("Framework.dll"),
                                    srtc.GetPRMDBVersion(_servers.CacheServer.PrmDatabase),
-                                   out UpgradeXML
+                                   ref UpgradeXML
                                    ),
                               client);
                         }
@@ -1400,7 +1400,7 @@ namespace cyviRix.Framework.Replication
                            srtc.GetAssemblyVersion("cyviRix.Prm.BusinessObject.dll"),
                            srtc.GetAssemblyVersion("Framework.dll"),
                            srtc.GetPRMDBVersion(_servers.CacheServer.PrmDatabase),
-                           out UpgradeXML
+                           ref UpgradeXML
                            ),
                       client);
 

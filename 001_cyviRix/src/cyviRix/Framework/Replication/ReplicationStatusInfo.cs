@@ -72,7 +72,7 @@ namespace cyviRix.Framework.Replication
         }
 
         /// <summary>The progress of a run on a root table: the items to do (ItemTotal) or done (RecordProcessed).</summary>
-        public static void RecordProgress(PRMServerPairContext servers, Guid cacheMachineUid, bool isUpload, string rootTable, ProgressRecordType recordType, int count, string message, PRMReplicationUtil replicationUtil, ILog logger)
+        public static void RecordProgress(PRMServerPairContext servers, Guid cacheMachineUid, bool isUpload, string rootTable, ProgressRecordType recordType, long count, string message, PRMReplicationUtil replicationUtil, ILog logger)
         {
             string status = new XElement("progress", new XAttribute("table", rootTable ?? string.Empty), new XAttribute("type", recordType), new XAttribute("count", count), new XAttribute("message", message ?? string.Empty)).ToString(SaveOptions.DisableFormatting);
             SetReplicationStatus(servers, cacheMachineUid, true, status, null, isUpload ? ReplicationStatusType.UploadQueue : ReplicationStatusType.DownloadQueue, replicationUtil, logger);

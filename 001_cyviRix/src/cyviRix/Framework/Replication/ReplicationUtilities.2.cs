@@ -17,7 +17,6 @@ using cyviRix.Framework.NeoWrapper;
 using Neo.Database;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Replication;
-using STSTask = cyviRix.Framework.Service.STS.STSTask;
 
 
 namespace cyviRix.Framework.Replication

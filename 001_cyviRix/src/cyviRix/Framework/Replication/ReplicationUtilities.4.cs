@@ -14,8 +14,6 @@ using cyviRix.Framework.Util;
 using cyviRix.Framework.Net;
 using System.Threading;
 using System.ServiceModel;
-using cyviRix.Adt.BusinessObject.Util;
-using cyviRix.BaseBO.ClientConfig;
 using cyviRix.FrameworkBO.Replication;
 
 namespace cyviRix.Framework.Replication

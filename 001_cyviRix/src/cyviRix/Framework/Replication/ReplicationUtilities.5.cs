@@ -4,7 +4,6 @@ using cyviRix.Framework.Net;
 using cyviRix.Framework.Util;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.Replication;
-using cyviRix.Prm.BusinessObject.Container;
 using System;
 using System.Data;
 using System.Data.Common;

@@ -54,6 +54,15 @@ namespace cyviRix.Framework.Xml
             }
         }
 
+        /// <summary>Sets the attribute to the value's invariant text when it is there, or also when it is missing if create.</summary>
+        public static void SetAttributeValue<T>(this XElement element, string attributeName, T value, bool create)
+        {
+            if (element.Attribute(attributeName) != null || create)
+            {
+                element.SetAttributeValue(attributeName, Convert.ToString(value, CultureInfo.InvariantCulture));
+            }
+        }
+
         /// <summary>The descendants (and the element itself) whose attribute attributeName has the given value.</summary>
         public static IEnumerable<XElement> GetElementsWithAttribute(this XElement element, string attributeName, string attributeValue)
         {

@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class UDFViewReplicationJob : EntityObject
     {
-        public string Action { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int Action { get { return GetValue<int>(); } set { SetValue(value); } }
         public string LastCopiedObject { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime? LastCopiedObjectModifiedDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public long? LastCopiedObjectSyncReceivedAnchor { get { return GetValue<long?>(); } set { SetValue(value); } }
@@ -16,7 +16,7 @@ namespace cyviRix.Prm.BusinessObject
         public string ObjectDetailXml { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ObjectUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ReplicationQueueUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string Status { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int Status { get { return GetValue<int>(); } set { SetValue(value); } }
         public bool SyncInitialized { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string TableName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string MergeOriginalName { get { return GetValue<string>(); } set { SetValue(value); } }
