@@ -18,6 +18,7 @@ using FrameworkBO.Server.Interfaces.UserSettings;
 using cyviRix.Framework;
 using cyviRix.Framework.Context;
 using cyviRix.FrameworkBO;
+using cyviRix.FrameworkBO.FND;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.FND;
 using cyviRix.Prm.BusinessObject;

@@ -15,9 +15,11 @@ namespace cyviRix.Prm.BusinessObject
         public ListMisc NegationReason { get { return GetRelatedObject<ListMisc>("NegationReasonUid"); } set { SetRelatedObject("NegationReasonUid", value); } }
         public Guid NegationReasonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PatientProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public TimeFrame PerformTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public string ShortDescription { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string TermName { get { return GetValue<string>(); } set { SetValue(value); } }
         public int Sequence { get { return GetValue<int>(); } set { SetValue(value); } }
         public bool IsCurrentHistoryRow { get { return GetValue<bool>(); } set { SetValue(value); } }

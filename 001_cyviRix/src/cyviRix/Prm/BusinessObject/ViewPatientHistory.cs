@@ -15,6 +15,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime OriginCreateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? OriginCreateTimeNull { get { return GetValue<DateTime?>("OriginCreateTime"); } set { SetValue(value, "OriginCreateTime"); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PatientHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int QuestionDisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? QuestionDisplayOrderNull { get { return GetValue<int?>("QuestionDisplayOrder"); } set { SetValue(value, "QuestionDisplayOrder"); } }

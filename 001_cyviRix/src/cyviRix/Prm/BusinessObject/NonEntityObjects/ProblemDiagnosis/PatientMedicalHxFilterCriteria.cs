@@ -23,6 +23,8 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.ProblemDiagnosis
         public bool ShowOnlyActive;
         public bool DoNotShowDeleted;
         public bool SortProblemFirst;
+        /// <summary>Whether the list is shown in its problem-list categories.</summary>
+        public bool CheckCategorizedBox;
         public MedicalHistoryModeType MedicalHistoryMode = MedicalHistoryModeType.ReturnEverything;
 
         public PatientMedicalHxFilterCriteria() { }
@@ -53,6 +55,7 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.ProblemDiagnosis
             ShowOnlyActive = false;
             DoNotShowDeleted = true;
             SortProblemFirst = true;
+            CheckCategorizedBox = true;
             MedicalHistoryMode = MedicalHistoryModeType.ReturnEverything;
         }
 
@@ -81,7 +84,7 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.ProblemDiagnosis
         /// <summary>
         /// Controls: findTextSortLevel{n} (Guid), radioButtonAtoZ{n} / radioButtonNewestFirst{n} (Value),
         /// listProblemStatusOrder{n} / listProblemDurationOrder{n} (Item children with Guid, in sort order),
-        /// checkBoxShowOnlyActive, checkBoxDoNotShowDeleted, checkBoxSortProblemFirst (Value) and
+        /// checkBoxShowOnlyActive, checkBoxDoNotShowDeleted, checkBoxSortProblemFirst, checkBoxCategorized (Value) and
         /// findTextMedicalHistoryMode (Value: a MedicalHistoryModeType name).
         /// </summary>
         private void Read(string criteria)
@@ -125,6 +128,9 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.ProblemDiagnosis
                         break;
                     case "checkBoxSortProblemFirst":
                         SortProblemFirst = value == "true";
+                        break;
+                    case "checkBoxCategorized":
+                        CheckCategorizedBox = value == "true";
                         break;
                     case "findTextMedicalHistoryMode":
                         MedicalHistoryModeType mode;

@@ -1,0 +1,13 @@
+using System;
+
+namespace cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory
+{
+    /// <summary>The patient's demographics shown with chart items (immunizations, decision-support orders).</summary>
+    public class PatientInfo
+    {
+        public string FullName { get; set; }
+        public string Age { get; set; }
+        public string Gender { get; set; }
+        public DateTime? DOB { get; set; }
+    }
+}

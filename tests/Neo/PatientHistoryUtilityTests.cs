@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using cyviRix.Prm.BusinessObject;
+using cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory;
+using cyviRix.Prm.BusinessObject.NonEntityObjects.ProblemDiagnosis;
+using FrameworkBO.Host;
+using Neo.Core;
+using Xunit;
+
+namespace FrameworkBO.Tests.Neo
+{
+    [Collection("Start")]
+    public class PatientHistoryUtilityTests
+    {
+        static readonly NeoDate FirstVisitDate = new NeoDate(2026, 1, 10);
+        static readonly NeoDate SecondVisitDate = new NeoDate(2026, 3, 2);
+
+        static PatientProblemDiagnosisHistory AddHypertension(ObjectContext context, Guid patientUid)
+        {
+            var problem = new ProblemDiagnosisUtility(patientUid, Guid.NewGuid(), FirstVisitDate, context, null).AddProblemDiagnosis(null, "I10", "Hypertension");
+            context.SaveChanges();
+            return problem;
+        }
+
+        [Fact]
+        public void AProblemResolvedOnALaterVisitShowsActiveBeforeThatDateAndResolvedAfter()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            {
+                var context = new ObjectContext();
+                Guid patientUid = Guid.NewGuid();
+                PatientProblemDiagnosisHistory problem = AddHypertension(context, patientUid);
+
+                var secondVisit = new ProblemDiagnosisUtility(patientUid, Guid.NewGuid(), SecondVisitDate, context, null);
+                Assert.False(secondVisit.CanModifyHistory(problem));
+                PatientProblemDiagnosisHistory resolved = secondVisit.UpdateProblemStatus(problem, SystemGuid.ProblemDiagnosisStatusResolved);
+                context.SaveChanges();
+
+                var reader = new ProblemDiagnosisUtility(patientUid, context.CreateSiblingContext(), null);
+                Assert.NotEqual(problem.PatientProblemDiagnosisHistoryUid, resolved.PatientProblemDiagnosisHistoryUid);
+                Assert.Equal(2, reader.GetGroupHistoryList(problem.GroupingUid, NeoDate.Null).Count);
+                var before = reader.GetCurrentListWithFilter(new PatientMedicalHxFilterCriteria(), SecondVisitDate.AddDays(-1)).Single();
+                var after = reader.GetCurrentListWithFilter(new PatientMedicalHxFilterCriteria(), SecondVisitDate).Single();
+                Assert.Equal(SystemGuid.ProblemDiagnosisStatusActive, before.ProblemStatusUid);
+                Assert.Equal(SystemGuid.ProblemDiagnosisStatusResolved, after.ProblemStatusUid);
+                Assert.Equal(1, reader.HistoryCount(after, FirstVisitDate));
+            }
+        }
+
+        [Fact]
+        public void OnlyTheVisitsOwnLatestRowIsChangedInPlaceOrRolledBack()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            {
+                var context = new ObjectContext();
+                Guid patientUid = Guid.NewGuid();
+                PatientProblemDiagnosisHistory problem = AddHypertension(context, patientUid);
+                var secondVisit = new ProblemDiagnosisUtility(patientUid, Guid.NewGuid(), SecondVisitDate, context, null);
+
+                PatientProblemDiagnosisHistory noted = secondVisit.UpdateNotes(problem, "controlled");
+                Assert.True(secondVisit.CanModifyHistory(noted));
+                Assert.Same(noted, secondVisit.UpdateDSMAxis(noted, "III"));
+                Assert.Same(noted, secondVisit.GetIsCurrentHistoryRowByGroup(problem));
+
+                Assert.Same(problem, secondVisit.DeleteRollbackMostRecentHistoryItem(noted));
+                context.SaveChanges();
+                var current = new ProblemDiagnosisUtility(patientUid, context.CreateSiblingContext(), null).GetCurrentListWithFilter(null, SecondVisitDate).Single();
+                Assert.Equal(problem.PatientProblemDiagnosisHistoryUid, current.PatientProblemDiagnosisHistoryUid);
+                Assert.True(current.IsCurrentHistoryRow);
+                Assert.Null(current.Notes);
+            }
+        }
+
+        [Fact]
+        public void AProblemDeletedWithAReasonLeavesTheListFromThatDate()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            {
+                var context = new ObjectContext();
+                Guid patientUid = Guid.NewGuid();
+                PatientProblemDiagnosisHistory problem = AddHypertension(context, patientUid);
+
+                var deleted = new ProblemDiagnosisUtility(patientUid, Guid.NewGuid(), SecondVisitDate, context, null).MarkAsDeleted(problem, "entered in error");
+                context.SaveChanges();
+
+                var reader = new ProblemDiagnosisUtility(patientUid, context, null);
+                var filter = new PatientMedicalHxFilterCriteria();
+                filter.SetAsDefaultFilter();
+                Assert.Single(reader.GetCurrentListWithFilter(filter, FirstVisitDate));
+                Assert.Empty(reader.GetCurrentListWithFilter(filter, SecondVisitDate));
+                Assert.Equal("entered in error", deleted.Notes);
+            }
+        }
+
+        [Fact]
+        public void GestationalAgeCountsBackFromTheOpenCasesFinalEdd()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            {
+                var context = new ObjectContext();
+                Guid patientUid = Guid.NewGuid();
+                var utils = new PregnancyUtils();
+                Assert.Equal("GA: Unknown", utils.GetGA(context, patientUid));
+
+                PatientCase pregnancy = new PatientCaseFactory(context).CreateObject();
+                pregnancy.PatientUid = patientUid;
+                pregnancy.CaseTypeUid = SystemGuid.OBCaseTypeUid;
+                pregnancy.StartDate = DateTime.Today.AddDays(-100);
+                PatientCaseModuleData edd = new PatientCaseModuleDataFactory(context).CreateObject();
+                edd.PatientCaseUid = pregnancy.PatientCaseUid;
+                edd.Name = PregnancyUtils.EstimatedDeliveryDateModule;
+                edd.ModuleData = "<Module><Control Name=\"prmTextBoxInitialEDD\" Value=\"" + DateTime.Today.AddDays(150).ToShortDateString() + "\"/>"
+                    + "<Control Name=\"prmTextBoxFinalEDD\" Value=\"" + DateTime.Today.AddDays(137).ToShortDateString() + "\"/></Module>";
+                context.SaveChanges();
+
+                Assert.Equal("GA: 20w 3d", utils.GetGA(context, patientUid));
+                pregnancy.EndDate = DateTime.Today;
+                context.SaveChanges();
+                Assert.Null(utils.GetLatestPregnancyCase(context, patientUid));
+            }
+        }
+    }
+}
