@@ -10,6 +10,7 @@ using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using System;
 using System.Threading;
+using ErrorReport = cyviRix.FrameworkBO.Util.ErrorReport;
 
 namespace FrameworkBO.WebServices
 {

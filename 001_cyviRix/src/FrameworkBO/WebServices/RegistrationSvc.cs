@@ -11,8 +11,6 @@ using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO;
-using cyviRix.FrameworkBO.DomainContext;
-using cyviRix.FrameworkBO.DomainContext.HelpWizard;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;

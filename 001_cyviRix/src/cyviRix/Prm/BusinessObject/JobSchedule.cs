@@ -26,9 +26,33 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public IEntityObjectList<ListFilter> ListFilterJobSchedule { get { return GetRelatedObjects<ListFilter>("JobScheduleUid"); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+        public DateTime? NextRunDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
+        /// <summary>Minutes between runs, packed from the repeat fields (null: the schedule runs once).</summary>
+        public int? RepeatInterval { get { return GetValue<int?>(); } set { SetValue(value); } }
         public bool RunImmediately { get { return GetValue<bool>(); } set { SetValue(value); } }
 
         public string MethodParams { get { return GetValue<string>(); } set { SetValue(value); } }
+
+        /// <summary>The repeat interval unpacked for editing (no columns): <see cref="ParseRepeatInterval"/> fills them, <see cref="SetRepeatInterval"/> packs them.</summary>
+        public int RepeatDays { get; set; }
+        public int RepeatHours { get; set; }
+        public int RepeatMinutes { get; set; }
+
+        /// <summary>Unpacks <see cref="RepeatInterval"/> into days, hours and minutes.</summary>
+        public void ParseRepeatInterval()
+        {
+            int minutes = RepeatInterval ?? 0;
+            RepeatDays = minutes / (24 * 60);
+            RepeatHours = minutes % (24 * 60) / 60;
+            RepeatMinutes = minutes % 60;
+        }
+
+        /// <summary>Packs days, hours and minutes into <see cref="RepeatInterval"/> (null when they come to nothing).</summary>
+        public void SetRepeatInterval()
+        {
+            int minutes = (RepeatDays * 24 + RepeatHours) * 60 + RepeatMinutes;
+            RepeatInterval = minutes > 0 ? minutes : (int?)null;
+        }
 
         /// <summary>Stores the report parameters of a scheduled report (as XML) in MethodParams.</summary>
         public void SetMethodParamsForScheduledReport(ScheduledReportMethodParamsObject methodParams)
