@@ -29,6 +29,8 @@ namespace Neo.Core
         public T this[int index] { get { return Items[index]; } set { items[index] = value; } }
 
         public virtual void Add(T item) { items.Add(item); }
+        /// <summary>Adds an object found through an untyped list.</summary>
+        public void Add(IEntityObject item) { Add((T)item); }
         public virtual bool Remove(T item) { return items.Remove(item); }
         public virtual void Clear() { items.Clear(); }
         public void AddRange(IEnumerable<T> newItems) { foreach (var item in newItems.ToList()) Add(item); }

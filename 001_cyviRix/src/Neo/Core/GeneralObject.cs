@@ -13,6 +13,8 @@ namespace Neo.Core
         public DataRow Row { get; private set; }
         public IEntityMap EntityMap { get { return ObjectContext.EntityMapFactory.GetMap(GetType()); } }
         public bool IsDeleted { get { return Row.RowState == DataRowState.Deleted || Row.RowState == DataRowState.Detached; } }
+        /// <summary>True when the object's row is no longer in its context's table (a new object deleted before it was saved).</summary>
+        public bool IsDetached { get { return Row.RowState == DataRowState.Detached; } }
         public DataRowState RowState { get { return Row.RowState; } }
         public bool HasChanges { get { return Row.RowState != DataRowState.Unchanged; } }
         public object PrimaryKey { get { return ReadRaw(EntityMap.PrimaryKeyColumn); } }

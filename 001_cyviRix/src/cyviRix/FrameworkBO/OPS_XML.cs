@@ -13,7 +13,6 @@ using cyviRix.Prm.BusinessObject;  // all business objects for the prm package
 using log4net;
 using FrameworkBO.Util;
 using cyviRix.Framework.Interfaces;
-using static cyviRix.Prm.Util.sp_PreProcessing;
 
 
 

@@ -581,6 +581,11 @@ namespace cyviRix.Framework.Audit
             xmlWriter.WriteAttributeString("date", DateTime.UtcNow.ToString());
         }
 
+        public static void WriteAuditServer(IDBContext dbContext, string workstation, string message, string auditType, Guid patientUid, string changes, Guid currentUid)
+        {
+            WriteAuditServer(dbContext, workstation, message, auditType, patientUid, changes, currentUid, null, Guid.Empty);
+        }
+
         public static void WriteAuditServer(IDBContext dbContext, string workstation, string message, string auditType, Guid patientUid, string changes, Guid currentUid, string tableName, Guid uid)
         {
             // NoAudit on this context stops the save of the Audit entity from producing an audit
@@ -825,6 +830,11 @@ namespace cyviRix.Framework.Audit
         #endregion
 
         #region client generated server side Audit Entry
+        public static void WriteAudit(string message, string auditType)
+        {
+            WriteAudit(message, auditType, Guid.Empty);
+        }
+
         public static void WriteAudit(string message, string auditType, Guid patientUid)
         {
             WriteAuditWithChangesAndTable(message, auditType, patientUid, string.Empty, null, Guid.Empty);

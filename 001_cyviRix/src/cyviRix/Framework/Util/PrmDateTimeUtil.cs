@@ -61,7 +61,7 @@ namespace cyviRix.Framework.Util
         /// The date value time units (the ListTimeType's Days, Weeks, Months or Years) before today; null when the
         /// value isn't a number or the time type is unknown.
         /// </summary>
-        public static DateTime? GetDateFromToday(string value, Guid timeTypeUid)
+        public static DateTime? GetDateFromToday(this string value, Guid timeTypeUid)
         {
             int count;
             if (string.IsNullOrWhiteSpace(value) || !int.TryParse(value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out count))

@@ -1,5 +1,4 @@
 using Neo.Core;
-using Prm.Lib.Customer;
 
 namespace cyviRix.FrameworkBO.BatchProcessHandlers
 {

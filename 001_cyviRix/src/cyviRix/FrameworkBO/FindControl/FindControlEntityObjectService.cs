@@ -5,7 +5,6 @@ using Ardalis.GuardClauses;
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Core.Mappers;
 using cyviRix.Prm.BusinessObject;
-using static AppService.Core.Models.SharedUtilities.SystemExtensions;
 namespace cyviRix.FrameworkBO.FindControl
 {
     /// <summary>

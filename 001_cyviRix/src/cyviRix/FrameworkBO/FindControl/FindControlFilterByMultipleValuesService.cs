@@ -6,7 +6,6 @@ using PrmBO = cyviRix.Prm.BusinessObject;
 using Neo.Core.Qualifiers;
 using AppService.Core.Models.FindControl;
 
-using AppService.Core.Models.SharedUtilities;
 
 using AppService.Frameworks.Core.Mappers;
 using cyviRix.Prm.BusinessObject;

@@ -45,6 +45,14 @@ namespace cyviRix.FrameworkBO.Rx
             return kdbSetting.KdbConfigurationId;
         }
 
+        /// <summary>
+        /// The configuration of the user's own providers, with no rendering or billing provider given.
+        /// </summary>
+        public Guid? GetKdbConfigId(ObjectContext context, Guid? userId)
+        {
+            return GetKdbConfigId(context, userId, null, null);
+        }
+
         public KdbConfigurationSettingDto GetKdbConfiguration(ObjectContext context, Guid? userId, Guid? visitId)
         {
             // The looked-up visit is never used; the procedure receives the raw visitId, including

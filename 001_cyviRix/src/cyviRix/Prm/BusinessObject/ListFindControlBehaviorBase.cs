@@ -40,8 +40,8 @@ namespace cyviRix.Prm.BusinessObject
         public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
         public string ValidationConfig { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ValidationIndicator { get { return GetValue<string>(); } set { SetValue(value); } }
-        public enum AllowDeletes { AllowDelete = 0, AllowDestroy = 1, Mergeable = 2 }
+        public enum AllowDeletes { AllowDelete = 0, AllowDestroy = 1, Mergeable = 2, NoDeleting = 3 }
         public static class ColumnNames { public const string Id = "Id"; public const string Inactive = "Inactive"; }
-        public enum Prepopulates { All = 0, MFU = 1, MFUAlpha = 2, MFUAlphaList = 3, MFUList = 4, MFU_Alpha = 5, MRU = 6, MRUList = 7, Mfu = 8, MfuAlphaSplit = 9, Mru = 10, NONE = 11, None = 12, SelectAll = 13 }
+        public enum Prepopulates { All = 0, MFU = 1, MFUAlpha = 2, MFUAlphaList = 3, MFUList = 4, MFU_Alpha = 5, MRU = 6, MRUList = 7, Mfu = 8, MfuAlphaSplit = 9, Mru = 10, NONE = 11, None = 12, SelectAll = 13, PrepopulateOnChange = 14 }
     }
 }

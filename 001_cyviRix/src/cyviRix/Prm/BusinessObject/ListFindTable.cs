@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListFindTable : EntityObject
     {
-        public AllowDeletes AllowDelete { get { return GetValue<AllowDeletes>(); } set { SetValue(value); } }
+        public ListFindControlBehaviorBase.AllowDeletes AllowDelete { get { return GetValue<ListFindControlBehaviorBase.AllowDeletes>(); } set { SetValue(value); } }
         public bool AllowExport { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AllowHide { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool AllowImport { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -23,18 +23,20 @@ namespace cyviRix.Prm.BusinessObject
         public string FindControlClass { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FindTableUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool HasSecurity { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Id { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool LimitMaintenanceOnNonUserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
         public int LoadPriority { get { return GetValue<int>(); } set { SetValue(value); } }
         public int MaxRows { get { return GetValue<int>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
-        public Prepopulates Prepopulate { get { return GetValue<Prepopulates>(); } set { SetValue(value); } }
+        public ListFindControlBehaviorBase.Prepopulates Prepopulate { get { return GetValue<ListFindControlBehaviorBase.Prepopulates>(); } set { SetValue(value); } }
         public Guid SecurityGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool ShowInListEditor { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool SizableFindDialog { get { return GetValue<bool>(); } set { SetValue(value); } }
         public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
-        public enum AllowDeletes { NoDeleting = 0 }
-        public enum Prepopulates { PrepopulateOnChange = 0 }
+        /// <summary>A find table's settings are copied onto its find-control behavior, so both use the behavior's values.</summary>
+        public static class AllowDeletes { public const ListFindControlBehaviorBase.AllowDeletes NoDeleting = ListFindControlBehaviorBase.AllowDeletes.NoDeleting; }
+        public static class Prepopulates { public const ListFindControlBehaviorBase.Prepopulates PrepopulateOnChange = ListFindControlBehaviorBase.Prepopulates.PrepopulateOnChange; }
     }
 
     public class ListFindTableFactory : ObjectFactory<ListFindTable>

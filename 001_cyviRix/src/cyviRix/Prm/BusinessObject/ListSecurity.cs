@@ -6,6 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListSecurity : EntityObject
     {
+        public string Id { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid SecurityUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

@@ -4,7 +4,7 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class Message : EntityObject
+    public class Message : EntityObject, Interfaces.IMessage
     {
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         /// <summary>Assigns the message to a user (or, when no user has that uid, to the user group) by a MessageUser row.</summary>

@@ -13,7 +13,8 @@ namespace cyviRix.Prm.BusinessObject
         public Guid HMRuleUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public DateTime? LastPerformDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public string LastPerformProvider { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Provider LastPerformProvider { get { return GetRelatedObject<Provider>("LastPerformProviderUid"); } set { SetRelatedObject("LastPerformProviderUid", value); } }
+        public Guid? LastPerformProviderUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public DateTime? PastDueDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
     }
 

@@ -8,7 +8,7 @@ namespace AppService.Core.Models.ChargeTicket
         string AddToHistoryGroupId { get; set; }
         string Code { get; set; }
         string Description { get; set; }
-        object Dx { get; set; }
+        cyviRix.Prm.BusinessObject.DxDto Dx { get; set; }
         bool IsEM { get; set; }
         bool IsPerformed { get; set; }
         bool IsStrikeoutLabOrder { get; set; }

@@ -4,6 +4,7 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers.PatientMarketing
    using System.Xml.Linq;
    using System.Xml.XPath;
    using Util.BatchProcessing.PatientMarketing;
+   using cyviRix.Prm.BusinessObject.NonEntityObjects.BehavioralHealth;
 
    /// <summary>
    /// Reads the batch parameters for a patient marketing send from XML, where each setting is a

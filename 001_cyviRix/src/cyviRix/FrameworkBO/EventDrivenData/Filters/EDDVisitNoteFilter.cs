@@ -119,7 +119,7 @@ namespace cyviRix.FrameworkBO.EventDrivenData.Filters
                     {
                         // The visit date is compared inclusively: a visit on the start date itself
                         // passes, since only a strictly earlier date is rejected.
-                        DateTime dateStart = EDDFilterUtil.ConvertDate("yyyy-mm-dd", visitDateDetail.ColumnValue);
+                        DateTime dateStart = EDDFilterUtil.ConvertDate("yyyy-MM-dd", visitDateDetail.ColumnValue);
 
                         if (dateStart < visitNoteFilterValues.VisitStartDate)
                         {
@@ -137,7 +137,7 @@ namespace cyviRix.FrameworkBO.EventDrivenData.Filters
                     }
                     else
                     {
-                        DateTime dateEnd = EDDFilterUtil.ConvertDate("yyyy-mm-dd", visitDateDetail.ColumnValue);
+                        DateTime dateEnd = EDDFilterUtil.ConvertDate("yyyy-MM-dd", visitDateDetail.ColumnValue);
 
                         if (dateEnd > visitNoteFilterValues.VisitEndDate)
                         {

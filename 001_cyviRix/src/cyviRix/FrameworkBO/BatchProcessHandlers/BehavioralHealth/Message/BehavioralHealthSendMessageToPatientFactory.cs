@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using cyviRix.FrameworkBO.BatchProcessHandlers.BehavioralHealth.Credit;
 using cyviRix.FrameworkBO.BatchProcessHandlers.BehavioralHealth.Message.EmailMessage;
 using cyviRix.FrameworkBO.BatchProcessHandlers.BehavioralHealth.Message.PortalMessage;
 using cyviRix.FrameworkBO.BatchProcessHandlers.BehavioralHealth.Message.TextMessage;

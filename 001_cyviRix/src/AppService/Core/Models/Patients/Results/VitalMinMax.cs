@@ -1,6 +1,0 @@
-namespace AppService.Core.Models.Patients.Results
-{
-    public class VitalMinMax
-    {
-    }
-}

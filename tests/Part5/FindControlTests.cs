@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using AppService.Core.Models.FindControl;
+using AppService.Core.Models.Security;
+using cyviRix.FrameworkBO.FindControl;
+using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using Neo.Core;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part5
+{
+    /// <summary>
+    /// The find-control factory: a behavior is read from its table or built on the fly from an active find
+    /// table, and a caller whose token type the behavior does not allow is refused.
+    /// </summary>
+    [Collection("Start")]
+    public class FindControlTests
+    {
+        [Fact]
+        public void BehaviorComesFromItsTableOrAFindTableAndRefusesTokenTypesItDoesNotAllow()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var stored = new ListFindControlBehaviorFactory(context).CreateObject();
+                stored.Id = "AdminOnly";
+                stored.AllowedTokenType = (short)TokenType.Administrator;
+                var findTable = new ListFindTableFactory(context).CreateObject();
+                findTable.Id = "ListGender";
+                findTable.Name = "Gender";
+                var inactiveTable = new ListFindTableFactory(context).CreateObject();
+                inactiveTable.Id = "ListOld";
+                inactiveTable.Inactive = true;
+                context.SaveChanges();
+
+                var dynamicService = new DynamicFindControlService();
+                var factory = new FindControlServiceFactory(dynamicService, server.Container);
+                IFindControlService service;
+                string error;
+
+                Assert.False(factory.TryGet(new ObjectContext(), "AdminOnly", TokenType.User, out service, out error));
+                Assert.Equal(FindControlServiceFactory.TokenTypeError("AdminOnly", TokenType.User), error);
+                Assert.False(factory.TryGet(new ObjectContext(), "ListOld", TokenType.User, out service, out error));
+                Assert.Equal(FindControlServiceFactory.BehaviorError("ListOld"), error);
+
+                var behavior = dynamicService.GetListFindControlBehavior(new ObjectContext(), "ListGender");
+                Assert.True(dynamicService.IsDynamicFindControlBehavior(behavior));
+                Assert.Equal("Gender", behavior.Name);
+                Assert.True(factory.IsUserAllowedAccess("ListGender", behavior, TokenType.Provider, out error));
+                Assert.NotNull(JsonConvert.DeserializeObject<FindControlColumnsConfigDto>(behavior.ColumnsConfig));
+                Assert.False(dynamicService.IsDynamicFindControlBehavior(new ListFindControlBehaviorFactory(new ObjectContext()).FindFirst("Id = {0}", "AdminOnly")));
+            }
+        }
+    }
+}
