@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using AppService.Core.Models.FindControl;
 using AppService.Core.Models.Security;
 using cyviRix.FrameworkBO.FindControl;
@@ -31,6 +32,8 @@ namespace FrameworkBO.Tests.Part5
                 var findTable = new ListFindTableFactory(context).CreateObject();
                 findTable.Id = "ListGender";
                 findTable.Name = "Gender";
+                findTable.Columns = "<FindColumn name='GenderUid' index='guid' visible='false' /><FindColumn name='Name' index='name' caption='Gender' width='120' />" +
+                    "<FindColumn name='Inactive' index='inactive' />";
                 var inactiveTable = new ListFindTableFactory(context).CreateObject();
                 inactiveTable.Id = "ListOld";
                 inactiveTable.Inactive = true;
@@ -50,7 +53,13 @@ namespace FrameworkBO.Tests.Part5
                 Assert.True(dynamicService.IsDynamicFindControlBehavior(behavior));
                 Assert.Equal("Gender", behavior.Name);
                 Assert.True(factory.IsUserAllowedAccess("ListGender", behavior, TokenType.Provider, out error));
-                Assert.NotNull(JsonConvert.DeserializeObject<FindControlColumnsConfigDto>(behavior.ColumnsConfig));
+                var columns = JsonConvert.DeserializeObject<FindControlColumnsConfigDto>(behavior.ColumnsConfig);
+                Assert.Equal("GenderUid", columns.PrimaryKey);
+                Assert.Equal("Name", columns.PrimaryDisplayName);
+                Assert.Equal("Inactive", columns.InactiveColumnName);
+                Assert.Equal(new[] { "GenderUid", "Name", "Inactive" }, columns.Columns.Select(c => c.ColumnName));
+                Assert.Equal("Gender", columns.Columns[1].ColumnDisplayName);
+                Assert.False(columns.Columns[2].CanSelect);
                 Assert.False(dynamicService.IsDynamicFindControlBehavior(new ListFindControlBehaviorFactory(new ObjectContext()).FindFirst("Id = {0}", "AdminOnly")));
             }
         }

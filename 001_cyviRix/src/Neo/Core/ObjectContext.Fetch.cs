@@ -12,6 +12,9 @@ namespace Neo.Core
 
         public T GetObject<T>(object primaryKey) { return (T)GetObject(typeof(T), primaryKey); }
 
+        /// <summary>By primary key, with the relations to load along (spans); related objects are fetched when first read.</summary>
+        public T GetObject<T>(Guid primaryKey, params string[] spans) { return GetObject<T>((object)primaryKey); }
+
         public IEntityObject GetObject(Type type, object primaryKey)
         {
             return GetObject(EntityMapFactory.GetMap(type), primaryKey, LoadRules.Normal);

@@ -11,7 +11,7 @@ namespace AppService.Core.Models.VisitProcedures
         public bool IsPerformed { get; set; }
         public PatientProcedureHistoryMergeDto PatientProcedureHistoryMergeDto { get; set; }
         public string ProcedureCategoryId { get; set; }
-        public string ProcedureId { get; set; }
+        public Guid ProcedureId { get; set; }
         public string ProcedureName { get; set; }
         public Guid ProcedurePanelId { get; set; }
         public IEnumerable<Guid> RestrictedVisitIds { get; set; }

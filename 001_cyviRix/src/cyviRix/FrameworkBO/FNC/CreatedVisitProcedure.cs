@@ -1,7 +1,8 @@
 using cyviRix.Prm.BusinessObject;
 
-namespace AppService.Core.Models.VisitProcedures
+namespace cyviRix.FrameworkBO.FNC
 {
+    /// <summary>The visit procedure a create request added, and whether immunizations came with it.</summary>
     public class CreatedVisitProcedure
     {
         public bool ImmunizationsAdded { get; set; }
