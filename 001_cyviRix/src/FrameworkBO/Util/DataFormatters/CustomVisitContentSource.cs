@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
+using IQualifier = Neo.Core.Qualifier;
 
 namespace FrameworkBO.Util.DataFormatters
 {

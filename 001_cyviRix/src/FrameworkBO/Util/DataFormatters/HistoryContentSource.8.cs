@@ -463,7 +463,7 @@ namespace FrameworkBO.Util.DataFormatters
         {
             // Current and complete histories are written as children of one prefixed element, and
             // both must be written before it is closed.
-            writer.WriteStartElement(ContentSourceBase.Prefix + fieldName);
+            writer.WriteStartElement(Prefix + fieldName);
             FormatCurrentProblemStoryHistory(fieldName);
             FormatCompleteProblemStoryHistory(fieldName);
            

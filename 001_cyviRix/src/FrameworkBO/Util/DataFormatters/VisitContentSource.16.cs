@@ -220,8 +220,8 @@ namespace FrameworkBO.Util.DataFormatters
 					}
 				}
 			}
-			FormatElement(FieldNames.FormattedText.ToString(), stringBuilder.ToString(), isListType: false, replaceIconCodes: false);
-			FormatElement(FieldNames.FormattedList.ToString(), NewLineSeparatedList(arrayList2), isListType: false, replaceIconCodes: false);
+			FormatElement(FieldNames.FormattedText.ToString(), stringBuilder.ToString());
+			FormatElement(FieldNames.FormattedList.ToString(), NewLineSeparatedList(arrayList2));
 			writer.WriteEndElement();
 		}
 
@@ -308,8 +308,8 @@ namespace FrameworkBO.Util.DataFormatters
 					arrayList2.Add(newlineInXml);
 				}
 			}
-			FormatElement(FieldNames.FormattedText.ToString(), stringBuilder.ToString(), isListType: false, replaceIconCodes: false);
-			FormatElement(FieldNames.FormattedList.ToString(), NewLineSeparatedList(arrayList2), isListType: false, replaceIconCodes: false);
+			FormatElement(FieldNames.FormattedText.ToString(), stringBuilder.ToString());
+			FormatElement(FieldNames.FormattedList.ToString(), NewLineSeparatedList(arrayList2));
 		}
 
 		/// <summary>
@@ -424,7 +424,7 @@ namespace FrameworkBO.Util.DataFormatters
 			StringBuilder stringBuilder = new StringBuilder();
 			if (!order.IsDBNullValue("ResultingDpnXml"))
 			{
-				stringBuilder.Append(DpnTextFormatter.GetDynamicProcedureNote(order.ResultingDpnXml, useBullets: false, skipEmptySections: true, includeQualifiers: false, includeMetadataOnly: false));
+				stringBuilder.Append(DpnTextFormatter.GetDynamicProcedureNote(order.ResultingDpnXml, false, false, true));
 			}
 			else if (!order.IsDBNullValue("ResultingUserDefinedProcedureNoteText"))
 			{

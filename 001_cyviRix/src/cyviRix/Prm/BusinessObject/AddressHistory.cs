@@ -8,11 +8,11 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Address Address1 { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public Guid AddressTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime EndDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public NeoDate EndDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public DateTime EndDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? EndDateTimeNull { get { return GetValue<DateTime?>("EndDateTime"); } set { SetValue(value, "EndDateTime"); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
-        public DateTime StartDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public NeoDate StartDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public DateTime StartDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? StartDateTimeNull { get { return GetValue<DateTime?>("StartDateTime"); } set { SetValue(value, "StartDateTime"); } }
 

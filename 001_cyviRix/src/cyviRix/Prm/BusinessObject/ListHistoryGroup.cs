@@ -18,7 +18,7 @@ namespace cyviRix.Prm.BusinessObject
         public ListObservationDefaultSetting ObservationDefaultSetting { get { return GetRelatedObject<ListObservationDefaultSetting>("ObservationDefaultSettingUid"); } set { SetRelatedObject("ObservationDefaultSettingUid", value); } }
         public string QuestionHeader { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ResultsAQN { get { return GetValue<string>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public int UserDefined { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
     public class ListHistoryGroupFactory : ObjectFactory<ListHistoryGroup>

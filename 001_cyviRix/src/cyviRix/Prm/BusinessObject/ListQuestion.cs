@@ -8,8 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public bool AllowMultiple { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid AnswerGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string Colwidth { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string ColwidthNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int Colwidth { get { return GetValue<int>(); } set { SetValue(value); } }
+        public int? ColwidthNull { get { return GetValue<int?>("Colwidth"); } set { SetValue(value, "Colwidth"); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? EffectiveDisplayOrder { get { return GetValue<int?>(); } set { SetValue(value); } }
         public string FDBIDType { get { return GetValue<string>(); } set { SetValue(value); } }

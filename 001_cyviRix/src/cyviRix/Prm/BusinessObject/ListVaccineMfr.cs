@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListVaccineMfr : EntityObject
     {
         public Guid VaccineMfrUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class ListVaccineMfrFactory : ObjectFactory<ListVaccineMfr>

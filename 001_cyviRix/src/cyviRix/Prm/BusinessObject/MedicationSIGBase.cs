@@ -9,7 +9,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid MedicationSIGUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime? AdministeredDateTime { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
-        public string AllSIGDetail { get { return GetValue<string>(); } set { SetValue(value); } }
+        public IEntityObjectList<SIGDetail> AllSIGDetail { get { return GetRelatedObjects<SIGDetail>("MedicationSIGUid"); } }
         public string AuthorCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool BrandMedicallyNecessary { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ControlledScheduleTag { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class MessageHL7 : EntityObject
     {
         public Guid MessageHL7Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
+        public static readonly Guid MessageType = SystemGuid.HL7MessageType;
         public string ReviewNotes { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 

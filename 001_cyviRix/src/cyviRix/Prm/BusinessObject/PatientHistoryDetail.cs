@@ -13,7 +13,7 @@ namespace cyviRix.Prm.BusinessObject
         public PatientHistory PatientHistory { get { return GetRelatedObject<PatientHistory>("PatientHistoryUid"); } set { SetRelatedObject("PatientHistoryUid", value); } }
         public Guid PatientHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListQuestion Question { get { return GetRelatedObject<ListQuestion>("QuestionUid"); } set { SetRelatedObject("QuestionUid", value); } }
-        public int? QuestionDisplayOrder { get { return GetValue<int?>(); } set { SetValue(value); } }
+        public int QuestionDisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? QuestionDisplayOrderNull { get { return GetValue<int?>("QuestionDisplayOrder"); } set { SetValue(value, "QuestionDisplayOrder"); } }
         public string QuestionName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid QuestionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -42,7 +42,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime OnsetDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public TimeFrame OnsetTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
-        public string PK { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid PK { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListProblemStatus ProblemStatus { get { return GetRelatedObject<ListProblemStatus>("ProblemStatusUid"); } set { SetRelatedObject("ProblemStatusUid", value); } }
         public Guid ProblemStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -35,7 +35,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RenderingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime ServiceDateEnd { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public DateTime ServiceDateStart { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public NeoDate ServiceDateStart { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SuperbillStatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid SuperbillUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class VisitAssessmentForm : EntityObject
     {
-        public string AssessmentForm { get { return GetValue<string>(); } set { SetValue(value); } }
+        public AssessmentForm AssessmentForm { get { return GetRelatedObject<AssessmentForm>("AssessmentFormUid"); } set { SetRelatedObject("AssessmentFormUid", value); } }
         public Guid AssessmentFormUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Data { get { return GetValue<string>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }

@@ -23,4 +23,9 @@ namespace cyviRix.Prm.BusinessObject
             return root == null || (!root.HasAttributes && !root.HasChildNodes);
         }
     }
+
+    public class VisitPlanDiagnosisFactory : ObjectFactory<VisitPlanDiagnosis>
+    {
+        public VisitPlanDiagnosisFactory(ObjectContext context) : base(context) { }
+    }
 }

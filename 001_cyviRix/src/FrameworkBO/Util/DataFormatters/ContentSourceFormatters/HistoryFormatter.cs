@@ -453,7 +453,7 @@ namespace FrameworkBO.Util.DataFormatters.ContentSourceFormatters
             _writer.WriteStartElement("List");
             foreach (var group in groups)
             {
-                var valueArray = group as ObservationValue[] ?? group.ToArray();
+                var valueArray = group.ToArray();
                 if (valueArray.Any())
                 {
                     // the value table's date comes before its values
