@@ -286,6 +286,11 @@ namespace cyviRix.FrameworkBO.Util
             return null;
         }
 
+        public void Add(RelPatientMedication item)
+        {
+            Add(item, false);
+        }
+
         public void Add(RelPatientMedication item, bool addToActiveList)
         {
             Add(item, addToActiveList, null);

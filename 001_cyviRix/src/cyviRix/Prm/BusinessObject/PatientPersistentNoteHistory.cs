@@ -5,4 +5,9 @@ using Neo.Framework;
 namespace cyviRix.Prm.BusinessObject
 {
     public class PatientPersistentNoteHistory : PatientPersistentNoteHistoryBase { }
+
+    public class PatientPersistentNoteHistoryFactory : ObjectFactory<PatientPersistentNoteHistory>
+    {
+        public PatientPersistentNoteHistoryFactory(ObjectContext context) : base(context) { }
+    }
 }

@@ -14,6 +14,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsCurrentHistoryRow { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string NotesHTML { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid PPDHGroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int Sequence { get { return GetValue<int>(); } set { SetValue(value); } }
         public enum DataTypeIds { NoteVerb = 0, ProblemStory = 1 }
     }
