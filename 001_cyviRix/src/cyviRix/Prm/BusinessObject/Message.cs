@@ -4,8 +4,11 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class Message : EntityObject
+    public class Message : EntityObject, IMessageImpl
     {
+        /// <summary>The part's text as HTML.</summary>
+        public string GetContentAsHtml() { return MessageContentHtml.OfXml(MessageXML); }
+
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         /// <summary>Assigns the message to a user (or, when no user has that uid, to the user group) by a MessageUser row.</summary>
         public void AddAssignedToUserOrGroup(Guid userOrUserGroupUid)

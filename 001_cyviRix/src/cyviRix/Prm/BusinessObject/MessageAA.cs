@@ -4,8 +4,11 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class MessageAA : EntityObject
+    public class MessageAA : EntityObject, IMessageImpl
     {
+        /// <summary>The part's text as HTML.</summary>
+        public string GetContentAsHtml() { return MessageContentHtml.Of(Notes); }
+
         public Guid MessageAAUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Approved { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool HasClinicalDocument { get { return GetValue<bool>(); } set { SetValue(value); } }

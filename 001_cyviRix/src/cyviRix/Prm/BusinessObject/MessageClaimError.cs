@@ -4,8 +4,11 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class MessageClaimError : EntityObject
+    public class MessageClaimError : EntityObject, IMessageImpl
     {
+        /// <summary>The part's text as HTML.</summary>
+        public string GetContentAsHtml() { return MessageContentHtml.Of(Notes); }
+
         public Guid MessageClaimErrorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         /// <summary>Adds a line to the claim error's notes.</summary>
         public void AppendNote(string note)

@@ -5,8 +5,11 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class MessageERxRefillRequest : EntityObject
+    public class MessageERxRefillRequest : EntityObject, IMessageImpl
     {
+        /// <summary>The part's text as HTML.</summary>
+        public string GetContentAsHtml() { return MessageContentHtml.Of(Body, ResponseComment); }
+
         public Guid MessageERxRefillRequestUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int AcceptRefillRequest { get { return GetValue<int>(); } set { SetValue(value); } }
         public string Body { get { return GetValue<string>(); } set { SetValue(value); } }

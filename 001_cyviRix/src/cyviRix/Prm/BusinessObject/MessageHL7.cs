@@ -4,8 +4,11 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class MessageHL7 : EntityObject
+    public class MessageHL7 : EntityObject, IMessageImpl
     {
+        /// <summary>The part's text as HTML.</summary>
+        public string GetContentAsHtml() { return MessageContentHtml.Of(ReviewNotes); }
+
         public Guid MessageHL7Uid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static readonly Guid MessageType = SystemGuid.HL7MessageType;
         public string ReviewNotes { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -4,8 +4,11 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class MessageInstantMessage : EntityObject
+    public class MessageInstantMessage : EntityObject, IMessageImpl
     {
+        /// <summary>The conversation is the message's hidden content; this part adds no text of its own.</summary>
+        public string GetContentAsHtml() { return string.Empty; }
+
         public Guid MessageInstantMessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public InstantMessage InstantMessage { get { return GetRelatedObject<InstantMessage>("InstantMessageUid"); } set { SetRelatedObject("InstantMessageUid", value); } }
         public Guid InstantMessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

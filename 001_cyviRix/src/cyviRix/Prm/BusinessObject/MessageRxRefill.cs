@@ -4,8 +4,11 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class MessageRxRefill : EntityObject
+    public class MessageRxRefill : EntityObject, IMessageImpl
     {
+        /// <summary>The part's text as HTML.</summary>
+        public string GetContentAsHtml() { return MessageContentHtml.Of(Medication, Body, ResponseComment); }
+
         public Guid MessageRxRefillUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int AcceptRefillRequest { get { return GetValue<int>(); } set { SetValue(value); } }
         public string Body { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -5,8 +5,11 @@ using cyviRix.FrameworkBO.InteliChart.Models;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class MessageSurvey : EntityObject
+    public class MessageSurvey : EntityObject, IMessageImpl
     {
+        /// <summary>The part's text as HTML.</summary>
+        public string GetContentAsHtml() { return MessageContentHtml.OfXml(MessageXml); }
+
         public Guid MessageSurveyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int CompleteRequest { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -4,8 +4,11 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class MessageTask : EntityObject
+    public class MessageTask : EntityObject, IMessageImpl
     {
+        /// <summary>The part's text as HTML.</summary>
+        public string GetContentAsHtml() { return MessageContentHtml.Of(Note); }
+
         public Guid MessageTaskUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string CPOApproved { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime CPODate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
