@@ -116,7 +116,7 @@ namespace FrameworkBO.Server.FindControl
             columns = null;
 
             // Columns defined on the lookup table take priority over the embedded layout file.
-            var useFindTableColumns = !string.IsNullOrEmpty(ft.GetProperty("Columns"));
+            var useFindTableColumns = !string.IsNullOrEmpty((string)ft.GetProperty("Columns"));
 
             XmlNode find1 = null;
             if (!useFindTableColumns)

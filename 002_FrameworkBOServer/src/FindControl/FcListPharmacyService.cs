@@ -13,6 +13,8 @@ using System.Linq;
 
 namespace FrameworkBO.Server.FindControl
 {
+    using Pharmacy = cyviRix.Prm.BusinessObject.ListPharmacy;
+
     /// <summary>
     /// Service class for List Pharmacy FindControl operations.
     /// </summary>

@@ -125,6 +125,28 @@ namespace FrameworkBO.Server.FindControl
 
             return ConvertToSearchResultJObject(entityItem, cfg);
         }
+
+        /// <summary>
+        /// A new clearinghouse starts inactive unless the DTO says otherwise; its providers are set once it has a key.
+        /// </summary>
+        public override CommandResult<JObject> CreateItem(ObjectContext objectContext, FcPharmacyClearinghouseDto modifyItemDto)
+        {
+            var fc = FindControlBehavior;
+            var cfg = GetDefaultColumnsConfigDto();
+            var validationResult =
+                _findControlValidationService.ValidateItemDto(objectContext, JObject.FromObject(modifyItemDto), fc);
+            if (!validationResult.IsValid)
+            {
+                return CommandResult.Failure<JObject>(validationResult);
+            }
+
+            var entityItem = new ListPharmacyClearinghouseFactory(objectContext).CreateObject();
+            MapToEntityItem(entityItem, modifyItemDto);
+            objectContext.SaveChanges();
+            UpdatePharmacyClearinghouseProviders(objectContext, entityItem.PharmacyClearinghouseUid, modifyItemDto.Providers);
+
+            return ConvertToSearchResultJObject(entityItem, cfg);
+        }
         #endregion
 
         #region Entity Mapping

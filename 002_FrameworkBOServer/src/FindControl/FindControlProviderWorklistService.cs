@@ -46,7 +46,7 @@ namespace FrameworkBO.Server.FindControl
             {
                 // Results follow the order of the Provider fetch, not the incoming list, and are
                 // looked up by PersonUid as the list key.
-                var listItemFromList = list.FindObject(authorizedProvider.PersonUid);
+                var listItemFromList = (ViewProvider)list.FindObject(authorizedProvider.PersonUid);
                 returnProviders.Add(listItemFromList);
             }
 

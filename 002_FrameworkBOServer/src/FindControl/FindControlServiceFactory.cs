@@ -6,7 +6,6 @@ using cyviRix.FrameworkBO.Util.AngularFindControl;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using StructureMap;
-using IFindControlService = FrameworkBO.Server.Interfaces.FindControl.IFindControlService;
 
 namespace FrameworkBO.Server.FindControl
 {
@@ -16,6 +15,9 @@ namespace FrameworkBO.Server.FindControl
     /// </summary>
     public class FindControlServiceFactory : IFindControlServiceFactory
     {
+        /// <summary>The token types a behavior without its own AllowedTokenType admits.</summary>
+        public static readonly TokenType DefaultTokenType = AngularFindControlService.DefaultListFindControlBehaviorTokenType;
+
         private readonly IAngularFindControlService _angularFindControlService;
         private readonly IContainer _container;
 

@@ -8,7 +8,6 @@ using AppService.Core.Models.Security;
 using AppService.Core.Services.Users;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;
-using Containers;
 using FrameworkBO.Server.Interfaces.FindControl;
 using FrameworkBO.Server.Interfaces.Security;
 using cyviRix.Framework.Interfaces;

@@ -14,8 +14,6 @@ using AppService.Core.Models.Users;
 using AppService.Core.Services.Users;
 using AppService.Frameworks.Core.Extensions;
 using AppService.Frameworks.Validation;
-using FrameworkBO.BackgroundTasks;
-using FrameworkBO.Server.ExceptionLogging;
 using FrameworkBO.Server.Interfaces.Identity;
 using FrameworkBO.Server.Interfaces.Security;
 using FrameworkBO.Server.Interfaces.Terminology;
@@ -23,7 +21,6 @@ using FrameworkBO.Server.Interfaces.Versions;
 using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Caching;
-using cyviRix.FrameworkBO.Interfaces.Security;
 using cyviRix.FrameworkBO.WebServices.RestClients;
 using cyviRix.FrameworkBO.WebServices.RestClients.PlatformServices.Terminology;
 using cyviRix.Prm.BusinessObject;
@@ -31,9 +28,7 @@ using log4net;
 using Microsoft.Extensions.Caching.Memory;
 using Neo;
 using Neo.Core;
-using FrameworkBO.Server.Interfaces.Logging;
 using FrameworkBO.Server.Interfaces.UserSettings;
-using FrameworkBO.Server.Logging;
 
 namespace FrameworkBO.Server.Terminology
 {

@@ -22,6 +22,8 @@ namespace FrameworkBO.Server.Interfaces.UserSettings
 {
     public interface IPrmCurrentUserSettingsRepository : ICurrentUserBase
     {
+        /// <summary>The user's settings document that Init built.</summary>
+        XmlDocument Xml { get; }
         bool ReloadUser();
         bool ReloadUser(out string msg);
         bool InitIfNeeded(Guid userUid);

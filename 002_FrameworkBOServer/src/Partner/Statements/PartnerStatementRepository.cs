@@ -5,14 +5,12 @@ using System.Linq;
 using Dapper;
 using FrameworkBO.Server.Partner.Statements.ClearGage;
 using FrameworkBO.Server.Partner.Statements.Interfaces;
-using FrameworkBO.Server.Partner.Statements.StatementType;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.DB;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.BatchProcessHandlers;
 using cyviRix.FrameworkBO.Interfaces;
-using cyviRix.FrameworkBO.Models.Partner.Statements.Models;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using PartnerStatementCredentials = cyviRix.FrameworkBO.Services.Partner.Statements.Models.PartnerStatementCredentials;
@@ -29,6 +27,8 @@ using BatchProcessLogger = cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcess
 
 namespace FrameworkBO.Server.Partner.Statements
 {
+    using IClearGageIdLookup = FrameworkBO.Server.Partner.Statements.ClearGage.IClearGageIdLookup;
+
     public class PartnerStatementRepository : IPartnerStatementRepository
     {
         private readonly IAppServerDbContext appServerDbContext;

@@ -6,7 +6,7 @@ using FrameworkBO.Server.Interfaces.Partner.Statements;
 using PartnerStatementCreateStatementXmlFileResultDto = cyviRix.FrameworkBO.Services.Partner.Statements.Models.PartnerStatementCreateStatementXmlFileResultDto;
 using PartnerStatementCreationResultDto = cyviRix.FrameworkBO.Services.Partner.Statements.Models.PartnerStatementCreationResultDto;
 using PartnerStatementRequestDto = cyviRix.FrameworkBO.Services.Partner.Statements.Models.PartnerStatementRequestDto;
-using cyviRix.FrameworkBO.Services.Partner.Models.Statements.ClearGage;
+using cyviRix.FrameworkBO.Services.Partner.Statements.Models.ClearGage;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
 using cyviRix.Prm.BusinessObject;
 using BatchProcessLogger = cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging.BatchProcessLogger;

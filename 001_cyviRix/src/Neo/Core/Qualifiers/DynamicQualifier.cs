@@ -80,6 +80,17 @@ namespace Neo.Core.Qualifiers
             return Append(column + " LIKE " + Parameter((beginWildcard ? "%" : "") + parameter + (endWildcard ? "%" : "")));
         }
 
+        /// <summary>
+        /// A LIKE condition as the pharmacy searches write it. The store compares text without regard to case (as SQL Server's
+        /// default collation does), so only a case-insensitive match can be asked for.
+        /// </summary>
+        public DynamicQualifier AppendConditionLike(string column, object parameter, bool caseSensitive, bool leadingWildcard, bool trailingWildcard = true)
+        {
+            if (caseSensitive)
+                throw new NotSupportedException("AppendConditionLike: the store compares text without regard to case");
+            return AppendConditionLike(column, parameter, leadingWildcard, trailingWildcard);
+        }
+
         public DynamicQualifier AppendConditionMultiLike(string column, object[] parms, bool beginWildcard, bool endWildcard)
         {
             return Append("(" + string.Join(" OR ", parms.Select(p => column + " LIKE " + Parameter((beginWildcard ? "%" : "") + p + (endWildcard ? "%" : "")))) + ")");

@@ -2,6 +2,12 @@ namespace cyviRix.Framework.Util
 {
     public static class StringExtensions
     {
+        /// <summary>Whether value holds text under the comparison given (string.Contains with a comparison, which .NET Framework lacks).</summary>
+        public static bool Contains(this string value, string text, System.StringComparison comparisonType)
+        {
+            return value.IndexOf(text, comparisonType) >= 0;
+        }
+
         /// <summary>
         /// A text longer than maxLength is cut to its first maxLength - trailingLength characters
         /// followed by its last trailingLength characters; a shorter text or null is returned as is.

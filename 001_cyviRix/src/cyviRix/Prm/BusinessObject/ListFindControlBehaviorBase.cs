@@ -4,7 +4,7 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public abstract class ListFindControlBehaviorBase : EntityObject
+    public abstract class ListFindControlBehaviorBase : ListFindBase
     {
         public Guid AddInUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public AllowDeletes AllowDelete { get { return GetValue<AllowDeletes>(); } set { SetValue(value); } }
@@ -40,8 +40,6 @@ namespace cyviRix.Prm.BusinessObject
         public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
         public string ValidationConfig { get { return GetValue<string>(); } set { SetValue(value); } }
         public string ValidationIndicator { get { return GetValue<string>(); } set { SetValue(value); } }
-        public enum AllowDeletes { AllowDelete = 0, AllowDestroy = 1, Mergeable = 2 }
         public static class ColumnNames { public const string Id = "Id"; public const string Inactive = "Inactive"; }
-        public enum Prepopulates { All = 0, MFU = 1, MFUAlpha = 2, MFUAlphaList = 3, MFUList = 4, MFU_Alpha = 5, MRU = 6, MRUList = 7, Mfu = 8, MfuAlphaSplit = 9, Mru = 10, NONE = 11, None = 12, SelectAll = 13 }
     }
 }

@@ -4,7 +4,7 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class ListFindTable : EntityObject
+    public class ListFindTable : ListFindBase
     {
         public AllowDeletes AllowDelete { get { return GetValue<AllowDeletes>(); } set { SetValue(value); } }
         public bool AllowExport { get { return GetValue<bool>(); } set { SetValue(value); } }
@@ -33,8 +33,6 @@ namespace cyviRix.Prm.BusinessObject
         public bool ShowInListEditor { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool SizableFindDialog { get { return GetValue<bool>(); } set { SetValue(value); } }
         public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
-        public enum AllowDeletes { NoDeleting = 0 }
-        public enum Prepopulates { PrepopulateOnChange = 0 }
     }
 
     public class ListFindTableFactory : ObjectFactory<ListFindTable>

@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListPatientProgram : EntityObject
     {
-        public string Color { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int Color { get { return GetValue<int>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsUserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }

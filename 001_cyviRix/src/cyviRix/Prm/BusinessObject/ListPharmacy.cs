@@ -8,6 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Address Address { get { return Address.Of(this, GetValue<string>()); } set { SetValue(Address.XmlOf(value)); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsFaxOnly { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool MailOrderEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
         public MasterPharmacy MasterPharmacy { get { return GetRelatedObject<MasterPharmacy>("MasterPharmacyUid"); } set { SetRelatedObject("MasterPharmacyUid", value); } }
         public Guid MasterPharmacyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }

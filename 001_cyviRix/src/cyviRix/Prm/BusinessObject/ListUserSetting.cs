@@ -17,7 +17,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid CheckoutPlanTemplateUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ClinicCenterUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public UidList ClinicalNoteTypes { get { return UidList.Of(this, GetValue<string>()); } set { SetValue(UidList.XmlOf(value)); } }
-        public string DesktopAddIns { get { return GetValue<string>(); } set { SetValue(value); } }
+        public UidList DesktopAddIns { get { return UidList.Of(this, GetValue<string>()); } set { SetValue(UidList.XmlOf(value)); } }
         public string DisplayPrinterDialog { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DockingStyle { get { return GetValue<string>(); } set { SetValue(value); } }
         public UidList FHIRClientAddIns { get { return UidList.Of(this, GetValue<string>()); } set { SetValue(UidList.XmlOf(value)); } }

@@ -21,5 +21,8 @@ namespace cyviRix.Prm.BusinessObject
     public class MapItemFactory : ObjectFactory<MapItem>
     {
         public MapItemFactory(ObjectContext context) : base(context) { }
+
+        /// <summary>The item with this key under this map source; null when the key belongs to another source.</summary>
+        public MapItem FindObject(Guid mapItemUid, Guid mapSourceUid) { return FindFirst("MapItemUid = {0} and MapSourceUid = {1}", mapItemUid, mapSourceUid); }
     }
 }

@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class SuperbillAggregate : EntityObject
     {
-        public int? CurrentCarrier { get { return GetValue<int?>(); } set { SetValue(value); } }
+        public int CurrentCarrier { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
     public class SuperbillAggregateFactory : ObjectFactory<SuperbillAggregate>

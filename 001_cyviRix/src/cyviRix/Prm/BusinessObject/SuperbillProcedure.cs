@@ -39,7 +39,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsVoid { get { return GetValue<bool>(); } set { SetValue(value); } }
         public decimal PatientBalance { get { return GetValue<decimal>(); } set { SetValue(value); } }
-        public string ProcedureAllowed { get { return GetValue<string>(); } set { SetValue(value); } }
+        public decimal ProcedureAllowed { get { return GetValue<decimal>(); } set { SetValue(value); } }
         public decimal? ProcedureAllowedNull { get { return GetValue<decimal?>("ProcedureAllowed"); } set { SetValue(value, "ProcedureAllowed"); } }
         public int ProcedureCharge { get { return GetValue<int>(); } set { SetValue(value); } }
         public DateTime ProcedureServiceDateEnd { get { return GetValue<DateTime>(); } set { SetValue(value); } }

@@ -3,7 +3,6 @@ using FrameworkBO.Server.Partner.Statements.Interfaces;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.ServerLogging.BatchProcessLogging;
-using cyviRix.FrameworkBO.Services.Partner.Models.Statements;
 using Neo.Core;
 using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 

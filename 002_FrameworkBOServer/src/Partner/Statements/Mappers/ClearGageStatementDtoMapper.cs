@@ -1,6 +1,6 @@
 using AutoMapper;
 using cyviRix.FrameworkBO.Services.Partner.Statements.Models;
-using cyviRix.FrameworkBO.Services.Partner.Models.Statements.ClearGage;
+using cyviRix.FrameworkBO.Services.Partner.Statements.Models.ClearGage;
 
 namespace FrameworkBO.Server.Partner.Statements.Mappers
 {

@@ -5,5 +5,6 @@ namespace AppService.Core.Models.AddIn
     public class DynamicLaunchParameter
     {
         public Guid Id { get; set; }
+        public string Value { get; set; }
     }
 }

@@ -2,6 +2,6 @@ namespace AppService.Core.Models.Identity
 {
     public class TokenReponseDto
     {
-        public object Access_token { get; set; }
+        public string Access_token { get; set; }
     }
 }

@@ -19,7 +19,7 @@ namespace AppService.Core.Models.PatientResponsibilityEstimate
 
         public string Content { get; set; }
         public Guid EligibilityRequestUid { get; set; }
-        public DateTime EligibiltyDate { get; set; }
+        public DateTime? EligibiltyDate { get; set; }
         public PREstatus Status { get; set; }
     }
 }

@@ -17,6 +17,9 @@ namespace AppService.Frameworks.Core.Extensions
             }
         }
 
+        /// <summary>The sequence itself, or an empty one when it is null.</summary>
+        public static IEnumerable<T> GetEmptyIfNull<T>(this IEnumerable<T> items) => items ?? System.Linq.Enumerable.Empty<T>();
+
         public static TValue TryGetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default(TValue)) =>
             dictionary != null && key != null && dictionary.TryGetValue(key, out var value) ? value : defaultValue;
     }

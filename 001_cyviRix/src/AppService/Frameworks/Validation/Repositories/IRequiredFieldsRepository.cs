@@ -10,6 +10,6 @@ namespace AppService.Frameworks.Validation.Repositories
         /// </summary>
         bool CanLookupRequiredFields { get; }
 
-        bool GetRequiredField(string formName, string field, bool defaultValue);
+        bool GetRequiredField(string formName, string field, bool defaultValue = false);
     }
 }

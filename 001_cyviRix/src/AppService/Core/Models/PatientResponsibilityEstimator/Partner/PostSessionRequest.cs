@@ -5,7 +5,7 @@ namespace AppService.Core.Models.PatientResponsibilityEstimator.Partner
     public class PostSessionRequest
     {
         public string Ansi271 { get; set; }
-        public DateTime EligibilityDate { get; set; }
+        public string EligibilityDate { get; set; }
         public EmedixCredentials EmedixCredentials { get; set; }
         public string OriginUrl { get; set; }
         public PatientDetails PatientDetails { get; set; }

@@ -1,9 +1,10 @@
 namespace AppService.Core.Models.IMO.Error.Results
 {
+    /// <summary>The terminology service's resources, relative to its base address.</summary>
     public class ResourceProvider
     {
-        public object EchoResource { get; set; }
-        public object SessionsResource { get; set; }
-        public object StandaloneSessionsResource { get; set; }
+        public const string EchoResource = "api/echo";
+        public const string SessionsResource = "api/sessions";
+        public const string StandaloneSessionsResource = "api/standalone/sessions";
     }
 }

@@ -5,6 +5,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.PlatformServices.Terminolo
         ModelCategory = 1,
         CommunityFactors = 2,
         InstitutionFactors = 3,
-        NoDetails = 4
+        NoDetails = 4,
+        CategoryValue = 5
     }
 }
