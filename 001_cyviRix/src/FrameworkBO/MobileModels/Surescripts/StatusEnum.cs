@@ -19,6 +19,9 @@ namespace AppService.Core.Models.Surescripts
         Error = error,
         Unknown,
         IncomingLink,
-        Pending
+        Pending,
+        None = none,
+        Action,
+        Exception
     }
 }

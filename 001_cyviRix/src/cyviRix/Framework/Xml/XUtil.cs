@@ -36,17 +36,6 @@ namespace cyviRix.Framework.Xml
             return ConvertValue(GetAttributeValue(element, attributeName), defaultValue);
         }
 
-        /// <summary>
-        /// Sets the attribute to the value; an attribute the element doesn't have yet is added only when addIfMissing is set.
-        /// </summary>
-        public static void SetAttributeValue<T>(this XElement element, string attributeName, T value, bool addIfMissing)
-        {
-            if (element.Attribute(attributeName) != null || addIfMissing)
-            {
-                element.SetAttributeValue(attributeName, value);
-            }
-        }
-
         /// <summary>The attribute's value converted to type, or null when it is missing, empty or can't be converted.</summary>
         public static object GetAttributeValue(XElement element, Type type, string attributeName)
         {

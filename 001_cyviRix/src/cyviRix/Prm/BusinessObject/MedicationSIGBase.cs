@@ -25,7 +25,7 @@ namespace cyviRix.Prm.BusinessObject
         public string DrugName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DrugScreeningResult { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DrugWaste { get { return GetValue<string>(); } set { SetValue(value); } }
-        public DateTime EarliestFillDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string EarliestFillDate { get { return GetValue<string>(); } set { SetValue(value); } }
         public DateTime? ExpirationDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public int FDB_CLASSID { get { return GetValue<int>(); } set { SetValue(value); } }
         public int FDB_GCN_SEQNO { get { return GetValue<int>(); } set { SetValue(value); } }
@@ -105,7 +105,7 @@ namespace cyviRix.Prm.BusinessObject
         public string SupervisingProviderNPI { get { return GetValue<string>(); } set { SetValue(value); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime WrittenDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public string WrittenDate { get { return GetValue<string>(); } set { SetValue(value); } }
         public static class DatabaseMetaData { public const string AuthorCode = "AuthorCode"; public const string BrandMedicallyNecessary = "BrandMedicallyNecessary"; public const string CancelledDate = "CancelledDate"; public const string ControlledScheduleTag = "ControlledScheduleTag"; public const string CreatedDate = "CreatedDate"; public const string DispenseAsWritten = "DispenseAsWritten"; public const string EarliestFillDate = "EarliestFillDate"; public const string FDB_GCN_SEQNO = "FDB_GCN_SEQNO"; public const string FDB_MEDID = "FDB_MEDID"; public const string IsSupply = "IsSupply"; public const string MedicationSIGUid = "MedicationSIGUid"; public const string NDC = "NDC"; public const string PRNReason = "PRNReason"; public const string PRNSnomedConceptID = "PRNSnomedConceptID"; public const string PatienteRxEligibilityUid = "PatienteRxEligibilityUid"; public const string PotencyUnitCode = "PotencyUnitCode"; public const string RXNORMCode = "RXNORMCode"; public const string RXNORMQualifier = "RXNORMQualifier"; public const string RefillQuantity = "RefillQuantity"; public const string Route = "Route"; public const string RouteSnomedConceptID = "RouteSnomedConceptID"; public const string SIGQuantityUnitOfMeasure = "SIGQuantityUnitOfMeasure"; public const string Strength = "Strength"; public const string StrengthUnits = "StrengthUnits"; public const string SupervisingProviderDEA = "SupervisingProviderDEA"; public const string SupervisingProviderDirectoryUid = "SupervisingProviderDirectoryUid"; public const string SupervisingProviderNPI = "SupervisingProviderNPI"; public const string SupervisingProviderUid = "SupervisingProviderUid"; public const string WrittenDate = "WrittenDate"; }
         public int? DetailDurationNull { get { return GetValue<int?>("DetailDuration"); } set { SetValue(value, "DetailDuration"); } }
         public ListMisc DiscontinueReason { get { return GetRelatedObject<ListMisc>("DiscontinueReasonUid"); } set { SetRelatedObject("DiscontinueReasonUid", value); } }

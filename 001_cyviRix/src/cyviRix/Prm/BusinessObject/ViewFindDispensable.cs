@@ -46,7 +46,7 @@ namespace cyviRix.Prm.BusinessObject
         public const string NDCKey = "NDC";
         public string NameTypeCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public const string NameTypeCodeKey = "NameTypeCode";
-        public string RMID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int RMID { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? RMIDNull { get { return GetValue<int?>("RMID"); } set { SetValue(value, "RMID"); } }
         public string RXNORMCode { get { return GetValue<string>(); } set { SetValue(value); } }
         public const string RXNORMCodeKey = "RXNORMCode";

@@ -1,7 +1,9 @@
 namespace AppService.Core.Models.RXDisposition
 {
+    /// <summary>The savings partner's copay assistance reply: its header (the transaction id) and, on failure, the short message.</summary>
     public class CopayAssistance
     {
-        public object responseMessageBrief { get; set; }
+        public RxDispositionHeaderDTO header { get; set; }
+        public string responseMessageBrief { get; set; }
     }
 }

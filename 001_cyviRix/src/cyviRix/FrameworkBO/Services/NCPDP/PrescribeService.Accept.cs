@@ -38,6 +38,11 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             return string.Join("; ", EPrescribeWarnings(objectContext, rxRefillItem, patientUid, rxRefillItem.SubmitByUid).Where(w => !string.IsNullOrEmpty(w)));
         }
 
+        public int EPrescriptionCount(Visit vis)
+        {
+            return PrescribeUtil.EPrescriptionCount(vis);
+        }
+
         public int EPrescriptionCountWithoutReadyToPrescribe(Visit vis)
         {
             return PrescribeUtil.EPrescriptionCountWithoutReadyToPrescribe(vis);

@@ -71,9 +71,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
             DateTime? insuranceExpirationDate)
         {
             _clientRuntimeContext = clientRuntimeContext;
-            // The cast assumes the client context is a PRMServerPairContext; any other context
-            // type throws InvalidCastException here.
-            _serverContext = ((PRMServerPairContext)clientRuntimeContext).Server;
+            _serverContext = clientRuntimeContext.Server;
             _relVisitMedication = relVisitMedication;
             _insuranceExpirationDate = insuranceExpirationDate;
             _customerNumber = customerNumber;

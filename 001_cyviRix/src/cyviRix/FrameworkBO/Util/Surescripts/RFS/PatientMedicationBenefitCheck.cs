@@ -2,29 +2,17 @@
 using AppService.Core.Models.Surescripts;
 using AppService.Core.Models.Surescripts.Medication;
 using AppService.Core.Models.Surescripts.PMBC;
-using cyviRix.FrameworkBO.Data.EntityUtil;
 using cyviRix.Framework.Context;
-using cyviRix.FrameworkBO.Data.List;
-using cyviRix.FrameworkBO.Data.Entities;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.TobaccoCessation;
-using cyviRix.Prm.Common;
-using cyviRix.Utility;
-using cyviRix.Utility.Exceptions;
-using cyviRix.Utility.Util;
-using cyviRix.Utility.XML.Serialization;
 using Neo.Core;
 using Newtonsoft.Json;
-using Surescripts.Mapping;
 using Surescripts.RFS;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
-using cyviRix.FrameworkBO.Properties;
-using cyviRix.FrameworkBO.Data.ListBuilder;
 #endregion cyviRix Namespaces
 
 namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
@@ -99,6 +87,27 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
         }
         #endregion Common
 
+
+        /// <summary>
+        /// Asks the clearinghouse for the patient's pricing and coverage of the medication the options describe and
+        /// reads its benefit response into Response (completed); a failure leaves Response in error.
+        /// </summary>
+        public PatientMedicationBenefitCheck(PRMServerContext serverContext, ObjectContext context, OptionsDto optionsDto, cyviRix.FrameworkBO.Util.INorsaviaClientUtil norsaviaClientUtil)
+        {
+            Response = new ResponseDto { Status = StatusEnum.processing };
+            try
+            {
+                ListPharmacy pharmacy = optionsDto.PharmacyUid.HasValue ? new ListPharmacyFactory(context).FindObject(optionsDto.PharmacyUid.Value) : null;
+                MessageType reply = SendBenefitRequest(serverContext, norsaviaClientUtil, _RequestType, _RequestAction, optionsDto);
+                Response.ResponseID = reply?.Header?.MessageID;
+                SetFormularyDetails(context, optionsDto, Response, reply?.Body?.Item as BenefitResponse, pharmacy, pharmacy?.MasterPharmacy?.PharmacyID);
+                Response.Status = StatusEnum.completed;
+            }
+            catch (Exception)
+            {
+                Response.Status = StatusEnum.error;
+            }
+        }
 
         #region Deserialize Response
         /// <summary>

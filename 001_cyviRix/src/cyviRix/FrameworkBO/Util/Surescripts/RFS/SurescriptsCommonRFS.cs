@@ -1,6 +1,5 @@
 using AppService.Core.Models.Surescripts;
 using cyviRix.Framework;
-using cyviRix.Framework.Application;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.CommonMappers;
 using cyviRix.Prm.BusinessObject;
@@ -23,7 +22,6 @@ using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Xml.XPath;
 using System.Xml.Serialization;
-using Surescripts.Net;
 using Surescripts.RFS;
 using AppService.Core.Models.Common;
 using AppService.Core.Models.Surescripts.Medication;
@@ -124,6 +122,83 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 		/// when nothing changed, Action when something changed and a required value is empty, and
 		/// Info for any other change.
 		/// </summary>
+		/// <summary>The value a coverage field had when it was last read, and whether the request needs it.</summary>
+		public class CheckChangeParameters
+		{
+			public string Value { get; set; }
+			public bool Required { get; set; }
+		}
+
+		/// <summary>
+		/// Reads the fields the feature's XML names (Field elements: Description, Property as a dotted path from the
+		/// visit medication, Required) and compares them with <paramref name="fields"/>, which then holds the values
+		/// read. validParameters gets each value that is set, by description and property. Returns insufficient when
+		/// a required value is missing, unchanged when every value is as before, otherwise processing.
+		/// </summary>
+		internal static StatusEnum CheckChanges(RelVisitMedication relVisitMedication, XDocument listProductParameterXML, string requiredFieldsPath,
+			Dictionary<Tuple<string, string>, string> validParameters, ref Dictionary<string, CheckChangeParameters> fields)
+		{
+			bool changed = false;
+			bool missingRequired = false;
+			var requiredFields = listProductParameterXML == null ? new XElement[] { } : listProductParameterXML.XPathSelectElements(requiredFieldsPath);
+			foreach (var requiredField in requiredFields)
+			{
+				string desc = requiredField.GetAttributeValue<string>("Description", string.Empty);
+				string prop = requiredField.GetAttributeValue<string>("Property", string.Empty);
+				bool required = requiredField.GetAttributeValue<bool>("Required", false);
+				if (string.IsNullOrEmpty(prop))
+				{
+					continue;
+				}
+				object value = relVisitMedication;
+				foreach (string part in prop.Split('.'))
+				{
+					value = value?.GetType().GetProperty(part)?.GetValue(value);
+				}
+				string val = value == null ? string.Empty : Convert.ToString(value, CultureInfo.InvariantCulture);
+				if (string.IsNullOrEmpty(val))
+				{
+					missingRequired |= required;
+				}
+				else
+				{
+					validParameters[Tuple.Create(desc, prop)] = val;
+				}
+				CheckChangeParameters previous;
+				if (!fields.TryGetValue(desc, out previous) || previous.Value != val)
+				{
+					changed = true;
+				}
+				fields[desc] = new CheckChangeParameters { Value = val, Required = required };
+			}
+			if (missingRequired)
+			{
+				return StatusEnum.insufficient;
+			}
+			return changed ? StatusEnum.processing : StatusEnum.unchanged;
+		}
+
+		/// <summary>
+		/// Sends a benefit request to the clearinghouse through the integration hub (the hub's request form: the
+		/// action, a request id and the options as its contents) and reads the SCRIPT message it answers with.
+		/// </summary>
+		protected static MessageType SendBenefitRequest(cyviRix.Framework.Context.PRMServerContext serverContext, INorsaviaClientUtil norsaviaClientUtil, string requestType, string requestAction, object options)
+		{
+			XDocument request = NorsaviaClientUtil.CreateEmptyRequest();
+			request.Root.Element("action").Value = requestAction;
+			request.Root.Element("RequestId").Value = Guid.NewGuid().ToString("N");
+			var serializer = new XmlSerializer(options.GetType());
+			var contents = new XDocument();
+			using (var writer = contents.CreateWriter())
+			{
+				serializer.Serialize(writer, options);
+			}
+			request.Root.Element("contents").Add(contents.Root);
+			string reply = (norsaviaClientUtil ?? new NorsaviaClientUtil()).SendSyncNorsaviaMessage(serverContext, requestType, request.ToString());
+			XElement message = XDocument.Parse(reply).Descendants().FirstOrDefault(e => e.Name.LocalName == "Message");
+			return message == null ? null : XElementObjectSerializer.FromXmlString<MessageType>(message.ToString());
+		}
+
 		internal static StatusEnum CheckChanges(XDocument doc, XDocument listProductParameterXML, string requiredFieldsPath, string previousParameters, out string parameters)
 		{
 			bool defChange = false;

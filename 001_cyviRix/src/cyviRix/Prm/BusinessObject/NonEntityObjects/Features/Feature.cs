@@ -11,11 +11,13 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.Features
     {
         public bool IsEnabled { get; private set; }
         public string XMLValue { get; private set; }
+        /// <summary>The parameter's number, where the feature takes one (null when it is unset).</summary>
+        public int? IntegerValue { get; private set; }
 
         public static T Get(ObjectContext context)
         {
             ListProductParameter parameter = new ListProductParameterFactory(context).FindFirst("ParameterName = {0}", typeof(T).Name);
-            return parameter == null ? null : new T { IsEnabled = parameter.BoolValue, XMLValue = parameter.XMLValue };
+            return parameter == null ? null : new T { IsEnabled = parameter.BoolValue, XMLValue = parameter.XMLValue, IntegerValue = parameter.IsDBNullValue("IntegerValue") ? (int?)null : parameter.IntegerValue };
         }
     }
 }
