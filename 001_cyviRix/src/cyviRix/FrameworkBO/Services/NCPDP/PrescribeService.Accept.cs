@@ -38,6 +38,11 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             return string.Join("; ", EPrescribeWarnings(objectContext, rxRefillItem, patientUid, rxRefillItem.SubmitByUid).Where(w => !string.IsNullOrEmpty(w)));
         }
 
+        public int PrescriptionCount(Visit vis)
+        {
+            return PrescribeUtil.PrescriptionCount(vis);
+        }
+
         public int EPrescriptionCount(Visit vis)
         {
             return PrescribeUtil.EPrescriptionCount(vis);
