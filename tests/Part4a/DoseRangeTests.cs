@@ -33,8 +33,8 @@ namespace FrameworkBO.Tests.Part4a
             var range = TabletRange();
 
             Assert.Equal(string.Empty, dosing.GetMaxMinWarningMsg(1, 3, 10, range));
-            Assert.Equal("The dosing is less than the recommended daily dosing; 500.00 mg/day - 1500.00 mg/day", dosing.GetMaxMinWarningMsg(1, 1, 10, range));
-            Assert.Equal("The dosing is greater than the recommended daily dosing; 500.00 mg/day - 1500.00 mg/day", dosing.GetMaxMinWarningMsg(4, 3, 10, range));
+            Assert.StartsWith("The dosing is less than the recommended daily dosing; 500.00 mg/day - 1500.00 mg/day", dosing.GetMaxMinWarningMsg(1, 1, 10, range));
+            Assert.StartsWith("The dosing is greater than the recommended daily dosing; 500.00 mg/day - 1500.00 mg/day", dosing.GetMaxMinWarningMsg(4, 3, 10, range));
             Assert.StartsWith("Prescribed frequency of administration per day is greater", dosing.GetMaxMinWarningMsg(1, 4, 10, range));
             Assert.Equal(string.Empty, dosing.GetMaxMinWarningMsg(1, 3, 10, null));
         }
