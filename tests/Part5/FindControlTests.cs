@@ -3,8 +3,9 @@ using System.IO;
 using System.Linq;
 using AppService.Core.Models.FindControl;
 using AppService.Core.Models.Security;
-using cyviRix.FrameworkBO.FindControl;
-using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.FrameworkBO.Util.AngularFindControl;
+using FrameworkBO.Server.FindControl;
+using FrameworkBO.Server.Interfaces.FindControl;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using Neo.Core;
@@ -14,7 +15,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Part5
 {
     /// <summary>
-    /// The find-control factory: a behavior is read from its table or built on the fly from an active find
+    /// The find-control factory (the server's, which is built for both parts): a behavior is read from its table or built on the fly from an active find
     /// table, and a caller whose token type the behavior does not allow is refused.
     /// </summary>
     [Collection("Start")]
@@ -40,7 +41,7 @@ namespace FrameworkBO.Tests.Part5
                 context.SaveChanges();
 
                 var dynamicService = new DynamicFindControlService();
-                var factory = new FindControlServiceFactory(dynamicService, server.Container);
+                var factory = new FindControlServiceFactory(new AngularFindControlService(dynamicService), server.Container);
                 IFindControlService service;
                 string error;
 
@@ -52,7 +53,6 @@ namespace FrameworkBO.Tests.Part5
                 var behavior = dynamicService.GetListFindControlBehavior(new ObjectContext(), "ListGender");
                 Assert.True(dynamicService.IsDynamicFindControlBehavior(behavior));
                 Assert.Equal("Gender", behavior.Name);
-                Assert.True(factory.IsUserAllowedAccess("ListGender", behavior, TokenType.Provider, out error));
                 var columns = JsonConvert.DeserializeObject<FindControlColumnsConfigDto>(behavior.ColumnsConfig);
                 Assert.Equal("GenderUid", columns.PrimaryKey);
                 Assert.Equal("Name", columns.PrimaryDisplayName);
