@@ -50,9 +50,16 @@ namespace cyviRix.Framework.NeoWrapper
             return XmlDocument;
         }
 
-        /// <summary>A copy of the rules without the tables that have no entity class.</summary>
+        /// <summary>
+        /// A copy of the rules without the tables that have no entity class; the rules of the running server's
+        /// database are read first when none are loaded.
+        /// </summary>
         public static XmlDocument GetConfigXmlWithEntityMapValidation()
         {
+            if (XmlDocument == null && cyviRix.Framework.Context.ServerRuntimeContext.CurrentRuntimeContext?.DBConnection != null)
+            {
+                LoadReplicationConfig(cyviRix.Framework.Context.ServerRuntimeContext.CurrentRuntimeContext.DBConnection, false);
+            }
             var document = (XmlDocument)XmlDocument.Clone();
             foreach (XmlElement table in document.SelectNodes("//tables/table").Cast<XmlElement>().ToList())
             {

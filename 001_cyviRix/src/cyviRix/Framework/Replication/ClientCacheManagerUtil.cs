@@ -19,12 +19,11 @@ namespace cyviRix.Framework.Replication
     public static class ClientCacheManagerUtil
     {
         /// <summary>
-        /// These lists must be set before any method that joins on them runs. A null list passed to
-        /// Join throws ArgumentNullException.
+        /// The operations the methods below join the change values on.
         /// </summary>
-        public static List<ChangeValueOperations> _InsertUpdateChangeValueOperations;
-        public static List<ChangeValueOperations> _DeleteChangeValueOperations;
-        public static List<ChangeValueOperations> _AllChangeValueOperations;
+        public static List<ChangeValueOperations> _InsertUpdateChangeValueOperations = new List<ChangeValueOperations> { ChangeValueOperations.Insert, ChangeValueOperations.Update };
+        public static List<ChangeValueOperations> _DeleteChangeValueOperations = new List<ChangeValueOperations> { ChangeValueOperations.Delete };
+        public static List<ChangeValueOperations> _AllChangeValueOperations = new List<ChangeValueOperations> { ChangeValueOperations.Insert, ChangeValueOperations.Update, ChangeValueOperations.Delete };
 
         // definition	: ICacheTableValues
         public static ICacheTableValues GetICacheTableValues(string tableName, List<ICacheTableValues> ctvsResults)

@@ -76,6 +76,20 @@ namespace cyviRix.Framework.Replication
         private const string _replicationSchedulerTask = "Replication Scheduler task";
         protected static Hashtable _schedulers = Hashtable.Synchronized(new Hashtable());
 
+        /// <summary>
+        /// Sets a scheduler going, as a background service task, for each cache database the server replicates with
+        /// (runtime.ReplicationClients: the server is their replication server, or runs them as a client); returns
+        /// how many were started, 0 when the server is neither.
+        /// </summary>
+        public static int StartSchedulers(ServerRuntimeContext runtime, ServiceTaskManager taskManager)
+        {
+            foreach (PRMServerPairContext servers in runtime.ReplicationClients)
+            {
+                taskManager.StartServerAsyncTask(new ReplicationScheduler(), null, true, new IContext[] { servers }, Environment.MachineName);
+            }
+            return runtime.ReplicationClients.Count;
+        }
+
         public static void ForceReplicationNow(DBContext cacheDB)
         {
             // The key must be built the same way as in Start (lower-cased connect string), or a
