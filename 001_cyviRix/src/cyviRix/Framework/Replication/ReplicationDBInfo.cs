@@ -30,10 +30,16 @@ namespace cyviRix.Framework.Replication
             return DefaultEntityMapFactory.SharedInstance.GetMap(table);
         }
 
-        /// <summary>Every entity map of the data model.</summary>
-        private static IEnumerable<IEntityMap> AllMaps()
+        private static readonly Lazy<bool> _mapsRegistered = new Lazy<bool>(() =>
         {
             DefaultEntityMapFactory.Register();
+            return true;
+        });
+
+        /// <summary>Every entity map of the data model (all entity classes are mapped on first use).</summary>
+        private static IEnumerable<IEntityMap> AllMaps()
+        {
+            _mapsRegistered.Value.GetHashCode();
             return DefaultEntityMapFactory.SharedInstance.GetAllMaps().Where(m => !m.IsView);
         }
 
@@ -60,20 +66,28 @@ namespace cyviRix.Framework.Replication
             GetForeignKeysToMe(tableName, fkTables, fkColumns, false);
         }
 
+        /// <summary>
+        /// The tables and columns that point at the table: the to-one relations other entities declare to it, and the
+        /// to-many and inverse relations it declares itself.
+        /// </summary>
         public void GetForeignKeysToMe(string tableName, List<string> fkTables, List<string> fkColumns, bool checkBrokenRelations)
         {
-            foreach (IEntityMap map in AllMaps().OrderBy(m => m.TableName))
+            IEntityMap me = Map(tableName);
+            var pointing = AllMaps().SelectMany(map => ForeignKeys(map).Where(f => string.Equals(f.Item2, tableName, StringComparison.OrdinalIgnoreCase))
+                    .Select(f => Tuple.Create(map, f.Item1)))
+                .Concat(me.Relations.Select(me.GetRelationInfo).Where(r => r != null && (r.Kind == RelationKind.ToMany || r.Kind == RelationKind.InverseToOne))
+                    .Select(r => Tuple.Create(r.RelatedMap, r.ForeignKeyColumn)))
+                .GroupBy(p => p.Item1.TableName + "." + p.Item2).Select(g => g.First())
+                .OrderBy(p => p.Item1.TableName).ThenBy(p => p.Item2);
+            foreach (var fk in pointing)
             {
-                foreach (var fk in ForeignKeys(map).Where(f => string.Equals(f.Item2, tableName, StringComparison.OrdinalIgnoreCase)))
+                // A broken relation is one whose column the referencing table no longer holds.
+                if (checkBrokenRelations && !fk.Item1.HasColumn(fk.Item2))
                 {
-                    // A broken relation is one whose column the referencing table no longer holds.
-                    if (checkBrokenRelations && !map.HasColumn(fk.Item1))
-                    {
-                        continue;
-                    }
-                    fkTables.Add(map.TableName);
-                    fkColumns.Add(fk.Item1);
+                    continue;
                 }
+                fkTables.Add(fk.Item1.TableName);
+                fkColumns.Add(fk.Item2);
             }
         }
 
