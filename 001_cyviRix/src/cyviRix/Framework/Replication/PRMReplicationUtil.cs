@@ -184,7 +184,12 @@ namespace cyviRix.Framework.Replication
                 return false;
             }
             Dictionary<string, int> adminTables = AdminTables(dbContext, cacheMachineUid);
-            return adminTables.Count > 0 ? adminTables.ContainsKey(tableName) : !DBInfo.NonAdminTables.Contains(tableName) && IsTableReplicable(tableName);
+            if (adminTables.Count > 0)
+            {
+                return adminTables.ContainsKey(tableName);
+            }
+            XmlElement table = DBInfo.RuleConfigDocument.SelectSingleNode(string.Format(ReplicationConstants._selectTableByName_XPATH, tableName)) as XmlElement;
+            return table != null && ToBool(table.GetAttribute(ReplicationConstants._EMRAdminTableAttributeTag));
         }
 
         /// <summary>
