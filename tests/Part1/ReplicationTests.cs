@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using ApplicationServer.Interfaces;
 using cyviRix.Framework.Context;
+using cyviRix.Framework.NeoWrapper;
 using cyviRix.Framework.Replication;
 using cyviRix.FrameworkBO.Replication;
 using cyviRix.Prm.BusinessObject;
@@ -69,6 +70,42 @@ namespace FrameworkBO.Tests.Part1
                 Assert.Equal("Urgent", factory.FindObject(changed.MessageUrgencyUid).Name);
                 Assert.Equal("Stat", factory.FindObject(added).Name);
                 Assert.Null(factory.FindObject(deleted.MessageUrgencyUid));
+            }
+        }
+
+        // A table whose rule says EnsureExternalID gets, on the master, the next external id for each uploaded row that has
+        // none (one above the highest it holds), and the master answers which ids it gave.
+        [Fact]
+        public void UploadedRowsWithoutExternalIdGetTheNextOne()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                ReplicationSettings rules = new ReplicationSettingsFactory(context).CreateObject();
+                rules.Name = ReplicationRuleConfig.SettingName;
+                rules.XMLValue = "<tables><table name=\"ListMessageUrgency\" EnsureExternalID=\"DisplayOrder\" /></tables>";
+                new ListMessageUrgencyFactory(context).CreateObject().DisplayOrder = 41;
+                context.SaveChanges();
+                ReplicationRuleConfig.LoadReplicationConfig(Database, true);
+                Guid added = Guid.NewGuid();
+                var row = Row(ChangeValueOperations.Insert, added, "Stat");
+                row.Values[ReplicationConfigUtil.GetPropertyOrdinal("ListMessageUrgency", "DisplayOrder")] = null;
+                var table = new ClientCacheManager.CacheTableValues("ListMessageUrgency", false, true, false);
+                table.Values.Add(row);
+                var rows = new List<ICacheTableValues> { table };
+                string externalIdXML;
+
+                using (var utilities = new ReplicationUtilities())
+                {
+                    Assert.True(utilities.PopulateExternalIDs(Database, "CACHE-1", ref rows, out externalIdXML));
+                }
+
+                Assert.Equal(42, row.Values[ReplicationConfigUtil.GetPropertyOrdinal("ListMessageUrgency", "DisplayOrder")]);
+                Assert.Contains("primaryKeyValue=\"" + added + "\"", externalIdXML);
+                Assert.Contains("externalIdValue=\"42\"", externalIdXML);
+                rules.Delete();
+                context.SaveChanges();
+                ReplicationRuleConfig.LoadReplicationConfig(Database, true);
             }
         }
 
