@@ -1,12 +1,21 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using AppService.Frameworks.Core.Dependencies;
+using ApplicationServer.Interfaces;
 using cyviRix.Framework.Context;
+using cyviRix.Framework.CustomAttributes;
+using cyviRix.Framework.Interfaces;
+using cyviRix.Framework.Service;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.FrameworkBO.Util.DependencyResolver;
+using FrameworkBO.Server;
+using FrameworkBO.WebServices;
 using Neo.Core;
 using StructureMap;
 using Stubs.SqlServer;
@@ -40,6 +49,10 @@ namespace FrameworkBO.Host
         public ServerRuntimeContext RuntimeContext { get; private set; }
         public IContainer Container { get; private set; }
 
+        private readonly ServiceTaskManager taskManager = new ServiceTaskManager();
+        private readonly List<Guid> serviceTasks = new List<Guid>();
+        private readonly List<IStartupTask> startupTasks = new List<IStartupTask>();
+
         public static ServerHost Start(TextWriter log)
         {
             var server = new ServerHost { DataStore = new InMemoryDataStore() };
@@ -53,23 +66,79 @@ namespace FrameworkBO.Host
             DefaultServerSetup.Initialize(server.RuntimeContext);
             log.WriteLine("Server setup: SQL library, entity maps, AutoMapper profiles.");
 
-            // The registries keep the two task factories out of their scan; the start registers them.
+            // The product's registries in the server's order; they keep the two task factories out of their scan, the
+            // start registers them.
             server.Container = new Container(c =>
             {
+                c.AddRegistry<global::FrameworkBO.FrameworkBORegistry>();
+                c.AddRegistry<FrameworkBOServerRegistry>();
                 c.For<IStartupTaskFactory>().Use<StartupTaskFactory>();
                 c.For<IPersistentServiceTaskFactory>().Use<PersistentServiceTaskFactory>();
             });
             AppServerCompositionRoot.ServerContainer = server.Container;
             DependencyService.Container = server.Container;
             DependencyInjectionCreator.Container = server.Container;
-            log.WriteLine("Container: StructureMap.");
+            log.WriteLine("Container: StructureMap with the registries FrameworkBO and FrameworkBO.Server.");
 
+            server.StartTasks(log);
             log.WriteLine("FrameworkBO server started.");
             return server;
         }
 
+        /// <summary>
+        /// Sets going what the server runs by itself: each class marked [DependencyInjectionPersistentServiceTask]
+        /// (RegistrationStartupTask first), created by the container and run by the task manager with the server's
+        /// database as its context, then each startup task (IStartupTask).
+        /// </summary>
+        private void StartTasks(TextWriter log)
+        {
+            Type[] types = typeof(RegistrationStartupTask).Assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract).ToArray();
+
+            var persistentTaskFactory = Container.GetInstance<IPersistentServiceTaskFactory>();
+            foreach (Type type in types.Where(t => t.IsDefined(typeof(DependencyInjectionPersistentServiceTaskAttribute), false)).OrderBy(t => t != typeof(RegistrationStartupTask)))
+            {
+                IServiceTask task = persistentTaskFactory.CreatePersistentServiceTask(type);
+                serviceTasks.Add(taskManager.StartServerAsyncTask(task, null, false, new cyviRix.Framework.Interfaces.IContext[] { RuntimeContext.DBConnection }, Environment.MachineName));
+                log.WriteLine("Service task started: " + type.FullName);
+            }
+
+            var startupTaskFactory = Container.GetInstance<IStartupTaskFactory>();
+            foreach (Type type in types.Where(t => typeof(IStartupTask).IsAssignableFrom(t)))
+            {
+                IStartupTask task = startupTaskFactory.CreateStartupTask(type);
+                try
+                {
+                    task.Startup(Logging.MyAppLogger);
+                    startupTasks.Add(task);
+                    log.WriteLine("Startup task started: " + type.FullName);
+                }
+                catch (Exception ex)
+                {
+                    log.WriteLine("Startup task " + type.FullName + " failed: " + ex.Message);
+                }
+            }
+        }
+
         public void Dispose()
         {
+            foreach (IStartupTask task in startupTasks)
+            {
+                task.Stop();
+            }
+            foreach (Guid id in serviceTasks)
+            {
+                try
+                {
+                    taskManager.Cancel(id);
+                }
+                catch (NullReferenceException)
+                {
+                    // RegistrationStartupTask's Cancel throws before its Start has made its wait event; the cancel
+                    // flag is set all the same, so its loop never begins.
+                }
+            }
+            Task.WaitAll(serviceTasks.Select(id => ServiceTaskManager.GetAsyncTask(id).Task).ToArray(), TimeSpan.FromSeconds(30));
+            serviceTasks.ForEach(taskManager.Dispose);
             Container.Dispose();
             AutoMapper.Mapper.Reset(); // the static mapper is set up once per start
             ServerRuntimeContext.CurrentRuntimeContext = null;

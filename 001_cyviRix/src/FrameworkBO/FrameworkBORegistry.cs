@@ -16,6 +16,7 @@ using cyviRix.FrameworkBO.Services.Notifications.PersonNotification.Interfaces;
 using cyviRix.FrameworkBO.Services.Partner.Statements.Interfaces;
 using cyviRix.FrameworkBO.Util.RxFDB;
 using cyviRix.FrameworkBO.Util.ServiceUtils;
+using cyviRix.FrameworkBO.Interfaces.Util.ServiceUtils; // IServiceInstanceCollectionWithStringId<>: the built copy (the one in Util.ServiceUtils is out for good)
 using StructureMap;
 using StructureMap.Configuration.DSL;
 using StructureMap.Graph;
