@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using cyviRix.Prm.BusinessObject;
+using cyviRix.Prm.BusinessObject.NonEntityObjects.History.CarePlan;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.ProblemDiagnosis;
 using FrameworkBO.Host;
@@ -90,6 +91,29 @@ namespace FrameworkBO.Tests.Neo
                 Assert.Single(reader.GetCurrentListWithFilter(filter, FirstVisitDate));
                 Assert.Empty(reader.GetCurrentListWithFilter(filter, SecondVisitDate));
                 Assert.Equal("entered in error", deleted.Notes);
+            }
+        }
+
+        [Fact]
+        public void AGoalChangedOnALaterDateKeepsItsEarlierVersionAndAnUnchangedValueAddsNone()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            {
+                var context = new ObjectContext();
+                Guid carePlanUid = Guid.NewGuid();
+                PatientCP_GoalHistory goal = new GoalHistoryUtility(carePlanUid, "PatientCP_CarePlanUid", FirstVisitDate, context).AddGoal("Walk daily", Guid.Empty);
+                context.SaveChanges();
+
+                var later = new GoalHistoryUtility(carePlanUid, "PatientCP_CarePlanUid", SecondVisitDate, context);
+                Assert.False(later.CanModifyHistory(goal));
+                Assert.Same(goal, later.UpdateName(goal, "Walk daily"));
+                PatientCP_GoalHistory renamed = later.UpdateName(goal, "Walk 30 minutes daily");
+                context.SaveChanges();
+
+                var group = later.GetGroupHistoryList(goal.GroupingUid, SecondVisitDate);
+                Assert.Equal(2, group.Count);
+                Assert.Same(renamed, later.GetCurrentFromList(group, SecondVisitDate));
+                Assert.Same(goal, later.GetCurrentFromList(group, SecondVisitDate.AddDays(-1)));
             }
         }
 

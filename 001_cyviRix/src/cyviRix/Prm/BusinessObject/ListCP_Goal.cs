@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public string GoalValue { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid? ObservationItemUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
         public int Operator { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string Value1 { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string Value2 { get { return GetValue<string>(); } set { SetValue(value); } }
+        public double Value1 { get { return GetValue<double>(); } set { SetValue(value); } }
+        public double Value2 { get { return GetValue<double>(); } set { SetValue(value); } }
     }
 }

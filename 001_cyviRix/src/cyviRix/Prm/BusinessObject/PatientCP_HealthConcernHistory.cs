@@ -13,11 +13,15 @@ namespace cyviRix.Prm.BusinessObject
         public ListCP_HealthConcern CP_HealthConcern { get { return GetRelatedObject<ListCP_HealthConcern>("CP_HealthConcernUid"); } set { SetRelatedObject("CP_HealthConcernUid", value); } }
         public Guid CP_HealthConcernUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListDisease Disease { get { return GetRelatedObject<ListDisease>("DiseaseUid"); } set { SetRelatedObject("DiseaseUid", value); } }
+        public string Concern { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid DiseaseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime? InactiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public bool IsCurrentHistoryRow { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsRisk { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public PatientCP_CarePlan PatientCP_CarePlan { get { return GetRelatedObject<PatientCP_CarePlan>("PatientCP_CarePlanUid"); } set { SetRelatedObject("PatientCP_CarePlanUid", value); } }
         public Guid PatientCP_CarePlanUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListQuestion Question { get { return GetRelatedObject<ListQuestion>("QuestionUid"); } set { SetRelatedObject("QuestionUid", value); } }
@@ -26,6 +30,7 @@ namespace cyviRix.Prm.BusinessObject
         public IEntityObjectList<RelPatientCP_HealthConcern_PatientHistory> RelPatientCP_HealthConcern_PatientHistoryPatientCP_HealthConcernHistory { get { return GetRelatedObjects<RelPatientCP_HealthConcern_PatientHistory>("PatientCP_HealthConcernHistoryUid"); } }
         public IEntityObjectList<RelPatientCP_Goal_PatientCP_HealthConcern> RelPatientCP_Goal_PatientCP_HealthConcernPatientCP_HealthConcernHistory { get { return GetRelatedObjects<RelPatientCP_Goal_PatientCP_HealthConcern>("PatientCP_HealthConcernHistoryUid"); } }
         public IEntityObjectList<RelPatientCP_HealthConcern_PatientProblemDiagnosis> RelPatientCP_HealthConcern_PatientProblemDiagnosisPatientCP_HealthConcernHistory { get { return GetRelatedObjects<RelPatientCP_HealthConcern_PatientProblemDiagnosis>("PatientCP_HealthConcernHistoryUid"); } }
+        public Guid StatusUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

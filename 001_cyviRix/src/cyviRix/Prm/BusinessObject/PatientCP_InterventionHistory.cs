@@ -9,8 +9,10 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PatientCP_InterventionHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime ActiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime CompletedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public TimeFrame CompletedTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public string Description { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime? InactiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public bool IsCurrentHistoryRow { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

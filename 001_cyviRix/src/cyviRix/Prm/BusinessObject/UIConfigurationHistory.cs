@@ -8,6 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid GroupingUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool IsPublished { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int Sequence { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid UIConfigurationDataTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string UIConfigurationHistoryData { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid UIConfigurationHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

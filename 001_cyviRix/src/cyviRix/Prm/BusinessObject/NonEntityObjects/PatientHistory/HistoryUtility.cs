@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
+using AppService.Core.Models.Common;
 using Neo.Core;
 using Neo.Core.Qualifiers;
 
@@ -89,6 +92,128 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory
             }
             Stamp(changed);
             return changed;
+        }
+
+        /// <summary>
+        /// The frame's properties for a time frame of the list (the default one when none is chosen) and the value
+        /// entered: its name, the text shown ("3 Years ago") and the date it stands for (the birth date for the birth
+        /// frame, else the value when it is a date).
+        /// </summary>
+        public TimespanControlProperties CreateTimespanControlProperties(Guid timeFrameUid, string value, NeoDate birthDate)
+        {
+            ListTimeFrame listTimeFrame = new ListTimeFrameFactory(objectContext).FindObject(timeFrameUid != Guid.Empty ? timeFrameUid : SystemGuid.TimeFrame_Default);
+            var properties = new TimespanControlProperties { TimeFrameUid = listTimeFrame != null ? listTimeFrame.TimeFrameUid : timeFrameUid, Value = value };
+            properties.EditText = listTimeFrame?.Name;
+            properties.ResultText = string.IsNullOrEmpty(value) ? properties.EditText : string.IsNullOrEmpty(properties.EditText) ? value : value + " " + properties.EditText;
+            DateTime date;
+            properties.CalculatedDateTime = properties.TimeFrameUid == SystemGuid.TimeFrame_Birth ? birthDate?.ToNullable()
+                : DateTime.TryParse(value, out date) ? date : (DateTime?)null;
+            return properties;
+        }
+
+        /// <summary>Sets a value on the row that holds the change; an unchanged value (null and empty text alike) leaves the row as it is.</summary>
+        protected T Update<TValue>(T row, Func<T, TValue> get, Action<T, TValue> set, TValue value)
+        {
+            TValue current = get(row);
+            if (EqualityComparer<TValue>.Default.Equals(current, value)
+                || (typeof(TValue) == typeof(string) && string.IsNullOrEmpty(current as string) && string.IsNullOrEmpty(value as string)))
+            {
+                return row;
+            }
+            T changed = RowToChange(row);
+            set(changed, value);
+            return changed;
+        }
+
+        /// <summary>Writes a time frame when its frame or value differ from the row's.</summary>
+        protected T UpdateTimeFrame(T row, Func<T, TimeFrame> frame, TimespanControlProperties properties)
+        {
+            TimeFrame current = frame(row);
+            if (current.TimeFrameUid == properties.TimeFrameUid && (current.Value ?? "") == (properties.Value ?? ""))
+            {
+                return row;
+            }
+            T changed = RowToChange(row);
+            TimeFrame timeFrame = frame(changed);
+            timeFrame.TimeFrameUid = properties.TimeFrameUid;
+            timeFrame.Value = string.IsNullOrEmpty(properties.Value) ? null : properties.Value;
+            timeFrame.Answer = properties.ResultText;
+            timeFrame.FuzzyDate = properties.CalculatedDateTime;
+            return changed;
+        }
+
+        /// <summary>
+        /// Makes the links of a row (relation rows whose <paramref name="rowKey"/> is the row's key) point at exactly
+        /// the targets given: missing links are added, others deleted. Tells whether anything changed.
+        /// </summary>
+        protected bool SetLinks<TLink>(T row, string rowKey, string targetKey, IEnumerable<Guid> targets) where TLink : class, IEntityObject
+        {
+            Guid key = (Guid)row.Row[row.Row.Table.PrimaryKey[0].ColumnName];
+            List<TLink> links = objectContext.GetObjects<TLink>(new FetchSpecification(typeof(TLink)) { Qualifier = Qualifier.Format(rowKey + " = {0}", key) }).Cast<TLink>().ToList();
+            List<Guid> wanted = targets.Distinct().ToList();
+            bool changed = false;
+            foreach (TLink link in links.Where(l => !wanted.Contains((Guid)l.Row[targetKey])))
+            {
+                link.Delete();
+                changed = true;
+            }
+            foreach (Guid target in wanted.Where(t => !links.Any(l => (Guid)l.Row[targetKey] == t)))
+            {
+                IEntityObject link = objectContext.CreateObject(typeof(TLink));
+                link.Row[rowKey] = key;
+                link.Row[targetKey] = target;
+                changed = true;
+            }
+            return changed;
+        }
+
+        /// <summary>The current row of each group given (of the history entity <typeparamref name="TOther"/>), by its key.</summary>
+        protected IEnumerable<Guid> CurrentRowKeys<TOther>(IEnumerable<Guid> groupingUids) where TOther : class, IEntityObject
+        {
+            foreach (Guid groupingUid in groupingUids.Distinct())
+            {
+                var group = objectContext.GetObjects<TOther>(new FetchSpecification(typeof(TOther)) { Qualifier = Qualifier.Format("GroupingUid = {0}", groupingUid) }).Cast<TOther>();
+                TOther current = HistoryRows.Latest(group);
+                if (current != null)
+                {
+                    yield return (Guid)current.Row[current.Row.Table.PrimaryKey[0].ColumnName];
+                }
+            }
+        }
+
+        public bool SameDay(DateTime first, DateTime second)
+        {
+            return first.Date == second.Date;
+        }
+
+        /// <summary>Writes the deletion, with the reason as its notes, on the row that holds the change; returns it.</summary>
+        public T MarkAsDeleted(T row, string reason)
+        {
+            T changed = RowToChange(row);
+            SetColumn(changed, "IsDelete", true);
+            SetColumn(changed, "Notes", reason);
+            return changed;
+        }
+
+        /// <summary>
+        /// Removes an item's history through its delete procedure on SQL Server (its own connection, outside the
+        /// context); returns the procedure's return value, 0 when the rows were removed.
+        /// </summary>
+        protected static int DeleteHistoryFromDb(string procedure, string historyKeyParameter, Guid patientUid, Guid carePlanUid, Guid historyUid, Guid groupingUid, string connectString)
+        {
+            using (var command = new SqlCommand(procedure))
+            using (command.Connection = new SqlConnection(connectString))
+            {
+                command.Connection.Open();
+                command.CommandType = CommandType.StoredProcedure;
+                command.Parameters.Add("@PatientUid", SqlDbType.UniqueIdentifier).Value = patientUid;
+                command.Parameters.Add("@PatientCP_CarePlanUid", SqlDbType.UniqueIdentifier).Value = carePlanUid;
+                command.Parameters.Add(historyKeyParameter, SqlDbType.UniqueIdentifier).Value = historyUid;
+                command.Parameters.Add("@GroupingUid", SqlDbType.UniqueIdentifier).Value = groupingUid;
+                command.Parameters.Add("RETURN_VALUE", SqlDbType.Int).Direction = ParameterDirection.ReturnValue;
+                command.ExecuteNonQuery();
+                return (int)command.Parameters["RETURN_VALUE"].Value;
+            }
         }
 
         /// <summary>A new group's first row for the owner and the visit, standing from the date.</summary>
