@@ -108,7 +108,7 @@ namespace Neo.Core
     /// from it with nothing else (<c>public class RelPersonRaceRelation : RelatedObjectList&lt;RelPersonRace&gt; { }</c>)
     /// and is read with <c>GetProperty&lt;RelPersonRaceRelation&gt;("RelPersonRacePerson")</c>.
     /// </summary>
-    public class RelatedObjectList<T> : EntityObjectList<T>, IRelatedObjectList where T : class, IEntityObject
+    public class RelatedObjectList<T> : EntityObjectCollection<T>, IRelatedObjectList where T : class, IEntityObject
     {
         EntityObject owner;
         string fkColumn;

@@ -12,6 +12,21 @@ namespace AppService.Core.Models.Surescripts
         processing,
         completed,
         error,
-        disposed
+        disposed,
+        // The statuses the formulary, pricing and copay-offer callers name.
+        None,
+        Action,
+        Info,
+        Exception,
+        Error,
+        Unknown,
+        Null,
+        Pending,
+        IncomingLink,
+        NoRecommendations,
+        ServerErrorDenied,
+        RequestStatusOriginal,
+        AuthenticationFailure,
+        InvalidSCR
     }
 }

@@ -696,6 +696,48 @@ namespace cyviRix.FrameworkBO.Util
 		}
 
 		/// <summary>
+		/// Renders the model in templateName into newDocName and attaches it: an RTF model through
+		/// FormatRTFDocument, any other through Word (its fields filled and locked, the markup tags
+		/// and ink turned into formatting), noting the attachment for the fax lists its fax fields name.
+		/// </summary>
+		/// <param name="nameModifier">Name of the letter model.</param>
+		/// <param name="inModelUid">Model being rendered.</param>
+		/// <returns>true while the model is to be rendered again for the next refer-to provider.</returns>
+		private bool FormatDocument(string nameModifier, Guid inModelUid)
+		{
+			if (modelIsRTF)
+				return FormatRTFDocument(nameModifier, inModelUid);
+			if (!InitWord())
+				return false;
+
+			faxToReferringProviderWA = faxToReferralProviderWA = faxToPatientWA = faxToPrimaryCareProviderWA = false;
+			object readOnly = false;
+			wrdDoc = wordApplication.Documents.Open(ref templateName, ref oMissing, ref readOnly, ref oMissing);
+			foreach (Word.Field field in wrdDoc.Fields)
+				ProcessField(field, true);
+			foreach (FormattingType type in Enum.GetValues(typeof(FormattingType)))
+				PerformFormatting(type);
+
+			wrdDoc.SaveAs(ref newDocName, ref oMissing, ref oMissing, ref oMissing, ref oMissing,
+				ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing,
+				ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing);
+			object saveChanges = false;
+			wrdDoc.Close(ref saveChanges, ref oMissing, ref oMissing);
+			wrdDoc = null;
+
+			Guid attachmentUID = CreateLetterAttachment((string)newDocName, nameModifier);
+			if (faxToReferringProviderWA)
+				faxToReferringProviderAttachments.Add(inModelUid.ToString() + ";" + attachmentUID.ToString());
+			if (faxToReferralProviderWA)
+				faxToReferralProviderAttachments.Add(inModelUid.ToString() + ";" + attachmentUID.ToString());
+			if (faxToPatientWA)
+				faxToPatientAttachments.Add(inModelUid.ToString() + ";" + attachmentUID.ToString());
+			if (faxToPrimaryCareProviderWA)
+				faxToPrimaryCareProviderAttachments.Add(inModelUid.ToString() + ";" + attachmentUID.ToString());
+			return processReferTo;
+		}
+
+		/// <summary>
 		/// An RTF version of method FormatDocument
 		/// </summary>
 		/// <param name="nameModifier">Name of the letter model.</param>

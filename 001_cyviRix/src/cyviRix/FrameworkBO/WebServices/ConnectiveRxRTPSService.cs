@@ -1,5 +1,3 @@
-using AppService.Core.Models.MessageLog;
-using AppService.Core.Models.MessageLog.PMBC;
 using AppService.Core.Models.Surescripts;
 using AppService.Core.Models.Surescripts.PMBC;
 using cyviRix.Framework.Types;

@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using Neo.Database;
 using System.Data;
 using Neo.Framework;
+using Address = cyviRix.FrameworkBO.WebServices.RestClients.RALMEFENImmsLink.DTO.Address;
 
 
 namespace cyviRix.FrameworkBO.WebServices

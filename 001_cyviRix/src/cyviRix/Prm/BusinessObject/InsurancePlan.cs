@@ -29,6 +29,8 @@ namespace cyviRix.Prm.BusinessObject
         public bool EligibleCCM_CPO { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool UseCarrierEligibleAPCM { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool UseCarrierEligibleCCM_CPO { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool QualityReportingInitiative { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool CAPValueClinicalQuality { get { return GetValue<bool>(); } set { SetValue(value); } }
 
         /// <summary>InNetwork when the provider is linked in network with this plan; null otherwise.</summary>
         public InsurancePlanProviderNetworkStatus? GetNetworkStatus(Guid providerUid)

@@ -15,7 +15,7 @@ namespace cyviRix.Prm.BusinessObject
         public int AllowedTokenType { get { return GetValue<int>(); } set { SetValue(value); } }
         public bool BeginningWildcard { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string BusinessObject { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string BusinessObjectRequired { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool BusinessObjectRequired { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ColumnsConfig { get { return GetValue<string>(); } set { SetValue(value); } }
         public string EditBusinessObject { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool EndingWildcard { get { return GetValue<bool>(); } set { SetValue(value); } }

@@ -36,7 +36,8 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime? DateCompletedNull { get { return GetValue<DateTime?>("DateCompleted"); } set { SetValue(value, "DateCompleted"); } }
         public DateTime DateToBeCompleted { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string ExternalMessageId { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string GetGeneralNoteTypeName { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>The name under which a user keeps the general note type of a message type (Phone, Task) among the GeneralNoteType settings.</summary>
+        public static string GetGeneralNoteTypeName(string messageType) { return messageType; }
         public string Header { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }

@@ -48,7 +48,7 @@ namespace cyviRix.Prm.BusinessObject
         public string SPI { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListSpecialty Specialty { get { return GetRelatedObject<ListSpecialty>("SpecialtyUid"); } set { SetRelatedObject("SpecialtyUid", value); } }
         public Guid SpecialtyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string SuperbillStatusID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int SuperbillStatusID { get { return GetValue<int>(); } set { SetValue(value); } }
         public string UPIN { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool UsePracticeSettingsBillingAddress { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool UsePracticeSettingsMaintenaceDrugCls { get { return GetValue<bool>(); } set { SetValue(value); } }

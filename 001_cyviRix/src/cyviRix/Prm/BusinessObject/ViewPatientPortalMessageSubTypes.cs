@@ -6,5 +6,12 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ViewPatientPortalMessageSubTypes : EntityObject
     {
+        public Guid MessageSubTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
+    }
+
+    public class ViewPatientPortalMessageSubTypesFactory : ObjectFactory<ViewPatientPortalMessageSubTypes>
+    {
+        public ViewPatientPortalMessageSubTypesFactory(ObjectContext context) : base(context) { }
     }
 }

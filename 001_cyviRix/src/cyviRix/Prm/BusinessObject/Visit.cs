@@ -76,6 +76,20 @@ namespace cyviRix.Prm.BusinessObject
             return primary?.PersonInsurancePlan?.InsurancePlan;
         }
 
+        /// <summary>
+        /// The visit's insurance plan when it takes part in quality reporting, and the plan's clinical-quality flag;
+        /// both stay as passed in when the visit's plan takes no part.
+        /// </summary>
+        public void GetInsuranceQualityReportingInitiatives(ref Guid insurancePlanUid, ref bool capValueClinicalQuality)
+        {
+            InsurancePlan plan = GetInsurancePlan();
+            if (plan != null && plan.QualityReportingInitiative)
+            {
+                insurancePlanUid = plan.InsurancePlanUid;
+                capValueClinicalQuality = plan.CAPValueClinicalQuality;
+            }
+        }
+
         /// <summary>The visit's complexity row, created when the visit has none yet.</summary>
         public VisitComplexity GetVisitComplexity()
         {

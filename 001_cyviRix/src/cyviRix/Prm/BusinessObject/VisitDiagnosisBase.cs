@@ -31,6 +31,7 @@ namespace cyviRix.Prm.BusinessObject
         public long? SnomedCTConceptIdNull { get { return GetValue<long?>("SnomedCTConceptId"); } set { SetValue(value, "SnomedCTConceptId"); } }
         public string VisitDiagnosisType { get { return GetValue<string>(); } set { SetValue(value); } }
         public int? VisitDiagnosisTypeNull { get { return GetValue<int?>("VisitDiagnosisType"); } set { SetValue(value, "VisitDiagnosisType"); } }
+        public Guid DiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitDiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public const string CurrentEntityName = "VisitDiagnosis";

@@ -2,6 +2,6 @@ namespace AppService.Core.Models.FindControl
 {
     public class FindControlUserBehaviorDto
     {
-        public FindControlColumnsConfigDto ColumnsConfig { get; set; }
+        public FindControlUserColumnsConfigDto ColumnsConfig { get; set; }
     }
 }

@@ -1,6 +1,10 @@
+using System;
+
 namespace AppService.Core.Models.PatientPortal
 {
     public class PatientPortalMessageSubTypeDto
     {
+        public Guid Id { get; set; }
+        public string Name { get; set; }
     }
 }

@@ -1,8 +1,10 @@
+using AppService.Core.Models.Surescripts;
+
 namespace AppService.Core.Models.RXDisposition
 {
     public class RxDispositionResponseDto
     {
-        public string Status { get; set; }
+        public StatusEnum Status { get; set; }
         public string statusCode { get; set; }
     }
 }

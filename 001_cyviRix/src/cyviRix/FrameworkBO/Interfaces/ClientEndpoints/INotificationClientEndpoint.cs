@@ -1,6 +1,7 @@
 using cyviRix.FrameworkBO.Services.Notifications.DependencyStatus.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Framework.CustomAttributes;
+using EmailDependencyStatusesDto = cyviRix.FrameworkBO.Services.Notifications.Models.EmailDependencyStatusesDto;
 
 namespace cyviRix.FrameworkBO.Interfaces.ClientEndpoints
 {

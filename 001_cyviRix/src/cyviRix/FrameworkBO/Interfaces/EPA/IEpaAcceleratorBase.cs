@@ -1,8 +1,4 @@
 using Neo.Core;
-using cyviRix.FrameworkBO.DataTransferObject.Common;
-using cyviRix.FrameworkBO.DataTransferObject.Patients;
-using cyviRix.FrameworkBO.DataTransferObject.Users;
-using cyviRix.FrameworkBO.Interfaces.Repository;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.FrameworkBO.Util.Surescripts.Epa;
 using cyviRix.Framework.Context;

@@ -1,6 +1,6 @@
 using System;
 
-namespace cyviRix.FrameworkBO.MobileModels.AddIn
+namespace AppService.Core.Models.AddIn
 {
     /// <summary>
     /// Common fields shared by note processor values and diagnoses.

@@ -1,4 +1,4 @@
-namespace cyviRix.FrameworkBO.MobileModels.AddIn
+namespace AppService.Core.Models.AddIn
 {
     /// <summary>
     /// What to do with a note after comparison.

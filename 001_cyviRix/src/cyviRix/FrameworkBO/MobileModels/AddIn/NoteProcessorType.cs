@@ -1,4 +1,4 @@
-namespace cyviRix.FrameworkBO.MobileModels.AddIn
+namespace AppService.Core.Models.AddIn
 {
     /// <summary>
     /// Category of the note content being processed.

@@ -1,6 +1,6 @@
 using System;
 
-namespace cyviRix.FrameworkBO.MobileModels.AddIn
+namespace AppService.Core.Models.AddIn
 {
     public class NoteProcessorValue : NoteProcessorEntry
     {

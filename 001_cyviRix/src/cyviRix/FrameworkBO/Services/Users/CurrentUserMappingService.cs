@@ -17,8 +17,6 @@ using cyviRix.FrameworkBO.Util;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
-using cyviRix.Prm.BusinessObject.RelationObjects;
-using cyviRix.Prm.Interfaces;
 using Neo.Core;
 using Neo.Database;
 using Neo.Framework;

@@ -4,8 +4,8 @@ namespace AppService.Core.Models.FND.DPN
 {
     public class VisitProcedureOrderAction
     {
-        public ImmzVisitProcedureDto VisitProcedure { get; set; }
-        public string VisitProcedureUid { get; set; }
+        public cyviRix.Prm.BusinessObject.VisitProcedure VisitProcedure { get; set; }
+        public System.Guid VisitProcedureUid { get; set; }
         public object alpha { get; set; }
         public object imo { get; set; }
     }

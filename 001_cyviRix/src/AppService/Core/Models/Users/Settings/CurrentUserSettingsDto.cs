@@ -29,7 +29,7 @@ namespace AppService.Core.Models.Users.Settings
         public class UserSettingsDesktopAddInsDto
         {
             public int DisplayOrder { get; set; }
-            public string Id { get; set; }
+            public Guid Id { get; set; }
             public string Name { get; set; }
         }
 
@@ -72,7 +72,7 @@ namespace AppService.Core.Models.Users.Settings
         public AngularHomepageSettingsDto AngularHomepageSettings { get; set; }
         public List<AppService.Core.Models.Users.Settings.CurrentUserSettingsDto.UserSettingsClinicalNoteTypeDto> ClinicalNoteTypes { get; set; }
         public object CustomNotePrints { get; set; }
-        public string DefaultVitalsSettingId { get; set; }
+        public Guid? DefaultVitalsSettingId { get; set; }
         public List<AppService.Core.Models.Users.Settings.CurrentUserSettingsDto.UserSettingsDesktopAddInsDto> DesktopAddIns { get; set; }
         public bool DisplaySBStartStopTimes { get; set; }
         public List<AppService.Core.Models.Users.Settings.CurrentUserSettingsDto.UserSettingsFHIRClientAddInsDto> FHIRClientAddIns { get; set; }
@@ -83,20 +83,20 @@ namespace AppService.Core.Models.Users.Settings
         public bool IsErxEnabled { get; set; }
         public bool IsIcd10User { get; set; }
         public bool IsProvider { get; set; }
-        public string KdbConfigurationId { get; set; }
+        public Guid? KdbConfigurationId { get; set; }
         public object Licenses { get; set; }
-        public string MedicationOverrideGeneralNoteTypeId { get; set; }
+        public Guid? MedicationOverrideGeneralNoteTypeId { get; set; }
         public string NPI { get; set; }
-        public string PharmacyGeneralNoteTypeId { get; set; }
-        public string PhoneMessageGeneralNoteTypeId { get; set; }
-        public string PortalMessageGeneralNoteTypeId { get; set; }
-        public string PrintSetId { get; set; }
-        public string RxRefillMessageGeneralNoteTypeId { get; set; }
+        public Guid? PharmacyGeneralNoteTypeId { get; set; }
+        public Guid? PhoneMessageGeneralNoteTypeId { get; set; }
+        public Guid? PortalMessageGeneralNoteTypeId { get; set; }
+        public Guid? PrintSetId { get; set; }
+        public Guid? RxRefillMessageGeneralNoteTypeId { get; set; }
         public object Security { get; set; }
         public CurrentUser.SendDocumentSentTypePreferences SendDocumentSendTypePreferences { get; set; }
         public int SuperbillStatusId { get; set; }
-        public string TaskMessageGeneralNoteTypeId { get; set; }
-        public string UserSettingId { get; set; }
+        public Guid? TaskMessageGeneralNoteTypeId { get; set; }
+        public Guid? UserSettingId { get; set; }
         public bool WarnWhenEditingCompleteNote { get; set; }
     }
 }

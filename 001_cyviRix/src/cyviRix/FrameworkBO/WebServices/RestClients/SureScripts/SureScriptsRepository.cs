@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using AppService.Core.Models.Surescripts.SPE;
 using cyviRix.Framework.NeoWrapper;
 using cyviRix.FrameworkBO.WebServices.RestClients.SureScripts.JsonObjects;
 using cyviRix.FrameworkBO.WebServices.RestClients.SureScripts.JsonResponseObjects;

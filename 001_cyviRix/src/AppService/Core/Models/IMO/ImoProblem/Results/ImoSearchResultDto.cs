@@ -1,7 +1,9 @@
+using System.Collections.Generic;
+
 namespace AppService.Core.Models.IMO.ImoProblem.Results
 {
     public class ImoSearchResultDto
     {
-        public object Results { get; set; }
+        public IEnumerable<ImoTermDto> Results { get; set; }
     }
 }

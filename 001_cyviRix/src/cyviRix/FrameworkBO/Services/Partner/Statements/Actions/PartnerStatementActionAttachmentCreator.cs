@@ -36,7 +36,7 @@ namespace cyviRix.FrameworkBO.Services.Partner.Statements.Actions
             var dbContext = partnerStatementRepository.CreateDbContext(objectContext);
 
             // Runs synchronously, so the attachments exist before any later step goes on.
-            var result = this.statementBatchActions.CreateAttachmentsSync(dbContext, statementCreationRequest.BatchProcessUid, batchProcessDetailUids);
+            var result = this.statementBatchActions.CreateAttachmentsSync(statementCreationRequest.BatchProcessUid, batchProcessDetailUids, null);
 
             // On failure the error is recorded on the request and the "done" log line is skipped.
             if (!result.IsSuccess)

@@ -47,7 +47,7 @@ namespace cyviRix.FrameworkBO.Services.Partner.Statements.Actions
             {
                 // The partner message id ties this submission to the electronic statements partner
                 // message.
-                var actionResult = statementBatchActions.SubmitToElectronicPayer(dbContext,
+                var actionResult = statementBatchActions.SubmitToElectronicPayer(
                                         statementCreationRequest.BatchProcessUid, batchProcessDetailUids,
                                         SystemGuid.MillenniaElectronicStatementsHL7PartnerMessageUid, false);
                 if (!actionResult.IsSuccess)

@@ -40,7 +40,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.Statements
 
 	        // A failure is recorded on the creation dto and returns early, so the "done" log line
 	        // appears only on success.
-	        ActionResult result = statementBatchActions.CreateAttachments(objectContext, selectableBatchProcessDetailUids);
+	        ActionResult result = statementBatchActions.CreateAttachmentsSync(statementCreationDto.BatchProcessUid, selectableBatchProcessDetailUids, null);
 	        if (!result.IsSuccess)
 	        {
 		        clearGageStatementCreationUtil.SetCreationError(statementCreationDto, result.ResultMessage);

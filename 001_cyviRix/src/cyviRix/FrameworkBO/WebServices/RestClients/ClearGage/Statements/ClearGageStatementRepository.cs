@@ -310,7 +310,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.Statements
 					// before any clones are made.
 					if (!arpResults.Any())
 					{
-						clearGageStatementCreationUtil.SetStatementDtoError(statement, $"Internal error - BatchProcessDetail mismatch {statement.ResponsiblePartyUid}");
+						clearGageStatementCreationUtil.SetStatementDtoError(statement, null, $"Internal error - BatchProcessDetail mismatch {statement.ResponsiblePartyUid}");
 						continue;
 					}
 

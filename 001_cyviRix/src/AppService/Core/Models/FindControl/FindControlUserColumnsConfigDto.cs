@@ -1,0 +1,7 @@
+namespace AppService.Core.Models.FindControl
+{
+    public class FindControlUserColumnsConfigDto
+    {
+        public FindControlUserColumnConfigItemDto[] Columns { get; set; }
+    }
+}
