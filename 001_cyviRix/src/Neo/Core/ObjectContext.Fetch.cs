@@ -89,10 +89,10 @@ namespace Neo.Core
         }
 
         public IEntityObjectList<T> GetObjects<T>(IFetchSpecification fetchSpec) { return (IEntityObjectList<T>)GetObjects(fetchSpec); }
-        public IEntityObjectList<T> GetObjects<T>(FetchSpecification<T> fetchSpec) { return (IEntityObjectList<T>)GetObjects(fetchSpec); }
-        public IEntityObjectList<T> GetObjects<T>(FetchSpecification<T> fetchSpec, bool replace) { return (IEntityObjectList<T>)GetObjects(fetchSpec, replace); }
-        public T GetObject<T>(FetchSpecification<T> fetchSpec) { return (T)GetObject(fetchSpec); }
-        public IEntityObjectList<T> GetLocalObjects<T>(FetchSpecification<T> fetchSpec) { return (IEntityObjectList<T>)GetLocalObjects(fetchSpec); }
+        public IEntityObjectList<T> GetObjects<T>(FetchSpecification<T> fetchSpec) { return (IEntityObjectList<T>)GetObjects((IFetchSpecification)fetchSpec); }
+        public IEntityObjectList<T> GetObjects<T>(FetchSpecification<T> fetchSpec, bool replace) { return (IEntityObjectList<T>)GetObjects((IFetchSpecification)fetchSpec, replace); }
+        public T GetObject<T>(FetchSpecification<T> fetchSpec) { return (T)GetObject((IFetchSpecification)fetchSpec); }
+        public IEntityObjectList<T> GetLocalObjects<T>(FetchSpecification<T> fetchSpec) { return (IEntityObjectList<T>)GetLocalObjects((IFetchSpecification)fetchSpec); }
         public IEntityObjectList ReplaceObjects(IFetchSpecification fetchSpec) { return GetObjects(fetchSpec, true); }
 
         public IEntityObject GetObject(IFetchSpecification fetchSpec) { return GetObject(fetchSpec, GetObjectsRules.Default); }
