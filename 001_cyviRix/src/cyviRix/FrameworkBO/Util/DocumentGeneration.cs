@@ -24,7 +24,6 @@ using cyviRix.Framework.Context;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Service;
 using cyviRix.Framework.Util;
-using cyviRix.Prm.BusinessObject.DataExt;
 
 namespace cyviRix.FrameworkBO.Util
 {

@@ -8,5 +8,6 @@ namespace cyviRix.Prm.BusinessObject
     {
         public string Prefix { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Columns { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid? UserSettingUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
     }
 }
