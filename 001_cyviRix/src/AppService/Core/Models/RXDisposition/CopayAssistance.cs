@@ -1,9 +1,15 @@
+using cyviRix.FrameworkBO.WebServices.RestClients.ConnectiveRxRTPS.DTO;
+
 namespace AppService.Core.Models.RXDisposition
 {
-    /// <summary>The savings partner's copay assistance reply: its header (the transaction id) and, on failure, the short message.</summary>
     public class CopayAssistance
     {
-        public RxDispositionHeaderDTO header { get; set; }
-        public string responseMessageBrief { get; set; }
+        public object responseMessageBrief { get; set; }
+
+        public RTPSHeaderDTO header { get; set; }
+
+        public string responseNDC { get; set; }
+
+        public string drug { get; set; }
     }
 }
