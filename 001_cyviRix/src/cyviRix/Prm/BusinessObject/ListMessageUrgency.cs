@@ -9,6 +9,8 @@ namespace cyviRix.Prm.BusinessObject
         public int Color { get { return GetValue<int>(); } set { SetValue(value); } }
         public int DisplayOrder { get { return GetValue<int>(); } set { SetValue(value); } }
         public string HTMLColor { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsDefault { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid MessageUrgencyUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public int UrgentTypeID { get { return GetValue<int>(); } set { SetValue(value); } }

@@ -4,7 +4,7 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class Message : EntityObject, Interfaces.IMessage
+    public class Message : MessageBase, Interfaces.IMessage
     {
         public Guid MessageUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         /// <summary>Assigns the message to a user (or, when no user has that uid, to the user group) by a MessageUser row.</summary>
@@ -25,7 +25,6 @@ namespace cyviRix.Prm.BusinessObject
         }
         public string AssignedToString { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool AutoComplete { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool Complete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Person CompletedBy { get { return GetRelatedObject<Person>("CompletedByUid"); } set { SetRelatedObject("CompletedByUid", value); } }
         public Guid CompletedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Person CreatedBy { get { return GetRelatedObject<Person>("CreatedByUid"); } set { SetRelatedObject("CreatedByUid", value); } }
@@ -72,7 +71,15 @@ namespace cyviRix.Prm.BusinessObject
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool StrikeOut { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public void Uncomplete() { Complete = false; DateCompletedNull = null; }
+        public void Uncomplete() { base.Complete = false; DateCompletedNull = null; }
+        /// <summary>Marks the message completed by the user, now; true once it is complete.</summary>
+        public bool Complete(Guid completedByUid)
+        {
+            base.Complete = true;
+            CompletedByUid = completedByUid;
+            DateCompletedNull = DateTime.UtcNow;
+            return base.Complete;
+        }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

@@ -9,10 +9,10 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime CreatedDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? DateCompleted { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public string MessageHeader { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string MessageId { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid MessageId { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid MessageSubTypeId { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string MessageTypeId { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string MessageUrgencyColorID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public int MessageUrgencyColorID { get { return GetValue<int>(); } set { SetValue(value); } }
         public bool MessageUrgencyIsDefault { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string MessageUrgencyName { get { return GetValue<string>(); } set { SetValue(value); } }
         public int MessageUrgencyTypeID { get { return GetValue<int>(); } set { SetValue(value); } }

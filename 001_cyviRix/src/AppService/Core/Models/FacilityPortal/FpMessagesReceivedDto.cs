@@ -10,7 +10,7 @@ namespace AppService.Core.Models.FacilityPortal
         public string Header { get; set; }
         public bool IsCompleted { get; set; }
         public bool IsDanger { get; set; }
-        public string MessageId { get; set; }
+        public Guid MessageId { get; set; }
         public Guid MessageSubTypeId { get; set; }
         public string MessageTypeId { get; set; }
         public string PatientFirstName { get; set; }

@@ -3,6 +3,6 @@ namespace AppService.Core.Models.FacilityPortal
     public class FpReceivedMessageParamsDto
     {
         public bool Completed { get; set; }
-        public object SelectedMessageSubTypeIds { get; set; }
+        public System.Collections.Generic.IEnumerable<System.Guid> SelectedMessageSubTypeIds { get; set; }
     }
 }

@@ -9,15 +9,15 @@ namespace AppService.Core.Models.FacilityPortal
         public string Body { get; set; }
         public string From { get; set; }
         public bool IsRead { get; set; }
-        public string MessageThreadId { get; set; }
+        public int MessageThreadId { get; set; }
         public string Patient { get; set; }
-        public object PracticeProvider { get; set; }
+        public string PracticeProvider { get; set; }
         public string Program { get; set; }
         public DateTime? SendDateTime { get; set; }
         public string ServiceSite { get; set; }
         public string Subject { get; set; }
         public object Subtype { get; set; }
-        public Guid Urgency { get; set; }
-        public object UrgencyHtmlColor { get; set; }
+        public string Urgency { get; set; }
+        public string UrgencyHtmlColor { get; set; }
     }
 }
