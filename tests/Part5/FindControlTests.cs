@@ -3,8 +3,9 @@ using System.IO;
 using System.Linq;
 using AppService.Core.Models.FindControl;
 using AppService.Core.Models.Security;
-using cyviRix.FrameworkBO.FindControl;
-using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.FrameworkBO.Util.AngularFindControl;
+using FrameworkBO.Server.FindControl;
+using FrameworkBO.Server.Interfaces.FindControl;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using Neo.Core;
@@ -40,7 +41,7 @@ namespace FrameworkBO.Tests.Part5
                 context.SaveChanges();
 
                 var dynamicService = new DynamicFindControlService();
-                var factory = new FindControlServiceFactory(dynamicService, server.Container);
+                var factory = new FindControlServiceFactory(new AngularFindControlService(dynamicService), server.Container);
                 IFindControlService service;
                 string error;
 
@@ -52,7 +53,6 @@ namespace FrameworkBO.Tests.Part5
                 var behavior = dynamicService.GetListFindControlBehavior(new ObjectContext(), "ListGender");
                 Assert.True(dynamicService.IsDynamicFindControlBehavior(behavior));
                 Assert.Equal("Gender", behavior.Name);
-                Assert.True(factory.IsUserAllowedAccess("ListGender", behavior, TokenType.Provider, out error));
                 var columns = JsonConvert.DeserializeObject<FindControlColumnsConfigDto>(behavior.ColumnsConfig);
                 Assert.Equal("GenderUid", columns.PrimaryKey);
                 Assert.Equal("Name", columns.PrimaryDisplayName);

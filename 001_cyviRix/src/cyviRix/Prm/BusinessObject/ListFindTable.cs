@@ -23,6 +23,7 @@ namespace cyviRix.Prm.BusinessObject
         public string FindControlClass { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid FindTableUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool HasSecurity { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Id { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool LimitMaintenanceOnNonUserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
         public int LoadPriority { get { return GetValue<int>(); } set { SetValue(value); } }
