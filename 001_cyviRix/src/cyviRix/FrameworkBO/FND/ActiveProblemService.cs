@@ -1,4 +1,3 @@
-using AppService.Core.Models.AutoMapper;
 using AppService.Core.Models.FND.ActiveProblem;
 using AppService.Core.Models.FND.DST;
 using AppService.Core.Models.FNC;

@@ -257,6 +257,12 @@ namespace cyviRix.FrameworkBO.HCCDisease
             return dto;
         }
 
+        /// <summary>The patient's HCC report as of the visit date, for no particular user (the user's permission and provider flags keep their defaults).</summary>
+        public HCCDiseaseReportDto HCCResultReport(ObjectContext objectContext, List<Guid> restrictedVisitUids, Guid patientId, Guid visitId, DateTime visitDate, bool showHccModelCat)
+        {
+            return HCCResultReportRestricted(objectContext, restrictedVisitUids, patientId, visitId, Guid.Empty, visitDate, showHccModelCat);
+        }
+
         public HCCDiseaseReportDto HCCResultReportRestricted(ObjectContext objectContext, List<Guid> restrictedVisitUids, Guid patientId, Guid visitId, Guid userId, DateTime asOfDate, bool showHccModelCat)
         {
             Prm.BusinessObject.Visit visit = objectContext.GetObject<Prm.BusinessObject.Visit>(visitId);

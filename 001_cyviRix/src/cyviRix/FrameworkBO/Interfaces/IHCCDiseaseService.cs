@@ -35,6 +35,10 @@ namespace cyviRix.FrameworkBO.Interfaces
         HCCDiseaseReportDto HCCResultReportRestricted(ObjectContext objectContext, List<Guid> restrictedVisitUids,
             Guid patientId, Guid visitId, Guid userId, DateTime asOfDate, bool showHccModelCat);
 
+        /// <summary>The report as of the visit date, for no particular user.</summary>
+        HCCDiseaseReportDto HCCResultReport(ObjectContext objectContext, List<Guid> restrictedVisitUids,
+            Guid patientId, Guid visitId, DateTime visitDate, bool showHccModelCat);
+
         HCCDiseaseReportDto HCCResultReportHistory(ObjectContext objectContext, IEntityObjectList<PatientProblemDiagnosisHistory> ppdhList, 
             Guid patientUid, Guid visitId, Guid userId, DateTime asOfDate, bool showHccModelCat);
 

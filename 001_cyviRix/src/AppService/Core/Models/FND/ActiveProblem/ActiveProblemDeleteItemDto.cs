@@ -5,6 +5,6 @@ namespace AppService.Core.Models.FND.ActiveProblem
     public class ActiveProblemDeleteItemDto
     {
         public Guid Pk { get; set; }
-        public object ReasonForDelete { get; set; }
+        public string ReasonForDelete { get; set; }
     }
 }

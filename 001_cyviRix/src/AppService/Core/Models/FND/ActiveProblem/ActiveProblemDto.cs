@@ -12,7 +12,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public object HccActiveHistoryCategoryTotal { get; set; }
         public object HccCategoryTotal { get; set; }
         public bool ReadOnly { get; set; }
-        public int ReportYear { get; set; }
+        public string ReportYear { get; set; }
         public bool ShowHccModelCat { get; set; }
     }
 }

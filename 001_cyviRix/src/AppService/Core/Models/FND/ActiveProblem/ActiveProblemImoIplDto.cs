@@ -17,7 +17,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public object HccCategoryTotal { get; set; }
         public IplLapsed[] Lapsed { get; set; }
         public IplRelated[] Related { get; set; }
-        public int ReportYear { get; set; }
+        public string ReportYear { get; set; }
         public bool ShowCleanupBanner { get; set; }
         public bool ShowHccModelCat { get; set; }
     }

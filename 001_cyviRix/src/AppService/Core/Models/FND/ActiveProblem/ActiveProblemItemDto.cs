@@ -30,7 +30,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public DstDxTextDto PreviousDxPlanSameNoteType { get; set; }
         public ProblemStatusItemDto ProblemStatus { get; set; }
         public string ProblemStory { get; set; }
-        public string ProviderId { get; set; }
+        public Guid? ProviderId { get; set; }
         public string ProviderName { get; set; }
         public object ReasonForDeleteRequired { get; set; }
         public DateTime? RecordedDate { get; set; }
