@@ -15,7 +15,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Part5
 {
     /// <summary>
-    /// The find-control factory: a behavior is read from its table or built on the fly from an active find
+    /// The find-control factory (the server's, which is built for both parts): a behavior is read from its table or built on the fly from an active find
     /// table, and a caller whose token type the behavior does not allow is refused.
     /// </summary>
     [Collection("Start")]
