@@ -4,7 +4,7 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class Message : EntityObject, IMessageImpl
+    public class Message : EntityObject, Interfaces.IMessage, IMessageImpl
     {
         /// <summary>The part's text as HTML.</summary>
         public string GetContentAsHtml() { return MessageContentHtml.OfXml(MessageXML); }
