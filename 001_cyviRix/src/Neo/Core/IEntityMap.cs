@@ -86,5 +86,6 @@ namespace Neo.Core
         IEntityMap GetMap(string tableName);
         ICollection<IEntityMap> GetAllMaps();
         IEntityObjectList<T> CreateEntityList<T>();
+        IEntityObjectList<T> CreateEntityList<T>(IEnumerable<T> items);
     }
 }

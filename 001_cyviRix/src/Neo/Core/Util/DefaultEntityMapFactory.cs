@@ -81,6 +81,12 @@ namespace Neo.Core.Util
             return new EntityObjectList<T>();
         }
 
+        /// <summary>A list holding the given objects, in their order.</summary>
+        public IEntityObjectList<T> CreateEntityList<T>(IEnumerable<T> items)
+        {
+            return new EntityObjectList<T>(items);
+        }
+
         internal static bool IsEntityName(string name)
         {
             Type type;

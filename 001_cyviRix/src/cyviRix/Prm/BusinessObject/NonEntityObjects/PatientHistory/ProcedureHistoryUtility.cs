@@ -19,6 +19,12 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory
             this.historyGroupUid = historyGroupUid;
         }
 
+        /// <summary>As above, within the visit given by its uid (none: Guid.Empty), as the history content source passes it.</summary>
+        public ProcedureHistoryUtility(Guid patientUid, Guid withinVisitUid, NeoDate asOfDate, ObjectContext objectContext, IEnumerable<Guid> restrictedVisitUids, Guid historyGroupUid)
+            : this(patientUid, withinVisitUid != Guid.Empty, asOfDate, objectContext, restrictedVisitUids, historyGroupUid)
+        {
+        }
+
         /// <summary>Every row of the history group active by the date (all rows outside a visit), with all versions of each procedure.</summary>
         public IEntityObjectList<PatientProcedureHistory> GetPatientHistoryList(NeoDate asOf)
         {
