@@ -29,7 +29,7 @@ namespace FrameworkBO.Util.DataFormatters
 	public partial class HistoryContentSource : ContentSourceBase
 	{
 		private Guid patientUid = Guid.Empty;
-		private NeoDate asOfDate;
+		private NeoDate asOfDate = NeoDate.Null;
 		private IEntityObjectList<ListHistoryGroup> historyGroupList;
 		private IEntityObjectList<PatientProblemDiagnosisHistory> patientDXHistoryList;
 		private IEntityObjectList<PatientProblemDiagnosisHistory> patientAllDXHistoryList; // Used for fields for Medical History (including the reconciled ones with a delete date)
