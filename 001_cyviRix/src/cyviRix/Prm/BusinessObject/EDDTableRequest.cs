@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public bool ChangeDetected { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid ProfileUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int TableModelType { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
