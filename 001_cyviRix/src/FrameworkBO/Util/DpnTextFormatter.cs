@@ -53,6 +53,29 @@ namespace FrameworkBO.Util
             return "";
         }
 
+        /// <summary>
+        /// The note's text without the unwanted node types, as the portal payloads ask for it: XML comments and smart-tag
+        /// elements taken out of the note first when asked, and line breaks ("&lt;newline/&gt;" and CR/LF) dropped from the
+        /// text when asked.
+        /// </summary>
+        public static string GetDynamicProcedureNotesNotInUnwantedList(string strXml, bool removeComments, bool removeSmartTag, bool removeCrLf, IEnumerable<Guid> unwantedDpnNodeTypes)
+        {
+            if (removeComments || removeSmartTag)
+            {
+                var doc = new XmlDocument();
+                doc.LoadXml(strXml);
+                var unwanted = doc.SelectNodes("//node()").Cast<XmlNode>()
+                    .Where(n => (removeComments && n.NodeType == XmlNodeType.Comment)
+                        || (removeSmartTag && n.NodeType == XmlNodeType.Element && n.Name.StartsWith("smarttag", StringComparison.OrdinalIgnoreCase)))
+                    .ToList();
+                unwanted.ForEach(n => n.ParentNode.RemoveChild(n));
+                strXml = doc.OuterXml;
+            }
+
+            var text = GetDynamicProcedureNotesNotInUnwantedList(strXml, false, false, false, unwantedDpnNodeTypes?.ToList());
+            return removeCrLf ? text.Replace("<newline/>", " ").Replace("\r", "").Replace("\n", "") : text;
+        }
+
         public static string GetDynamicProcedureNotesNotInUnwantedList(string strXml, bool isDelete, bool useIndent, bool removeDeletedText, List<Guid> unwantedDpnNodeTypes = null)
         {
             var result = new StringBuilder();

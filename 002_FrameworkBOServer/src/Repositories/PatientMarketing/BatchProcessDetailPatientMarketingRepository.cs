@@ -1,5 +1,4 @@
 using System;
-using FrameworkBO.Server.Repositories.BatchProcesses;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Interfaces;

@@ -1,4 +1,3 @@
-using FrameworkBO.Server.Repositories.BatchProcesses;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Interfaces;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using FrameworkBO.Server.Repositories.AccountResponsibleParties;
+using cyviRix.FrameworkBO.Repositories.AccountResponsibleParties;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.ServerLogging.NotificationLogging;

@@ -37,6 +37,20 @@ namespace FrameworkBO.Util.AttachmentHelper
         }
 
 
+        /// <summary>
+        /// The image with its ink, the ink drawn on a surface <paramref name="override_ink_width_to_relate_with_original_image"/>
+        /// pixels wide scaled to the image's own width; 0 combines at <paramref name="XDPI"/> as the two-argument form does.
+        /// </summary>
+        public Image Combine(Attachment attachment, float XDPI = 0, float override_ink_width_to_relate_with_original_image = 0)
+        {
+            if (override_ink_width_to_relate_with_original_image == 0)
+                return Combine(attachment, XDPI);
+            float width;
+            using (Image unscaled = Combine(attachment, 0f))
+                width = unscaled.Width;
+            return Combine(attachment, 96f * override_ink_width_to_relate_with_original_image / width);
+        }
+
         public Image Combine(Attachment attachment, float XDPI)
         {
             Image attachmentImage = null;

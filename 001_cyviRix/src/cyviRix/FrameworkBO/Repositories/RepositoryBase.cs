@@ -14,6 +14,7 @@ namespace cyviRix.FrameworkBO.Repositories
         protected RepositoryBase(IAppServerDbContext appServerDbContext)
         {
             AppServerDbContext = appServerDbContext;
+            DBContextProvider = appServerDbContext as IDBContextProvider ?? new AppServerDbContextProvider(appServerDbContext);
         }
 
         /// <summary>
@@ -27,6 +28,39 @@ namespace cyviRix.FrameworkBO.Repositories
         protected IDBContextProvider DBContextProvider { get; }
 
         public IAppServerDbContext AppServerDbContext { get; }
+
+        /// <summary>
+        /// The object contexts of a repository the server composes with its app server db context (the server's repositories
+        /// derive from the mobile layer's ones, which read through IDBContextProvider).
+        /// </summary>
+        private sealed class AppServerDbContextProvider : IDBContextProvider
+        {
+            private readonly IAppServerDbContext _appServerDbContext;
+
+            public AppServerDbContextProvider(IAppServerDbContext appServerDbContext)
+            {
+                _appServerDbContext = appServerDbContext;
+            }
+
+            public cyviRix.Framework.Context.PRMServerContext PrmServerContext => _appServerDbContext.PrmServerContext;
+            public cyviRix.Framework.Context.DBContext DBContext => (cyviRix.Framework.Context.DBContext)_appServerDbContext.DBContext;
+            public Neo.Core.ObjectContext GetDefaultObjectContext(string applicationComponent) => _appServerDbContext.GetDefaultObjectContext(applicationComponent);
+
+            public Neo.Core.ObjectContext CreateCustomObjectContext(string applicationComponent, string databaseName, string databaseServer, System.Guid userId, string deviceId, string deviceInformation)
+            {
+                throw new System.NotSupportedException("CreateCustomObjectContext: the app server db context serves its own database only");
+            }
+
+            public Neo.Core.ObjectContext GetTransactionalObjectContext(string applicationComponent, System.Guid? transactionId = null)
+            {
+                throw new System.NotSupportedException("GetTransactionalObjectContext: the app server db context has no server transactions");
+            }
+
+            public IFdbContext GetFdbContext()
+            {
+                throw new System.NotSupportedException("GetFdbContext: the app server db context has no drug database");
+            }
+        }
 
         /// <summary>
         /// Runs the SQL inside its own transaction on a new connection, so it commits or rolls back

@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.Interfaces;
 using System;
 using FrameworkBO.MobileNeo;
 using cyviRix.FrameworkBO.Repositories.Interfaces;
@@ -13,6 +14,11 @@ namespace cyviRix.FrameworkBO.Repositories.AccountResponsibleParties
     public class AccountResponsiblePartyRepository : RepositoryBase, IAccountResponsiblePartyRepository
     {
         public AccountResponsiblePartyRepository(IDBContextProvider dbContextProvider) : base(dbContextProvider)
+        {
+        }
+
+        /// <summary>The server composes it with its app server db context.</summary>
+        public AccountResponsiblePartyRepository(IAppServerDbContext appServerDbContext) : base(appServerDbContext)
         {
         }
 

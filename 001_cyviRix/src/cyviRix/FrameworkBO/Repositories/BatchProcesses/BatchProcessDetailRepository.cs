@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.Interfaces;
 using System;
 using Neo.Core;
 using cyviRix.Prm.BusinessObject;
@@ -10,6 +11,11 @@ namespace cyviRix.FrameworkBO.Repositories.BatchProcesses
     public class BatchProcessDetailRepository : RepositoryBase, IBatchProcessDetailRepository
     {
         public BatchProcessDetailRepository(IDBContextProvider dbContextProvider) : base(dbContextProvider)
+        {
+        }
+
+        /// <summary>The server composes it with its app server db context.</summary>
+        public BatchProcessDetailRepository(IAppServerDbContext appServerDbContext) : base(appServerDbContext)
         {
         }
 

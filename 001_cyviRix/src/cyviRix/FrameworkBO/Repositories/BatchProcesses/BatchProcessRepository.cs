@@ -1,3 +1,4 @@
+using cyviRix.FrameworkBO.Interfaces;
 using System;
 using Neo.Core;
 using cyviRix.Prm.BusinessObject;
@@ -10,6 +11,11 @@ namespace cyviRix.FrameworkBO.Repositories.BatchProcesses
     public class BatchProcessRepository : RepositoryBase, IBatchProcessRepository
     {
         public BatchProcessRepository(IDBContextProvider dbContextProvider) : base(dbContextProvider)
+        {
+        }
+
+        /// <summary>The server composes it with its app server db context.</summary>
+        public BatchProcessRepository(IAppServerDbContext appServerDbContext) : base(appServerDbContext)
         {
         }
 
