@@ -8,14 +8,5 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid Message_Electronic_Prior_Authorization_Info_RequestUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public new MessageChangeRxData MessageDataXML { get { return MessageDataXml.Of<MessageChangeRxData>(this, GetValue<string>()); } }
-
-        /// <summary>Marks the request answered, by the user, now.</summary>
-        public new bool Complete(Guid completedByUid)
-        {
-            base.Complete = true;
-            CompletedByUid = completedByUid;
-            DateCompletedNull = DateTime.Now;
-            return true;
-        }
     }
 }
