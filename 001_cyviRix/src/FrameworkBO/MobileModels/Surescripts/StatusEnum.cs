@@ -13,15 +13,21 @@ namespace AppService.Core.Models.Surescripts
         completed,
         error,
         disposed,
-        /// <summary>The names the real-time savings and formulary replies give their states.</summary>
+        // The statuses the formulary, pricing and copay-offer callers name.
+        None,
         Approved,
-        Info,
-        Error = error,
-        Unknown,
-        IncomingLink,
-        Pending,
-        None = none,
         Action,
-        Exception
+        Info,
+        Exception,
+        Error,
+        Unknown,
+        Null,
+        Pending,
+        IncomingLink,
+        NoRecommendations,
+        ServerErrorDenied,
+        RequestStatusOriginal,
+        AuthenticationFailure,
+        InvalidSCR
     }
 }
