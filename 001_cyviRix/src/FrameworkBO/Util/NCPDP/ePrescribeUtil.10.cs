@@ -144,13 +144,13 @@ namespace FrameworkBO.Util.NCPDP
         /// A sample-given item is left out of prescribing unless the practice setting PrintSampleRx
         /// is on.
         /// </summary>
-        private static bool excludeFromReadyToPrescribeIfSampleGiven(RelVisitMedication rvm)
+        internal static bool excludeFromReadyToPrescribeIfSampleGiven(RelVisitMedication rvm)
         {
             if ((rvm.MedicationSIG == null) || !rvm.MedicationSIG.IsSampleGiven) return false;
             return !PracticeSettings.GetPracticeSettings(rvm.Context, true).PrintSampleRx;
         }
 
-        private static bool ExcludeFromReadyToPrescribe(RelVisitMedication rvm)
+        internal static bool ExcludeFromReadyToPrescribe(RelVisitMedication rvm)
         {
             // An item without a MedicationSIG is never excluded here.
             if (rvm.MedicationSIG == null) return false;
@@ -262,7 +262,7 @@ namespace FrameworkBO.Util.NCPDP
             return SubmitERx(vis, authorizingPrescriberAgentUid, -1, eRxMeds, assignRelVisitMedicationUid2eRxOutboundUid);
         }
 
-        public static bool SubmitERx(Visit vis, System.Guid authorizingPrescriberAgentUid, int sequentialNumber, List<RelVisitMedication> eRxMeds, bool assignRelVisitMedicationUid2eRxOutboundUid = false)
+        public static bool SubmitERx(Visit vis, System.Guid authorizingPrescriberAgentUid, int sequentialNumber, List<RelVisitMedication> eRxMeds, bool assignRelVisitMedicationUid2eRxOutboundUid = false, RelVisitMedication restrictGenerateToRelVisitMedication = null)
         {
             // Nothing is built or sent when the visit has no e-prescriptions.
             if (EPrescriptionCount(vis) == 0) return false;
@@ -351,6 +351,7 @@ namespace FrameworkBO.Util.NCPDP
             {
                 // Non-controlled drugs are always sent. Controlled drugs are sent only when
                 // signed, or when faxed while the practice allows faxing controlled substances.
+                if (restrictGenerateToRelVisitMedication != null && rvm != restrictGenerateToRelVisitMedication) continue;
                 if (rvm.IsePrescribingTypeFax && faxControlledSubstances ||
                     !rvm.MedicationSIG.IsControlledDrug ||
                     rvm.HasSignature)
