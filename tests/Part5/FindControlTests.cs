@@ -5,7 +5,7 @@ using AppService.Core.Models.FindControl;
 using AppService.Core.Models.Security;
 using cyviRix.FrameworkBO.Util.AngularFindControl;
 using FrameworkBO.Server.FindControl;
-using FrameworkBO.Server.Interfaces.FindControl;
+using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using Neo.Core;
@@ -40,7 +40,7 @@ namespace FrameworkBO.Tests.Part5
                 inactiveTable.Inactive = true;
                 context.SaveChanges();
 
-                var dynamicService = new DynamicFindControlService();
+                var dynamicService = new FrameworkBO.Server.FindControl.DynamicFindControlService();
                 var factory = new FindControlServiceFactory(new AngularFindControlService(dynamicService), server.Container);
                 IFindControlService service;
                 string error;
