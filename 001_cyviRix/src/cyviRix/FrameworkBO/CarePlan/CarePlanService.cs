@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using AppService.Core.Models.CarePlan;
+using cyviRix.FrameworkBO.Interfaces.CarePlan;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 
@@ -13,7 +14,7 @@ namespace cyviRix.FrameworkBO.CarePlan
     /// change is dated by, new plan rows, list-table links of a health concern, and the messages
     /// a failed delete or relation change returns.
     /// </summary>
-    public class CarePlanService
+    public partial class CarePlanService : ICarePlanService
     {
         /// <summary>
         /// What a health concern is related to, for the detailed audit of a change.
