@@ -56,6 +56,10 @@ namespace FrameworkBO.Util.DataFormatters
 
         public override void Load(ObjectContext context, string fieldsRequestedDocument, Guid inCarePlanUid, string data, string fieldParameters)
         {
+            if (objectContext == null)
+            {
+                objectContext = context;
+            }
             if (LoadData(context, inCarePlanUid, fieldsRequestedDocument))
             {
                 // LoadData already ran against the passed context, but its private lookups used
