@@ -4,7 +4,7 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
-    public class Message : EntityObject, Interfaces.IMessage, IMessageImpl
+    public class Message : MessageBase, Interfaces.IMessage, IMessageImpl
     {
         /// <summary>The part's text as HTML.</summary>
         public string GetContentAsHtml() { return MessageContentHtml.OfXml(MessageXML); }
@@ -28,7 +28,6 @@ namespace cyviRix.Prm.BusinessObject
         }
         public string AssignedToString { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool AutoComplete { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool Complete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Person CompletedBy { get { return GetRelatedObject<Person>("CompletedByUid"); } set { SetRelatedObject("CompletedByUid", value); } }
         public Guid CompletedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Person CreatedBy { get { return GetRelatedObject<Person>("CreatedByUid"); } set { SetRelatedObject("CreatedByUid", value); } }
@@ -39,7 +38,8 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime? DateCompletedNull { get { return GetValue<DateTime?>("DateCompleted"); } set { SetValue(value, "DateCompleted"); } }
         public DateTime DateToBeCompleted { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string ExternalMessageId { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string GetGeneralNoteTypeName { get { return GetValue<string>(); } set { SetValue(value); } }
+        /// <summary>The name under which a user keeps the general note type of a message type (Phone, Task) among the GeneralNoteType settings.</summary>
+        public static string GetGeneralNoteTypeName(string messageType) { return messageType; }
         public string Header { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
@@ -75,7 +75,15 @@ namespace cyviRix.Prm.BusinessObject
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool StrikeOut { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public void Uncomplete() { Complete = false; DateCompletedNull = null; }
+        public void Uncomplete() { base.Complete = false; DateCompletedNull = null; }
+        /// <summary>Marks the message completed by the user, now; true once it is complete.</summary>
+        public bool Complete(Guid completedByUid)
+        {
+            base.Complete = true;
+            CompletedByUid = completedByUid;
+            DateCompletedNull = DateTime.UtcNow;
+            return base.Complete;
+        }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
