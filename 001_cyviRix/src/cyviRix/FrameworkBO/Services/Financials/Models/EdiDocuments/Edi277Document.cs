@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using cyviRix.FrameworkBO.Services.Financials.Interfaces;
 
@@ -43,7 +44,9 @@ namespace cyviRix.FrameworkBO.Services.Financials.Models.EdiDocuments
             var document = new Edi277Document();
             var bht = segments.FirstOrDefault(s => s[0] == "BHT");
             document.SuperbillExternalId = Element(bht, 3);
-            document.ResponseDate = Element(bht, 4);
+            // BHT04 is CCYYMMDD; the date is handed on as yyyy-MM-dd, which the report readers parse.
+            document.ResponseDate = DateTime.TryParseExact(Element(bht, 4), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)
+                ? date.ToString("yyyy-MM-dd") : Element(bht, 4);
             if (string.IsNullOrEmpty(document.SuperbillExternalId))
                 document.SuperbillExternalId = Element(segments.LastOrDefault(s => s[0] == "TRN"), 2);
 
