@@ -100,7 +100,7 @@ namespace FrameworkBO.Server.FindControl
 
             // The service must be initialised with its behavior before use; the container only
             // creates it.
-            ((FindControlBaseService)service).Initialize(find);
+            service.Initialize(find);
 
             return true;
         }

@@ -1,4 +1,5 @@
 using AppService.Core.Models.Security;
+using FrameworkBO.Server.Interfaces.FindControl;
 using Neo.Core;
 
 namespace cyviRix.FrameworkBO.Interfaces
