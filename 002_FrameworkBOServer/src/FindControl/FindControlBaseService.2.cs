@@ -7,7 +7,7 @@ namespace FrameworkBO.Server.FindControl
     /// <summary>
     /// Base FindControlService Object.  All FindControlServices will inherit from this base object.
     /// </summary>
-    public abstract class FindControlBaseService : Interfaces.FindControl.IFindControlService
+    public abstract class FindControlBaseService : cyviRix.FrameworkBO.Interfaces.IFindControlService
     {
         protected const int PREPOPULATECOUNT = 30;
         protected readonly cyviRix.FrameworkBO.Interfaces.IAngularFindControlMapperService _findControlMapperService;
@@ -663,6 +663,15 @@ namespace FrameworkBO.Server.FindControl
         {
             AppService.Core.Exceptions.Throw.IfNull(find, nameof(find));
             FindControlBehavior = find;
+        }
+
+        /// <summary>
+        /// The find-control interface hands out the UI behavior alone; the server's own callers get it with the
+        /// dynamic flag and system permissions (<see cref="GetInitializeUIBehavior"/>).
+        /// </summary>
+        AppService.Frameworks.Validation.CommandResult<AppService.Core.Models.FindControl.FindControlUIBehaviorDto> cyviRix.FrameworkBO.Interfaces.IFindControlService.GetInitializeUIBehavior()
+        {
+            return GetInitializeUIBehavior().Convert(init => init.FindControlBehavior);
         }
 
         public virtual AppService.Frameworks.Validation.CommandResult<AppService.Core.Models.FindControl.FindControlInitDto> GetInitializeUIBehavior()

@@ -100,7 +100,7 @@ namespace FrameworkBO.Server.FindControl
 
             // The service must be initialised with its behavior before use; the container only
             // creates it.
-            service.Initialize(find);
+            ((FindControlBaseService)service).Initialize(find);
 
             return true;
         }

@@ -1,5 +1,4 @@
 using AppService.Core.Models.Security;
-using FrameworkBO.Server.Interfaces.FindControl;
 using Neo.Core;
 
 namespace cyviRix.FrameworkBO.Interfaces
