@@ -17,7 +17,8 @@ namespace cyviRix.Prm.BusinessObject
         public int? FDB_HIC_SEQNNull { get { return GetValue<int?>("FDB_HIC_SEQN"); } set { SetValue(value, "FDB_HIC_SEQN"); } }
         public string Header { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid HistoryGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public bool IsCreated { get { return GetValue<bool>(); } set { SetValue(value); } }
+        /// <summary>True for a row created in this context and not saved yet (the reconciliation trackers delete only those).</summary>
+        public bool IsCreated { get { return Row.RowState == System.Data.DataRowState.Added; } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public IEntityObjectList<PatientHistoryDetail> PatientHistoryDetailQuestion { get { return GetRelatedObjects<PatientHistoryDetail>("QuestionUid"); } }
         public Guid QuestionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
