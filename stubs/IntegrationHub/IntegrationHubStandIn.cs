@@ -3,7 +3,8 @@
 // to the hub's base URL; the hub forwards it to the provider and hands back the provider's answer.
 // This stand-in listens on 127.0.0.1, keeps every request it took, and answers SendGrid calls itself:
 // mail/send is kept as a sent message (202 Accepted, X-Message-Id), suppressions and the event-webhook
-// settings are held in memory. Anything else gets 404.
+// settings are held in memory. ActX's medication results (service "ActX") are answered from the results a test
+// stored for a patient (AddActXResult); a patient with none stored is unknown to ActX. Anything else gets 404.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +41,15 @@ namespace Stubs.IntegrationHub
         public string Subject { get; set; }
     }
 
+    /// <summary>A pharmacogenomic result ActX holds for one patient and medication.</summary>
+    public class ActXResult
+    {
+        public string PatientId { get; set; }
+        public string Medication { get; set; }
+        public string Seriousness { get; set; }
+        public string ClinicalSummary { get; set; }
+    }
+
     public class IntegrationHubStandIn : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
@@ -51,6 +61,16 @@ namespace Stubs.IntegrationHub
 
         public List<HubRequest> Requests { get; } = new List<HubRequest>();
         public List<HubSentMessage> SentMessages { get; } = new List<HubSentMessage>();
+        public List<ActXResult> ActXResults { get; } = new List<ActXResult>();
+
+        /// <summary>Stores a result ActX holds; the patient is then enrolled with ActX.</summary>
+        public void AddActXResult(string patientId, string medication, string seriousness, string clinicalSummary)
+        {
+            lock (_lock)
+            {
+                ActXResults.Add(new ActXResult { PatientId = patientId, Medication = medication, Seriousness = seriousness, ClinicalSummary = clinicalSummary });
+            }
+        }
 
         /// <summary>The base URL the product posts to (its DralanoVaultSyncUrl / TransmissionConfiguration.DralanoVaultURL).</summary>
         public string Url { get; private set; }
@@ -113,9 +133,12 @@ namespace Stubs.IntegrationHub
             int status;
             lock (_lock)
             {
-                status = string.Equals(request.Service, "SENDGRID", StringComparison.OrdinalIgnoreCase)
-                    ? SendGrid(request, out answer, out messageId)
-                    : 404;
+                if (string.Equals(request.Service, "SENDGRID", StringComparison.OrdinalIgnoreCase))
+                    status = SendGrid(request, out answer, out messageId);
+                else if (string.Equals(request.Service, "ActX", StringComparison.OrdinalIgnoreCase) && request.Resource.EndsWith("resultservice/medicationresults"))
+                    status = ActXMedicationResults(request, out answer);
+                else
+                    status = 404;
                 request.StatusCode = status;
                 Requests.Add(request);
             }
@@ -189,6 +212,28 @@ namespace Stubs.IntegrationHub
                 return Suppression(request, list, parts.Length == 5 ? parts[4] : null, now, out answer);
             }
             return 404;
+        }
+
+        /// <summary>One result per requested medication: the stored one (200), none stored (204), or 404 for every
+        /// medication of a patient ActX doesn't know.</summary>
+        private int ActXMedicationResults(HubRequest request, out string answer)
+        {
+            var body = ParseJson(request.Body);
+            string patientId = Text(body.Element("patient"), "entity_patient_id");
+            bool enrolled = ActXResults.Any(r => r.PatientId == patientId);
+            var results = (body.Element("medications")?.Elements() ?? Enumerable.Empty<XElement>()).Select(m =>
+            {
+                string name = Text(m, "name") ?? string.Empty;
+                var found = ActXResults.FirstOrDefault(r => r.PatientId == patientId && string.Equals(r.Medication, name, StringComparison.OrdinalIgnoreCase));
+                if (!enrolled)
+                    return "{\"return_code\":404,\"status\":\"Patient not found\"}";
+                if (found == null)
+                    return "{\"return_code\":204,\"status\":\"No result\",\"action_name\":" + Quote(name) + "}";
+                return "{\"return_code\":200,\"status\":\"OK\",\"action_name\":" + Quote(found.Medication) + ",\"seriousness\":" + Quote(found.Seriousness ?? "")
+                    + ",\"clinical_summary\":" + Quote(found.ClinicalSummary ?? "") + "}";
+            });
+            answer = "{\"uid\":\"" + Guid.NewGuid() + "\",\"entity_patient_id\":" + Quote(patientId ?? "") + ",\"audience\":\"physician\",\"results\":[" + string.Join(",", results) + "]}";
+            return 200;
         }
 
         /// <summary>POST adds the body's recipient_emails (201), GET reads one address (200), DELETE removes it (204).</summary>

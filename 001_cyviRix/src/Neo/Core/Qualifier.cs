@@ -18,8 +18,13 @@ namespace Neo.Core
     {
         public static Qualifier Format(string format, params object[] parameters)
         {
+            // A bare property name with one value is the short form of "Name = {0}" (FindFirst("PersonUid", uid)).
+            if (format != null && (parameters == null || parameters.Length == 1) && BarePath.IsMatch(format))
+                format += " = {0}";
             return new Parser(format, parameters ?? new object[] { null }).Parse();
         }
+
+        static readonly Regex BarePath = new Regex(@"^\s*[A-Za-z_][A-Za-z0-9_.]*\s*$");
 
         /// <summary>Evaluates against one row; <paramref name="valueOfPath"/> gives a column's (or a dotted path's) value.</summary>
         public abstract bool Evaluate(Func<string, object> valueOfPath);
