@@ -70,15 +70,21 @@ namespace FrameworkBO.Host
             // start registers them.
             server.Container = new Container(c =>
             {
+                c.AddRegistry<cyviRix.FrameworkBO.FrameworkBORegistry>();
                 c.AddRegistry<global::FrameworkBO.FrameworkBORegistry>();
                 c.AddRegistry<FrameworkBOServerRegistry>();
                 c.For<IStartupTaskFactory>().Use<StartupTaskFactory>();
                 c.For<IPersistentServiceTaskFactory>().Use<PersistentServiceTaskFactory>();
+                // What the app server hands its services: its database context (over the database a composition root's
+                // scope binds), the user context of the current call and the mapper DefaultServerSetup configured.
+                c.For<IAppServerDbContext>().Use<AppServerContextProvider>();
+                c.For<AppService.Core.Services.Users.ICurrentUserContext>().Use<FrameworkBO.Server.Users.AppServerCurrentUserContext>();
+                c.For<AutoMapper.IMapper>().Use(AutoMapper.Mapper.Instance);
             });
             AppServerCompositionRoot.ServerContainer = server.Container;
             DependencyService.Container = server.Container;
             DependencyInjectionCreator.Container = server.Container;
-            log.WriteLine("Container: StructureMap with the registries FrameworkBO and FrameworkBO.Server.");
+            log.WriteLine("Container: StructureMap with the registries cyviRix.FrameworkBO, FrameworkBO and FrameworkBO.Server.");
 
             server.StartTasks(log);
             log.WriteLine("FrameworkBO server started.");

@@ -4,6 +4,7 @@ using System.Linq;
 using AppService.Frameworks.Core.Dependencies;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Service;
+using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.AutomatedValidation.Job;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Joblist.Helpers;
@@ -37,11 +38,15 @@ namespace FrameworkBO.Tests.Host
         public void EachRegistryNamesTheClassOfAnInterfaceItRegisters()
         {
             using (var server = ServerHost.Start(new StringWriter()))
+            using (var scope = new AppServerCompositionRoot())
             {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                Assert.IsType<RegistrationSvc>(scope.GetService<IRegistrationSvc>());
                 Assert.IsType<cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.SendGridEmailActivationService>(
-                    server.Container.GetInstance<cyviRix.FrameworkBO.Services.Email.Interfaces.IIEmailProviderActivationService>());
+                    scope.GetService<cyviRix.FrameworkBO.Services.Email.Interfaces.IIEmailProviderActivationService>());
                 Assert.IsType<FrameworkBO.Server.Email.Providers.SendGrid.SendGridEmailActivationService>(
-                    server.Container.GetInstance<FrameworkBO.Server.Email.Interfaces.IIEmailProviderActivationService>());
+                    scope.GetService<FrameworkBO.Server.Email.Interfaces.IIEmailProviderActivationService>());
+                Assert.Same(server.RuntimeContext.DBConnection, scope.GetService<IAppServerDbContext>().DBContext);
             }
         }
 
@@ -52,7 +57,6 @@ namespace FrameworkBO.Tests.Host
             using (var oc = new ObjectContext())
             {
                 var registration = server.Container.GetInstance<IRegistrationSvc>();
-                Assert.IsType<RegistrationSvc>(registration);
                 Assert.Same(registration, server.Container.GetInstance<IRegistrationSvc>());
                 new PracticeSettingsFactory(oc).CreateObject().MainAddress.State = "OH";
                 ListAppServer jobEngine = new ListAppServerFactory(oc).CreateObject();

@@ -22,11 +22,11 @@ namespace cyviRix.Prm.BusinessObject
         public Guid PersonUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int PracticeConsentVersion { get { return GetValue<int>(); } set { SetValue(value); } }
         public int ProductConsentVersion { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string ProviderWebAccess { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool ProviderWebAccess { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool RequireNew { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool SetPropertyIfDifferent { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string UserName { get { return GetValue<string>(); } set { SetValue(value); } }
-        public string UserPRMWebAccess { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool UserPRMWebAccess { get { return GetValue<bool>(); } set { SetValue(value); } }
     }
 
     public class PersonWebFactory : ObjectFactory<PersonWeb>

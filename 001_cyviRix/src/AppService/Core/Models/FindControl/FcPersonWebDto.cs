@@ -12,9 +12,9 @@ namespace AppService.Core.Models.FindControl
         public bool PatientWebAccess { get; set; }
         public Guid PersonUid { get; set; }
         public bool PersonWebExists { get; set; }
-        public string ProviderWebAccess { get; set; }
+        public bool ProviderWebAccess { get; set; }
         public bool RequireNew { get; set; }
         public string UserName { get; set; }
-        public string UserPrmWebAccess { get; set; }
+        public bool UserPrmWebAccess { get; set; }
     }
 }
