@@ -12,6 +12,15 @@ namespace Neo.Core
 
         public T GetObject<T>(object primaryKey) { return (T)GetObject(typeof(T), primaryKey); }
 
+        /// <summary>The object with the key, with the related objects along the dotted path fetched into this context too.</summary>
+        public T GetObject<T>(Guid primaryKey, string prefetchPath)
+        {
+            var entity = (IEntityObject)GetObject(typeof(T), primaryKey);
+            if (entity != null)
+                PathValue(entity, prefetchPath);
+            return (T)entity;
+        }
+
         public IEntityObject GetObject(Type type, object primaryKey)
         {
             return GetObject(EntityMapFactory.GetMap(type), primaryKey, LoadRules.Normal);

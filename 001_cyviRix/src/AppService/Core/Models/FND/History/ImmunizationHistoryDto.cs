@@ -1,20 +1,21 @@
 using System;
+using System.Collections.Generic;
 
 namespace AppService.Core.Models.FND.History
 {
     public class ImmunizationHistoryDto
     {
-        public DateTime AdministeredDateTime { get; set; }
+        public DateTime? AdministeredDateTime { get; set; }
         public bool CanDeleteFromHistory { get; set; }
-        public object Contraindications { get; set; }
+        public List<ImmzCPIIDto> Contraindications { get; set; }
         public DateTime? DateOnVIS { get; set; }
         public DateTime? DateVISGiven { get; set; }
         public DateTime ExpirationDate { get; set; }
         public ImmunizationHistoryTypes HistoryType { get; set; }
-        public Guid ImmunizationHistoryId { get; set; }
-        public string ImmzCompletionId { get; set; }
-        public string ImmzHistorySourceId { get; set; }
-        public Guid ImmzReactionId { get; set; }
+        public Guid? ImmunizationHistoryId { get; set; }
+        public Guid? ImmzCompletionId { get; set; }
+        public Guid? ImmzHistorySourceId { get; set; }
+        public Guid? ImmzReactionId { get; set; }
         public Guid? ImmzRefusalId { get; set; }
         public string Initials { get; set; }
         public string NDC11 { get; set; }
@@ -28,7 +29,7 @@ namespace AppService.Core.Models.FND.History
         public string VISCode { get; set; }
         public string VaccineDose { get; set; }
         public Guid? VaccineFundingSourceId { get; set; }
-        public Guid VaccineId { get; set; }
+        public Guid? VaccineId { get; set; }
         public string VaccineLotNo { get; set; }
         public Guid? VaccineMfrId { get; set; }
         public Guid? VaccineRouteId { get; set; }

@@ -9,8 +9,8 @@ namespace AppService.Core.Models.FND.History
         public Guid ImmunizationHistoryId { get; set; }
         public Guid? ImmzCPIIId { get; set; }
         public Guid ImmzContraindicationId { get; set; }
-        public Guid ImmzEvidenceOfImmunityId { get; set; }
-        public Guid ImmzReactionId { get; set; }
-        public Guid ImmzSpecialIndicationsId { get; set; }
+        public Guid? ImmzEvidenceOfImmunityId { get; set; }
+        public Guid? ImmzReactionId { get; set; }
+        public Guid? ImmzSpecialIndicationsId { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 
-namespace cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory
+namespace cyviRix.Prm.BusinessObject.NonEntityObjects
 {
     /// <summary>The patient's demographics shown with chart items (immunizations, decision-support orders).</summary>
     public class PatientInfo

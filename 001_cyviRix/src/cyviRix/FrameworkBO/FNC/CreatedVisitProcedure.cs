@@ -1,6 +1,6 @@
 using cyviRix.Prm.BusinessObject;
 
-namespace AppService.Core.Models.VisitProcedures
+namespace cyviRix.FrameworkBO.FNC
 {
     public class CreatedVisitProcedure
     {
