@@ -29,8 +29,18 @@ namespace Neo.Core
         public T this[int index] { get { return Items[index]; } set { items[index] = value; } }
 
         public virtual void Add(T item) { items.Add(item); }
+        /// <summary>Adds an object found through an untyped list.</summary>
+        public void Add(IEntityObject item) { Add((T)item); }
         public virtual bool Remove(T item) { return items.Remove(item); }
         public virtual void Clear() { items.Clear(); }
+        public void Clear(bool deleteObjects)
+        {
+            var removed = Items.ToList();
+            Clear();
+            if (deleteObjects)
+                foreach (var item in removed)
+                    ((IEntityObject)item).Delete();
+        }
         public void AddRange(IEnumerable<T> newItems) { foreach (var item in newItems.ToList()) Add(item); }
         public void Insert(int index, T item) { items.Insert(index, item); }
         public void RemoveAt(int index) { Remove(Items[index]); }
@@ -108,7 +118,7 @@ namespace Neo.Core
     /// from it with nothing else (<c>public class RelPersonRaceRelation : RelatedObjectList&lt;RelPersonRace&gt; { }</c>)
     /// and is read with <c>GetProperty&lt;RelPersonRaceRelation&gt;("RelPersonRacePerson")</c>.
     /// </summary>
-    public class RelatedObjectList<T> : EntityObjectList<T>, IRelatedObjectList where T : class, IEntityObject
+    public class RelatedObjectList<T> : EntityObjectCollection<T>, IRelatedObjectList where T : class, IEntityObject
     {
         EntityObject owner;
         string fkColumn;

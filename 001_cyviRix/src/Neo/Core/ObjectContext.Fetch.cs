@@ -12,14 +12,8 @@ namespace Neo.Core
 
         public T GetObject<T>(object primaryKey) { return (T)GetObject(typeof(T), primaryKey); }
 
-        /// <summary>The object with the key, with the related objects along the dotted path fetched into this context too.</summary>
-        public T GetObject<T>(Guid primaryKey, string prefetchPath)
-        {
-            var entity = (IEntityObject)GetObject(typeof(T), primaryKey);
-            if (entity != null)
-                PathValue(entity, prefetchPath);
-            return (T)entity;
-        }
+        /// <summary>By primary key, with the relations to load along (spans); related objects are fetched when first read.</summary>
+        public T GetObject<T>(Guid primaryKey, params string[] spans) { return GetObject<T>((object)primaryKey); }
 
         public IEntityObject GetObject(Type type, object primaryKey)
         {
@@ -98,10 +92,10 @@ namespace Neo.Core
         }
 
         public IEntityObjectList<T> GetObjects<T>(IFetchSpecification fetchSpec) { return (IEntityObjectList<T>)GetObjects(fetchSpec); }
-        public IEntityObjectList<T> GetObjects<T>(FetchSpecification<T> fetchSpec) { return (IEntityObjectList<T>)GetObjects(fetchSpec); }
-        public IEntityObjectList<T> GetObjects<T>(FetchSpecification<T> fetchSpec, bool replace) { return (IEntityObjectList<T>)GetObjects(fetchSpec, replace); }
-        public T GetObject<T>(FetchSpecification<T> fetchSpec) { return (T)GetObject(fetchSpec); }
-        public IEntityObjectList<T> GetLocalObjects<T>(FetchSpecification<T> fetchSpec) { return (IEntityObjectList<T>)GetLocalObjects(fetchSpec); }
+        public IEntityObjectList<T> GetObjects<T>(FetchSpecification<T> fetchSpec) { return (IEntityObjectList<T>)GetObjects((IFetchSpecification)fetchSpec); }
+        public IEntityObjectList<T> GetObjects<T>(FetchSpecification<T> fetchSpec, bool replace) { return (IEntityObjectList<T>)GetObjects((IFetchSpecification)fetchSpec, replace); }
+        public T GetObject<T>(FetchSpecification<T> fetchSpec) { return (T)GetObject((IFetchSpecification)fetchSpec); }
+        public IEntityObjectList<T> GetLocalObjects<T>(FetchSpecification<T> fetchSpec) { return (IEntityObjectList<T>)GetLocalObjects((IFetchSpecification)fetchSpec); }
         public IEntityObjectList ReplaceObjects(IFetchSpecification fetchSpec) { return GetObjects(fetchSpec, true); }
 
         public IEntityObject GetObject(IFetchSpecification fetchSpec) { return GetObject(fetchSpec, GetObjectsRules.Default); }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace AppService.Core.Models.FND.History
 {
@@ -7,7 +6,7 @@ namespace AppService.Core.Models.FND.History
     {
         public DateTime? AdministeredDateTime { get; set; }
         public bool CanDeleteFromHistory { get; set; }
-        public List<ImmzCPIIDto> Contraindications { get; set; }
+        public System.Collections.Generic.List<ImmzCPIIDto> Contraindications { get; set; }
         public DateTime? DateOnVIS { get; set; }
         public DateTime? DateVISGiven { get; set; }
         public DateTime ExpirationDate { get; set; }
