@@ -51,11 +51,11 @@ public class DynamicFindControlService : IDynamicFindControlService
         findControlBehavior.EditBusinessObject = findTable.EditBusinessObject;
         findControlBehavior.BusinessObjectRequired = findTable.BusinessObjectRequired;
         findControlBehavior.FindTableUid = findTable.FindTableUid;
-        findControlBehavior.Prepopulate = (ListFindControlBehaviorBase.Prepopulates)findTable.Prepopulate;
+        findControlBehavior.Prepopulate = findTable.Prepopulate;
         findControlBehavior.HasSecurity = findTable.HasSecurity;
         findControlBehavior.AllowMaintenance = findTable.AllowMaintenance;
         findControlBehavior.AllowNew = findTable.AllowNew;
-        findControlBehavior.AllowDelete = (ListFindControlBehaviorBase.AllowDeletes)findTable.AllowDelete;
+        findControlBehavior.AllowDelete = findTable.AllowDelete;
         findControlBehavior.AllowExport = findTable.AllowExport;
         findControlBehavior.AllowImport = findTable.AllowImport;
         findControlBehavior.BeginningWildcard = findTable.BeginningWildcard;
