@@ -1,7 +1,6 @@
 using cyviRix.Framework.Context;
 using cyviRix.FrameworkBO.Util.MobileUtils;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.Prm.BusinessObject.UtilityObjects.MobileObjects;
 using Neo.Core;
 using System;
 using System.Text;
@@ -13,8 +12,6 @@ using System.Web.Script.Serialization;
 using System.Data.Sql;
 using System.Data.SqlClient;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
-using cyviRix.FrameworkBO.Util.SendGrid;
-using cyviRix.Prm.BusinessObject.Util;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.Features;
 
 namespace cyviRix.FrameworkBO.Util.PatientPortal
@@ -29,9 +26,9 @@ namespace cyviRix.FrameworkBO.Util.PatientPortal
         {
             using (ObjectContext context = dbContext.GetObjectContext("DeletePatientPortalBackground", true))
             {
-                string clientId = MobileUtils.MobileUtil.GetClientId(context);
+                string clientId = new MobileUtils.MobileUtil().GetClientId(context);
 
-                string jobServerWebApiBaseUrl = MobileUtils.MobileUtil.GetJobServerWebApiBaseUrl(context);
+                string jobServerWebApiBaseUrl = new MobileUtils.MobileUtil().GetJobServerWebApiBaseUrl(context);
                 // The client id is part of the path, and the auth token and API key are passed in
                 // the query string.
                 string url = $"{jobServerWebApiBaseUrl}/api/v1/portal-background/{clientId}/?Auth-Token={authToken}&ApiKey={ServerRuntimeContext.CurrentRuntimeContext.MobileAPIKey}";
@@ -62,8 +59,8 @@ namespace cyviRix.FrameworkBO.Util.PatientPortal
             {
 
                 var bytesAsBase64 = Convert.ToBase64String(imageBytes);
-                var clientId = MobileUtils.MobileUtil.GetClientId(context);
-                var jobServerWebApiBaseUrl = MobileUtils.MobileUtil.GetJobServerWebApiBaseUrl(context);
+                var clientId = new MobileUtils.MobileUtil().GetClientId(context);
+                var jobServerWebApiBaseUrl = new MobileUtils.MobileUtil().GetJobServerWebApiBaseUrl(context);
                 // Unlike delete, the client id goes in the body rather than in the path.
                 var url = $"{jobServerWebApiBaseUrl}/api/v1/portal-background/?Auth-Token={authToken}&ApiKey={ServerRuntimeContext.CurrentRuntimeContext.MobileAPIKey}";
 

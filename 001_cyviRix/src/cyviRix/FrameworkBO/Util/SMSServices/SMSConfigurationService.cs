@@ -92,7 +92,7 @@ namespace cyviRix.FrameworkBO.Util.SMSServices
             
             if (_registrationCustomerLicenseService != null)
             {
-                FrameworkBO.Services.License.RegistrationCustomerLicenseResponse regCust = _registrationCustomerLicenseService.ReadAsset("TEXTING");
+                FrameworkBO.Services.License.Models.RegistrationCustomerLicenseResponse regCust = _registrationCustomerLicenseService.ReadAsset("TEXTING");
                 if (regCust != null)
                 {
                     if (regCust.LicenseKeyAsset == null)
