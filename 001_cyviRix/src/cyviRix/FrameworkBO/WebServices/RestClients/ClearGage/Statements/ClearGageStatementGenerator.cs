@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using FrameworkBO.BatchProcessHandlers;
+using BatchProcessServiceFactory = cyviRix.FrameworkBO.BatchProcessHandlers.BatchProcessServiceFactory;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
