@@ -15,6 +15,7 @@ namespace AppService.Core.Models.Surescripts
         disposed,
         // The statuses the formulary, pricing and copay-offer callers name.
         None,
+        Approved,
         Action,
         Info,
         Exception,

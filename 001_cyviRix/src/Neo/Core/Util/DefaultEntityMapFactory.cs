@@ -71,6 +71,22 @@ namespace Neo.Core.Util
             return GetMap(type);
         }
 
+        /// <summary>The map of the table's entity class; null for a table no class maps, unless throwIfMissing.</summary>
+        public IEntityMap GetMap(string tableName, bool throwIfMissing)
+        {
+            if (throwIfMissing)
+            {
+                return GetMap(tableName);
+            }
+            var type = typesByTable.GetOrAdd(tableName, FindType);
+            if (type == null)
+            {
+                typesByTable.TryRemove(tableName, out type);
+                return null;
+            }
+            return GetMap(type);
+        }
+
         public ICollection<IEntityMap> GetAllMaps()
         {
             return maps.Values.ToList();
@@ -79,6 +95,12 @@ namespace Neo.Core.Util
         public IEntityObjectList<T> CreateEntityList<T>()
         {
             return new EntityObjectList<T>();
+        }
+
+        /// <summary>A list holding the given objects, in their order.</summary>
+        public IEntityObjectList<T> CreateEntityList<T>(IEnumerable<T> items)
+        {
+            return new EntityObjectList<T>(items);
         }
 
         internal static bool IsEntityName(string name)
