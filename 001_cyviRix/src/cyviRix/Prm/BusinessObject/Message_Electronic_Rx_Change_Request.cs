@@ -12,7 +12,7 @@ namespace cyviRix.Prm.BusinessObject
         /// <summary>Marks the request answered, by the user, now.</summary>
         public new bool Complete(Guid completedByUid)
         {
-            base.Complete = true;
+            ((MessageBase)this).Complete = true;
             CompletedByUid = completedByUid;
             DateCompletedNull = DateTime.Now;
             return true;
