@@ -33,7 +33,6 @@ using Neo.Core;
 using Neo.Core.Qualifiers;
 using Neo.Database;
 using Neo.Extensions;
-using RestClients.ActX.JsonObjects;
 
 namespace FrameworkBO.Server.FND
 {

@@ -113,9 +113,9 @@ namespace FrameworkBO.Util.DataFormatters
                 administered.Select(i => i.VaccineName + " " + ShortDate(i.AdministeredDateTime)).ToList());
         }
 
-        private static string ShortDate(DateTime date)
+        private static string ShortDate(DateTime? date)
         {
-            return date == DateTime.MinValue ? string.Empty : date.ToShortDateString();
+            return !date.HasValue || date.Value == DateTime.MinValue ? string.Empty : date.Value.ToShortDateString();
         }
     }
 }

@@ -17,7 +17,6 @@ using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.FND;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.Procedures;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -1326,7 +1325,7 @@ namespace cyviRix.FrameworkBO.FND
             // added.
             if (!visit.IsCompleted && orderServiceDetail.AddToHistoryGroupUid != Guid.Empty)
             {
-                var procHistoryUtil = new PatientHistory.ProcedureHistoryUtility(visit, restrictedVisitUids);
+                var procHistoryUtil = new cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory.ProcedureHistoryUtility(visit, restrictedVisitUids);
                 var patProcHistory = procHistoryUtil.FindPatientProcedureHistory(visitProcedure);
                 if (patProcHistory != null)
                 {

@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ImmunizationHistory : EntityObject
     {
-        public DateTime AdministeredDateTime { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public cyviRix.Framework.Types.PrmDateTime AdministeredDateTime { get { DateTime? value = GetValue<DateTime?>(); return value.HasValue ? new cyviRix.Framework.Types.PrmDateTime(value.Value) : null; } set { SetValue(value == null ? (DateTime?)null : value.Value); } }
         public DateTime? DateOnVIS { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public DateTime? DateVISGiven { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public DateTime ExpirationDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }

@@ -9,7 +9,7 @@ namespace AppService.Core.Models.CarePlan
         public bool Achieved { get; set; }
         public TimeFrameTypeDto AchievedDateTimeFrame { get; set; }
         public Guid AnswerUid { get; set; }
-        public string Author { get; set; }
+        public int? Author { get; set; }
         public TimeFrameTypeDto DateToAchieveTimeFrame { get; set; }
         public TimeFrameTypeDto EndDateTimeFrame { get; set; }
         public Guid? GoalUid { get; set; }
@@ -20,8 +20,8 @@ namespace AppService.Core.Models.CarePlan
         public Guid PatientCarePlanUid { get; set; }
         public Guid PatientGoalHistoryUid { get; set; }
         public Guid PatientUid { get; set; }
-        public string ProviderUid { get; set; }
-        public string QuestionUid { get; set; }
+        public Guid? ProviderUid { get; set; }
+        public Guid QuestionUid { get; set; }
         public string ReasonForDelete { get; set; }
         public List<Guid> RelatedHealthConcernGroupingUids { get; set; }
         public List<GoalReviewDto> Reviews { get; set; }

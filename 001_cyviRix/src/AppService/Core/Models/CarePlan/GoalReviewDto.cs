@@ -4,7 +4,7 @@ namespace AppService.Core.Models.CarePlan
 {
     public class GoalReviewDto
     {
-        public object Achieved { get; set; }
+        public bool Achieved { get; set; }
         public string Comments { get; set; }
         public DateTime CreatedDateTime { get; set; }
         public Guid GoalGroupingUid { get; set; }

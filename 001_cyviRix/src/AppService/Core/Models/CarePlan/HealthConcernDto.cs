@@ -14,6 +14,7 @@ namespace AppService.Core.Models.CarePlan
         public List<PatientObservationValueDto> PatientObservationItems { get; set; }
         public Guid PatientUid { get; set; }
         public string ReasonForDelete { get; set; }
+        public List<Guid> RelatedGoalGroupingUids { get; set; }
         public List<PatientHistoryItemDto> RelatedPatientHistory { get; set; }
         public List<PatientProblemDiagnosisItemDto> RelatedPatientProblemDiagnoses { get; set; }
         public Guid StatusUid { get; set; }

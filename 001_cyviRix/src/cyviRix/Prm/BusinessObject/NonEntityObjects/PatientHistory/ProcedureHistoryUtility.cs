@@ -25,6 +25,54 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory
         {
         }
 
+        /// <summary>Within the visit: the patient's procedure history as the visit changes it, standing from the visit's date.</summary>
+        public ProcedureHistoryUtility(Visit visit, IEnumerable<Guid> restrictedVisitUids)
+            : base(visit.PatientUid, "PatientUid", visit.VisitUid, visit.VisitDate, visit.Context, restrictedVisitUids)
+        {
+            withinVisit = true;
+            historyGroupUid = Guid.Empty;
+        }
+
+        /// <summary>The patient's current history row of the procedure the visit procedure records; null when there is none.</summary>
+        public PatientProcedureHistory FindPatientProcedureHistory(VisitProcedure visitProcedure)
+        {
+            return HistoryRows.Standing(OwnerRows(), asOfDate).Where(r => !r.IsDelete).FirstOrDefault(r =>
+            {
+                PatientProcedure procedure = objectContext.GetObject<PatientProcedure>(r.PatientProcedureUid);
+                return procedure != null && procedure.ProcedureUid == visitProcedure.ProcedureUid;
+            });
+        }
+
+        /// <summary>Moves the history entry to the history group (a new row from the visit's date where the row is part of the record).</summary>
+        public PatientProcedureHistory UpdateHistoryGroup(PatientProcedureHistory row, Guid historyGroupUid)
+        {
+            return Update(row, r => r.HistoryGroupUid, (r, v) => r.HistoryGroupUid = v, historyGroupUid);
+        }
+
+        /// <summary>
+        /// Adds the visit procedure's procedure to the patient's history, in the history group the visit procedure names,
+        /// performed in the time frame given (none: left open).
+        /// </summary>
+        public PatientProcedureHistory AddPatientProcedure(VisitProcedure visitProcedure, TimeFrame performTimeFrame)
+        {
+            var procedure = (PatientProcedure)objectContext.CreateObject(typeof(PatientProcedure));
+            procedure.ProcedureUid = visitProcedure.ProcedureUid;
+            procedure.FullDescription = visitProcedure.Procedure?.Name;
+            procedure.RecordDateTime = asOfDate.Value;
+            procedure.SortDate = asOfDate.Value;
+            procedure.LastModifiedDate = DateTime.Now;
+            PatientProcedureHistory row = CreateRow();
+            row.PatientProcedureUid = procedure.PatientProcedureUid;
+            row.HistoryGroupUid = visitProcedure.AddToHistoryGroupUid;
+            row.FullDescription = procedure.FullDescription;
+            row.ShortDescription = visitProcedure.Procedure?.ShortDescription;
+            if (performTimeFrame != null)
+            {
+                row.PerformTimeFrame = performTimeFrame;
+            }
+            return row;
+        }
+
         /// <summary>Every row of the history group active by the date (all rows outside a visit), with all versions of each procedure.</summary>
         public IEntityObjectList<PatientProcedureHistory> GetPatientHistoryList(NeoDate asOf)
         {

@@ -62,7 +62,11 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.History.UIConfiguration
             }
             string text = data == null ? null : data.ToString(Formatting.None);
             version.UIConfigurationDataTypeUid = dataTypeUid;
-            version.UIConfigurationHistoryData = text;
+            if (version.UIConfigurationHistoryData == null)
+            {
+                version.UIConfigurationHistoryData = (UIConfigurationHistoryData)objectContext.CreateObject(typeof(UIConfigurationHistoryData));
+            }
+            version.UIConfigurationHistoryData.Data = text;
             version.IsPublished = isPublished;
             configuration.Name = name;
             configuration.ExternalID = externalId;
