@@ -9,7 +9,7 @@ namespace FrameworkBO.Util.DirectMail;
 public interface IDirectMessageOutbound
 {
     /// <summary>
-    /// With saveOnCreate false, saving the message is left to the caller.
+    /// With saveObjectContextOnSuccess false, saving the message is left to the caller.
     /// </summary>
-    void SendOutbound(ObjectContext oc, DirectMailMessage message, IList<DirectMessageOutboundAttachment> outboundAttachments, bool saveOnCreate = true);
+    void SendOutbound(ObjectContext oc, DirectMailMessage message, IList<DirectMessageOutboundAttachment> outboundAttachments, bool saveObjectContextOnSuccess = true);
 }

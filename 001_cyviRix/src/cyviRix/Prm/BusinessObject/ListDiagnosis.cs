@@ -15,4 +15,9 @@ namespace cyviRix.Prm.BusinessObject
         /// <summary>ICD-10 when the row has an ICD-10 code, otherwise ICD-9.</summary>
         public DiagnosisCodeType CodeType { get { return string.IsNullOrEmpty(Code10) ? DiagnosisCodeType.ICD9 : DiagnosisCodeType.ICD10; } }
     }
+
+    public class ListDiagnosisFactory : ObjectFactory<ListDiagnosis>
+    {
+        public ListDiagnosisFactory(ObjectContext context) : base(context) { }
+    }
 }

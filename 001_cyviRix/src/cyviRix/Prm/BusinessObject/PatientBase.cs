@@ -7,11 +7,28 @@ namespace cyviRix.Prm.BusinessObject
     public abstract class PatientBase : EntityObject
     {
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        /// <summary>
+        /// The provider of the patient's active relationship whose care type names a referring provider and that runs on the
+        /// date; Guid.Empty when there is none.
+        /// </summary>
+        public Guid GetDefaultReferringProviderGuid(ObjectContext context, DateTime asOf)
+        {
+            foreach (PatientProviderRelationship relationship in new PatientProviderRelationshipFactory(context).Find("PatientUid = {0} and Inactive = {1}", PatientUid, false))
+            {
+                if (relationship.ProviderCareType != null && relationship.ProviderCareType.Name != null && relationship.ProviderCareType.Name.IndexOf("Referr", StringComparison.OrdinalIgnoreCase) >= 0
+                    && (NeoDate.IsNullOrEmpty(relationship.CareTypeActiveFrom) || relationship.CareTypeActiveFrom.Value <= asOf)
+                    && (NeoDate.IsNullOrEmpty(relationship.CareTypeActiveUntil) || relationship.CareTypeActiveUntil.Value >= asOf.Date))
+                {
+                    return relationship.ProviderUid;
+                }
+            }
+            return Guid.Empty;
+        }
         public string Age { get { return GetValue<string>(); } set { SetValue(value); } }
         public int AgeInYears { get { return GetValue<int>(); } set { SetValue(value); } }
         public IEntityObjectList<Appointment> AppointmentPatient { get { return GetRelatedObjects<Appointment>("PatientUid"); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
-        public DateTime GetDefaultReferringProviderGuid { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public IEntityObjectList<ImmunizationHistory> ImmunizationHistoryPatient { get { return GetRelatedObjects<ImmunizationHistory>("PatientUid"); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string MedicalRecordNumber { get { return GetValue<string>(); } set { SetValue(value); } }

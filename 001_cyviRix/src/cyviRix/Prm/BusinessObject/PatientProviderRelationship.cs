@@ -18,6 +18,7 @@ namespace cyviRix.Prm.BusinessObject
         public ListMisc ProviderCareType { get { return GetRelatedObject<ListMisc>("ProviderCareTypeUid"); } set { SetRelatedObject("ProviderCareTypeUid", value); } }
         public Guid ProviderCareTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListServiceSite ServiceSite { get { return GetRelatedObject<ListServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }

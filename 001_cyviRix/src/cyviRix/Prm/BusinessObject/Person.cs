@@ -106,6 +106,15 @@ namespace cyviRix.Prm.BusinessObject
             isInvalid = NoEmailAddressProvided || string.IsNullOrWhiteSpace(address);
             return address;
         }
+
+        /// <summary>The first email address, or empty with <paramref name="invalidMessage"/> saying why when there is none.</summary>
+        public string GetEmailAddress(out string invalidMessage)
+        {
+            bool isInvalid;
+            string address = GetEmailAddress(out isInvalid);
+            invalidMessage = !isInvalid ? string.Empty : NoEmailAddressProvided ? FullName + " has no email address (none provided)" : FullName + " has no email address";
+            return isInvalid ? string.Empty : address;
+        }
         public const string PersonUidProperty = "PersonUid";
     }
 

@@ -40,4 +40,9 @@ namespace cyviRix.Prm.BusinessObject
             return true;
         }
     }
+
+    public class SuperbillDiagnosisFactory : ObjectFactory<SuperbillDiagnosis>
+    {
+        public SuperbillDiagnosisFactory(ObjectContext context) : base(context) { }
+    }
 }

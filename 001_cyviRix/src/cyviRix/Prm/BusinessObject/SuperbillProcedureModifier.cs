@@ -18,4 +18,9 @@ namespace cyviRix.Prm.BusinessObject
             return EntityCopy.Clone(this, context, values);
         }
     }
+
+    public class SuperbillProcedureModifierFactory : ObjectFactory<SuperbillProcedureModifier>
+    {
+        public SuperbillProcedureModifierFactory(ObjectContext context) : base(context) { }
+    }
 }

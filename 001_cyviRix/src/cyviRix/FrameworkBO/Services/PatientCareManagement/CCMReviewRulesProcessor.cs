@@ -5,7 +5,6 @@ using System.Text;
 using Neo.Core;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using cyviRix.Prm.BusinessObject;
-using cyviRix.FrameworkBO.Logging;
 namespace cyviRix.FrameworkBO.Services.PatientCareManagement
 {
     public class CCM_G2058 : CCMReviewProcedureRule, ICCMReviewProcedureRule

@@ -5,6 +5,8 @@ using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.GenericBusinessObject;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Exceptions;
+using cyviRix.Framework.Interfaces;
+using cyviRix.FrameworkBO.BatchProcessHandlers;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util.BatchProcessing.BatchProcessLogging;
 

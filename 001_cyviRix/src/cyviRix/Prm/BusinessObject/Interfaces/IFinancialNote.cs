@@ -37,10 +37,9 @@ namespace cyviRix.Prm.BusinessObject.Interfaces
     }
 
     /// <summary>A diagnosis of a financial note.</summary>
-    public interface IFinancialNoteDiagnosis
+    public interface IFinancialNoteDiagnosis : IDiagnosis
     {
         Guid FinancialNoteDiagnosisUid { get; }
-        string Code { get; }
     }
 
     /// <summary>A procedure of a financial note with its diagnosis pointers and modifiers.</summary>
