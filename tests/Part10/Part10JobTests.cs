@@ -14,8 +14,12 @@ using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.MobileNeo;
 using FrameworkBO.Server.Financials.Clearinghouse.eMedix;
+using FrameworkBO.EventDrivenData.ClientProfile;
+using FrameworkBO.Server.EventDrivenData.TableDependency;
+using FrameworkBO.Server.EventDrivenData.TableModels;
 using FrameworkBO.Server.Terminology;
 using FrameworkBO.Server.Users;
+using cyviRix.Framework.Context;
 using cyviRix.FrameworkBO.Caching;
 using Stubs.Terminology;
 using Neo.Core;
@@ -25,7 +29,7 @@ namespace FrameworkBO.Tests.Part10
 {
     /// <summary>
     /// Part 10's jobs on data the tests make in the start's data store: the clearinghouse's claim status answer and a
-    /// problem search in the terminology service (its stand-in).
+    /// problem search in the terminology service (its stand-in), a table change reaching the event-driven-data listener.
     /// </summary>
     [Collection("Start")]
     public class Part10JobTests
@@ -118,6 +122,29 @@ namespace FrameworkBO.Tests.Part10
                 var secondary = Assert.Single(term.SecondaryDiagnoses);
                 Assert.Equal("Z79.4", secondary.Icd10Code);
                 Assert.Equal("31235", secondary.ParentLexicalCode);
+            }
+        }
+
+        [Fact]
+        public void TableChangeReachesTheListenerAndFlagsOnlyTheProfilesWhoseFilterItMatches()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var profiles = new EDDClientProfileService();
+                Guid patient = Guid.NewGuid(), watching = Guid.NewGuid(), other = Guid.NewGuid();
+                profiles.AddClientProfile(watching, "HospitalRound", "{\"Patient\":[\"" + patient + "\"]}", "PRMAppService8000");
+                profiles.AddClientProfile(other, "HospitalRound", "{\"Patient\":[\"" + Guid.NewGuid() + "\"]}", "PRMAppService8000");
+                profiles.ResetDataChanged(watching);
+                profiles.ResetDataChanged(other);
+
+                using (var listener = EventDrivenDataListener.Start((DBContext)server.RuntimeContext.DBConnection, profiles))
+                {
+                    Assert.True(listener.HospitalRounds.IsStarted);
+                    listener.HospitalRounds.Notify(global::TableDependency.SqlClient.Base.Enums.ChangeType.Insert, new HospitalRoundTableModel { HospitalRoundUid = Guid.NewGuid(), PatientUid = patient, Location = "Ward 3", Notes = "" });
+                }
+
+                Assert.True(profiles.HasChanges(watching));
+                Assert.False(profiles.HasChanges(other));
             }
         }
 
