@@ -9,12 +9,16 @@ using ApplicationServer.Interfaces;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.CustomAttributes;
 using cyviRix.Framework.Interfaces;
+using cyviRix.Framework.Replication;
 using cyviRix.Framework.Service;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.FrameworkBO.Joblist.Helpers;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.FrameworkBO.Util.DependencyResolver;
+using FrameworkBO.EventDrivenData.Interfaces;
 using FrameworkBO.Server;
+using FrameworkBO.Server.EventDrivenData.TableDependency;
 using FrameworkBO.WebServices;
 using Neo.Core;
 using StructureMap;
@@ -48,6 +52,7 @@ namespace FrameworkBO.Host
         public IDataStore DataStore { get; private set; }
         public ServerRuntimeContext RuntimeContext { get; private set; }
         public IContainer Container { get; private set; }
+        public EventDrivenDataListener EventDrivenData { get; private set; }
 
         private readonly ServiceTaskManager taskManager = new ServiceTaskManager();
         private readonly List<Guid> serviceTasks = new List<Guid>();
@@ -123,6 +128,24 @@ namespace FrameworkBO.Host
                     log.WriteLine("Startup task " + type.FullName + " failed: " + ex.Message);
                 }
             }
+
+            // Replication runs where the database is a replication server or the server has replication clients.
+            ReplicationMode replicationMode;
+            using (ObjectContext context = RuntimeContext.DBConnection.GetObjectContext("ServerHost.StartTasks"))
+            {
+                replicationMode = JobScheduler.GetRegistrationInfoForJobs(context).ReplicationMode;
+            }
+            if (replicationMode == ReplicationMode.ReplicationServer || RuntimeContext.ReplicationClients.Count > 0)
+            {
+                log.WriteLine("Replication schedulers started: " + ReplicationScheduler.StartSchedulers(RuntimeContext, taskManager));
+            }
+            else
+            {
+                log.WriteLine("Replication: neither replication server nor client; scheduler not started.");
+            }
+
+            EventDrivenData = EventDrivenDataListener.Start((DBContext)RuntimeContext.DBConnection, Container.GetInstance<IEDDClientProfileService>());
+            log.WriteLine("Event-driven data listener started.");
         }
 
         public void Dispose()
@@ -145,6 +168,7 @@ namespace FrameworkBO.Host
             }
             Task.WaitAll(serviceTasks.Select(id => ServiceTaskManager.GetAsyncTask(id).Task).ToArray(), TimeSpan.FromSeconds(30));
             serviceTasks.ForEach(taskManager.Dispose);
+            EventDrivenData?.Dispose();
             Container.Dispose();
             AutoMapper.Mapper.Reset(); // the static mapper is set up once per start
             ServerRuntimeContext.CurrentRuntimeContext = null;

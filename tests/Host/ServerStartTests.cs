@@ -31,6 +31,9 @@ namespace FrameworkBO.Tests.Host
                 Assert.IsType<StartupTaskFactory>(DependencyService.Get<IStartupTaskFactory>());
                 Assert.NotEmpty(AutoMapper.Mapper.Configuration.GetAllTypeMaps());
                 Assert.Contains("started", log.ToString());
+                // The database is neither a replication server nor has clients: no scheduler; the data-event listener runs.
+                Assert.Contains("Replication: neither replication server nor client; scheduler not started.", log.ToString());
+                Assert.NotNull(server.EventDrivenData.Visits);
             }
         }
 
