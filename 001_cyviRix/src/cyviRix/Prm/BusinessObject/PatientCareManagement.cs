@@ -16,6 +16,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime EffectiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime ExpirationDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public MedicalServicesProvider MedicalServicesProvider { get { return GetRelatedObject<MedicalServicesProvider>("MedicalServicesProviderUid"); } set { SetRelatedObject("MedicalServicesProviderUid", value); } }
+        public Guid MedicalServicesProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Patient Patient { get { return GetRelatedObject<Patient>("PatientUid"); } set { SetRelatedObject("PatientUid", value); } }
         public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

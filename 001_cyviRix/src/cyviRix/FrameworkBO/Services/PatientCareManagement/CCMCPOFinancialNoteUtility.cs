@@ -1,16 +1,18 @@
 using System;
 using System.Linq;
 using Neo.Core;
+using cyviRix.Prm.BusinessObject;
+using cyviRix.Prm.BusinessObject.Interfaces;
 
-namespace cyviRix.Prm.BusinessObject.Interfaces
+namespace cyviRix.FrameworkBO.Services.PatientCareManagement
 {
     /// <summary>Dates and modifiers of care management financial notes.</summary>
     public static class CCMCPOFinancialNoteUtility
     {
-        /// <summary>The service date billed for a month of care management: the month's last day.</summary>
+        /// <summary>The service date billed for a month of care management: the financial note's charge date.</summary>
         public static NeoDate CalculateServiceDate(DateTime billMonth)
         {
-            return new DateTime(billMonth.Year, billMonth.Month, 1).AddMonths(1).AddDays(-1);
+            return PatientCareManagementService.GetFinancialNoteChargeDate(billMonth);
         }
 
         /// <summary>Gives each procedure of the note that has no modifiers the default modifiers of its procedure code.</summary>
