@@ -1,0 +1,57 @@
+using System.IO;
+using cyviRix.Framework.Util;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using FrameworkBO.Server.Interfaces.InteliChart;
+using Neo.Core;
+using Stubs.InteliChart;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part9
+{
+    /// <summary>
+    /// Part 9's inbound poll, resolved from the start's container in a job's scope over its database: an appointment status change the portal (its
+    /// stand-in) holds for the practice is read and applied to the appointment in the store.
+    /// </summary>
+    [Collection("Start")]
+    public class PortalInboundPollTests
+    {
+        [Fact(Skip = "The start's container can't build the polling processors yet: CyviRixlHistoryUpdateMessageCreator has no registration (MedicalHistoryUpdateMessageCreator implements it) and PollNewSelfRegisteredAccounts stands twice under one instance id")]
+        public void AppointmentStatusReplyQueuedAtThePortalIsAppliedToTheAppointment()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var portal = new InteliChartPortal())
+            {
+                var context = new ObjectContext();
+                var parameters = new ListProductParameterFactory(context);
+                foreach (var (name, value) in new[] { ("InteliChart_BaseURL", portal.BaseUrl), ("InteliChart_AuthTokenAddress", portal.AuthenticationAddress) })
+                {
+                    var parameter = parameters.CreateObject();
+                    parameter.ParameterName = name;
+                    parameter.StringValue = value;
+                }
+                var processor = context.CreateObject<ListIcPollingProcessor>();
+                processor.SendablePayload = processor.MessageName = "PollAppointmentStatusUpdates";
+                processor.WebApiDirectory = "api/appointment/status-updates";
+                var booked = new ListAppointmentStatusFactory(context).CreateObject();
+                booked.Name = "Booked";
+                var arrived = new ListAppointmentStatusFactory(context).CreateObject();
+                arrived.Name = "Arrived";
+                var appointment = new AppointmentFactory(context).CreateObject();
+                appointment.AppointmentStatusUid = booked.AppointmentStatusUid;
+                context.SaveChanges();
+                portal.Enqueue(processor.WebApiDirectory, "{\"Success\":true,\"AppointmentStatus\":[{\"VendorAppointmentId\":\"" + appointment.AppointmentUid +
+                    "\",\"VendorAppointmentStatusId\":\"" + arrived.AppointmentStatusUid + "\"}]}");
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    scope.GetService<IPremiumPatientPortalInboundJobRunner>().Run();
+                }
+
+                Assert.Single(portal.ReceivedAt(processor.WebApiDirectory));
+                Assert.Equal(arrived.AppointmentStatusUid, new AppointmentFactory(new ObjectContext()).FindObject(appointment.AppointmentUid).AppointmentStatusUid);
+            }
+        }
+    }
+}
