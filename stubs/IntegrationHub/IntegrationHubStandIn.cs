@@ -62,6 +62,8 @@ namespace Stubs.IntegrationHub
         public List<HubRequest> Requests { get; } = new List<HubRequest>();
         public List<HubSentMessage> SentMessages { get; } = new List<HubSentMessage>();
         public List<ActXResult> ActXResults { get; } = new List<ActXResult>();
+        /// <summary>Mitochon's eligibility banners by the prescriber's NPI.</summary>
+        public Dictionary<string, string> MitochonBanners { get; } = new Dictionary<string, string>();
 
         /// <summary>Stores a result ActX holds; the patient is then enrolled with ActX.</summary>
         public void AddActXResult(string patientId, string medication, string seriousness, string clinicalSummary)
@@ -137,6 +139,8 @@ namespace Stubs.IntegrationHub
                     status = SendGrid(request, out answer, out messageId);
                 else if (string.Equals(request.Service, "ActX", StringComparison.OrdinalIgnoreCase) && request.Resource.EndsWith("resultservice/medicationresults"))
                     status = ActXMedicationResults(request, out answer);
+                else if (string.Equals(request.Service, "Mitochon", StringComparison.OrdinalIgnoreCase) && request.Resource == "ehr/eligibility_dralano")
+                    status = MitochonEligibility(request, out answer);
                 else
                     status = 404;
                 request.StatusCode = status;
@@ -233,6 +237,17 @@ namespace Stubs.IntegrationHub
                     + ",\"clinical_summary\":" + Quote(found.ClinicalSummary ?? "") + "}";
             });
             answer = "{\"uid\":\"" + Guid.NewGuid() + "\",\"entity_patient_id\":" + Quote(patientId ?? "") + ",\"audience\":\"physician\",\"results\":[" + string.Join(",", results) + "]}";
+            return 200;
+        }
+
+        /// <summary>The banner Mitochon holds for the request's prescriber (K16), Base64 as Mitochon sends markup; none, an empty array.</summary>
+        private int MitochonEligibility(HubRequest request, out string answer)
+        {
+            string npi = Text(ParseJson(request.Body).Element("provider_input"), "K16") ?? string.Empty;
+            string banner;
+            answer = MitochonBanners.TryGetValue(npi, out banner)
+                ? "{\"array\":[{\"location_tag\":\"mitochon_banner\",\"markup\":" + Quote(Convert.ToBase64String(Encoding.UTF8.GetBytes(banner))) + "}]}"
+                : "{\"array\":[]}";
             return 200;
         }
 

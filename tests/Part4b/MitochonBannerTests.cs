@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using FrameworkBO.WebServices;
+using Neo.Core;
+using Stubs.IntegrationHub;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part4b
+{
+    /// <summary>
+    /// Mitochon's eligibility banner: the visit's prescriber and patient go out through the integration hub (stand-in)
+    /// and the banner Mitochon holds for that prescriber comes back decoded; a prescriber with none gets no banner.
+    /// </summary>
+    [Collection("Start")]
+    public class MitochonBannerTests
+    {
+        [Fact]
+        public void TheBannerForTheVisitsPrescriberComesBackDecoded()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var hub = new IntegrationHubStandIn().Start())
+            {
+                var context = new ObjectContext();
+                Guid withOffer = AddVisit(context, "1234567893");
+                Guid withoutOffer = AddVisit(context, "1999999984");
+                context.SaveChanges();
+                hub.MitochonBanners["1234567893"] = "<div>Savings card available</div>";
+
+                var service = new MitochonService(hub.Url, "ehr", "secret", "Test");
+                string banner = service.CreateEligibilityRequest(new ObjectContext().GetObject<Visit>(withOffer)).Result;
+                string none = service.CreateEligibilityRequest(new ObjectContext().GetObject<Visit>(withoutOffer)).Result;
+
+                Assert.Equal("<div>Savings card available</div>", banner);
+                Assert.Equal("", none);
+                HubRequest sent = hub.Requests.First();
+                Assert.Equal("Mitochon", sent.Service);
+                Assert.Equal("Basic " + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("ehr:secret")), sent.Headers["Authorization"]);
+                Assert.Contains("\"first\":\"Greg\"", sent.Body);
+            }
+        }
+
+        static Guid AddVisit(ObjectContext context, string npi)
+        {
+            Person patientPerson = new PersonFactory(context).CreateObject();
+            patientPerson.FirstName = "Ann";
+            patientPerson.LastName = "Lee";
+            patientPerson.Birthdate = new NeoDate(new DateTime(1980, 3, 2));
+            Patient patient = new PatientFactory(context).CreateObject();
+            patient.PersonUid = patientPerson.PersonUid;
+            Person doctor = new PersonFactory(context).CreateObject();
+            doctor.FirstName = "Greg";
+            doctor.LastName = "House";
+            Provider provider = new ProviderFactory(context).CreateObject();
+            provider.PersonUid = doctor.PersonUid;
+            provider.NPI = npi;
+            Visit visit = new VisitFactory(context).CreateObject();
+            visit.PatientUid = patient.PatientUid;
+            visit.RenderingProviderUid = provider.ProviderUid;
+            return visit.VisitUid;
+        }
+    }
+}
