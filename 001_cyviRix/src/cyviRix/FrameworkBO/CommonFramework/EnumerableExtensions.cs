@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace cyviRix.FrameworkBO.CommonFramework
 {
     /// <summary>
-    /// Sequence helpers that take the equality test as a lambda.
+    /// Sequence helpers that take the equality test as a lambda, for the callers that import this namespace; the
+    /// logic is cyviRix.Framework.EnumerableComparisonExtensions'.
     /// </summary>
     public static class EnumerableExtensions
     {
@@ -15,15 +15,7 @@ namespace cyviRix.FrameworkBO.CommonFramework
         /// </summary>
         public static IEnumerable<T> Distinct<T>(this IEnumerable<T> source, Func<T, T, bool> equals)
         {
-            var kept = new List<T>();
-            foreach (var item in source)
-            {
-                if (!kept.Any(k => equals(k, item)))
-                {
-                    kept.Add(item);
-                    yield return item;
-                }
-            }
+            return cyviRix.Framework.EnumerableComparisonExtensions.Distinct(source, equals);
         }
     }
 }
