@@ -1,4 +1,3 @@
-using AppService.Core.Models.Provider;
 using AppService.Frameworks.Validation;
 using FrameworkBO.FormattingTemplates;
 using cyviRix.Framework.Context;

@@ -1,4 +1,5 @@
 using System;
+using cyviRix.Framework.Xml;
 using Neo.Core;
 using Neo.Framework;
 
@@ -7,7 +8,14 @@ namespace cyviRix.Prm.BusinessObject
     public class ListCustomNotePrint : EntityObject
     {
         public Guid ListCustomNotePrintUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string LoadParametersFromXml { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid CustomNotePrintUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string ParametersXml { get { return GetValue<string>(); } set { SetValue(value); } }
+
+        /// <summary>The print parameters this row keeps as XML (new parameters when it keeps none).</summary>
+        public CustomNoteParameters LoadParametersFromXml()
+        {
+            return string.IsNullOrEmpty(ParametersXml) ? new CustomNoteParameters() : ParametersXml.FromXmlString<CustomNoteParameters>();
+        }
 
         /// <summary>
         /// What a custom note (chart) print includes: the templates per part (uids of ListFormattingTemplate), the

@@ -3,8 +3,6 @@ using System;
 using Neo.Core;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.Util.BatchProcessing.EHIExtract;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.EHIExtract;
-using cyviRix.Prm.Utility;
 using cyviRix.Framework.Util;
 
 namespace cyviRix.FrameworkBO.BatchProcessHandlers.EHIExtract

@@ -1,6 +1,5 @@
 using AppService.Caching;
 using cyviRix.Framework;
-using cyviRix.Framework.Debug;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Util;
 using cyviRix.Framework.Xml;
@@ -8,19 +7,14 @@ using cyviRix.Prm.BusinessObject;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Util.BatchProcessing;
 using cyviRix.FrameworkBO.Util.BatchProcessing.EHIExtract;
-using cyviRix.FrameworkBO.Util.PdfPrinting;
-using cyviRix.Prm.Utility;
 using Leadtools;
 using Leadtools.Codecs;
 using Neo.Core;
 using System;
 using System.Linq;
-using cyviRix.Prm.BusinessObject.NonEntityObjects.Attachments;
 using cyviRix.FrameworkBO.Util;
-using static cyviRix.Prm.Utility.ConfigUtility;
-using static cyviRix.FrameworkBO.Util.AmendmentMedicationUtility;
-using cyviRix.FrameworkBO.Util.BatchProcessing.PatientGeneratedList;
 using FrameworkBO.Util.AttachmentOutput;
+using PatientDocumentBatch = cyviRix.FrameworkBO.Util.BatchProcessing.PatientDocumentBatch;
 
 namespace cyviRix.FrameworkBO.BatchProcessHandlers.EHIExtract
 {

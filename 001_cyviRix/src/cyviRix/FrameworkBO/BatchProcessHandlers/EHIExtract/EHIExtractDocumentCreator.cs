@@ -8,7 +8,6 @@ using cyviRix.Framework.Interfaces;
 using cyviRix.Framework.Security;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces.ClientEndpoints;
-using cyviRix.FrameworkBO.Services.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using Framework.Activation;
 using Neo.Core;

@@ -1,4 +1,3 @@
-using cyviRix.FrameworkBO.Interfaces.Financials.Batches;
 using Neo.Core;
 
 namespace cyviRix.FrameworkBO.Financials.Batches
