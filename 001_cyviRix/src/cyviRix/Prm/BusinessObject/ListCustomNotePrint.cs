@@ -7,7 +7,6 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListCustomNotePrint : EntityObject
     {
-        public Guid ListCustomNotePrintUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid CustomNotePrintUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ParametersXml { get { return GetValue<string>(); } set { SetValue(value); } }
 

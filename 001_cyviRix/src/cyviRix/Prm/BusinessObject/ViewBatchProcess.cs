@@ -13,6 +13,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public RunModes RunMode { get { return GetValue<RunModes>(); } set { SetValue(value); } }
         public Statuss Status { get { return GetValue<Statuss>(); } set { SetValue(value); } }
+        public int TotalCompletedItems { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? TotalCompletedItemsNull { get { return GetValue<int?>("TotalCompletedItems"); } set { SetValue(value, "TotalCompletedItems"); } }
         public int TotalDetailItems { get { return GetValue<int>(); } set { SetValue(value); } }
         public int? TotalDetailItemsNull { get { return GetValue<int?>("TotalDetailItems"); } set { SetValue(value, "TotalDetailItems"); } }
