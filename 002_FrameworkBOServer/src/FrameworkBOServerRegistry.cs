@@ -138,6 +138,7 @@ namespace FrameworkBO.Server
 
             For<FrameworkBO.Server.Interfaces.InteliChart.IIcSendMessageToPatientEndpointService>().Use<IcSendMessageToPatientService>();
             For<FrameworkBO.Server.Interfaces.InteliChart.IIcDeleteMessageEndpointService>().Use<IcDeleteMessageService>();
+            For<CyviRixlHistoryUpdateMessageCreator>().Use<MedicalHistoryUpdateMessageCreator>();
             For<FrameworkBO.Server.Interfaces.AiDocumentLinking.IAidlDocumentLinkingJobRunner>().Use<FrameworkBO.Server.AiDocumentLinking.UnlinkedDocuments.AidlUnlinkedDocumentJobRunner>();
             
             // Every cache resolved through the container is wrapped in PartitionedDralanoCache,

@@ -16,7 +16,7 @@ namespace FrameworkBO.Tests.Part9
     [Collection("Start")]
     public class PortalInboundPollTests
     {
-        [Fact(Skip = "The start's container can't build the polling processors yet: CyviRixlHistoryUpdateMessageCreator has no registration (MedicalHistoryUpdateMessageCreator implements it) and PollNewSelfRegisteredAccounts stands twice under one instance id")]
+        [Fact]
         public void AppointmentStatusReplyQueuedAtThePortalIsAppliedToTheAppointment()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
@@ -41,7 +41,7 @@ namespace FrameworkBO.Tests.Part9
                 appointment.AppointmentStatusUid = booked.AppointmentStatusUid;
                 context.SaveChanges();
                 portal.Enqueue(processor.WebApiDirectory, "{\"Success\":true,\"AppointmentStatus\":[{\"VendorAppointmentId\":\"" + appointment.AppointmentUid +
-                    "\",\"VendorAppointmentStatusId\":\"" + arrived.AppointmentStatusUid + "\"}]}");
+                    "\",\"VendorAppointmentStatusId\":\"" + arrived.AppointmentStatusUid + "\",\"OccurredOn\":\"2024-05-10T09:30:00\"}]}");
 
                 using (var scope = new AppServerCompositionRoot())
                 {
