@@ -5,6 +5,11 @@
 // transactions, credits against settled ones, and the single-letter filter queries the product sends
 // ("(A=merch)&&(B=status)&&(C>'MM/dd/yyyy')&&(D LIKE 'x%')"). Reply fields are written in ordinal order, as
 // WCF's DataContractSerializer reads them. Other operations get a SOAP fault.
+// It also serves the payment widget (the "EasyPay WebWidgetBaseUri" and "EasyPay WebWidgetEncryptionKey" settings
+// point at WidgetUrl and WidgetEncryptionKey): a GET of a widget link, whose fields are Triple-DES encrypted, stands
+// for the cardholder's visit and answers the widget's return value "status|id|amount|card mask|card type|message".
+// Nobody pays on the stand-in's page: the answer is DECLINED, unless a test's own call (ApproveNextWidgetPayment)
+// says the next visit pays, which then records the transaction (one-time payment) or the consent.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -74,6 +79,7 @@ namespace Stubs.CardProcessor
         private Thread _thread;
         private int _nextConsentId = 1000;
         private int _nextTxId = 5000;
+        private readonly Queue<string[]> _widgetApprovals = new Queue<string[]>();
 
         public List<CardConsent> Consents { get; } = new List<CardConsent>();
         public List<CardTransaction> Transactions { get; } = new List<CardTransaction>();
@@ -81,6 +87,10 @@ namespace Stubs.CardProcessor
         public List<string> Calls { get; } = new List<string>();
         /// <summary>The address to put in the "EasyPay AuthenticateApiCredentialsUri" setting.</summary>
         public string Url { get; private set; }
+        /// <summary>The payment widget's address, for the "EasyPay WebWidgetBaseUri" setting.</summary>
+        public string WidgetUrl { get; private set; }
+        /// <summary>The widget's Triple-DES key (24 ASCII characters), for the "EasyPay WebWidgetEncryptionKey" setting.</summary>
+        public string WidgetEncryptionKey { get; } = Guid.NewGuid().ToString("N").Substring(0, 24);
 
         /// <summary>Sessions open only for this account code and token (both null: any non-empty pair).</summary>
         public CardProcessorStandIn(string acctCode = null, string token = null)
@@ -92,6 +102,7 @@ namespace Stubs.CardProcessor
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             Url = "http://127.0.0.1:" + port + "/CardProcess.svc";
+            WidgetUrl = "http://127.0.0.1:" + port + "/Widget/Default.aspx?";
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             _listener.Start();
             _thread = new Thread(Serve) { IsBackground = true };
@@ -126,8 +137,61 @@ namespace Stubs.CardProcessor
             }
         }
 
+        /// <summary>The next visit of a widget link pays (or consents) with this card.</summary>
+        public void ApproveNextWidgetPayment(string acctMask, string cardType)
+        {
+            lock (_lock) _widgetApprovals.Enqueue(new[] { acctMask, cardType });
+        }
+
+        private void Widget(HttpListenerContext context)
+        {
+            var query = context.Request.QueryString;
+            string fields;
+            using (var des = new System.Security.Cryptography.TripleDESCryptoServiceProvider { Key = Encoding.ASCII.GetBytes(WidgetEncryptionKey), IV = Convert.FromBase64String(query["IV"]) })
+            {
+                byte[] data = Convert.FromBase64String(query["Data"]);
+                fields = Encoding.ASCII.GetString(des.CreateDecryptor().TransformFinalBlock(data, 0, data.Length));
+            }
+            var f = fields.Split('&').Select(p => p.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p.Length > 1 ? Uri.UnescapeDataString(p[1]) : string.Empty);
+            decimal amount = decimal.Parse(f["Amount"], CultureInfo.InvariantCulture);
+            string answer;
+            lock (_lock)
+            {
+                Calls.Add("Widget " + f["Widget"]);
+                if (!_sessions.Contains(f["SessKey"]))
+                    answer = "DECLINED|0|" + f["Amount"] + "|||Invalid session key";
+                else if (_widgetApprovals.Count == 0)
+                    answer = "DECLINED|0|" + f["Amount"] + "|||Not paid";
+                else
+                {
+                    string[] card = _widgetApprovals.Dequeue();
+                    int id;
+                    if (f["Widget"] == "OneTime")
+                    {
+                        id = ++_nextTxId;
+                        Transactions.Add(new CardTransaction { ID = id, MerchID = int.Parse(f["MerchID"]), Amount = amount, CreatedOn = DateTime.Now, RPGUID = f["RPGUID"], AcctMask = card[0], CardType = card[1] });
+                    }
+                    else
+                    {
+                        id = ++_nextConsentId;
+                        Consents.Add(new CardConsent { ID = id, MerchID = int.Parse(f["MerchID"]), RPGUID = f["RPGUID"], AcctMask = card[0], CardType = card[1], ServiceDescrip = f["Note"], StartDate = DateTime.Today, EndDate = DateTime.Today.AddYears(1), CreatedOn = DateTime.Now });
+                    }
+                    answer = "APPROVED|" + id + "|" + f["Amount"] + "|" + card[0] + "|" + card[1] + "|Approved";
+                }
+            }
+            byte[] bytes = Encoding.UTF8.GetBytes(answer);
+            context.Response.ContentType = "text/plain; charset=utf-8";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.OutputStream.Close();
+        }
+
         private void Handle(HttpListenerContext context)
         {
+            if (context.Request.Url.AbsolutePath.StartsWith("/Widget/", StringComparison.OrdinalIgnoreCase))
+            {
+                Widget(context);
+                return;
+            }
             string action = (context.Request.Headers["SOAPAction"] ?? string.Empty).Trim('"');
             string op = action.Substring(action.LastIndexOf('/') + 1);
             XDocument request;

@@ -79,6 +79,12 @@ namespace FrameworkBO.Util.CreditCard
 
         protected object OutputArguments { get; set; }
 
+        /// <summary>The client request as sent, for actions whose arguments sit under another name than the action's.</summary>
+        protected ClientRequestType ClientRequest { get { return _clientRequest; } }
+
+        /// <summary>The results of the response the handler fills.</summary>
+        protected ResultsType Results { get { return _serverResponse.Results; } }
+
         /// <summary>The serialized server response: the results, or the error recorded.</summary>
         public string ResponseMessage { get { return Serialize(_serverResponse); } }
 
@@ -103,6 +109,12 @@ namespace FrameworkBO.Util.CreditCard
         protected string WebWidgetSessionKey { get { return Parameters.WebWidgetSessionKey; } }
 
         protected string WebWidgetSessionKeyExpires { get { return Parameters.WebWidgetSessionKeyExpires; } }
+
+        protected string WebWidgetBaseUri { get { return Parameters.WebWidgetBaseUri; } }
+
+        protected string WebWidgetEncryptionKey { get { return Parameters.WebWidgetEncryptionKey; } }
+
+        protected string WebWidgetEindex { get { return Parameters.WebWidgetEindex; } }
 
         public bool IsCreditCardError() { return _serverResponse.Error != null; }
 
