@@ -1,6 +1,7 @@
 // Stand-in for the SafeNet eToken PKCS#11 .NET wrapper (eToken.PKCS11). It drives the token's PKCS#11 library
-// through Pkcs11Interop: Initialize loads the library at the given path, slots are those holding a token, and
-// Login returns the PKCS#11 return value (0 when the PIN is accepted).
+// through Pkcs11Interop: Initialize loads the library at the given path (the ETOKEN_PKCS11_LIBRARY environment
+// variable, where set, names the token's library on this machine instead, e.g. SoftHSM's), slots are those holding a
+// token, and Login returns the PKCS#11 return value (0 when the PIN is accepted).
 using System.Collections.Generic;
 using System.Linq;
 using Net.Pkcs11Interop.Common;
@@ -23,6 +24,9 @@ namespace eToken
 
         public static void Initialize(string path)
         {
+            string machineLibrary = System.Environment.GetEnvironmentVariable("ETOKEN_PKCS11_LIBRARY");
+            if (!string.IsNullOrEmpty(machineLibrary))
+                path = machineLibrary;
             if (library == null)
                 library = factories.Pkcs11LibraryFactory.LoadPkcs11Library(factories, path, AppType.MultiThreaded);
         }
