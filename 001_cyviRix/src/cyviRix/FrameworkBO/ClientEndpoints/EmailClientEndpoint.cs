@@ -5,13 +5,9 @@ using System.IO;
 using System.Xml.Serialization;
 using System.ServiceModel;
 using cyviRix.FrameworkBO.Util.SMSServices;
-using cyviRix.FrameworkBO.Services.SMS;
-using cyviRix.FrameworkBO.Services.SMS.Models;
 using cyviRix.FrameworkBO.Repositories.Models;
 using System.IO.Ports;
 using FrameworkBO.MobileNeo;
-using cyviRix.FrameworkBO.WebAPI.ViewModels;
-using cyviRix.FrameworkBO.Util.ServiceConfiguration;
 using System.IO.Pipes;
 using System.Dynamic;
 using System.Linq;
@@ -20,7 +16,13 @@ using cyviRix.FrameworkBO.Services.Email;
 using cyviRix.FrameworkBO.Services.Email.Interfaces;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Interfaces;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Models;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
+using IEmailStatusChangeService = cyviRix.FrameworkBO.Services.Email.Interfaces.IEmailStatusChangeService;
+using IEmailTrackingAndResponseDetailService = cyviRix.FrameworkBO.Services.Email.Interfaces.IEmailTrackingAndResponseDetailService;
+using IEmailStatusBlockService = cyviRix.FrameworkBO.Services.Email.Interfaces.IEmailStatusBlockService;
+using IEmailSuppressionService = cyviRix.FrameworkBO.Services.Email.Interfaces.IEmailSuppressionService;
+using IEmailProviderSyncService = cyviRix.FrameworkBO.Services.Email.Interfaces.IEmailProviderSyncService;
+using ISendGridSuppressionService = cyviRix.FrameworkBO.Services.Email.Interfaces.ISendGridSuppressionService;
 
 namespace cyviRix.FrameworkBO.ClientEndpoints
 {

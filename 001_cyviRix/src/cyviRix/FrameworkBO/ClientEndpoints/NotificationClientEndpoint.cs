@@ -2,18 +2,15 @@ using cyviRix.Framework.CustomAttributes;
 using System.Xml.Serialization;
 using System.ServiceModel;
 using cyviRix.FrameworkBO.Util.SMSServices;
-using cyviRix.FrameworkBO.Services.SMS;
-using cyviRix.FrameworkBO.Services.SMS.Models;
 using cyviRix.FrameworkBO.Repositories.Models;
 using System.IO.Ports;
 using FrameworkBO.MobileNeo;
-using cyviRix.FrameworkBO.WebAPI.ViewModels;
-using cyviRix.FrameworkBO.Util.ServiceConfiguration;
 using System.IO.Pipes;
 using System.Dynamic;
 using cyviRix.FrameworkBO.Services.Notifications.DependencyStatus.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
-using cyviRix.FrameworkBO.Services.Notifications.NotificationPermissions;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
+using EmailDependencyStatusesDto = cyviRix.FrameworkBO.Services.Notifications.Models.EmailDependencyStatusesDto;
 
 namespace cyviRix.FrameworkBO.ClientEndpoints
 {

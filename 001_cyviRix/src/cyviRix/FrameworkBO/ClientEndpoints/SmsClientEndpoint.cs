@@ -4,20 +4,14 @@ using System.IO;
 using System.Xml.Serialization;
 using System.ServiceModel;
 using cyviRix.FrameworkBO.Util.SMSServices;
-using cyviRix.FrameworkBO.Services.SMS;
-using cyviRix.FrameworkBO.Services.SMS.Models;
 using cyviRix.FrameworkBO.Repositories.Models;
 using System.IO.Ports;
 using FrameworkBO.MobileNeo;
-using cyviRix.FrameworkBO.WebAPI.ViewModels;
-using cyviRix.FrameworkBO.Util.ServiceConfiguration;
 using System.IO.Pipes;
 using System.Dynamic;
-using cyviRix.FrameworkBO.Util.ServiceConfiguration.Models;
 using cyviRix.FrameworkBO.Services.IntegrationPartner;
 using cyviRix.Framework.Reporting;
 using cyviRix.FrameworkBO.Services.IntegrationPartner.Interfaces;
-using cyviRix.FrameworkBO.Util.SMSServices.Interfaces;
 using cyviRix.Prm.BusinessObject;
 
 namespace cyviRix.FrameworkBO.ClientEndpoints

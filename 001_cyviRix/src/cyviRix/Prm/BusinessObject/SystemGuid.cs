@@ -252,6 +252,7 @@ namespace cyviRix.Prm.BusinessObject
         public static readonly Guid ListIntegrationPartnerConnectiveRxUid = new Guid("04daa04c-499b-4a12-8c3c-755fcbc8672c");
         public static readonly Guid ListIntegrationPartnerEmedixPREUid = new Guid("5962bda6-cc4e-4088-a9c6-d830db60037b");
         public static readonly Guid ListIntegrationPartnerIMOIPLUid = new Guid("758bcee7-dd1b-47b2-b8d2-d9168ae285f6");
+        public static readonly Guid ListIntegrationPartnerJalvoTecUid = new Guid("dfba2508-573a-4e8f-82bc-4c206663e0c3");
         public static readonly Guid ListIntegrationPartnerKno2DocumentLinkingUid = new Guid("bce5a473-8ae4-4155-b05f-9b73c6f616fa");
         public static readonly Guid ListIntegrationPartnerLogicoyUid = new Guid("f00baed9-df82-40cf-8312-64bd86a22aeb");
         public static readonly Guid ListIntegrationPartnerPartnerStatementUid = new Guid("6996f98c-521b-428d-ad00-1871de5940fa");

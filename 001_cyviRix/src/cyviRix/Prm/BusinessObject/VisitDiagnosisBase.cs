@@ -23,7 +23,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string LexicalCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public long LexicalCode { get { return GetValue<long>(); } set { SetValue(value); } }
         public long? LexicalCodeNull { get { return GetValue<long?>("LexicalCode"); } set { SetValue(value, "LexicalCode"); } }
         public string LexicalDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -15,7 +15,6 @@ using static cyviRix.Prm.BusinessObject.MessageChangeRxData;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.DrFirst;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.DrFirst.LinkAPI;
 using cyviRix.Framework.Util;
-using Log4NetLoggerImpl;
 using Neo.Core;
 using Neo.Core.Qualifiers;
 using cyviRix.Prm.BusinessObject.NonEntityObjects.NCPDP.Script;
