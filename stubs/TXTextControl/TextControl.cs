@@ -165,6 +165,8 @@ namespace TXTextControl
         public PageMargins PageMargins { get { return Sections.GetItem(1).Format.PageMargins; } set { Sections.GetItem(1).Format.PageMargins = value; } }
         public PageSize PageSize { get { return Sections.GetItem(1).Format.PageSize; } set { Sections.GetItem(1).Format.PageSize = value; } }
         public MeasuringUnit PageUnit { get; set; } = MeasuringUnit.Twip;
+        /// <summary>Kept only: a headless control has no spell checker.</summary>
+        public bool IsSpellCheckingEnabled { get; set; }
 
         /// <summary>Lines that fit on one page at the control's font, from the first section's page size and margins (twips).</summary>
         internal int LinesPerPage

@@ -103,6 +103,8 @@ namespace Neo.Core
         public IEntityObjectList<T> GetObjects() { return (IEntityObjectList<T>)Context.GetObjects(this); }
         /// <summary>This layer keeps no cache of fetch results: every fetch reads the store, whichever <paramref name="cacheEnabled"/> asks.</summary>
         public IEntityObjectList<T> GetObjects(bool cacheEnabled) { return GetObjects(); }
+        /// <summary>Every fetch reads the store here, whichever <paramref name="queryDbForFirstValuesOnly"/> asks.</summary>
+        public IEntityObjectList<T> GetObjects(bool queryDbForFirstValuesOnly, bool cacheEnabled = true) { return GetObjects(); }
         public T GetObject() { return GetObjects().FirstOrDefault(); }
         public IEntityObjectList<T> GetLocalObjects() { return Context.GetLocalObjects<T>(this); }
     }

@@ -36,6 +36,8 @@ namespace Neo.Core
     /// <summary>A data store on a SQL Server database.</summary>
     public interface ISqlDataStore : IDataStore
     {
+        string DatabaseServer { get; }
+        string Database { get; }
     }
 
     /// <summary>What a data store loads fetched rows into (an object context).</summary>

@@ -80,7 +80,7 @@ namespace AppService.Frameworks.Validation
 
         public static CommandResult Success() => new CommandResult(true, null);
 
-        public static CommandResult<T> Success<T>(T value) => new CommandResult<T>(value, true, null);
+        public static CommandResult<T> Success<T>(T data) => new CommandResult<T>(data, true, null);
 
         public static CommandResult<object> Success(object value) => new CommandResult<object>(value, true, null);
 

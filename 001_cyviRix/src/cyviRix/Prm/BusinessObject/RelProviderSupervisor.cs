@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class RelProviderSupervisor : EntityObject
     {
         public Guid RelProviderSupervisorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string Supervisor { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Provider Supervisor { get { return GetRelatedObject<Provider>("SupervisorUid"); } set { SetRelatedObject("SupervisorUid", value); } }
         public Guid SupervisorUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }

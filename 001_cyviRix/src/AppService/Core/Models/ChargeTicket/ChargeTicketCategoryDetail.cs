@@ -8,12 +8,14 @@ namespace AppService.Core.Models.ChargeTicket
         public enum ChargeTicketType
         {
             ChargeTicket,
-            Performed,
             SO,
             SP,
-            ServiceOrder,
-            ServicePerformed,
-            SpecificOrder
+            SpecificOrder,
+            // The service-order and service-performed tickets go by more than one name (services and repositories
+            // of both parts pass one and test the other).
+            ServiceOrder = SO,
+            ServicePerformed = SP,
+            Performed = SP
         }
 
         public ChargeTicketCategoryDto ChargeTicketCategory { get; set; }

@@ -12,6 +12,6 @@ namespace AppService.Core.Models.FND.VisitCheckout
         public bool ReadyToSend { get; set; }
         public bool Sent { get; set; }
         public object Technician { get; set; }
-        public string VisitProcedureId { get; set; }
+        public Guid VisitProcedureId { get; set; }
     }
 }

@@ -8,7 +8,7 @@ namespace AppService.Core.Models.FND.VisitCheckout
         public string LabOrderWarningMessage { get; set; }
         public string LabTechnician { get; set; }
         public string LaboratoryWarningMessage { get; set; }
-        public object MarkAllOrdersReadyToSend { get; set; }
+        public bool MarkAllOrdersReadyToSend { get; set; }
         public bool SendOrderTaskMessage { get; set; }
         public List<Guid> SendOrderTaskUsers { get; set; }
         public object SortOrderingsDetails { get; set; }

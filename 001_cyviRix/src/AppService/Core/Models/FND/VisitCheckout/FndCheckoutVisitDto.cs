@@ -2,7 +2,7 @@ namespace AppService.Core.Models.FND.VisitCheckout
 {
     public class FndCheckoutVisitDto
     {
-        public object billingPanelDto { get; set; }
-        public object visitDetailDto { get; set; }
+        public FndCheckoutBillingPanelDto billingPanelDto { get; set; }
+        public FndCheckoutVisitDetailDto visitDetailDto { get; set; }
     }
 }

@@ -147,7 +147,7 @@ namespace cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceFo
             {
                 result.Append("Approved by: ").Append(approvedByFullNameFormal);
             }
-            if (approvedDate != null && approvedDate.Value.HasValue)
+            if (approvedDate != null && approvedDate.HasValue)
             {
                 if (result.Length > 0)
                 {
