@@ -98,6 +98,7 @@ namespace Neo.Core
         bool ICollection.IsSynchronized { get { return false; } }
         object ICollection.SyncRoot { get { return this; } }
         object IList.this[int index] { get { return this[index]; } set { this[index] = (T)value; } }
+        IEntityObject IEntityObjectList.this[int index] { get { return (IEntityObject)this[index]; } set { this[index] = (T)value; } }
         int IList.Add(object value) { Add((T)value); return Count - 1; }
         bool IList.Contains(object value) { return value is T && Contains((T)value); }
         int IList.IndexOf(object value) { return value is T ? IndexOf((T)value) : -1; }

@@ -8,6 +8,8 @@ namespace Neo.Core
     public interface IEntityObjectList : IList
     {
         Type ObjectType { get; }
+        /// <summary>The entity object at the index.</summary>
+        new IEntityObject this[int index] { get; set; }
         void Sort(string propertyName, SortDirection direction = SortDirection.Ascending);
         void Sort(string[] propertyNames, SortDirection direction = SortDirection.Ascending);
         void Sort(Enum field, SortDirection direction = SortDirection.Ascending);

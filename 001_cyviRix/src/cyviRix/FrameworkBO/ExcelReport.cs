@@ -28,6 +28,11 @@ namespace cyviRix.FrameworkBO
             this.reportDefinitionProvider = reportDefinitionProvider;
         }
 
+        public void Initialize(ObjectContext context)
+        {
+            Initialize(context, null);
+        }
+
         public ExcelReport()
         {
         }

@@ -19,7 +19,7 @@ namespace cyviRix.Prm.BusinessObject
         public int ReportRdlIndex { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid ReportUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid UIConfigurationUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public int UserDefined { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid UserDefinedControlGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public System.Collections.Generic.IEnumerable<cyviRix.Framework.Interfaces.ReportQueryInfo> ReportQueryInfos { get { return cyviRix.Framework.Interfaces.ReportQueryInfo.FromRdl(Rdl); } }
 

@@ -14,6 +14,7 @@ namespace cyviRix.Prm.BusinessObject
         public string ReportFormat { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ReportRdlUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ReportUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public int SortOrder { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
     public class ListReportRdlFactory : ObjectFactory<ListReportRdl>

@@ -12,7 +12,6 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime DateTimeValue { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public DateTime? DateTimeValueNull { get { return GetValue<DateTime?>("DateTimeValue"); } set { SetValue(value, "DateTimeValue"); } }
         public Guid EnteredByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public string GetAbnormalFlag { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool IsVitals { get { return GetValue<bool>(); } set { SetValue(value); } }
         public int Length { get { return GetValue<int>(); } set { SetValue(value); } }
         public string MeasurementUnits { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -37,6 +36,20 @@ namespace cyviRix.Prm.BusinessObject
         public string StringValue { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public static class FieldNames { public const string AbnormalFlagCode = "AbnormalFlagCode"; public const string DisplayOrder = "DisplayOrder"; public const string MeasurementUnits = "MeasurementUnits"; public const string Notes = "Notes"; public const string ObservationValue = "ObservationValue"; public const string StringMax = "StringMax"; public const string StringMin = "StringMin"; }
+
+        /// <summary>The text of an abnormal flag code (AL, C, AB, N, any case); another code is returned as it stands.</summary>
+        public static string GetAbnormalFlag(string abnormalFlagCode)
+        {
+            switch (abnormalFlagCode?.Trim().ToUpper())
+            {
+                case "AL": return "Alert";
+                case "C": return "Critical";
+                case "AB": return "Abnormal";
+                case "N": return "Normal";
+                default: return abnormalFlagCode;
+            }
+        }
+
         public enum RangeEnum { Normal = 0, Low = 1, High = 2 }
 
         /// <summary>The first metric value against the value's range (StringMin..StringMax); Normal when either is missing or not a number.</summary>

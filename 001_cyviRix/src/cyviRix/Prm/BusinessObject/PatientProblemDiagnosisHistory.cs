@@ -9,6 +9,7 @@ namespace cyviRix.Prm.BusinessObject
     public class PatientProblemDiagnosisHistory : EntityObject, IProblemDiagnosisHistory
     {
         public Guid PatientProblemDiagnosisHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public IEntityObjectList<VisitDiagnosis> VisitDiagnosisPatientProblemDiagnosisHistory { get { return GetRelatedObjects<VisitDiagnosis>("PatientProblemDiagnosisHistoryUid"); } }
         public NeoDate ActiveDate { get { return GetValue<NeoDate>(); } set { SetValue(value); } }
         public string Code { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Code10 { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -36,7 +37,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime LastDiagnosisDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string LexicalCodeNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public long? LexicalCodeNull { get { return GetValue<long?>("LexicalCode"); } set { SetValue(value, "LexicalCode"); } }
         public string LexicalDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -52,7 +53,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime? RecordDateTimeNull { get { return GetValue<DateTime?>("RecordDateTime"); } set { SetValue(value, "RecordDateTime"); } }
         public TimeFrame ResolvedTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public int Sequence { get { return GetValue<int>(); } set { SetValue(value); } }
-        public string SnomedCTConceptIdNull { get { return GetValue<string>(); } set { SetValue(value); } }
+        public long? SnomedCTConceptIdNull { get { return GetValue<long?>("SnomedCTConceptId"); } set { SetValue(value, "SnomedCTConceptId"); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
         public int VisitDiagnosisType { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

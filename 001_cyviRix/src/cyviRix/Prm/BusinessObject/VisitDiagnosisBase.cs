@@ -33,6 +33,7 @@ namespace cyviRix.Prm.BusinessObject
         public int? VisitDiagnosisTypeNull { get { return GetValue<int?>("VisitDiagnosisType"); } set { SetValue(value, "VisitDiagnosisType"); } }
         public Guid DiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitDiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PatientProblemDiagnosisHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public const string CurrentEntityName = "VisitDiagnosis";
         public ListDiagnosis Diagnosis { get { return GetRelatedObject<ListDiagnosis>("DiagnosisUid"); } set { SetRelatedObject("DiagnosisUid", value); } }

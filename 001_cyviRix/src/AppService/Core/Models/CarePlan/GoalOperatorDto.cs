@@ -2,7 +2,7 @@ namespace AppService.Core.Models.CarePlan
 {
     public class GoalOperatorDto
     {
-        public string Id { get; set; }
+        public cyviRix.Prm.BusinessObject.PatientCP_GoalHistoryBase.Operators Id { get; set; }
         public string Name { get; set; }
     }
 }

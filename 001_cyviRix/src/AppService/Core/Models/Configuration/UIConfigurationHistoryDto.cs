@@ -13,6 +13,6 @@ namespace AppService.Core.Models.Configuration
         public string Name { get; set; }
         public string Notes { get; set; }
         public Guid Pk { get; set; }
-        public string UIConfigurationId { get; set; }
+        public Guid UIConfigurationId { get; set; }
     }
 }

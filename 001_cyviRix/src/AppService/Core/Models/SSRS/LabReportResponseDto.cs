@@ -2,7 +2,7 @@ namespace AppService.Core.Models.SSRS
 {
     public class LabReportResponseDto
     {
-        public string Content { get; set; }
+        public byte[] Content { get; set; }
         public string LaboratoryName { get; set; }
     }
 }

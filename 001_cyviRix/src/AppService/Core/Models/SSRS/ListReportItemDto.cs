@@ -2,7 +2,7 @@ namespace AppService.Core.Models.SSRS
 {
     public class ListReportItemDto
     {
-        public string ReportId { get; set; }
+        public System.Guid ReportId { get; set; }
         public string Title { get; set; }
         public bool UserDefined { get; set; }
     }

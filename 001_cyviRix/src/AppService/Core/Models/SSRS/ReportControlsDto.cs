@@ -1,9 +1,12 @@
+using System;
+using Newtonsoft.Json.Linq;
+
 namespace AppService.Core.Models.SSRS
 {
     public class ReportControlsDto
     {
-        public string Data { get; set; }
+        public JObject Data { get; set; }
         public bool IsExcel { get; set; }
-        public string UIConfigurationId { get; set; }
+        public Guid UIConfigurationId { get; set; }
     }
 }

@@ -1,7 +1,9 @@
+using System.Collections.Generic;
+
 namespace AppService.Core.Models.SSRS
 {
     public class ReportFiltersListDto
     {
-        public object Filters { get; set; }
+        public List<ReportFilterDto> Filters { get; set; } = new List<ReportFilterDto>();
     }
 }

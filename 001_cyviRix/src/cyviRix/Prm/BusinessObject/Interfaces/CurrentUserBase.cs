@@ -64,9 +64,15 @@ namespace cyviRix.Prm.BusinessObject.Interfaces
 
         public void SetSetting<T>(SettingType settingType, string name, T value)
         {
+            SetSetting(GetSettingType(settingType), name, value);
+        }
+
+        /// <summary>Stores the value as the attribute name of CurrentUser/Settings/settingType.</summary>
+        public void SetSetting<T>(string settingType, string name, T value)
+        {
             lock (loading)
             {
-                GetSettingElement(GetSettingType(settingType)).SetAttribute(name, Convert.ToString(value, CultureInfo.InvariantCulture));
+                GetSettingElement(settingType).SetAttribute(name, Convert.ToString(value, CultureInfo.InvariantCulture));
             }
         }
 
@@ -122,6 +128,13 @@ namespace cyviRix.Prm.BusinessObject.Interfaces
             XmlElement asset = document?.SelectSingleNode("./CurrentUser/License/Asset[@Name=\"" + productCode + "\"]") as XmlElement;
             int count = asset == null ? 0 : XmlUtil.GetAttributeValue<int>(asset, "Count", 0);
             return count >= 0 ? count : 0;
+        }
+
+        /// <summary>The UsageEndDate of the licence's Asset named productCode; DateTime.MinValue (no end date) when absent.</summary>
+        public DateTime GetUsageEndDate(string productCode)
+        {
+            XmlElement asset = document?.SelectSingleNode("./CurrentUser/License/Asset[@Name=\"" + productCode + "\"]") as XmlElement;
+            return asset == null ? DateTime.MinValue : XmlUtil.GetAttributeValue(asset, "UsageEndDate", DateTime.MinValue);
         }
 
         public ARBatch GetAutoAssignedBatchForNewSuperbillProcedure(ObjectContext objectContext, FinancialCenter financialCenter)

@@ -25,6 +25,7 @@ namespace cyviRix.Prm.BusinessObject.Interfaces
         T GetSetting<T>(SettingType settingType, string name, T defaultValue = default(T));
         T GetSetting<T>(string settingType, string name, T defaultValue = default(T));
         void SetSetting<T>(SettingType settingType, string name, T value);
+        void SetSetting<T>(string settingType, string name, T value);
         T GetOtherSettings<T>(string name, T defaultValue = default(T));
         T GetOtherSettings<T>(OtherSettings.Setting<T> setting);
         T GetPracticeSetting<T>(string name);
@@ -32,6 +33,7 @@ namespace cyviRix.Prm.BusinessObject.Interfaces
         IEnumerable<ClinicalNoteTypeSetting> GetClinicalNoteTypes();
         bool HasLicense(string productCode);
         int GetLicenseCount(string productCode);
+        DateTime GetUsageEndDate(string productCode);
         ARBatch GetAutoAssignedBatchForNewSuperbillProcedure(ObjectContext objectContext, FinancialCenter financialCenter);
     }
 }

@@ -9,7 +9,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public bool DuplicateItem { get; set; }
         public bool LapsedItem { get; set; }
         public Guid Pk { get; set; }
-        public object ReasonForDelete { get; set; }
+        public string ReasonForDelete { get; set; }
         public bool ResolvedInactiveItem { get; set; }
         public TimeFrameTypeDto ResolvedTimeFrame { get; set; }
     }

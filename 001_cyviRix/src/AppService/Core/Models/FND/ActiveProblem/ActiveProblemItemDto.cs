@@ -37,7 +37,7 @@ namespace AppService.Core.Models.FND.ActiveProblem
         public object RelatedVisitPresent { get; set; }
         public TimeFrameTypeDto ResolvedTimeFrame { get; set; }
         public string SnomedConceptID { get; set; }
-        public object SortTag { get; set; }
+        public string SortTag { get; set; }
         public Guid VisitDiagnosisId { get; set; }
     }
 }

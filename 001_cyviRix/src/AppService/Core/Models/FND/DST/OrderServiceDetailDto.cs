@@ -39,7 +39,7 @@ namespace AppService.Core.Models.FND.DST
         public Guid ProcedureModifier3Uid { get; set; }
         public Guid ProcedureModifier4Uid { get; set; }
         public Guid ProcedurePanelUid { get; set; }
-        public string ProcedureUid { get; set; }
+        public Guid ProcedureUid { get; set; }
         public int Qty { get; set; }
         public string ShortDescription { get; set; }
         public Guid? TypeOfVaccineId { get; set; }

@@ -9,6 +9,6 @@ namespace AppService.Core.Models.FND.FndVisitProcedure
         public string ProcedureDescription { get; set; }
         public int VisitDiagnosisDisplayOrder { get; set; }
         public Guid VisitDiagnosisId { get; set; }
-        public string VisitProcedureId { get; set; }
+        public Guid VisitProcedureId { get; set; }
     }
 }

@@ -167,7 +167,7 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.PatientHistory
             }
             PatientProblemDiagnosisHistory ppdh = CreateProblemRow(disease.Name);
             ppdh.DiseaseUid = disease.DiseaseUid;
-            ppdh.SnomedCTConceptIdNull = disease.SnomedConceptID;
+            ppdh.SnomedCTConceptIdNull = long.TryParse(disease.SnomedConceptID, out long conceptId) ? conceptId : (long?)null;
             return ppdh;
         }
 

@@ -9,6 +9,6 @@ namespace AppService.Core.Models.IMO.ImoProblem.Results
         public IEnumerable<Guid> DstConfigIds { get; set; }
         public Guid FilterId { get; set; }
         public bool InFND { get; set; }
-        public string ProviderId { get; set; }
+        public System.Guid ProviderId { get; set; }
     }
 }

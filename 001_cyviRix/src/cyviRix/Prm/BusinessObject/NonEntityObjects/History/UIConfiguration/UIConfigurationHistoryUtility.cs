@@ -45,10 +45,14 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.History.UIConfiguration
             return UpdateUIConfiguration(new Guid(uiConfigurationUid), dataTypeUid, name, data, isPublished, inactive, externalId, notes);
         }
 
-        /// <summary>Saves the layout into the draft (a new one after a published version) and the configuration's own fields; returns the version.</summary>
+        /// <summary>Saves the layout into the draft (a new one after a published version) and the configuration's own fields (a new configuration for an empty id); returns the version.</summary>
         public UIConfigurationHistory UpdateUIConfiguration(Guid uiConfigurationUid, Guid dataTypeUid, string name, JObject data, bool isPublished, bool inactive,
             string externalId, string notes)
         {
+            if (uiConfigurationUid == Guid.Empty)
+            {
+                uiConfigurationUid = Guid.NewGuid();
+            }
             Configuration configuration = objectContext.GetObject<Configuration>(uiConfigurationUid)
                 ?? (Configuration)objectContext.CreateObject(typeof(Configuration), uiConfigurationUid);
             UIConfigurationHistory latest = History(uiConfigurationUid).FirstOrDefault();
