@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using cyviRix.Framework.Util;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using FrameworkBO.Server.Interfaces.Reports;
+using Neo.Core;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part10
+{
+    /// <summary>
+    /// Part 10's reports: a report's filter form is built from its user-defined controls (their stored control XML,
+    /// flat or grouped), saved as a published UI configuration and linked to the report, which later calls read back.
+    /// </summary>
+    [Collection("Start")]
+    public class ReportControlsTests
+    {
+        [Fact]
+        public void ReportFormIsBuiltFromItsActiveControlsSavedAndLinkedToTheReport()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                var checkbox = new ListControlTypeFactory(context).CreateObject();
+                checkbox.Name = "CHECKBOX";
+                var text = new ListControlTypeFactory(context).CreateObject();
+                text.Name = "TEXT";
+                var group = Guid.NewGuid();
+                var report = new ListReportFactory(context).CreateObject();
+                report.Name = "Visits by provider";
+                report.Inactive = false;
+                report.UserDefinedControlGroupUid = group;
+                AddControl(context, group, 1, checkbox, "IncludeVoided", false,
+                    "<UserDefinedControls><Control><CheckedByDefault>true</CheckedByDefault><Required>false</Required></Control></UserDefinedControls>");
+                AddControl(context, group, 2, text, "Comment", false,
+                    "<UserDefinedControls><Controls><Control><DefaultText>none</DefaultText><MaxLength>20</MaxLength><MultiLine>false</MultiLine><Required>true</Required></Control></Controls></UserDefinedControls>");
+                AddControl(context, group, 3, text, "Retired", true, null);
+                context.SaveChanges();
+
+                var service = scope.GetService<IReportService>();
+                var controls = service.GetControlsByReport(new ObjectContext(), report.ReportUid).Result;
+
+                Assert.NotEqual(Guid.Empty, controls.UIConfigurationId);
+                var components = controls.Data["ComponentList"]["SerializableDynamicColumnList"][0];
+                Assert.Equal(new[] { "IncludeVoided", "Comment" }, components.Select(c => (string)c["Id"]));
+                Assert.Equal("Checkbox", (string)components[0]["ComponentType"]);
+                Assert.True((bool)components[0]["Config"]["isChecked"]);
+                Assert.Equal("Textbox", (string)components[1]["ComponentType"]);
+                Assert.True((bool)components[1]["Config"]["isRequired"]);
+                Assert.Equal("none", (string)components[1]["Config"]["text"]);
+                Assert.Equal(controls.UIConfigurationId, new ListReportFactory(new ObjectContext()).FindObject(report.ReportUid).UIConfigurationUid);
+
+                var again = service.GetControlsByReport(new ObjectContext(), report.ReportUid).Result;
+                Assert.Equal(controls.UIConfigurationId, again.UIConfigurationId);
+                Assert.Equal(controls.Data.ToString(), again.Data.ToString());
+            }
+        }
+
+        private static void AddControl(ObjectContext context, Guid group, int sortOrder, ListControlType type, string name, bool inactive, string properties)
+        {
+            var control = context.CreateObject<ListUserDefinedControl>();
+            control.UserDefinedControlGroupUid = group;
+            control.SortOrder = sortOrder;
+            control.ControlType = type;
+            control.Name = name;
+            control.Label = name;
+            control.Inactive = inactive;
+            control.ControlProperties = properties;
+        }
+    }
+}
