@@ -63,7 +63,7 @@ namespace FrameworkBO.Server.EPA
                     }
                     return LoadPatient(currentUser, objectContext, patientUid.Value, providerUid, showPDC, taskID, initEpaAcceleratorDto);
                 }
-                return LoadProvider();
+                return LoadProvider(initEpaAcceleratorDto);
             }
         }
 

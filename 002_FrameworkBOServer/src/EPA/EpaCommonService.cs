@@ -11,7 +11,6 @@ using cyviRix.FrameworkBO;
 using cyviRix.FrameworkBO.Interfaces.Util;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.FrameworkBO.Util.Surescripts.Epa;
-using cyviRix.FrameworkBO.Util.Surescripts.Epa.Methods.PAInitiateRequestService.v2022Feb;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using System;
 

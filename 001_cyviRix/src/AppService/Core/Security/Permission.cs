@@ -13,6 +13,10 @@ namespace AppService.Core.Security
         [Description("prmdrugorderdiscontinue")] PrmDrugOrderDiscontinue,
         [Description("patient_search_view")] PATIENT_SEARCH_VIEW,
         [Description("patient_newpatient_create")] PATIENT_NEWPATIENT_CREATE,
-        [Description("config_home")] CONFIG_HOME
+        [Description("config_home")] CONFIG_HOME,
+        [Description("delegate_prescription_create")] DelegatePrescriptionCreate,
+        [Description("delegate_order_create")] DelegateOrderCreate,
+        [Description("delegate_note_complete")] DelegateNoteComplete,
+        [Description("delegate_order_send")] DelegateOrderSend
     }
 }

@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public ListUIControl UIControl { get { return GetRelatedObject<ListUIControl>("UIControlUid"); } set { SetRelatedObject("UIControlUid", value); } }
         public Guid UIControlUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public bool UserDefined { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public int UserDefined { get { return GetValue<int>(); } set { SetValue(value); } }
     }
 
     public class ListFormLayoutFactory : ObjectFactory<ListFormLayout>

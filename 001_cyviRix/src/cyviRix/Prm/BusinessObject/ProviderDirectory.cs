@@ -18,6 +18,12 @@ namespace cyviRix.Prm.BusinessObject
                 ?? factory.FindFirst("ProviderUid = {0} and Inactive = 0", provider.PersonUid);
         }
 
+        /// <summary>A Surescripts provider id is 13 characters: the prescriber's 10 and the location's 3.</summary>
+        public static bool IsSPIValid(string spi)
+        {
+            return !string.IsNullOrEmpty(spi) && spi.Length == 13;
+        }
+
         /// <summary>True when the practice prescribes through the provider directory: it holds an active entry.</summary>
         public static bool IsProviderDirectoryEnabled(ObjectContext context)
         {

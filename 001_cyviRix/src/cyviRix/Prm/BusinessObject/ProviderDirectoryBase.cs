@@ -35,7 +35,6 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsEPCSEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsNewRxEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool IsRefillRxEnabled { get { return GetValue<bool>(); } set { SetValue(value); } }
-        public bool IsSPIValid { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string LastName { get { return GetValue<string>(); } set { SetValue(value); } }
         public string MedicaidNumber { get { return GetValue<string>(); } set { SetValue(value); } }
         public string MedicareNumber { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -14,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Log = log4net;
-using LogStatus = cyviRix.FrameworkBO.Services.Connect.ConnectAppointmentsService.LogStatus;
 using cyviRix.FrameworkBO.Interfaces;
 using Guard = Ardalis.GuardClauses.Guard;
 

@@ -1,3 +1,4 @@
+using cyviRix.Framework.Context;
 using System;
 using System.Collections.Generic;
 
@@ -5,7 +6,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class AssessmentDeleteParams
     {
-        public Guid CurrentUser { get; set; }
+        public CurrentUserDto CurrentUser { get; set; }
         public IEnumerable<Guid> RestrictedVisitUids { get; set; }
         public Guid VisitAssessmentFormId { get; set; }
     }

@@ -1,3 +1,4 @@
+using cyviRix.Framework.Context;
 using System;
 using AppService.Core.Models.Users.Settings;
 
@@ -5,7 +6,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class AssessmentMoveForwardParams
     {
-        public Guid CurrentUser { get; set; }
+        public CurrentUserDto CurrentUser { get; set; }
         public CurrentUserSettingsDto CurrentUserSettings { get; set; }
         public AssessmentMoveForwardResultDto MoveForwardDto { get; set; }
     }

@@ -1,3 +1,4 @@
+using cyviRix.Framework.Context;
 using System;
 using System.Collections.Generic;
 using cyviRix.Prm.BusinessObject;
@@ -6,7 +7,7 @@ namespace AppService.Core.Models.FND.VisitAssessment
 {
     public class DeleteAssessmentProcedureParams
     {
-        public Guid CurrentUser { get; set; }
+        public CurrentUserDto CurrentUser { get; set; }
         public Guid FormLayoutUid { get; set; }
         public IEnumerable<Guid> RestrictedVisitUids { get; set; }
         public Visit Visit { get; set; }

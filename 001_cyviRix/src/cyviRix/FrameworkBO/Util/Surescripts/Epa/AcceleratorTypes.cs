@@ -4,6 +4,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.Epa
     {
         None = 0
         , ePA = 1
+        , Worklist = 2
     }
 
 }

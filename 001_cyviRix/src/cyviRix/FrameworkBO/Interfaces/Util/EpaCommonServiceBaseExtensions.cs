@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using cyviRix.Framework.Context;
-using cyviRix.FrameworkBO.Interfaces.Util;
 using cyviRix.FrameworkBO.Util.Surescripts.Epa;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.Interfaces;
 
-namespace cyviRix.FrameworkBO.EPA
+namespace cyviRix.FrameworkBO.Interfaces.Util
 {
     /// <summary>
     /// The accelerators' short calls of the ePA service: no service site for the provider's SPI, and a token for
