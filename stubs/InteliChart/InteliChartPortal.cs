@@ -1,9 +1,10 @@
 // Stand-in for the InteliChart patient portal's web API (an outside server): listens on 127.0.0.1.
-// It hands out bearer tokens on its token address, refuses calls without a token it issued, keeps every
-// request it was sent (path, headers, body), and answers a call with the next reply the portal holds for
-// that path (what a test puts there: the patient-sent data the polling jobs read), or with
-// {"Success":true} once the payload is stored. The product is pointed at it through the product
-// parameters InteliChart_BaseURL (BaseUrl) and InteliChart_AuthTokenAddress (AuthenticationAddress).
+// It hands out bearer tokens on its token address and refuses calls without a token (a token it didn't issue
+// "could not be validated", so the client signs in again). It keeps every sign-in and every call it accepted
+// (path, headers, body), and answers a call with the next reply the portal holds for that path (what a test
+// puts there: the patient-sent data the polling jobs read), or with {"Success":true} once the payload is
+// stored. The product is pointed at it through the product parameters InteliChart_BaseURL (BaseUrl) and
+// InteliChart_AuthTokenAddress (AuthenticationAddress).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -92,11 +93,11 @@ namespace Stubs.InteliChart
                 body = reader.ReadToEnd();
             var path = context.Request.Url.AbsolutePath.Trim('/');
             var headers = context.Request.Headers.AllKeys.ToDictionary(k => k, k => context.Request.Headers[k], StringComparer.OrdinalIgnoreCase);
-            lock (_received)
-                _received.Add(new PortalRequest { Path = path, Body = body, Headers = headers });
+            var request = new PortalRequest { Path = path, Body = body, Headers = headers };
 
             if (string.Equals(path, TokenPath, StringComparison.OrdinalIgnoreCase))
             {
+                Keep(request);
                 if (RefuseSignIn)
                 {
                     Reply(context, 401, "{\"error\":\"invalid_client\"}");
@@ -110,11 +111,17 @@ namespace Stubs.InteliChart
 
             headers.TryGetValue("Authorization", out var authorization);
             var bearer = authorization != null && authorization.StartsWith("Bearer ") ? authorization.Substring(7).Trim() : null;
-            if (bearer == null || !_tokens.ContainsKey(bearer))
+            if (bearer == null)
             {
                 Reply(context, 401, "{\"Success\":false,\"ErrorMessage\":\"Not authorized\"}");
                 return;
             }
+            if (!_tokens.ContainsKey(bearer))
+            {
+                Reply(context, 401, "{\"Success\":false,\"ErrorMessage\":\"The access_token could not be validated\"}");
+                return;
+            }
+            Keep(request);
 
             if (_replies.TryGetValue(path, out var queue) && queue.TryDequeue(out var reply))
             {
@@ -122,6 +129,12 @@ namespace Stubs.InteliChart
                 return;
             }
             Reply(context, 200, "{\"Success\":true}");
+        }
+
+        private void Keep(PortalRequest request)
+        {
+            lock (_received)
+                _received.Add(request);
         }
 
         private static void Reply(HttpListenerContext context, int status, string json)
