@@ -59,6 +59,12 @@ namespace Neo.Core
                 var probe = probes[0];
                 if (probe.Kind == RelationKind.Column && probe.Column == prop.Name)
                     columnTypes[prop.Name] = probe.Type;
+                else if (probe.Kind == RelationKind.Column && prop.Name == probe.Column + "Null")
+                {
+                    // <Column>Null reads the column as a nullable; the plain property, where there is one, gives its type.
+                    if (!columnTypes.ContainsKey(probe.Column))
+                        columnTypes[probe.Column] = probe.Type;
+                }
                 else if (probe.Kind != RelationKind.Column)
                     relations.Add(new RelationInfo { OwnerMap = this, Name = prop.Name, Kind = probe.Kind, ForeignKeyColumn = probe.Column, RelatedType = probe.Type });
             }
