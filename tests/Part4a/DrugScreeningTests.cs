@@ -12,7 +12,7 @@ namespace FrameworkBO.Tests.Part4a
 {
     /// <summary>
     /// Drug screening of a new medication against the patient's list, through the screening service the registries
-    /// name for IDrugScreeningService: what the parameters decide is answered here, the drug database (SQL Server)
+    /// name for IDrugScreeningService (from the start's container): what the parameters decide is answered here, the drug database (SQL Server)
     /// is reached through the store, which refuses it by name.
     /// </summary>
     [Collection("Start")]
@@ -38,9 +38,9 @@ namespace FrameworkBO.Tests.Part4a
         [Fact]
         public void AUserDefinedNewMedicationIsReportedAsNotScreenableAndWarns()
         {
-            using (ServerHost.Start(TextWriter.Null))
+            using (var server = ServerHost.Start(TextWriter.Null))
             {
-                IDrugScreeningService screening = new RxFDBClass();
+                var screening = server.Container.GetInstance<IDrugScreeningService>();
                 var result = screening.PerformDrugScreening(new ObjectContext(), NewRx(Drug("Grandma's tonic", 0, 1), Drug("Lisinopril 10 MG Oral Tablet", 1001)));
 
                 Assert.Equal(ScreeningStatus.Warning, result.Status);
@@ -55,9 +55,9 @@ namespace FrameworkBO.Tests.Part4a
         [Fact]
         public void WithoutOptionsOrMedicationsTheScreeningSaysWhyItRanNoTest()
         {
-            using (ServerHost.Start(TextWriter.Null))
+            using (var server = ServerHost.Start(TextWriter.Null))
             {
-                var screening = new RxFDBClass();
+                var screening = server.Container.GetInstance<IDrugScreeningService>();
                 var noOptions = NewRx(Drug("Lisinopril 10 MG Oral Tablet", 1001));
                 noOptions.DrugScreeningOption = DrugScreeningOption.NoScreening;
                 Assert.StartsWith("None of the drug screening options have been selected.\r\n", screening.PerformDrugScreening(new ObjectContext(), noOptions).PlainTextResults);
@@ -77,9 +77,9 @@ namespace FrameworkBO.Tests.Part4a
         [Fact]
         public void ScreeningTwoDatabaseDrugsAsksTheDrugDatabaseWhichTheStoreRefusesByName()
         {
-            using (ServerHost.Start(TextWriter.Null))
+            using (var server = ServerHost.Start(TextWriter.Null))
             {
-                var error = Assert.Throws<NotSupportedException>(() => new RxFDBClass().PerformDrugScreening(new ObjectContext(),
+                var error = Assert.Throws<NotSupportedException>(() => server.Container.GetInstance<IDrugScreeningService>().PerformDrugScreening(new ObjectContext(),
                     NewRx(Drug("Warfarin 5 MG Oral Tablet", 2002), Drug("Aspirin 81 MG Oral Tablet", 3003))));
                 Assert.Contains("NDD_VersionDisclaimer", error.Message);
             }

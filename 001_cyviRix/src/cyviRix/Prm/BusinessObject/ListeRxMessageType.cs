@@ -7,6 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class ListeRxMessageType : EntityObject
     {
         public Guid eRxMessageTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public string Tag { get { return GetValue<string>(); } set { SetValue(value); } }
 
         /// <summary>
         /// The patient an incoming message names, found by the given procedure from the name, gender, birth date,

@@ -52,7 +52,8 @@ namespace cyviRix.Prm.BusinessObject
         public enum FulfillmentMethods { NewPrescription = 0, Fax = 1, Electronic = 2, SentElectronically = 3, ElectronicPrescription = 4 }
         public MedicationSIG MedicationSIG { get { return GetRelatedObject<MedicationSIG>("MedicationSIGUid"); } set { SetRelatedObject("MedicationSIGUid", value); } }
         public IEntityObjectList<MessageERxRefillRequest> MessageERxRefillRequestRelVisitMedication { get { return GetRelatedObjects<MessageERxRefillRequest>("RelVisitMedicationUid"); } }
-        public ListPharmacy Pharmacy { get { return GetRelatedObject<ListPharmacy>("PharmacyUid"); } set { SetRelatedObject("PharmacyUid", value); } }
+        /// <summary>The pharmacy the prescription goes to: its SIG's (the callers choose the pharmacy on the SIG).</summary>
+        public ListPharmacy Pharmacy { get { return MedicationSIG?.Pharmacy; } }
         public IEntityObjectList<RelPatientMedication> RelPatientMedicationRelVisitMedication { get { return GetRelatedObjects<RelPatientMedication>("RelVisitMedicationUid"); } }
         public enum SpoStatuss { Pending = 0, Failed = 1, Requested = 2, Acknowledged = 3, YES = 4, PendingTransmit = 5, NULL = 6 }
         public enum Statuss { ePrescribeQueued = 0, ePrescribeSendingError = 1, ePrescribeTransmit = 2, QueuedForTransmission = 3, SPOTransmissionFailed = 4, SPOTransmissionSent = 5, NotPrescribed = 6, Transmitted = 7, Posted = 8, ePARequestQueued = 9, ePARequestError = 10, Administered = 11 }

@@ -13,6 +13,7 @@ namespace cyviRix.Prm.BusinessObject
         public const string RequestIdColumn = "RequestId";
         public DateTime TransmissionReceivedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string RawMessage { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string TransmissionType { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class TransmissionDataFactory : ObjectFactory<TransmissionData>
