@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using cyviRix.Framework.Context;
+using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Services.NCPDP;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Prm.BusinessObject;
@@ -134,7 +135,9 @@ namespace FrameworkBO.Tests.Part4a
         public void ADeniedChangeRequestIsAnsweredToThePharmacysRequest()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
             {
+                scope.Initialize(server.RuntimeContext.DBConnection);
                 var context = new ObjectContext();
                 RelVisitMedication rvm = Prescription(context, Npi);
                 var request = context.CreateObject<Message_Electronic_Rx_Change_Request>(Guid.NewGuid());
@@ -151,10 +154,7 @@ namespace FrameworkBO.Tests.Part4a
                 item.RequestInfo.MessageID = "PHARM-CHG-9";
                 item.RequestInfo.PharmacyID = "1234567";
 
-                // The container names no IDelegateSecurityService yet: the change-request flow's own one is handed in, as
-                // ePrescribeUtil.CreateChangeRxMedications does.
-                server.Container.With<cyviRix.FrameworkBO.Interfaces.IDelegateSecurityService>(new FrameworkBO.Util.NCPDP.ePrescribeUtil.ChangeRxDelegateSecurityService())
-                    .GetInstance<IPrescribeClientService>().SendChangeRx(request, item, 0, false, rvm.Visit.PatientUid, Guid.NewGuid());
+                scope.GetService<IPrescribeClientService>().SendChangeRx(request, item, 0, false, rvm.Visit.PatientUid, Guid.NewGuid());
 
                 TransmissionOutbound answer = new TransmissionOutboundFactory(context).FindFirst("TransmissionType = {0}", "CHGRES");
                 XElement response = XDocument.Parse(answer.RawMessage).Root.Element("RxChangeResponse");

@@ -118,7 +118,7 @@ namespace EDI837Xmitter
         {
             TransmissionConfiguration tc = _settings != null
                 ? new TransmissionConfigurationFactory(context).FindObject(_settings.TransmissionConfiguration.TransmissionConfigurationUid)
-                : new TransmissionConfigurationFactory(context).FindFirst("TransmissionType = {0}", _transmissionType);
+                : _transmissionType == null ? null : new TransmissionConfigurationFactory(context).FindFirst("TransmissionType = {0}", _transmissionType);
             if (tc == null)
             {
                 errMsg = "No transmission configuration for " + (_transmissionType ?? "the transmitter");
