@@ -8,6 +8,9 @@ namespace cyviRix.Prm.BusinessObject
     {
         public bool ConsentAgreed { get { return GetValue<bool>(); } set { SetValue(value); } }
         public int? ConsentAgreedNull { get { return GetValue<int?>("ConsentAgreed"); } set { SetValue(value, "ConsentAgreed"); } }
+        public Guid HL7PartnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid IntegrationPartnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PatientUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string ProtectionIndicator { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 

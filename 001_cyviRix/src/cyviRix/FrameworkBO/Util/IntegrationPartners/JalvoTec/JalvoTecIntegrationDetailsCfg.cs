@@ -1,7 +1,7 @@
-using System;
 using System.Linq;
 using System.Xml.Linq;
-using cyviRix.FrameworkBO.Services.License.Interfaces;
+using cyviRix.Framework.Context;
+using FrameworkBO.Util;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 
@@ -11,8 +11,8 @@ namespace cyviRix.FrameworkBO.Util.IntegrationPartners.JalvoTec
     /// The JalvoTec integration partner's details, from its ListIntegrationPartner row: the mode (its TestMode),
     /// and from its AdditionalOutboundXML the root URL per mode and the path of each endpoint:
     /// &lt;Settings&gt;&lt;RootUrl Mode="Production"&gt;..&lt;/RootUrl&gt;&lt;RootUrl Mode="Test"&gt;..&lt;/RootUrl&gt;
-    /// &lt;Endpoint Type="FacilityPortal"&gt;..&lt;/Endpoint&gt;&lt;/Settings&gt;. It is licensed when the
-    /// registration licence holds the asset named by the partner's product code.
+    /// &lt;Endpoint Type="FacilityPortal"&gt;..&lt;/Endpoint&gt;&lt;/Settings&gt;. It is licensed when the server
+    /// database's licence counts the asset named by the partner's product code.
     /// </summary>
     public class JalvoTecIntegrationDetailsCfg
     {
@@ -38,8 +38,8 @@ namespace cyviRix.FrameworkBO.Util.IntegrationPartners.JalvoTec
         }
 
         /// <summary>
-        /// False without an active partner row, without a product code, or when the registration licence
-        /// lacks that asset.
+        /// False without an active partner row, without a product code, or when the licence has no count for
+        /// that asset.
         /// </summary>
         public bool IsLicensed()
         {
@@ -49,7 +49,7 @@ namespace cyviRix.FrameworkBO.Util.IntegrationPartners.JalvoTec
                 return false;
             }
 
-            return LegacyEntryPointDependencyService.GetInstance<IRegistrationCustomerLicenseService>().ReadAsset(productCode).IsLicenced;
+            return new LicenseVerification().GetLicenseCount(ServerRuntimeContext.CurrentRuntimeContext.DBConnection, productCode) > 0;
         }
 
         public ModeType GetMode()

@@ -17,7 +17,7 @@ namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
     /// Sends through the integration engine rather than directly. The request carries the form body
     /// and headers for the gateway.
     /// </summary>
-    public class SMSService : ISMSService
+    public class SMSService : ISMSService, Services.SMSMessaging.Interfaces.ISMSService
 
     {
         private string _accountId;
