@@ -10,6 +10,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public string ClientID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DralanoURL { get { return GetValue<string>(); } set { SetValue(value); } }
+        public string ExternalId { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Dsn { get { return GetValue<string>(); } set { SetValue(value); } }
         public int? FTPPortNull { get { return GetValue<int?>("FTPPort"); } set { SetValue(value, "FTPPort"); } }
         public bool? FTPSecureServerNull { get { return GetValue<bool?>("FTPSecureServer"); } set { SetValue(value, "FTPSecureServer"); } }

@@ -11,6 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public string HL7ActionTypeObjectHL7PartnerMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public string HL7MessageHL7PartnerMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public HL7Partner HL7Partner { get { return GetRelatedObject<HL7Partner>("HL7PartnerUid"); } set { SetRelatedObject("HL7PartnerUid", value); } }
+        public Guid HL7PartnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public HL7Partner HL7PartnerPreferred { get { return GetRelatedObject<HL7Partner>("HL7PartnerPreferredUid"); } set { SetRelatedObject("HL7PartnerPreferredUid", value); } }
         public string InterfaceMessageStructureHL7PartnerMessage { get { return GetValue<string>(); } set { SetValue(value); } }
         public string MessageBackfillQueueHL7PartnerMessage { get { return GetValue<string>(); } set { SetValue(value); } }

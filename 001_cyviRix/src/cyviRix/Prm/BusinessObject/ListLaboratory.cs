@@ -9,6 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public string AccessionTrackingLaboratory { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool AllowCancelOrders { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string ExternalID { get { return GetValue<string>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public ListLaboratory Laboratory { get { return GetRelatedObject<ListLaboratory>("LaboratoryUid"); } set { SetRelatedObject("LaboratoryUid", value); } }
         public string LaboratoryLocationLaboratory { get { return GetValue<string>(); } set { SetValue(value); } }
         public string LaboratoryPreferred { get { return GetValue<string>(); } set { SetValue(value); } }
