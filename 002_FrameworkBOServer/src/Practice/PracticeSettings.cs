@@ -16,6 +16,7 @@ namespace FrameworkBO.Server.Practice
             CreateMap<PracticeSettings, AppService.Core.Models.Practice.PracticeSettingsDto>()
                 .ForMember(d => d.PracticeSettingsId, o => o.MapFrom(s => s.PracticeSettingsUid))
                 .ForMember(d => d.PracticeName, o => o.MapFrom(s => s.Name))
+                .ForMember(d => d.MainAddress, o => o.MapFrom(s => s))
                 .ForMember(d => d.PrescriptionSettings, o => o.MapFrom(t =>
                     new AppService.Core.Models.Settings.PracticePrescriptionSettingsDto()
                     {

@@ -1,13 +1,18 @@
+using AppService.Core.Models.Configuration;
+using AppService.Core.Models.ExternalMaterial;
+using AppService.Core.Models.Licenses;
+using AppService.Core.Models.Practice;
+
 namespace AppService.Core.Models.Site
 {
     public class SiteSettingsDto
     {
         public ClientProductParametersDto ClientProductParameters { get; set; }
-        public object CustomerLicenseAssets { get; set; }
-        public object ExternalMaterialSettings { get; set; }
+        public CustomerLicenseAssetsDto CustomerLicenseAssets { get; set; }
+        public ExternalMaterialSettingsDto ExternalMaterialSettings { get; set; }
         public bool IsVar { get; set; }
-        public object PracticeSettings { get; set; }
-        public object ReportConfig { get; set; }
+        public PracticeSettingsDto PracticeSettings { get; set; }
+        public ReportServiceConfigurationDto ReportConfig { get; set; }
         public string ValvivexPortalChatUrl { get; set; }
         public string ValvivexPortalUrl { get; set; }
     }
