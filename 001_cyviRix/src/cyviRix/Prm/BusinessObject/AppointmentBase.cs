@@ -38,6 +38,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ReferredbyProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime ReferringDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Provider RenderingProvider { get { return GetRelatedObject<Provider>("RenderingProviderUid"); } set { SetRelatedObject("RenderingProviderUid", value); } }
+        public Guid RenderingProviderUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid RoomUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListServiceSite ServiceSite { get { return GetRelatedObject<ListServiceSite>("ServiceSiteUid"); } set { SetRelatedObject("ServiceSiteUid", value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }

@@ -71,7 +71,7 @@ namespace cyviRix.Prm.BusinessObject.NonEntityObjects.Financials
                     }
                     typeof(SuperbillProcedure).GetProperty("DiagnosisPointer" + pointer).SetValue(procedure, index + 1);
                 }
-                foreach (IFinancialNoteProcedureModifier noteModifier in noteProcedure.ProcedureModifierList.Values)
+                foreach (IFinancialNoteProcedureModifier noteModifier in noteProcedure.ProcedureModifierList?.Values ?? Enumerable.Empty<IFinancialNoteProcedureModifier>())
                 {
                     SuperbillProcedureModifier modifier = new SuperbillProcedureModifierFactory(objectContext).CreateObject();
                     modifier.SuperbillProcedureUid = procedure.SuperbillProcedureUid;
