@@ -14,6 +14,7 @@ using cyviRix.Framework.Util;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.FrameworkBO.Interfaces.Util;
 using FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities;
 using cyviRix.FrameworkBO.Services.Appointments;
 using cyviRix.FrameworkBO.Services.Connect.Models;
@@ -86,6 +87,15 @@ namespace FrameworkBO.Tests.Part10
                 // Licensed, allowed and with the provider's SPI, the token request goes to the data exchange, where no
                 // mailbox for ePA is configured.
                 Assert.Equal("Unable to find TransmissionConfiguration for TransmissionType = ePATransport", load(licensed, patient.PatientUid));
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    // Sending an ePA request needs the ePA permission itself, which the accelerator's grant is not.
+                    var send = scope.GetService<IEpaCommonService>().IsSendEpaAllowed(licensed);
+                    Assert.False(send.IsAllowed);
+                    Assert.Equal(new[] { "You do not have access to the Electronic Prior Authorization." }, send.Messages);
+                }
             }
         }
 
