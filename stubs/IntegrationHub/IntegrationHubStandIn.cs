@@ -4,7 +4,9 @@
 // This stand-in listens on 127.0.0.1, keeps every request it took, and answers SendGrid calls itself:
 // mail/send is kept as a sent message (202 Accepted, X-Message-Id), suppressions and the event-webhook
 // settings are held in memory. ActX's medication results (service "ActX") are answered from the results a test
-// stored for a patient (AddActXResult); a patient with none stored is unknown to ActX. Anything else gets 404.
+// stored for a patient (AddActXResult); a patient with none stored is unknown to ActX. The engine's certificate
+// requests (service "Certificate", action CERT, from the Norsavia transmitter) get the certificate a test stored under
+// the requested name (AddCertificate), with its password's hash; an unknown name fails. Anything else gets 404.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,6 +64,17 @@ namespace Stubs.IntegrationHub
         public List<HubRequest> Requests { get; } = new List<HubRequest>();
         public List<HubSentMessage> SentMessages { get; } = new List<HubSentMessage>();
         public List<ActXResult> ActXResults { get; } = new List<ActXResult>();
+        private readonly Dictionary<string, string[]> _certificates = new Dictionary<string, string[]>();
+
+        /// <summary>Stores a certificate the engine hands out by name: its PKCS#12 file and the hash of its password.</summary>
+        public void AddCertificate(string name, byte[] pkcs12, string passwordHash)
+        {
+            lock (_lock)
+            {
+                _certificates[name] = new[] { Convert.ToBase64String(pkcs12), passwordHash };
+            }
+        }
+
         /// <summary>Mitochon's eligibility banners by the prescriber's NPI.</summary>
         public Dictionary<string, string> MitochonBanners { get; } = new Dictionary<string, string>();
 
@@ -141,6 +154,8 @@ namespace Stubs.IntegrationHub
                     status = ActXMedicationResults(request, out answer);
                 else if (string.Equals(request.Service, "Mitochon", StringComparison.OrdinalIgnoreCase) && request.Resource == "ehr/eligibility_dralano")
                     status = MitochonEligibility(request, out answer);
+                else if (string.Equals(request.Service, "Certificate", StringComparison.OrdinalIgnoreCase))
+                    status = Certificate(request, out answer);
                 else
                     status = 404;
                 request.StatusCode = status;
@@ -248,6 +263,22 @@ namespace Stubs.IntegrationHub
             answer = MitochonBanners.TryGetValue(npi, out banner)
                 ? "{\"array\":[{\"location_tag\":\"mitochon_banner\",\"markup\":" + Quote(Convert.ToBase64String(Encoding.UTF8.GetBytes(banner))) + "}]}"
                 : "{\"array\":[]}";
+            return 200;
+        }
+
+        /// <summary>The certificate stored under the request's name, as components "certificate" and "hash"; else status fail.</summary>
+        private int Certificate(HubRequest request, out string answer)
+        {
+            var body = XDocument.Parse(request.Body ?? "<request/>").Root;
+            string[] stored;
+            if ((string)body.Element("action") != "CERT" || !_certificates.TryGetValue((string)body.Element("contents") ?? string.Empty, out stored))
+            {
+                answer = new XElement("response", new XElement("status", "fail")).ToString();
+                return 200;
+            }
+            answer = new XElement("response", new XElement("status", "success"), new XElement("RequestId", (string)body.Element("RequestId")),
+                new XElement("component", new XElement("key", "certificate"), new XElement("value", stored[0])),
+                new XElement("component", new XElement("key", "hash"), new XElement("value", stored[1]))).ToString();
             return 200;
         }
 
