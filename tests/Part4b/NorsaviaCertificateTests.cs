@@ -45,7 +45,7 @@ namespace FrameworkBO.Tests.Part4b
         }
 
         /// <summary>A self-signed certificate with its key, as a password-protected PKCS#12 file (made with openssl).</summary>
-        static byte[] Pkcs12(string subject, string password)
+        internal static byte[] Pkcs12(string subject, string password)
         {
             string folder = Path.Combine(Path.GetTempPath(), "cert-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
