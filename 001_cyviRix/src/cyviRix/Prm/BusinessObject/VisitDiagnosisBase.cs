@@ -23,7 +23,7 @@ namespace cyviRix.Prm.BusinessObject
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
-        public string LexicalCode { get { return GetValue<string>(); } set { SetValue(value); } }
+        public long LexicalCode { get { return GetValue<long>(); } set { SetValue(value); } }
         public long? LexicalCodeNull { get { return GetValue<long?>("LexicalCode"); } set { SetValue(value, "LexicalCode"); } }
         public string LexicalDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -33,6 +33,7 @@ namespace cyviRix.Prm.BusinessObject
         public int? VisitDiagnosisTypeNull { get { return GetValue<int?>("VisitDiagnosisType"); } set { SetValue(value, "VisitDiagnosisType"); } }
         public Guid DiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitDiagnosisUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid PatientProblemDiagnosisHistoryUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public const string CurrentEntityName = "VisitDiagnosis";
         public ListDiagnosis Diagnosis { get { return GetRelatedObject<ListDiagnosis>("DiagnosisUid"); } set { SetRelatedObject("DiagnosisUid", value); } }
