@@ -10,7 +10,11 @@
 // "CommonWell": the REST endpoint, headers, query and body in the request's contents) must carry a bearer token signed
 // RS256 by a certificate a test trusts (TrustCommonWellCertificate), else 401; a document search (GET
 // /v2/DocumentReference?subject.id=) answers the documents a test stored for that subject (AddCommonWellDocument) as a
-// bundle, and a GET of a document's location its content. Anything else gets 404.
+// bundle, and a GET of a document's location its content. Any other service is a message to the Norsavia vault
+// (DralanoVault) from the product's transmitter (EDI837Xmitter.XmissionNorsavia): a RegisterDataExchange message opens
+// the mailbox it names (ClientName); any other must come from an open mailbox (NorsaviaClientId), else 401; a request
+// for the "inbound" resource hands out, once, what a test queued for the mailbox (QueueInbound) as a <messages>
+// document; any other message is kept (VaultMessages) and answered with a success status and a request id.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,6 +39,8 @@ namespace Stubs.IntegrationHub
         public string Resource { get; set; }
         public string Body { get; set; }
         public string NorsaviaId { get; set; }
+        public string NorsaviaClientId { get; set; }
+        public bool Async { get; set; }
         public Dictionary<string, string> Headers { get; set; }
         public int StatusCode { get; set; }
     }
@@ -71,6 +77,21 @@ namespace Stubs.IntegrationHub
         public List<HubSentMessage> SentMessages { get; } = new List<HubSentMessage>();
         public List<ActXResult> ActXResults { get; } = new List<ActXResult>();
         private readonly Dictionary<string, string[]> _certificates = new Dictionary<string, string[]>();
+        private readonly HashSet<string> _mailboxes = new HashSet<string>();
+        private readonly Dictionary<string, List<string>> _inbound = new Dictionary<string, List<string>>();
+
+        /// <summary>The messages the vault kept (neither registrations nor downloads).</summary>
+        public List<HubRequest> VaultMessages { get; } = new List<HubRequest>();
+
+        /// <summary>Queues a message (XML) for the mailbox's next inbound download.</summary>
+        public void QueueInbound(string mailbox, string message)
+        {
+            lock (_lock)
+            {
+                if (!_inbound.ContainsKey(mailbox)) { _inbound[mailbox] = new List<string>(); }
+                _inbound[mailbox].Add(message);
+            }
+        }
 
         /// <summary>Stores a certificate the engine hands out by name: its PKCS#12 file and the hash of its password.</summary>
         public void AddCertificate(string name, byte[] pkcs12, string passwordHash)
@@ -166,6 +187,8 @@ namespace Stubs.IntegrationHub
                 Resource = (Text(dto, "Resource") ?? string.Empty).Trim('/'),
                 Body = Text(dto, "Body"),
                 NorsaviaId = Text(dto, "NorsaviaId"),
+                NorsaviaClientId = Text(dto, "NorsaviaClientId") ?? string.Empty,
+                Async = Text(dto, "Async") == "true",
                 Headers = (dto.Element("Headers")?.Elements() ?? Enumerable.Empty<XElement>())
                     .GroupBy(h => Text(h, "Key") ?? string.Empty).ToDictionary(g => g.Key, g => Text(g.Last(), "Value"))
             };
@@ -185,7 +208,7 @@ namespace Stubs.IntegrationHub
                 else if (string.Equals(request.Service, "CommonWell", StringComparison.OrdinalIgnoreCase))
                     status = CommonWell(request, out answer);
                 else
-                    status = 404;
+                    status = Vault(request, out answer);
                 request.StatusCode = status;
                 Requests.Add(request);
             }
@@ -307,6 +330,34 @@ namespace Stubs.IntegrationHub
             answer = new XElement("response", new XElement("status", "success"), new XElement("RequestId", (string)body.Element("RequestId")),
                 new XElement("component", new XElement("key", "certificate"), new XElement("value", stored[0])),
                 new XElement("component", new XElement("key", "hash"), new XElement("value", stored[1]))).ToString();
+            return 200;
+        }
+
+        /// <summary>A message to the vault: registration, inbound download or a message it keeps.</summary>
+        private int Vault(HubRequest request, out string answer)
+        {
+            XElement message = (request.Body ?? string.Empty).TrimStart().StartsWith("<") ? XElement.Parse(request.Body) : null;
+            if (message?.Name.LocalName == "RegisterDataExchange")
+            {
+                _mailboxes.Add((string)message.Element("ClientName"));
+                answer = "<response><status>success</status></response>";
+                return 200;
+            }
+            if (!_mailboxes.Contains(request.NorsaviaClientId))
+            {
+                answer = "<response><status>error</status><message>Unknown mailbox</message></response>";
+                return 401;
+            }
+            if (request.Resource == "inbound")
+            {
+                List<string> waiting;
+                _inbound.TryGetValue(request.NorsaviaClientId, out waiting);
+                _inbound.Remove(request.NorsaviaClientId);
+                answer = new XElement("messages", (waiting ?? new List<string>()).Select(m => new XElement("message", XElement.Parse(m)))).ToString();
+                return 200;
+            }
+            VaultMessages.Add(request);
+            answer = "<response><status>success</status><RequestId>" + Guid.NewGuid().ToString("N") + "</RequestId><contents/></response>";
             return 200;
         }
 

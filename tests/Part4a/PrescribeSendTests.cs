@@ -10,15 +10,15 @@ using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.Util.NCPDPD;
 using Neo.Core;
-using Stubs.Norsavia;
+using Stubs.IntegrationHub;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part4a
 {
     /// <summary>
-    /// Validating and sending a visit's prescriptions, answering a pharmacy's change request and registering a
-    /// prescriber in the directory, through the start's container; messages reach the Norsavia vault (stand-in) at
-    /// the URLs of the product's transmission configuration.
+    /// Validating and sending a visit's prescriptions, answering a pharmacy's change request, registering a
+    /// prescriber in the directory and downloading what waits in the mailbox, through the start's container; messages
+    /// reach the Norsavia vault (the integration hub's stand-in) at the URLs of the product's transmission configuration.
     /// </summary>
     [Collection("Start")]
     public class PrescribeSendTests
@@ -90,15 +90,15 @@ namespace FrameworkBO.Tests.Part4a
         public void AValidPrescriptionGoesOutAsTheNewRxTheVaultReceives()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
-            using (var vault = new NorsaviaVaultStandIn().Start())
+            using (var vault = new IntegrationHubStandIn().Start())
             {
                 PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
                 var context = new ObjectContext();
                 RelVisitMedication rvm = Prescription(context, Npi);
                 var eRx = new TransmissionConfigurationFactory(context).CreateObject(Guid.NewGuid());
                 eRx.TransmissionType = "eRx";
-                eRx.DralanoVaultSyncURL = vault.SyncUrl;
-                eRx.DralanoVaultURL = vault.VaultUrl;
+                eRx.DralanoVaultSyncURL = vault.Url;
+                eRx.DralanoVaultURL = vault.Url;
 
                 Assert.True(server.Container.GetInstance<IPrescribeService>().SubmitERx(rvm.Visit, Guid.Empty, null));
                 context.SaveChanges();
@@ -108,8 +108,8 @@ namespace FrameworkBO.Tests.Part4a
                 string reply = server.Container.GetInstance<INorsaviaClientUtil>().SendSyncNorsaviaMessage(PRMServerContext.Current, "eRx", newRx.MessageXML);
 
                 Assert.Contains("<status>success</status>", reply);
-                VaultMessage sent = vault.Received.Single();
-                Assert.Equal(new TransmissionConfigurationFactory(new ObjectContext()).FindObject(eRx.TransmissionConfigurationUid).NorsaviaClientID, sent.Mailbox);
+                HubRequest sent = vault.VaultMessages.Single();
+                Assert.Equal(new TransmissionConfigurationFactory(new ObjectContext()).FindObject(eRx.TransmissionConfigurationUid).NorsaviaClientID, sent.NorsaviaClientId);
                 XElement message = XElement.Parse(sent.Body);
                 Assert.Equal(newRx.OrderNumber, (string)message.Attribute("dlgRef"));
                 Assert.Equal(Npi, (string)message.Element("prescriber").Attribute("NPI"));
@@ -170,14 +170,14 @@ namespace FrameworkBO.Tests.Part4a
         public void APrescriberIsRegisteredInTheDirectoryThroughTheVault()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
-            using (var vault = new NorsaviaVaultStandIn().Start())
+            using (var vault = new IntegrationHubStandIn().Start())
             {
                 var context = new ObjectContext();
                 RelVisitMedication rvm = Prescription(context, Npi);
                 var directoryConfiguration = new TransmissionConfigurationFactory(context).CreateObject(SystemGuid.TransmissionConfigurationeRxProviderDirectoryUid);
                 directoryConfiguration.TransmissionType = "eRxDirectory";
-                directoryConfiguration.DralanoVaultSyncURL = vault.SyncUrl;
-                directoryConfiguration.DralanoVaultURL = vault.VaultUrl;
+                directoryConfiguration.DralanoVaultSyncURL = vault.Url;
+                directoryConfiguration.DralanoVaultURL = vault.Url;
                 context.SaveChanges();
                 NorsaviaUtil.SyncCreateMailbox(server.RuntimeContext.DBConnection, context, directoryConfiguration);
                 ProviderDirectory entry = rvm.MedicationSIG.ProviderDirectory;
@@ -186,12 +186,39 @@ namespace FrameworkBO.Tests.Part4a
                     .GenerateProviderDirectoryRequest("AddPrescriber", entry, Guid.NewGuid());
                 Assert.True(NorsaviaUtil.SendNorsaviaMessageFromSyncTask(server.RuntimeContext.DBConnection, registration.ToString(), "eRxDirectory", directoryConfiguration.TransmissionConfigurationUid));
 
-                VaultMessage sent = vault.Received.Single(m => m.Route == "outbound");
-                Assert.Equal(directoryConfiguration.NorsaviaClientID, sent.Mailbox);
-                Assert.Equal("eRxDirectory", sent.MessageType);
+                HubRequest sent = vault.VaultMessages.Single(m => m.Async);
+                Assert.Equal(directoryConfiguration.NorsaviaClientID, sent.NorsaviaClientId);
+                Assert.Equal("eRxDirectory", sent.Service);
                 XElement request = XDocument.Parse(sent.Body).Root.Descendants().First(e => e.Attribute("RequestType") != null);
                 Assert.Equal("AddPrescriber", (string)request.Attribute("RequestType"));
                 Assert.Contains(XDocument.Parse(sent.Body).Descendants(), e => (string)e.Attribute("NPI") == Npi);
+            }
+        }
+
+        [Fact]
+        public void WhatWaitsInTheMailboxIsDownloadedOnceAsUnprocessedTransmissionData()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var vault = new IntegrationHubStandIn().Start())
+            {
+                var context = new ObjectContext();
+                new PracticeSettingsFactory(context).CreateObject(Guid.NewGuid()).Name = "Main Street Clinic";
+                var eRx = new TransmissionConfigurationFactory(context).CreateObject(Guid.NewGuid());
+                eRx.TransmissionType = "eRx";
+                eRx.NorsaviaClientID = "unregistered";
+                eRx.DralanoVaultSyncURL = vault.Url;
+                eRx.DralanoVaultURL = vault.Url;
+                context.SaveChanges();
+                Assert.StartsWith("DralanoVault answered 401", Assert.Throws<Exception>(() => NorsaviaUtil.DownloadMessages(server.RuntimeContext.DBConnection, "eRx", Guid.Empty)).Message);
+                NorsaviaUtil.SyncCreateMailbox(server.RuntimeContext.DBConnection, context, eRx);
+                vault.QueueInbound(eRx.NorsaviaClientID, "<RxChangeRequest MessageID=\"PHARM-CHG-9\"/>");
+
+                NorsaviaUtil.DownloadMessages(server.RuntimeContext.DBConnection, "eRx", Guid.Empty);
+                NorsaviaUtil.DownloadMessages(server.RuntimeContext.DBConnection, "eRx", Guid.Empty);
+
+                TransmissionData received = new TransmissionDataFactory(new ObjectContext()).Find("TransmissionType = {0}", "eRx").Single();
+                Assert.Equal("<RxChangeRequest MessageID=\"PHARM-CHG-9\" />", received.RawMessage);
+                Assert.False(received.MessageProcessed);
             }
         }
     }

@@ -1,24 +1,23 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Xml.Linq;
 using ApplicationServer.Interfaces;
+using AppService.Core.Models.NotificationService;
 using cyviRix.Framework.Interfaces;
 using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Util.Norsavia;
 using Neo.Core;
 
 namespace EDI837Xmitter
 {
     /// <summary>
-    /// The Norsavia (DralanoVault) transmitter that NorsaviaUtil loads by name (NorsaviaUtil.AQN): it carries messages
-    /// to the vault's mailbox of a transmission configuration and brings back what waits there.
-    /// A synchronous message is posted to the configuration's DralanoVaultSyncURL (TestDralanoVaultSyncURL in test
-    /// mode) and the vault's reply is returned; a queued message is posted to DralanoVaultURL + "outbound"; a download
-    /// reads DralanoVaultURL + "inbound" (a &lt;messages&gt; document) and keeps each message as a TransmissionData row.
-    /// Each call names the mailbox (NorsaviaClientID), user, password, machine, the connection and the message type
-    /// in X-Norsavia-* headers.
+    /// The Norsavia (DralanoVault) transmitter that NorsaviaUtil loads by name (NorsaviaUtil.AQN). Every call is the
+    /// product's own envelope to the integration engine: a RequestDto for the transmission's service (the
+    /// configuration's TransmissionType) from its mailbox (NorsaviaClientID), posted through NorsaviaService.
+    /// A synchronous message goes to the configuration's DralanoVaultSyncURL (TestDralanoVaultSyncURL in test mode)
+    /// and the engine's reply is returned; a queued one (Async) goes to DralanoVaultURL. A download is a request for
+    /// the mailbox's "inbound" resource at DralanoVaultURL; the engine answers a &lt;messages&gt; document and each
+    /// message is kept as an unprocessed TransmissionData row.
     /// </summary>
     public class XmissionNorsavia : IGenericEDITransmission
     {
@@ -58,7 +57,7 @@ namespace EDI837Xmitter
         public string SyncSendDataWithTimeout(IDBContext dbContext, TransmissionConfiguration transmissionConfiguration, string message, ref string errMsg, int timeout)
         {
             string url = _isTestMode || transmissionConfiguration.TestMode ? transmissionConfiguration.TestDralanoVaultSyncURL : transmissionConfiguration.DralanoVaultSyncURL;
-            return Call(transmissionConfiguration, url, "POST", transmissionConfiguration.NorsaviaOutboundConnectionID, message, timeout, ref errMsg);
+            return Call(transmissionConfiguration, url, false, "POST", null, message, timeout, ref errMsg);
         }
 
         public bool SendData(IDBContext dbContext, Guid claimClearinghouseUid, string message, ref string errMsg)
@@ -66,7 +65,7 @@ namespace EDI837Xmitter
             using (ObjectContext context = dbContext.GetObjectContext("XmissionNorsavia.SendData"))
             {
                 TransmissionConfiguration tc = FindConfiguration(context, ref errMsg);
-                return tc != null && Call(tc, Combine(tc.DralanoVaultURL, "outbound"), "POST", tc.NorsaviaOutboundConnectionID, message, 0, ref errMsg) != null;
+                return tc != null && Call(tc, tc.DralanoVaultURL, true, "POST", null, message, 0, ref errMsg) != null;
             }
         }
 
@@ -85,7 +84,7 @@ namespace EDI837Xmitter
             using (ObjectContext context = dbContext.GetObjectContext("XmissionNorsavia.DownloadData", true))
             {
                 TransmissionConfiguration tc = FindConfiguration(context, ref errMsg);
-                string waiting = tc == null ? null : Call(tc, Combine(tc.DralanoVaultURL, "inbound"), "GET", tc.NorsaviaInboundConnectionID, null, 0, ref errMsg);
+                string waiting = tc == null ? null : Call(tc, tc.DralanoVaultURL, false, "GET", "inbound", null, 0, ref errMsg);
                 if (waiting == null)
                 {
                     return false;
@@ -121,54 +120,49 @@ namespace EDI837Xmitter
                 : _transmissionType == null ? null : new TransmissionConfigurationFactory(context).FindFirst("TransmissionType = {0}", _transmissionType);
             if (tc == null)
             {
-                errMsg = "No transmission configuration for " + (_transmissionType ?? "the transmitter");
+                errMsg = "Unable to find TransmissionConfiguration for TransmissionType = " + (_transmissionType ?? "the transmitter");
             }
             return tc;
         }
 
-        private static string Combine(string baseUrl, string path)
-        {
-            return (baseUrl ?? "").TrimEnd('/') + "/" + path;
-        }
-
-        /// <summary>The vault's answer, or null with errMsg set when the call fails.</summary>
-        private string Call(TransmissionConfiguration tc, string url, string method, string connectionId, string message, int timeout, ref string errMsg)
+        /// <summary>The engine's answer, or null with errMsg set when the call fails.</summary>
+        private string Call(TransmissionConfiguration tc, string url, bool async, string method, string resource, string message, int timeout, ref string errMsg)
         {
             if (string.IsNullOrEmpty(url))
             {
-                errMsg = "No DralanoVault URL for transmission type " + tc.TransmissionType;
+                errMsg = "No DralanoVault address is configured for TransmissionType = " + tc.TransmissionType;
                 return null;
             }
+            var request = new RequestDto
+            {
+                Async = async,
+                Service = tc.TransmissionType,
+                Method = method,
+                Resource = resource,
+                Body = message,
+                NorsaviaClientId = tc.NorsaviaClientID,
+                Enviroment = _isTestMode || tc.TestMode ? "TEST" : "PROD"
+            };
             try
             {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-                request.Method = method;
-                request.Timeout = timeout > 0 ? timeout * 1000 : 100000;
-                request.Headers["X-Norsavia-Client"] = tc.NorsaviaClientID ?? "";
-                request.Headers["X-Norsavia-User"] = tc.NorsaviaUsername ?? "";
-                request.Headers["X-Norsavia-Password"] = tc.NorsaviaPassword ?? "";
-                request.Headers["X-Norsavia-Machine"] = tc.NorsaviaMachineID ?? "";
-                request.Headers["X-Norsavia-Connection"] = connectionId ?? "";
-                request.Headers["X-Norsavia-Type"] = _transmissionType ?? tc.TransmissionType ?? "";
-                if (message != null)
+                var send = new NorsaviaService().SendNorsaviaMessage(request, url, url);
+                if (timeout > 0 && !send.Wait(TimeSpan.FromSeconds(timeout)))
                 {
-                    byte[] body = Encoding.UTF8.GetBytes(message);
-                    request.ContentType = "text/xml; charset=utf-8";
-                    request.ContentLength = body.Length;
-                    using (Stream stream = request.GetRequestStream())
-                    {
-                        stream.Write(body, 0, body.Length);
-                    }
+                    errMsg = "DralanoVault did not answer within " + timeout + " seconds";
+                    return null;
                 }
-                using (WebResponse response = request.GetResponse())
-                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                var response = send.Result;
+                string reply = response.Content.ReadAsStringAsync().Result;
+                if (!response.IsSuccessStatusCode)
                 {
-                    return reader.ReadToEnd();
+                    errMsg = "DralanoVault answered " + (int)response.StatusCode + " " + reply;
+                    return null;
                 }
+                return reply;
             }
-            catch (WebException e)
+            catch (AggregateException ex)
             {
-                errMsg = "Transmission to DralanoVault failed: " + e.Message;
+                errMsg = "Transmission to DralanoVault failed: " + (ex.InnerException?.Message ?? ex.Message);
                 return null;
             }
         }
