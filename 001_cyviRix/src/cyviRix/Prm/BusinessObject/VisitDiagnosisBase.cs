@@ -28,6 +28,7 @@ namespace cyviRix.Prm.BusinessObject
         public string LexicalDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
         public string NotesHTML { get { return GetValue<string>(); } set { SetValue(value); } }
+        public long SnomedCTConceptId { get { return GetValue<long>(); } set { SetValue(value); } }
         public long? SnomedCTConceptIdNull { get { return GetValue<long?>("SnomedCTConceptId"); } set { SetValue(value, "SnomedCTConceptId"); } }
         public string VisitDiagnosisType { get { return GetValue<string>(); } set { SetValue(value); } }
         public int? VisitDiagnosisTypeNull { get { return GetValue<int?>("VisitDiagnosisType"); } set { SetValue(value, "VisitDiagnosisType"); } }
