@@ -30,6 +30,10 @@ namespace cyviRix.FrameworkBO.WebServices.SoapClients.Quest.MessageGenerator
             this.objectContext = objectContext;
         }
 
+        /// <summary>
+        /// The order's segments under the mapping's root element. billCodeUid, the bill code the caller grouped the
+        /// order under (Guid.Empty for none), only groups orders into one message: no mapping field reads it.
+        /// </summary>
         public string GenerateXMLSegments(Guid personUid, Guid visitProcedureUid, Guid visitUid, string fieldMappingTable, Guid billCodeUid)
         {
             _fieldMapping = new XmlDocument();
