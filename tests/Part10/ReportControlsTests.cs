@@ -1,18 +1,22 @@
 using System;
 using System.IO;
 using System.Linq;
+using AppService.Core.Models.Security;
+using AppService.Core.Models.SSRS;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.Server.Interfaces.Reports;
 using Neo.Core;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part10
 {
     /// <summary>
     /// Part 10's reports: a report's filter form is built from its user-defined controls (their stored control XML,
-    /// flat or grouped), saved as a published UI configuration and linked to the report, which later calls read back.
+    /// flat or grouped), saved as a published UI configuration and linked to the report, which later calls read back;
+    /// running a report takes the parameters its definition declares, filled from the filters and the practice.
     /// </summary>
     [Collection("Start")]
     public class ReportControlsTests
@@ -57,6 +61,44 @@ namespace FrameworkBO.Tests.Part10
                 var again = service.GetControlsByReport(new ObjectContext(), report.ReportUid).Result;
                 Assert.Equal(controls.UIConfigurationId, again.UIConfigurationId);
                 Assert.Equal(controls.Data.ToString(), again.Data.ToString());
+            }
+        }
+
+        [Fact]
+        public void ReportParametersFollowTheRdlDeclaredOrderAndItsBlankRules()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                new PracticeSettingsFactory(context).CreateObject().Name = "Lakeside Family Practice";
+                var report = new ListReportFactory(context).CreateObject();
+                report.Name = "Open orders";
+                report.Rdl = "<Report xmlns=\"http://schemas.microsoft.com/sqlserver/reporting/2016/01/reportdefinition\"><ReportParameters>" +
+                    "<ReportParameter Name=\"PracticeName\"><DataType>String</DataType></ReportParameter>" +
+                    "<ReportParameter Name=\"ProviderName\"><DataType>String</DataType></ReportParameter>" +
+                    "<ReportParameter Name=\"StartNote\"><DataType>String</DataType><Nullable>true</Nullable><AllowBlank>true</AllowBlank></ReportParameter>" +
+                    "<ReportParameter Name=\"Comment\"><DataType>String</DataType><AllowBlank>true</AllowBlank></ReportParameter>" +
+                    "</ReportParameters></Report>";
+                var rdl = new ListReportRdlFactory(context).CreateObject();
+                rdl.ReportUid = report.ReportUid;
+                rdl.ReportFormat = "PDF";
+                context.SaveChanges();
+
+                var filters = new ReportFiltersListDto();
+                filters.Filters.Add(new ReportFilterDto { Name = "ProviderName", ControlType = "Text", Value = new JValue("Smith") });
+                filters.Filters.Add(new ReportFilterDto { Name = "Comment", ControlType = "Text", Value = new JValue("") });
+                filters.Filters.Add(new ReportFilterDto { Name = "NotInTheReport", ControlType = "Text", Value = new JValue("x") });
+                var result = scope.GetService<IReportService>().GetReportServiceParameters(new ObjectContext(), Guid.NewGuid(), default(TokenType),
+                    report.ReportUid.ToString(), filters);
+
+                Assert.Equal(rdl.ReportRdlUid.ToString(), result.ReportDefinitionUid);
+                Assert.Equal(new[] { "PracticeName", "ProviderName", "StartNote", "Comment" }, result.Parameters.Properties().Select(p => p.Name));
+                Assert.Equal("Lakeside Family Practice", (string)result.Parameters["PracticeName"]);
+                Assert.Equal("Smith", (string)result.Parameters["ProviderName"]);
+                Assert.Equal(JTokenType.Null, result.Parameters["StartNote"].Type);
+                Assert.Equal("", (string)result.Parameters["Comment"]);
             }
         }
 
