@@ -8,14 +8,17 @@ using FrameworkBO.Server.Interfaces.InteliChart;
 using Neo.Core;
 using Newtonsoft.Json.Linq;
 using Stubs.InteliChart;
+using AppService.Core.Models.InteliChart;
+using FrameworkBO.Server.InteliChart.Interfaces;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part9
 {
     /// <summary>
-    /// Part 9's priority tasks and portal payments, resolved from the start's container in a job's scope, against the
-    /// portal's stand-in: a queued priority task is sent by its request processor and marked sent; a payment the
-    /// portal holds for an account is posted as a deposit to that account's responsible party.
+    /// Part 9's callbacks, priority tasks and portal payments, resolved from the start's container in a job's scope,
+    /// against the portal's stand-in: a queued priority task is sent by its request processor and marked sent; a
+    /// callback from the portal queues a priority poll; a payment the portal holds for an account is posted as a
+    /// deposit to that account's responsible party.
     /// </summary>
     [Collection("Start")]
     public class PortalTaskAndPaymentTests
@@ -58,6 +61,44 @@ namespace FrameworkBO.Tests.Part9
                 var task = Assert.Single(new ObjectContext().GetObjects<IcBackgroundTaskQueue>(new FetchSpecification<IcBackgroundTaskQueue>()));
                 Assert.True(task.IsSent);
                 Assert.True(task.IsSuccessful, task.Error);
+            }
+        }
+
+        [Fact]
+        public void CallbackWithThePracticesVendorIdQueuesAPriorityPollThatAppliesThePortalsUpdate()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var portal = new InteliChartPortal())
+            {
+                var context = PortalSettings(portal);
+                var vendorId = new ListProductParameterFactory(context).CreateObject();
+                vendorId.ParameterName = "InteliChart_VendorID";
+                vendorId.StringValue = "V-77";
+                new JobScheduleFactory(context).CreateObject(SystemGuid.PremiumPatientPortalTaskProcessorJobScheduleUid);
+                var processor = context.CreateObject<ListIcPollingProcessor>();
+                processor.SendablePayload = processor.MessageName = "PollAppointmentStatusUpdates";
+                processor.WebApiDirectory = "api/appointment/status-updates";
+                var booked = new ListAppointmentStatusFactory(context).CreateObject();
+                var arrived = new ListAppointmentStatusFactory(context).CreateObject();
+                var appointment = new AppointmentFactory(context).CreateObject();
+                appointment.AppointmentStatusUid = booked.AppointmentStatusUid;
+                context.SaveChanges();
+                portal.Enqueue(processor.WebApiDirectory, "{\"Success\":true,\"AppointmentStatus\":[{\"VendorAppointmentId\":\"" + appointment.AppointmentUid +
+                    "\",\"VendorAppointmentStatusId\":\"" + arrived.AppointmentStatusUid + "\",\"OccurredOn\":\"2024-05-10T09:30:00\"}]}");
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var callbacks = scope.GetService<IIcCallbackEventRequestHandler<IcCallbackEventRequestDto>>();
+                    Assert.True(callbacks.ReceivedAsync(new IcCallbackEventRequestDto("V-99"), processor.SendablePayload, true).Result.IsFailure);
+                    Assert.True(callbacks.ReceivedAsync(new IcCallbackEventRequestDto("V-77"), processor.SendablePayload, true).Result.IsSuccess);
+                    scope.GetService<IPremiumPatientPortalPriorityTaskJobRunner>().Run(true);
+                }
+
+                Assert.Single(portal.ReceivedAt(processor.WebApiDirectory));
+                var check = new ObjectContext();
+                Assert.Equal(arrived.AppointmentStatusUid, new AppointmentFactory(check).FindObject(appointment.AppointmentUid).AppointmentStatusUid);
+                Assert.True(Assert.Single(check.GetObjects<IcBackgroundTaskQueue>(new FetchSpecification<IcBackgroundTaskQueue>())).IsSent);
             }
         }
 
