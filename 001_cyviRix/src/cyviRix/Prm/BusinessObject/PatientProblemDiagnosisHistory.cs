@@ -37,6 +37,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime LastDiagnosisDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public Guid LastModifiedByUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public DateTime LastModifiedDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public long LexicalCode { get { return GetValue<long>(); } set { SetValue(value); } }
         public long? LexicalCodeNull { get { return GetValue<long?>("LexicalCode"); } set { SetValue(value, "LexicalCode"); } }
         public string LexicalDescription { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -53,6 +54,7 @@ namespace cyviRix.Prm.BusinessObject
         public DateTime? RecordDateTimeNull { get { return GetValue<DateTime?>("RecordDateTime"); } set { SetValue(value, "RecordDateTime"); } }
         public TimeFrame ResolvedTimeFrame { get { return TimeFrame.Of(this, GetValue<string>()); } set { SetValue(TimeFrame.XmlOf(value)); } }
         public int Sequence { get { return GetValue<int>(); } set { SetValue(value); } }
+        public long SnomedCTConceptId { get { return GetValue<long>(); } set { SetValue(value); } }
         public long? SnomedCTConceptIdNull { get { return GetValue<long?>("SnomedCTConceptId"); } set { SetValue(value, "SnomedCTConceptId"); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
         public int VisitDiagnosisType { get { return GetValue<int>(); } set { SetValue(value); } }
