@@ -5,6 +5,7 @@ using FrameworkBO.MobileLogging;
 using FrameworkBO.Server.Caching;
 using FrameworkBO.Server.Connect.Interfaces;
 using FrameworkBO.Server.Connect.Providers.VALVIVEX;
+using FrameworkBO.Server.Connect.Providers.VALVIVEX.Interfaces;
 using FrameworkBO.Server.Email.Interfaces;
 using FrameworkBO.Server.Email.Providers.SendGrid;
 using FrameworkBO.Server.Interfaces.AiDocumentLinking;
@@ -107,6 +108,12 @@ namespace FrameworkBO.Server
             For<IAttachmentOutputHeadersAndFootersService>().Use<ServerAttachmentOutputHeadersAndFootersService>();
 
             For<FrameworkBO.Server.Connect.Interfaces.IConnectProviderService>().Use<CgmConnectService>();
+            For<IValvivexConnectApiWrapper>().Use<CgmConnectApiWrapper>();
+            For<IValvivexConnectHttpClient>().Use<CgmConnectHttpClient>();
+            For<FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities.IValvivexConnectMappingUtilities>().Use<FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities.CgmConnectMappingUtilities>();
+            For<FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities.IValvivexConnectUtilities>().Use<FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities.CgmConnectUtilities>();
+            For<cyviRix.Framework.Interfaces.IAppServerAuditor>().Use<cyviRix.Framework.Audit.NonBlockingAuditor>();
+            For<cyviRix.FrameworkBO.Services.SMSMessaging.Interfaces.ISMSService>().Use<cyviRix.FrameworkBO.Util.Notifications.Twilio.SMSService>();
             For<ICurrentUserSecurityService>().Use<FrameworkBO.Server.Security.AppServerCurrentUserSecurityService>();
             For<cyviRix.FrameworkBO.Services.Email.Interfaces.IEmailProviderService>().Use<SendGridEmailService>();
             For<IEmailProviderSuppressionService>().Use<SendGridSuppressionService>();
