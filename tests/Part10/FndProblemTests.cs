@@ -13,8 +13,8 @@ using IServerActiveProblemService = FrameworkBO.Server.Interfaces.FND.IActivePro
 namespace FrameworkBO.Tests.Part10
 {
     /// <summary>
-    /// Part 10's problem list, run by the server's active problem service from the start's composition root on visits
-    /// made in the store.
+    /// Part 10's problem list and a visit's diagnoses, run by the server's active problem service from the start's
+    /// composition root on visits made in the store.
     /// </summary>
     [Collection("Start")]
     public class FndProblemTests
@@ -55,6 +55,34 @@ namespace FrameworkBO.Tests.Part10
                 Assert.True(deletion.IsDelete);
                 Assert.Equal(visit.VisitUid, deletion.VisitUid);
                 Assert.Contains("Entered in error", deletion.Notes);
+            }
+        }
+
+        [Fact]
+        public void DiagnosesAddedToAVisitGoOnTopOnceEach()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                var visit = NewVisit(context);
+                var existing = context.CreateObject<VisitDiagnosis>();
+                existing.VisitUid = visit.VisitUid;
+                existing.Code10 = "I10";
+                existing.DisplayOrder = 1;
+                context.SaveChanges();
+
+                var service = scope.GetService<IServerActiveProblemService>();
+                var result = service.AddDxs(new CurrentUserDto { UserUid = Guid.NewGuid() }, new ObjectContext(), visit.PatientUid, visit.VisitUid,
+                    new[] { new DxDto { Code10 = "E11.9", CodeDescription = "Type 2 diabetes", SnomedCTConceptIdNull = 44054006 }, new DxDto { Code10 = "i10" } }).Result;
+
+                Assert.True(result.IsSuccess, result.GetFirstError());
+                var diagnoses = new VisitDiagnosisFactory(new ObjectContext()).Find("VisitUid = {0}", visit.VisitUid).OrderBy(d => d.DisplayOrder).ToList();
+                Assert.Equal(new[] { "E11.9", "I10" }, diagnoses.Select(d => d.Code10));
+                Assert.Equal(44054006, diagnoses[0].SnomedCTConceptIdNull);
+                Assert.Equal("Patient is not associated to visit.", service.AddDxs(new CurrentUserDto(), new ObjectContext(), Guid.NewGuid(), visit.VisitUid,
+                    new[] { new DxDto { Code10 = "J45" } }).Result.GetFirstError());
             }
         }
 
