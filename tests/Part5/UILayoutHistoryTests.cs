@@ -44,7 +44,7 @@ namespace FrameworkBO.Tests.Part5
         {
             return new UIConfigurationHistoryDto
             {
-                UIConfigurationId = form.ToString(),
+                UIConfigurationId = form,
                 DataTypeId = SystemGuid.UIConfigurationDataTypeFormBuilder,
                 Name = "Intake form",
                 Data = new JObject { ["field"] = version },

@@ -1,10 +1,8 @@
 using AppService.Core.Models.FND.DST;
 using AppService.Core.Models.FND.Favorite;
-using AppService.Core.Models.FND.FindControl;
 using AppService.Core.Models.FND.FndVisitProcedure;
 using AppService.Core.Models.FND.History;
 using AppService.Core.Models.FND.VisitCheckout;
-using AppService.Core.Models.FND.VisitProcedureNote;
 using AppService.Core.Models.FindControl;
 using AppService.Core.Models.Lists;
 using AppService.Core.Models.Providers;

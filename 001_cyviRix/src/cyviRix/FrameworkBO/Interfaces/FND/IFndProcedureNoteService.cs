@@ -26,6 +26,6 @@ namespace cyviRix.FrameworkBO.Interfaces.FND
         /// The preselected template uid is passed as a string, unlike the Guid id next to it.
         /// </summary>
         UserDefinedTemplateDto GetUDT(ObjectContext objectContext, Guid userDefinedTemplateUid, 
-                cyviRix.Prm.BusinessObject.VisitProcedure vp, string preselectedUserDefinedTemplateUid);
+                cyviRix.Prm.BusinessObject.VisitProcedure vp, string preselectedUserDefinedTemplateUid = null);
     }
 }
