@@ -149,9 +149,7 @@ namespace FrameworkBO.Tests.Part10
                 answered.Data = "<answers><q1>2</q1></answers>";
                 context.SaveChanges();
 
-                // Nothing in the code implements IVisitProcedureService yet, so the container cannot build the procedures
-                // service; the form here links no procedures, which is all the move needs of it.
-                var service = new AssessmentService(new AssessmentProceduresService(null),
+                var service = new AssessmentService(server.Container.GetInstance<IAssessmentProceduresService>(),
                     server.Container.GetInstance<IAutoTypeMapper<DataRow, HistoricalVisitAssessmentDto>>(),
                     server.Container.GetInstance<IAutoTypeMapper<VisitAssessmentForm, VisitAssessmentDto>>());
                 Func<Guid, AssessmentMoveForwardResultDto> move = visit =>

@@ -4,7 +4,8 @@ using System.Linq;
 using AppService.Core.Models.FND.VisitCheckout;
 using AppService.Core.Models.Users.Settings;
 using cyviRix.Framework.Context;
-using cyviRix.FrameworkBO.FND;
+using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.Interfaces.FND;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using Neo.Core;
@@ -14,8 +15,8 @@ namespace FrameworkBO.Tests.Part5
 {
     /// <summary>
     /// Visit checkout's billing panel: a visit without a superbill shows one to be made; checking out with the
-    /// status chosen for it makes that superbill, with the performed service and the visit's diagnosis. (The
-    /// billing panel uses none of the service's collaborators, several of which have no implementation yet.)
+    /// status chosen for it makes that superbill, with the performed service and the visit's diagnosis. The service
+    /// is the one a scope of the start's container builds.
     /// </summary>
     [Collection("Start")]
     public class VisitCheckoutTests
@@ -23,8 +24,10 @@ namespace FrameworkBO.Tests.Part5
         [Fact]
         public void CheckoutMakesTheShownSuperbillWithTheChosenStatus()
         {
-            using (ServerHost.Start(TextWriter.Null))
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
             {
+                scope.Initialize(host.RuntimeContext.DBConnection);
                 var oc = new ObjectContext();
                 ListSuperbillStatus preliminary = new ListSuperbillStatusFactory(oc).CreateObject();
                 preliminary.SuperbillStatusUid = SystemGuid.ListSuperbillStatus_Preliminary;
@@ -54,7 +57,7 @@ namespace FrameworkBO.Tests.Part5
                 visitDiagnosis.DiagnosisUid = hypertension.ListDiagnosisUid;
                 oc.SaveChanges();
 
-                var service = new FndVisitCheckoutService(null, null, null, null, null, null, null, null);
+                var service = scope.GetService<IFndVisitCheckoutService>();
                 var user = new CurrentUserDto { UserUid = Guid.NewGuid() };
                 FndCheckoutBillingPanelDto panel = service.GetCheckoutBillingPanel(new ObjectContext(), user, visit.VisitUid, Guid.Empty).Result;
                 FndCheckoutSuperbillDto shown = panel.Superbills.Single();

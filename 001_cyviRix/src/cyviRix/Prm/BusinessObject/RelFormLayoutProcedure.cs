@@ -6,6 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelFormLayoutProcedure : EntityObject
     {
+        public Guid FormLayoutUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AppService.Core.Models.FND.DST;
+using AppService.Core.Models.FND.VisitAssessment;
+using AppService.Core.Models.Users.Settings;
+using cyviRix.Framework.Context;
+using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.Interfaces.FND;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using FrameworkBO.Server.Interfaces.Assessments;
+using Neo.Core;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part5
+{
+    /// <summary>
+    /// The visit's procedures and comment through the services a scope of the start's container builds: an assessment
+    /// form's linked procedure is added to the visit once and removed again; a diagnosis plan written in decision support
+    /// is kept on the visit comment (completing the note, which merges it into the patient instructions, runs the stored
+    /// procedure hl7GetImmzAccessionNumber and needs SQL Server).
+    /// </summary>
+    [Collection("Start")]
+    public class VisitProcedureAndCommentTests
+    {
+        static Visit OpenVisit(ObjectContext oc)
+        {
+            Visit visit = new VisitFactory(oc).CreateObject();
+            visit.PatientUid = new PatientFactory(oc).CreateObject().PatientUid;
+            visit.ProviderUid = new ProviderFactory(oc).CreateObject().ProviderUid;
+            visit.VisitDate = new DateTime(2026, 6, 1);
+            return visit;
+        }
+
+        [Fact]
+        public void AssessmentProcedureIsAddedOnceAndRemoved()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var oc = new ObjectContext();
+                Visit visit = OpenVisit(oc);
+                ListProcedure screening = new ListProcedureFactory(oc).CreateObject();
+                screening.Code = "96127";
+                screening.ShortDescription = "Brief emotional assessment";
+                RelFormLayoutProcedure link = new RelFormLayoutProcedureFactory(oc).CreateObject();
+                link.FormLayoutUid = Guid.NewGuid();
+                link.ProcedureUid = screening.ProcedureUid;
+                oc.SaveChanges();
+
+                var service = scope.GetService<IAssessmentProceduresService>();
+                var user = new CurrentUserDto { UserUid = Guid.NewGuid(), Login = "nurse" };
+                Func<AssessmentMoveForwardResultDto> add = () =>
+                {
+                    var work = new ObjectContext();
+                    var result = service.AddProcedures(work, new AddAssessmentProcedureParams
+                    {
+                        Visit = work.GetObject<Visit>(visit.VisitUid), FormLayoutUid = link.FormLayoutUid,
+                        CurrentUser = user, CurrentUserSettings = new CurrentUserSettingsDto()
+                    }, new AssessmentMoveForwardResultDto());
+                    work.SaveChanges();
+                    return result;
+                };
+                Assert.Equal("SP (96127) Brief emotional assessment", add().SPsAddedMessages.Single());
+                AssessmentMoveForwardResultDto again = add();
+                Assert.Empty(again.SPsAddedMessages);
+                Assert.Empty(again.Errors);
+                VisitProcedure added = new VisitProcedureFactory(new ObjectContext()).Find("VisitUid = {0}", visit.VisitUid).Single();
+                Assert.True(added.IsPerformed);
+                Assert.Equal("96127", added.Code);
+
+                var removal = new ObjectContext();
+                var deleted = new AssessmentDeleteResultDto();
+                service.DeleteProcedures(removal, new DeleteAssessmentProcedureParams
+                {
+                    Visit = removal.GetObject<Visit>(visit.VisitUid), FormLayoutUid = link.FormLayoutUid, CurrentUser = user
+                }, deleted);
+                removal.SaveChanges();
+                Assert.True(deleted.ProcedureDeleted);
+                Assert.True(new ObjectContext().GetObject<VisitProcedure>(added.VisitProcedureUid).IsDelete);
+            }
+        }
+
+        [Fact]
+        public void DecisionSupportPlanIsKeptOnTheVisitComment()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var oc = new ObjectContext();
+                Visit visit = OpenVisit(oc);
+                VisitDiagnosis hypertension = new VisitDiagnosisFactory(oc).CreateObject();
+                hypertension.VisitUid = visit.VisitUid;
+                hypertension.Code10 = "I10";
+                VisitComment comment = new VisitCommentFactory(oc).CreateObject();
+                comment.VisitUid = visit.VisitUid;
+                ListDxTileConfiguration tile = oc.CreateObject<ListDxTileConfiguration>();
+                oc.SaveChanges();
+                var user = new CurrentUserDto { UserUid = Guid.NewGuid(), Login = "doctor" };
+
+                var plan = scope.GetService<IDSTService>().UpdateDxPlan(new ObjectContext(), new List<Guid>(), user, tile.DxTileConfigurationUid,
+                    new DstDxTextDto { VisitId = visit.VisitUid, Pk = hypertension.VisitDiagnosisUid, Text = "<p>Low salt diet.</p>" });
+                Assert.True(plan.IsSuccess, plan.GetFirstError());
+                Assert.Equal("<p>Low salt diet.</p>", new ObjectContext().GetObject<VisitComment>(comment.VisitCommentUid).DSTCommentHTML);
+            }
+        }
+    }
+}
