@@ -4,10 +4,14 @@ using System.IO;
 using System.Linq;
 using AppService.Core.Models.FND.DST;
 using AppService.Core.Models.FND.VisitAssessment;
+using AppService.Core.Models.Lists;
 using AppService.Core.Models.Users.Settings;
+using AppService.Core.Models.VisitProcedures;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces.FND;
+using cyviRix.FrameworkBO.Services.AucCsdm;
+using cyviRix.FrameworkBO.Services.AucCsdm.Actions;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.Server.Interfaces.Assessments;
@@ -18,7 +22,8 @@ namespace FrameworkBO.Tests.Part5
 {
     /// <summary>
     /// The visit's procedures and comment through the services a scope of the start's container builds: an assessment
-    /// form's linked procedure is added to the visit once and removed again; a diagnosis plan written in decision support
+    /// form's linked procedure is added to the visit once and removed again; an AUC procedure made from an ordered one
+    /// keeps its modifiers and units; a diagnosis plan written in decision support
     /// is kept on the visit comment (completing the note, which merges it into the patient instructions, runs the stored
     /// procedure hl7GetImmzAccessionNumber and needs SQL Server).
     /// </summary>
@@ -106,6 +111,36 @@ namespace FrameworkBO.Tests.Part5
                     new DstDxTextDto { VisitId = visit.VisitUid, Pk = hypertension.VisitDiagnosisUid, Text = "<p>Low salt diet.</p>" });
                 Assert.True(plan.IsSuccess, plan.GetFirstError());
                 Assert.Equal("<p>Low salt diet.</p>", new ObjectContext().GetObject<VisitComment>(comment.VisitCommentUid).DSTCommentHTML);
+            }
+        }
+
+        [Fact]
+        public void AucProcedureMadeFromAnOrderedOneKeepsItsModifiers()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var oc = new ObjectContext();
+                Visit visit = OpenVisit(oc);
+                VisitProcedure ordered = new VisitProcedureFactory(oc).CreateObject();
+                ordered.VisitUid = visit.VisitUid;
+                ordered.ProcedureModifier1Uid = new ListProcedureModifierFactory(oc).CreateObject().ProcedureModifierUid;
+                ordered.Unit = 2;
+                ListProcedure imaging = new ListProcedureFactory(oc).CreateObject();
+                imaging.Code = "70551";
+                oc.SaveChanges();
+
+                var work = new ObjectContext();
+                var created = scope.GetService<IAucCdsmProceduresRepository>().CreateFromExistingVisitProcedure(work, new AucCdsmVisitProcedureCreateRequest
+                {
+                    Visit = work.GetObject<Visit>(visit.VisitUid), CurrentUser = new CurrentUserDto { UserUid = Guid.NewGuid(), Login = "doctor" },
+                    CreateRequest = new VisitProcedureCreateRequestDto { CreateDto = new VisitProcedureCreateDto(), Procedure = new ProcedureDto { ProcedureId = imaging.ProcedureUid } }
+                }, work.GetObject<VisitProcedure>(ordered.VisitProcedureUid));
+                Assert.True(created.IsSuccess, created.GetFirstError());
+                Assert.Equal("70551", created.Result.Code);
+                Assert.Equal(ordered.ProcedureModifier1Uid, created.Result.ProcedureModifier1Uid);
+                Assert.Equal(2, created.Result.Unit);
             }
         }
     }
