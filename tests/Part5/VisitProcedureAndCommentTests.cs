@@ -23,9 +23,9 @@ namespace FrameworkBO.Tests.Part5
     /// <summary>
     /// The visit's procedures and comment through the services a scope of the start's container builds: an assessment
     /// form's linked procedure is added to the visit once and removed again; an AUC procedure made from an ordered one
-    /// keeps its modifiers and units; a diagnosis plan written in decision support
-    /// is kept on the visit comment (completing the note, which merges it into the patient instructions, runs the stored
-    /// procedure hl7GetImmzAccessionNumber and needs SQL Server).
+    /// keeps its modifiers and units; a diagnosis plan written in decision support is kept on the visit comment
+    /// (completing the note, which merges it into the patient instructions, runs the stored procedure
+    /// hl7GetImmzAccessionNumber and needs SQL Server).
     /// </summary>
     [Collection("Start")]
     public class VisitProcedureAndCommentTests
