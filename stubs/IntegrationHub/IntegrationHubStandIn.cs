@@ -4,13 +4,7 @@
 // This stand-in listens on 127.0.0.1, keeps every request it took, and answers SendGrid calls itself:
 // mail/send is kept as a sent message (202 Accepted, X-Message-Id), suppressions and the event-webhook
 // settings are held in memory. ActX's medication results (service "ActX") are answered from the results a test
-// stored for a patient (AddActXResult); a patient with none stored is unknown to ActX. The engine's certificate
-// requests (service "Certificate", action CERT, from the Norsavia transmitter) get the certificate a test stored under
-// the requested name (AddCertificate), with its password's hash; an unknown name fails. CommonWell calls (service
-// "CommonWell": the REST endpoint, headers, query and body in the request's contents) must carry a bearer token signed
-// RS256 by a certificate a test trusts (TrustCommonWellCertificate), else 401; a document search (GET
-// /v2/DocumentReference?subject.id=) answers the documents a test stored for that subject (AddCommonWellDocument) as a
-// bundle, and a GET of a document's location its content. Anything else gets 404.
+// stored for a patient (AddActXResult); a patient with none stored is unknown to ActX. Anything else gets 404.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,8 +12,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization.Json;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -70,37 +62,6 @@ namespace Stubs.IntegrationHub
         public List<HubRequest> Requests { get; } = new List<HubRequest>();
         public List<HubSentMessage> SentMessages { get; } = new List<HubSentMessage>();
         public List<ActXResult> ActXResults { get; } = new List<ActXResult>();
-        private readonly Dictionary<string, string[]> _certificates = new Dictionary<string, string[]>();
-
-        /// <summary>Stores a certificate the engine hands out by name: its PKCS#12 file and the hash of its password.</summary>
-        public void AddCertificate(string name, byte[] pkcs12, string passwordHash)
-        {
-            lock (_lock)
-            {
-                _certificates[name] = new[] { Convert.ToBase64String(pkcs12), passwordHash };
-            }
-        }
-
-        private readonly List<X509Certificate2> _commonWellTrusted = new List<X509Certificate2>();
-        private readonly List<string[]> _commonWellDocuments = new List<string[]>();
-
-        /// <summary>CommonWell accepts tokens signed with this certificate's key.</summary>
-        public void TrustCommonWellCertificate(X509Certificate2 certificate)
-        {
-            lock (_lock) { _commonWellTrusted.Add(certificate); }
-        }
-
-        /// <summary>Stores a current document CommonWell holds for the subject ("urn:oid:org|id"); returns its location.</summary>
-        public string AddCommonWellDocument(string subjectId, string description, string mimeType, byte[] content)
-        {
-            lock (_lock)
-            {
-                string id = Guid.NewGuid().ToString("N");
-                _commonWellDocuments.Add(new[] { id, subjectId, description, mimeType, Convert.ToBase64String(content) });
-                return "/v2/Binary/" + id;
-            }
-        }
-
         /// <summary>Mitochon's eligibility banners by the prescriber's NPI.</summary>
         public Dictionary<string, string> MitochonBanners { get; } = new Dictionary<string, string>();
 
@@ -180,10 +141,6 @@ namespace Stubs.IntegrationHub
                     status = ActXMedicationResults(request, out answer);
                 else if (string.Equals(request.Service, "Mitochon", StringComparison.OrdinalIgnoreCase) && request.Resource == "ehr/eligibility_dralano")
                     status = MitochonEligibility(request, out answer);
-                else if (string.Equals(request.Service, "Certificate", StringComparison.OrdinalIgnoreCase))
-                    status = Certificate(request, out answer);
-                else if (string.Equals(request.Service, "CommonWell", StringComparison.OrdinalIgnoreCase))
-                    status = CommonWell(request, out answer);
                 else
                     status = 404;
                 request.StatusCode = status;
@@ -292,69 +249,6 @@ namespace Stubs.IntegrationHub
                 ? "{\"array\":[{\"location_tag\":\"mitochon_banner\",\"markup\":" + Quote(Convert.ToBase64String(Encoding.UTF8.GetBytes(banner))) + "}]}"
                 : "{\"array\":[]}";
             return 200;
-        }
-
-        /// <summary>The certificate stored under the request's name, as components "certificate" and "hash"; else status fail.</summary>
-        private int Certificate(HubRequest request, out string answer)
-        {
-            var body = XDocument.Parse(request.Body ?? "<request/>").Root;
-            string[] stored;
-            if ((string)body.Element("action") != "CERT" || !_certificates.TryGetValue((string)body.Element("contents") ?? string.Empty, out stored))
-            {
-                answer = new XElement("response", new XElement("status", "fail")).ToString();
-                return 200;
-            }
-            answer = new XElement("response", new XElement("status", "success"), new XElement("RequestId", (string)body.Element("RequestId")),
-                new XElement("component", new XElement("key", "certificate"), new XElement("value", stored[0])),
-                new XElement("component", new XElement("key", "hash"), new XElement("value", stored[1]))).ToString();
-            return 200;
-        }
-
-        /// <summary>The relay's answer (always 200): CommonWell's HTTP status and its body (Base64) as the response's status and contents.</summary>
-        private int CommonWell(HubRequest request, out string answer)
-        {
-            var contents = XDocument.Parse(request.Body ?? "<request/>").Root.Element("contents") ?? new XElement("contents");
-            Func<string, string, string> pair = (element, key) => contents.Elements(element).Where(e => (string)e.Element("key") == key).Select(e => (string)e.Element("value")).FirstOrDefault();
-            string endpoint = (string)contents.Element("endpoint") ?? string.Empty;
-            int status = 404;
-            byte[] body = Encoding.UTF8.GetBytes("{\"message\":\"Not found\"}");
-            if (!TrustedToken(pair("header", "Authorization")))
-            {
-                status = 401;
-                body = Encoding.UTF8.GetBytes("{\"message\":\"Invalid token\"}");
-            }
-            else if (endpoint == "/v2/DocumentReference")
-            {
-                string subject = pair("queryString", "subject.id");
-                var entries = _commonWellDocuments.Where(d => d[1] == subject).Select(d =>
-                    "{\"id\":" + Quote(d[0]) + ",\"content\":{\"resourceType\":\"DocumentReference\",\"status\":\"current\",\"subject\":{\"reference\":" + Quote(d[1])
-                    + "},\"description\":" + Quote(d[2]) + ",\"mimeType\":" + Quote(d[3]) + ",\"location\":" + Quote("/v2/Binary/" + d[0]) + "}}");
-                body = Encoding.UTF8.GetBytes("{\"resourceType\":\"Bundle\",\"entry\":[" + string.Join(",", entries) + "]}");
-                status = 200;
-            }
-            else
-            {
-                var document = _commonWellDocuments.FirstOrDefault(d => endpoint == "/v2/Binary/" + d[0]);
-                if (document != null)
-                {
-                    body = Convert.FromBase64String(document[4]);
-                    status = 200;
-                }
-            }
-            answer = new XElement("response", new XElement("status", status), new XElement("contents", Convert.ToBase64String(body))).ToString();
-            return 200;
-        }
-
-        /// <summary>A "Bearer" JWT signed RS256 with the key of a trusted certificate.</summary>
-        private bool TrustedToken(string authorization)
-        {
-            string[] parts = (authorization ?? string.Empty).StartsWith("Bearer ") ? authorization.Substring(7).Split('.') : new string[0];
-            if (parts.Length != 3)
-                return false;
-            byte[] signed = Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]);
-            string signature = parts[2].Replace('-', '+').Replace('_', '/');
-            signature = signature.PadRight(signature.Length + (4 - signature.Length % 4) % 4, '=');
-            return _commonWellTrusted.Any(c => ((RSA)c.PublicKey.Key).VerifyData(signed, Convert.FromBase64String(signature), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
         }
 
         /// <summary>POST adds the body's recipient_emails (201), GET reads one address (200), DELETE removes it (204).</summary>

@@ -9,14 +9,14 @@ using FrameworkBO.Util;
 using FrameworkBO.WebServices.RestClients.CommonWell;
 using FrameworkBO.WebServices.RestClients.CommonWell.JsonPatientResponseObjects;
 using Neo.Core;
-using Stubs.IntegrationHub;
+using Stubs.Norsavia;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part4b
 {
     /// <summary>
     /// CommonWell document search: the repository loads the organization's certificate from the integration engine,
-    /// signs its token with it, and its calls go through the engine to CommonWell (stand-in), which finds the current
+    /// signs its token with it, and its calls go through the Norsavia vault and the engine to CommonWell (stand-in), which finds the current
     /// documents of the patient and hands back a document's content; a token signed with another key is refused.
     /// </summary>
     [Collection("Start")]
@@ -26,7 +26,7 @@ namespace FrameworkBO.Tests.Part4b
         public void ThePatientsDocumentsAreFoundAndRetrievedWithTheOrganizationsSignedToken()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
-            using (var hub = new IntegrationHubStandIn().Start())
+            using (var vault = new NorsaviaVaultStandIn().Start())
             {
                 var context = new ObjectContext();
                 foreach (string type in new[] { "Certificate", "CommonWell" })
@@ -34,16 +34,17 @@ namespace FrameworkBO.Tests.Part4b
                     TransmissionConfiguration tc = new TransmissionConfigurationFactory(context).CreateObject();
                     tc.TransmissionType = type;
                     tc.NorsaviaClientID = "mailbox-1";
-                    tc.DralanoVaultSyncURL = hub.Url;
+                    tc.DralanoVaultSyncURL = vault.SyncUrl;
                 }
                 context.SaveChanges();
+                vault.Mailboxes.Add("mailbox-1");
                 byte[] pkcs12 = NorsaviaCertificateTests.Pkcs12("CN=CommonWell-TEST", "s3cret");
-                hub.AddCertificate("CommonWell-TEST", pkcs12, StringCipher.Encrypt("s3cret", "<hash-password>"));
-                string location = hub.AddCommonWellDocument("urn:oid:1.2.3|MRN-1", "Discharge summary", "text/xml", Encoding.UTF8.GetBytes("<ClinicalDocument/>"));
+                vault.AddCertificate("CommonWell-TEST", pkcs12, StringCipher.Encrypt("s3cret", "<hash-password>"));
+                string location = vault.AddCommonWellDocument("urn:oid:1.2.3|MRN-1", "Discharge summary", "text/xml", Encoding.UTF8.GetBytes("<ClinicalDocument/>"));
 
                 var repository = new CommonWellRepository(server.RuntimeContext.DBConnection, true, "Dr. Ames", "Clinic", "1.2.3", "TREATMENT");
                 var refused = repository.findDocuments("MRN-1");
-                hub.TrustCommonWellCertificate(new X509Certificate2(pkcs12, "s3cret"));
+                vault.TrustCommonWellCertificate(new X509Certificate2(pkcs12, "s3cret"));
                 var found = repository.findDocuments("MRN-1");
                 var none = repository.findDocuments("MRN-2");
                 var content = repository.retrieveDocument(found.Response.Single().content.location);

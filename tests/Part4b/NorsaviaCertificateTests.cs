@@ -7,7 +7,7 @@ using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.Util;
 using Neo.Core;
-using Stubs.IntegrationHub;
+using Stubs.Norsavia;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part4b
@@ -24,22 +24,23 @@ namespace FrameworkBO.Tests.Part4b
         public void TheEngineHandsOutTheNamedCertificateWithItsKey()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
-            using (var hub = new IntegrationHubStandIn().Start())
+            using (var vault = new NorsaviaVaultStandIn().Start())
             {
                 var context = new ObjectContext();
                 TransmissionConfiguration tc = new TransmissionConfigurationFactory(context).CreateObject();
                 tc.TransmissionType = "Certificate";
                 tc.NorsaviaClientID = "mailbox-1";
-                tc.DralanoVaultSyncURL = hub.Url;
+                tc.DralanoVaultSyncURL = vault.SyncUrl;
                 context.SaveChanges();
-                hub.AddCertificate("CommonWell-TEST", Pkcs12("CN=CommonWell-TEST", "s3cret"), StringCipher.Encrypt("s3cret", "<hash-password>"));
+                vault.Mailboxes.Add("mailbox-1");
+                vault.AddCertificate("CommonWell-TEST", Pkcs12("CN=CommonWell-TEST", "s3cret"), StringCipher.Encrypt("s3cret", "<hash-password>"));
 
                 var util = new NorsaviaCertificateUtil(server.RuntimeContext.DBConnection);
                 X509Certificate2 certificate = util.GetCertificate("CommonWell-TEST");
 
                 Assert.Equal("CN=CommonWell-TEST", certificate.Subject);
                 Assert.True(certificate.HasPrivateKey);
-                Assert.Contains("<contents>CommonWell-TEST</contents>", hub.Requests.Single().Body);
+                Assert.Contains("<contents>CommonWell-TEST</contents>", vault.Received.Single().Body);
                 Assert.Equal("Norsavia error: Error getting certificate.", Assert.Throws<Exception>(() => util.GetCertificate("CommonWell-PROD")).Message);
             }
         }
