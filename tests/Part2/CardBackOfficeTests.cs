@@ -50,7 +50,7 @@ namespace FrameworkBO.Tests.Part2
             }
         }
 
-        private static void Setting(ObjectContext context, string name, string value)
+        internal static void Setting(ObjectContext context, string name, string value)
         {
             ListProductParameter parameter = new ListProductParameterFactory(context).CreateObject();
             parameter.ParameterName = name;

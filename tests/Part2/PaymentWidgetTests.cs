@@ -33,12 +33,12 @@ namespace FrameworkBO.Tests.Part2
                 enabled.ProductParameterUid = SystemGuid.CreditCardProcessingEnabled;
                 enabled.ParameterName = "EasyPay EnableCreditCardProcessing";
                 enabled.BoolValue = true;
-                Setting(context, "EasyPay AuthenticateApiCredentialsUri", processor.Url);
-                Setting(context, "EasyPay AuthenticateAccountCode", "ACCT-1");
-                Setting(context, "EasyPay AuthenticateToken", "TOKEN-1");
-                Setting(context, "EasyPay WebWidgetBaseUri", processor.WidgetUrl);
-                Setting(context, "EasyPay WebWidgetEncryptionKey", processor.WidgetEncryptionKey);
-                Setting(context, "EasyPay WebWidgetMerchId", "7");
+                CardBackOfficeTests.Setting(context, "EasyPay AuthenticateApiCredentialsUri", processor.Url);
+                CardBackOfficeTests.Setting(context, "EasyPay AuthenticateAccountCode", "ACCT-1");
+                CardBackOfficeTests.Setting(context, "EasyPay AuthenticateToken", "TOKEN-1");
+                CardBackOfficeTests.Setting(context, "EasyPay WebWidgetBaseUri", processor.WidgetUrl);
+                CardBackOfficeTests.Setting(context, "EasyPay WebWidgetEncryptionKey", processor.WidgetEncryptionKey);
+                CardBackOfficeTests.Setting(context, "EasyPay WebWidgetMerchId", "7");
                 context.SaveChanges();
                 Guid accountUid = Guid.NewGuid();
 
@@ -71,13 +71,6 @@ namespace FrameworkBO.Tests.Part2
         {
             using (var client = new WebClient())
                 return client.DownloadString(link);
-        }
-
-        private static void Setting(ObjectContext context, string name, string value)
-        {
-            ListProductParameter parameter = new ListProductParameterFactory(context).CreateObject();
-            parameter.ParameterName = name;
-            parameter.StringValue = value;
         }
     }
 }
