@@ -20,11 +20,17 @@ namespace FrameworkBO.Tests.Part1
         [Fact]
         public void APinTheTokenRefusesStopsTheSigning()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "epcs-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(folder, "tokens"));
-            File.WriteAllText(Path.Combine(folder, "softhsm2.conf"), "directories.tokendir = " + Path.Combine(folder, "tokens") + "\n");
-            Environment.SetEnvironmentVariable("SOFTHSM2_CONF", Path.Combine(folder, "softhsm2.conf"));
-            Environment.SetEnvironmentVariable("ETOKEN_PKCS11_LIBRARY", new[] { "/usr/lib/softhsm/libsofthsm2.so", "/usr/lib/x86_64-linux-gnu/softhsm/libsofthsm2.so", "/usr/lib/aarch64-linux-gnu/softhsm/libsofthsm2.so" }.First(File.Exists));
+            // .ci/run names the token store and library; elsewhere the test makes its own store.
+            string folder = null;
+            if (Environment.GetEnvironmentVariable("SOFTHSM2_CONF") == null)
+            {
+                folder = Path.Combine(Path.GetTempPath(), "epcs-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Path.Combine(folder, "tokens"));
+                File.WriteAllText(Path.Combine(folder, "softhsm2.conf"), "directories.tokendir = " + Path.Combine(folder, "tokens") + "\n");
+                Environment.SetEnvironmentVariable("SOFTHSM2_CONF", Path.Combine(folder, "softhsm2.conf"));
+            }
+            if (Environment.GetEnvironmentVariable("ETOKEN_PKCS11_LIBRARY") == null)
+                Environment.SetEnvironmentVariable("ETOKEN_PKCS11_LIBRARY", new[] { "/usr/lib/softhsm/libsofthsm2.so", "/usr/lib/x86_64-linux-gnu/softhsm/libsofthsm2.so", "/usr/lib/aarch64-linux-gnu/softhsm/libsofthsm2.so" }.First(File.Exists));
             var init = Process.Start(new ProcessStartInfo("softhsm2-util", "--init-token --free --label EPCS --so-pin 8765 --pin 4321") { UseShellExecute = false, RedirectStandardOutput = true });
             init.StandardOutput.ReadToEnd();
             init.WaitForExit();
@@ -47,7 +53,8 @@ namespace FrameworkBO.Tests.Part1
             }
             finally
             {
-                Directory.Delete(folder, true);
+                if (folder != null)
+                    Directory.Delete(folder, true);
             }
         }
     }
