@@ -157,6 +157,8 @@ namespace FrameworkBO.Server
             // its state is shared across all callers.
             ForConcreteType<cyviRix.FrameworkBO.PDFAttachment.FoxitSingletonWithLogging>().Configure.Singleton();
             For<IPdfUtilFactory>().Use<ServerFoxitServiceFactory>();
+            For<cyviRix.FrameworkBO.Services.SMSMessaging.Interfaces.ISMSConfigurationService>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSConfigurationService>();
+            For<cyviRix.FrameworkBO.Services.SMSMessaging.Interfaces.ISMSIntegrationPartnerRepository>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSIntegrationPartnerRepository>();
         }
     }
 }

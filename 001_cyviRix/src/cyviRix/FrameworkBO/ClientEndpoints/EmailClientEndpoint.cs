@@ -31,7 +31,7 @@ namespace cyviRix.FrameworkBO.ClientEndpoints
     /// </summary>
     [ServiceBehavior(IncludeExceptionDetailInFaults = true, InstanceContextMode = InstanceContextMode.PerSession, AddressFilterMode = AddressFilterMode.Any)]
     [CustomInstanceCreator(typeof(Util.DependencyResolver.DependencyInjectionCreator))]
-    public class EmailClientEndpoint
+    public class EmailClientEndpoint : Interfaces.ClientEndpoints.IEmailClientEndpoint
     {
         public enum BlockStatusSourceEnum
         {
@@ -154,6 +154,33 @@ namespace cyviRix.FrameworkBO.ClientEndpoints
             // For replicated systems, deactivation can create more harm than good because it removes the ability to process
             // email status changes which could lead mixed up unsubscribe status to appear.
             return false;
+        }
+
+        bool Interfaces.ClientEndpoints.IEmailClientEndpoint.ProcessEmailStatusChangeRequest(EmailStatusChangeRequest emailStatusChangeRequest, Guid modifiedByUid)
+        {
+            ProcessEmailStatusChangeRequest(emailStatusChangeRequest, modifiedByUid);
+            return true;
+        }
+
+        Dictionary<string, EmailBlockStatus> Interfaces.ClientEndpoints.IEmailClientEndpoint.ReadBlockStatusAll(Interfaces.ClientEndpoints.BlockStatusSourceEnum source)
+        {
+            return ReadBlockStatusAll((BlockStatusSourceEnum)source);
+        }
+
+        /// <summary>
+        /// The unsubscribe groups stored locally, by the send group each stands for.
+        /// </summary>
+        public Dictionary<NotificationSendGroup, EmailUnsubscribeGroupDto> UnsubscribeGroups()
+        {
+            return emailUnsubscribeGroupRepository.ReadList();
+        }
+
+        /// <summary>
+        /// Clears the provider's stored blocked flag; false when it was not set.
+        /// </summary>
+        public bool ResetIsBlocked()
+        {
+            return emailService.ResetIsBlocked();
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace cyviRix.FrameworkBO.ClientEndpoints
     /// Created through the dependency injection creator, with no ServiceBehavior of its own.
     /// </summary>
     [CustomInstanceCreator(typeof(Util.DependencyResolver.DependencyInjectionCreator))]
-    public class NotificationClientEndpoint
+    public class NotificationClientEndpoint : Interfaces.ClientEndpoints.INotificationClientEndpoint
     {
         private readonly IEmailDependencyStatusLookupService emailDependencyStatusLookupService;
         private readonly ISmsDependencyStatusLookupService smsDependencyStatusLookupService;
@@ -32,6 +32,48 @@ namespace cyviRix.FrameworkBO.ClientEndpoints
             this.emailDependencyStatusLookupService = emailDependencyStatusLookupService;
             this.smsDependencyStatusLookupService = smsDependencyStatusLookupService;
             this.notificationPermisionStatusLookupService = notificationPermisionStatusLookupService;
+        }
+
+        private readonly ISendPatientNotificationProvider sendPatientNotificationProvider;
+        private readonly ISendResponsiblePartyNotificationProvider sendResponsiblePartyNotificationProvider;
+        private readonly INotificationSendingService notificationSendingService;
+        private readonly Repositories.Interfaces.INotificationConfiguration notificationConfiguration;
+
+        /// <summary>
+        /// With the senders behind the send calls and the notification configuration.
+        /// </summary>
+        public NotificationClientEndpoint(IEmailDependencyStatusLookupService emailDependencyStatusLookupService, ISmsDependencyStatusLookupService smsDependencyStatusLookupService, INotificationPermisionStatusLookupService notificationPermisionStatusLookupService,
+            ISendPatientNotificationProvider sendPatientNotificationProvider, ISendResponsiblePartyNotificationProvider sendResponsiblePartyNotificationProvider,
+            INotificationSendingService notificationSendingService, Repositories.Interfaces.INotificationConfiguration notificationConfiguration)
+            : this(emailDependencyStatusLookupService, smsDependencyStatusLookupService, notificationPermisionStatusLookupService)
+        {
+            this.sendPatientNotificationProvider = sendPatientNotificationProvider;
+            this.sendResponsiblePartyNotificationProvider = sendResponsiblePartyNotificationProvider;
+            this.notificationSendingService = notificationSendingService;
+            this.notificationConfiguration = notificationConfiguration;
+        }
+
+        public NotificationStatus SendPatientNotification(SendPatientNotificationRequest request)
+        {
+            return sendPatientNotificationProvider.Send(request);
+        }
+
+        public NotificationStatus SendResponsiblePartyNotification(SendResponsiblePartyNotificationRequest request)
+        {
+            return sendResponsiblePartyNotificationProvider.Send(request);
+        }
+
+        public bool IsEmailSendingEnabled()
+        {
+            return notificationConfiguration.IsEmailSendingEnabled();
+        }
+
+        /// <summary>
+        /// The sending service picks the sender by the request's recipient.
+        /// </summary>
+        public NotificationStatus SendNotificationRequest(NotificationRequest request)
+        {
+            return notificationSendingService.SendNotification(request);
         }
 
         /// <summary>

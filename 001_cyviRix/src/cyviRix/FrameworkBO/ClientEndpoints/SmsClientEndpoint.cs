@@ -17,7 +17,7 @@ using cyviRix.Prm.BusinessObject;
 namespace cyviRix.FrameworkBO.ClientEndpoints
 {
     [CustomInstanceCreator(typeof(Util.DependencyResolver.DependencyInjectionCreator))]
-    public class SmsClientEndpoint
+    public class SmsClientEndpoint : Interfaces.ClientEndpoints.ISmsClientEndpoint
     {
         private readonly ISMSConfigurationService smsConfigurationService;
         private readonly IIntegrationPartnerService integrationPartnerService;
@@ -52,6 +52,11 @@ namespace cyviRix.FrameworkBO.ClientEndpoints
         public bool IsSMSServiceLicensed(cyviRix.Framework.Interfaces.IDBContext dbContext)
         {
             return smsConfigurationService.IsSMSServiceLicensed();
+        }
+
+        public bool IsSMSServiceLicensed()
+        {
+            return IsSMSServiceLicensed(null);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace cyviRix.FrameworkBO.Util.SMSServices
     /// Reads texting licence and configuration from the repositories. Any repository may be null,
     /// and the members then fall back to null or empty values.
     /// </summary>
-    public class SMSConfigurationService : FrameworkBO.Util.SMSServices.ISMSConfigurationService
+    public class SMSConfigurationService : FrameworkBO.Util.SMSServices.ISMSConfigurationService, Services.SMSMessaging.Interfaces.ISMSConfigurationService
     {
         private readonly FrameworkBO.Services.License.Interfaces.IRegistrationCustomerLicenseService _registrationCustomerLicenseService;
         private readonly IProductParameterRepository _productParameterRepository;
@@ -43,6 +43,46 @@ namespace cyviRix.FrameworkBO.Util.SMSServices
             _integrationPartnerRepository = integrationPartnerRepository;
             _smsIntegrationPartnerRepository = smsIntegrationPartnerRepository;
             _transmissionConfigurationRepository = transmissionConfigurationRepository;
+        }
+
+        private readonly Services.IntegrationPartner.Interfaces.IIntegrationPartnerService _integrationPartnerService;
+
+        /// <summary>
+        /// With the integration partner service that creates the partner's mailboxes.
+        /// </summary>
+        public SMSConfigurationService(FrameworkBO.Services.License.Interfaces.IRegistrationCustomerLicenseService registrationCustomerLicense
+            , IProductParameterRepository productParameterRepository
+            , IIntegrationPartnerRepository integrationPartnerRepository
+            , SMSServices.ISMSIntegrationPartnerRepository smsIntegrationPartnerRepository
+            , ITransmissionConfigurationRepository transmissionConfigurationRepository
+            , Services.IntegrationPartner.Interfaces.IIntegrationPartnerService integrationPartnerService)
+            : this(registrationCustomerLicense, productParameterRepository, integrationPartnerRepository, smsIntegrationPartnerRepository, transmissionConfigurationRepository)
+        {
+            _integrationPartnerService = integrationPartnerService;
+        }
+
+        /// <summary>
+        /// Creates the integration partner's mailboxes (not in test mode); false when there is no
+        /// integration partner service or the creation fails.
+        /// </summary>
+        public bool CreateMailboxes(System.Guid integrationPartnerUid)
+        {
+            if (_integrationPartnerService == null)
+            {
+                return false;
+            }
+
+            var workflowLog = cyviRix.Framework.Reporting.WorkflowLog.Create("SMSConfigurationService.CreateMailboxes", 2);
+            try
+            {
+                _integrationPartnerService.CreateMailboxes(new Services.IntegrationPartner.CreateMailboxArgs { IntegrationPartnerUid = integrationPartnerUid, TestMode = false, WorkflowLog = workflowLog });
+                return true;
+            }
+            catch (System.Exception ex)
+            {
+                workflowLog.Add("Exception: " + ex.Message);
+                return false;
+            }
         }
 
         public SMSConfigurationService()

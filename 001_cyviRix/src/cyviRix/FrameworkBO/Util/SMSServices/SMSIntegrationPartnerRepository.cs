@@ -2,7 +2,7 @@ using cyviRix.FrameworkBO.Repositories.Notifications;
 
 namespace cyviRix.FrameworkBO.Util.SMSServices
 {
-    public class SMSIntegrationPartnerRepository : FrameworkBO.Util.SMSServices.ISMSIntegrationPartnerRepository
+    public class SMSIntegrationPartnerRepository : FrameworkBO.Util.SMSServices.ISMSIntegrationPartnerRepository, Services.SMSMessaging.Interfaces.ISMSIntegrationPartnerRepository
     {
         private readonly NotificationSmsMessageIntegrationPartnerRepository _twilioRepository;
         public SMSIntegrationPartnerRepository(NotificationSmsMessageIntegrationPartnerRepository twilioRepository = null) 

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using cyviRix.Framework.Types;
+using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.Interfaces.ClientEndpoints;
+using cyviRix.FrameworkBO.Services.Notifications.Models;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using Neo.Core;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part10
+{
+    /// <summary>
+    /// A notification to a corporation (an account's responsible party that is a company) sent through the
+    /// notification endpoint as a scope of the start's container builds it: the corporation sender finds the
+    /// corporation's email address, and the email is queued as an outbound transmission for SendGrid.
+    /// </summary>
+    [Collection("Start")]
+    public class CorporationNotificationTests
+    {
+        [Fact]
+        public void CorporationEmailIsBuiltAndQueuedForSendGrid()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                var context = new ObjectContext();
+                var corporation = new CorporationFactory(context).CreateObject();
+                corporation.Name = "Acme Works";
+                corporation.Email1 = "billing@acme.example";
+                var partner = context.CreateObject<ListIntegrationPartner>(SystemGuid.ListIntegrationPartnerSendGridUid);
+                partner.AdditionalOutboundXML = "<Credentials><Site><EmailAddress>clinic@example.org</EmailAddress><EmailAddressName>Clinic</EmailAddressName></Site></Credentials>";
+                var configuration = new TransmissionConfigurationFactory(context).CreateObject(SystemGuid.TransmissionConfigurationSendGridUid);
+                configuration.TransmissionType = "NotificationEmail";
+                configuration.MaxSendAttempts = 3;
+                context.SaveChanges();
+                scope.Initialize(host.RuntimeContext.DBConnection);
+
+                var request = new NotificationRequest();
+                request.Details.NotificationRecipientIdentifier = new PrmEntityIdentifier(Guid.NewGuid(), PrmEntityIdentifierType.AccountResponsibleParty,
+                    new PrmEntityBaseIdentifier(corporation.CorporationUid, PrmEntityBaseIdentifierType.Corporation));
+                request.Details.SendGroup = NotificationSendGroup.PatientMarketing;
+                request.Content.Subject = "Spring check-ups";
+                request.Content.HtmlContent = "<p>Book your check-up.</p>";
+                request.Permissions.SendEmailIfConfigured = true;
+
+                var status = scope.GetService<INotificationClientEndpoint>().SendNotificationRequest(request);
+
+                var sent = Assert.Single(status.SendStatues);
+                Assert.True(sent.IsSuccess);
+                Assert.Equal("billing@acme.example", Assert.Single(sent.ToEmailAddresses).Email);
+                var queued = Assert.Single(new TransmissionOutboundFactory(new ObjectContext()).Find("TransmissionType = {0}", "NotificationEmail").Cast<TransmissionOutbound>());
+                Assert.Equal(sent.Result.TransmissionOutboundUid, queued.TransmissionOutboundUid);
+                Assert.Equal(TransmissionOutbound.Statuss.TransmissionOutput_OutGoing_New, queued.Status);
+                Assert.Contains("billing@acme.example", queued.TransmissionControlXML);
+                Assert.Contains("clinic@example.org", queued.TransmissionControlXML);
+            }
+        }
+    }
+}

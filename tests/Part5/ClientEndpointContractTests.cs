@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.Interfaces.ClientEndpoints;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using Neo.Core;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part5
+{
+    /// <summary>
+    /// The client endpoints through the WCF contracts they serve, as a scope of the start's container builds them:
+    /// text-message readiness from the store's partner and job rows, and the email administration's reset of the
+    /// provider's blocked flag.
+    /// </summary>
+    [Collection("Start")]
+    public class ClientEndpointContractTests
+    {
+        [Fact]
+        public void SmsReadinessReportsEachDependencyFromTheStore()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                var context = new ObjectContext();
+                context.CreateObject<ListIntegrationPartner>(SystemGuid.ListIntegrationPartnerTwilioUid);
+                new ListJobFactory(context).CreateObject(SystemGuid.NotificationSmsMessageSenderJob);
+                new JobScheduleFactory(context).CreateObject(SystemGuid.NotificationSmsMessageSenderJobSchedule).Inactive = true;
+                new JobScheduleFactory(context).CreateObject(SystemGuid.DralanoVaultDownloaderJobSchedule);
+                context.SaveChanges();
+                scope.Initialize(host.RuntimeContext.DBConnection);
+
+                var status = scope.GetService<INotificationClientEndpoint>().GetSmsDependencyStatus();
+
+                Assert.False(status.LicenseKey.IsEnabled);
+                Assert.True(status.IntegrationPartner.IsEnabled);
+                Assert.True(status.SmsSendJob.IsEnabled);
+                Assert.False(status.SmsSendJobSchedule.IsEnabled);
+                Assert.True(status.DralanoValutDownloaderJobSchedule.IsEnabled);
+                Assert.False(scope.GetService<ISmsClientEndpoint>().IsSMSServiceLicensed());
+            }
+        }
+
+        [Fact]
+        public void ResetIsBlockedClearsTheProvidersBlockedFlagOnce()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                var context = new ObjectContext();
+                var blocked = new ListProductParameterFactory(context).CreateObject(SystemGuid.ProductParameterSendGridBlocked);
+                blocked.ParameterName = "SendGridBlocked";
+                blocked.BoolValue = true;
+                context.SaveChanges();
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var endpoint = scope.GetService<IEmailClientEndpoint>();
+
+                Assert.True(endpoint.ResetIsBlocked());
+
+                Assert.Null(new ListProductParameterFactory(new ObjectContext()).FindObject(SystemGuid.ProductParameterSendGridBlocked));
+                Assert.False(endpoint.ResetIsBlocked());
+            }
+        }
+    }
+}
