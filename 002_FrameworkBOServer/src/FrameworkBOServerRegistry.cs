@@ -159,6 +159,11 @@ namespace FrameworkBO.Server
             For<IPdfUtilFactory>().Use<ServerFoxitServiceFactory>();
             For<cyviRix.FrameworkBO.Services.SMSMessaging.Interfaces.ISMSConfigurationService>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSConfigurationService>();
             For<cyviRix.FrameworkBO.Services.SMSMessaging.Interfaces.ISMSIntegrationPartnerRepository>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSIntegrationPartnerRepository>();
+            For<FrameworkBO.Server.SMSMessaging.SMSServices.ISMSResponseService>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSResponseService>();
+            For<cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventLookup>().Use<FrameworkBO.Server.Notifications.NotificationEvents.Factories.NotificationEventLookup>();
+            For<cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationGlobalEventDispatch>().Use<FrameworkBO.Server.Notifications.NotificationEvents.GlobalEvents.NotificationGlobalEventDispatch>();
+            For<FrameworkBO.Server.Notifications.NotificationEvents.Interfaces.INotificationEventLookup>().Use<FrameworkBO.Server.Notifications.NotificationEvents.Factories.NotificationEventLookup>();
+            For<cyviRix.FrameworkBO.Services.Notifications.Interfaces.INotificationGlobalEventDispatch>().Use<FrameworkBO.Server.Notifications.NotificationEvents.GlobalEvents.NotificationGlobalEventDispatch>();
         }
     }
 }

@@ -10,7 +10,7 @@ namespace FrameworkBO.Server.Notifications.NotificationEvents.Factories
 	/// Builds, through the container, the callback handler a callback definition names (its CallbackAqn,
 	/// "type name, assembly"); null when that type is not a handler that can be loaded.
 	/// </summary>
-	public class NotificationEventLookup : INotificationEventLookup
+	public class NotificationEventLookup : INotificationEventLookup, cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventLookup
 	{
 		private readonly IContainer container;
 
@@ -28,6 +28,20 @@ namespace FrameworkBO.Server.Notifications.NotificationEvents.Factories
 			}
 
 			return (INotificationEventCallbackHandler)container.GetInstance(handlerType);
+		}
+
+		/// <summary>
+		/// The same lookup for the handlers of the notification-events family (the text-message replies' listeners).
+		/// </summary>
+		cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventCallbackHandler cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventLookup.GetHandler(NotificationEventCallbackDefinition eventCallbackDefintion)
+		{
+			Type handlerType = string.IsNullOrEmpty(eventCallbackDefintion?.CallbackAqn) ? null : Type.GetType(eventCallbackDefintion.CallbackAqn, false);
+			if (handlerType == null || !typeof(cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventCallbackHandler).IsAssignableFrom(handlerType))
+			{
+				return null;
+			}
+
+			return (cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventCallbackHandler)container.GetInstance(handlerType);
 		}
 	}
 }

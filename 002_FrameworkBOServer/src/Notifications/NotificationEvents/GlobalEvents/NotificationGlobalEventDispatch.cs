@@ -11,7 +11,7 @@ namespace FrameworkBO.Server.Notifications.NotificationEvents.GlobalEvents
 	/// callback handler registered for a send group. Event statuses not matched in the switch are
 	/// ignored.
 	/// </summary>
-	public class NotificationGlobalEventDispatch : INotificationGlobalEventDispatch
+	public class NotificationGlobalEventDispatch : INotificationGlobalEventDispatch, cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationGlobalEventDispatch
 	{
 		private readonly INotificationGlobalEventLookup notificationGlobalEventLookup;
 

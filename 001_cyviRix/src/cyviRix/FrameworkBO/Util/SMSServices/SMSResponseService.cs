@@ -10,7 +10,7 @@ namespace cyviRix.FrameworkBO.Util.SMSServices
     /// <summary>
     /// This class implements the ISMSResponseService. It interprets SMS responses and dispatches the status based notification callback.
     /// </summary>
-    public class SMSResponseService : ISMSResponseService
+    public class SMSResponseService : ISMSResponseService, global::FrameworkBO.Server.SMSMessaging.SMSServices.ISMSResponseService
     {
         public INotificationEventDispatch _notificationEventDispatch;
         public INotificationGlobalEventDispatch _notificationGlobalEventDispatch;
