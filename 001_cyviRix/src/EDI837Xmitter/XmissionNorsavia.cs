@@ -64,7 +64,7 @@ namespace EDI837Xmitter
         {
             using (ObjectContext context = dbContext.GetObjectContext("XmissionNorsavia.SendData"))
             {
-                TransmissionConfiguration tc = FindConfiguration(context, ref errMsg);
+                TransmissionConfiguration tc = FindConfiguration(context, claimClearinghouseUid, ref errMsg);
                 return tc != null && Call(tc, tc.DralanoVaultURL, true, "POST", null, message, 0, ref errMsg) != null;
             }
         }
@@ -83,7 +83,7 @@ namespace EDI837Xmitter
         {
             using (ObjectContext context = dbContext.GetObjectContext("XmissionNorsavia.DownloadData", true))
             {
-                TransmissionConfiguration tc = FindConfiguration(context, ref errMsg);
+                TransmissionConfiguration tc = FindConfiguration(context, claimClearinghouseUid, ref errMsg);
                 string waiting = tc == null ? null : Call(tc, tc.DralanoVaultURL, false, "GET", "inbound", null, 0, ref errMsg);
                 if (waiting == null)
                 {
@@ -112,15 +112,20 @@ namespace EDI837Xmitter
             }
         }
 
-        /// <summary>The settings' configuration, else the one of this transmitter's message type.</summary>
-        private TransmissionConfiguration FindConfiguration(ObjectContext context, ref string errMsg)
+        /// <summary>
+        /// The settings' configuration, else the clearinghouse's (a configuration shares the key of what it serves, as an
+        /// eRx message type's does), else the one of this transmitter's message type.
+        /// </summary>
+        private TransmissionConfiguration FindConfiguration(ObjectContext context, Guid claimClearinghouseUid, ref string errMsg)
         {
+            var factory = new TransmissionConfigurationFactory(context);
             TransmissionConfiguration tc = _settings != null
-                ? new TransmissionConfigurationFactory(context).FindObject(_settings.TransmissionConfiguration.TransmissionConfigurationUid)
-                : _transmissionType == null ? null : new TransmissionConfigurationFactory(context).FindFirst("TransmissionType = {0}", _transmissionType);
+                ? factory.FindObject(_settings.TransmissionConfiguration.TransmissionConfigurationUid)
+                : (claimClearinghouseUid == Guid.Empty ? null : factory.FindObject(claimClearinghouseUid))
+                  ?? (_transmissionType == null ? null : factory.FindFirst("TransmissionType = {0}", _transmissionType));
             if (tc == null)
             {
-                errMsg = "Unable to find TransmissionConfiguration for TransmissionType = " + (_transmissionType ?? "the transmitter");
+                errMsg = "Unable to find TransmissionConfiguration for " + (claimClearinghouseUid == Guid.Empty ? "TransmissionType = " + (_transmissionType ?? "the transmitter") : "clearinghouse " + claimClearinghouseUid);
             }
             return tc;
         }

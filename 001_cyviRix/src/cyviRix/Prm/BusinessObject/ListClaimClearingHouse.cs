@@ -8,6 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid ClaimClearingHouseUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsEligibility { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public string TransmissionAQN { get { return GetValue<string>(); } set { SetValue(value); } }
     }
 
     public class ListClaimClearingHouseFactory : ObjectFactory<ListClaimClearingHouse>
