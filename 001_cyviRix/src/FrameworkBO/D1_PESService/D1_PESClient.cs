@@ -27,9 +27,20 @@ namespace FrameworkBO.D1_PESService
     /// <summary>WCF client of the DiagnosisOne patient evaluation service.</summary>
     public class D1_PESClient : ClientBase<D1_PES>, D1_PES
     {
-        public D1_PESClient() { }
+        /// <summary>
+        /// The endpoint of the service reference's configuration: basic HTTP with MTOM and Basic credentials; the
+        /// caller sets the address.
+        /// </summary>
+        public D1_PESClient() : base(DefaultBinding(), new EndpointAddress("http://localhost/D1_PES")) { }
 
         public D1_PESClient(Binding binding, EndpointAddress remoteAddress) : base(binding, remoteAddress) { }
+
+        private static BasicHttpBinding DefaultBinding()
+        {
+            var binding = new BasicHttpBinding { Name = "D1_PES", MessageEncoding = WSMessageEncoding.Mtom };
+            binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
+            return binding;
+        }
 
         public void evaluatePatient_hl7_v3_cda_r2_batch_mtom(string catalogName, ref byte[] zippedBatch)
         {
