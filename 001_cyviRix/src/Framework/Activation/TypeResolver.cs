@@ -4,7 +4,8 @@ using System.Linq;
 namespace Framework.Activation
 {
     /// <summary>
-    /// Finds types by (partial or assembly-qualified) name among the loaded assemblies and creates their instances.
+    /// Finds types by (partial or assembly-qualified) name among the loaded assemblies, or by a business object's
+    /// (entity's) name, and creates their instances.
     /// </summary>
     public static class TypeResolver
     {
@@ -20,6 +21,11 @@ namespace Framework.Activation
                 type = AppDomain.CurrentDomain.GetAssemblies()
                     .Select(a => a.GetType(name, false))
                     .FirstOrDefault(t => t != null);
+                if (type == null && name.IndexOf('.') < 0)
+                {
+                    // A bare business-object name (as an export's element names) is its entity class.
+                    type = Neo.Core.Util.DefaultEntityMapFactory.SharedInstance.GetMap(name, false)?.ObjectType;
+                }
             }
             if (type == null && throwOnError)
             {
