@@ -1,7 +1,7 @@
 // Stands in for the card processor's web service (the WCF service behind the "EasyPay AuthenticateApiCredentialsUri"
 // setting, contract ICardProcess, SOAP 1.1 over basic HTTP, actions http://tempuri.org/ICardProcess/<Op>).
 // It listens on 127.0.0.1 and does the processor's plain work on an in-memory store: sessions from Authenticate,
-// annual consents (seeded by the test with AddConsent), charges against them, transaction detail, void of open
+// annual consents (seeded by the test with AddConsent; queried plain or with their remaining amounts), charges against them, transaction detail, void of open
 // transactions, credits against settled ones, and the single-letter filter queries the product sends
 // ("(A=merch)&&(B=status)&&(C>'MM/dd/yyyy')&&(D LIKE 'x%')"). Reply fields are written in ordinal order, as
 // WCF's DataContractSerializer reads them. Other operations get a SOAP fault.
@@ -227,7 +227,7 @@ namespace Stubs.CardProcessor
                 auth["SessExpire"] = DateTime.Now.AddMinutes(20).ToString("o", CultureInfo.InvariantCulture);
                 return auth;
             }
-            var known = new[] { "ConsentAnnual_ProcPayment_Alt", "ConsentAnnual_ProcPayment", "Transaction_FullDetail", "Transaction_Void", "Transaction_ApplyCredit", "Transaction_Query", "ConsentAnnual_Query", "ConsentAnnual_FullDetail" };
+            var known = new[] { "ConsentAnnual_ProcPayment_Alt", "ConsentAnnual_ProcPayment", "Transaction_FullDetail", "Transaction_Void", "Transaction_ApplyCredit", "Transaction_Query", "ConsentAnnual_Query", "ConsentAnnual_Query_Apr", "ConsentAnnual_FullDetail" };
             if (!known.Contains(op)) return null;
             if (!_sessions.Contains(Arg(a, "SessKey") ?? string.Empty)) return Reply(false, 2, "Invalid session key");
             switch (op)
@@ -275,6 +275,12 @@ namespace Stubs.CardProcessor
                     var filter = Parse(Arg(a, "Query"));
                     var list = Consents.Where(c => Matches(filter, f => ConsentField(c, f))).Select(ConsentFields).ToList();
                     var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Consents"] = new ArrayOf("api_ConsentAnnual", list); return r;
+                }
+                case "ConsentAnnual_Query_Apr":
+                {
+                    var filter = Parse(Arg(a, "Query"));
+                    var list = Consents.Where(c => Matches(filter, f => ConsentField(c, f))).Select(AprFields).ToList();
+                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Consents"] = new ArrayOf("api_ConsentAnnual_APR", list); return r;
                 }
                 default:
                 {
@@ -345,6 +351,20 @@ namespace Stubs.CardProcessor
                 { "CustomerRefID", c.CustomerRefID }, { "EndDate", c.EndDate }, { "ID", c.ID }, { "IsEnabled", c.IsEnabled },
                 { "LimitLifeTime", c.LimitLifeTime }, { "LimitPerCharge", c.LimitPerCharge }, { "MerchID", c.MerchID }, { "RPGUID", c.RPGUID },
                 { "ServiceDescrip", c.ServiceDescrip }, { "StartDate", c.StartDate },
+            };
+        }
+
+        /// <summary>A consent as the query with remaining amounts reports it: what its lifetime limit leaves after its charges.</summary>
+        private Dictionary<string, object> AprFields(CardConsent c)
+        {
+            decimal used = Transactions.Where(t => t.ConsentID == c.ID && t.Type == 0 && t.Status != 3 && t.Status != 2).Sum(t => t.Amount);
+            return new Dictionary<string, object>
+            {
+                { "AcctFirstName", c.AcctHolderFirstName }, { "AcctLastName", c.AcctHolderLastName }, { "AcctMask", c.AcctMask }, { "CardType", c.CardType },
+                { "CreatedOn", c.CreatedOn }, { "CustomerRefID", c.CustomerRefID }, { "EndDate", c.EndDate },
+                { "ExpiredConsent", DateTime.Now.Date > c.EndDate.Date ? "Y" : "N" }, { "ID", c.ID }, { "IsEnabled", c.IsEnabled },
+                { "LimitLifeTime", c.LimitLifeTime }, { "LimitPerCharge", c.LimitPerCharge }, { "MerchID", c.MerchID }, { "ModifiedOn", c.CreatedOn },
+                { "RPGUID", c.RPGUID }, { "Remaining", c.LimitLifeTime > 0 ? c.LimitLifeTime - used : 0m }, { "StartDate", c.StartDate },
             };
         }
 

@@ -289,7 +289,7 @@ namespace FrameworkBO.Util.CreditCard
             }
         }
 
-        /// <summary>Posts an approved card payment to the account as a deposit; the deposit uid goes to the output's DepositUid.</summary>
+        /// <summary>Posts an approved card payment to the account as a deposit; the deposit uid goes to the output's DepositUid and to the results' ApplyPaymentToDralano (which the consent payment's caller reads).</summary>
         public bool ApplyPaymentToDralano(Guid accountResponsiblePartyUid, Guid financialCenterUid, Guid arBatchUid, decimal paymentAmount, string referenceNumber, Guid appointmentUid, Guid depositMacroUid, string notes, Guid paymentTypeUid, string cardTypeName)
         {
             var parameters = new DepositProcessorParameters
@@ -313,6 +313,8 @@ namespace FrameworkBO.Util.CreditCard
             }
             _depositUid = result.DepositUid;
             OutputArguments?.GetType().GetProperty("DepositUid")?.SetValue(OutputArguments, result.DepositUid.ToString());
+            Results.ApplyPaymentToDralano = Results.ApplyPaymentToDralano ?? new ApplyPaymentToDralanoResponseType();
+            Results.ApplyPaymentToDralano.DepositUid = result.DepositUid.ToString();
             AddWorkFlowLogStep($"Deposit posted : {result.DepositUid}");
             return true;
         }

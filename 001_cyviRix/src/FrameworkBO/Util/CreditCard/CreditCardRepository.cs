@@ -487,6 +487,8 @@ namespace FrameworkBO.Util.CreditCard
                 request.ClientRequest.InputArguments.ConsentAnnualProcessPayment.ApplicationSubmittingPayment =
                     applicationSubmittingPayment;
                 request.ClientRequest.InputArguments.ConsentAnnualProcessPayment.ARBatchUid = arBatchId.ToString();
+                request.ClientRequest.InputArguments.ConsentAnnualProcessPayment.AppointmentUid = Guid.Empty.ToString();
+                request.ClientRequest.InputArguments.ConsentAnnualProcessPayment.DepositMacroUid = Guid.Empty.ToString();
                 // The card type defaults to an empty string, not null, when the caller omits it.
                 request.ClientRequest.InputArguments.ConsentAnnualProcessPayment.CardTypeName = cardType;
 
