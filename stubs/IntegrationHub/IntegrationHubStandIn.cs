@@ -10,7 +10,8 @@
 // "CommonWell": the REST endpoint, headers, query and body in the request's contents) must carry a bearer token signed
 // RS256 by a certificate a test trusts (TrustCommonWellCertificate), else 401; a document search (GET
 // /v2/DocumentReference?subject.id=) answers the documents a test stored for that subject (AddCommonWellDocument) as a
-// bundle, and a GET of a document's location its content. Any other service is a message to the Norsavia vault
+// bundle, and a GET of a document's location its content. ConnectiveRx's vaccine messaging (service "ConnectiveRx", a
+// Base64 eCareRequest) answers the message a test stored for the practitioner's NPI (ConnectiveRxMessages). Any other service is a message to the Norsavia vault
 // (DralanoVault) from the product's transmitter (EDI837Xmitter.XmissionNorsavia): a RegisterDataExchange message opens
 // the mailbox it names (ClientName); any other must come from an open mailbox (NorsaviaClientId), else 401; a request
 // for the "inbound" resource hands out, once, what a test queued for the mailbox (QueueInbound) as a <messages>
@@ -122,6 +123,9 @@ namespace Stubs.IntegrationHub
             }
         }
 
+        /// <summary>ConnectiveRx's vaccine messages (HTML) by the practitioner's NPI.</summary>
+        public Dictionary<string, string> ConnectiveRxMessages { get; } = new Dictionary<string, string>();
+
         /// <summary>Mitochon's eligibility banners by the prescriber's NPI.</summary>
         public Dictionary<string, string> MitochonBanners { get; } = new Dictionary<string, string>();
 
@@ -207,6 +211,8 @@ namespace Stubs.IntegrationHub
                     status = Certificate(request, out answer);
                 else if (string.Equals(request.Service, "CommonWell", StringComparison.OrdinalIgnoreCase))
                     status = CommonWell(request, out answer);
+                else if (string.Equals(request.Service, "ConnectiveRx", StringComparison.OrdinalIgnoreCase))
+                    status = ConnectiveRxVaccineMessage(request, out answer);
                 else
                     status = Vault(request, out answer);
                 request.StatusCode = status;
@@ -314,6 +320,19 @@ namespace Stubs.IntegrationHub
             answer = MitochonBanners.TryGetValue(npi, out banner)
                 ? "{\"array\":[{\"location_tag\":\"mitochon_banner\",\"markup\":" + Quote(Convert.ToBase64String(Encoding.UTF8.GetBytes(banner))) + "}]}"
                 : "{\"array\":[]}";
+            return 200;
+        }
+
+        /// <summary>ConnectiveRx's answer to a Base64 eCareRequest: the message a test stored for the practitioner's NPI
+        /// as BRIEF_HTML; none, a status alone.</summary>
+        private int ConnectiveRxVaccineMessage(HubRequest request, out string answer)
+        {
+            var eCare = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(request.Body ?? string.Empty))).Root;
+            string html;
+            var response = new XElement("response", new XElement("status", new XAttribute("code", "0")));
+            if (ConnectiveRxMessages.TryGetValue((string)eCare.Element("practitioner")?.Element("npi") ?? string.Empty, out html))
+                response.Add(new XElement("message", new XElement("BRIEF_HTML", new XCData(html))));
+            answer = response.ToString(SaveOptions.DisableFormatting);
             return 200;
         }
 

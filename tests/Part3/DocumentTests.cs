@@ -117,6 +117,38 @@ namespace FrameworkBO.Tests.Part3
         }
 
         [Fact]
+        public void AnAttachmentImageBecomesAFaxPageUnderThePatientsCaption()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                Patient patient = new PatientFactory(oc).CreateObject();
+                patient.ReportCaption = "Lovelace, Ada";
+                Attachment attachment = new AttachmentFactory(oc).CreateObject();
+                RawAttachment raw = new RawAttachmentFactory(oc).CreateObject();
+                raw.Attachment = attachment;
+                raw.AttachmentContent = Png(300, 400);
+                oc.SaveChanges();
+
+                var fax = new FrameworkBO.Util.AttachmentHelper.FaxAttachment_TIFPage(server.RuntimeContext.DBConnection, patient.PatientUid, "Dr Jones", attachment);
+
+                using (var page = (Bitmap)Assert.Single(fax.FaxImage))
+                {
+                    Assert.Equal(new Size(715, 925), page.Size);
+                    bool captioned = false;
+                    for (int x = 0; x < 100; x++)
+                    {
+                        captioned |= page.GetPixel(x, 7).GetBrightness() < 0.5f;
+                    }
+                    Assert.True(captioned);
+                    Color drawn = page.GetPixel(100, 400);
+                    Assert.Equal(Color.SteelBlue.ToArgb(), drawn.ToArgb());
+                    Assert.Equal(Color.White.ToArgb(), page.GetPixel(700, 400).ToArgb());
+                }
+            }
+        }
+
+        [Fact]
         public void InkIsDrawnOntoTheAttachmentImageAndThumbnailsFitTheMobileSize()
         {
             using (ServerHost.Start(TextWriter.Null))
