@@ -8,7 +8,11 @@ namespace cyviRix.Prm.BusinessObject
             Notification
         }
 
-        public NotificationTypeEnum NotificationType { get; set; }
-        public string Notification { get; set; }
+        private NotificationTypeEnum notificationType;
+        private string notification;
+
+        /// <summary>Each value set is written back to the message row, as the creator of a notification sets them and saves.</summary>
+        public NotificationTypeEnum NotificationType { get { return notificationType; } set { notificationType = value; SetChanged(); } }
+        public string Notification { get { return notification; } set { notification = value; SetChanged(); } }
     }
 }

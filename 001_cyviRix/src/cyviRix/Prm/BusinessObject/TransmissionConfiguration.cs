@@ -9,6 +9,7 @@ namespace cyviRix.Prm.BusinessObject
         public string AdditionalOutboundXML { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DralanoVaultSyncURL { get { return GetValue<string>(); } set { SetValue(value); } }
         public string DralanoVaultURL { get { return GetValue<string>(); } set { SetValue(value); } }
+        public Guid IntegrationPartnerUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int MaxSendAttempts { get { return GetValue<int>(); } set { SetValue(value); } }
         public string NorsaviaClientID { get { return GetValue<string>(); } set { SetValue(value); } }
         public string NorsaviaDownloadProcessorAQN { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public UserPRM User { get { return GetRelatedObject<UserPRM>("UserUid"); } set { SetRelatedObject("UserUid", value); } }
         public ListUserGroup UserGroup { get { return GetRelatedObject<ListUserGroup>("UserGroupUid"); } set { SetRelatedObject("UserGroupUid", value); } }
+        public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid UserGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid UserUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
