@@ -20,13 +20,13 @@ namespace FrameworkBO.Tests.Part4b
         [Fact]
         public void TheDashboardLinkCarriesThePatientAndAnotherResponsiblePartyAsGuarantor()
         {
-            using (ServerHost.Start(TextWriter.Null))
+            using (var server = ServerHost.Start(TextWriter.Null))
             {
                 var context = new ObjectContext();
                 Guid child = AddPatient(context, "Ann", "Lee", "P-7", "G-3", Guid.NewGuid());
                 Guid adult = AddPatient(context, "Carl", "Diaz", "P-8", "G-4", SystemGuid.Relationship_Self);
                 context.SaveChanges();
-                var service = new ClearGageService();
+                var service = server.Container.GetInstance<IClearGageService>();
 
                 string childLink = service.GetClearGageUrl(new ObjectContext(), Parameters(child, "key-1"));
                 string adultLink = service.GetClearGageUrl(new ObjectContext(), Parameters(adult, "key-1"));

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.FrameworkBO.Util.Importing;
+using FrameworkBO.Host;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part8
+{
+    /// <summary>
+    /// Text import from a drop folder, through the importer the start's container hands out: each file of the pattern is
+    /// handed to the caller's action once and removed, whether the action took it or not; other files stay; a disabled
+    /// import reads nothing.
+    /// </summary>
+    [Collection("Start")]
+    public class TextFileImportTests
+    {
+        sealed class Accepting : ITextFileImportAction
+        {
+            public readonly List<string> Seen = new List<string>();
+
+            public bool Perform(string importedContent)
+            {
+                Seen.Add(importedContent);
+                return importedContent.StartsWith("{");
+            }
+        }
+
+        [Fact]
+        public void EachMatchingFileIsImportedOnceAndRemovedWhateverTheOutcome()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                using (var server = ServerHost.Start(TextWriter.Null))
+                {
+                    File.WriteAllText(Path.Combine(folder, "a.json"), "{\"id\":1}");
+                    File.WriteAllText(Path.Combine(folder, "b.json"), "not json");
+                    File.WriteAllText(Path.Combine(folder, "notes.txt"), "{}");
+                    var importer = server.Container.GetInstance<ITextFileImporter>();
+                    var action = new Accepting();
+
+                    Assert.Equal((0, 0), importer.Import(new TextFileImportConfig { Path = folder, ImportEnabled = false }, action));
+                    Assert.Empty(action.Seen);
+
+                    Assert.Equal((2, 1), importer.Import(new TextFileImportConfig { Path = folder, ImportEnabled = true }, action));
+                    Assert.Equal(new[] { "not json", "{\"id\":1}" }, action.Seen.OrderBy(s => s, StringComparer.Ordinal));
+                    Assert.Equal(new[] { Path.Combine(folder, "notes.txt") }, Directory.GetFiles(folder));
+                    Assert.Equal((0, 0), importer.Import(new TextFileImportConfig { Path = folder, ImportEnabled = true }, action));
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
