@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using AppService.Core.Models.InteliChart;
+using cyviRix.Framework.Util;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using FrameworkBO.Server.Interfaces.InteliChart;
+using Neo.Core;
+using Newtonsoft.Json.Linq;
+using Stubs.InteliChart;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part9
+{
+    /// <summary>
+    /// Part 9's on-demand pushes, resolved from the start's container against the portal's stand-in: a document the
+    /// portal asks for is sent with its stored content and the MIME type of its file name; an unknown document is
+    /// refused before anything is sent.
+    /// </summary>
+    [Collection("Start")]
+    public class PortalOnDemandPushTests
+    {
+        [Fact]
+        public void RequestedDocumentIsSentWithItsContentAndAnUnknownOneIsRefused()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var portal = new InteliChartPortal())
+            {
+                var context = new ObjectContext();
+                var parameters = new ListProductParameterFactory(context);
+                foreach (var (name, value) in new[] { ("InteliChart_BaseURL", portal.BaseUrl), ("InteliChart_AuthTokenAddress", portal.AuthenticationAddress) })
+                {
+                    var parameter = parameters.CreateObject();
+                    parameter.ParameterName = name;
+                    parameter.StringValue = value;
+                }
+                var processor = context.CreateObject<ListIcRequestProcessor>();
+                processor.SendablePayload = processor.MessageName = "SaveDocumentData";
+                processor.WebApiDirectory = "api/documents/data";
+                var attachment = new AttachmentFactory(context).CreateObject();
+                attachment.FileName = "visit-summary.pdf";
+                var content = Encoding.ASCII.GetBytes("%PDF-1.4 summary");
+                attachment.AttachmentContentSize = content.Length;
+                var raw = new RawAttachmentFactory(context).CreateObject(attachment.AttachmentUid);
+                raw.AttachmentUid = attachment.AttachmentUid;
+                raw.AttachmentContent = content;
+                context.SaveChanges();
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var pushes = scope.GetService<IInteliChartRealTimeActions>();
+                    Assert.True(pushes.SendDocument(new SendDocumentDataCallbackDto { VendorDocumentId = Guid.NewGuid().ToString() }).IsFailure);
+                    Assert.Empty(portal.ReceivedAt(processor.WebApiDirectory));
+                    Assert.True(pushes.SendDocument(new SendDocumentDataCallbackDto { VendorDocumentId = attachment.AttachmentUid.ToString() }).IsSuccess);
+                }
+
+                var sent = JObject.Parse(Assert.Single(portal.ReceivedAt(processor.WebApiDirectory)).Body);
+                Assert.Equal(attachment.AttachmentUid.ToString(), (string)sent["VendorDocumentId"]);
+                Assert.Equal(content, Convert.FromBase64String((string)sent["Data"]));
+                Assert.Equal("application/pdf", (string)sent["MimeType"]);
+            }
+        }
+    }
+}
