@@ -17,7 +17,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid ImmzReactionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public ListImmzRefusal ImmzRefusal { get { return GetRelatedObject<ListImmzRefusal>("ImmzRefusalUid"); } set { SetRelatedObject("ImmzRefusalUid", value); } }
         public Guid ImmzRefusalUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
-        public DateTime InactiveDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
+        public DateTime? InactiveDate { get { return GetValue<DateTime?>(); } set { SetValue(value); } }
         public string Initials { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool IsDelete { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string NDC11 { get { return GetValue<string>(); } set { SetValue(value); } }
