@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using AppService.Core.Models.FND.PatientVitals;
+using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.Interfaces.FND;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using Neo.Core;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part5
+{
+    [Collection("Start")]
+    public class VitalsDeleteTests
+    {
+        // Vitals taken in a completed visit are only flagged deleted (kept on record); vitals of a visit still open are
+        // deleted outright.
+        [Fact]
+        public void VitalsOfACompletedVisitAreFlaggedAndThoseOfAnOpenVisitDeleted()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var oc = new ObjectContext();
+                UserPRM nurse = new UserPRMFactory(oc).CreateObject();
+                nurse.Login = "nurse";
+                Visit visit = new VisitFactory(oc).CreateObject();
+                visit.VisitDate = DateTime.Today.AddDays(-2);
+                visit.IsCompleted = true;
+                ObservationOrder inVisit = new ObservationOrderFactory(oc).CreateObject();
+                inVisit.VisitUid = visit.VisitUid;
+                inVisit.CreatedDateTime = DateTime.Now.AddDays(-2);
+                Visit open = new VisitFactory(oc).CreateObject();
+                open.VisitDate = DateTime.Today.AddDays(-1);
+                ObservationOrder loose = new ObservationOrderFactory(oc).CreateObject();
+                loose.VisitUid = open.VisitUid;
+                loose.CreatedDateTime = DateTime.Now.AddDays(-1);
+                oc.SaveChanges();
+
+                Guid nurseUid = nurse.GetPrimaryKeyValue<Guid>();
+                var service = scope.GetService<IFndPatientVitalsService>();
+                Assert.True(service.DeletePatientVitals(new ObjectContext(),
+                    new DeleteVitalsDto { ObservationOrderId = inVisit.ObservationOrderUid, UserId = nurseUid, VisitId = visit.VisitUid }).Result);
+                Assert.True(service.DeletePatientVitals(new ObjectContext(),
+                    new DeleteVitalsDto { ObservationOrderId = loose.ObservationOrderUid, UserId = nurseUid, VisitId = open.VisitUid }).Result);
+
+                var check = new ObjectContext();
+                Assert.True(check.GetObject<ObservationOrder>(inVisit.ObservationOrderUid).IsDelete);
+                Assert.Null(check.GetObject<ObservationOrder>(loose.ObservationOrderUid));
+            }
+        }
+    }
+}
