@@ -72,6 +72,42 @@ namespace FrameworkBO.Tests.Part2
             }
         }
 
+        // A run batch reset by the batch page: its details are selected again with their results cleared and the batch
+        // waits for its run again; deleting it removes the batch with its details.
+        [Fact]
+        public void ResetClearsTheDetailsResultsAndDeleteRemovesTheBatchWithItsDetails()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                var context = new ObjectContext();
+                ListBatchProcessType type = NewType(context, PatientPaymentsHandler);
+                BatchProcess batch = new BatchProcessCreator().Create(context, type.ListBatchProcessTypeUid, false, "Payments 3", Guid.Empty);
+                batch.Status = BatchProcess.Statuss.Completed;
+                BatchProcessDetail detail = new BatchProcessDetailFactory(context).CreateObject();
+                detail.BatchProcessUid = batch.BatchProcessUid;
+                detail.DetailXml = "<Completed></Completed>";
+                detail.Error = "Deposit not found";
+                context.SaveChanges();
+                var factory = new BatchProcessServiceFactory();
+
+                factory.ResetBatchProcess(PRMServerContext.Current, batch.BatchProcessUid);
+
+                var reset = new ObjectContext();
+                BatchProcessDetail cleared = new BatchProcessDetailFactory(reset).FindObject(detail.BatchProcessDetailUid);
+                Assert.True(cleared.Selected);
+                Assert.Null(cleared.DetailXml);
+                Assert.Null(cleared.Error);
+                Assert.Equal(BatchProcess.Statuss.WaitingForUpload, new BatchProcessFactory(reset).FindObject(batch.BatchProcessUid).Status);
+
+                factory.DeleteBatchProcess(PRMServerContext.Current, batch.BatchProcessUid, Guid.Empty, "Front desk");
+
+                var deleted = new ObjectContext();
+                Assert.Null(new BatchProcessFactory(deleted).FindObject(batch.BatchProcessUid));
+                Assert.Empty(new BatchProcessDetailFactory(deleted).Find("BatchProcessUid = {0}", batch.BatchProcessUid));
+            }
+        }
+
         private static ListBatchProcessType NewType(ObjectContext context, string processAqn)
         {
             ListBatchProcessType type = new ListBatchProcessTypeFactory(context).CreateObject();
