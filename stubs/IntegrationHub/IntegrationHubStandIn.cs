@@ -11,11 +11,12 @@
 // RS256 by a certificate a test trusts (TrustCommonWellCertificate), else 401; a document search (GET
 // /v2/DocumentReference?subject.id=) answers the documents a test stored for that subject (AddCommonWellDocument) as a
 // bundle, and a GET of a document's location its content. ConnectiveRx's vaccine messaging (service "ConnectiveRx", a
-// Base64 eCareRequest) answers the message a test stored for the practitioner's NPI (ConnectiveRxMessages). Any other service is a message to the Norsavia vault
-// (DralanoVault) from the product's transmitter (EDI837Xmitter.XmissionNorsavia): a RegisterDataExchange message opens
-// the mailbox it names (ClientName); any other must come from an open mailbox (NorsaviaClientId), else 401; a request
-// for the "inbound" resource hands out, once, what a test queued for the mailbox (QueueInbound) as a <messages>
-// document; any other message is kept (VaultMessages) and answered with a success status and a request id.
+// Base64 eCareRequest) answers the message a test stored for the practitioner's NPI (ConnectiveRxMessages). Any other
+// service is a message to the Norsavia vault (DralanoVault) from the product's transmitter
+// (EDI837Xmitter.XmissionNorsavia): a RegisterDataExchange message opens the mailbox it names (ClientName); any other
+// must come from an open mailbox (NorsaviaClientId), else 401; a request for the "inbound" resource hands out, once,
+// what a test queued for the mailbox (QueueInbound) as a <messages> document; any other message is kept (VaultMessages)
+// and answered with a success status and a request id.
 using System;
 using System.Collections.Generic;
 using System.IO;
