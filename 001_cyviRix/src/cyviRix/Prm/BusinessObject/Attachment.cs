@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using Neo.Core;
 using Neo.Framework;
 
@@ -7,7 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     public class Attachment : EntityObject
     {
         public string FileExtension { get { return GetValue<string>(); } set { SetValue(value); } }
-        public RawAttachment RawAttachment { get { return GetInverseObject<RawAttachment>("AttachmentUid"); } }
+        /// <summary>The content row; a new attachment gets one on first use, as its creators fill the content right after creating it.</summary>
+        public RawAttachment RawAttachment { get { return GetInverseObject<RawAttachment>("AttachmentUid") ?? NewRawAttachment(); } }
         public bool Approved { get { return GetValue<bool>(); } set { SetValue(value); } }
         public AttachmentApproval AttachmentApprovalAttachment { get { return GetInverseObject<AttachmentApproval>("AttachmentUid"); } }
         public int AttachmentContentSize { get { return GetValue<int>(); } set { SetValue(value); } }
@@ -48,6 +50,17 @@ namespace cyviRix.Prm.BusinessObject
         public string ThumbnailAttachmentContentType { get { return GetValue<string>(); } set { SetValue(value); } }
         public int ViewMode { get { return GetValue<int>(); } set { SetValue(value); } }
         public Guid CompressionUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+
+        private RawAttachment NewRawAttachment()
+        {
+            if (Row == null || Row.RowState != DataRowState.Added)
+            {
+                return null;
+            }
+            var raw = Context.CreateObject<RawAttachment>();
+            raw.AttachmentUid = AttachmentUid;
+            return raw;
+        }
     }
 
     [Flags] public enum AttachmentPrintOptions { None = 0, HeaderRequired = 1, FooterRequired = 2 }

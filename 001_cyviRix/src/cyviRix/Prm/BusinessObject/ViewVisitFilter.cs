@@ -24,6 +24,7 @@ namespace cyviRix.Prm.BusinessObject
         public int? ScheduleTypeNull { get { return GetValue<int?>("ScheduleType"); } set { SetValue(value, "ScheduleType"); } }
         public string ServiceSite { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid ServiceSiteUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public DateTime VisitDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public string VisitTypeName { get { return GetValue<string>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
