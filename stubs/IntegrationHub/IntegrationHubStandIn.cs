@@ -14,7 +14,8 @@
 // (DralanoVault) from the product's transmitter (EDI837Xmitter.XmissionNorsavia): a RegisterDataExchange message opens
 // the mailbox it names (ClientName); any other must come from an open mailbox (NorsaviaClientId), else 401; a request
 // for the "inbound" resource hands out, once, what a test queued for the mailbox (QueueInbound) as a <messages>
-// document; any other message is kept (VaultMessages) and answered with a success status and a request id.
+// document; any other message is kept (VaultMessages) and answered with a success status and a request id. The partners
+// that answer plain look-ups are in IntegrationHubStandIn.Partners.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -64,7 +65,7 @@ namespace Stubs.IntegrationHub
         public string ClinicalSummary { get; set; }
     }
 
-    public class IntegrationHubStandIn : IDisposable
+    public partial class IntegrationHubStandIn : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly object _lock = new object();
@@ -207,7 +208,7 @@ namespace Stubs.IntegrationHub
                     status = Certificate(request, out answer);
                 else if (string.Equals(request.Service, "CommonWell", StringComparison.OrdinalIgnoreCase))
                     status = CommonWell(request, out answer);
-                else
+                else if (!Partner(request, dto, out answer, out status))
                     status = Vault(request, out answer);
                 request.StatusCode = status;
                 Requests.Add(request);
