@@ -2,14 +2,10 @@
 // NPPES (service "NPPES", the NPI registry's GET with number, first_name, last_name and limit as query parameters)
 // answers the providers a test stored (AddNppesProvider) whose NPI is the number asked for and whose names match the
 // names asked for (case-insensitive; a trailing "*" matches any ending), at most limit of them (10 when 0); a search
-// with none of the three is refused with the registry's error. ConnectiveRx (service "ConnectiveRx", action
-// "VaccineInform": the eCare request's XML, Base64, as the body) answers a recommendation request with the brief HTML a
-// test stored for the practitioner's NPI (ConnectiveRxMessages), as the partner's <BRIEF_HTML>; a practitioner with none
-// stored, or a report of administered shots, gets only a status.
+// with none of the three is refused with the registry's error.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Xml.Linq;
 
 namespace Stubs.IntegrationHub
@@ -37,26 +33,11 @@ namespace Stubs.IntegrationHub
             }
         }
 
-        /// <summary>ConnectiveRx's vaccine messages (brief HTML) by the practitioner's NPI.</summary>
-        public Dictionary<string, string> ConnectiveRxMessages { get; } = new Dictionary<string, string>();
-
         /// <summary>Answers a request for a partner this file serves; false for any other.</summary>
         private bool Partner(HubRequest request, XElement dto, out string answer, out int status)
         {
             answer = null;
             status = 0;
-            if (string.Equals(request.Service, "ConnectiveRx", StringComparison.OrdinalIgnoreCase) && Text(dto, "Action") == "VaccineInform")
-            {
-                var eCare = XElement.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(request.Body)));
-                string npi = eCare.Element("practitioner")?.Element("npi")?.Value ?? string.Empty;
-                string message;
-                bool recommendation = eCare.Element("header")?.Element("applicationId")?.Value == "RECOMMENDATION_APPLICATION_ID";
-                answer = recommendation && ConnectiveRxMessages.TryGetValue(npi, out message)
-                    ? new XElement("response", new XElement("status", new XAttribute("code", "200")), new XElement("BRIEF_HTML", message)).ToString()
-                    : new XElement("response", new XElement("status", new XAttribute("code", "204"))).ToString();
-                status = 200;
-                return true;
-            }
             if (!string.Equals(request.Service, "NPPES", StringComparison.OrdinalIgnoreCase))
                 return false;
             var query = (dto.Element("QueryParams")?.Elements() ?? Enumerable.Empty<XElement>())
