@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Xml.Linq;
 using Neo.Core;
 
 namespace Stubs.SqlServer
@@ -178,7 +179,8 @@ namespace Stubs.SqlServer
                     to[column] = from[column.ColumnName];
         }
 
-        /// <summary>A column of the row, or a dotted path through the row's to-one relations (Visit.Patient.PersonUid).</summary>
+        /// <summary>A column of the row, or a dotted path through the row's to-one relations (Visit.Patient.PersonUid), or an
+        /// attribute of a column that keeps a value object as XML (Address.Zip).</summary>
         object PathValue(DataRow row, string path)
         {
             var parts = path.Split('.');
@@ -186,6 +188,11 @@ namespace Stubs.SqlServer
             {
                 var map = ObjectContext.EntityMapFactory.GetMap(row.Table.TableName);
                 var relation = map.GetRelationInfo(parts[i]);
+                if (relation == null && i == parts.Length - 2 && row.Table.Columns.Contains(parts[i]))
+                {
+                    var xml = row[parts[i]] as string;
+                    return string.IsNullOrEmpty(xml) ? null : XElement.Parse(xml).Attribute(parts[i + 1])?.Value;
+                }
                 if (relation == null)
                 {
                     row = row.Table.Columns.Contains(parts[i] + "Uid") ? Table(ObjectContext.EntityMapFactory.GetMap(parts[i])).Rows.Find(row[parts[i] + "Uid"]) : null;

@@ -333,7 +333,8 @@ namespace Neo.Core
             return value == null ? DBNull.Value : value == DBNull.Value ? value : ConvertTo(value, columnType);
         }
 
-        /// <summary>The value of a column or of a dotted path through to-one relations (Visit.Patient.PersonUid).</summary>
+        /// <summary>The value of a column or of a dotted path through to-one relations (Visit.Patient.PersonUid), ending in a
+        /// column's value object's property (Address.Zip).</summary>
         public static object PathValue(IEntityObject entity, string path)
         {
             var parts = path.Split('.');
@@ -343,7 +344,12 @@ namespace Neo.Core
                 if (relation == null && entity.EntityMap.HasColumn(parts[i] + "Uid"))
                     entity = entity.Context.GetObjectFromTable(parts[i], entity.Row[parts[i] + "Uid"]);
                 else
-                    entity = (IEntityObject)entity.GetProperty(parts[i]);
+                {
+                    var next = entity.GetProperty(parts[i]);
+                    if (next != null && !(next is IEntityObject))
+                        return parts.Skip(i + 1).Aggregate(next, (owner, name) => owner?.GetType().GetProperty(name)?.GetValue(owner));
+                    entity = (IEntityObject)next;
+                }
             }
             if (entity == null)
                 return null;
