@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -66,6 +68,10 @@ namespace FrameworkBO.Host
 
             server.RuntimeContext = new ServerRuntimeContext("127.0.0.1", 8000) { ServiceName = "FrameworkBO", DBConnection = new DBContext("127.0.0.1", "cyviRix") };
             ServerRuntimeContext.CurrentRuntimeContext = server.RuntimeContext;
+            // The mobile Web API settings the application server is configured with (the host's appSettings
+            // "MobileApiSettings.<name>" and "MobileAPIKey"; none set: no mobile API).
+            server.RuntimeContext.MobileAPISettings = MobileApiSettingsFromConfig();
+            server.RuntimeContext.MobileAPIKey = ConfigurationManager.AppSettings["MobileAPIKey"];
             log.WriteLine("Runtime context: " + server.RuntimeContext.GetURI);
 
             DefaultServerSetup.Initialize(server.RuntimeContext);
@@ -94,6 +100,21 @@ namespace FrameworkBO.Host
             server.StartTasks(log);
             log.WriteLine("FrameworkBO server started.");
             return server;
+        }
+
+        private static MobileApiSettings MobileApiSettingsFromConfig()
+        {
+            MobileApiSettings settings = null;
+            foreach (var property in typeof(MobileApiSettings).GetProperties())
+            {
+                string value = ConfigurationManager.AppSettings["MobileApiSettings." + property.Name];
+                if (value != null)
+                {
+                    settings = settings ?? new MobileApiSettings();
+                    property.SetValue(settings, Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture));
+                }
+            }
+            return settings;
         }
 
         /// <summary>

@@ -21,7 +21,8 @@ namespace cyviRix.Prm.BusinessObject
         public Guid RelAttachmentGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid VisitUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public AttachmentGroup AttachmentGroup { get { return GetRelatedObject<AttachmentGroup>("AttachmentGroupUid"); } set { SetRelatedObject("AttachmentGroupUid", value); } }
-        public IEntityObjectList<Attachment> Attachments { get { return GetRelatedObjects<Attachment>("sUid"); } }
+        /// <summary>The attachments of the linked group (Attachment.AttachmentGroupUid).</summary>
+        public IEntityObjectList<Attachment> Attachments { get { return AttachmentGroup?.AttachmentAttachmentGroup; } }
         public Message Message { get { return GetRelatedObject<Message>("MessageUid"); } set { SetRelatedObject("MessageUid", value); } }
         public ObservationOrder ObservationOrder { get { return GetRelatedObject<ObservationOrder>("ObservationOrderUid"); } set { SetRelatedObject("ObservationOrderUid", value); } }
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
