@@ -3,6 +3,7 @@ using FrameworkBO.Server.Notifications.NotificationEvents.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using StructureMap;
+using EventsInterfaces = cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces;
 
 namespace FrameworkBO.Server.Notifications.NotificationEvents.Factories
 {
@@ -10,7 +11,7 @@ namespace FrameworkBO.Server.Notifications.NotificationEvents.Factories
 	/// Builds, through the container, the callback handler a callback definition names (its CallbackAqn,
 	/// "type name, assembly"); null when that type is not a handler that can be loaded.
 	/// </summary>
-	public class NotificationEventLookup : INotificationEventLookup, cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventLookup
+	public class NotificationEventLookup : INotificationEventLookup, EventsInterfaces.INotificationEventLookup
 	{
 		private readonly IContainer container;
 
@@ -21,27 +22,26 @@ namespace FrameworkBO.Server.Notifications.NotificationEvents.Factories
 
 		public INotificationEventCallbackHandler GetHandler(NotificationEventCallbackDefinition eventCallbackDefintion)
 		{
-			Type handlerType = string.IsNullOrEmpty(eventCallbackDefintion?.CallbackAqn) ? null : Type.GetType(eventCallbackDefintion.CallbackAqn, false);
-			if (handlerType == null || !typeof(INotificationEventCallbackHandler).IsAssignableFrom(handlerType))
-			{
-				return null;
-			}
-
-			return (INotificationEventCallbackHandler)container.GetInstance(handlerType);
+			return GetHandler<INotificationEventCallbackHandler>(eventCallbackDefintion);
 		}
 
 		/// <summary>
 		/// The same lookup for the handlers of the notification-events family (the text-message replies' listeners).
 		/// </summary>
-		cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventCallbackHandler cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventLookup.GetHandler(NotificationEventCallbackDefinition eventCallbackDefintion)
+		EventsInterfaces.INotificationEventCallbackHandler EventsInterfaces.INotificationEventLookup.GetHandler(NotificationEventCallbackDefinition eventCallbackDefintion)
+		{
+			return GetHandler<EventsInterfaces.INotificationEventCallbackHandler>(eventCallbackDefintion);
+		}
+
+		private THandler GetHandler<THandler>(NotificationEventCallbackDefinition eventCallbackDefintion) where THandler : class
 		{
 			Type handlerType = string.IsNullOrEmpty(eventCallbackDefintion?.CallbackAqn) ? null : Type.GetType(eventCallbackDefintion.CallbackAqn, false);
-			if (handlerType == null || !typeof(cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventCallbackHandler).IsAssignableFrom(handlerType))
+			if (handlerType == null || !typeof(THandler).IsAssignableFrom(handlerType))
 			{
 				return null;
 			}
 
-			return (cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationEventCallbackHandler)container.GetInstance(handlerType);
+			return (THandler)container.GetInstance(handlerType);
 		}
 	}
 }
