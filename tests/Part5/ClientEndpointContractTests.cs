@@ -5,6 +5,7 @@ using cyviRix.FrameworkBO.Interfaces.ClientEndpoints;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using Neo.Core;
+using Stubs.IntegrationHub;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part5
@@ -12,7 +13,7 @@ namespace FrameworkBO.Tests.Part5
     /// <summary>
     /// The client endpoints through the WCF contracts they serve, as a scope of the start's container builds them:
     /// text-message readiness from the store's partner and job rows, and the email administration's reset of the
-    /// provider's blocked flag.
+    /// provider's blocked flag and its activation, which the email licence gates.
     /// </summary>
     [Collection("Start")]
     public class ClientEndpointContractTests
@@ -60,6 +61,33 @@ namespace FrameworkBO.Tests.Part5
 
                 Assert.Null(new ListProductParameterFactory(new ObjectContext()).FindObject(SystemGuid.ProductParameterSendGridBlocked));
                 Assert.False(endpoint.ResetIsBlocked());
+            }
+        }
+
+        [Fact]
+        public void EmailActivationIsRefusedWithoutTheEmailLicence()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            using (var hub = new IntegrationHubStandIn().Start())
+            {
+                var context = new ObjectContext();
+                context.CreateObject<ListIntegrationPartner>(SystemGuid.ListIntegrationPartnerSendGridUid);
+                var configuration = new TransmissionConfigurationFactory(context).CreateObject(SystemGuid.TransmissionConfigurationSendGridUid);
+                configuration.DralanoVaultSyncURL = hub.Url;
+                configuration.NorsaviaClientID = "N-7";
+                configuration.NorsaviaUsername = "clinic";
+                configuration.NorsaviaPassword = "secret";
+                var reactivate = new ListProductParameterFactory(context).CreateObject(SystemGuid.ProductParmeterSendGridReActivateRequired);
+                reactivate.ParameterName = "SendGridReActivateRequired";
+                reactivate.BoolValue = true;
+                context.SaveChanges();
+                scope.Initialize(host.RuntimeContext.DBConnection);
+
+                Assert.False(scope.GetService<IEmailClientEndpoint>().Activate(SystemGuid.ListIntegrationPartnerSendGridUid, false));
+
+                Assert.Empty(hub.Requests);
+                Assert.True(new ListProductParameterFactory(new ObjectContext()).FindObject(SystemGuid.ProductParmeterSendGridReActivateRequired).BoolValue);
             }
         }
     }
