@@ -105,6 +105,21 @@ namespace Neo.Core
             return null;
         }
 
+        /// <summary>
+        /// Inverse to-one that the object owns (an attachment's raw content): a new, unsaved object gets its T, created
+        /// with it, on first read.
+        /// </summary>
+        protected T GetOwnedInverseObject<T>(string fkColumnOfT) where T : class, IEntityObject
+        {
+            T item = GetInverseObject<T>(fkColumnOfT);
+            if (item == null && Probing == null && Row.RowState == DataRowState.Added)
+            {
+                item = (T)Context.CreateObject(typeof(T));
+                ((GeneralObject)(object)item).WriteRaw(fkColumnOfT, PrimaryKey);
+            }
+            return item;
+        }
+
         /// <summary>To-many: live list of the T whose column <paramref name="fkColumnOfT"/> equals this key.</summary>
         protected IEntityObjectList<T> GetRelatedObjects<T>(string fkColumnOfT) where T : class, IEntityObject
         {

@@ -7,7 +7,7 @@ namespace cyviRix.Prm.BusinessObject
     public class Attachment : EntityObject
     {
         public string FileExtension { get { return GetValue<string>(); } set { SetValue(value); } }
-        public RawAttachment RawAttachment { get { return GetInverseObject<RawAttachment>("AttachmentUid"); } }
+        public RawAttachment RawAttachment { get { return GetOwnedInverseObject<RawAttachment>("AttachmentUid"); } }
         public bool Approved { get { return GetValue<bool>(); } set { SetValue(value); } }
         public AttachmentApproval AttachmentApprovalAttachment { get { return GetInverseObject<AttachmentApproval>("AttachmentUid"); } }
         public int AttachmentContentSize { get { return GetValue<int>(); } set { SetValue(value); } }

@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Threading;
+using cyviRix.Framework.Xml;
+using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
+using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
+using cyviRix.Prm.BusinessObject;
+using cyviRix.FrameworkBO.BatchProcessHandlers.Statements.Commands;
+using FrameworkBO.Host;
+using Neo.Core;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part5
+{
+    [Collection("Start")]
+    public class StatementStagingCommandTests
+    {
+        // The statement batch's create-attachment command (as its staging step makes it) stores a detail's generated
+        // document as a statement attachment linked to the statement; a detail without a generated document gets none.
+        [Fact]
+        public void TheCreateAttachmentCommandStoresTheGeneratedStatementAndRefusesADetailWithoutOne()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var document = new StatementBatchProcessDocument("Statement", Guid.NewGuid(), Guid.NewGuid())
+                {
+                    FullFileName = "Lovelace_Statement.pdf",
+                    ContentType = "application/pdf"
+                };
+                document.DocumentAsBase64(Encoding.ASCII.GetBytes("%PDF-1.4 statement"));
+                BatchProcessDetail generated = NewDetail(context, XElementObjectSerializer.ToXElement(document).ToString());
+                BatchProcessDetail empty = NewDetail(context, null);
+                context.SaveChanges();
+                var commands = new StatementCommandFactory();
+                var db = server.RuntimeContext.DBConnection;
+
+                var created = commands.CreateCreateAttachmentCommand(db, CancellationToken.None, new BatchProcessStagingRequest { BatchProcessDetailUid = generated.BatchProcessDetailUid }).Execute();
+                var refused = commands.CreateCreateAttachmentCommand(db, CancellationToken.None, new BatchProcessStagingRequest { BatchProcessDetailUid = empty.BatchProcessDetailUid }).Execute();
+
+                Assert.True(created.IsSuccess);
+                Assert.False(refused.IsSuccess);
+                Assert.StartsWith("No statement document was generated", refused.ResultMessage);
+                var check = new ObjectContext();
+                Guid attachmentUid = check.GetObject<StatementBatchDetail>(generated.Uid).AttachmentUid;
+                Attachment attachment = check.GetObject<Attachment>(attachmentUid);
+                Assert.Equal(SystemGuid.AttachmentTypeStatement, attachment.AttachmentTypeUid);
+                Assert.Equal(".pdf", attachment.FileExtension);
+                Assert.Equal("%PDF-1.4 statement", Encoding.ASCII.GetString(attachment.RawAttachment.AttachmentContent));
+                Assert.Equal(Guid.Empty, check.GetObject<StatementBatchDetail>(empty.Uid).AttachmentUid);
+            }
+        }
+
+        static BatchProcessDetail NewDetail(ObjectContext context, string detailXml)
+        {
+            StatementBatchDetail statement = new StatementBatchDetailFactory(context).CreateObject();
+            BatchProcessDetail detail = new BatchProcessDetailFactory(context).CreateObject();
+            detail.Uid = statement.StatementBatchDetailUid;
+            detail.DetailXml = detailXml;
+            return detail;
+        }
+    }
+}
