@@ -28,14 +28,7 @@ namespace FrameworkBO.Tests.Part9
             using (var server = ServerHost.Start(TextWriter.Null))
             using (var portal = new InteliChartPortal())
             {
-                var context = new ObjectContext();
-                var parameters = new ListProductParameterFactory(context);
-                foreach (var (name, value) in new[] { ("InteliChart_BaseURL", portal.BaseUrl), ("InteliChart_AuthTokenAddress", portal.AuthenticationAddress) })
-                {
-                    var parameter = parameters.CreateObject();
-                    parameter.ParameterName = name;
-                    parameter.StringValue = value;
-                }
+                var context = PortalTaskAndPaymentTests.PortalSettings(portal);
                 var processor = context.CreateObject<ListIcRequestProcessor>();
                 processor.SendablePayload = processor.MessageName = "SaveDocumentData";
                 processor.WebApiDirectory = "api/documents/data";

@@ -23,7 +23,7 @@ namespace FrameworkBO.Tests.Part9
     [Collection("Start")]
     public class PortalTaskAndPaymentTests
     {
-        private static ObjectContext PortalSettings(InteliChartPortal portal)
+        internal static ObjectContext PortalSettings(InteliChartPortal portal)
         {
             var context = new ObjectContext();
             var parameters = new ListProductParameterFactory(context);
