@@ -119,11 +119,11 @@ namespace TXTextControl
             int delta = value.Length - length, end = start + length;
             foreach (TextField f in TextFields.Items.ToList())
             {
-                int fEnd = f.Start + f.Length;
-                if (f.Start >= end && (length > 0 || f.Start > start)) f.Start += delta;
-                else if (f.Start <= start && fEnd >= end && !(length == 0 && fEnd == start && f.Length > 0)) f.Length += delta;
-                else if (f.Start >= start && fEnd <= end && length > 0) TextFields.Items.Remove(f);
-                else if (f.Start < end && fEnd > start) { int ns = Math.Min(f.Start, start); f.Length = Math.Max(fEnd, end) + delta - ns; f.Start = ns; }
+                int fEnd = f.Position + f.Length;
+                if (f.Position >= end && (length > 0 || f.Position > start)) f.Position += delta;
+                else if (f.Position <= start && fEnd >= end && !(length == 0 && fEnd == start && f.Length > 0)) f.Length += delta;
+                else if (f.Position >= start && fEnd <= end && length > 0) TextFields.Items.Remove(f);
+                else if (f.Position < end && fEnd > start) { int ns = Math.Min(f.Position, start); f.Length = Math.Max(fEnd, end) + delta - ns; f.Position = ns; }
             }
             foreach (Table t in Tables.Items) if (t.TextPosition > start) t.TextPosition = Math.Max(start, t.TextPosition + delta);
             foreach (Image i in Images.Items) if (i.TextPosition > start) i.TextPosition = Math.Max(start, i.TextPosition + delta);
@@ -149,10 +149,10 @@ namespace TXTextControl
         {
             string added = source.Text;
             Replace(position, 0, added);
-            foreach (TextField f in source.TextFields.Items) TextFields.Items.Add(new TextField { Owner = this, Start = f.Start + position, Length = f.Length, Name = f.Name, ID = f.ID, Editable = f.Editable });
+            foreach (TextField f in source.TextFields.Items) TextFields.Items.Add(new TextField { Owner = this, Position = f.Position + position, Length = f.Length, Name = f.Name, ID = f.ID, Editable = f.Editable });
             foreach (Table t in source.Tables.Items) { t.Owner = this; t.TextPosition += position; Tables.Items.Add(t); }
             foreach (Image i in source.Images.Items) { i.TextPosition += position; Images.Items.Add(i); }
-            TextFields.Items.Sort((a, b) => a.Start.CompareTo(b.Start));
+            TextFields.Items.Sort((a, b) => a.Position.CompareTo(b.Position));
         }
     }
 
@@ -343,21 +343,23 @@ namespace TXTextControl
         private string pendingText = "";
         public int ID { get; set; }
         public string Name { get; set; }
-        public int Start { get; internal set; }
+        /// <summary>The first character of the field, one-based (<see cref="Position"/> + 1).</summary>
+        public int Start { get { return Position + 1; } }
+        internal int Position { get; set; }
         public int Length { get; internal set; }
         public bool Editable { get; set; } = true;
         public bool Deleteable { get; set; } = true;
 
         public string Text
         {
-            get { return Owner == null ? pendingText : Owner.text.ToString(Start, Math.Min(Length, Owner.text.Length - Start)); }
-            set { if (Owner == null) { pendingText = value ?? ""; return; } int start = Start; Owner.Replace(Start, Length, value ?? ""); Start = start; Length = (value ?? "").Length; }
+            get { return Owner == null ? pendingText : Owner.text.ToString(Position, Math.Min(Length, Owner.text.Length - Position)); }
+            set { if (Owner == null) { pendingText = value ?? ""; return; } int start = Position; Owner.Replace(Position, Length, value ?? ""); Position = start; Length = (value ?? "").Length; }
         }
 
         internal void Attach(TextPart owner)
         {
             Owner = owner;
-            Start = owner.InsertAtInput(pendingText);
+            Position = owner.InsertAtInput(pendingText);
             Length = pendingText.Length;
         }
     }
@@ -392,20 +394,20 @@ namespace TXTextControl
         {
             field.Attach(Owner);
             Items.Add(field);
-            Items.Sort((a, b) => a.Start.CompareTo(b.Start));
+            Items.Sort((a, b) => a.Position.CompareTo(b.Position));
             return true;
         }
 
         public TextField GetItem(int id) { return Items.FirstOrDefault(f => f.ID == id); }
 
         /// <summary>The field at the input position, or null.</summary>
-        public TextField GetItem() { int at = Owner.InputPosition.TextPosition; return Items.FirstOrDefault(f => at >= f.Start && at <= f.Start + f.Length); }
+        public TextField GetItem() { int at = Owner.InputPosition.TextPosition; return Items.FirstOrDefault(f => at >= f.Position && at <= f.Position + f.Length); }
 
         /// <summary>Removes the field; its text stays in the document unless keepText is false.</summary>
         public bool Remove(TextField field, bool keepText = true)
         {
             if (!Items.Remove(field)) return false;
-            if (!keepText) Owner.Replace(field.Start, field.Length, "");
+            if (!keepText) Owner.Replace(field.Position, field.Length, "");
             return true;
         }
 

@@ -107,7 +107,7 @@ namespace TXTextControl
         private static XDocument WriteXml(TextPart part)
         {
             var root = new XElement("document", new XElement("text", part.Text),
-                part.TextFields.Select(f => new XElement("field", new XAttribute("start", f.Start), new XAttribute("length", f.Length), new XAttribute("id", f.ID), new XAttribute("name", f.Name ?? ""), new XAttribute("editable", f.Editable))),
+                part.TextFields.Select(f => new XElement("field", new XAttribute("start", f.Position), new XAttribute("length", f.Length), new XAttribute("id", f.ID), new XAttribute("name", f.Name ?? ""), new XAttribute("editable", f.Editable))),
                 part.Tables.Select(t => new XElement("table", new XAttribute("id", t.ID), new XAttribute("position", t.TextPosition), new XAttribute("rows", t.RowCount), new XAttribute("columns", t.Columns.Count),
                     t.Cells2.Select(c => new XElement("cell", new XAttribute("row", c.Row), new XAttribute("column", c.Column), c.Text)))));
             if (part is ServerTextControl tx)
@@ -125,7 +125,7 @@ namespace TXTextControl
             XElement root = doc.Root;
             part.Replace(0, 0, (string)root.Element("text") ?? "");
             foreach (XElement f in root.Elements("field"))
-                part.TextFields.Items.Add(new TextField { Owner = part, Start = (int)f.Attribute("start"), Length = (int)f.Attribute("length"), ID = (int)f.Attribute("id"), Name = (string)f.Attribute("name"), Editable = (bool)f.Attribute("editable") });
+                part.TextFields.Items.Add(new TextField { Owner = part, Position = (int)f.Attribute("start"), Length = (int)f.Attribute("length"), ID = (int)f.Attribute("id"), Name = (string)f.Attribute("name"), Editable = (bool)f.Attribute("editable") });
             foreach (XElement t in root.Elements("table"))
             {
                 var table = new Table(part, (int)t.Attribute("rows"), (int)t.Attribute("columns"), (int)t.Attribute("id")) { TextPosition = (int)t.Attribute("position") };
@@ -231,7 +231,7 @@ namespace TXTextControl
             foreach (char c in text)
             {
                 if (c == FieldStart) start = plain.Length;
-                else if (c == FieldEnd && start >= 0) { fields.Add(new TextField { Name = names[index++], Start = start, Length = plain.Length - start }); start = -1; }
+                else if (c == FieldEnd && start >= 0) { fields.Add(new TextField { Name = names[index++], Position = start, Length = plain.Length - start }); start = -1; }
                 else plain.Append(c);
             }
             part.Replace(0, 0, plain.ToString());
