@@ -33,12 +33,12 @@ namespace cyviRix.FrameworkBO.Joblist.Helpers
             Active
         }
 
-        /// <summary>JobHistory.Status of a run.</summary>
+        /// <summary>JobHistory.Status of a run (a job marks its own failed run 1, as AutomatedValidationJob does).</summary>
         public enum JobStatus
         {
-            Running = 1,
-            Completed = 2,
-            Failed = 3
+            Completed = 0,
+            Failed = 1,
+            Running = 2
         }
 
         /// <summary>How long the task waits between two looks at the schedules.</summary>
@@ -139,7 +139,8 @@ namespace cyviRix.FrameworkBO.Joblist.Helpers
             {
                 JobBase job = (JobBase)Activator.CreateInstance(TypeResolver.GetTypeWithPartialName(schedule.ActionAQN, true));
                 job.StartJob(history, dbContext, schedule.MethodParams);
-                history.Status = (int)JobStatus.Completed;
+                if (history.Status != (int)JobStatus.Failed)
+                    history.Status = (int)JobStatus.Completed;
             }
             catch (Exception ex)
             {
