@@ -8,6 +8,7 @@ namespace cyviRix.Prm.BusinessObject
     {
         public ListCVXCode CVXCode { get { return GetRelatedObject<ListCVXCode>("CVXCodeUid"); } set { SetRelatedObject("CVXCodeUid", value); } }
         public Guid CVXCodeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool Inactive { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public IEntityObjectList<RelProcedureTypeofVaccine> RelProcedureTypeofVaccineTypeofVaccine { get { return GetRelatedObjects<RelProcedureTypeofVaccine>("TypeofVaccineUid"); } }
         public Guid TypeofVaccineUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
