@@ -3,6 +3,9 @@
 // answers the providers a test stored (AddNppesProvider) whose NPI is the number asked for and whose names match the
 // names asked for (case-insensitive; a trailing "*" matches any ending), at most limit of them (10 when 0); a search
 // with none of the three is refused with the registry's error.
+// Drug savings offers (a JSON request with action RXCouponGeneric or Doceree and the medication's export, Base64, in
+// DataExport): the export is kept, decoded (RxCouponExports), and the answer is no offer, as the offer vendors behind
+// the hub are not rebuilt.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +27,9 @@ namespace Stubs.IntegrationHub
     {
         public List<NppesProvider> NppesProviders { get; } = new List<NppesProvider>();
 
+        /// <summary>The medication exports of the savings-offer requests the hub took, decoded.</summary>
+        public List<string> RxCouponExports { get; } = new List<string>();
+
         /// <summary>Stores a provider the NPI registry finds.</summary>
         public void AddNppesProvider(string number, string firstName, string lastName, string taxonomy, string state)
         {
@@ -38,6 +44,14 @@ namespace Stubs.IntegrationHub
         {
             answer = null;
             status = 0;
+            string action = Text(dto, "action");
+            if (action == "RXCouponGeneric" || action == "Doceree")
+            {
+                RxCouponExports.Add(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Text(dto, "DataExport") ?? string.Empty)));
+                status = 200;
+                answer = "{\"RXCoupon\":[]}";
+                return true;
+            }
             if (!string.Equals(request.Service, "NPPES", StringComparison.OrdinalIgnoreCase))
                 return false;
             var query = (dto.Element("QueryParams")?.Elements() ?? Enumerable.Empty<XElement>())

@@ -1054,11 +1054,11 @@ namespace cyviRix.FrameworkBO
                         {
                             reference = eo.GetProperty<DateTime>(attr.Value);
                         }
-						qualifier.BeginGroupCondition(Qualifiers.DynamicQualifier.ConjunctorType.And);
+						qualifier.BeginGroupCondition(Qualifiers.DynamicQualifier.ConjunctorType.Or);
 						qualifier.AppendCondition("EffectiveDate", null);
 						qualifier.AppendCondition("EffectiveDate", Qualifiers.DynamicQualifier.ComparisonType.LessThanOrEqualTo, reference.Date);
 						qualifier.EndGroupCondition();
-						qualifier.BeginGroupCondition(Qualifiers.DynamicQualifier.ConjunctorType.And);
+						qualifier.BeginGroupCondition(Qualifiers.DynamicQualifier.ConjunctorType.Or);
 						qualifier.AppendCondition("ExpirationDate", null);
 						qualifier.AppendCondition("ExpirationDate", Qualifiers.DynamicQualifier.ComparisonType.GreaterThan, reference.Date);
 						qualifier.EndGroupCondition();
@@ -1224,7 +1224,7 @@ namespace cyviRix.FrameworkBO
 				case "NotEqual":
 					if (string.Compare(pieces[1], "true", true) == 0)
 					{
-						qualifier.BeginGroupCondition(Qualifiers.DynamicQualifier.ConjunctorType.And);
+						qualifier.BeginGroupCondition(Qualifiers.DynamicQualifier.ConjunctorType.Or);
 						qualifier.AppendCondition(pieces[2], Qualifiers.DynamicQualifier.ComparisonType.NotEqualTo, pieces[3]);
 						qualifier.AppendCondition(pieces[2], Qualifiers.DynamicQualifier.ComparisonType.Null, null);
 						qualifier.EndGroupCondition();
