@@ -35,10 +35,15 @@ namespace cyviRix.FrameworkBO.Repositories.Corporations
         /// </summary>
         public List<CorporationContactInformationDto> GetCorporationContacts(string corporationUids)
         {
-            return (corporationUids ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(uid => GetCorporationContact(Guid.Parse(uid.Trim())))
-                .Where(contact => contact != null)
-                .ToList();
+            using (var context = AppServerDbContext.GetDefaultObjectContext("CorporationContactRepository.GetCorporationContacts"))
+            {
+                var factory = new CorporationFactory(context);
+                return (corporationUids ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                    .Select(uid => factory.FindObject(Guid.Parse(uid.Trim())))
+                    .Where(corporation => corporation != null)
+                    .Select(Map)
+                    .ToList();
+            }
         }
 
         private static CorporationContactInformationDto Map(Corporation corporation)
