@@ -3,14 +3,18 @@
 // to the hub's base URL; the hub forwards it to the provider and hands back the provider's answer.
 // This stand-in listens on 127.0.0.1, keeps every request it took, and answers SendGrid calls itself:
 // mail/send is kept as a sent message (202 Accepted, X-Message-Id), suppressions and the event-webhook
-// settings are held in memory. ActX's medication results (service "ActX") are answered from the results a test
-// stored for a patient (AddActXResult); a patient with none stored is unknown to ActX. The engine's certificate
+// settings are held in memory. Mitochon's eligibility call (ehr/eligibility_dralano) answers the banner a test stored
+// for the prescriber's NPI (MitochonBanners); its offer call (asynch_offer) the offer a test stored for the NPI
+// (MitochonOffers) when the prescriber sends a state licence, else a status alone. ActX's medication results (service
+// "ActX") are answered from the results a test stored for a patient (AddActXResult); a patient with none stored is
+// unknown to ActX. The engine's certificate
 // requests (service "Certificate", action CERT, from the Norsavia transmitter) get the certificate a test stored under
 // the requested name (AddCertificate), with its password's hash; an unknown name fails. CommonWell calls (service
 // "CommonWell": the REST endpoint, headers, query and body in the request's contents) must carry a bearer token signed
 // RS256 by a certificate a test trusts (TrustCommonWellCertificate), else 401; a document search (GET
 // /v2/DocumentReference?subject.id=) answers the documents a test stored for that subject (AddCommonWellDocument) as a
-// bundle, and a GET of a document's location its content. ConnectiveRx's vaccine messaging (service "ConnectiveRx", a
+// bundle, and a GET of a document's location its content; patients, persons and their links are in
+// IntegrationHubStandIn.CommonWell.cs. ConnectiveRx's vaccine messaging (service "ConnectiveRx", a
 // Base64 eCareRequest) answers the message a test stored for the practitioner's NPI (ConnectiveRxMessages). Any other service is a message to the Norsavia vault
 // (DralanoVault) from the product's transmitter (EDI837Xmitter.XmissionNorsavia): a RegisterDataExchange message opens
 // the mailbox it names (ClientName); any other must come from an open mailbox (NorsaviaClientId), else 401; a request
@@ -64,6 +68,13 @@ namespace Stubs.IntegrationHub
         public string Medication { get; set; }
         public string Seriousness { get; set; }
         public string ClinicalSummary { get; set; }
+    }
+
+    /// <summary>An offer Mitochon holds for a prescriber: where samples are ordered and what is offered.</summary>
+    public class MitochonAsyncOffer
+    {
+        public string OrdersUrl { get; set; }
+        public string Details { get; set; }
     }
 
     public partial class IntegrationHubStandIn : IDisposable
@@ -126,6 +137,9 @@ namespace Stubs.IntegrationHub
 
         /// <summary>ConnectiveRx's vaccine messages (HTML) by the practitioner's NPI.</summary>
         public Dictionary<string, string> ConnectiveRxMessages { get; } = new Dictionary<string, string>();
+
+        /// <summary>Mitochon's sample offers to licensed prescribers by the prescriber's NPI.</summary>
+        public Dictionary<string, MitochonAsyncOffer> MitochonOffers { get; } = new Dictionary<string, MitochonAsyncOffer>();
 
         /// <summary>Mitochon's eligibility banners by the prescriber's NPI.</summary>
         public Dictionary<string, string> MitochonBanners { get; } = new Dictionary<string, string>();
@@ -208,6 +222,8 @@ namespace Stubs.IntegrationHub
                     status = ActXMedicationResults(request, out answer);
                 else if (string.Equals(request.Service, "Mitochon", StringComparison.OrdinalIgnoreCase) && request.Resource == "ehr/eligibility_dralano")
                     status = MitochonEligibility(request, out answer);
+                else if (string.Equals(request.Service, "Mitochon", StringComparison.OrdinalIgnoreCase) && request.Resource == "asynch_offer")
+                    status = MitochonOffer(request, out answer);
                 else if (string.Equals(request.Service, "Certificate", StringComparison.OrdinalIgnoreCase))
                     status = Certificate(request, out answer);
                 else if (string.Equals(request.Service, "CommonWell", StringComparison.OrdinalIgnoreCase))
@@ -324,6 +340,19 @@ namespace Stubs.IntegrationHub
             return 200;
         }
 
+        /// <summary>The offer Mitochon holds for the request's prescriber (K16) and one of the state licences it sends
+        /// (K25); else its status alone.</summary>
+        private int MitochonOffer(HubRequest request, out string answer)
+        {
+            var input = ParseJson(request.Body).Element("provider_input");
+            MitochonAsyncOffer offer;
+            bool licensed = (input?.Element("K25")?.Elements() ?? Enumerable.Empty<XElement>()).Any(l => !string.IsNullOrEmpty(Text(l, "StateLicenseNumber")));
+            answer = MitochonOffers.TryGetValue(Text(input, "K16") ?? string.Empty, out offer) && licensed
+                ? "{\"Status\":\"Offer\",\"OrdersUrl\":" + Quote(offer.OrdersUrl) + ",\"Details\":" + Quote(offer.Details) + "}"
+                : "{\"Status\":" + Quote(licensed ? "NoOffer" : "NotLicensed") + "}";
+            return 200;
+        }
+
         /// <summary>ConnectiveRx's answer to a Base64 eCareRequest: the message a test stored for the practitioner's NPI
         /// as BRIEF_HTML; none, a status alone.</summary>
         private int ConnectiveRxVaccineMessage(HubRequest request, out string answer)
@@ -393,6 +422,10 @@ namespace Stubs.IntegrationHub
             {
                 status = 401;
                 body = Encoding.UTF8.GetBytes("{\"message\":\"Invalid token\"}");
+            }
+            else if (CommonWellRecord(contents, endpoint, ref status, ref body))
+            {
+                // a patient, person or link record (IntegrationHubStandIn.CommonWell.cs)
             }
             else if (endpoint == "/v2/DocumentReference")
             {
