@@ -61,7 +61,7 @@ namespace cyviRix.Prm.BusinessObject
         public ListMessageSubType MessageSubType { get { return GetRelatedObject<ListMessageSubType>("MessageSubTypeUid"); } set { SetRelatedObject("MessageSubTypeUid", value); } }
         public Guid MessageSubTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public MessageSurvey MessageSurveyMessage { get { return GetInverseObject<MessageSurvey>("MessageUid"); } }
-        public MessageTC MessageTCMessage { get { return GetInverseObject<MessageTC>("MessageUid"); } }
+        public MessageTC MessageTCMessage { get { return GetInverseObject<MessageTC>("MessageTCUid"); } }
         public MessageTask MessageTaskMessage { get { return GetInverseObject<MessageTask>("MessageUid"); } }
         public ListMessageType MessageType { get { return GetRelatedObject<ListMessageType>("MessageTypeUid"); } set { SetRelatedObject("MessageTypeUid", value); } }
         public Guid MessageTypeUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
