@@ -9,6 +9,9 @@ namespace cyviRix.Prm.BusinessObject
     {
         public Guid FormattingTemplateUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public Guid? AuxiliaryLinkToPrimaryFormattingTemplateUid { get { return GetValue<Guid?>(); } set { SetValue(value); } }
+        public bool IsPersonNotification { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsPersonNotificationConfigured { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public bool IsTextCompatible { get { return GetValue<bool>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public bool QualifiesAsClinicalSummary { get { return GetValue<bool>(); } set { SetValue(value); } }
         public bool RequireAudit { get { return GetValue<bool>(); } set { SetValue(value); } }
