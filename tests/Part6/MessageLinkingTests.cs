@@ -8,6 +8,7 @@ using AppService.Core.Models.Messages.Commands;
 using cyviRix.Framework.Context;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces.Messages;
+using cyviRix.FrameworkBO.Messages;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using Neo.Core;
@@ -147,6 +148,35 @@ namespace FrameworkBO.Tests.Part6
                 var savedAttachment = new AttachmentFactory(reader).FindObject(attachment.AttachmentUid);
                 Assert.Equal("Lipid panel.pdf", savedAttachment.FileName);
                 Assert.Equal(attachmentType, savedAttachment.AttachmentTypeUid);
+            }
+        }
+
+        [Fact]
+        public void OutstandingOrdersAreOrdersDueByTodayAndInboundReferrals()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                Guid patient = Guid.NewGuid();
+                var context = new ObjectContext();
+                foreach (var (index, date) in new[] { (1, DateTime.Today.AddDays(1)), (3, DateTime.Today), (4, DateTime.Today) })
+                {
+                    var outstanding = new ViewOutstandingOrdersFactory(context).CreateObject(Guid.NewGuid());
+                    outstanding.PatientUid = patient;
+                    outstanding.ForeignKeyIndex = index;
+                    outstanding.OrderDate = date;
+                }
+                context.SaveChanges();
+                var orders = scope.GetService<IPatientOrdersService>();
+
+                Assert.False(orders.HasOutstandingOrders(new ObjectContext(), patient));
+                var inbound = new ViewOutstandingOrdersFactory(context).CreateObject(Guid.NewGuid());
+                inbound.PatientUid = patient;
+                inbound.ForeignKeyIndex = 2;
+                context.SaveChanges();
+                Assert.True(orders.HasOutstandingOrders(new ObjectContext(), patient));
+                Assert.False(orders.HasOutstandingOrders(new ObjectContext(), Guid.Empty));
             }
         }
     }
