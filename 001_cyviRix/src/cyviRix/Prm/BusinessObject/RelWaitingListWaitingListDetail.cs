@@ -6,5 +6,8 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class RelWaitingListWaitingListDetail : EntityObject
     {
+        public Guid RelWaitingListWaitingListDetailUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid WaitingListDetailUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid WaitingListUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 }
