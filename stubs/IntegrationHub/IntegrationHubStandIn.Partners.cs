@@ -38,6 +38,8 @@ namespace Stubs.IntegrationHub
         {
             answer = null;
             status = 0;
+            if (Prescribing(request, out answer, out status))
+                return true;
             if (!string.Equals(request.Service, "NPPES", StringComparison.OrdinalIgnoreCase))
                 return false;
             var query = (dto.Element("QueryParams")?.Elements() ?? Enumerable.Empty<XElement>())

@@ -6,7 +6,7 @@ namespace cyviRix.Prm.BusinessObject
 {
     public class ListDepositMacro : EntityObject
     {
-        public Guid ListDepositMacroUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public Guid DepositMacroUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class ListDepositMacroFactory : ObjectFactory<ListDepositMacro>
