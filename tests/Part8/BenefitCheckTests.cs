@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Linq;
+using AppService.Core.Models.Surescripts;
+using cyviRix.Framework.Context;
+using cyviRix.FrameworkBO.Util.Surescripts.RFS;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using Neo.Core;
+using Stubs.IntegrationHub;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part8
+{
+    [Collection("Start")]
+    public class BenefitCheckTests
+    {
+        // A patient medication benefit check for a prescription goes to the clearinghouse through the integration hub (the
+        // PMBC transmission's mailbox is opened on first use) and the payer's answer for the drug's NDC becomes the
+        // requested medication's pricing at each pharmacy, with prior authorization as a restriction.
+        [Fact]
+        public void BenefitCheckReadsThePayersPricingForThePrescribedDrug()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var hub = new IntegrationHubStandIn().Start())
+            {
+                hub.AddBenefit(new HubBenefit { Ndc = "00093721401", DrugDescription = "Atorvastatin 20 MG Oral Tablet", PharmacyNcpdpId = "4455667",
+                    PharmacyName = "Corner Pharmacy", PatientPayAmount = "12.50", FormularyStatus = "2", PriorAuthRequired = true });
+                var context = new ObjectContext();
+                new PracticeSettingsFactory(context).CreateObject(Guid.NewGuid()).Name = "Main Street Clinic";
+                TransmissionConfiguration pmbc = new TransmissionConfigurationFactory(context).CreateObject();
+                pmbc.TransmissionType = "PMBC";
+                pmbc.DralanoVaultSyncURL = hub.Url;
+                pmbc.DralanoVaultURL = hub.Url;
+                MedicationSIG sig = new MedicationSIGFactory(context).CreateObject();
+                sig.Name = "Atorvastatin 20 mg tablet";
+                sig.NDC = "00093721401";
+                RelVisitMedication medication = new RelVisitMedicationFactory(context).CreateObject();
+                medication.MedicationSIG = sig;
+                context.SaveChanges();
+                var serverContext = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+
+                var response = new RestSurescriptsService(serverContext, context, null, null, medication).GetPMBCData().Result;
+
+                Assert.Equal(StatusEnum.completed, response.Status);
+                var requested = response.Medications.Single();
+                Assert.Equal("Atorvastatin 20 MG Oral Tablet", requested.Description);
+                var pricing = requested.PricingCoverages.Single();
+                Assert.Equal("Corner Pharmacy", pricing.PharmacyName);
+                Assert.Equal("12.50", pricing.PatientPayAmount);
+                Assert.Contains("Prior Authorization Required", pricing.Restrictions);
+                Assert.False(string.IsNullOrEmpty(new TransmissionConfigurationFactory(new ObjectContext()).FindObject(pmbc.TransmissionConfigurationUid).NorsaviaClientID));
+            }
+        }
+    }
+}
