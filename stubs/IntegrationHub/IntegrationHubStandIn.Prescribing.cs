@@ -1,8 +1,9 @@
 // The prescribing partners behind the integration hub (see IntegrationHubStandIn.cs for the hub itself).
 // The clearinghouse's benefit checks (a hub request form whose action is the patient medication benefit check or the
 // representative formulary request, from an open mailbox) answer a SCRIPT benefit response for the requested NDC
-// (MedicationSIG_NDC of the request's options): the drug and the pricing and coverage a test stored for it per pharmacy
-// (AddBenefit); an NDC with none stored is answered with the drug alone. Specialty enrollment (resource
+// (MedicationSIG_NDC of the request's options): the drug, the pricing and coverage a test stored for it per pharmacy
+// (AddBenefit) and, as the representative formulary coverage, the first one's formulary status; an NDC with none stored
+// is answered with the drug alone. Specialty enrollment (resource
 // SPOmsg/api/v0/initiate-enrollment, an SPO initiation request) is acknowledged (status 010) when its pharmacy's NCPDP
 // id is a specialty pharmacy a test enrolled (SpecialtyPharmacies), else answered with error 900. Chiron (service
 // "Chiron", the telemedicine partner's REST call relayed as is) gives a bearer token for the client id and secret a
@@ -105,7 +106,9 @@ namespace Stubs.IntegrationHub
                     new XElement(PmbcScript + "PricingCoverage",
                         new XElement(PmbcStructures + "EstimatedPatientPayAmount", b.PatientPayAmount),
                         new XElement(PmbcStructures + "FormularyStatus", b.FormularyStatus),
-                        new XElement(PmbcStructures + "PriorAuthRequired", b.PriorAuthRequired ? "Y" : "N")))));
+                        new XElement(PmbcStructures + "PriorAuthRequired", b.PriorAuthRequired ? "Y" : "N")))),
+                covered.Take(1).Select(b => new XElement(PmbcScript + "RepresentativeFormularyCoverage",
+                    new XElement(PmbcScript + "FormularyAndCoverage", new XElement(PmbcStructures + "FormularyStatus", b.FormularyStatus)))));
             return new XElement(PmbcTransport + "Message",
                 new XElement(PmbcTransport + "Header", new XElement(PmbcTransport + "MessageID", Guid.NewGuid().ToString("N"))),
                 new XElement(PmbcTransport + "Body", new XElement("{http://transport.services.lorvebex.com}BenefitResponse", information)));
