@@ -52,6 +52,8 @@ namespace Stubs.IntegrationHub
                 answer = "{\"RXCoupon\":[]}";
                 return true;
             }
+            if (Prescribing(request, out answer, out status))
+                return true;
             if (!string.Equals(request.Service, "NPPES", StringComparison.OrdinalIgnoreCase))
                 return false;
             var query = (dto.Element("QueryParams")?.Elements() ?? Enumerable.Empty<XElement>())
