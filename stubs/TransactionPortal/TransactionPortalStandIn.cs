@@ -5,7 +5,8 @@
 // a list names the mailbox's unarchived files of the asked type, a request hands a file's content, an archive takes
 // the file out of the list; a wrong user or password gets the portal's error text. Calls and replies are in the
 // contract's XmlSerializer form ("<op>Response" with a "return" part whose fields are in the portal's data-object
-// namespace). Other operations get a SOAP fault.
+// namespace). It also keeps the claim responses a test put in a mailbox: a response request lists the unarchived ones
+// (optionally those of one original trace number), an archive takes one out. Other operations get a SOAP fault.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +29,18 @@ namespace Stubs.TransactionPortal
         public bool Archived { get; set; }
     }
 
+    /// <summary>A claim response waiting in a mailbox of the portal.</summary>
+    public class PortalResponse
+    {
+        public long ResponseId { get; set; }
+        public string OrigTraceNbr { get; set; }
+        public string ResponseType { get; set; }
+        public string ResponseStatus { get; set; }
+        public string ResponseMsg { get; set; }
+        public string ResponseDate { get; set; }
+        public bool Archived { get; set; }
+    }
+
     public sealed class TransactionPortalStandIn : IDisposable
     {
         private const string Contract = "https://TransactionPortal/TransactionPortalService";
@@ -35,6 +48,7 @@ namespace Stubs.TransactionPortal
         private readonly HttpListener _listener = new HttpListener();
         private readonly Dictionary<string, (string User, string Pass)> _mailboxes = new Dictionary<string, (string, string)>();
         private readonly List<(string Dsn, PortalFile File)> _files = new List<(string, PortalFile)>();
+        private readonly List<(string Dsn, PortalResponse Response)> _responses = new List<(string, PortalResponse)>();
 
         /// <summary>Listens at the endpoint address (http://127.0.0.1:port/path) the client configuration names.</summary>
         public TransactionPortalStandIn(string address)
@@ -58,6 +72,21 @@ namespace Stubs.TransactionPortal
             };
             lock (_files) _files.Add((dsn, file));
             return file;
+        }
+
+        /// <summary>Puts the portal's response to the claim of that trace number (the claim's ExternalID) in the mailbox.</summary>
+        public PortalResponse AddResponse(string dsn, string origTraceNbr, string status, string message)
+        {
+            lock (_files)
+            {
+                var response = new PortalResponse
+                {
+                    ResponseId = _responses.Count + 1, OrigTraceNbr = origTraceNbr, ResponseType = "CLAIM",
+                    ResponseStatus = status, ResponseMsg = message, ResponseDate = DateTime.Now.ToString("s")
+                };
+                _responses.Add((dsn, response));
+                return response;
+            }
         }
 
         private void Listen()
@@ -101,6 +130,22 @@ namespace Stubs.TransactionPortal
                         error = error ?? (file == null ? "File not found" : null);
                         if (error == null)
                             file.Archived = true;
+                        Reply(context, operation, Member("Message", error), Member("RetVal", null), Member("Status", error == null ? "Archived" : "Error"));
+                        return;
+                    case "requestResponses":
+                        var trace = Field(call, "OrigTraceNumber");
+                        var responses = error != null ? new PortalResponse[0]
+                            : _responses.Where(r => r.Dsn == dsn && !r.Response.Archived && (string.IsNullOrEmpty(trace) || r.Response.OrigTraceNbr == trace)).Select(r => r.Response).ToArray();
+                        Reply(context, operation, responses.Select(r => new XElement(XName.Get("Responses", Data),
+                            Member("ResponseId", r.ResponseId.ToString()), Member("OrigTraceNbr", r.OrigTraceNbr), Member("EmedixTraceNumber", null),
+                            Member("ResponseType", r.ResponseType), Member("ResponseStatus", r.ResponseStatus), Member("ResponseMsg", r.ResponseMsg),
+                            Member("ResponseDate", r.ResponseDate))).Concat(new[] { Member("Error", error) }).ToArray());
+                        return;
+                    case "archiveResponse":
+                        var archived = _responses.Where(r => r.Dsn == dsn && !r.Response.Archived).Select(r => r.Response).FirstOrDefault(r => r.ResponseId.ToString() == Field(call, "ResponseId"));
+                        error = error ?? (archived == null ? "Response not found" : null);
+                        if (error == null)
+                            archived.Archived = true;
                         Reply(context, operation, Member("Message", error), Member("RetVal", null), Member("Status", error == null ? "Archived" : "Error"));
                         return;
                 }
