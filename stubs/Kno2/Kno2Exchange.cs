@@ -2,7 +2,8 @@
 // registered (user name, password and app id) gets a bearer token from api/token (Basic authentication,
 // client-credentials grant); every other call needs that token and the app id. api/messages lists the messages a
 // test stored that are neither processed nor suspended (page size from the query), api/messages/{id}/process and
-// api/messages/{id}/status/suspended mark a message. The product reaches it through the Kno2 integration
+// api/messages/{id}/status/suspended mark a message, api/messages/{id}/attachments/{attachmentId} hands a stored
+// attachment's bytes. The product reaches it through the Kno2 integration
 // partner's credentials (BaseUrl in its AdditionalOutboundXML).
 using System;
 using System.Collections.Generic;
@@ -22,6 +23,7 @@ namespace Stubs.Kno2
         private readonly HashSet<string> _tokens = new HashSet<string>();
         private readonly List<(string Id, string Json)> _messages = new List<(string, string)>();
         private readonly Dictionary<string, string> _states = new Dictionary<string, string>();
+        private readonly Dictionary<string, byte[]> _attachments = new Dictionary<string, byte[]>();
 
         public Kno2Exchange()
         {
@@ -46,6 +48,12 @@ namespace Stubs.Kno2
         public void AddMessage(string id, string json)
         {
             lock (_messages) _messages.Add((id, json));
+        }
+
+        /// <summary>Stores the content of a message's attachment (its id as the message's JSON lists it).</summary>
+        public void AddAttachment(string messageId, string attachmentId, byte[] content)
+        {
+            lock (_messages) _attachments[messageId + "/" + attachmentId] = content;
         }
 
         /// <summary>"processed", "suspended", or null while the message is still waiting.</summary>
@@ -112,6 +120,22 @@ namespace Stubs.Kno2
                     var page = waiting.Take(pageSize > 0 ? pageSize : 10).Select(m => m.Json);
                     Reply(context, 200, "{\"items\":[" + string.Join(",", page) + "],\"totalCount\":" + waiting.Count + "}");
                 }
+                return;
+            }
+            if (parts.Length == 5 && parts[0] == "api" && parts[1] == "messages" && parts[3] == "attachments" && request.HttpMethod == "GET")
+            {
+                byte[] content;
+                lock (_messages) _attachments.TryGetValue(parts[2] + "/" + parts[4], out content);
+                if (content == null)
+                {
+                    Reply(context, 404, "{\"message\":\"Not found\"}");
+                    return;
+                }
+                context.Response.StatusCode = 200;
+                context.Response.ContentType = "application/pdf";
+                context.Response.ContentLength64 = content.Length;
+                context.Response.OutputStream.Write(content, 0, content.Length);
+                context.Response.OutputStream.Close();
                 return;
             }
             if (parts.Length >= 4 && parts[0] == "api" && parts[1] == "messages" && request.HttpMethod == "PUT")
