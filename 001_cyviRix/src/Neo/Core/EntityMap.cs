@@ -35,7 +35,7 @@ namespace Neo.Core
         {
             ObjectType = type;
             TableName = type.Name;
-            PrimaryKeyColumn = type.Name + "Uid";
+            PrimaryKeyColumn = ((PrimaryKeyAttribute)Attribute.GetCustomAttribute(type, typeof(PrimaryKeyAttribute)))?.Column ?? type.Name + "Uid";
             var instance = Activator.CreateInstance(type);
             foreach (var prop in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {

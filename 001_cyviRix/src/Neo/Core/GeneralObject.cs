@@ -90,8 +90,14 @@ namespace Neo.Core
         {
             var col = Row.Table.Columns[column];
             var stored = ObjectContext.ToStored(value, col.DataType);
-            if (!Equals(Row[column], stored))
-                Row[column] = stored;
+            if (Equals(Row[column], stored))
+                return;
+            bool isKey = Context != null && string.Equals(column, EntityMap.PrimaryKeyColumn, StringComparison.OrdinalIgnoreCase);
+            object key = isKey ? Row[column] : null;
+            Row[column] = stored;
+            // A new object given its key afterwards (raw.Attachment = attachment, where the key is AttachmentUid) is found under it.
+            if (isKey)
+                Context.Rekey(EntityMap, key, this);
         }
 
         static object NullToNull(object value)

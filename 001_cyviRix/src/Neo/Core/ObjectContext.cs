@@ -121,6 +121,13 @@ namespace Neo.Core
             return entity;
         }
 
+        internal void Rekey(IEntityMap map, object oldKey, GeneralObject entity)
+        {
+            Dictionary<object, EntityObject> table;
+            if (oldKey != DBNull.Value && objects.TryGetValue(map.TableName, out table) && table.Remove(oldKey))
+                table[KeyOf(map, entity.Row)] = (EntityObject)entity;
+        }
+
         static object KeyOf(IEntityMap map, DataRow row)
         {
             return row.RowState == DataRowState.Deleted ? row[map.PrimaryKeyColumn, DataRowVersion.Original] : row[map.PrimaryKeyColumn];

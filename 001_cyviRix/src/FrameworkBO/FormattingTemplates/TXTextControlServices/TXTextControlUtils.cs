@@ -93,8 +93,7 @@ namespace FrameworkBO.FormattingTemplates.TXTextControlServices
         {
             TXBarcodeControl Barcode = new TXBarcodeControl();
 
-            // The symbology set here is DataMatrix, not QR.
-            Barcode.BarcodeType = BarcodeType.DataMatrix;
+            Barcode.BarcodeType = BarcodeType.QRCode;
             Barcode.Text = URL;
             Barcode.UpperTextLength = Barcode.Text.Length;
 

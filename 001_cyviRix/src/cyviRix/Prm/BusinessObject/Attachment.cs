@@ -57,9 +57,7 @@ namespace cyviRix.Prm.BusinessObject
             {
                 return null;
             }
-            var raw = Context.CreateObject<RawAttachment>();
-            raw.AttachmentUid = AttachmentUid;
-            return raw;
+            return Context.CreateObject<RawAttachment>(AttachmentUid);
         }
     }
 
