@@ -137,6 +137,10 @@ namespace cyviRix.FrameworkBO
             // Singleton so every caller draws from one shared rate-limit window; a per-resolve
             // instance would not limit anything.
             For<ISlidingWindowRateLimiter>().Singleton().Use<SlidingWindowRateLimiter>();
+            For<cyviRix.FrameworkBO.Util.SMSServices.ISMSIntegrationPartnerRepository>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSIntegrationPartnerRepository>();
+            For<cyviRix.FrameworkBO.Util.SMSServices.ISMSConfigurationService>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSConfigurationService>();
+            For<cyviRix.FrameworkBO.Util.SMSServices.ISMSResponseService>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSResponseService>();
+            For<cyviRix.FrameworkBO.Util.Notifications.Twilio.ISMSService>().Use<cyviRix.FrameworkBO.Util.Notifications.Twilio.SMSService>();
         }
 
         /// <summary>
