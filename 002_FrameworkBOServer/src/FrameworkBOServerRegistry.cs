@@ -164,11 +164,6 @@ namespace FrameworkBO.Server
             For<cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationGlobalEventDispatch>().Use<FrameworkBO.Server.Notifications.NotificationEvents.GlobalEvents.NotificationGlobalEventDispatch>();
             For<FrameworkBO.Server.Notifications.NotificationEvents.Interfaces.INotificationEventLookup>().Use<FrameworkBO.Server.Notifications.NotificationEvents.Factories.NotificationEventLookup>();
             For<cyviRix.FrameworkBO.Services.Notifications.Interfaces.INotificationGlobalEventDispatch>().Use<FrameworkBO.Server.Notifications.NotificationEvents.GlobalEvents.NotificationGlobalEventDispatch>();
-            // The convention scan registers a class under only one of two same-named interfaces; the other side too.
-            For<cyviRix.FrameworkBO.Util.Notifications.Twilio.ISMSService>().Use<cyviRix.FrameworkBO.Util.Notifications.Twilio.SMSService>();
-            For<cyviRix.FrameworkBO.Util.SMSServices.ISMSConfigurationService>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSConfigurationService>();
-            For<cyviRix.FrameworkBO.Util.SMSServices.ISMSIntegrationPartnerRepository>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSIntegrationPartnerRepository>();
-            For<cyviRix.FrameworkBO.Util.SMSServices.ISMSResponseService>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSResponseService>();
         }
     }
 }
