@@ -15,7 +15,7 @@ using iTextSharp.text.pdf;
 
 namespace Stubs.PlatformServices
 {
-    public sealed class AiDocumentServiceStandIn : LoopbackJsonServer
+    public sealed class AiDocumentServiceStandIn : LoopbackHttpServer
     {
         private static readonly Encoding Bytes = Encoding.GetEncoding(28591);
         private readonly IdentityServerStandIn _identity;

@@ -12,7 +12,7 @@ using System.Text;
 
 namespace Stubs.PlatformServices
 {
-    public sealed class IdentityServerStandIn : LoopbackJsonServer
+    public sealed class IdentityServerStandIn : LoopbackHttpServer
     {
         private readonly Dictionary<string, string> _secrets = new Dictionary<string, string>();
         private readonly HashSet<string> _tokens = new HashSet<string>();

@@ -8,7 +8,7 @@ using System.Text;
 
 namespace Stubs.PlatformServices
 {
-    public sealed class MetricsApiStandIn : LoopbackJsonServer
+    public sealed class MetricsApiStandIn : LoopbackHttpServer
     {
         private readonly IdentityServerStandIn _identity;
         private readonly List<string> _posts = new List<string>();

@@ -179,6 +179,8 @@ namespace Stubs.TransactionPortal
         {
             var bytes = Encoding.UTF8.GetBytes("<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>" + body + "</s:Body></s:Envelope>");
             context.Response.StatusCode = status;
+            // no kept-alive connection outlives this listener: a later stand-in at the same address starts clean
+            context.Response.KeepAlive = false;
             context.Response.ContentType = "text/xml; charset=utf-8";
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);

@@ -1,5 +1,5 @@
 // The plumbing the platform-service stand-ins share: an HTTP listener on 127.0.0.1 at a free port, one request at a
-// time, answered with JSON.
+// time, answered with JSON (or the content type given).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,11 +10,11 @@ using System.Threading;
 
 namespace Stubs.PlatformServices
 {
-    public abstract class LoopbackJsonServer : IDisposable
+    public abstract class LoopbackHttpServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
 
-        protected LoopbackJsonServer(string name)
+        protected LoopbackHttpServer(string name)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -56,11 +56,11 @@ namespace Stubs.PlatformServices
             return value == null ? "null" : "\"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
-        protected static void Reply(HttpListenerContext context, int status, string json)
+        protected static void Reply(HttpListenerContext context, int status, string json, string contentType = "application/json")
         {
             var bytes = Encoding.UTF8.GetBytes(json);
             context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
+            context.Response.ContentType = contentType;
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.OutputStream.Close();
