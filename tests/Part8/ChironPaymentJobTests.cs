@@ -33,8 +33,8 @@ namespace FrameworkBO.Tests.Part8
                 new XmlSerializer(typeof(ChironCredentials)).Serialize(credentials, new ChironCredentials { NorsaviaUrl = hub.Url, ClientId = "dralano-client", ClientSecret = "s3cret" });
                 partner.AdditionalOutboundXML = credentials.ToString();
                 new ListDepositMacroFactory(context).CreateObject(SystemGuid.ListDepositMacro_Visit);
-                Appointment paid = TelemedicineVisit(context, out SuperbillProcedure first, out SuperbillProcedure second);
-                Appointment cancelled = TelemedicineVisit(context, out _, out _);
+                Appointment paid = TelemedicineVisit(context, "P-1", out SuperbillProcedure first, out SuperbillProcedure second);
+                Appointment cancelled = TelemedicineVisit(context, "P-2", out _, out _);
                 cancelled.AppointmentStatusUid = SystemGuid.CancelledAppointmentStatusUid;
                 JobSchedule schedule = new JobScheduleFactory(context).CreateObject();
                 schedule.Name = "Chiron payments";
@@ -61,12 +61,10 @@ namespace FrameworkBO.Tests.Part8
             }
         }
 
-        private static int _patients;
-
-        private static Appointment TelemedicineVisit(ObjectContext context, out SuperbillProcedure first, out SuperbillProcedure second)
+        private static Appointment TelemedicineVisit(ObjectContext context, string externalId, out SuperbillProcedure first, out SuperbillProcedure second)
         {
             Patient patient = new PatientFactory(context).CreateObject();
-            patient.ExternalID = "P-" + ++_patients;
+            patient.ExternalID = externalId;
             Appointment appointment = new AppointmentFactory(context).CreateObject();
             appointment.StartDateTime = DateTime.Now.AddHours(-2);
             appointment.AppointmentTypeUid = SystemGuid.ListAppointmentType_Telemedicine;
