@@ -4,6 +4,7 @@ using System.Linq;
 using cyviRix.FrameworkBO.Interfaces.Util.PDPMP;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
+using cyviRix.Prm.BusinessObject.Interfaces;
 using FrameworkBO.Host;
 using Neo.Core;
 using Stubs.Pdmp;
@@ -13,7 +14,8 @@ namespace FrameworkBO.Tests.Part7
 {
     /// <summary>
     /// Prescription-monitoring reports (IPDPMPService from the start's container) through the PDMP gateway's stand-in,
-    /// which the partners' credentials point at. The partners need no licence product here, so no user licence is read.
+    /// which the partners' credentials point at. A partner without a licence product needs no user licence; one with a
+    /// product is refused to a user whose licence lacks it.
     /// </summary>
     [Collection("Start")]
     public class PdmpReportTests
@@ -64,7 +66,7 @@ namespace FrameworkBO.Tests.Part7
                 {
                     scope.Initialize(server.RuntimeContext.DBConnection);
                     PDPMPReport report = scope.GetService<IPDPMPService>()
-                        .CreateReport(new ObjectContext(), null, Guid.Empty, Guid.Empty, Guid.Empty, visit.VisitUid, Guid.Empty).Result;
+                        .CreateReport(new ObjectContext(), new PdmpUserWithoutLicence(), Guid.Empty, Guid.Empty, Guid.Empty, visit.VisitUid, Guid.Empty).Result;
 
                     Assert.True(report.IsSuccess, report.Error?.Message);
                     Assert.Contains("Oxycodone HCl 5 mg tablet", report.Body);
@@ -97,10 +99,48 @@ namespace FrameworkBO.Tests.Part7
                 {
                     scope.Initialize(server.RuntimeContext.DBConnection);
                     PDPMPReport report = scope.GetService<IPDPMPService>()
-                        .CreateReport(new ObjectContext(), null, Guid.Empty, Guid.Empty, Guid.Empty, visit.VisitUid, Guid.Empty).Result;
+                        .CreateReport(new ObjectContext(), new PdmpUserWithoutLicence(), Guid.Empty, Guid.Empty, Guid.Empty, visit.VisitUid, Guid.Empty).Result;
 
                     Assert.False(report.IsSuccess);
                     Assert.Equal("Error. Access denied.", report.Error.Message);
+                    Assert.Empty(new PDMPResponseFactory(new ObjectContext()).Find("VisitUid = {0}", visit.VisitUid).Cast<PDMPResponse>());
+                }
+            }
+        }
+
+        /// <summary>A signed-in user whose settings document holds no licence (the server loads it with a stored procedure).</summary>
+        sealed class PdmpUserWithoutLicence : CurrentUserBase
+        {
+            public override bool Init(Guid userUid, out string msg)
+            {
+                msg = null;
+                return false;
+            }
+        }
+
+        [Fact]
+        public void PdmpPartnerWithALicenceProductIsRefusedToAnUnlicensedUser()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var gateway = new PdmpGateway())
+            {
+                gateway.RegisterLogin("MA", "clinic", "s3cret");
+                var oc = new ObjectContext();
+                var partner = new ListIntegrationPartnerFactory(oc).CreateObject(SystemGuid.ListIntegrationPartnerAppriussUid);
+                partner.ProductCode = "PDMP";
+                partner.AdditionalOutboundXML = "<apprissCredentials url=\"" + gateway.Url + "\"><config><state abbreviation=\"MA\" name=\"Massachusetts\" /><userName>clinic</userName><password>s3cret</password></config></apprissCredentials>";
+                Visit visit = MakeVisit(oc, "MA");
+                oc.SaveChanges();
+
+                using (var scope = new AppServerCompositionRoot())
+                using (var user = new PdmpUserWithoutLicence())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    PDPMPReport report = scope.GetService<IPDPMPService>()
+                        .CreateReport(new ObjectContext(), user, Guid.Empty, Guid.Empty, Guid.Empty, visit.VisitUid, Guid.Empty).Result;
+
+                    Assert.False(report.IsSuccess);
+                    Assert.Equal("You do not have a license for partner: Appriss Health", report.Error.Message);
                     Assert.Empty(new PDMPResponseFactory(new ObjectContext()).Find("VisitUid = {0}", visit.VisitUid).Cast<PDMPResponse>());
                 }
             }
