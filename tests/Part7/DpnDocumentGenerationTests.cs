@@ -15,8 +15,8 @@ namespace FrameworkBO.Tests.Part7
 {
     /// <summary>
     /// The DPN document generator (IDpnGenerateDocuments from the start's container): an order action's formatting
-    /// model is filled for the visit procedure into an RTF attachment of a new generated-document group, and the
-    /// disclosure is audited.
+    /// model is filled into an RTF attachment of a new generated-document group, for a document to send (named after the
+    /// procedure, the disclosure audited) or for the order action itself (named after the template and visit date).
     /// </summary>
     [Collection("Start")]
     public class DpnDocumentGenerationTests
@@ -69,6 +69,46 @@ namespace FrameworkBO.Tests.Part7
                 Assert.Contains("Please schedule the imaging ordered today.", Encoding.ASCII.GetString(attachment.RawAttachment.AttachmentContent));
                 RecordDisclosureAudit audit = new RecordDisclosureAuditFactory(check).Find("PatientUid = {0}", patient.PatientUid).Cast<RecordDisclosureAudit>().Single();
                 Assert.Equal("Imaging order letter", audit.DocumentName);
+            }
+        }
+
+        [Fact]
+        public void DpnOrderActionFormattingModelBecomesAnAttachmentNamedWithTheVisitDate()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var oc = new ObjectContext();
+                Person person = new PersonFactory(oc).CreateObject();
+                Patient patient = new PatientFactory(oc).CreateObject(person.PersonUid);
+                patient.PersonUid = person.PersonUid;
+                Visit visit = new VisitFactory(oc).CreateObject();
+                visit.PatientUid = patient.PatientUid;
+                visit.VisitDate = new DateTime(2026, 5, 4);
+                VisitProcedure procedure = new VisitProcedureFactory(oc).CreateObject();
+                procedure.VisitUid = visit.VisitUid;
+                ListFormattingTemplate instructions = new ListFormattingTemplateFactory(oc).CreateObject();
+                instructions.Name = "Prep instructions";
+                instructions.RootObjectType = "VisitProcedure";
+                instructions.Template = @"{\rtf1\ansi Nothing to eat after midnight.\par}";
+                ViewFindFormattingModelCDA listed = new ViewFindFormattingModelCDAFactory(oc).CreateObject();
+                listed.PKUid = instructions.FormattingTemplateUid;
+                listed.Name = instructions.Name;
+                oc.SaveChanges();
+
+                var context = new ObjectContext();
+                var actionXml = new XmlDocument();
+                actionXml.LoadXml("<OrderActions><OrderAction><FormattingModelCDAUid>" + instructions.FormattingTemplateUid + "</FormattingModelCDAUid></OrderAction></OrderActions>");
+                var result = server.Container.GetInstance<IDpnGenerateDocuments>().GenerateDocuments(
+                    context.GetObject<VisitProcedure>(procedure.VisitProcedureUid), context, null, actionXml);
+                Assert.True(result.IsSuccess, result.GetErrorDescription());
+                context.SaveChanges();
+
+                RelAttachmentGroup group = new RelAttachmentGroupFactory(new ObjectContext()).FindObject(result.Result);
+                Assert.Equal(visit.VisitUid, group.VisitUid);
+                Assert.Equal(patient.PatientUid, group.PersonUid);
+                Attachment attachment = group.AttachmentGroup.AttachmentAttachmentGroup.Single();
+                Assert.Equal("Prep instructions " + new DateTime(2026, 5, 4).ToShortDateString(), attachment.Name);
+                Assert.Contains("Nothing to eat after midnight.", Encoding.ASCII.GetString(attachment.AttachmentData));
             }
         }
     }
