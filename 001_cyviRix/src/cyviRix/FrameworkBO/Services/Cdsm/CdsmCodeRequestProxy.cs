@@ -7,46 +7,41 @@ using cyviRix.FrameworkBO.WebServices.RestClients.Interfaces;
 using cyviRix.FrameworkBO.WebServices.RestClients.Persivia.Cdsm.Models;
 using Neo.Core;
 
-namespace cyviRix.FrameworkBO.Services.Cdsm
-{
-    /// <summary>
-    /// The CDSM server's calls, made through the Persivia REST requests: each request is mapped to the vendor's
-    /// payload by the Cdsm mapper profiles and sent by the matching IPersiviaCdsmRestRequest.
-    /// </summary>
-    public class CdsmCodeRequestProxy : ICdsmCodeRequestProxy
-    {
-        private readonly IPersiviaCdsmRestRequest<PersiviaCdsmGetLabsRequest, CdsmProcedures> _getLabCodesRequest;
-        private readonly IPersiviaCdsmRestRequest<PersiviaCdsmOpenUiRequest, CdsmOpenUiResponse> _openUiRequest;
-        private readonly IPersiviaCdsmRestRequest<PersiviaCdsmGetReportsRequest, CdsmReports> _getReportsRequest;
-        private readonly IAutoTypeMapper<CdsmOpenUiRequest, PersiviaCdsmOpenUiRequest> _openUiMapper;
-        private readonly IAutoTypeMapper<CdsmGetReportsRequest, PersiviaCdsmGetReportsRequest> _getReportsMapper;
+namespace cyviRix.FrameworkBO.Services.Cdsm {
+	/// <summary>
+	/// Hands the CDSM code, open-UI and report requests to the Persivia REST requests, mapping the product's request
+	/// models to the partner's.
+	/// </summary>
+	public class CdsmCodeRequestProxy : ICdsmCodeRequestProxy {
+		private readonly IPersiviaCdsmRestRequest<PersiviaCdsmGetLabsRequest, CdsmProcedures> _getLabCodes;
+		private readonly IPersiviaCdsmRestRequest<PersiviaCdsmOpenUiRequest, CdsmOpenUiResponse> _openUi;
+		private readonly IPersiviaCdsmRestRequest<PersiviaCdsmGetReportsRequest, CdsmReports> _getReports;
+		private readonly IAutoTypeMapper<CdsmOpenUiRequest, PersiviaCdsmOpenUiRequest> _openUiMapper;
+		private readonly IAutoTypeMapper<CdsmGetReportsRequest, PersiviaCdsmGetReportsRequest> _reportsMapper;
 
-        public CdsmCodeRequestProxy(IPersiviaCdsmRestRequest<PersiviaCdsmGetLabsRequest, CdsmProcedures> getLabCodesRequest,
-            IPersiviaCdsmRestRequest<PersiviaCdsmOpenUiRequest, CdsmOpenUiResponse> openUiRequest,
-            IPersiviaCdsmRestRequest<PersiviaCdsmGetReportsRequest, CdsmReports> getReportsRequest,
-            IAutoTypeMapper<CdsmOpenUiRequest, PersiviaCdsmOpenUiRequest> openUiMapper,
-            IAutoTypeMapper<CdsmGetReportsRequest, PersiviaCdsmGetReportsRequest> getReportsMapper)
-        {
-            _getLabCodesRequest = getLabCodesRequest;
-            _openUiRequest = openUiRequest;
-            _getReportsRequest = getReportsRequest;
-            _openUiMapper = openUiMapper;
-            _getReportsMapper = getReportsMapper;
-        }
+		public CdsmCodeRequestProxy(
+			IPersiviaCdsmRestRequest<PersiviaCdsmGetLabsRequest, CdsmProcedures> getLabCodes,
+			IPersiviaCdsmRestRequest<PersiviaCdsmOpenUiRequest, CdsmOpenUiResponse> openUi,
+			IPersiviaCdsmRestRequest<PersiviaCdsmGetReportsRequest, CdsmReports> getReports,
+			IAutoTypeMapper<CdsmOpenUiRequest, PersiviaCdsmOpenUiRequest> openUiMapper,
+			IAutoTypeMapper<CdsmGetReportsRequest, PersiviaCdsmGetReportsRequest> reportsMapper) {
+			_getLabCodes = getLabCodes;
+			_openUi = openUi;
+			_getReports = getReports;
+			_openUiMapper = openUiMapper;
+			_reportsMapper = reportsMapper;
+		}
 
-        public Task<CommandResult<CdsmProcedures>> GetLabCodesAsync(ObjectContext objectContext)
-        {
-            return _getLabCodesRequest.ExecuteAsync(objectContext, new PersiviaCdsmGetLabsRequest());
-        }
+		public Task<CommandResult<CdsmProcedures>> GetLabCodesAsync(ObjectContext objectContext) {
+			return _getLabCodes.ExecuteAsync(objectContext, new PersiviaCdsmGetLabsRequest());
+		}
 
-        public Task<CommandResult<CdsmOpenUiResponse>> OpenUiAsync(ObjectContext objectContext, CdsmOpenUiRequest request)
-        {
-            return _openUiRequest.ExecuteAsync(objectContext, _openUiMapper.Map(request));
-        }
+		public Task<CommandResult<CdsmOpenUiResponse>> OpenUiAsync(ObjectContext objectContext, CdsmOpenUiRequest request) {
+			return _openUi.ExecuteAsync(objectContext, _openUiMapper.Map(request));
+		}
 
-        public Task<CommandResult<CdsmReports>> GetLabReportsAsync(ObjectContext objectContext, CdsmGetReportsRequest request)
-        {
-            return _getReportsRequest.ExecuteAsync(objectContext, _getReportsMapper.Map(request));
-        }
-    }
+		public Task<CommandResult<CdsmReports>> GetLabReportsAsync(ObjectContext objectContext, CdsmGetReportsRequest request) {
+			return _getReports.ExecuteAsync(objectContext, _reportsMapper.Map(request));
+		}
+	}
 }
