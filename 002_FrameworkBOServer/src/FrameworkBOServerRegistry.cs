@@ -164,7 +164,6 @@ namespace FrameworkBO.Server
             For<cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.Interfaces.INotificationGlobalEventDispatch>().Use<FrameworkBO.Server.Notifications.NotificationEvents.GlobalEvents.NotificationGlobalEventDispatch>();
             For<FrameworkBO.Server.Notifications.NotificationEvents.Interfaces.INotificationEventLookup>().Use<FrameworkBO.Server.Notifications.NotificationEvents.Factories.NotificationEventLookup>();
             For<cyviRix.FrameworkBO.Services.Notifications.Interfaces.INotificationGlobalEventDispatch>().Use<FrameworkBO.Server.Notifications.NotificationEvents.GlobalEvents.NotificationGlobalEventDispatch>();
-            For<cyviRix.FrameworkBO.Util.SMSServices.ISMSIntegrationPartnerRepository>().Use<cyviRix.FrameworkBO.Util.SMSServices.SMSIntegrationPartnerRepository>();
         }
     }
 }
