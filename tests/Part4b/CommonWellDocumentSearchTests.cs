@@ -3,12 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
-using FrameworkBO.Util;
 using FrameworkBO.WebServices.RestClients.CommonWell;
 using FrameworkBO.WebServices.RestClients.CommonWell.JsonPatientResponseObjects;
-using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
@@ -28,22 +25,10 @@ namespace FrameworkBO.Tests.Part4b
             using (var server = ServerHost.Start(TextWriter.Null))
             using (var hub = new IntegrationHubStandIn().Start())
             {
-                var context = new ObjectContext();
-                foreach (string type in new[] { "Certificate", "CommonWell" })
-                {
-                    TransmissionConfiguration tc = new TransmissionConfigurationFactory(context).CreateObject();
-                    tc.TransmissionType = type;
-                    tc.NorsaviaClientID = "mailbox-1";
-                    tc.DralanoVaultSyncURL = hub.Url;
-                }
-                context.SaveChanges();
-                byte[] pkcs12 = NorsaviaCertificateTests.Pkcs12("CN=CommonWell-TEST", "s3cret");
-                hub.AddCertificate("CommonWell-TEST", pkcs12, StringCipher.Encrypt("s3cret", "<hash-password>"));
                 string location = hub.AddCommonWellDocument("urn:oid:1.2.3|MRN-1", "Discharge summary", "text/xml", Encoding.UTF8.GetBytes("<ClinicalDocument/>"));
-
-                var repository = new CommonWellRepository(server.RuntimeContext.DBConnection, true, "Dr. Ames", "Clinic", "1.2.3", "TREATMENT");
+                var repository = CommonWellPatientTests.Repository(server, hub, out X509Certificate2 certificate, trusted: false);
                 var refused = repository.findDocuments("MRN-1");
-                hub.TrustCommonWellCertificate(new X509Certificate2(pkcs12, "s3cret"));
+                hub.TrustCommonWellCertificate(certificate);
                 var found = repository.findDocuments("MRN-1");
                 var none = repository.findDocuments("MRN-2");
                 var content = repository.retrieveDocument(found.Response.Single().content.location);

@@ -20,7 +20,9 @@ namespace FrameworkBO.Tests.Part4b
     [Collection("Start")]
     public class CommonWellPatientTests
     {
-        private static CommonWellRepository Repository(ServerHost server, IntegrationHubStandIn hub)
+        /// <summary>The organization's repository, its certificate stored in the engine (and trusted by CommonWell unless
+        /// told otherwise).</summary>
+        internal static CommonWellRepository Repository(ServerHost server, IntegrationHubStandIn hub, out X509Certificate2 certificate, bool trusted = true)
         {
             var context = new ObjectContext();
             foreach (string type in new[] { "Certificate", "CommonWell" })
@@ -33,8 +35,19 @@ namespace FrameworkBO.Tests.Part4b
             context.SaveChanges();
             byte[] pkcs12 = NorsaviaCertificateTests.Pkcs12("CN=CommonWell-TEST", "s3cret");
             hub.AddCertificate("CommonWell-TEST", pkcs12, StringCipher.Encrypt("s3cret", "<hash-password>"));
-            hub.TrustCommonWellCertificate(new X509Certificate2(pkcs12, "s3cret"));
+            certificate = new X509Certificate2(pkcs12, "s3cret");
+            if (trusted)
+                hub.TrustCommonWellCertificate(certificate);
             return new CommonWellRepository(server.RuntimeContext.DBConnection, true, "Dr. Ames", "Clinic", "1.2.3", "TREATMENT");
+        }
+
+        private static CommonWellRepository TwoPatientsAndAPerson(ServerHost server, IntegrationHubStandIn hub)
+        {
+            var repository = Repository(server, hub, out _);
+            repository.addPatient(new CwPatient());
+            repository.addPatient(new CwPatient());
+            repository.addNewPerson(new CwPerson());
+            return repository;
         }
 
         [Fact]
@@ -43,7 +56,7 @@ namespace FrameworkBO.Tests.Part4b
             using (var server = ServerHost.Start(TextWriter.Null))
             using (var hub = new IntegrationHubStandIn().Start())
             {
-                var repository = Repository(server, hub);
+                var repository = Repository(server, hub, out _);
 
                 var patient = repository.addPatient(new CwPatient());
                 string patientUrl = hub.CommonWellPatients.Single().Url;
@@ -69,10 +82,7 @@ namespace FrameworkBO.Tests.Part4b
             using (var server = ServerHost.Start(TextWriter.Null))
             using (var hub = new IntegrationHubStandIn().Start())
             {
-                var repository = Repository(server, hub);
-                repository.addPatient(new CwPatient());
-                repository.addPatient(new CwPatient());
-                repository.addNewPerson(new CwPerson());
+                var repository = TwoPatientsAndAPerson(server, hub);
                 string personUrl = hub.CommonWellPersons.Single().Url;
                 foreach (var patient in hub.CommonWellPatients.ToList())
                     repository.addPatientLinkToPerson(patient.Url, personUrl);
@@ -98,10 +108,7 @@ namespace FrameworkBO.Tests.Part4b
             using (var server = ServerHost.Start(TextWriter.Null))
             using (var hub = new IntegrationHubStandIn().Start())
             {
-                var repository = Repository(server, hub);
-                repository.addPatient(new CwPatient());
-                repository.addPatient(new CwPatient());
-                repository.addNewPerson(new CwPerson());
+                var repository = TwoPatientsAndAPerson(server, hub);
                 string duplicate = hub.CommonWellPatients[0].Url, survivor = hub.CommonWellPatients[1].Url;
                 repository.addPatientLinkToPerson(duplicate, hub.CommonWellPersons.Single().Url);
 

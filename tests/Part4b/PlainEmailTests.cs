@@ -44,15 +44,15 @@ namespace FrameworkBO.Tests.Part4b
                 bool sent = utilities.SendEmailMessageWithAudit(server.RuntimeContext.DBConnection, "office@clinic.test", "pat@home.test",
                     "Records", "<p>Attached</p>", true, patientUid.ToString(), "Pat Doe", "Records", userUid.ToString());
 
-                Assert.False(unreachable);
-                Assert.True(sent);
+                Assert.False(unreachable, "sent without a registration server");
+                Assert.True(sent, "not sent to " + service.Url);
                 ServiceEmail email = service.Sent.Single();
                 Assert.Equal(("Clinic", "C-42", customerUid), (email.CustomerName, email.CustomerNumber, email.CustomerUid));
                 Assert.Equal(("StandardEmail", "pat@home.test", "office@clinic.test", "Records", true, "<p>Attached</p>"),
                     (email.Kind, email.To, email.From, email.Subject, email.IsBodyHtml, email.Message));
-                var audits = new AuditFactory(new ObjectContext()).Find("PatientUid = {0}", patientUid).Select(a => a.Description).ToList();
-                Assert.Equal(new[] { "Records was not sent to Pat Doe.  Web service failed to send Internet email.  Please contact product support.",
-                    "Records Internet email successfully sent to Pat Doe." }, audits);
+                var audits = new AuditFactory(new ObjectContext()).Find("PatientUid = {0}", patientUid).Select(a => a.Description).OrderBy(d => d).ToList();
+                Assert.Equal(new[] { "Records Internet email successfully sent to Pat Doe.",
+                    "Records was not sent to Pat Doe.  Web service failed to send Internet email.  Please contact product support." }, audits);
             }
         }
     }
