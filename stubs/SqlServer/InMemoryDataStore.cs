@@ -160,7 +160,8 @@ namespace Stubs.SqlServer
             {
                 var table = Table(fetchSpec.EntityMap);
                 var rows = table.Rows.Cast<DataRow>();
-                rows = rows.Where(row => FetchSpecification.Matches(fetchSpec, path => PathValue(row, path)));
+                rows = rows.Where(row => FetchSpecification.Matches(fetchSpec, path => PathValue(row, path),
+                    join => Table(ObjectContext.EntityMapFactory.GetMap(join)).Rows.Cast<DataRow>().Select(r => (Func<string, object>)(path => PathValue(r, path)))));
                 return rows.Select(Copy).ToList();
             }
         }

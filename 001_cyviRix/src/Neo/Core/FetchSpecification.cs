@@ -44,6 +44,24 @@ namespace Neo.Core
         /// </summary>
         public static bool Matches(IFetchSpecification fetchSpec, Func<string, object> valueOfPath)
         {
+            return Matches(fetchSpec, valueOfPath, null);
+        }
+
+        /// <summary>
+        /// As above; a join whose qualifier names the fetched table ("Provider.PersonUid = UserPRM.PersonUid") keeps the row
+        /// when one of the join table's rows (<paramref name="joinRows"/>, each a reader of its paths) satisfies it:
+        /// "&lt;fetched table&gt;.column" reads the fetched row, any other path the join table's row.
+        /// </summary>
+        public static bool Matches(IFetchSpecification fetchSpec, Func<string, object> valueOfPath, Func<string, IEnumerable<Func<string, object>>> joinRows)
+        {
+            // "BusinessObject.Column" names the fetched row's own column (the fetched table's alias), unless the row has a
+            // column or relation of that name.
+            var map = fetchSpec.EntityMap;
+            if (map != null && !map.HasColumn(Alias) && map.GetRelationInfo(Alias) == null)
+            {
+                var read = valueOfPath;
+                valueOfPath = path => read(path.StartsWith(Alias + ".", StringComparison.OrdinalIgnoreCase) ? path.Substring(Alias.Length + 1) : path);
+            }
             if (fetchSpec.Qualifier != null && !fetchSpec.Qualifier.Evaluate(valueOfPath))
                 return false;
             var spec = fetchSpec as FetchSpecification;
@@ -51,6 +69,18 @@ namespace Neo.Core
                 return true;
             foreach (var join in spec.Joins.Where(j => !j.OuterJoin && j.Qualifier != null))
             {
+                var fetched = spec.EntityMap.TableName + ".";
+                var joined = join.TableName + ".";
+                if (join.Qualifier.Paths.Any(p => p.StartsWith(fetched, StringComparison.OrdinalIgnoreCase)))
+                {
+                    if (joinRows == null)
+                        throw new NeoException("The join to " + join.TableName + " needs that table's rows.");
+                    if (!joinRows(join.TableName).Any(joinRow => join.Qualifier.Evaluate(path => path.StartsWith(fetched, StringComparison.OrdinalIgnoreCase)
+                        ? valueOfPath(path.Substring(fetched.Length))
+                        : joinRow(path.StartsWith(joined, StringComparison.OrdinalIgnoreCase) ? path.Substring(joined.Length) : path))))
+                        return false;
+                    continue;
+                }
                 var relation = spec.EntityMap.Relations.Select(spec.EntityMap.GetRelationInfo)
                     .FirstOrDefault(r => r.Kind == RelationKind.ToOne && (r.Name == join.TableName || r.RelatedType.Name == join.TableName));
                 var prefix = (relation == null ? join.TableName : relation.Name) + ".";
@@ -59,6 +89,8 @@ namespace Neo.Core
             }
             return true;
         }
+
+        const string Alias = "BusinessObject";
 
         public void AddSpan(string span)
         {

@@ -80,7 +80,7 @@ namespace Neo.Core
             if ((rules & GetObjectsRules.LocalOnly) == 0 && !IsLoaded(map.ObjectType))
             {
                 if (replace)
-                    foreach (var entity in AllLocal(map).Where(e => e.Row.RowState == DataRowState.Modified || e.Row.RowState == DataRowState.Deleted).Where(e => Matches(fetchSpec, e, true)).ToList())
+                    foreach (var entity in AllLocal(map).Where(e => e.Row.RowState == DataRowState.Modified || e.Row.RowState == DataRowState.Deleted).Where(e => Matches(fetchSpec, e, true, JoinRows())).ToList())
                         entity.Row.RejectChanges();
                 if (parent != null)
                     foreach (IEntityObject entity in parent.GetObjects(fetchSpec, replace, rules, timeout))
@@ -108,7 +108,8 @@ namespace Neo.Core
         public IEntityObjectList GetLocalObjects(IFetchSpecification fetchSpec)
         {
             var map = fetchSpec.EntityMap;
-            IEnumerable<EntityObject> found = LocalObjects(map).Where(e => Matches(fetchSpec, e, false));
+            var joinRows = JoinRows();
+            IEnumerable<EntityObject> found = LocalObjects(map).Where(e => Matches(fetchSpec, e, false, joinRows));
             if (fetchSpec.SortOrderings != null && fetchSpec.SortOrderings.Length > 0)
                 found = found.OrderBy(e => e, PropertyComparer.Combine<EntityObject>(fetchSpec.SortOrderings));
             if (fetchSpec.FetchLimit > 0)
@@ -128,11 +129,25 @@ namespace Neo.Core
             return objects[map.TableName].Values;
         }
 
-        static bool Matches(IFetchSpecification fetchSpec, EntityObject entity, bool original)
+        static bool Matches(IFetchSpecification fetchSpec, EntityObject entity, bool original, Func<string, IEnumerable<Func<string, object>>> joinRows)
         {
             return FetchSpecification.Matches(fetchSpec, path => original && entity.Row.HasVersion(DataRowVersion.Original) && entity.EntityMap.HasColumn(path)
                 ? entity.Row[path, DataRowVersion.Original]
-                : PathValue(entity, path));
+                : PathValue(entity, path), joinRows);
+        }
+
+        /// <summary>The rows of a join's table as this context has them (fetched once per table on first use).</summary>
+        Func<string, IEnumerable<Func<string, object>>> JoinRows()
+        {
+            var rows = new Dictionary<string, List<Func<string, object>>>();
+            return table =>
+            {
+                List<Func<string, object>> found;
+                if (!rows.TryGetValue(table, out found))
+                    rows[table] = found = GetObjects(new FetchSpecification(EntityMapFactory.GetMap(table))).Cast<IEntityObject>()
+                        .Select(e => (Func<string, object>)(path => PathValue(e, path))).ToList();
+                return found;
+            };
         }
 
         /// <summary>The objects of <paramref name="type"/> whose <paramref name="fkColumn"/> equals <paramref name="key"/> (fetched once).</summary>

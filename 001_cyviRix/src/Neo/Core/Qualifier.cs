@@ -11,7 +11,7 @@ namespace Neo.Core
     /// <summary>
     /// A parsed qualifier: <c>Qualifier.Format("PatientUid = {0} AND (Inactive = 0 OR Name LIKE 'A%')", uid)</c>.
     /// Knows AND, OR, NOT, parentheses, = == != &lt;&gt; &lt; &lt;= &gt; &gt;=, LIKE, IN (...), IS [NOT] NULL, = NULL,
-    /// TRUE/FALSE, 'strings', numbers and {n} parameters (a list parameter after IN gives its items); a dotted
+    /// TRUE/FALSE, 'strings', numbers, {n} parameters (a list parameter after IN gives its items) and another column; a dotted
     /// path (Visit.Patient.PersonUid) follows to-one relations. Strings compare case-insensitively, as on SQL Server.
     /// </summary>
     public abstract class Qualifier
@@ -167,6 +167,21 @@ namespace Neo.Core
             }
         }
 
+        /// <summary>One column compared with another (Provider.PersonUid = UserPRM.PersonUid); NULL on either side matches nothing, as in SQL.</summary>
+        class ColumnComparison : Qualifier
+        {
+            readonly string path, op, other;
+            public ColumnComparison(string path, string op, string other) { this.path = path; this.op = op; this.other = other; }
+            public override IEnumerable<string> Paths { get { return new[] { path, other }; } }
+            public override string ToString() { return path + " " + op + " " + other; }
+
+            public override bool Evaluate(Func<string, object> valueOfPath)
+            {
+                var value = valueOfPath(other);
+                return !IsNull(value) && new Comparison(path, op, value).Evaluate(valueOfPath);
+            }
+        }
+
         /// <summary>Recursive-descent parser: or := and (OR and)*; and := unary (AND unary)*; unary := NOT unary | ( or ) | predicate.</summary>
         class Parser
         {
@@ -254,7 +269,10 @@ namespace Neo.Core
                 if (IsWord("IN")) { pos++; return new Comparison(path, not ? "NOT IN" : "IN", List()); }
                 if (not) throw Error("expected LIKE or IN after NOT");
                 var op = Operator();
-                return new Comparison(path, op, Value(Next()));
+                var operand = Next();
+                if (operand.Key == 'w' && !new[] { "NULL", "TRUE", "FALSE" }.Contains(operand.Value, StringComparer.OrdinalIgnoreCase))
+                    return new ColumnComparison(path, op, operand.Value.Trim('[', ']').Replace("].[", "."));
+                return new Comparison(path, op, Value(operand));
             }
 
             string Operator()
