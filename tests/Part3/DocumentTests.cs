@@ -149,6 +149,40 @@ namespace FrameworkBO.Tests.Part3
         }
 
         [Fact]
+        public void AnInkedAttachmentBecomesOneFaxPageWithItsInkAndTheGroupsNotes()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                Patient patient = new PatientFactory(oc).CreateObject();
+                patient.ReportCaption = "Lovelace, Ada";
+                AttachmentGroup group = new AttachmentGroupFactory(oc).CreateObject();
+                group.Notes = "Reviewed with the patient";
+                Attachment attachment = new AttachmentFactory(oc).CreateObject();
+                attachment.AttachmentGroupUid = group.AttachmentGroupUid;
+                RawAttachment raw = new RawAttachmentFactory(oc).CreateObject(attachment.AttachmentUid);
+                raw.AttachmentContent = Png(400, 200, Color.White);
+                raw.InkImage = Encoding.ASCII.GetBytes("ink:0,2500 10000,2500");
+                oc.SaveChanges();
+
+                var fax = new FrameworkBO.Util.AttachmentHelper.FaxAttachment_Ink(server.RuntimeContext.DBConnection, attachment.AttachmentUid, patient.PatientUid, "Dr Jones");
+
+                var page = (Bitmap)fax.FaxImage;
+                Assert.Equal(new Size(715, 925), page.Size);
+                Func<int, int, int, int, bool> dark = (x0, x1, y0, y1) =>
+                {
+                    for (int x = x0; x < x1; x++)
+                        for (int y = y0; y < y1; y++)
+                            if (page.GetPixel(x, y).GetBrightness() < 0.5f) return true;
+                    return false;
+                };
+                Assert.True(dark(0, 100, 0, 14));
+                Assert.True(dark(300, 302, 21, 400));
+                Assert.True(dark(0, 150, 804, 830));
+            }
+        }
+
+        [Fact]
         public void InkIsDrawnOntoTheAttachmentImageAndThumbnailsFitTheMobileSize()
         {
             using (ServerHost.Start(TextWriter.Null))
