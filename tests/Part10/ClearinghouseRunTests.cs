@@ -22,9 +22,10 @@ namespace FrameworkBO.Tests.Part10
     [Collection("Start")]
     public class ClearinghouseRunTests
     {
-        // Skipped: passes alone and after TransactionPortalFilesTests, but inside the Part 10 run no 999 file is stored
-        // (the run's first portal calls come back empty); the cause is not found yet.
-        [Fact(Skip = "passes alone, fails inside the Part 10 run: no 999 file is stored (cause not found yet)")]
+        // Skipped: under Mono, once anything in the test process has used System.Web (HttpUtility, as the SMS reply and
+        // CommonWell tests do), WCF reads no client endpoints from the test config, so the portal client can't be built;
+        // it passes alone and before those tests.
+        [Fact(Skip = "Mono: after System.Web is used in the process, WCF finds no client endpoints in the test config")]
         public void ClearinghouseRunParsesAcknowledgementsAndAppliesClaimResponses()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
