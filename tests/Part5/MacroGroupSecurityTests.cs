@@ -87,6 +87,8 @@ namespace FrameworkBO.Tests.Part5
                 Assert.Equal(userGroup.ListUserGroupUid, added.UserGroupUid);
                 Assert.Equal(Guid.Empty, added.UserUid);
                 Assert.True(added.NewAllowed && added.UserDefined);
+                var read = service.GetItem(check, groupUid).Result;
+                Assert.Equal(2, read["RelMacroGroupSecurityList"].Count());
             }
         }
     }

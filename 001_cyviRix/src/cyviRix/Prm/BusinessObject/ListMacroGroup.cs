@@ -11,7 +11,7 @@ namespace cyviRix.Prm.BusinessObject
         public Guid MacroGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public string Name { get { return GetValue<string>(); } set { SetValue(value); } }
         public string Notes { get { return GetValue<string>(); } set { SetValue(value); } }
-        public RelMacroGroupSecurity RelMacroGroupSecurityMacroGroup { get { return GetInverseObject<RelMacroGroupSecurity>("MacroGroupUid"); } }
+        public IEntityObjectList<RelMacroGroupSecurity> RelMacroGroupSecurityMacroGroup { get { return GetRelatedObjects<RelMacroGroupSecurity>("MacroGroupUid"); } }
         public short UserDefined { get { return GetValue<short>(); } set { SetValue(value); } }
     }
 
