@@ -3,8 +3,9 @@ using System;
 namespace Neo.Core
 {
     /// <summary>
-    /// Names the key column of an entity that shares the key of the entity it extends, one row for one
-    /// (RawAttachment: AttachmentUid), where the entity map would otherwise take &lt;ClassName&gt;Uid.
+    /// Names an entity's key column where it isn't &lt;ClassName&gt;Uid, which the entity map takes otherwise: an entity
+    /// sharing the key of the one it extends (RawAttachment: AttachmentUid) or keyed under another name
+    /// (RelMacroGroupSecurity: MacroGroupSecurityUid).
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public sealed class PrimaryKeyAttribute : Attribute
