@@ -120,11 +120,12 @@ namespace FrameworkBO.Tests.Part10
                 nurse.Name = "Hopper, Grace";
                 nurse.UserGroupType = "User";
                 new MapSourceFactory(context).CreateObject(SystemGuid.MapSource_AiDocumentLinking_AttachmentTypes);
-                // the category and its recipients: the job routes to the rows of no attachment type
+                // the category's attachment type and the recipient mapped to it
                 var item = new MapItemFactory(context).CreateObject();
                 item.MapSourceUid = SystemGuid.MapSource_AiDocumentLinking_AttachmentTypes;
                 item.MapItemFromName = "Lab Result";
                 item.SubstitutionText = "Results of laboratory tests";
+                item.FindTableFromItemUid = labResult.AttachmentTypeUid;
                 item.FindTableToItemUid = nurse.UId;
                 context.SaveChanges();
 

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Threading;
 using cyviRix.FrameworkBO.BatchProcessHandlers.PatientMarketing;
+using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using Neo.Core;
@@ -27,7 +29,7 @@ namespace FrameworkBO.Tests.Part5
         [Fact]
         public void SendParametersComeFromTheBatchControlsAndEachDetailNamesItsPatient()
         {
-            using (ServerHost.Start(TextWriter.Null))
+            using (var server = ServerHost.Start(TextWriter.Null))
             {
                 var context = new ObjectContext();
                 var person = new PersonFactory(context).CreateObject();
@@ -56,6 +58,12 @@ namespace FrameworkBO.Tests.Part5
                 Assert.True(handler.GenerateDetailInfo(detail));
                 Assert.Contains(person.PersonUid.ToString(), detail.DetailXml);
                 Assert.Contains(person.FullName, detail.DetailXml);
+
+                // staging a send builds its command in the start's container (one detail repository answers its interface)
+                context.SaveChanges();
+                var staged = handler.StagingBatchProcessDetail(server.RuntimeContext.DBConnection,
+                    new BatchProcessStagingRequest { Action = "Send Notifications", BatchProcessUid = batch.BatchProcessUid }, CancellationToken.None);
+                Assert.True(staged.IsSuccess, staged.ResultMessage);
             }
         }
     }

@@ -74,5 +74,38 @@ namespace FrameworkBO.Tests.Part5
                 Assert.Equal(hypertension.ListDiagnosisUid, superbill.SuperbillDiagnosisSuperbill.Single().DiagnosisUid);
             }
         }
+
+        // The orders panel lists the visit's orders newest first (sorted by "BusinessObject.OrderInfo.OrderDate"), so
+        // its default technician is the newest order's.
+        [Fact]
+        public void OrdersPanelTakesItsTechnicianFromTheNewestOrder()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var oc = new ObjectContext();
+                Provider provider = new ProviderFactory(oc).CreateObject();
+                Visit visit = new VisitFactory(oc).CreateObject();
+                visit.ProviderUid = provider.ProviderUid;
+                visit.VisitDate = new DateTime(2026, 6, 1);
+                ListProcedure lipids = new ListProcedureFactory(oc).CreateObject();
+                lipids.Code = "80061";
+                lipids.GenerateObservationOrder = true;
+                foreach (var (date, technician) in new[] { ("2026-05-01", "Ann"), ("2026-06-01", "Bob") })
+                {
+                    VisitProcedure order = new VisitProcedureFactory(oc).CreateObject();
+                    order.VisitUid = visit.VisitUid;
+                    order.ProcedureUid = lipids.ProcedureUid;
+                    order.SetProperty(nameof(VisitProcedure.OrderInfo), "<VisitProcedureOrderInfo><OrderDate>" + date + "T00:00:00</OrderDate><Technician>" + technician + "</Technician></VisitProcedureOrderInfo>");
+                }
+                oc.SaveChanges();
+
+                var panel = scope.GetService<IFndVisitCheckoutService>().GetCheckoutOrdersPanel(new ObjectContext(), new CurrentUserDto { UserUid = Guid.NewGuid() }, visit.VisitUid).Result;
+
+                Assert.Equal(2, panel.orders.Count);
+                Assert.Equal("Bob", panel.LabTechnician);
+            }
+        }
     }
 }

@@ -90,7 +90,7 @@ namespace Neo.Core
             return true;
         }
 
-        const string Alias = "BusinessObject";
+        internal const string Alias = "BusinessObject";
 
         public void AddSpan(string span)
         {

@@ -49,6 +49,11 @@ namespace Neo.Core
 
         internal static object PathValue(object obj, string path)
         {
+            // "BusinessObject.Column" names the object's own column, as in a qualifier (FetchSpecification.Matches).
+            var own = obj as IEntityObject;
+            if (own != null && path.StartsWith(FetchSpecification.Alias + ".", StringComparison.OrdinalIgnoreCase)
+                && !own.EntityMap.HasColumn(FetchSpecification.Alias) && own.EntityMap.GetRelationInfo(FetchSpecification.Alias) == null)
+                path = path.Substring(FetchSpecification.Alias.Length + 1);
             foreach (var part in path.Split('.'))
             {
                 if (obj == null)
