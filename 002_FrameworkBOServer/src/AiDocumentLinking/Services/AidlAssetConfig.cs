@@ -10,7 +10,9 @@ namespace FrameworkBO.Server.AiDocumentLinking.Services
     /// </summary>
     public class AidlAssetConfig : IAidlAssetConfig
     {
-        public const string AssetName = "AiDocumentLinking";
+        /// <summary>The asset's name in the licence, in the form of the other assets the code names there (TEXTING,
+        /// EMAILNOTIFICATION, EPA): the feature's words in capitals, run together.</summary>
+        public const string AssetName = "AIDOCUMENTLINKING";
 
         private readonly ICustomerLicenseAssetService _customerLicenseAssetService;
 
