@@ -8,9 +8,9 @@ using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
+using FrameworkBO.Tests.Host;
 using FrameworkBO.Server.FindControl;
 using Neo.Core;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -33,18 +33,7 @@ namespace FrameworkBO.Tests.Part5
             {
                 scope.Initialize(server.RuntimeContext.DBConnection);
                 var context = new ObjectContext();
-                var behavior = new ListFindControlBehaviorFactory(context).CreateObject();
-                behavior.Id = "MacroGroups";
-                behavior.Name = "Macro Groups";
-                behavior.BusinessObject = behavior.EditBusinessObject = nameof(ListMacroGroup);
-                behavior.AllowedTokenType = (int)TokenType.User;
-                behavior.ServiceAQN = typeof(FcMacroGroupService).AssemblyQualifiedName;
-                behavior.ColumnsConfig = JsonConvert.SerializeObject(new FindControlColumnsConfigDto
-                {
-                    PrimaryKey = nameof(ListMacroGroup.MacroGroupUid),
-                    PrimaryDisplayName = nameof(ListMacroGroup.Name),
-                    Columns = new[] { new FindControlColumnConfigItemDto { ColumnName = nameof(ListMacroGroup.Name) } }
-                });
+                FindControlBehaviorRows.Add<FcMacroGroupService>(context, "MacroGroups", "Macro Groups", nameof(ListMacroGroup), nameof(ListMacroGroup.MacroGroupUid), nameof(ListMacroGroup.Name));
                 var userGroup = new ListUserGroupFactory(context).CreateObject(Guid.NewGuid());
                 context.SaveChanges();
 

@@ -26,15 +26,17 @@ namespace FrameworkBO.Tests.Part6
     public class RxCancelPrescribersJobTests
     {
         [Fact]
-        public void OnlyAPrescriberWithAUserRowAndACancelEnabledDirectoryEntryIsOffered()
+        public void EachPrescriberWithAUserRowAndACancelEnabledDirectoryEntryIsOffered()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
             using (var scope = new AppServerCompositionRoot())
             {
                 var context = new ObjectContext();
-                var withUser = NewPrescriber(context, "Adams");
-                var userRow = new UserPRMFactory(context).CreateObject();
-                userRow.PersonUid = withUser.PersonUid;
+                // Two prescribers with user rows: each is offered (the directory fetch asks for either provider).
+                var withUser = NewPrescriber(context, "Clark");
+                new UserPRMFactory(context).CreateObject().PersonUid = withUser.PersonUid;
+                var secondWithUser = NewPrescriber(context, "Adams");
+                new UserPRMFactory(context).CreateObject().PersonUid = secondWithUser.PersonUid;
                 var withoutUser = NewPrescriber(context, "Baker");
                 context.SaveChanges();
 
@@ -42,14 +44,14 @@ namespace FrameworkBO.Tests.Part6
                 Guid nurse = Guid.NewGuid();
                 ((AppServerCurrentUserContext)scope.GetService<ICurrentUserContext>()).CurrentUser = new CurrentUser { UserId = nurse };
                 // The nurse's access control as the security service keeps it (its load procedure is SQL Server's).
-                scope.GetService<IDralanoCache>().Add("accessControl:" + nurse, new[] { withUser, withoutUser }.Select(p => new SecurityAccessControlDto
+                scope.GetService<IDralanoCache>().Add("accessControl:" + nurse, new[] { withUser, secondWithUser, withoutUser }.Select(p => new SecurityAccessControlDto
                 {
                     Id = Guid.NewGuid(), ParentId = p.PersonUid, Permission = Permission.DelegatePrescriptionCreate, SecurityMaskNumber = 1
                 }).ToList());
 
                 List<Provider> offered = scope.GetService<IRxDiscontinueCancelService>().GetAuthorizedPrescribersThatHaveCancelCapabilities(new ObjectContext());
 
-                Assert.Equal(withUser.PersonUid, Assert.Single(offered).PersonUid);
+                Assert.Equal(new[] { secondWithUser.PersonUid, withUser.PersonUid }, offered.Select(p => p.PersonUid));
             }
         }
 

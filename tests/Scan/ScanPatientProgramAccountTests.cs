@@ -8,9 +8,9 @@ using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
+using FrameworkBO.Tests.Host;
 using FrameworkBO.Server.FindControl;
 using Neo.Core;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -32,18 +32,7 @@ namespace FrameworkBO.Tests.Scan
             {
                 scope.Initialize(server.RuntimeContext.DBConnection);
                 var context = new ObjectContext();
-                var behavior = new ListFindControlBehaviorFactory(context).CreateObject();
-                behavior.Id = "ScanPatientPrograms";
-                behavior.Name = "Patient Programs";
-                behavior.BusinessObject = behavior.EditBusinessObject = nameof(ListPatientProgram);
-                behavior.AllowedTokenType = (int)TokenType.User;
-                behavior.ServiceAQN = typeof(FcPatientProgramService).AssemblyQualifiedName;
-                behavior.ColumnsConfig = JsonConvert.SerializeObject(new FindControlColumnsConfigDto
-                {
-                    PrimaryKey = nameof(ListPatientProgram.PatientProgramUid),
-                    PrimaryDisplayName = nameof(ListPatientProgram.Name),
-                    Columns = new[] { new FindControlColumnConfigItemDto { ColumnName = nameof(ListPatientProgram.Name) } }
-                });
+                FindControlBehaviorRows.Add<FcPatientProgramService>(context, "ScanPatientPrograms", "Patient Programs", nameof(ListPatientProgram), nameof(ListPatientProgram.PatientProgramUid), nameof(ListPatientProgram.Name));
                 var program = new ListPatientProgramFactory(context).CreateObject(Guid.NewGuid());
                 program.Name = "Cardiac rehab";
                 Guid[] persons = Enumerable.Range(0, 3).Select(i => new PersonFactory(context).CreateObject(Guid.NewGuid()).PersonUid).ToArray();

@@ -181,11 +181,11 @@ namespace FrameworkBO.Server.FND
             }
 
             // Keeps visits whose type is null or differs from each listed excluded type, as built
-            // by the nested And/Or groups.
-            qualifier.BeginGroupCondition(Neo.Core.Qualifiers.DynamicQualifier.ConjunctorType.And);
+            // by the nested Or/And groups.
+            qualifier.BeginGroupCondition(Neo.Core.Qualifiers.DynamicQualifier.ConjunctorType.Or);
             {
                 qualifier.AppendCondition("VisitTypeUid", null);
-                qualifier.BeginGroupCondition(Neo.Core.Qualifiers.DynamicQualifier.ConjunctorType.Or);
+                qualifier.BeginGroupCondition(Neo.Core.Qualifiers.DynamicQualifier.ConjunctorType.And);
                 qualifier.AppendCondition("VisitTypeUid", Neo.Core.Qualifiers.DynamicQualifier.ComparisonType.NotEqual,
                     cyviRix.Prm.BusinessObject.SystemGuid.VisitType_StrikeOut);
                 qualifier.AppendCondition("VisitTypeUid", Neo.Core.Qualifiers.DynamicQualifier.ComparisonType.NotEqual,
@@ -201,11 +201,11 @@ namespace FrameworkBO.Server.FND
             {
                 qualifier.AppendCondition("ClinicalNoteTypeUid", clinicalNoteTypeUid);
             }
-            // Without a specific note type, visits of the listed note types are left out by the OR
+            // Without a specific note type, visits of the listed note types are left out by the AND
             // group of not-equal conditions.
             if (clinicalNoteTypeUid == Guid.Empty)
             {
-                qualifier.BeginGroupCondition(Neo.Core.Qualifiers.DynamicQualifier.ConjunctorType.Or);
+                qualifier.BeginGroupCondition(Neo.Core.Qualifiers.DynamicQualifier.ConjunctorType.And);
                 qualifier.AppendCondition("ClinicalNoteTypeUid", Neo.Core.Qualifiers.DynamicQualifier.ComparisonType.NotEqual,
                     cyviRix.Prm.BusinessObject.SystemGuid.ClinicalNoteType_Order);
                 qualifier.AppendCondition("ClinicalNoteTypeUid", Neo.Core.Qualifiers.DynamicQualifier.ComparisonType.NotEqual,

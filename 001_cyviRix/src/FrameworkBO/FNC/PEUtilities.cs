@@ -45,7 +45,7 @@ namespace FrameworkBO.FNC
                 {
                     // Matches rows for this age group or rows with an empty age group, so generic
                     // defaults are included with specific ones.
-                    dynamicQualifier.BeginGroupCondition(DynamicQualifier.ConjunctorType.And);
+                    dynamicQualifier.BeginGroupCondition(DynamicQualifier.ConjunctorType.Or);
                     dynamicQualifier.AppendCondition("AgeGroupUid", ageGroupUid);
                     dynamicQualifier.AppendCondition("AgeGroupUid", Guid.Empty);
                     dynamicQualifier.EndGroupCondition();
@@ -54,7 +54,7 @@ namespace FrameworkBO.FNC
                 if (genderUid != Guid.Empty)
                 {
                     // Same rule for gender: matching gender or an empty gender.
-                    dynamicQualifier.BeginGroupCondition(DynamicQualifier.ConjunctorType.And);
+                    dynamicQualifier.BeginGroupCondition(DynamicQualifier.ConjunctorType.Or);
                     dynamicQualifier.AppendCondition("GenderUid", genderUid);
                     dynamicQualifier.AppendCondition("GenderUid", Guid.Empty);
                     dynamicQualifier.EndGroupCondition();

@@ -763,7 +763,7 @@ namespace FrameworkBO.Util
                 }
                 // The grouped ProviderLicense conditions also match providers holding both PM and
                 // EMR.
-                qualifier.BeginGroupCondition(DynamicQualifier.ConjunctorType.AND);
+                qualifier.BeginGroupCondition(DynamicQualifier.ConjunctorType.OR);
                 qualifier.AppendCondition("ProviderLicense", (int)providerLicense);
                 qualifier.AppendCondition("ProviderLicense", ProviderBase.ProviderLicenses.PMEMR);
                 qualifier.EndGroupCondition();

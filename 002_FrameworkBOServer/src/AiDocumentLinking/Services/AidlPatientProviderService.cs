@@ -54,9 +54,9 @@ namespace FrameworkBO.Server.AiDocumentLinking.Services
             // The nested groups combine as "VisitTypeUid is null OR (not strike-out AND not
             // private AND not lab AND not refill)". This grouping depends on how the query builder
             // joins grouped conditions.
-            dq.BeginGroupCondition(Neo.Core.Qualifiers.DynamicQualifier.ConjunctorType.And);
-            dq.AppendCondition("VisitTypeUid", null);
             dq.BeginGroupCondition(Neo.Core.Qualifiers.DynamicQualifier.ConjunctorType.Or);
+            dq.AppendCondition("VisitTypeUid", null);
+            dq.BeginGroupCondition(Neo.Core.Qualifiers.DynamicQualifier.ConjunctorType.And);
             dq.AppendCondition("VisitTypeUid", Neo.Core.Qualifiers.DynamicQualifier.ComparisonType.NotEquals, SystemGuid.VisitType_StrikeOut);
             dq.AppendCondition("VisitTypeUid", Neo.Core.Qualifiers.DynamicQualifier.ComparisonType.NotEquals, SystemGuid.VisitType_Private);
             dq.AppendCondition("VisitTypeUid", Neo.Core.Qualifiers.DynamicQualifier.ComparisonType.NotEquals, SystemGuid.VisitType_Lab);

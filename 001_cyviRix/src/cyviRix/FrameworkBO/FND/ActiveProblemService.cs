@@ -185,10 +185,10 @@ namespace cyviRix.FrameworkBO.FND
                 qual.AppendCondition("RenderingProviderUid", renderingProviderUid);
             }
 
-            qual.BeginGroupCondition(DynamicQualifier.ConjunctorType.And);
+            qual.BeginGroupCondition(DynamicQualifier.ConjunctorType.Or);
             //If VisitTypeUid is null or not strikeout or private or lab or refill
             qual.AppendCondition("VisitTypeUid", null);
-            qual.BeginGroupCondition(DynamicQualifier.ConjunctorType.Or);
+            qual.BeginGroupCondition(DynamicQualifier.ConjunctorType.And);
             qual.AppendCondition("VisitTypeUid", DynamicQualifier.ComparisonType.NotEquals, SystemGuid.VisitType_StrikeOut);
             qual.AppendCondition("VisitTypeUid", DynamicQualifier.ComparisonType.NotEquals, SystemGuid.VisitType_Private);
             qual.AppendCondition("VisitTypeUid", DynamicQualifier.ComparisonType.NotEquals, SystemGuid.VisitType_Lab);
@@ -203,7 +203,7 @@ namespace cyviRix.FrameworkBO.FND
 
             if (clinicalNoteTypeUid == Guid.Empty)
             {
-                qual.BeginGroupCondition(DynamicQualifier.ConjunctorType.Or);
+                qual.BeginGroupCondition(DynamicQualifier.ConjunctorType.And);
                 qual.AppendCondition("ClinicalNoteTypeUid", DynamicQualifier.ComparisonType.NotEquals, SystemGuid.ClinicalNoteType_Order);
                 qual.AppendCondition("ClinicalNoteTypeUid", DynamicQualifier.ComparisonType.NotEquals, SystemGuid.ClinicalNoteType_General);
                 qual.AppendCondition("ClinicalNoteTypeUid", DynamicQualifier.ComparisonType.NotEquals, SystemGuid.ClinicalNoteType_GeneralCC);

@@ -258,11 +258,11 @@ namespace cyviRix.FrameworkBO.Rx
         {
             List<Provider> cancelCapablePrescriberList = new List<Provider>();
 
-            // The provider conditions go into one group joined by And to the IsCancelRxEnabled
+            // The provider conditions go into one Or group, joined by And to the IsCancelRxEnabled
             // condition, restricting the fetch to directory rows of the given providers.
             var providerQual = new DynamicQualifier();
             providerQual.AppendCondition("BusinessObject.IsCancelRxEnabled", true);
-            providerQual.BeginGroupCondition(DynamicQualifier.ConjunctorType.And);
+            providerQual.BeginGroupCondition(DynamicQualifier.ConjunctorType.Or);
             foreach (Provider p in providers)
             {
                 providerQual.AppendCondition("ProviderUid", p.PersonUid);
