@@ -22,10 +22,7 @@ namespace FrameworkBO.Tests.Part10
     [Collection("Start")]
     public class ClearinghouseRunTests
     {
-        // Skipped: under Mono, once anything in the test process has used System.Web (HttpUtility, as the SMS reply and
-        // CommonWell tests do), WCF reads no client endpoints from the test config, so the portal client can't be built;
-        // it passes alone and before those tests.
-        [Fact(Skip = "Mono: after System.Web is used in the process, WCF finds no client endpoints in the test config")]
+        [Fact]
         public void ClearinghouseRunParsesAcknowledgementsAndAppliesClaimResponses()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
