@@ -20,12 +20,12 @@ namespace Neo.Framework
         public IEntityMap EntityMap { get { return ObjectContext.EntityMapFactory.GetMap(ObjectType); } }
 
         public IEntityObject FindObject(object primaryKey) { return Context.GetObject(ObjectType, primaryKey); }
-        public IEntityObjectList Find(IFetchSpecification fetchSpec) { return Context.GetObjects(fetchSpec); }
+        public IEntityObjectList Find(IFetchSpecification fetchSpec) { return Context.GetObjects(OfThisEntity(fetchSpec)); }
         public IEntityObjectList Find(Qualifier qualifier) { return Find(new FetchSpecification(EntityMap, qualifier)); }
         public IEntityObjectList Find(string qualifierFormat, params object[] parameters) { return Find(Qualifier.Format(qualifierFormat, parameters)); }
         public IEntityObjectList FindAllObjects() { return Find(new FetchSpecification(EntityMap)); }
         public IEntityObject FindFirst(string qualifierFormat, params object[] parameters) { return FindFirst(Qualifier.Format(qualifierFormat, parameters)); }
-        public IEntityObject FindFirst(IFetchSpecification fetchSpec) { return Context.GetObject(fetchSpec); }
+        public IEntityObject FindFirst(IFetchSpecification fetchSpec) { return Context.GetObject(OfThisEntity(fetchSpec)); }
         public IEntityObject FindFirst(Qualifier qualifier) { return (IEntityObject)Find(new FetchSpecification(EntityMap, qualifier) { FetchLimit = 1 }).Cast<object>().FirstOrDefault(); }
 
         /// <summary>The one object that matches, null when none does; more than one is an error.</summary>
@@ -35,6 +35,15 @@ namespace Neo.Framework
             if (found.Count > 1)
                 throw new NeoException("FindUnique found " + found.Count + " " + EntityMap.TableName + " objects for " + qualifierFormat);
             return (IEntityObject)found.Cast<object>().FirstOrDefault();
+        }
+
+        /// <summary>A fetch specification made without an entity (new FetchSpecification()) fetches this factory's.</summary>
+        private IFetchSpecification OfThisEntity(IFetchSpecification fetchSpec)
+        {
+            var spec = fetchSpec as FetchSpecification;
+            if (spec != null && spec.EntityMap == null)
+                spec.EntityMap = EntityMap;
+            return fetchSpec;
         }
 
         public IEntityObject CreateObject() { return Context.CreateObject(ObjectType); }

@@ -17,8 +17,7 @@ namespace FrameworkBO.Util.Cat1Config
             if (rule != null)
             {
                 configuration.Cat1CompleteChartFieldMapping = rule.Cat1_CompleteChartFieldMapping;
-                // The style sheet column is read by name: the entity declares it once its map has it.
-                configuration.Cat1Xsl = rule.EntityMap.HasColumn("Cat1_Xsl") ? rule.GetPropertyPath("Cat1_Xsl") as string : null;
+                configuration.Cat1Xsl = rule.Cat1_Xsl;
             }
             return configuration;
         }
