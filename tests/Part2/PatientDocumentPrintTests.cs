@@ -47,5 +47,40 @@ namespace FrameworkBO.Tests.Part2
                 Assert.Equal(content.Content, kept.FromXmlString<PatientDocumentBatchGeneratedDocument>().DocumentAsBase64());
             }
         }
+
+        // Attaching made C-CDAs (the batch page's action): each selected detail's C-CDA becomes a generated-document
+        // attachment in a group of the patient's, the detail records it, and attaching again makes no second one.
+        [Fact]
+        public void MadeClinicalDocumentIsAttachedToThePatientOnce()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                const string ccda = "<ClinicalDocument xmlns=\"urn:hl7-org:v3\"><title>Summary of care</title></ClinicalDocument>";
+                Guid patient = Guid.NewGuid();
+                BatchProcessDetail detail = new BatchProcessDetailFactory(context).CreateObject();
+                detail.IntermediateXml = ccda;
+                detail.DetailXml = new PatientDocumentBatchGeneratedDocument { PatientUid = patient, PatientName = "Lovelace, Ada", DocumentName = "CCDA", FullFileName = "Lovelace, Ada_CCDA.xml", IsClinicalDocument = true }.ToXElement().ToString();
+                context.SaveChanges();
+                var actions = new PatientDocumentActions();
+
+                for (int run = 0; run < 2; run++)
+                {
+                    var work = new ObjectContext();
+                    Assert.True(actions.CreateAttachments(work, new[] { detail.BatchProcessDetailUid }).IsSuccess);
+                    work.SaveChanges();
+                }
+
+                var after = new ObjectContext();
+                var made = new BatchProcessDetailFactory(after).FindObject(detail.BatchProcessDetailUid).DetailXml.FromXmlString<PatientDocumentBatchGeneratedDocument>();
+                Assert.Equal(DocumentStatuss.AttachmentCreated.ToString(), made.DocumentStatus);
+                Attachment attachment = Assert.Single(new AttachmentFactory(after).Find("AttachmentTypeUid = {0}", SystemGuid.AttachmentTypeGeneratedDocument));
+                Assert.Equal(made.AttachmentUid, attachment.AttachmentUid);
+                Assert.Equal(ccda, Encoding.ASCII.GetString(attachment.RawAttachment.AttachmentContent));
+                Assert.Equal(".xml", attachment.FileExtension);
+                Assert.Equal(patient, new RelAttachmentGroupFactory(after).FindFirst("AttachmentGroupUid = {0}", attachment.AttachmentGroupUid).PersonUid);
+                Assert.Equal("CCDA", made.AttachmentGroup);
+            }
+        }
     }
 }
