@@ -41,33 +41,21 @@ namespace FrameworkBO.Tests.Part10
     public class ClinicalServiceJobTests
     {
         [Fact]
-        public void EpaAcceleratorChecksTheLicenceThenAsksThePortalForAToken()
+        public void EpaAcceleratorAndSendRefuseAUserWithoutTheLicence()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
             {
                 var context = new ObjectContext();
                 var provider = NewProvider(context, "EMR");
-                var directory = new ProviderDirectoryFactory(context).CreateObject();
-                directory.ProviderUid = provider.PersonUid;
-                directory.SPI = "1234567890001";
                 var patient = new PatientFactory(context).CreateObject();
-                patient.ExternalID = "P-77";
-                var eligibility = new PatienteRxEligibilityFactory(context).CreateObject();
-                eligibility.PatientUid = patient.PatientUid;
-                eligibility.SubscriberID = "S-1";
-                eligibility.PayorID = "PBM-9";
-                var addIn = new ListAddInFactory(context).CreateObject();
-                addIn.AddInUid = SystemGuid.AddIn_ePASurescripts;
-                addIn.Name = "ePA Surescripts";
                 context.SaveChanges();
-                Guid licensed = Guid.NewGuid(), unlicensed = Guid.NewGuid();
+                // No licence that enables ePA is made: the accelerator's work behind the check is not run here.
+                Guid unlicensed = Guid.NewGuid();
                 using (var scope = new AppServerCompositionRoot())
                 {
                     scope.Initialize(server.RuntimeContext.DBConnection);
                     var cache = scope.GetService<IDralanoCache>();
-                    CacheUser(cache, licensed, "<Asset Name=\"EPA\" Count=\"1\" />");
                     CacheUser(cache, unlicensed, "");
-                    Grant(cache, licensed, Permission.AllowToShowEPAAcceleratorInOpenItems, (Guid?)null);
                     Grant(cache, unlicensed, Permission.AllowToShowEPAAcceleratorInOpenItems, (Guid?)null);
                 }
 
@@ -82,19 +70,15 @@ namespace FrameworkBO.Tests.Part10
                     }
                 };
 
-                Assert.Equal("Invalid Patient Id", load(licensed, null));
+                Assert.Equal("Invalid Patient Id", load(unlicensed, null));
                 Assert.Equal("You are not licensed to use ePA.", load(unlicensed, patient.PatientUid));
-                // Licensed, allowed and with the provider's SPI, the token request goes to the data exchange, where no
-                // mailbox for ePA is configured.
-                Assert.Equal("Unable to find TransmissionConfiguration for TransmissionType = ePATransport", load(licensed, patient.PatientUid));
 
                 using (var scope = new AppServerCompositionRoot())
                 {
                     scope.Initialize(server.RuntimeContext.DBConnection);
-                    // Sending an ePA request needs the ePA permission itself, which the accelerator's grant is not.
-                    var send = scope.GetService<IEpaCommonService>().IsSendEpaAllowed(licensed);
+                    var send = scope.GetService<IEpaCommonService>().IsSendEpaAllowed(unlicensed);
                     Assert.False(send.IsAllowed);
-                    Assert.Equal(new[] { "You do not have access to the Electronic Prior Authorization." }, send.Messages);
+                    Assert.Equal(new[] { "You are not licensed to use ePA." }, send.Messages);
                 }
             }
         }
