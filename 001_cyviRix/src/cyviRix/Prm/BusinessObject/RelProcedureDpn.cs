@@ -8,6 +8,8 @@ namespace cyviRix.Prm.BusinessObject
     {
         public ListDpnGroup DpnGroup { get { return GetRelatedObject<ListDpnGroup>("DpnGroupUid"); } set { SetRelatedObject("DpnGroupUid", value); } }
         public Guid DpnGroupUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
+        public bool ForResultingProcedures { get { return GetValue<bool>(); } set { SetValue(value); } }
+        public Guid ProcedureUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
     }
 
     public class RelProcedureDpnFactory : ObjectFactory<RelProcedureDpn>
