@@ -26,7 +26,7 @@ namespace FrameworkBO.Tests.Part10
                 var context = new ObjectContext();
                 var licence = new ListProductParameterFactory(context).CreateObject();
                 licence.ParameterName = "RegistrationCustomerLicense";
-                licence.XMLValue = "<License><Asset Name=\"TinyMce\" Count=\"2\"/></License>";
+                licence.XMLValue = "<License></License>";
                 context.SaveChanges();
 
                 scope.GetService<IAidlDocumentLinkingJobRunner>().Run();

@@ -43,6 +43,8 @@ namespace cyviRix.FrameworkBO.FND
                 .ForMember(x => x.OccurrenceCount, o => o.Ignore())
                 .ForMember(x => x.RelatedVisitPresent, o => o.Ignore())
                 .ForMember(x => x.SnomedConceptID, o => o.MapFrom(s => GetSnomedConceptID(s)));
+            CreateMap<ListProblemStatus, ProblemStatusItemDto>()
+                .ForMember(x => x.ProblemStatusId, o => o.MapFrom(s => s.ProblemStatusUid));
         }
         static DateTime? FixDate(DateTime? dt)
         {
