@@ -160,14 +160,8 @@ namespace Stubs.SqlServer
             {
                 var table = Table(fetchSpec.EntityMap);
                 // A join's table and its row readers are resolved once per fetch, not again for every row.
-                var joins = new Dictionary<string, List<Func<string, object>>>();
-                Func<string, IEnumerable<Func<string, object>>> joinRows = join =>
-                {
-                    List<Func<string, object>> found;
-                    if (!joins.TryGetValue(join, out found))
-                        joins[join] = found = Table(ObjectContext.EntityMapFactory.GetMap(join)).Rows.Cast<DataRow>().Select(r => (Func<string, object>)(path => PathValue(r, path))).ToList();
-                    return found;
-                };
+                var joinRows = FetchSpecification.JoinRowsOnce(join => Table(ObjectContext.EntityMapFactory.GetMap(join)).Rows.Cast<DataRow>()
+                    .Select(r => (Func<string, object>)(path => PathValue(r, path))));
                 return table.Rows.Cast<DataRow>().Where(row => FetchSpecification.Matches(fetchSpec, path => PathValue(row, path), joinRows)).Select(Copy).ToList();
             }
         }

@@ -54,13 +54,11 @@ namespace Neo.Core
         /// </summary>
         public static bool Matches(IFetchSpecification fetchSpec, Func<string, object> valueOfPath, Func<string, IEnumerable<Func<string, object>>> joinRows)
         {
-            // "BusinessObject.Column" names the fetched row's own column (the fetched table's alias), unless the row has a
-            // column or relation of that name.
             var map = fetchSpec.EntityMap;
-            if (map != null && !map.HasColumn(Alias) && map.GetRelationInfo(Alias) == null)
+            if (map != null)
             {
                 var read = valueOfPath;
-                valueOfPath = path => read(path.StartsWith(Alias + ".", StringComparison.OrdinalIgnoreCase) ? path.Substring(Alias.Length + 1) : path);
+                valueOfPath = path => read(WithoutAlias(map, path));
             }
             if (fetchSpec.Qualifier != null && !fetchSpec.Qualifier.Evaluate(valueOfPath))
                 return false;
@@ -90,7 +88,30 @@ namespace Neo.Core
             return true;
         }
 
-        internal const string Alias = "BusinessObject";
+        const string Alias = "BusinessObject";
+
+        /// <summary>
+        /// "BusinessObject.Column" names the row's own column (the fetched table's alias), unless the row has a column or
+        /// relation of that name: the path without the alias.
+        /// </summary>
+        internal static string WithoutAlias(IEntityMap map, string path)
+        {
+            return path.StartsWith(Alias + ".", StringComparison.OrdinalIgnoreCase) && !map.HasColumn(Alias) && map.GetRelationInfo(Alias) == null
+                ? path.Substring(Alias.Length + 1) : path;
+        }
+
+        /// <summary>A join's rows for one fetch: <paramref name="rowsOf"/> (a table's row readers) is asked once per table.</summary>
+        public static Func<string, IEnumerable<Func<string, object>>> JoinRowsOnce(Func<string, IEnumerable<Func<string, object>>> rowsOf)
+        {
+            var rows = new Dictionary<string, List<Func<string, object>>>();
+            return table =>
+            {
+                List<Func<string, object>> found;
+                if (!rows.TryGetValue(table, out found))
+                    rows[table] = found = rowsOf(table).ToList();
+                return found;
+            };
+        }
 
         public void AddSpan(string span)
         {

@@ -80,8 +80,11 @@ namespace Neo.Core
             if ((rules & GetObjectsRules.LocalOnly) == 0 && !IsLoaded(map.ObjectType))
             {
                 if (replace)
-                    foreach (var entity in AllLocal(map).Where(e => e.Row.RowState == DataRowState.Modified || e.Row.RowState == DataRowState.Deleted).Where(e => Matches(fetchSpec, e, true, JoinRows())).ToList())
+                {
+                    var joinRows = JoinRows();
+                    foreach (var entity in AllLocal(map).Where(e => e.Row.RowState == DataRowState.Modified || e.Row.RowState == DataRowState.Deleted).Where(e => Matches(fetchSpec, e, true, joinRows)).ToList())
                         entity.Row.RejectChanges();
+                }
                 if (parent != null)
                     foreach (IEntityObject entity in parent.GetObjects(fetchSpec, replace, rules, timeout))
                         ImportRow(entity.Row);
@@ -139,15 +142,8 @@ namespace Neo.Core
         /// <summary>The rows of a join's table as this context has them (fetched once per table on first use).</summary>
         Func<string, IEnumerable<Func<string, object>>> JoinRows()
         {
-            var rows = new Dictionary<string, List<Func<string, object>>>();
-            return table =>
-            {
-                List<Func<string, object>> found;
-                if (!rows.TryGetValue(table, out found))
-                    rows[table] = found = GetObjects(new FetchSpecification(EntityMapFactory.GetMap(table))).Cast<IEntityObject>()
-                        .Select(e => (Func<string, object>)(path => PathValue(e, path))).ToList();
-                return found;
-            };
+            return FetchSpecification.JoinRowsOnce(table => GetObjects(new FetchSpecification(EntityMapFactory.GetMap(table))).Cast<IEntityObject>()
+                .Select(e => (Func<string, object>)(path => PathValue(e, path))));
         }
 
         /// <summary>The objects of <paramref name="type"/> whose <paramref name="fkColumn"/> equals <paramref name="key"/> (fetched once).</summary>

@@ -51,9 +51,8 @@ namespace Neo.Core
         {
             // "BusinessObject.Column" names the object's own column, as in a qualifier (FetchSpecification.Matches).
             var own = obj as IEntityObject;
-            if (own != null && path.StartsWith(FetchSpecification.Alias + ".", StringComparison.OrdinalIgnoreCase)
-                && !own.EntityMap.HasColumn(FetchSpecification.Alias) && own.EntityMap.GetRelationInfo(FetchSpecification.Alias) == null)
-                path = path.Substring(FetchSpecification.Alias.Length + 1);
+            if (own != null)
+                path = FetchSpecification.WithoutAlias(own.EntityMap, path);
             foreach (var part in path.Split('.'))
             {
                 if (obj == null)

@@ -1,3 +1,4 @@
+using System;
 using AppService.Frameworks.Validation;
 using FrameworkBO.Server.AiDocumentLinking.Models;
 using cyviRix.Prm.BusinessObject;
@@ -17,5 +18,6 @@ namespace FrameworkBO.Server.AiDocumentLinking.Interfaces
 		/// </summary>
 		CommandResult<Message> CreateAttachmentApprovalMessage(ObjectContext objectContext, AidlConfigDto configDto, AidlDocumentContext documentContext);
 		CommandResult<Message> CreateAttachmentApprovalMessage(ObjectContext objectContext, KnO2MessageContext messageContext);
+		Guid DetermineAttachmentTypeUid(ObjectContext objectContext, KnO2MessageContext messageContext);
 	}
 }

@@ -78,10 +78,9 @@ public class AidlKno2DocumentIdentificationService : IAidlKno2DocumentIdentifica
             return;
 
         UpdateMessageContextWithPatientInfo(messageContext, patient);
-        // The recipients mapped to the document's attachment type need that type before they are looked up (the
-        // category's attachment type, else the processed-document type, as the attachment gets it).
-        messageContext.DocumentContext.MatchedAttachmentTypeUid = new ListAttachmentTypeFactory(objectContext).FindFirst("Name = {0} AND Inactive = 0",
-            messageContext.DocumentContext.Summary?.Category)?.AttachmentTypeUid ?? SystemGuid.AttachmentTypeProcessedDocument;
+        // The recipients mapped to the document's attachment type need that type before they are looked up (the type
+        // the attachment gets).
+        messageContext.DocumentContext.MatchedAttachmentTypeUid = _aidlAttachmentApprovalService.DetermineAttachmentTypeUid(objectContext, messageContext);
         
         messageContext.Recipients = _aidlRecipientService.GetRecipients(
             objectContext,

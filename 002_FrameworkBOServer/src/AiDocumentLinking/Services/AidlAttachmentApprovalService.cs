@@ -220,7 +220,7 @@ namespace FrameworkBO.Server.AiDocumentLinking.Services
         /// an empty uid, falls back to AttachmentTypeProcessedDocument. The result is therefore
         /// never Guid.Empty unless that fallback constant itself is.
         /// </summary>
-        private Guid DetermineAttachmentTypeUid(
+        public Guid DetermineAttachmentTypeUid(
             ObjectContext objectContext,
             KnO2MessageContext messageContext)
         {
