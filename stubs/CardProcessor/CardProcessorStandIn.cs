@@ -3,8 +3,13 @@
 // It listens on 127.0.0.1 and does the processor's plain work on an in-memory store: sessions from Authenticate,
 // annual consents (seeded by the test with AddConsent; queried plain or with their remaining amounts), charges against them, transaction detail, void of open
 // transactions, credits against settled ones, and the single-letter filter queries the product sends
-// ("(A=merch)&&(B=status)&&(C>'MM/dd/yyyy')&&(D LIKE 'x%')"). Reply fields are written in ordinal order, as
-// WCF's DataContractSerializer reads them. Other operations get a SOAP fault.
+// ("(A=merch)&&(B=status)&&(C>'MM/dd/yyyy')&&(D LIKE 'x%')"); consents are modified (a "-1" or negative value keeps
+// the field), cancelled and summed up (stats from their transactions). Recurring consents (seeded with
+// AddRecurringConsent) carry a schedule of payments that can be queried, moved, re-priced and cancelled; the
+// processor's daily run (ProcessScheduledPayments, a test's own call) charges the lines that are due. A selective
+// settlement closes the listed open transactions of a merchant into a batch, which the batch log query reports.
+// Reply fields are written in ordinal order, as WCF's DataContractSerializer reads them. Other operations get a
+// SOAP fault.
 // It also serves the payment widget (the "EasyPay WebWidgetBaseUri" and "EasyPay WebWidgetEncryptionKey" settings
 // point at WidgetUrl and WidgetEncryptionKey): a GET of a widget link, whose fields are Triple-DES encrypted, stands
 // for the cardholder's visit and answers the widget's return value "status|id|amount|card mask|card type|message".
@@ -42,7 +47,46 @@ namespace Stubs.CardProcessor
         public DateTime CreatedOn { get; set; }
         public decimal LimitPerCharge { get; set; }
         public decimal LimitLifeTime { get; set; }
+        public int NumDays { get; set; }
         public bool IsEnabled { get; set; } = true;
+        public DateTime CardExpDate { get; set; }
+        public string Email { get; set; }
+        public string Zip { get; set; }
+        public DateTime ModifiedOn { get; set; }
+    }
+
+    /// <summary>A recurring-payment consent: NumPayments payments of PaymentAmt, one a Period (WEEKLY, BIWEEKLY, MONTHLY,
+    /// QUARTERLY or ANNUALLY) from StartDate, kept as its schedule.</summary>
+    public class CardRecurringConsent : CardConsent
+    {
+        public decimal PaymentAmt { get; set; }
+        public int NumPayments { get; set; }
+        public string Period { get; set; } = "MONTHLY";
+        public List<CardScheduledPayment> Schedule { get; } = new List<CardScheduledPayment>();
+    }
+
+    /// <summary>One payment of a recurring consent's schedule. RStatus: S scheduled, P paid, F failed, C cancelled.</summary>
+    public class CardScheduledPayment
+    {
+        public int ID { get; set; }
+        public int PaymentNum { get; set; }
+        public DateTime DueOn { get; set; }
+        public decimal PaymentAmt { get; set; }
+        public string RStatus { get; set; } = "S";
+        public int TxID { get; set; }
+        public int Tries { get; set; }
+    }
+
+    /// <summary>A settlement batch the processor closed.</summary>
+    public class CardBatchLog
+    {
+        public int ID { get; set; }
+        public int MerchID { get; set; }
+        public int BatchNum { get; set; }
+        public decimal Amount { get; set; }
+        public int Count { get; set; }
+        public DateTime OpenedOn { get; set; }
+        public DateTime CreatedOn { get; set; }
     }
 
     /// <summary>A card transaction the processor recorded. Status: 0 open, 1 settled, 2 failed, 3 void, 4 locked;
@@ -79,10 +123,14 @@ namespace Stubs.CardProcessor
         private Thread _thread;
         private int _nextConsentId = 1000;
         private int _nextTxId = 5000;
+        private int _nextSchedId = 9000;
+        private int _nextBatchId = 300;
         private readonly Queue<string[]> _widgetApprovals = new Queue<string[]>();
 
         public List<CardConsent> Consents { get; } = new List<CardConsent>();
         public List<CardTransaction> Transactions { get; } = new List<CardTransaction>();
+        public List<CardRecurringConsent> RecurringConsents { get; } = new List<CardRecurringConsent>();
+        public List<CardBatchLog> BatchLogs { get; } = new List<CardBatchLog>();
         /// <summary>Every operation the stand-in was asked for, in order.</summary>
         public List<string> Calls { get; } = new List<string>();
         /// <summary>The address to put in the "EasyPay AuthenticateApiCredentialsUri" setting.</summary>
@@ -120,11 +168,62 @@ namespace Stubs.CardProcessor
             }
         }
 
-        /// <summary>Settles the open transactions of a merchant, as the processor's batch close does.</summary>
-        public void Settle(int merchId, int batchLogId)
+        /// <summary>A recurring consent with its schedule: one payment a period from its start date.</summary>
+        public CardRecurringConsent AddRecurringConsent(CardRecurringConsent consent)
         {
             lock (_lock)
-                foreach (var tx in Transactions.Where(t => t.MerchID == merchId && t.Status == 0)) { tx.Status = 1; tx.BatchLogID = batchLogId; }
+            {
+                consent.ID = consent.ID != 0 ? consent.ID : ++_nextConsentId;
+                if (consent.CreatedOn == default(DateTime)) consent.CreatedOn = DateTime.Now;
+                for (int i = 0; i < consent.NumPayments; i++)
+                    consent.Schedule.Add(new CardScheduledPayment { ID = ++_nextSchedId, PaymentNum = i + 1, DueOn = Step(consent.StartDate, consent.Period, i), PaymentAmt = consent.PaymentAmt });
+                consent.EndDate = consent.Schedule.Count > 0 ? consent.Schedule.Last().DueOn : consent.StartDate;
+                RecurringConsents.Add(consent);
+                return consent;
+            }
+        }
+
+        /// <summary>The processor's daily run: charges every scheduled payment of an enabled consent due by that day.</summary>
+        public void ProcessScheduledPayments(DateTime through)
+        {
+            lock (_lock)
+                foreach (var c in RecurringConsents.Where(x => x.IsEnabled))
+                    foreach (var line in c.Schedule.Where(l => l.RStatus == "S" && l.DueOn.Date <= through.Date))
+                    {
+                        var tx = NewTx(c.MerchID, c.ID, line.PaymentAmt, 0, null);
+                        tx.FirstName = c.AcctHolderFirstName; tx.LastName = c.AcctHolderLastName; tx.AcctMask = c.AcctMask; tx.CardType = c.CardType; tx.RPGUID = c.RPGUID; tx.RefID = c.CustomerRefID;
+                        line.TxID = tx.ID; line.RStatus = "P"; line.Tries++;
+                    }
+        }
+
+        private static DateTime Step(DateTime start, string period, int n)
+        {
+            switch ((period ?? string.Empty).ToUpperInvariant())
+            {
+                case "WEEKLY": return start.AddDays(7 * n);
+                case "BIWEEKLY": return start.AddDays(14 * n);
+                case "QUARTERLY": return start.AddMonths(3 * n);
+                case "ANNUALLY": return start.AddYears(n);
+                default: return start.AddMonths(n);
+            }
+        }
+
+        /// <summary>Settles the open transactions of a merchant, as the processor's batch close does.</summary>
+        public CardBatchLog Settle(int merchId)
+        {
+            lock (_lock) return CloseBatch(Transactions.Where(t => t.MerchID == merchId && t.Status == 0).ToList(), merchId);
+        }
+
+        private CardBatchLog CloseBatch(List<CardTransaction> open, int merchId)
+        {
+            var batch = new CardBatchLog
+            {
+                ID = ++_nextBatchId, MerchID = merchId, BatchNum = BatchLogs.Count(b => b.MerchID == merchId) + 1, Count = open.Count,
+                Amount = open.Sum(t => t.Type == 2 ? -t.Amount : t.Amount), OpenedOn = open.Min(t => t.CreatedOn), CreatedOn = DateTime.Now
+            };
+            foreach (var tx in open) { tx.Status = 1; tx.BatchLogID = batch.ID; }
+            BatchLogs.Add(batch);
+            return batch;
         }
 
         private void Serve()
@@ -174,7 +273,10 @@ namespace Stubs.CardProcessor
                     else
                     {
                         id = ++_nextConsentId;
-                        Consents.Add(new CardConsent { ID = id, MerchID = int.Parse(f["MerchID"]), RPGUID = f["RPGUID"], AcctMask = card[0], CardType = card[1], ServiceDescrip = f["Note"], StartDate = DateTime.Today, EndDate = DateTime.Today.AddYears(1), CreatedOn = DateTime.Now });
+                        var consent = f["Widget"] == "Recurring" ? new CardRecurringConsent() : new CardConsent();
+                        consent.ID = id; consent.MerchID = int.Parse(f["MerchID"]); consent.RPGUID = f["RPGUID"]; consent.AcctMask = card[0]; consent.CardType = card[1];
+                        consent.ServiceDescrip = f["Note"]; consent.StartDate = DateTime.Today; consent.EndDate = DateTime.Today.AddYears(1); consent.CreatedOn = DateTime.Now;
+                        if (consent is CardRecurringConsent) RecurringConsents.Add((CardRecurringConsent)consent); else Consents.Add(consent);
                     }
                     answer = "APPROVED|" + id + "|" + f["Amount"] + "|" + card[0] + "|" + card[1] + "|Approved";
                 }
@@ -202,7 +304,7 @@ namespace Stubs.CardProcessor
             lock (_lock)
             {
                 Calls.Add(op);
-                result = Dispatch(op, args);
+                result = Dispatch(op, args, body);
             }
             if (result == null) { Write(context, 500, Fault("The operation '" + op + "' is not offered by the stand-in.")); return; }
             var ns = XNamespace.Get("http://tempuri.org/");
@@ -213,7 +315,7 @@ namespace Stubs.CardProcessor
             Write(context, 200, envelope.ToString(SaveOptions.DisableFormatting));
         }
 
-        private Dictionary<string, object> Dispatch(string op, Dictionary<string, string> a)
+        private Dictionary<string, object> Dispatch(string op, Dictionary<string, string> a, XElement body)
         {
             if (op == "Authenticate")
             {
@@ -227,7 +329,9 @@ namespace Stubs.CardProcessor
                 auth["SessExpire"] = DateTime.Now.AddMinutes(20).ToString("o", CultureInfo.InvariantCulture);
                 return auth;
             }
-            var known = new[] { "ConsentAnnual_ProcPayment_Alt", "ConsentAnnual_ProcPayment", "Transaction_FullDetail", "Transaction_Void", "Transaction_ApplyCredit", "Transaction_Query", "ConsentAnnual_Query", "ConsentAnnual_Query_Apr", "ConsentAnnual_FullDetail" };
+            var known = new[] { "ConsentAnnual_ProcPayment_Alt", "ConsentAnnual_ProcPayment", "Transaction_FullDetail", "Transaction_Void", "Transaction_ApplyCredit", "Transaction_Query", "ConsentAnnual_Query", "ConsentAnnual_Query_Apr", "ConsentAnnual_FullDetail",
+                "ConsentAnnual_Stats", "ConsentAnnual_Modify", "ConsentAnnual_Cancel", "ConsentRecurring_Query", "ConsentRecurring_FullDetail", "ConsentRecurring_Modify",
+                "ConsentRecurring_Cancel", "RecurringSchedule_Query", "RecurringSchedule_Modify", "RecurringSchedule_Cancel", "Settlement_ExecuteBatch_Selective", "Batch_Log_Query" };
             if (!known.Contains(op)) return null;
             if (!_sessions.Contains(Arg(a, "SessKey") ?? string.Empty)) return Reply(false, 2, "Invalid session key");
             switch (op)
@@ -282,14 +386,140 @@ namespace Stubs.CardProcessor
                     var list = Consents.Where(c => Matches(filter, f => ConsentField(c, f))).Select(AprFields).ToList();
                     var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Consents"] = new ArrayOf("api_ConsentAnnual_APR", list); return r;
                 }
+                case "ConsentAnnual_Stats":
+                {
+                    var c = Consents.FirstOrDefault(x => x.ID == Int(a, "ConsentID"));
+                    if (c == null) return Reply(false, 4, "Consent not found");
+                    var charges = Transactions.Where(t => t.ConsentID == c.ID && t.Type == 0).OrderBy(t => t.CreatedOn).ToList();
+                    var live = charges.Where(t => t.Status != 3 && t.Status != 2).ToList();
+                    var settled = charges.Where(t => t.Status == 1).ToList();
+                    var open = charges.Where(t => t.Status == 0).ToList();
+                    var r = Reply(true, 0, null);
+                    r["Stats"] = new Dictionary<string, object>
+                    {
+                        { "FirstChargeAttempt", charges.Count > 0 ? charges[0].CreatedOn.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) : string.Empty },
+                        { "ID", c.ID }, { "IsEnabled", c.IsEnabled }, { "LastChargeAmount", charges.Count > 0 ? charges.Last().Amount : 0m },
+                        { "LastChargeAttempt", charges.Count > 0 ? charges.Last().CreatedOn.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) : string.Empty },
+                        { "LastSettledAmount", settled.Count > 0 ? settled.Last().Amount : 0m }, { "LimitLifeTime", c.LimitLifeTime },
+                        { "NumChargeAttempts", charges.Count.ToString(CultureInfo.InvariantCulture) }, { "NumFailed", charges.Count(t => t.Status == 2).ToString(CultureInfo.InvariantCulture) },
+                        { "NumFailedAttempts", charges.Count(t => t.Status == 2).ToString(CultureInfo.InvariantCulture) }, { "NumOpen", open.Count.ToString(CultureInfo.InvariantCulture) },
+                        { "NumSettled", settled.Count.ToString(CultureInfo.InvariantCulture) }, { "NumTx", charges.Count },
+                        { "RemainingInConsent", c.LimitLifeTime > 0 ? c.LimitLifeTime - live.Sum(t => t.Amount) : 0m },
+                        { "TotalDollarsOpen", open.Sum(t => t.Amount) }, { "TotalDollarsSettled", settled.Sum(t => t.Amount) },
+                    };
+                    return r;
+                }
+                case "ConsentAnnual_Modify":
+                case "ConsentRecurring_Modify":
+                {
+                    CardConsent c = op == "ConsentAnnual_Modify" ? Consents.FirstOrDefault(x => x.ID == Int(a, "ConsentID")) : RecurringConsents.FirstOrDefault(x => x.ID == Int(a, "ConsentID"));
+                    if (c == null) return Reply(false, 4, "Consent not found");
+                    if (!c.IsEnabled) return Reply(false, 6, "A cancelled consent cannot be modified");
+                    var m = Fields(body, "ConsentMods");
+                    int month = Int(m, "ExpMonth"), year = Int(m, "ExpYear");
+                    if (month > 12 || (month > 0) != (year > 0)) return Reply(false, 7, "Invalid card expiration");
+                    if (month > 0) c.CardExpDate = new DateTime(year < 100 ? 2000 + year : year, month, 1);
+                    string v;
+                    if ((v = Keep(m, "CustomerRefID")) != null) c.CustomerRefID = v;
+                    if ((v = Keep(m, "RPGUID")) != null) c.RPGUID = v;
+                    if ((v = Keep(m, "Email")) != null) c.Email = v;
+                    if ((v = Keep(m, "Zip")) != null) c.Zip = v;
+                    if ((v = Keep(m, "ServiceDescrip")) != null) c.ServiceDescrip = v;
+                    if (m.ContainsKey("NumDays") && Int(m, "NumDays") >= 0) c.NumDays = Int(m, "NumDays");
+                    if (m.ContainsKey("LimitLifeTime") && Dec(m, "LimitLifeTime") >= 0) c.LimitLifeTime = Dec(m, "LimitLifeTime");
+                    if (m.ContainsKey("LimitPerCharge") && Dec(m, "LimitPerCharge") >= 0) c.LimitPerCharge = Dec(m, "LimitPerCharge");
+                    c.ModifiedOn = DateTime.Now;
+                    return Reply(true, 0, "MODIFIED");
+                }
+                case "ConsentAnnual_Cancel":
+                case "ConsentRecurring_Cancel":
+                {
+                    var c = op == "ConsentAnnual_Cancel" ? Consents.FirstOrDefault(x => x.ID == Int(a, "ConsentID")) : RecurringConsents.FirstOrDefault(x => x.ID == Int(a, "ConsentID"));
+                    if (c == null) return Reply(false, 4, "Consent not found");
+                    bool ok = c.IsEnabled;
+                    c.IsEnabled = false;
+                    c.ModifiedOn = DateTime.Now;
+                    var recurring = c as CardRecurringConsent;
+                    if (recurring != null) foreach (var line in recurring.Schedule.Where(l => l.RStatus == "S")) line.RStatus = "C";
+                    var r = Reply(true, 0, ok ? "CANCELLED" : "The consent was already cancelled"); r["CancelSuccess"] = ok; r["CancelledConsentID"] = ok ? c.ID : 0; return r;
+                }
+                case "ConsentRecurring_Query":
+                {
+                    var filter = Parse(Arg(a, "Query"));
+                    var list = RecurringConsents.Where(c => Matches(filter, f => ConsentField(c, f))).Select(RecurringFields).ToList();
+                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Consents"] = new ArrayOf("api_ConsentRecurring", list); return r;
+                }
+                case "ConsentRecurring_FullDetail":
+                {
+                    var c = RecurringConsents.FirstOrDefault(x => x.ID == Int(a, "ConsentID"));
+                    if (c == null) return Reply(false, 4, "Consent not found");
+                    var r = Reply(true, 0, null);
+                    r["ConsentRecurring"] = RecurringFields(c);
+                    r["AccounttHolder"] = HolderFields(c);
+                    r["EndCustomer"] = new Dictionary<string, object> { { "ClientRefID", c.CustomerRefID }, { "MerchID", c.MerchID } };
+                    return r;
+                }
+                case "RecurringSchedule_Query":
+                {
+                    var filter = Parse(Arg(a, "Query"));
+                    var list = RecurringConsents.SelectMany(c => c.Schedule.Select(l => new { c, l })).Where(x => Matches(filter, f => ScheduleField(x.c, x.l, f)))
+                        .OrderBy(x => x.l.DueOn).Select(x => LineFields(x.c, x.l)).ToList();
+                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Schedule"] = new ArrayOf("api_RecurringSchedLine", list); return r;
+                }
+                case "RecurringSchedule_Modify":
+                case "RecurringSchedule_Cancel":
+                {
+                    var c = RecurringConsents.FirstOrDefault(x => x.Schedule.Any(l => l.ID == Int(a, "SchedID")));
+                    if (c == null) return Reply(false, 8, "Scheduled payment not found");
+                    var line = c.Schedule.First(l => l.ID == Int(a, "SchedID"));
+                    if (line.RStatus != "S") return Reply(false, 9, "Only a scheduled payment can be changed");
+                    if (op == "RecurringSchedule_Cancel") line.RStatus = "C";
+                    else
+                    {
+                        DateTime due;
+                        if (Dec(a, "PaymentAmount") <= 0 || !DateTime.TryParseExact(Arg(a, "DueDate"), "MM/dd/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out due) || due.Date < DateTime.Today)
+                            return Reply(false, 10, "Invalid payment amount or due date");
+                        line.PaymentAmt = Dec(a, "PaymentAmount");
+                        line.DueOn = due;
+                    }
+                    var r = Reply(true, 0, op == "RecurringSchedule_Cancel" ? "CANCELLED" : "MODIFIED"); r["ScheduledPayment"] = LineFields(c, line); return r;
+                }
+                case "Settlement_ExecuteBatch_Selective":
+                {
+                    int merchId = Int(a, "MerchID");
+                    var ids = body.Elements().Where(e => e.Name.LocalName == "TransactionIDs").Elements().Select(e => int.Parse(e.Value, CultureInfo.InvariantCulture)).ToList();
+                    var open = Transactions.Where(t => t.MerchID == merchId && t.Status == 0 && ids.Contains(t.ID)).ToList();
+                    if (open.Count == 0) return Reply(false, 5, "None of the transactions is open at this merchant");
+                    var batch = CloseBatch(open, merchId);
+                    var r = Reply(true, 0, "APPROVED");
+                    r["BatchResult"] = new Dictionary<string, object>
+                    {
+                        { "BatchClose", batch.CreatedOn.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) }, { "BatchLogID", batch.ID },
+                        { "BatchNetAmount", batch.Amount }, { "BatchNum", batch.BatchNum },
+                        { "BatchOpen", batch.OpenedOn.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) }, { "BatchTransCount", batch.Count }, { "Code", 0 },
+                        { "RemainingUnsettled", Transactions.Count(t => t.MerchID == merchId && t.Status == 0) }, { "ResultText", "APPROVED" }, { "TxLock", 0 },
+                    };
+                    return r;
+                }
+                case "Batch_Log_Query":
+                {
+                    var filter = Parse(Arg(a, "Query"));
+                    var list = BatchLogs.Where(b => Matches(filter, f => f == "A" ? (object)b.MerchID : f == "B" ? (object)1 : f == "C" ? (object)b.CreatedOn : null)).Select(b => new Dictionary<string, object>
+                    {
+                        { "BatchAmt", b.Amount }, { "BatchClose", b.CreatedOn.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) },
+                        { "BatchNO", b.BatchNum.ToString(CultureInfo.InvariantCulture) }, { "BatchOpen", b.OpenedOn.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) },
+                        { "BatchRecs", b.Count.ToString(CultureInfo.InvariantCulture) }, { "Code", "0" }, { "CreatedBy", "API" }, { "CreatedOn", b.CreatedOn },
+                        { "FinishedOn", b.CreatedOn }, { "ID", b.ID }, { "MerchID", b.MerchID }, { "Released", "N" }, { "SettleResp", "APPROVED" }, { "TxLOCK", "N" },
+                    }).ToList();
+                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["BatchLogs"] = new ArrayOf("api_BatchLog", list); return r;
+                }
                 default:
                 {
                     var c = Consents.FirstOrDefault(x => x.ID == Int(a, "ConsentID"));
                     if (c == null) return Reply(false, 4, "Consent not found");
                     var r = Reply(true, 0, null);
                     r["ConsentAnnual"] = ConsentFields(c);
-                    var holder = new Dictionary<string, object> { { "AcctMask", c.AcctMask }, { "CardType", c.CardType }, { "Firstname", c.AcctHolderFirstName }, { "LastName", c.AcctHolderLastName }, { "MerchID", c.MerchID } };
-                    r["AccounttHolder"] = holder;
+                    r["AccounttHolder"] = HolderFields(c);
                     r["EndCustomer"] = new Dictionary<string, object> { { "ClientRefID", c.CustomerRefID }, { "MerchID", c.MerchID } };
                     return r;
                 }
@@ -349,9 +579,54 @@ namespace Stubs.CardProcessor
             {
                 { "AcctHolderFirstName", c.AcctHolderFirstName }, { "AcctHolderLastName", c.AcctHolderLastName }, { "CreatedOn", c.CreatedOn },
                 { "CustomerRefID", c.CustomerRefID }, { "EndDate", c.EndDate }, { "ID", c.ID }, { "IsEnabled", c.IsEnabled },
-                { "LimitLifeTime", c.LimitLifeTime }, { "LimitPerCharge", c.LimitPerCharge }, { "MerchID", c.MerchID }, { "RPGUID", c.RPGUID },
-                { "ServiceDescrip", c.ServiceDescrip }, { "StartDate", c.StartDate },
+                { "LimitLifeTime", c.LimitLifeTime }, { "LimitPerCharge", c.LimitPerCharge }, { "MerchID", c.MerchID }, { "NumDays", c.NumDays },
+                { "RPGUID", c.RPGUID }, { "ServiceDescrip", c.ServiceDescrip }, { "StartDate", c.StartDate },
             };
+        }
+
+        private static Dictionary<string, object> HolderFields(CardConsent c)
+        {
+            var holder = new Dictionary<string, object> { { "AcctMask", c.AcctMask }, { "CardType", c.CardType }, { "Email", c.Email }, { "Firstname", c.AcctHolderFirstName }, { "LastName", c.AcctHolderLastName }, { "MerchID", c.MerchID }, { "Zip", c.Zip } };
+            if (c.CardExpDate != default(DateTime)) holder["ExpDate"] = c.CardExpDate;
+            return holder;
+        }
+
+        /// <summary>A recurring consent with what its schedule has paid and has left.</summary>
+        private static Dictionary<string, object> RecurringFields(CardRecurringConsent c)
+        {
+            var paid = c.Schedule.Where(l => l.RStatus == "P").ToList();
+            var fields = ConsentFields(c);
+            fields.Remove("CustomerRefID"); fields.Remove("LimitLifeTime"); fields.Remove("LimitPerCharge"); fields.Remove("NumDays");
+            fields["CustRefID"] = c.CustomerRefID;
+            fields["ModifiedOn"] = c.ModifiedOn;
+            fields["RAmtPaidSoFar"] = paid.Sum(l => l.PaymentAmt);
+            fields["RLastPaymentAmt"] = paid.Count > 0 ? paid.Last().PaymentAmt : 0m;
+            fields["RNumPayments"] = c.NumPayments.ToString(CultureInfo.InvariantCulture);
+            fields["RPaymentAmt"] = c.PaymentAmt;
+            fields["RPeriod"] = c.Period;
+            fields["RTotalAmt"] = c.Schedule.Where(l => l.RStatus != "C").Sum(l => l.PaymentAmt);
+            return fields;
+        }
+
+        private static Dictionary<string, object> LineFields(CardRecurringConsent c, CardScheduledPayment l)
+        {
+            return new Dictionary<string, object>
+            {
+                { "AcctNo", 0 }, { "ConsentID", c.ID }, { "DueOn", l.DueOn }, { "ID", l.ID }, { "LastName", c.AcctHolderLastName }, { "MerchID", c.MerchID },
+                { "OfTotalPayments", (decimal)c.NumPayments }, { "PaymentAmt", l.PaymentAmt }, { "PaymentNum", l.PaymentNum }, { "Period", c.Period },
+                { "RPGUID", c.RPGUID }, { "RStatus", l.RStatus }, { "SchedNum", l.PaymentNum }, { "Tries", l.Tries.ToString(CultureInfo.InvariantCulture) }, { "TxID", l.TxID },
+            };
+        }
+
+        /// <summary>The schedule query's letters: E merchant, G line, A consent, B status (1 scheduled, 2 paid, 3 failed, 4 cancelled), C due date.</summary>
+        private static object ScheduleField(CardRecurringConsent c, CardScheduledPayment l, string letter)
+        {
+            switch (letter)
+            {
+                case "E": return c.MerchID; case "G": return l.ID; case "A": return c.ID; case "C": return l.DueOn;
+                case "B": return "SPFC".IndexOf(l.RStatus, StringComparison.Ordinal) + 1;
+                default: return null;
+            }
         }
 
         /// <summary>A consent as the query with remaining amounts reports it: what its lifetime limit leaves after its charges.</summary>
@@ -384,7 +659,7 @@ namespace Stubs.CardProcessor
             {
                 case "A": return c.MerchID; case "J": return c.RPGUID; case "B": return c.StartDate; case "C": return c.EndDate;
                 case "E": return c.CreatedOn; case "D": return c.AcctHolderLastName; case "K": return c.AcctHolderFirstName;
-                case "F": return c.CustomerRefID; case "Z": return c.ID;
+                case "F": return c.CustomerRefID; case "Z": return c.ID; case "G": return c is CardRecurringConsent ? 3 : 1;
                 default: return null;
             }
         }
@@ -472,6 +747,18 @@ namespace Stubs.CardProcessor
             if (value is decimal) return ((decimal)value).ToString(CultureInfo.InvariantCulture);
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
+
+        /// <summary>The fields of an object argument (a consent editor), leaving out those sent as nil.</summary>
+        private static Dictionary<string, string> Fields(XElement body, string name)
+        {
+            var element = body.Elements().FirstOrDefault(e => e.Name.LocalName == name);
+            XName nil = XName.Get("nil", "http://www.w3.org/2001/XMLSchema-instance");
+            return element == null ? new Dictionary<string, string>() : element.Elements().Where(e => (string)e.Attribute(nil) != "true")
+                .ToDictionary(e => e.Name.LocalName, e => e.Value, StringComparer.OrdinalIgnoreCase);
+        }
+
+        /// <summary>An editor's text field, or null where it keeps the consent's value (absent, nil or "-1").</summary>
+        private static string Keep(Dictionary<string, string> m, string name) { string v = Arg(m, name); return v == null || v == "-1" ? null : v; }
 
         private static string Arg(Dictionary<string, string> a, string name) { string v; return a.TryGetValue(name, out v) ? v : null; }
         private static int Int(Dictionary<string, string> a, string name) { int v; return int.TryParse(Arg(a, name), NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0; }

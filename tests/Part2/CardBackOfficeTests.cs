@@ -27,10 +27,7 @@ namespace FrameworkBO.Tests.Part2
             {
                 PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
                 processor.Transactions.Add(new CardTransaction { ID = 5101, MerchID = 1, Amount = 40m, Status = 0, CreatedOn = DateTime.Now, FirstName = "Ann", LastName = "Lee" });
-                var context = new ObjectContext();
-                Setting(context, "EasyPay AuthenticateApiCredentialsUri", processor.Url);
-                Setting(context, "EasyPay AuthenticateAccountCode", "ACCT-1");
-                Setting(context, "EasyPay AuthenticateToken", "TOKEN-1");
+                var context = Processor(processor);
                 Guid depositUid = Guid.NewGuid();
                 CreditCardTransactionHistory history = new CreditCardTransactionHistoryFactory(context).CreateObject();
                 history.DepositUid = depositUid;
@@ -39,15 +36,161 @@ namespace FrameworkBO.Tests.Part2
                 history.PaymentAmount = 40m;
                 context.SaveChanges();
 
-                var request = new ClientRequestType { ActionName = "TransactionVoid", InputArguments = new InputArgumentsType { TransactionVoid = new TransactionVoidRequestType { DepositUid = depositUid.ToString() } } };
-                string reply = SyncTaskManagerClient.StartSyncTaskWithMethod<string>(PRMServerContext.Current, typeof(CreditCardUtilities), "ClientRequest", Xml(request));
-
-                ServerResponseType response = (ServerResponseType)new XmlSerializer(typeof(ServerResponseType)).Deserialize(new StringReader(reply));
+                ServerResponseType response = Send("TransactionVoid", new InputArgumentsType { TransactionVoid = new TransactionVoidRequestType { DepositUid = depositUid.ToString() } });
                 Assert.Null(response.Error);
                 Assert.Equal(depositUid.ToString(), response.Results.TransactionVoid.DepositUid);
                 Assert.Equal(3, processor.Transactions.Single(t => t.ID == 5101).Status);
                 Assert.Null(new CreditCardTransactionHistoryFactory(new ObjectContext()).FindFirst("DepositUid = {0}", depositUid));
             }
+        }
+
+        // An annual consent held at the processor is changed from the back office: the request's expiry, notes and lifetime
+        // limit go to the processor, which keeps the consent's party, reference and per-charge limit (the product sends them
+        // as "-1"); read back, the card's name and payment type come from its card type, and what the limit leaves counts
+        // the consent's charges.
+        [Fact]
+        public void AnnualConsentChangedThroughTheBackOfficeReadsBackWithItsKeptFieldsAndRemainingLimit()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                Processor(processor).SaveChanges();
+                string party = Guid.NewGuid().ToString();
+                CardConsent consent = processor.AddConsent(new CardConsent { MerchID = 1, RPGUID = party, CustomerRefID = "REF-1", CardType = "VISA", AcctMask = "1111", ServiceDescrip = "Dental",
+                    StartDate = DateTime.Today.AddDays(-5), EndDate = DateTime.Today.AddYears(1), LimitPerCharge = 100m, LimitLifeTime = 500m });
+                processor.Transactions.Add(new CardTransaction { ID = 5201, MerchID = 1, ConsentID = consent.ID, Amount = 120m, Status = 1, CreatedOn = DateTime.Now });
+
+                ServerResponseType modified = Send("ModifyConsentAnnual", new InputArgumentsType { ModifyConsentAnnual = new ModifyConsentAnnualRequestType {
+                    ConsentId = consent.ID, ExpMonth = 4, ExpYear = 2031, Notes = "Orthodontics", LimitLifeTime = 800m, Email = "ann@example.org", ZipCode = "30301" } });
+                var detail = Send("GetConsentAnnualFullDetail", new InputArgumentsType { GetConsentAnnualFullDetail = new GetConsentAnnualFullDetailRequestType { ConsentID = consent.ID } })
+                    .Results.GetConsentAnnualFullDetail;
+
+                Assert.Null(modified.Error);
+                Assert.Equal(consent.ID, modified.Results.ModifyConsentAnnual.ID);
+                Assert.Equal("Orthodontics", detail.ConsentAnnual.ServiceDescrip);
+                Assert.Equal(800m, detail.ConsentAnnual.LimitLifeTime);
+                Assert.Equal(100m, detail.ConsentAnnual.LimitPerCharge);
+                Assert.Equal(party, detail.ConsentAnnual.RPGUID);
+                Assert.Equal("REF-1", detail.ConsentAnnual.CustomerRefID);
+                Assert.Equal(new DateTime(2031, 4, 1), detail.AccountHolder.ExpDate);
+                Assert.Equal("Visa", detail.AccountHolder.CardNameDralano);
+                Assert.Equal(SystemGuid.PaymentTypeVisa.ToString(), detail.AccountHolder.PaymentTypeUid);
+                Assert.Equal(680m, detail.ConsentAnnualStats.RemainingInConsent);
+                Assert.Equal("1", detail.ConsentAnnualStats.NumSettled);
+            }
+        }
+
+        // Recurring consents are found by the account holder's name (a prefix; a quote in the name stays inside the
+        // filter's literal) and the one found is cancelled: the processor stops it and its payments still to come.
+        [Fact]
+        public void RecurringConsentFoundByHolderNameIsCancelledWithItsScheduledPayments()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                Processor(processor).SaveChanges();
+                CardRecurringConsent oneil = processor.AddRecurringConsent(new CardRecurringConsent { MerchID = 1, AcctHolderLastName = "O'Neil", AcctHolderFirstName = "Ann",
+                    CardType = "VISA", StartDate = DateTime.Today.AddDays(3), PaymentAmt = 25m, NumPayments = 4 });
+                CardRecurringConsent oliver = processor.AddRecurringConsent(new CardRecurringConsent { MerchID = 1, AcctHolderLastName = "Oliver", CardType = "VISA",
+                    StartDate = DateTime.Today.AddDays(3), PaymentAmt = 30m, NumPayments = 2 });
+
+                var found = Send("GetConsentRecurringQuery", new InputArgumentsType { GetConsentRecurringQuery = new GetConsentRecurringQueryRequestType { AccountHolderLastName = "O'N" } })
+                    .Results.GetConsentRecurringQuery;
+                var cancelled = Send("CancelConsentRecurring", new InputArgumentsType { CancelConsentRecurring = new CancelConsentRecurringRequestType { ConsentID = found.ConsentRecurring.Single().ID } })
+                    .Results.CancelConsentRecurring;
+
+                Assert.Equal(1, found.NumRecords);
+                Assert.Equal(oneil.ID, found.ConsentRecurring[0].ID);
+                Assert.Equal(100m, found.ConsentRecurring[0].RTotalAmt);
+                Assert.True(cancelled.CancelSuccess);
+                Assert.Equal(oneil.ID, cancelled.CancelledConsentID);
+                Assert.False(oneil.IsEnabled);
+                Assert.All(oneil.Schedule, line => Assert.Equal("C", line.RStatus));
+                Assert.True(oliver.IsEnabled);
+            }
+        }
+
+        // A recurring consent's schedule as the back office lists it: the payment the processor has charged shows the
+        // deposit it was posted as (from the recorded card transaction), the ones to come none.
+        [Fact]
+        public void RecurringScheduleShowsThePaidPaymentsDepositAndNoneForThoseToCome()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                var context = Processor(processor);
+                CardRecurringConsent consent = processor.AddRecurringConsent(new CardRecurringConsent { MerchID = 1, AcctHolderLastName = "Lee", CardType = "VISA",
+                    StartDate = DateTime.Today.AddDays(-7), Period = "WEEKLY", PaymentAmt = 50m, NumPayments = 3 });
+                processor.ProcessScheduledPayments(DateTime.Today.AddDays(-1));
+                Guid depositUid = Guid.NewGuid();
+                CreditCardTransactionHistory history = new CreditCardTransactionHistoryFactory(context).CreateObject();
+                history.DepositUid = depositUid;
+                history.TxID = consent.Schedule[0].TxID;
+                history.MerchID = "1";
+                history.PaymentAmount = 50m;
+                context.SaveChanges();
+
+                var schedule = Send("GetRecurringScheduleQuery", new InputArgumentsType { GetRecurringScheduleQuery = new GetRecurringScheduleQueryRequestType { ConsentID = consent.ID, Status = "ALL" } })
+                    .Results.GetRecurringScheduleQuery;
+
+                Assert.Equal(3, schedule.NumRecords);
+                Assert.Equal(new[] { "P", "S", "S" }, schedule.RecurringSchedLine.Select(l => l.RStatus));
+                Assert.Equal(depositUid.ToString(), schedule.RecurringSchedLine[0].DepositUid);
+                Assert.Equal(consent.Schedule[0].TxID.ToString(), schedule.RecurringSchedLine[0].DepositReferenceNumber);
+                Assert.Equal(Guid.Empty.ToString(), schedule.RecurringSchedLine[1].DepositUid);
+                Assert.Equal(DateTime.Today, schedule.RecurringSchedLine[1].DueOn);
+            }
+        }
+
+        // The chosen open transactions of the practice's merchant are settled as one batch (a credit counts against the
+        // sales; another merchant's transaction stays out), and the settlement history of the day lists that batch.
+        [Fact]
+        public void SelectiveSettlementBatchesTheMerchantsChosenOpenTransactionsAndTheHistoryListsIt()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                Processor(processor).SaveChanges();
+                processor.Transactions.Add(new CardTransaction { ID = 5301, MerchID = 1, Amount = 40m, CreatedOn = DateTime.Now });
+                processor.Transactions.Add(new CardTransaction { ID = 5302, MerchID = 1, Amount = 60m, CreatedOn = DateTime.Now });
+                processor.Transactions.Add(new CardTransaction { ID = 5303, MerchID = 1, Amount = 10m, Type = 2, RefTxID = 5299, CreatedOn = DateTime.Now });
+                processor.Transactions.Add(new CardTransaction { ID = 5304, MerchID = 2, Amount = 70m, CreatedOn = DateTime.Now });
+
+                var ids = new[] { 5301, 5303, 5304 }.Select(id => new TransactionIDsRequestType { ID = id }).ToArray();
+                var batch = Send("CreateSettlementBatchSelective", new InputArgumentsType { CreateSettlementBatchSelective = new CreateSettlementBatchSelectiveRequestType { NumRecords = 3, TransactionIDs = ids } })
+                    .Results.CreateSettlementBatchSelective;
+                var history = Send("GetSettlementHistory", new InputArgumentsType { GetSettlementHistory = new GetSettlementHistoryRequestType {
+                    BatchSettleStatusName = "ALL", CreatedOnBegin = DateTime.Today.AddDays(-1), CreatedOnEnd = DateTime.Today } }).Results.GetSettlementHistory;
+
+                Assert.Equal(2, batch.BatchTransCount);
+                Assert.Equal(30m, batch.BatchNetAmount);
+                Assert.Equal(1m, batch.RemainingUnsettled);
+                Assert.Equal(new[] { 1, 0, 1, 0 }, processor.Transactions.Select(t => t.Status));
+                Assert.Equal(batch.BatchLogID, history.BatchSettleLog.Single().ID);
+                Assert.Equal(30m, history.BatchSettleLog[0].BatchAmt);
+            }
+        }
+
+        /// <summary>A new context whose settings point the product at the processor (stand-in).</summary>
+        private static ObjectContext Processor(CardProcessorStandIn processor)
+        {
+            var context = new ObjectContext();
+            Setting(context, "EasyPay AuthenticateApiCredentialsUri", processor.Url);
+            Setting(context, "EasyPay AuthenticateAccountCode", "ACCT-1");
+            Setting(context, "EasyPay AuthenticateToken", "TOKEN-1");
+            return context;
+        }
+
+        /// <summary>A back-office request as the client sends it, to the server's CreditCardUtilities through the sync task.</summary>
+        private static ServerResponseType Send(string action, InputArgumentsType arguments)
+        {
+            var request = new ClientRequestType { ActionName = action, InputArguments = arguments };
+            string reply = SyncTaskManagerClient.StartSyncTaskWithMethod<string>(PRMServerContext.Current, typeof(CreditCardUtilities), "ClientRequest", Xml(request));
+            return (ServerResponseType)new XmlSerializer(typeof(ServerResponseType)).Deserialize(new StringReader(reply));
         }
 
         internal static void Setting(ObjectContext context, string name, string value)
