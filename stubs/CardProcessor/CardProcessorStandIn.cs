@@ -8,6 +8,7 @@
 // AddRecurringConsent) carry a schedule of payments that can be queried, moved, re-priced and cancelled; the
 // processor's daily run (ProcessScheduledPayments, a test's own call) charges the lines that are due. A selective
 // settlement closes the listed open transactions of a merchant into a batch, which the batch log query reports.
+// Receipts are written from the store: a transaction's, or a consent's agreement, in the recipient's copies.
 // Reply fields are written in ordinal order, as WCF's DataContractSerializer reads them. Other operations get a
 // SOAP fault.
 // It also serves the payment widget (the "EasyPay WebWidgetBaseUri" and "EasyPay WebWidgetEncryptionKey" settings
@@ -331,7 +332,8 @@ namespace Stubs.CardProcessor
             }
             var known = new[] { "ConsentAnnual_ProcPayment_Alt", "ConsentAnnual_ProcPayment", "Transaction_FullDetail", "Transaction_Void", "Transaction_ApplyCredit", "Transaction_Query", "ConsentAnnual_Query", "ConsentAnnual_Query_Apr", "ConsentAnnual_FullDetail",
                 "ConsentAnnual_Stats", "ConsentAnnual_Modify", "ConsentAnnual_Cancel", "ConsentRecurring_Query", "ConsentRecurring_FullDetail", "ConsentRecurring_Modify",
-                "ConsentRecurring_Cancel", "RecurringSchedule_Query", "RecurringSchedule_Modify", "RecurringSchedule_Cancel", "Settlement_ExecuteBatch_Selective", "Batch_Log_Query" };
+                "ConsentRecurring_Cancel", "RecurringSchedule_Query", "RecurringSchedule_Modify", "RecurringSchedule_Cancel", "Settlement_ExecuteBatch_Selective", "Batch_Log_Query",
+                "ReceiptGenerate", "ReceiptGenerate_DS" };
             if (!known.Contains(op)) return null;
             if (!_sessions.Contains(Arg(a, "SessKey") ?? string.Empty)) return Reply(false, 2, "Invalid session key");
             switch (op)
@@ -368,24 +370,9 @@ namespace Stubs.CardProcessor
                     credit.RefTxID = tx.ID;
                     r["RespMsg"] = "APPROVED"; r["TxApproved"] = true; r["TxID"] = credit.ID; return r;
                 }
-                case "Transaction_Query":
-                {
-                    var filter = Parse(Arg(a, "Query"));
-                    var list = Transactions.Where(t => Matches(filter, f => TxField(t, f))).Select(TxFields).ToList();
-                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Transactions"] = new ArrayOf("api_Transaction", list); return r;
-                }
-                case "ConsentAnnual_Query":
-                {
-                    var filter = Parse(Arg(a, "Query"));
-                    var list = Consents.Where(c => Matches(filter, f => ConsentField(c, f))).Select(ConsentFields).ToList();
-                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Consents"] = new ArrayOf("api_ConsentAnnual", list); return r;
-                }
-                case "ConsentAnnual_Query_Apr":
-                {
-                    var filter = Parse(Arg(a, "Query"));
-                    var list = Consents.Where(c => Matches(filter, f => ConsentField(c, f))).Select(AprFields).ToList();
-                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Consents"] = new ArrayOf("api_ConsentAnnual_APR", list); return r;
-                }
+                case "Transaction_Query": return Listed(Arg(a, "Query"), Transactions, TxField, TxFields, "Transactions", "api_Transaction");
+                case "ConsentAnnual_Query": return Listed(Arg(a, "Query"), Consents, ConsentField, ConsentFields, "Consents", "api_ConsentAnnual");
+                case "ConsentAnnual_Query_Apr": return Listed(Arg(a, "Query"), Consents, ConsentField, AprFields, "Consents", "api_ConsentAnnual_APR");
                 case "ConsentAnnual_Stats":
                 {
                     var c = Consents.FirstOrDefault(x => x.ID == Int(a, "ConsentID"));
@@ -443,12 +430,7 @@ namespace Stubs.CardProcessor
                     if (recurring != null) foreach (var line in recurring.Schedule.Where(l => l.RStatus == "S")) line.RStatus = "C";
                     var r = Reply(true, 0, ok ? "CANCELLED" : "The consent was already cancelled"); r["CancelSuccess"] = ok; r["CancelledConsentID"] = ok ? c.ID : 0; return r;
                 }
-                case "ConsentRecurring_Query":
-                {
-                    var filter = Parse(Arg(a, "Query"));
-                    var list = RecurringConsents.Where(c => Matches(filter, f => ConsentField(c, f))).Select(RecurringFields).ToList();
-                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Consents"] = new ArrayOf("api_ConsentRecurring", list); return r;
-                }
+                case "ConsentRecurring_Query": return Listed(Arg(a, "Query"), RecurringConsents, ConsentField, RecurringFields, "Consents", "api_ConsentRecurring");
                 case "ConsentRecurring_FullDetail":
                 {
                     var c = RecurringConsents.FirstOrDefault(x => x.ID == Int(a, "ConsentID"));
@@ -502,16 +484,19 @@ namespace Stubs.CardProcessor
                     return r;
                 }
                 case "Batch_Log_Query":
-                {
-                    var filter = Parse(Arg(a, "Query"));
-                    var list = BatchLogs.Where(b => Matches(filter, f => f == "A" ? (object)b.MerchID : f == "B" ? (object)1 : f == "C" ? (object)b.CreatedOn : null)).Select(b => new Dictionary<string, object>
+                    return Listed(Arg(a, "Query"), BatchLogs, (b, f) => f == "A" ? (object)b.MerchID : f == "B" ? (object)1 : f == "C" ? (object)b.CreatedOn : null, b => new Dictionary<string, object>
                     {
                         { "BatchAmt", b.Amount }, { "BatchClose", b.CreatedOn.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) },
                         { "BatchNO", b.BatchNum.ToString(CultureInfo.InvariantCulture) }, { "BatchOpen", b.OpenedOn.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) },
                         { "BatchRecs", b.Count.ToString(CultureInfo.InvariantCulture) }, { "Code", "0" }, { "CreatedBy", "API" }, { "CreatedOn", b.CreatedOn },
                         { "FinishedOn", b.CreatedOn }, { "ID", b.ID }, { "MerchID", b.MerchID }, { "Released", "N" }, { "SettleResp", "APPROVED" }, { "TxLOCK", "N" },
-                    }).ToList();
-                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["BatchLogs"] = new ArrayOf("api_BatchLog", list); return r;
+                    }, "BatchLogs", "api_BatchLog");
+                case "ReceiptGenerate":
+                case "ReceiptGenerate_DS":
+                {
+                    string html = Receipt(Int(a, "REFID"), Int(a, "Recipient"));
+                    if (html == null) return Reply(false, 3, "No transaction or consent with that reference");
+                    var r = Reply(true, 0, null); r["ReceiptHtml"] = html; return r;
                 }
                 default:
                 {
@@ -582,6 +567,41 @@ namespace Stubs.CardProcessor
                 { "LimitLifeTime", c.LimitLifeTime }, { "LimitPerCharge", c.LimitPerCharge }, { "MerchID", c.MerchID }, { "NumDays", c.NumDays },
                 { "RPGUID", c.RPGUID }, { "ServiceDescrip", c.ServiceDescrip }, { "StartDate", c.StartDate },
             };
+        }
+
+        /// <summary>The receipt of a transaction or, where no transaction has that id, the agreement of a consent: the
+        /// merchant's copy (recipient 1), the customer's (2) or both (3), as fixed-width lines.</summary>
+        private string Receipt(int refId, int recipient)
+        {
+            var lines = new List<string>();
+            var tx = Transactions.FirstOrDefault(t => t.ID == refId);
+            CardConsent consent = Consents.FirstOrDefault(c => c.ID == refId) ?? RecurringConsents.FirstOrDefault(c => c.ID == refId);
+            if (tx != null)
+            {
+                lines.Add("MERCHANT " + tx.MerchID);
+                lines.Add(tx.CreatedOn.ToString("MM/dd/yyyy HH:mm", CultureInfo.InvariantCulture) + "  " + TypeNames[tx.Type] + "  " + StatusNames[tx.Status]);
+                lines.Add("TRANSACTION " + tx.ID + (tx.RefTxID != 0 ? "  FOR " + tx.RefTxID : string.Empty));
+                lines.Add("CARD " + tx.CardType + " " + tx.AcctMask + "  " + tx.FirstName + " " + tx.LastName);
+                lines.Add("AMOUNT " + tx.Amount.ToString("0.00", CultureInfo.InvariantCulture));
+            }
+            else if (consent != null)
+            {
+                var recurring = consent as CardRecurringConsent;
+                lines.Add("MERCHANT " + consent.MerchID);
+                lines.Add((recurring != null ? "RECURRING" : "ANNUAL") + " CONSENT " + consent.ID + (consent.IsEnabled ? string.Empty : "  CANCELLED"));
+                lines.Add("CARD " + consent.CardType + " " + consent.AcctMask + "  " + consent.AcctHolderFirstName + " " + consent.AcctHolderLastName);
+                lines.Add("FROM " + consent.StartDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " TO " + consent.EndDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
+                lines.Add(recurring != null
+                    ? recurring.NumPayments + " " + recurring.Period + " PAYMENTS OF " + recurring.PaymentAmt.ToString("0.00", CultureInfo.InvariantCulture)
+                    : "LIMIT PER CHARGE " + consent.LimitPerCharge.ToString("0.00", CultureInfo.InvariantCulture) + "  LIFETIME " + consent.LimitLifeTime.ToString("0.00", CultureInfo.InvariantCulture));
+                lines.Add(consent.ServiceDescrip ?? string.Empty);
+            }
+            else return null;
+            var copies = recipient == 2 ? new[] { "CUSTOMER COPY" } : recipient == 3 ? new[] { "MERCHANT COPY", "CUSTOMER COPY" } : new[] { "MERCHANT COPY" };
+            var html = new StringBuilder("<html><body>");
+            foreach (string copy in copies)
+                html.Append("<pre>").Append(System.Net.WebUtility.HtmlEncode(string.Join("\n", new[] { copy }.Concat(lines).Select(l => l.Length > 80 ? l.Substring(0, 80) : l)))).Append("</pre>");
+            return html.Append("</body></html>").ToString();
         }
 
         private static Dictionary<string, object> HolderFields(CardConsent c)
@@ -662,6 +682,14 @@ namespace Stubs.CardProcessor
                 case "F": return c.CustomerRefID; case "Z": return c.ID; case "G": return c is CardRecurringConsent ? 3 : 1;
                 default: return null;
             }
+        }
+
+        /// <summary>A query's answer: the items its filter matches, as an array of the item type.</summary>
+        private static Dictionary<string, object> Listed<T>(string query, IEnumerable<T> items, Func<T, string, object> field, Func<T, Dictionary<string, object>> fields, string array, string itemName)
+        {
+            var filter = Parse(query);
+            var list = items.Where(x => Matches(filter, f => field(x, f))).Select(fields).ToList();
+            var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r[array] = new ArrayOf(itemName, list); return r;
         }
 
         private class Condition { public string Letter; public string Op; public string Value; }

@@ -28,19 +28,41 @@ namespace FrameworkBO.Tests.Part2
                 PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
                 processor.Transactions.Add(new CardTransaction { ID = 5101, MerchID = 1, Amount = 40m, Status = 0, CreatedOn = DateTime.Now, FirstName = "Ann", LastName = "Lee" });
                 var context = Processor(processor);
-                Guid depositUid = Guid.NewGuid();
-                CreditCardTransactionHistory history = new CreditCardTransactionHistoryFactory(context).CreateObject();
-                history.DepositUid = depositUid;
-                history.TxID = 5101;
-                history.MerchID = "1";
-                history.PaymentAmount = 40m;
-                context.SaveChanges();
+                Guid depositUid = Deposit(context, 5101, 40m);
 
                 ServerResponseType response = Send("TransactionVoid", new InputArgumentsType { TransactionVoid = new TransactionVoidRequestType { DepositUid = depositUid.ToString() } });
                 Assert.Null(response.Error);
                 Assert.Equal(depositUid.ToString(), response.Results.TransactionVoid.DepositUid);
                 Assert.Equal(3, processor.Transactions.Single(t => t.ID == 5101).Status);
                 Assert.Null(new CreditCardTransactionHistoryFactory(new ObjectContext()).FindFirst("DepositUid = {0}", depositUid));
+            }
+        }
+
+        // The receipt of a deposit's card payment as the client asks for it (by the deposit, with no transaction id): the
+        // server finds the payment's transaction from the recorded card transaction, and the processor writes the
+        // customer's copy of that transaction.
+        [Fact]
+        public void ReceiptOfADepositsCardPaymentIsTheCustomersCopyOfItsTransaction()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                var context = Processor(processor);
+                ListProductParameter enabled = new ListProductParameterFactory(context).CreateObject(SystemGuid.CreditCardProcessingEnabled);
+                enabled.ParameterName = "EasyPay EnableCreditCardProcessing";
+                enabled.BoolValue = true;
+                processor.Transactions.Add(new CardTransaction { ID = 5401, MerchID = 1, Amount = 40m, CreatedOn = DateTime.Now, CardType = "VISA", AcctMask = "1111", LastName = "Lee" });
+                processor.Transactions.Add(new CardTransaction { ID = 5402, MerchID = 1, Amount = 75m, CreatedOn = DateTime.Now, CardType = "VISA", AcctMask = "2222", LastName = "Kim" });
+                Guid depositUid = Deposit(context, 5401, 40m);
+
+                var receipt = SyncTaskManagerClient.StartSyncTaskWithMethod<GetTransactionReceiptResponseType>(PRMServerContext.Current, typeof(CreditCardWindowsSyncTaskWrapper),
+                    "GetTransactionReceipt", 0, depositUid, "CUST");
+
+                Assert.Contains("CUSTOMER COPY", receipt.ReceiptHtml);
+                Assert.DoesNotContain("MERCHANT COPY", receipt.ReceiptHtml);
+                Assert.Contains("TRANSACTION 5401", receipt.ReceiptHtml);
+                Assert.Contains("AMOUNT 40.00", receipt.ReceiptHtml);
             }
         }
 
@@ -125,13 +147,7 @@ namespace FrameworkBO.Tests.Part2
                 CardRecurringConsent consent = processor.AddRecurringConsent(new CardRecurringConsent { MerchID = 1, AcctHolderLastName = "Lee", CardType = "VISA",
                     StartDate = DateTime.Today.AddDays(-7), Period = "WEEKLY", PaymentAmt = 50m, NumPayments = 3 });
                 processor.ProcessScheduledPayments(DateTime.Today.AddDays(-1));
-                Guid depositUid = Guid.NewGuid();
-                CreditCardTransactionHistory history = new CreditCardTransactionHistoryFactory(context).CreateObject();
-                history.DepositUid = depositUid;
-                history.TxID = consent.Schedule[0].TxID;
-                history.MerchID = "1";
-                history.PaymentAmount = 50m;
-                context.SaveChanges();
+                Guid depositUid = Deposit(context, consent.Schedule[0].TxID, 50m);
 
                 var schedule = Send("GetRecurringScheduleQuery", new InputArgumentsType { GetRecurringScheduleQuery = new GetRecurringScheduleQueryRequestType { ConsentID = consent.ID, Status = "ALL" } })
                     .Results.GetRecurringScheduleQuery;
@@ -173,6 +189,41 @@ namespace FrameworkBO.Tests.Part2
                 Assert.Equal(batch.BatchLogID, history.BatchSettleLog.Single().ID);
                 Assert.Equal(30m, history.BatchSettleLog[0].BatchAmt);
             }
+        }
+
+        // A call the processor refuses is answered with the processor's error and logged: the back office reads the log
+        // entry back with the handler, the processor operation and the arguments that failed.
+        [Fact]
+        public void RefusedProcessorCallIsAnsweredWithItsErrorAndReadBackFromTheErrorLog()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                Processor(processor).SaveChanges();
+
+                ServerResponseType refused = Send("CancelConsentRecurring", new InputArgumentsType { CancelConsentRecurring = new CancelConsentRecurringRequestType { ConsentID = 4242 } });
+                CreditCardErrorLog row = new CreditCardErrorLogFactory(new ObjectContext()).FindFirst("ServiceMethodCall = {0}", "CancelConsentRecurring");
+                var log = Send("GetCreditCardErrorLog", new InputArgumentsType { GetCreditCardErrorLog = new GetCreditCardErrorLogRequestType { ErrorLogUid = row.ErrorLogUid.ToString() } })
+                    .Results.GetCreditCardErrorLog;
+
+                Assert.Equal("Consent not found", refused.Error.ErrorMessage);
+                Assert.Equal("ConsentRecurring", log.CreditCardErrorLog.Single().ModuleName);
+                Assert.Equal("ConsentRecurring_Cancel", log.CreditCardErrorLog[0].LastServiceEndPointName);
+                Assert.Equal("4242", log.CreditCardErrorLog[0].ModuleInArgs);
+            }
+        }
+
+        /// <summary>The card transaction recorded for a deposit posted from a payment at merchant 1 (saved); returns the deposit's uid.</summary>
+        private static Guid Deposit(ObjectContext context, int txId, decimal amount)
+        {
+            CreditCardTransactionHistory history = new CreditCardTransactionHistoryFactory(context).CreateObject();
+            history.DepositUid = Guid.NewGuid();
+            history.TxID = txId;
+            history.MerchID = "1";
+            history.PaymentAmount = amount;
+            context.SaveChanges();
+            return history.DepositUid;
         }
 
         /// <summary>A new context whose settings point the product at the processor (stand-in).</summary>
