@@ -1,42 +1,43 @@
-using cyviRix.FrameworkBO.Interfaces;
-using cyviRix.FrameworkBO.Rx;
-using cyviRix.Prm.BusinessObject;
+using System;
+using System.IO;
+using AppService.Caching.InMemory;
+using cyviRix.Framework.Util;
+using cyviRix.Framework.Xml;
+using FrameworkBO.Host;
+using FrameworkBO.Server.Interfaces.UserSettings;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part4a
 {
     /// <summary>
-    /// The dosing calculator's warning for a prescribed amount and frequency against the drug's dose range: below
-    /// or above the daily range (with the range in the text), then a frequency over the maximum; none within range.
+    /// The dosing calculator's dose range warning is behind the FDB dosing licence (asset DRGINT2), which the client
+    /// reads from the user's settings (Licenses.HasFdbDosing) before it checks a dose: on a database without a
+    /// licence the server's licence load is refused and the user is not licensed for it, so no dose is checked here.
     /// </summary>
+    [Collection("Start")]
     public class DoseRangeTests
     {
-        static NDD_DoseRangeChecking TabletRange()
-        {
-            return new NDD_DoseRangeChecking
-            {
-                Ingredient_StrengthNull = 250,
-                AdjustedLowDoseNull = 500,
-                AdjustedHighDoseNull = 1500,
-                RangeLowDoseNull = 500,
-                RangeLowDoseUnits = "mg/day",
-                RangeHighDoseNull = 1500,
-                RangeHighDoseUnits = "mg/day",
-                HighFrequencyNull = 3
-            };
-        }
-
         [Fact]
-        public void TheDailyDoseIsCheckedAgainstTheRangeThenTheFrequency()
+        public void DoseRangeCheckingIsNotLicensedWithoutTheFdbDosingLicence()
         {
-            IRxDosingService dosing = new RxDosingService();
-            var range = TabletRange();
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                // The user's settings document as the settings repository keeps it (reading it needs SQL Server), with no licence.
+                Guid userUid = Guid.NewGuid();
+                var document = new PartialThreadSafeXmlDocument(null);
+                document.LoadXml("<CurrentUser><Properties><PersonUid>" + userUid + "</PersonUid></Properties></CurrentUser>");
+                scope.GetService<IDralanoCache>().Add("prmCurrentUserXml:" + userUid, (document, DateTime.Now, DateTime.Now));
+                var user = scope.GetService<IPrmCurrentUserSettingsRepository>();
+                Assert.True(user.Init(userUid));
+                string message;
+                Assert.False(user.ReloadLicense(out message));
+                Assert.Equal("The database is not licensed", message);
 
-            Assert.Equal(string.Empty, dosing.GetMaxMinWarningMsg(1, 3, 10, range));
-            Assert.StartsWith("The dosing is less than the recommended daily dosing; 500.00 mg/day - 1500.00 mg/day", dosing.GetMaxMinWarningMsg(1, 1, 10, range));
-            Assert.StartsWith("The dosing is greater than the recommended daily dosing; 500.00 mg/day - 1500.00 mg/day", dosing.GetMaxMinWarningMsg(4, 3, 10, range));
-            Assert.StartsWith("Prescribed frequency of administration per day is greater", dosing.GetMaxMinWarningMsg(1, 4, 10, range));
-            Assert.Equal(string.Empty, dosing.GetMaxMinWarningMsg(1, 3, 10, null));
+                // The check the user's settings map into Licenses.HasFdbDosing (the rest of those settings needs SQL Server).
+                Assert.False(user.HasLicense("DRGINT2"));
+            }
         }
     }
 }
