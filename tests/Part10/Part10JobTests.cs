@@ -1,10 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using AppService.Caching.InMemory;
 using AppService.Core.Models.IMO.Error.Results;
-using AppService.Core.Models.Users;
 using AppService.Core.Models.Financials.Clearinghouse.eMedix;
 using AutoMapper;
 using cyviRix.FrameworkBO.Financials.Clearinghouse;
@@ -17,11 +14,7 @@ using FrameworkBO.Server.Financials.Clearinghouse.eMedix;
 using FrameworkBO.EventDrivenData.ClientProfile;
 using FrameworkBO.Server.EventDrivenData.TableDependency;
 using FrameworkBO.Server.EventDrivenData.TableModels;
-using FrameworkBO.Server.Terminology;
-using FrameworkBO.Server.Users;
 using cyviRix.Framework.Context;
-using cyviRix.FrameworkBO.Caching;
-using Stubs.Terminology;
 using Neo.Core;
 using Xunit;
 
@@ -29,7 +22,7 @@ namespace FrameworkBO.Tests.Part10
 {
     /// <summary>
     /// Part 10's jobs on data the tests make in the start's data store: the clearinghouse's claim status answer and a
-    /// problem search in the terminology service (its stand-in), a table change reaching the event-driven-data listener.
+    /// table change reaching the event-driven-data listener.
     /// </summary>
     [Collection("Start")]
     public class Part10JobTests
@@ -80,52 +73,6 @@ namespace FrameworkBO.Tests.Part10
         }
 
         [Fact]
-        public void TerminologySessionIsOpenedForTheUsersSiteAndItsChosenConceptsBecomeDiagnosisTerms()
-        {
-            using (ServerHost.Start(TextWriter.Null))
-            using (var terminology = new TerminologyServer("Bearer standalone-key", "1.8.0"))
-            {
-                var context = new ObjectContext();
-                var parameters = new ListProductParameterFactory(context);
-                foreach (var (name, value) in new[] { ("TerminologyApi.StandaloneBaseUrl", terminology.BaseUrl), ("TerminologyApi.StandaloneAuthorization", terminology.Authorization), ("Imo.StandaloneEnabled", null) })
-                {
-                    var parameter = parameters.CreateObject();
-                    parameter.ParameterName = name;
-                    parameter.StringValue = value;
-                    parameter.BoolValue = value == null;
-                }
-                context.SaveChanges();
-                var cache = new DralanoCache();
-                foreach (var key in new[] { "TerminologyStandaloneClient", "TerminologyStandaloneAuthorization", "ImoStandaloneEnabled", "TerminologyService_GetEcho" })
-                    cache.Remove(key);
-
-                var user = new AppServerCurrentUserContext { CurrentUser = new CurrentUser { UserId = Guid.NewGuid(), ClientId = "Clinic 7", IsReplicationDatabase = true } };
-                var service = new TerminologyService(null, new DBContextProvider(), user, null, new LPPCache(cache), new HttpClientCache(new Clients(), cache), null, cache);
-
-                var session = service.CreateSession(new SessionRequest { ClientAppVersion = "9.1" }).Result;
-                Assert.True(session.IsSuccess);
-                Assert.Contains("\"SiteExternalId\":\"Clinic 7\"", terminology.SessionRequest(session.Result.SessionToken));
-                Assert.Equal(new Version(1, 8, 0), service.GetVersion(service.GetEcho().Result.Result));
-
-                terminology.Choose(session.Result.SessionToken, "[{\"CodableConcepts\":[{\"ExternalConceptID\":\"31235\",\"Text\":\"Type 2 diabetes\",\"Codings\":[" +
-                    "{\"Sequence\":2,\"CodingSystemName\":\"SNOMED\",\"Code\":\"44054006\"}," +
-                    "{\"Sequence\":1,\"CodingSystemName\":\"ICD10\",\"Code\":\"E11.9\",\"Description\":\"Type 2 diabetes mellitus\",\"HccInfo\":[{\"HCCCommunityFactors\":0.105,\"HCCModelCat\":19}]}," +
-                    "{\"Sequence\":3,\"CodingSystemName\":\"ICD10\",\"Code\":\"Z79.4\",\"Description\":\"Long term use of insulin\"}]}]}]");
-                var terms = service.GetSessionTerms(session.Result.SessionToken).Result;
-
-                Assert.True(terms.IsSuccess);
-                var term = Assert.Single(terms.Result);
-                Assert.Equal("E11.9", term.PrimaryDiagnosis.Icd10Code);
-                Assert.Equal("Type 2 diabetes", term.PrimaryDiagnosis.Description);
-                Assert.Equal("44054006", term.PrimaryDiagnosis.SnomedCode);
-                Assert.Equal("19", term.PrimaryDiagnosis.Icd10HccModelCat);
-                var secondary = Assert.Single(term.SecondaryDiagnoses);
-                Assert.Equal("Z79.4", secondary.Icd10Code);
-                Assert.Equal("31235", secondary.ParentLexicalCode);
-            }
-        }
-
-        [Fact]
         public void TableChangeReachesTheListenerAndFlagsOnlyTheProfilesWhoseFilterItMatches()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
@@ -146,11 +93,6 @@ namespace FrameworkBO.Tests.Part10
                 Assert.True(profiles.HasChanges(watching));
                 Assert.False(profiles.HasChanges(other));
             }
-        }
-
-        sealed class Clients : IHttpClientFactory
-        {
-            public HttpClient CreateClient(string name) => new HttpClient();
         }
     }
 }

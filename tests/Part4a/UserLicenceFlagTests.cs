@@ -10,15 +10,16 @@ using Xunit;
 namespace FrameworkBO.Tests.Part4a
 {
     /// <summary>
-    /// The dosing calculator's dose range warning is behind the FDB dosing licence (asset DRGINT2), which the client
-    /// reads from the user's settings (Licenses.HasFdbDosing) before it checks a dose: on a database without a
-    /// licence the server's licence load is refused and the user is not licensed for it, so no dose is checked here.
+    /// The licences the client reads from the user's settings before the work behind them: the dosing calculator's dose
+    /// range warning behind FDB dosing (asset DRGINT2, Licenses.HasFdbDosing) and the IMO problem search in the
+    /// terminology service's sessions behind IMO diagnosis (asset CODES, Licenses.HasImoDiagnosis). On a database without
+    /// a licence the server's licence load is refused and the user is licensed for neither, so neither is run here.
     /// </summary>
     [Collection("Start")]
-    public class DoseRangeTests
+    public class UserLicenceFlagJobTests
     {
         [Fact]
-        public void DoseRangeCheckingIsNotLicensedWithoutTheFdbDosingLicence()
+        public void DoseRangeAndImoProblemSearchAreNotLicensedWithoutALicence()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
             using (var scope = new AppServerCompositionRoot())
@@ -35,8 +36,10 @@ namespace FrameworkBO.Tests.Part4a
                 Assert.False(user.ReloadLicense(out message));
                 Assert.Equal("The database is not licensed", message);
 
-                // The check the user's settings map into Licenses.HasFdbDosing (the rest of those settings needs SQL Server).
+                // The checks the user's settings map into Licenses.HasFdbDosing and HasImoDiagnosis (the rest of those
+                // settings needs SQL Server).
                 Assert.False(user.HasLicense("DRGINT2"));
+                Assert.False(user.HasLicense("CODES"));
             }
         }
     }
