@@ -192,7 +192,8 @@ namespace FrameworkBO.Tests.Part2
         }
 
         // A call the processor refuses is answered with the processor's error and logged: the back office reads the log
-        // entry back with the handler, the processor operation and the arguments that failed.
+        // entry back with the handler, the processor operation and the arguments that failed, and the call it names from the
+        // service-call log.
         [Fact]
         public void RefusedProcessorCallIsAnsweredWithItsErrorAndReadBackFromTheErrorLog()
         {
@@ -211,6 +212,11 @@ namespace FrameworkBO.Tests.Part2
                 Assert.Equal("ConsentRecurring", log.CreditCardErrorLog.Single().ModuleName);
                 Assert.Equal("ConsentRecurring_Cancel", log.CreditCardErrorLog[0].LastServiceEndPointName);
                 Assert.Equal("4242", log.CreditCardErrorLog[0].ModuleInArgs);
+                var call = Send("GetCreditCardServiceCall", new InputArgumentsType { GetCreditCardServiceCall = new GetCreditCardServiceCallRequestType { CreditCardServiceCallUid = row.LastServiceCallUid.ToString() } })
+                    .Results.GetCreditCardServiceCall.CreditCardServiceCall.Single();
+                Assert.Equal("CancelConsentRecurring", call.DralanoEndPointName);
+                Assert.Equal("ConsentRecurring_Cancel", call.ServiceEndPointName);
+                Assert.Contains("Consent not found", call.ServiceCallOutArgs);
             }
         }
 

@@ -44,6 +44,7 @@ namespace FrameworkBO.Util.CreditCard
         private CreditCardListProductParameter _parameters;
         private string _lastEndPointName;
         private string _lastInArgs;
+        private Guid _lastServiceCallUid;
 
         public CreditCardBase() : base("Credit Card") { }
 
@@ -179,6 +180,7 @@ namespace FrameworkBO.Util.CreditCard
             row.ServiceMethodCall = _methodName;
             row.ModuleInArgs = _lastInArgs;
             row.LastServiceEndPointName = _lastEndPointName;
+            row.LastServiceCallUid = _lastServiceCallUid;
             row.RemoteSessionId = _clientRequest?.RemoteSessionId;
             row.UserPRMUid = _userPrmUid;
             row.SubmitDate = DateTime.Today;
@@ -216,8 +218,35 @@ namespace FrameworkBO.Util.CreditCard
                     values[i] = (arg == null || type.IsInstanceOfType(arg)) ? arg : Convert.ChangeType(arg, type);
                 }
                 _lastInArgs = string.Join(", ", values.Skip(1).Select(x => x is Array ? string.Join(" ", ((Array)x).Cast<object>()) : Convert.ToString(x)));
-                return method.Invoke(client, values);
+                DateTime submitted = DateTime.Now;
+                object response = method.Invoke(client, values);
+                LogServiceCall(operation, response, submitted);
+                return response;
             }
+        }
+
+        /// <summary>
+        /// Writes the processor call to the CreditCardServiceCall table (in a context of its own, so the handler's
+        /// changes are not saved with it); an error logged after it names it as its LastServiceCallUid.
+        /// </summary>
+        private void LogServiceCall(string operation, object response, DateTime submitted)
+        {
+            var oc = _idbContext.GetObjectContext("CreditCard.ServiceCall");
+            var row = new CreditCardServiceCallFactory(oc).CreateObject();
+            row.CreditCardServiceCallUid = _lastServiceCallUid = Guid.NewGuid();
+            row.DralanoEndPointName = _methodName;
+            row.DralanoInArgs = InputArguments == null ? null : Serialize(InputArguments);
+            row.ServiceEndPointName = operation;
+            row.ServiceCallInArgs = _lastInArgs;
+            row.ServiceCallOutArgs = response == null ? null : Serialize(response);
+            row.RemoteSessionId = _clientRequest?.RemoteSessionId;
+            row.UserPRMUid = _userPrmUid;
+            row.SubmitDate = submitted.Date;
+            row.SubmitDateTime = submitted;
+            row.ResponseDateTime = DateTime.Now;
+            row.LastModifiedDate = DateTime.Now;
+            row.LastModifiedByUid = _userPrmUid;
+            oc.SaveChanges();
         }
 
         private CardProcessClient NewCardProcessClient()
