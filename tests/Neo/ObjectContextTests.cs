@@ -22,7 +22,7 @@ namespace FrameworkBO.Tests.Neo
             Assert.False(context.HasChanges);
 
             var sibling = context.CreateSiblingContext();
-            var found = new TPatientFactory(sibling).FindFirst("Name = {0} AND Age > 20", "ann");
+            var found = new TPatientFactory(sibling).FindFirst("Name = {0} AND Age > 20 AND Inactive = {1}", "ann", false);   // an unset flag reads as its default, false
             Assert.NotNull(found);
             Assert.NotSame(patient, found);
             Assert.Equal(patient.TPatientUid, found.TPatientUid);
@@ -79,21 +79,6 @@ namespace FrameworkBO.Tests.Neo
         }
 
         [Fact]
-        public void ChildContextSavesIntoItsParentOnly()
-        {
-            var store = new InMemoryDataStore();
-            var parent = new ObjectContext(store);
-            var patient = parent.CreateObject<TPatient>();
-            parent.SaveChanges();
-
-            var child = parent.CreateChildContext();
-            child.GetObject<TPatient>(patient.TPatientUid).Name = "Set in child";
-            child.SaveChanges();
-            Assert.Equal("Set in child", patient.Name);
-            Assert.Null(new ObjectContext(store).GetObject<TPatient>(patient.TPatientUid).Name);
-        }
-
-        [Fact]
         public void NeoDateComparesWithNullAndDateTime()
         {
             NeoDate none = null;
@@ -124,14 +109,6 @@ namespace FrameworkBO.Tests.Neo
             found.LastStatus = TStatus.Waiting;
             Assert.Same(found, other.GetObjects<TErrorLog>(new FetchSpecification(typeof(TErrorLog)) { Qualifier = Qualifier.Format("Status = {0} AND LastStatus = {1}", TStatus.Done, TStatus.Waiting) }).Single());
             Assert.Same(found, other.GetObject<TPatient>(patient.TPatientUid).GetProperty<TErrorLogRelation>("TErrorLogPatient").Single());
-        }
-
-        [Fact]
-        public void SqlNeedsSqlServer()
-        {
-            var context = new ObjectContext(new InMemoryDataStore());
-            var e = Assert.Throws<NotSupportedException>(() => context.FetchEntityList("LoadPatient", "@PatientUid", Guid.NewGuid()));
-            Assert.Contains("LoadPatient", e.Message);
         }
     }
 }

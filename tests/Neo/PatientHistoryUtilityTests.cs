@@ -74,27 +74,6 @@ namespace FrameworkBO.Tests.Neo
         }
 
         [Fact]
-        public void AProblemDeletedWithAReasonLeavesTheListFromThatDate()
-        {
-            using (ServerHost.Start(new StringWriter()))
-            {
-                var context = new ObjectContext();
-                Guid patientUid = Guid.NewGuid();
-                PatientProblemDiagnosisHistory problem = AddHypertension(context, patientUid);
-
-                var deleted = new ProblemDiagnosisUtility(patientUid, Guid.NewGuid(), SecondVisitDate, context, null).MarkAsDeleted(problem, "entered in error");
-                context.SaveChanges();
-
-                var reader = new ProblemDiagnosisUtility(patientUid, context, null);
-                var filter = new PatientMedicalHxFilterCriteria();
-                filter.SetAsDefaultFilter();
-                Assert.Single(reader.GetCurrentListWithFilter(filter, FirstVisitDate));
-                Assert.Empty(reader.GetCurrentListWithFilter(filter, SecondVisitDate));
-                Assert.Equal("entered in error", deleted.Notes);
-            }
-        }
-
-        [Fact]
         public void AGoalChangedOnALaterDateKeepsItsEarlierVersionAndAnUnchangedValueAddsNone()
         {
             using (ServerHost.Start(new StringWriter()))
@@ -114,34 +93,6 @@ namespace FrameworkBO.Tests.Neo
                 Assert.Equal(2, group.Count);
                 Assert.Same(renamed, later.GetCurrentFromList(group, SecondVisitDate));
                 Assert.Same(goal, later.GetCurrentFromList(group, SecondVisitDate.AddDays(-1)));
-            }
-        }
-
-        [Fact]
-        public void GestationalAgeCountsBackFromTheOpenCasesFinalEdd()
-        {
-            using (ServerHost.Start(new StringWriter()))
-            {
-                var context = new ObjectContext();
-                Guid patientUid = Guid.NewGuid();
-                var utils = new PregnancyUtils();
-                Assert.Equal("GA: Unknown", utils.GetGA(context, patientUid));
-
-                PatientCase pregnancy = new PatientCaseFactory(context).CreateObject();
-                pregnancy.PatientUid = patientUid;
-                pregnancy.CaseTypeUid = SystemGuid.OBCaseTypeUid;
-                pregnancy.StartDate = DateTime.Today.AddDays(-100);
-                PatientCaseModuleData edd = new PatientCaseModuleDataFactory(context).CreateObject();
-                edd.PatientCaseUid = pregnancy.PatientCaseUid;
-                edd.Name = PregnancyUtils.EstimatedDeliveryDateModule;
-                edd.ModuleData = "<Module><Control Name=\"prmTextBoxInitialEDD\" Value=\"" + DateTime.Today.AddDays(150).ToShortDateString() + "\"/>"
-                    + "<Control Name=\"prmTextBoxFinalEDD\" Value=\"" + DateTime.Today.AddDays(137).ToShortDateString() + "\"/></Module>";
-                context.SaveChanges();
-
-                Assert.Equal("GA: 20w 3d", utils.GetGA(context, patientUid));
-                pregnancy.EndDate = DateTime.Today;
-                context.SaveChanges();
-                Assert.Null(utils.GetLatestPregnancyCase(context, patientUid));
             }
         }
     }

@@ -17,7 +17,8 @@ namespace FrameworkBO.Tests.Part10
     /// A clearinghouse run of the transaction portal (EmedixProcessor through the product's proxy, which resolves it
     /// from its own composition root), against the portal's stand-in at the client endpoint of the tests' App.config:
     /// the 999 acknowledgements are stored, handed to the report parser the transmitter passes in and archived, and
-    /// the claim responses set their superbills' status and report rows and are archived.
+    /// the claim responses set their superbills' status and report rows and are archived, and the files no parser reads
+    /// (an 835 remittance) are stored as they are and archived.
     /// </summary>
     [Collection("Start")]
     public class ClearinghouseRunTests
@@ -30,6 +31,7 @@ namespace FrameworkBO.Tests.Part10
             {
                 portal.OpenMailbox("DSN9", "practice", "secret");
                 var ack = portal.AddFile("DSN9", "FtpResponseAck999", "ack-0601.999", "ISA*00*ack~");
+                var remittance = portal.AddFile("DSN9", "Ftp835_A", "era-0510.835", "ISA*00*remittance~");
                 var accepted = portal.AddResponse("DSN9", "SB-100", "ACCEPTED", "Claim accepted");
                 var rejected = portal.AddResponse("DSN9", "SB-200", "REJECTED", "Invalid subscriber id");
                 var context = new ObjectContext();
@@ -59,6 +61,9 @@ namespace FrameworkBO.Tests.Part10
                 Assert.Equal("ISA*00*ack~", Encoding.UTF8.GetString(stored.fileImage));
                 Assert.Equal((stored.name, stored.downloadedFileUid), parser.Parsed.Single());
                 Assert.True(ack.Archived);
+                var era = new downloadedFilesFactory(check).Find("name = {0}", "era-0510.835").Cast<downloadedFiles>().Single();
+                Assert.Equal(("ISA*00*remittance~", "Ftp835_A"), (Encoding.UTF8.GetString(era.fileImage), era.type));
+                Assert.True(remittance.Archived);
                 var superbills = new SuperbillFactory(check);
                 Assert.Equal(SystemGuid.ListSuperbillStatus_Succeeded, superbills.FindFirst("ExternalID = {0}", "SB-100").SuperbillStatusUid);
                 var rejectedClaim = superbills.FindFirst("ExternalID = {0}", "SB-200");

@@ -6,6 +6,7 @@ using FrameworkBO.FormattingTemplates;
 using FrameworkBO.Host;
 using FrameworkBO.Util.DataFormatters;
 using Neo.Core;
+using TXTextControl.Barcode;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part3
@@ -36,7 +37,7 @@ namespace FrameworkBO.Tests.Part3
                 template.Name = "Case summary";
                 template.RootObjectType = "PatientCase";
                 template.Template = @"{\rtf1\ansi Case {\field{\*\fldinst Patient Case.CaseName}{\fldrslt CaseName}} (no. {\field{\*\fldinst Patient Case.CaseNumber}{\fldrslt CaseNumber}})\par "
-                    + @"Authorization: {\field{\*\fldinst Patient Case.CaseAuthorizationCode}{\fldrslt CaseAuthorizationCode}}\par "
+                    + @"Scan: {\field{\*\fldinst Patient Case.CaseAuthorizationCode<Field Layout=""QRCode""/>}{\fldrslt CaseAuthorizationCode}}\par "
                     + @"Phase: {\field{\*\fldinst Patient Case.CasePhaseName}{\fldrslt CasePhaseName}}}";
                 oc.SaveChanges();
 
@@ -47,7 +48,10 @@ namespace FrameworkBO.Tests.Part3
                     interpreter.Interpret(template, patientCase.PatientCaseUid, textControl, new RPNOptions(), oc);
 
                     Assert.Contains("Case Knee rehabilitation (no. 42)", textControl.Text);
-                    Assert.Contains("Authorization: AUTH-7", textControl.Text);
+                    // A field laid out as a QR code becomes a QR barcode of its value.
+                    TXBarcodeControl barcode = Assert.Single(textControl.Barcodes).Barcode;
+                    Assert.Equal(BarcodeType.QRCode, barcode.BarcodeType);
+                    Assert.Equal("AUTH-7", barcode.Text);
                     // The case has no phase: its field is blanked, not left showing the field's name.
                     Assert.DoesNotContain("CasePhaseName", textControl.Text);
                 }

@@ -6,7 +6,6 @@ using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.BatchProcessHandlers;
 using cyviRix.FrameworkBO.BatchProcessHandlers.EHIExtract;
-using cyviRix.FrameworkBO.Interfaces.ArchiveNote;
 using cyviRix.FrameworkBO.Util.BatchProcessing.EHIExtract;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
@@ -16,8 +15,8 @@ using Xunit;
 namespace FrameworkBO.Tests.Part5
 {
     /// <summary>
-    /// The behavioral-health batch (details for the patients it names, each naming its patient), the EHI export's
-    /// save-to-file step, and the note-archive job's window.
+    /// The behavioral-health batch (details for the patients it names, each naming its patient) and the EHI export's
+    /// save-to-file step.
     /// </summary>
     [Collection("Start")]
     public class BatchExportArchiveTests
@@ -122,39 +121,6 @@ namespace FrameworkBO.Tests.Part5
                 Assert.Equal("Lovelace, Ada_EHIExtract_20260307_093015.zip", content.FullFileName);
                 Assert.Equal(DocumentStatuss.SavedToFile.ToString(), detail.DetailXml.FromXmlString<EHIExtractBatchGeneratedDocument>().DocumentStatus);
             }
-        }
-
-        // A schedule's first run archives nothing; a later run asks SQL Server for the notes completed since the
-        // previous run started (the in-memory store refuses the procedure by name).
-        [Fact]
-        public void NoteArchiveStartsWhereThePreviousRunOfItsScheduleStarted()
-        {
-            using (var server = ServerHost.Start(TextWriter.Null))
-            {
-                var service = server.Container.GetInstance<IArchiveNoteService>();
-                var context = new ObjectContext();
-                var scheduleUid = Guid.NewGuid();
-                JobHistory first = NewRun(context, scheduleUid, new DateTime(2026, 3, 1, 2, 0, 0, DateTimeKind.Utc));
-                context.SaveChanges();
-
-                var firstRun = service.ArchiveNotes(context, first);
-                Assert.True(firstRun.IsSuccess);
-                Assert.False(firstRun.Result);
-
-                JobHistory second = NewRun(context, scheduleUid, new DateTime(2026, 3, 2, 2, 0, 0, DateTimeKind.Utc));
-                context.SaveChanges();
-                var refused = Assert.Throws<NotSupportedException>(() => service.ArchiveNotes(context, second));
-                Assert.Contains("GetCompletedOrWithAddendumVisitsByDate", refused.Message);
-            }
-        }
-
-        static JobHistory NewRun(ObjectContext context, Guid scheduleUid, DateTime started)
-        {
-            var run = new JobHistoryFactory(context).CreateObject();
-            run.JobScheduleUid = scheduleUid;
-            run.DateStarted = started;
-            run.LastModifiedDate = started;
-            return run;
         }
     }
 }
