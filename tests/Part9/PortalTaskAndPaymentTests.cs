@@ -1,13 +1,9 @@
 using System.IO;
-using System.Linq;
 using cyviRix.Framework.Util;
-using cyviRix.FrameworkBO.InteliChart.ClientServices;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.Server.Interfaces.InteliChart;
 using Neo.Core;
-using Newtonsoft.Json.Linq;
-using Stubs.InteliChart;
 using AppService.Core.Models.InteliChart;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using Xunit;
@@ -22,19 +18,6 @@ namespace FrameworkBO.Tests.Part9
     [Collection("Start")]
     public class PortalTaskAndPaymentTests
     {
-        internal static ObjectContext PortalSettings(InteliChartPortal portal)
-        {
-            var context = new ObjectContext();
-            var parameters = new ListProductParameterFactory(context);
-            foreach (var (name, value) in new[] { ("InteliChart_BaseURL", portal.BaseUrl), ("InteliChart_AuthTokenAddress", portal.AuthenticationAddress) })
-            {
-                var parameter = parameters.CreateObject();
-                parameter.ParameterName = name;
-                parameter.StringValue = value;
-            }
-            return context;
-        }
-
         [Fact]
         public void CallbackWithThePracticesVendorIdQueuesAPriorityPoll()
         {
