@@ -3,7 +3,7 @@
 // to the hub's base URL; the hub forwards it to the provider and hands back the provider's answer.
 // This stand-in listens on 127.0.0.1, keeps every request it took, and answers SendGrid calls itself:
 // mail/send is kept as a sent message (202 Accepted, X-Message-Id), suppressions and the event-webhook
-// settings are held in memory. Mitochon's eligibility call (ehr/eligibility_dralano) answers the banner a test stored
+// settings are held in memory (a test may put an address on the global unsubscribe list, AddGlobalSuppression). Mitochon's eligibility call (ehr/eligibility_dralano) answers the banner a test stored
 // for the prescriber's NPI (MitochonBanners); its offer call (asynch_offer) the offer a test stored for the NPI
 // (MitochonOffers) when the prescriber sends a state licence, else a status alone. ActX's medication results (service
 // "ActX") are answered from the results a test stored for a patient (AddActXResult); a patient with none stored is
@@ -104,6 +104,12 @@ namespace Stubs.IntegrationHub
                 if (!_inbound.ContainsKey(mailbox)) { _inbound[mailbox] = new List<string>(); }
                 _inbound[mailbox].Add(message);
             }
+        }
+
+        /// <summary>Puts an address on SendGrid's global unsubscribe list, as the recipient's unsubscribe link does.</summary>
+        public void AddGlobalSuppression(string email)
+        {
+            lock (_lock) { _globalSuppressions[email] = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds; }
         }
 
         /// <summary>Stores a certificate the engine hands out by name: its PKCS#12 file and the hash of its password.</summary>

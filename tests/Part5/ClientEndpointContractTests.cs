@@ -13,7 +13,8 @@ namespace FrameworkBO.Tests.Part5
     /// <summary>
     /// The client endpoints through the WCF contracts they serve, as a scope of the start's container builds them:
     /// text-message readiness from the store's partner and job rows, and the email administration's reset of the
-    /// provider's blocked flag and its activation, which the email licence gates.
+    /// provider's blocked flag and its activation, which the email licence gates (the provider's configuration it offers
+    /// the client reports it neither licensed nor set up although the transmission has its credentials).
     /// </summary>
     [Collection("Start")]
     public class ClientEndpointContractTests
@@ -84,7 +85,11 @@ namespace FrameworkBO.Tests.Part5
                 context.SaveChanges();
                 scope.Initialize(host.RuntimeContext.DBConnection);
 
-                Assert.False(scope.GetService<IEmailClientEndpoint>().Activate(SystemGuid.ListIntegrationPartnerSendGridUid, false));
+                var endpoint = scope.GetService<IEmailClientEndpoint>();
+                var provider = endpoint.GetEmailProviderConfiguration();
+                Assert.False(provider.IsLicensed);
+                Assert.False(provider.IsSetup);
+                Assert.False(endpoint.Activate(SystemGuid.ListIntegrationPartnerSendGridUid, false));
 
                 Assert.Empty(hub.Requests);
                 Assert.True(new ListProductParameterFactory(new ObjectContext()).FindObject(SystemGuid.ProductParmeterSendGridReActivateRequired).BoolValue);

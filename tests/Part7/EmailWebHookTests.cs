@@ -1,61 +1,58 @@
 using System;
 using System.IO;
-using cyviRix.FrameworkBO.Repositories.Email;
-using cyviRix.FrameworkBO.Services.Email;
-using cyviRix.FrameworkBO.Services.Email.Models;
-using cyviRix.FrameworkBO.Services.Email.SendGrid;
+using System.Linq;
+using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.Interfaces.ClientEndpoints;
+using cyviRix.FrameworkBO.Repositories.Interfaces;
+using cyviRix.FrameworkBO.Services.Email.SendGrid.Interfaces;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using FrameworkBO.Host;
-using FrameworkBO.MobileNeo;
 using Newtonsoft.Json;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part7
 {
     /// <summary>
-    /// A SendGrid delivery event coming back through the webhook: the processing service reads it, finds the
-    /// tracking row a send stored (through the repositories over the start's data store) and routes the status
-    /// change to the listener that row names, with the unsubscribe group's send group.
+    /// SendGrid's delivery events coming back through the webhook, to the processing services as a scope of the start's
+    /// container builds them: each event is matched to the tracking row a send stored, its raw content is kept with
+    /// that send and its status is recorded (a drop for an address the recipient unsubscribed is recorded as that
+    /// unsubscribe first); events that can't be matched are refused with their reasons.
     /// </summary>
     [Collection("Start")]
     public class EmailWebHookTests
     {
-        private static SendGridWebHookResponseProcessingService Service(DBContextProvider db)
-        {
-            return new SendGridWebHookResponseProcessingService(new EmailTrackingService(new EmailTrackingRepository(db)), new EmailUnsubscribeGroupRepository(db));
-        }
-
         [Fact]
-        public void DroppedEventIsRoutedToTheTrackedListenerWithItsSendGroup()
+        public void DropOfAnUnsubscribedAddressIsKeptWithItsSendAndRecordedAsTheUnsubscribeThenTheDrop()
         {
-            using (ServerHost.Start(new StringWriter()))
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
             {
-                var db = new DBContextProvider();
+                scope.Initialize(host.RuntimeContext.DBConnection);
                 var trackingUid = Guid.NewGuid();
-                var callbackArgs = new NotificationEventCallbackArgs { Uid1 = Guid.NewGuid() };
-                new EmailTrackingRepository(db).CreateEmailTracking(trackingUid, "Listener, Assembly", JsonConvert.SerializeObject(callbackArgs), "Statement", "Body", "{}", "Pat", "pat@example.org");
-                new EmailUnsubscribeGroupRepository(db).Create(Guid.NewGuid(), "Statements", "Patient statements", NotificationSendGroup.PatientStatements, "4711");
+                scope.GetService<IEmailTrackingRepository>().CreateEmailTracking(trackingUid, "Listener, Assembly", JsonConvert.SerializeObject(new NotificationEventCallbackArgs()), "Statement", "Body", "{}", "Pat", "pat@example.org");
+                var dropped = "{\"PrmEmailTrackingUid\":\"" + trackingUid + "\",\"email\":\"pat@example.org\",\"event\":\"dropped\",\"timestamp\":1700000000,\"asm_group_id\":4711,\"reason\":\"Unsubscribed Address\"}";
 
-                var response = Service(db).Process("{\"PrmEmailTrackingUid\":\"" + trackingUid + "\",\"email\":\"pat@example.org\",\"event\":\"dropped\",\"timestamp\":1700000000,\"asm_group_id\":4711,\"reason\":\"Bounced Address\"}");
+                scope.GetService<ISendGridEmailResponseProcessingService>().ProcessResponsePacket("[" + dropped + "]");
 
-                Assert.True(response.IsValid, string.Join("; ", response.Errors));
-                var change = response.StatusChangeRequest;
-                Assert.Equal(EmailStatusEnum.Dropped, change.Status);
-                Assert.Equal(trackingUid, change.EmailTrackingUid);
-                Assert.Equal("Bounced Address", change.Reason);
-                Assert.Equal(NotificationSendGroup.PatientStatements, change.NotificationSendGroup);
-                Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(1700000000).LocalDateTime, change.ProviderProcessedTime);
-                Assert.Equal("Listener, Assembly", change.CallbackDefinition.CallbackAqn);
-                Assert.Equal(callbackArgs.Uid1, change.CallbackDefinition.CallbackArgs.Uid1);
+                var endpoint = scope.GetService<IEmailClientEndpoint>();
+                var statuses = endpoint.ReadEmailStatusList("pat@example.org").OrderBy(s => s.Status).ToList();
+                Assert.Equal(new[] { "Dropped", "URLUnsubscribe" }, statuses.Select(s => s.Status));
+                Assert.All(statuses, s => Assert.Equal(trackingUid, s.EmailTrackingUid));
+                Assert.All(statuses, s => Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(1700000000).LocalDateTime, s.CreatedDate));
+                var detail = endpoint.ReadEmailTrackingAndResponseDetail(trackingUid);
+                Assert.Equal("{}", detail.TrackingRequestContent);
+                Assert.Contains("Unsubscribed Address", Assert.Single(detail.ResponseResponseContent));
             }
         }
 
         [Fact]
         public void EventsThatCannotBeRoutedAreInvalidWithTheirReasons()
         {
-            using (ServerHost.Start(new StringWriter()))
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
             {
-                var service = Service(new DBContextProvider());
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var service = scope.GetService<ISendGridWebHookResponseProcessingService>();
 
                 var untracked = service.Process("{\"PrmEmailTrackingUid\":\"" + Guid.NewGuid() + "\",\"email\":\"pat@example.org\",\"event\":\"delivered\"}");
                 Assert.False(untracked.IsValid);
