@@ -5,6 +5,7 @@ using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces.ClientEndpoints;
 using cyviRix.FrameworkBO.Services.Email;
 using cyviRix.FrameworkBO.Services.Email.Models;
+using EmailBlockStatusMasterState = cyviRix.FrameworkBO.Services.Email.EmailBlockStatusMasterState;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
@@ -15,9 +16,9 @@ using Xunit;
 namespace FrameworkBO.Tests.Part7
 {
     /// <summary>
-    /// The email administration's suppressions and block status through the email endpoint, as a scope of the start's
-    /// container builds it, with SendGrid behind the integration hub's stand-in (the SendGrid transmission set up, no
-    /// licence and no unsubscribe group made: an unsubscribe goes to the provider's global list).
+    /// The email administration's provider connection, suppressions and block status through the email endpoint, as a
+    /// scope of the start's container builds it, with SendGrid behind the integration hub's stand-in (the SendGrid
+    /// transmission set up, no licence and no unsubscribe group made: an unsubscribe goes to the provider's global list).
     /// </summary>
     [Collection("Start")]
     public class TrackedEmailSuppressionTests
@@ -44,6 +45,7 @@ namespace FrameworkBO.Tests.Part7
             using (var hub = new IntegrationHubStandIn().Start())
             {
                 var endpoint = Endpoint(host, scope, hub, context => { });
+                Assert.True(endpoint.GetIsProviderConnectionAvailable());
 
                 endpoint.ProcessEmailStatusChangeRequest(new EmailStatusChangeRequest { EmailAddress = "pat@example.org", Status = EmailStatusEnum.Unsubscribe, NotificationSendGroup = NotificationSendGroup.PatientStatements }, Guid.NewGuid());
 
@@ -51,7 +53,7 @@ namespace FrameworkBO.Tests.Part7
                 var blocked = Assert.Single(endpoint.ReadBlockStatusAll(BlockStatusSourceEnum.Provider));
                 Assert.Equal("pat@example.org", blocked.Key);
                 Assert.Equal("Unsubscribe", blocked.Value.BlockToken);
-                Assert.Equal(cyviRix.FrameworkBO.Services.Email.EmailBlockStatusMasterState.FullyBlocked, blocked.Value.MasterState);
+                Assert.Equal(EmailBlockStatusMasterState.FullyBlocked, blocked.Value.MasterState);
 
                 endpoint.ProcessEmailStatusChangeRequest(new EmailStatusChangeRequest { EmailAddress = "pat@example.org", Status = EmailStatusEnum.Resubscribe }, Guid.NewGuid());
 
@@ -74,6 +76,7 @@ namespace FrameworkBO.Tests.Part7
                     local.BlockToken = "Unsubscribe";
                 });
                 hub.AddGlobalSuppression("new@example.org");
+                Assert.Equal(EmailBlockStatusMasterState.FullyBlocked, endpoint.GetEmailBlockStatusWithProviderRefresh("old@example.org").MasterState);
 
                 Assert.True(endpoint.SyncSendGridProvider(null));
 
