@@ -1,9 +1,9 @@
 // Stands in for the integration hub (the Dralano vault sync URL) and, behind it, SendGrid's v3 API.
 // The product posts one JSON RequestDto per call (Service, Method, Resource, Body, Headers, QueryParams)
 // to the hub's base URL; the hub forwards it to the provider and hands back the provider's answer.
-// This stand-in listens on 127.0.0.1, keeps every request it took, and answers SendGrid calls itself:
-// mail/send is kept as a sent message (202 Accepted, X-Message-Id), suppressions and the event-webhook
-// settings are held in memory (a test may put an address on the global unsubscribe list, AddGlobalSuppression). Mitochon's eligibility call (ehr/eligibility_dralano) answers the banner a test stored
+// This stand-in listens on 127.0.0.1, keeps every request it took, and answers SendGrid calls itself (one without an API
+// key in its Bearer header is refused with 401, as SendGrid does; the tracked e-mail's key is the licence's):
+// mail/send is kept as a sent message (202 Accepted, X-Message-Id); any other SendGrid call is 404. Mitochon's eligibility call (ehr/eligibility_dralano) answers the banner a test stored
 // for the prescriber's NPI (MitochonBanners); its offer call (asynch_offer) the offer a test stored for the NPI
 // (MitochonOffers) when the prescriber sends a state licence, else a status alone. ActX's medication results (service
 // "ActX") are answered from the results a test stored for a patient (AddActXResult); a patient with none stored is
@@ -81,9 +81,6 @@ namespace Stubs.IntegrationHub
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly object _lock = new object();
-        private readonly Dictionary<string, long> _globalSuppressions = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<int, Dictionary<string, long>> _groupSuppressions = new Dictionary<int, Dictionary<string, long>>();
-        private string _eventSettings = "{\"enabled\":false,\"url\":\"\"}";
         private Thread _thread;
 
         public List<HubRequest> Requests { get; } = new List<HubRequest>();
@@ -104,12 +101,6 @@ namespace Stubs.IntegrationHub
                 if (!_inbound.ContainsKey(mailbox)) { _inbound[mailbox] = new List<string>(); }
                 _inbound[mailbox].Add(message);
             }
-        }
-
-        /// <summary>Puts an address on SendGrid's global unsubscribe list, as the recipient's unsubscribe link does.</summary>
-        public void AddGlobalSuppression(string email)
-        {
-            lock (_lock) { _globalSuppressions[email] = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds; }
         }
 
         /// <summary>Stores a certificate the engine hands out by name: its PKCS#12 file and the hash of its password.</summary>
@@ -248,8 +239,13 @@ namespace Stubs.IntegrationHub
         {
             answer = null;
             messageId = null;
-            var parts = request.Resource.Split('/');
-            var now = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+            string authorization;
+            request.Headers.TryGetValue("Authorization", out authorization);
+            if (string.IsNullOrWhiteSpace((authorization ?? string.Empty).Replace("Bearer", string.Empty)))
+            {
+                answer = "{\"errors\":[{\"field\":null,\"message\":\"authorization required\"}]}";
+                return 401;
+            }
             if (request.Resource == "mail/send" && request.Method == "POST")
             {
                 var mail = ParseJson(request.Body);
@@ -265,50 +261,6 @@ namespace Stubs.IntegrationHub
                         .Select(t => Text(t, "email")).ToList()
                 });
                 return 202;
-            }
-            if (request.Resource == "user/webhooks/event/settings")
-            {
-                if (request.Method == "PATCH") { _eventSettings = request.Body; }
-                answer = _eventSettings;
-                return 200;
-            }
-            if (request.Resource == "suppression/unsubscribes" && request.Method == "GET")
-            {
-                answer = "[" + string.Join(",", _globalSuppressions.Select(s => "{\"email\":" + Quote(s.Key) + ",\"created\":" + s.Value + "}")) + "]";
-                return 200;
-            }
-            if (request.Resource == "asm/suppressions" && request.Method == "GET")
-            {
-                answer = "[" + string.Join(",", _groupSuppressions.SelectMany(g => g.Value.Select(s =>
-                    "{\"email\":" + Quote(s.Key) + ",\"group_id\":" + g.Key + ",\"group_name\":" + Quote("Group " + g.Key) + ",\"created_at\":" + s.Value + "}"))) + "]";
-                return 200;
-            }
-            if (parts.Length >= 3 && parts[0] == "asm" && parts[1] == "suppressions" && parts[2] == "global")
-            {
-                var list = _globalSuppressions;
-                return Suppression(request, list, parts.Length == 4 ? parts[3] : null, now, out answer);
-            }
-            if (parts.Length >= 3 && parts[0] == "asm" && parts[1] == "suppressions" && request.Method == "GET")
-            {
-                answer = "{\"suppressions\":[" + string.Join(",", _groupSuppressions.Select(g =>
-                    "{\"id\":" + g.Key + ",\"name\":" + Quote("Group " + g.Key) + ",\"suppressed\":" + (g.Value.ContainsKey(parts[2]) ? "true" : "false") + "}")) + "]}";
-                return 200;
-            }
-            int groupId;
-            if (parts.Length >= 4 && parts[0] == "asm" && parts[1] == "groups" && parts[3] == "suppressions" && int.TryParse(parts[2], out groupId))
-            {
-                Dictionary<string, long> list;
-                if (!_groupSuppressions.TryGetValue(groupId, out list))
-                {
-                    list = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
-                    _groupSuppressions.Add(groupId, list);
-                }
-                if (request.Method == "GET" && parts.Length == 4)
-                {
-                    answer = "[" + string.Join(",", list.Keys.Select(Quote)) + "]";
-                    return 200;
-                }
-                return Suppression(request, list, parts.Length == 5 ? parts[4] : null, now, out answer);
             }
             return 404;
         }
@@ -465,30 +417,6 @@ namespace Stubs.IntegrationHub
             string signature = parts[2].Replace('-', '+').Replace('_', '/');
             signature = signature.PadRight(signature.Length + (4 - signature.Length % 4) % 4, '=');
             return _commonWellTrusted.Any(c => ((RSA)c.PublicKey.Key).VerifyData(signed, Convert.FromBase64String(signature), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
-        }
-
-        /// <summary>POST adds the body's recipient_emails (201), GET reads one address (200), DELETE removes it (204).</summary>
-        private static int Suppression(HubRequest request, Dictionary<string, long> list, string email, long now, out string answer)
-        {
-            answer = null;
-            if (request.Method == "POST" && email == null)
-            {
-                var emails = (ParseJson(request.Body).Element("recipient_emails")?.Elements() ?? Enumerable.Empty<XElement>()).Select(e => e.Value).ToList();
-                foreach (var added in emails) { list[added] = now; }
-                answer = "{\"recipient_emails\":[" + string.Join(",", emails.Select(Quote)) + "]}";
-                return 201;
-            }
-            if (request.Method == "GET" && email != null)
-            {
-                answer = list.ContainsKey(email) ? "{\"recipient_email\":" + Quote(email) + "}" : "{}";
-                return 200;
-            }
-            if (request.Method == "DELETE" && email != null)
-            {
-                list.Remove(email);
-                return 204;
-            }
-            return 404;
         }
 
         private static void Write(HttpListenerResponse response, int status, string body, string messageId)

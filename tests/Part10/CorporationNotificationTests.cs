@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using cyviRix.Framework.Exceptions;
 using cyviRix.Framework.Types;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.FormattingTemplates;
@@ -20,13 +21,14 @@ namespace FrameworkBO.Tests.Part10
     /// A notification to a corporation (an account's responsible party that is a company) sent through the
     /// notification endpoint as a scope of the start's container builds it: the corporation sender finds the
     /// corporation's email address, and the email is queued as an outbound transmission for SendGrid; the outbound
-    /// dispatcher then delivers the queued message through SendGrid behind the integration hub's stand-in.
+    /// dispatcher then hands the queued message to SendGrid behind the integration hub's stand-in, which refuses it
+    /// without the licence's API key.
     /// </summary>
     [Collection("Start")]
     public class CorporationNotificationTests
     {
         [Fact]
-        public void CorporationEmailIsBuiltQueuedAndDelivered()
+        public void CorporationEmailIsBuiltQueuedAndItsDeliveryRefusedWithoutTheEmailLicence()
         {
             using (var host = ServerHost.Start(TextWriter.Null))
             using (var scope = new AppServerCompositionRoot())
@@ -68,12 +70,14 @@ namespace FrameworkBO.Tests.Part10
                 Assert.Contains("clinic@example.org", queued.TransmissionControlXML);
 
                 var message = scope.GetService<INotificationsTransmissionOutboundRepository>().GetNotificationMessage(queued.TransmissionOutboundUid);
-                scope.GetService<IOutboundNotificationDispatcher>().SendNotification(message);
-
-                var mail = Assert.Single(hub.SentMessages);
-                Assert.Equal(new[] { "billing@acme.example" }, mail.To);
-                Assert.Equal("clinic@example.org", mail.From);
-                Assert.Equal("Spring check-ups", mail.Subject);
+                // The tracked e-mail's SendGrid key is the EMAILNOTIFICATION licence's: with no licence SendGrid refuses it.
+                var failed = Assert.Throws<NotificationServiceException>(() => scope.GetService<IOutboundNotificationDispatcher>().SendNotification(message));
+                Assert.Contains("Unauthorized", failed.Message);
+                Assert.Empty(hub.SentMessages);
+                var refused = Assert.Single(hub.Requests, r => r.Resource == "mail/send");
+                Assert.Equal(401, refused.StatusCode);
+                Assert.Equal("Bearer ", refused.Headers["Authorization"]);
+                Assert.Contains("billing@acme.example", refused.Body);
             }
         }
 

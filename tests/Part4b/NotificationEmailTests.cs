@@ -70,6 +70,7 @@ namespace FrameworkBO.Tests.Part4b
                 TransmissionConfiguration configuration = new TransmissionConfigurationFactory(oc).CreateObject();
                 configuration.TransmissionType = "SENDGRID";
                 configuration.DralanoVaultURL = hub.Url;
+                ListProductParameter.SetParameterValue(oc, SystemGuid.ProductParameterSendGridAuthorization, "Bearer key-7");
                 oc.SaveChanges();
                 Notification noContent = To("Cy", "Dee", "cy@example.org", null);
                 noContent.PlainTextContent = null;
