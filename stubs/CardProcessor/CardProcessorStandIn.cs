@@ -209,12 +209,6 @@ namespace Stubs.CardProcessor
             }
         }
 
-        /// <summary>Settles the open transactions of a merchant, as the processor's batch close does.</summary>
-        public CardBatchLog Settle(int merchId)
-        {
-            lock (_lock) return CloseBatch(Transactions.Where(t => t.MerchID == merchId && t.Status == 0).ToList(), merchId);
-        }
-
         private CardBatchLog CloseBatch(List<CardTransaction> open, int merchId)
         {
             var batch = new CardBatchLog
