@@ -375,6 +375,7 @@ namespace Stubs.CardProcessor
                     var live = charges.Where(t => t.Status != 3 && t.Status != 2).ToList();
                     var settled = charges.Where(t => t.Status == 1).ToList();
                     var open = charges.Where(t => t.Status == 0).ToList();
+                    string failed = charges.Count(t => t.Status == 2).ToString(CultureInfo.InvariantCulture);
                     var r = Reply(true, 0, null);
                     r["Stats"] = new Dictionary<string, object>
                     {
@@ -382,8 +383,8 @@ namespace Stubs.CardProcessor
                         { "ID", c.ID }, { "IsEnabled", c.IsEnabled }, { "LastChargeAmount", charges.Count > 0 ? charges.Last().Amount : 0m },
                         { "LastChargeAttempt", charges.Count > 0 ? charges.Last().CreatedOn.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) : string.Empty },
                         { "LastSettledAmount", settled.Count > 0 ? settled.Last().Amount : 0m }, { "LimitLifeTime", c.LimitLifeTime },
-                        { "NumChargeAttempts", charges.Count.ToString(CultureInfo.InvariantCulture) }, { "NumFailed", charges.Count(t => t.Status == 2).ToString(CultureInfo.InvariantCulture) },
-                        { "NumFailedAttempts", charges.Count(t => t.Status == 2).ToString(CultureInfo.InvariantCulture) }, { "NumOpen", open.Count.ToString(CultureInfo.InvariantCulture) },
+                        { "NumChargeAttempts", charges.Count.ToString(CultureInfo.InvariantCulture) }, { "NumFailed", failed },
+                        { "NumFailedAttempts", failed }, { "NumOpen", open.Count.ToString(CultureInfo.InvariantCulture) },
                         { "NumSettled", settled.Count.ToString(CultureInfo.InvariantCulture) }, { "NumTx", charges.Count },
                         { "RemainingInConsent", c.LimitLifeTime > 0 ? c.LimitLifeTime - live.Sum(t => t.Amount) : 0m },
                         { "TotalDollarsOpen", open.Sum(t => t.Amount) }, { "TotalDollarsSettled", settled.Sum(t => t.Amount) },
@@ -436,12 +437,8 @@ namespace Stubs.CardProcessor
                     return r;
                 }
                 case "RecurringSchedule_Query":
-                {
-                    var filter = Parse(Arg(a, "Query"));
-                    var list = RecurringConsents.SelectMany(c => c.Schedule.Select(l => new { c, l })).Where(x => Matches(filter, f => ScheduleField(x.c, x.l, f)))
-                        .OrderBy(x => x.l.DueOn).Select(x => LineFields(x.c, x.l)).ToList();
-                    var r = Reply(true, 0, null); r["NumRecords"] = list.Count; r["Schedule"] = new ArrayOf("api_RecurringSchedLine", list); return r;
-                }
+                    return Listed(Arg(a, "Query"), RecurringConsents.SelectMany(c => c.Schedule.Select(l => Tuple.Create(c, l))).OrderBy(x => x.Item2.DueOn),
+                        (x, f) => ScheduleField(x.Item1, x.Item2, f), x => LineFields(x.Item1, x.Item2), "Schedule", "api_RecurringSchedLine");
                 case "RecurringSchedule_Modify":
                 case "RecurringSchedule_Cancel":
                 {
