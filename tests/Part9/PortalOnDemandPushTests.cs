@@ -1,30 +1,61 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Text;
+using AppService.Core.Models.InteliChart;
 using cyviRix.Framework.Util;
+using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
-using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.Interfaces.InteliChart;
+using Neo.Core;
+using Newtonsoft.Json.Linq;
+using Stubs.InteliChart;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part9
 {
     /// <summary>
-    /// Part 9's on-demand pushes (InteliChartRealTimeActions: a document or statement the portal asks for) are behind the
-    /// portal's licence, asset 540074 of the customer licence: the server's portal configuration, resolved from the
-    /// start's container, answers it, and nothing in the server sends such a push without it. No licence is made here,
-    /// so the portal is not licensed and its licence key, read only behind that check, is empty.
+    /// Part 9's on-demand pushes, resolved from the start's container against the portal's stand-in: a document the
+    /// portal asks for is sent with its stored content and the MIME type of its file name; an unknown document is
+    /// refused before anything is sent.
+    /// The caller asks the portal's licence (asset 540074, which stays in force; no licence is made) first; the
+    /// server's push has no check of its own and runs as it is.
     /// </summary>
     [Collection("Start")]
     public class PortalOnDemandPushTests
     {
         [Fact]
-        public void OnDemandPushesAreRefusedWithoutThePortalsLicence()
+        public void RequestedDocumentIsSentWithItsContentAndAnUnknownOneIsRefused()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
-            using (var scope = new AppServerCompositionRoot())
+            using (var portal = new InteliChartPortal())
             {
-                scope.Initialize(server.RuntimeContext.DBConnection);
-                var configuration = scope.GetService<IInteliChartConfigurationService>();
-                Assert.False(configuration.IsInteliChartLicensed());
-                Assert.Equal("", configuration.GetInteliChartLicenseKey());
+                var context = PortalTaskAndPaymentTests.PortalSettings(portal);
+                var processor = context.CreateObject<ListIcRequestProcessor>();
+                processor.SendablePayload = processor.MessageName = "SaveDocumentData";
+                processor.WebApiDirectory = "api/documents/data";
+                var attachment = new AttachmentFactory(context).CreateObject();
+                attachment.FileName = "visit-summary.pdf";
+                var content = Encoding.ASCII.GetBytes("%PDF-1.4 summary");
+                attachment.AttachmentContentSize = content.Length;
+                var raw = new RawAttachmentFactory(context).CreateObject(attachment.AttachmentUid);
+                raw.AttachmentUid = attachment.AttachmentUid;
+                raw.AttachmentContent = content;
+                context.SaveChanges();
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var pushes = scope.GetService<IInteliChartRealTimeActions>();
+                    Assert.True(pushes.SendDocument(new SendDocumentDataCallbackDto { VendorDocumentId = Guid.NewGuid().ToString() }).IsFailure);
+                    Assert.Empty(portal.ReceivedAt(processor.WebApiDirectory));
+                    Assert.True(pushes.SendDocument(new SendDocumentDataCallbackDto { VendorDocumentId = attachment.AttachmentUid.ToString() }).IsSuccess);
+                }
+
+                var sent = JObject.Parse(Assert.Single(portal.ReceivedAt(processor.WebApiDirectory)).Body);
+                Assert.Equal(attachment.AttachmentUid.ToString(), (string)sent["VendorDocumentId"]);
+                Assert.Equal(content, Convert.FromBase64String((string)sent["Data"]));
+                Assert.Equal("application/pdf", (string)sent["MimeType"]);
             }
         }
     }
