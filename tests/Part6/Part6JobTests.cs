@@ -6,9 +6,11 @@ using System.Text;
 using AppService.Core.Models.Attachments;
 using AppService.Core.Models.HomeDashboard.ReplicationClient;
 using AppService.Core.Models.HCCDisease;
+using AppService.Core.Models.InviteToCall;
 using AutoMapper;
 using cyviRix.FrameworkBO.HCCDisease;
 using cyviRix.FrameworkBO.HomeDashboard.ReplicationClient;
+using cyviRix.FrameworkBO.InviteToCall;
 using cyviRix.FrameworkBO.Mappers;
 using cyviRix.FrameworkBO.PDFAttachment;
 using cyviRix.FrameworkBO.Repositories.Transmissions;
@@ -21,8 +23,9 @@ using Xunit;
 namespace FrameworkBO.Tests.Part6
 {
     /// <summary>
-    /// Part 6's jobs on data the tests make in the start's data store: HCC risk scoring, a home dashboard tile, a
-    /// configuration repository and converting an attachment to PDF.
+    /// Part 6's jobs on data the tests make in the start's data store: HCC risk scoring, telehealth call
+    /// invitations (begun behind the client's telehealth licence check, which stays in force: no licence is made), a
+    /// home dashboard tile, a configuration repository and converting an attachment to PDF.
     /// </summary>
     [Collection("Start")]
     public class Part6JobTests
@@ -61,6 +64,40 @@ namespace FrameworkBO.Tests.Part6
                 Assert.Equal(0.302 + 0.331 + 0.3165, result.DiseaseHCCTotal, 6);
                 Assert.Equal(2, result.HccCategoryTotal);
                 Assert.Equal("Diabetes with complications", calculator.GetCategoryName(18, "HCC18"));
+            }
+        }
+
+        [Fact]
+        public void CallParticipantsAreSplitIntoContactsAndProvidersLeavingOutTheUninvited()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var appointment = new AppointmentFactory(context).CreateObject();
+                appointment.PatientUid = Guid.NewGuid();
+                Guid contact = Guid.NewGuid(), provider = Guid.NewGuid(), uninvited = Guid.NewGuid();
+                var participants = new AppointmentTelehealthParticipantFactory(context);
+                foreach (var (uid, type, isUninvited) in new[] { (contact, ParticipantTypes.Contact, false), (provider, ParticipantTypes.Provider, false), (uninvited, ParticipantTypes.Contact, true) })
+                {
+                    var participant = participants.CreateObject();
+                    participant.AppointmentUid = appointment.AppointmentUid;
+                    participant.ParticipantUid = uid;
+                    participant.ParticipantType = type;
+                    participant.IsUninvited = isUninvited;
+                }
+                context.SaveChanges();
+
+                var service = new InviteToCallService();
+                var result = service.GetParticipants(new ObjectContext(), new InviteToCallGetParticipantsRequestDto { AppointmentId = appointment.AppointmentUid }).Result;
+
+                Assert.True(result.GetSuccess);
+                Assert.Equal(appointment.PatientUid, result.PatientId);
+                Assert.Equal(new[] { contact }, result.ContactIds);
+                Assert.Equal(new[] { provider }, result.ProviderIds);
+                Assert.Equal(2, result.AppointmentTelehealthParticipantIds.Count);
+
+                var missing = service.GetParticipants(new ObjectContext(), new InviteToCallGetParticipantsRequestDto { AppointmentId = Guid.NewGuid() }).Result;
+                Assert.False(missing.GetSuccess);
             }
         }
 
