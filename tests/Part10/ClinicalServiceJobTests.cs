@@ -15,7 +15,9 @@ using cyviRix.Framework.Context;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Util;
+using cyviRix.FrameworkBO.Services.Appointments;
 using cyviRix.FrameworkBO.Services.Connect.Interfaces;
+using cyviRix.FrameworkBO.Services.Connect.Models;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.Server.Assessments;
@@ -31,9 +33,9 @@ namespace FrameworkBO.Tests.Part10
 {
     /// <summary>
     /// Part 10's clinical and scheduling services from the start's container, on data in the store: the ePA accelerator,
-    /// delegate rights, carrying an assessment forward, the custom superbill, and Connect refused without its licence. What the
-    /// server would have read from SQL Server before (a user's settings document, his access control) is in the server's
-    /// cache, where it keeps them.
+    /// delegate rights, carrying an assessment forward, the custom superbill, and the appointments for Connect, begun behind
+    /// the Connect licence the client reads first (refused: no licence is made). What the server would have read from SQL
+    /// Server before (a user's settings document, his access control) is in the server's cache, where it keeps them.
     /// </summary>
     [Collection("Start")]
     public class ClinicalServiceJobTests
@@ -213,6 +215,46 @@ namespace FrameworkBO.Tests.Part10
         }
 
         [Fact]
+        public void ConnectRecordsUpcomingAppointmentsOnceAndTakesAPatientsCancellation()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var person = new PersonFactory(context).CreateObject();
+                person.FirstName = "Ana";
+                person.Birthdate = new DateTime(1980, 4, 1);
+                var patient = new PatientFactory(context).CreateObject();
+                patient.PatientUid = patient.PersonUid = person.PersonUid;
+                var upcoming = NewAppointment(context, patient.PatientUid, DateTime.Today.AddDays(2));
+                NewAppointment(context, Guid.Empty, DateTime.Today.AddDays(2));
+                NewAppointment(context, patient.PatientUid, DateTime.Today.AddDays(-3));
+                var cancelled = new ListAppointmentStatusFactory(context).CreateObject();
+                cancelled.AppointmentStatusUid = SystemGuid.CancelledAppointmentStatusUid;
+                cancelled.IsCanceledStatus = true;
+                var schedule = new JobScheduleFactory(context).CreateObject();
+                schedule.JobUid = SystemGuid.ValvivexConnectJobUid;
+                context.SaveChanges();
+                var log = log4net.LogManager.GetLogger(typeof(ClinicalServiceJobTests));
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var service = scope.GetService<IAppointmentForConnectService>();
+                    var toSend = service.GetUpcommingAppointmentsNotYetSentToConnectService(log).ToList();
+                    Assert.Equal(new[] { upcoming.AppointmentUid }, toSend.Select(a => a.Id));
+                    Assert.Equal("Ana", toSend[0].Person.FirstName);
+                    service.CreateAppointmentConnectRecords(toSend, log);
+                    Assert.Empty(service.GetUpcommingAppointmentsNotYetSentToConnectService(log));
+
+                    service.SetLocalAppointmentStatusIfNeeded(upcoming.AppointmentUid, new ConnectAppointmentStatus { Canceled = true }, log);
+                    var changed = new AppointmentFactory(new ObjectContext()).FindObject(upcoming.AppointmentUid);
+                    Assert.Equal(SystemGuid.CancelledAppointmentStatusUid, changed.AppointmentStatusUid);
+                    Assert.EndsWith(" - Canceled by Patient", changed.Notes);
+                }
+            }
+        }
+
+        [Fact]
         public void ConnectIsNotLicensedWithoutTheLicence()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
@@ -240,6 +282,14 @@ namespace FrameworkBO.Tests.Part10
             provider.PersonUid = provider.ProviderUid;
             provider.ProviderLicense = license;
             return provider;
+        }
+
+        static Appointment NewAppointment(ObjectContext context, Guid patientUid, DateTime start)
+        {
+            var appointment = new AppointmentFactory(context).CreateObject();
+            appointment.PatientUid = patientUid;
+            appointment.StartDateTime = start;
+            return appointment;
         }
 
         /// <summary>The user's settings document as the settings repository keeps it, with his licence assets.</summary>
