@@ -1,19 +1,25 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using cyviRix.FrameworkBO.Interfaces.Util.PDPMP;
+using cyviRix.FrameworkBO.Services.Appriss;
+using cyviRix.FrameworkBO.Services.LogiCoy;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using FrameworkBO.Host;
 using Neo.Core;
+using Stubs.Pdmp;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part7
 {
     /// <summary>
     /// Prescription-monitoring reports (IPDPMPService from the start's container) are behind the partner's licence check:
-    /// a partner with its licence product is refused to a user whose licence lacks it, before anything is sent.
+    /// a partner with its licence product is refused to a user whose licence lacks it, before anything is sent. No licence
+    /// is made; the reports begin behind the check, run as the service runs them once the user's licence holds the
+    /// partner's product code, through the PDMP gateway's stand-in, which the partner's credentials point at.
     /// </summary>
     [Collection("Start")]
     public class PdmpReportTests
@@ -21,11 +27,99 @@ namespace FrameworkBO.Tests.Part7
         static Visit MakeVisit(ObjectContext oc, string state)
         {
             ListServiceSite site = new ListServiceSiteFactory(oc).CreateObject();
+            site.Name = "Main Street Clinic";
             site.Address.State = state;
+            Person person = new PersonFactory(oc).CreateObject();
+            person.FirstName = "Ana";
+            person.LastName = "Rivera";
+            person.Birthdate = new DateTime(1980, 4, 2);
+            Patient patient = new PatientFactory(oc).CreateObject(person.PersonUid);
+            patient.PersonUid = person.PersonUid;
+            Person doctor = new PersonFactory(oc).CreateObject();
+            doctor.FirstName = "Greg";
+            doctor.LastName = "House";
+            Provider provider = new ProviderFactory(oc).CreateObject(doctor.PersonUid);
+            provider.PersonUid = doctor.PersonUid;
+            provider.NPI = "1234567893";
+            provider.DEA = "AH1234563";
             Visit visit = new VisitFactory(oc).CreateObject();
-            visit.PatientUid = new PatientFactory(oc).CreateObject().PatientUid;
+            visit.PatientUid = patient.PatientUid;
+            visit.RenderingProviderUid = provider.ProviderUid;
             visit.ServiceSiteUid = site.ServiceSiteUid;
             return visit;
+        }
+
+        /// <summary>
+        /// The partner as the service reads it for an unlicensed user (its check refuses), and the visit's records as
+        /// the service reads them before it asks the partner for the report.
+        /// </summary>
+        static (PDPMPPartner Partner, PDPMPPartnerState State, Visit Visit) BehindTheCheck(AppServerCompositionRoot scope, Guid partnerUid, Guid visitUid)
+        {
+            var oc = new ObjectContext();
+            using (var user = new PdmpUserWithoutLicence())
+            {
+                PDPMPPartner partner = scope.GetService<IPDPMPService>().GetPartners(oc, user).Single(p => p.ListIntegrationPartnerId == partnerUid);
+                Assert.False(partner.IsLicensed);
+                return (partner, Assert.Single(partner.Configurations), new VisitFactory(oc).FindObject(visitUid));
+            }
+        }
+
+        [Fact]
+        public void PdmpApprissReportForAVisitListsThePatientsDispensationsInTheState()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var gateway = new PdmpGateway())
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                gateway.RegisterLogin("MA", "clinic", "s3cret");
+                gateway.AddDispensation("MA", "Ana", "Rivera", "1980-04-02", "Oxycodone HCl 5 mg tablet", "2026-04-20");
+                gateway.AddDispensation("MA", "Bo", "Rivera", "1980-04-02", "Alprazolam 1 mg tablet", "2026-04-21");
+                var oc = new ObjectContext();
+                var row = new ListIntegrationPartnerFactory(oc).CreateObject(SystemGuid.ListIntegrationPartnerAppriussUid);
+                row.ProductCode = "PDMP";
+                // the older single-login form, which the service migrates to one login per state
+                row.AdditionalOutboundXML = "<options baseUrl=\"" + gateway.Url + "\" userName=\"clinic\" password=\"s3cret\"><state abbreviation=\"MA\" name=\"Massachusetts\" /></options>";
+                Visit made = MakeVisit(oc, "MA");
+                oc.SaveChanges();
+
+                var (partner, state, visit) = BehindTheCheck(scope, SystemGuid.ListIntegrationPartnerAppriussUid, made.VisitUid);
+                var repository = scope.GetService<IApprissHealthRepositoryFactory>().Create(partner.Url, state.Username, state.Password, "PROD");
+                PDPMPReport report = new ApprissHealthService(repository)
+                    .GetReport(visit.ServiceSite, visit.Patient, visit.RenderingProvider, null, null, null, new List<string> { state.Abbreviation }).Result;
+
+                Assert.True(report.IsSuccess, report.Error?.Message);
+                Assert.NotEmpty(report.ReportID);
+                Assert.Contains("Oxycodone HCl 5 mg tablet", report.Body);
+                Assert.DoesNotContain("Alprazolam", report.Body);
+                Assert.Contains("apprissCredentials", new ListIntegrationPartnerFactory(new ObjectContext()).FindObject(SystemGuid.ListIntegrationPartnerAppriussUid).AdditionalOutboundXML);
+            }
+        }
+
+        [Fact]
+        public void PdmpLogicoyReportWithAWrongLoginIsDenied()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var gateway = new PdmpGateway())
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                gateway.RegisterLogin("NH", "clinic", "right");
+                var oc = new ObjectContext();
+                var row = new ListIntegrationPartnerFactory(oc).CreateObject(SystemGuid.ListIntegrationPartnerLogicoyUid);
+                row.ProductCode = "PDMP";
+                row.AdditionalOutboundXML = "<options baseUrl=\"" + gateway.Url + "\" userName=\"clinic\" password=\"wrong\"><state abbreviation=\"NH\" name=\"New Hampshire\" /></options>";
+                Visit made = MakeVisit(oc, "NH");
+                oc.SaveChanges();
+
+                var (partner, state, visit) = BehindTheCheck(scope, SystemGuid.ListIntegrationPartnerLogicoyUid, made.VisitUid);
+                var repository = scope.GetService<ILogicoyRepositoryFactory>().Create(partner.Url, state.Username, state.Password, "PROD");
+                PDPMPReport report = new LogicoyService(repository)
+                    .GetReport(visit.ServiceSite, visit.Patient, visit.RenderingProvider, null, null, null, new List<string> { state.Abbreviation }).Result;
+
+                Assert.False(report.IsSuccess);
+                Assert.Equal("Error. Access denied.", report.Error.Message);
+            }
         }
 
         /// <summary>A signed-in user whose settings document holds no licence (the server loads it with a stored procedure).</summary>
