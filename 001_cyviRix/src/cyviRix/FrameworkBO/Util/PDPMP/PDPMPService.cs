@@ -178,7 +178,7 @@ namespace cyviRix.FrameworkBO.Util.PDPMP
                 }
                 
                 PDPMPReport report =
-                    await concreteParter.GetReport(listServiceSite, patient, provider, ps, stateValue, deaOverRide, requestedStates);
+                    await concreteParter.GetReport(listServiceSite, patient, provider, ps, deaOverRide, stateValue, requestedStates);
 
                 // A report without an ID is returned to the caller but is not stored, so nothing
                 // is audited for it.
