@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using cyviRix.FrameworkBO.InteliChart.Models;
+using cyviRix.FrameworkBO.Interfaces.Intelichart;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using Neo.Core;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part5
+{
+    [Collection("Start")]
+    public class SelfRegistrationPreviewTests
+    {
+        // A portal self-registration matched to one local patient is shown as an update of that patient (a row per
+        // incoming value, beside the local one); matched to several, it links each candidate for the duplication to be
+        // fixed first. Nothing in the server asks for the preview; nothing here passes the portal's licence (asset 540074).
+        [Fact]
+        public void OneMatchPreviewsTheUpdateAndSeveralMatchesLinkEachCandidate()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                Person ada = NewPatient(context, "Ada", "Lovelace", "P-1");
+                Person twin = NewPatient(context, "Ada", "Lovelace", "P-2");
+                context.SaveChanges();
+                var account = new IcInteliChartAccountDto { FirstName = "Adah", LastName = "Lovelace" };
+                var generator = server.Container.GetInstance<IIcHtmlGenerator<NewSelfRegistrationDto>>();
+
+                var update = generator.GenerateHtml(context, ada, new NewSelfRegistrationDto { InteliChartAccountDto = account });
+                Assert.Contains("Accept to update the patient.", update.Html);
+                Assert.Contains("<td>FirstName</td><td>Ada</td><td>Adah</td>", update.Html.Replace(" ", ""));
+                Assert.Equal(2, update.GeneratedRowCount);
+
+                var duplicates = generator.GenerateHtml(context, null, new NewSelfRegistrationDto
+                {
+                    InteliChartAccountDto = account,
+                    MatchedPatientGuids = new List<Guid> { ada.PersonUid, twin.PersonUid }
+                });
+                Assert.StartsWith("Matched to multiple patients", duplicates.Html);
+                Assert.Contains("P-1 Ada Lovelace", duplicates.Html);
+                Assert.Contains("P-2 Ada Lovelace", duplicates.Html);
+            }
+        }
+
+        static Person NewPatient(ObjectContext context, string first, string last, string externalId)
+        {
+            Person person = new PersonFactory(context).CreateObject();
+            person.FirstName = first;
+            person.LastName = last;
+            Patient patient = new PatientFactory(context).CreateObject();
+            patient.PersonUid = person.PersonUid;
+            patient.ExternalID = externalId;
+            return person;
+        }
+    }
+}
