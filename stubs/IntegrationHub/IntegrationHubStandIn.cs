@@ -215,6 +215,8 @@ namespace Stubs.IntegrationHub
             {
                 if (string.Equals(request.Service, "SENDGRID", StringComparison.OrdinalIgnoreCase))
                     status = SendGrid(request, out answer, out messageId);
+                else if (string.Equals(request.Service, "TWILIO", StringComparison.OrdinalIgnoreCase))
+                    status = Twilio(request, out answer);
                 else if (string.Equals(request.Service, "ActX", StringComparison.OrdinalIgnoreCase) && request.Resource.EndsWith("resultservice/medicationresults"))
                     status = ActXMedicationResults(request, out answer);
                 else if (string.Equals(request.Service, "Mitochon", StringComparison.OrdinalIgnoreCase) && request.Resource == "ehr/eligibility_dralano")

@@ -15,5 +15,9 @@ namespace cyviRix.FrameworkBO.Util.SMSServices
 		/// Returns the customer number used for registration.
 		/// </summary>
 		string RegistrationCustomerNumber();
+		/// <summary>
+		/// The integration engine's address for Twilio's calls; null when none is configured.
+		/// </summary>
+		string DralanoVaultSyncUrl { get; }
 	}
 }

@@ -32,6 +32,19 @@ namespace cyviRix.FrameworkBO.Util.SMSServices
             }
         }
 
+        /// <summary>
+        /// The integration engine's address for Twilio's calls: the Twilio transmission
+        /// configuration's sync URL, null without one.
+        /// </summary>
+        public string DralanoVaultSyncUrl
+        {
+            get
+            {
+                ReadAndSetConfigurationIfNeeded();
+                return _transmissionConfiguration?.DralanoVaultSyncUrl;
+            }
+        }
+
         public SMSConfigurationService(FrameworkBO.Services.License.Interfaces.IRegistrationCustomerLicenseService registrationCustomerLicense = null
             , IProductParameterRepository productParameterRepository = null
             , IIntegrationPartnerRepository integrationPartnerRepository = null

@@ -30,12 +30,22 @@ namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
 
         private List<KeyValuePair<string, string>> pairs = new List<KeyValuePair<string, string>>();
 
+        private readonly SMSServices.ISMSConfigurationService _configuration;
 
         public SMSService()
         {
             // Sets the account id explicitly to null. AddLicenseKey then treats it as unset and
             // takes the id from the key.
             AccountID = null;
+        }
+
+        /// <summary>
+        /// With the SMS configuration, whose integration engine address (the Twilio transmission's
+        /// sync URL) the send posts to instead of the written one.
+        /// </summary>
+        public SMSService(SMSServices.ISMSConfigurationService configuration) : this()
+        {
+            _configuration = configuration;
         }
         public string AccountID
         {
@@ -150,8 +160,9 @@ namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
             requestDto.PatientUid = sms.PatientUid;
 
             NorsaviaService csServ = GetNorsaviaServeService();
+            string url = _configuration?.DralanoVaultSyncUrl;
             HttpResponseMessage result = await
-              csServ.SendNorsaviaMessage(requestDto, "https://integration-test.example/sms/twilio/sendmessage", "TWILIO", false);
+              csServ.SendNorsaviaMessage(requestDto, string.IsNullOrEmpty(url) ? "https://integration-test.example/sms/twilio/sendmessage" : url, "TWILIO", false);
             return result;
             
          }
