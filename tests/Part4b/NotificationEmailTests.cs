@@ -2,10 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using cyviRix.FrameworkBO.Util.NotificationService;
+using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.Util.NotificationService;
-using NotificationEmailService = FrameworkBO.Util.NotificationService.EmailService;
+using NotificationEmailService = cyviRix.FrameworkBO.Util.NotificationService.EmailService;
 using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
@@ -13,8 +15,9 @@ using Xunit;
 namespace FrameworkBO.Tests.Part4b
 {
     /// <summary>
-    /// Notification e-mails as the notification senders hand them to EmailService: one SendGrid mail/send through the
-    /// integration hub (its stand-in on 127.0.0.1, reached through the SENDGRID transmission configuration).
+    /// Notification e-mails as the notification senders hand them to EmailService (IEmailService, as a scope of the start's
+    /// container gives it): one SendGrid mail/send through the integration hub (its stand-in on 127.0.0.1, reached through
+    /// the SENDGRID transmission configuration).
     /// </summary>
     [Collection("Start")]
     public class NotificationEmailTests
@@ -32,7 +35,8 @@ namespace FrameworkBO.Tests.Part4b
         [Fact]
         public void OneChunkGoesAsOneMailWithOneCopyPerDistinctAddress()
         {
-            using (ServerHost.Start(new StringWriter()))
+            using (var server = ServerHost.Start(new StringWriter()))
+            using (var scope = new AppServerCompositionRoot())
             using (var hub = new IntegrationHubStandIn().Start())
             using (var oc = new ObjectContext())
             {
@@ -42,8 +46,9 @@ namespace FrameworkBO.Tests.Part4b
                 ListProductParameter.SetParameterValue(oc, SystemGuid.ProductParameterSendGridAuthorization, "Bearer key-7");
                 ListProductParameter.SetParameterValue(oc, SystemGuid.ProductParameterSendGridContentType, "application/json");
                 oc.SaveChanges();
+                scope.Initialize(server.RuntimeContext.DBConnection);
 
-                bool sent = new NotificationEmailService().SendNewMessageAsync(oc, new[]
+                bool sent = scope.GetService<IEmailService>().SendNewMessageAsync(oc, new[]
                 {
                     To("Ann", "Lee", "ann@example.org", "ann@example.org"),
                     To("Bob", "Ray", "bob@example.org", null)

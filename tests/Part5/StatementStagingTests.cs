@@ -2,10 +2,12 @@ using System;
 using System.IO;
 using System.Text;
 using System.Threading;
+using cyviRix.Framework.Util;
 using cyviRix.Framework.Xml;
 using cyviRix.FrameworkBO.Services.BatchProcessing.Models;
 using cyviRix.FrameworkBO.Util.BatchProcessing.StatementBatch;
 using cyviRix.Prm.BusinessObject;
+using cyviRix.FrameworkBO.BatchProcessHandlers.Statements;
 using cyviRix.FrameworkBO.BatchProcessHandlers.Statements.Commands;
 using FrameworkBO.Host;
 using Neo.Core;
@@ -49,6 +51,36 @@ namespace FrameworkBO.Tests.Part5
                 Assert.Equal(".pdf", attachment.FileExtension);
                 Assert.Equal("%PDF-1.4 statement", Encoding.ASCII.GetString(attachment.RawAttachment.AttachmentContent));
                 Assert.Equal(Guid.Empty, check.GetObject<StatementBatchDetail>(empty.Uid).AttachmentUid);
+            }
+        }
+
+        // The staging step's notify command, with the sender a scope of the start's container gives (as the statement
+        // batch handler takes it), reads the detail's responsible party and the statement template and hands the
+        // statement-available e-mail to the notification senders. A company's sender has no address lookup for the
+        // statements group (the product registers its one lookup for marketing), so it refuses; a person's addresses
+        // need SQL Server (README, "Notifications to a person").
+        [Fact]
+        public void TheNotifyCommandHandsTheStatementNoticeToTheResponsiblePartysSender()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                var context = new ObjectContext();
+                var party = new AccountResponsiblePartyFactory(context).CreateObject();
+                party.CorporationUid = new CorporationFactory(context).CreateObject().CorporationUid;
+                BatchProcessDetail detail = NewDetail(context, null);
+                context.GetObject<StatementBatchDetail>(detail.Uid).AccountResponsiblePartyUid = party.AccountResponsiblePartyUid;
+                var template = context.CreateObject<ListFormattingTemplate>(SystemGuid.DefaultPortalAccountResponsiblePartyStatementEmailTemplate);
+                template.IsPersonNotification = true;
+                template.IsPersonNotificationConfigured = true;
+                template.Template = @"{\rtf1\ansi Your new statement is ready.\par }";
+                context.SaveChanges();
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var sender = scope.GetService<IStatementNotificationSenderService>();
+
+                var notify = new StatementCommandFactory().CreateNotifyResponsiblePartyOfNewStatementCommand(server.RuntimeContext.DBConnection, detail.BatchProcessDetailUid, sender);
+
+                Assert.Equal("PatientStatements", Assert.Throws<NotImplementedException>(() => notify.Execute()).Message);
             }
         }
 
