@@ -1,6 +1,9 @@
 namespace AppService.Core.Models.FND.Allergies
 {
-    public class PatientAllergyStatusEnum
+    public enum PatientAllergyStatusEnum
     {
+        NotAsked,
+        NoKnownAllergies,
+        Allergies
     }
 }
