@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using AppService.Caching.InMemory;
 using AppService.Core.Models.IMO.Error.Results;
+using AppService.Core.Models.Users;
+using AppService.Core.Services.Users;
 using AppService.Core.Models.Financials.Clearinghouse.eMedix;
 using AutoMapper;
 using cyviRix.FrameworkBO.Financials.Clearinghouse;
@@ -14,15 +17,22 @@ using FrameworkBO.Server.Financials.Clearinghouse.eMedix;
 using FrameworkBO.EventDrivenData.ClientProfile;
 using FrameworkBO.Server.EventDrivenData.TableDependency;
 using FrameworkBO.Server.EventDrivenData.TableModels;
+using FrameworkBO.Server.Interfaces.Terminology;
+using FrameworkBO.Server.Users;
 using cyviRix.Framework.Context;
+using cyviRix.Framework.Util;
+using Stubs.Terminology;
 using Neo.Core;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part10
 {
     /// <summary>
-    /// Part 10's jobs on data the tests make in the start's data store: the clearinghouse's claim status answer and a
-    /// table change reaching the event-driven-data listener.
+    /// Part 10's jobs on data the tests make in the start's data store: the clearinghouse's claim status answer, a
+    /// problem search in the terminology service (its stand-in) and a table change reaching the event-driven-data
+    /// listener. The problem search is behind the user's IMO diagnosis licence (asset CODES, Licenses.HasImoDiagnosis),
+    /// which only the client checks (its refusal: Part4a's UserLicenceFlagJobTests); behind it the client calls the
+    /// server's service as it is, as here.
     /// </summary>
     [Collection("Start")]
     public class Part10JobTests
@@ -69,6 +79,54 @@ namespace FrameworkBO.Tests.Part10
                 Assert.Contains("Error Code: A7", rows[0].errorDescription);
 
                 Assert.Equal("Cannot parse content into 277 format", service.ProcessClaimStatusSendResponseContent(new ProcessClaimStatusResponse(), "not an interchange").Message);
+            }
+        }
+
+        [Fact]
+        public void TerminologySessionIsOpenedForTheUsersSiteAndItsChosenConceptsBecomeDiagnosisTerms()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var terminology = new TerminologyServer("Bearer standalone-key", "1.8.0"))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                var parameters = new ListProductParameterFactory(context);
+                foreach (var (name, value) in new[] { ("TerminologyApi.StandaloneBaseUrl", terminology.BaseUrl), ("TerminologyApi.StandaloneAuthorization", terminology.Authorization), ("Imo.StandaloneEnabled", null) })
+                {
+                    var parameter = parameters.CreateObject();
+                    parameter.ParameterName = name;
+                    parameter.StringValue = value;
+                    parameter.BoolValue = value == null;
+                }
+                context.SaveChanges();
+                var cache = scope.GetService<IDralanoCache>();
+                foreach (var key in new[] { "TerminologyStandaloneClient", "TerminologyStandaloneAuthorization", "ImoStandaloneEnabled", "TerminologyService_GetEcho" })
+                    cache.Remove(key);
+
+                ((AppServerCurrentUserContext)scope.GetService<ICurrentUserContext>()).CurrentUser = new CurrentUser { UserId = Guid.NewGuid(), ClientId = "Clinic 7", IsReplicationDatabase = true };
+                var service = scope.GetService<ITerminologyService>();
+
+                var session = service.CreateSession(new SessionRequest { ClientAppVersion = "9.1" }).Result;
+                Assert.True(session.IsSuccess);
+                Assert.Contains("\"SiteExternalId\":\"Clinic 7\"", terminology.SessionRequest(session.Result.SessionToken));
+                Assert.Equal(new Version(1, 8, 0), service.GetVersion(service.GetEcho().Result.Result));
+
+                terminology.Choose(session.Result.SessionToken, "[{\"CodableConcepts\":[{\"ExternalConceptID\":\"31235\",\"Text\":\"Type 2 diabetes\",\"Codings\":[" +
+                    "{\"Sequence\":2,\"CodingSystemName\":\"SNOMED\",\"Code\":\"44054006\"}," +
+                    "{\"Sequence\":1,\"CodingSystemName\":\"ICD10\",\"Code\":\"E11.9\",\"Description\":\"Type 2 diabetes mellitus\",\"HccInfo\":[{\"HCCCommunityFactors\":0.105,\"HCCModelCat\":19}]}," +
+                    "{\"Sequence\":3,\"CodingSystemName\":\"ICD10\",\"Code\":\"Z79.4\",\"Description\":\"Long term use of insulin\"}]}]}]");
+                var terms = service.GetSessionTerms(session.Result.SessionToken).Result;
+
+                Assert.True(terms.IsSuccess);
+                var term = Assert.Single(terms.Result);
+                Assert.Equal("E11.9", term.PrimaryDiagnosis.Icd10Code);
+                Assert.Equal("Type 2 diabetes", term.PrimaryDiagnosis.Description);
+                Assert.Equal("44054006", term.PrimaryDiagnosis.SnomedCode);
+                Assert.Equal("19", term.PrimaryDiagnosis.Icd10HccModelCat);
+                var secondary = Assert.Single(term.SecondaryDiagnoses);
+                Assert.Equal("Z79.4", secondary.Icd10Code);
+                Assert.Equal("31235", secondary.ParentLexicalCode);
             }
         }
 

@@ -3,6 +3,8 @@ using System.IO;
 using AppService.Caching.InMemory;
 using cyviRix.Framework.Util;
 using cyviRix.Framework.Xml;
+using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.Server.Interfaces.UserSettings;
 using Xunit;
@@ -13,11 +15,41 @@ namespace FrameworkBO.Tests.Part4a
     /// The licences the client reads from the user's settings before the work behind them: the dosing calculator's dose
     /// range warning behind FDB dosing (asset DRGINT2, Licenses.HasFdbDosing) and the IMO problem search in the
     /// terminology service's sessions behind IMO diagnosis (asset CODES, Licenses.HasImoDiagnosis). On a database without
-    /// a licence the server's licence load is refused and the user is licensed for neither, so neither is run here.
+    /// a licence the server's licence load is refused and the user is licensed for neither. Behind the check the client
+    /// calls the server's dosing service as it is, as the first test does (the problem search: Part10JobTests): the
+    /// daily dose against the range (with the range in the text), then a frequency over the maximum; none within range.
     /// </summary>
     [Collection("Start")]
     public class UserLicenceFlagJobTests
     {
+        [Fact]
+        public void TheDailyDoseIsCheckedAgainstTheRangeThenTheFrequency()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var dosing = scope.GetService<IRxDosingService>();
+                var range = new NDD_DoseRangeChecking
+                {
+                    Ingredient_StrengthNull = 250,
+                    AdjustedLowDoseNull = 500,
+                    AdjustedHighDoseNull = 1500,
+                    RangeLowDoseNull = 500,
+                    RangeLowDoseUnits = "mg/day",
+                    RangeHighDoseNull = 1500,
+                    RangeHighDoseUnits = "mg/day",
+                    HighFrequencyNull = 3
+                };
+
+                Assert.Equal(string.Empty, dosing.GetMaxMinWarningMsg(1, 3, 10, range));
+                Assert.StartsWith("The dosing is less than the recommended daily dosing; 500.00 mg/day - 1500.00 mg/day", dosing.GetMaxMinWarningMsg(1, 1, 10, range));
+                Assert.StartsWith("The dosing is greater than the recommended daily dosing; 500.00 mg/day - 1500.00 mg/day", dosing.GetMaxMinWarningMsg(4, 3, 10, range));
+                Assert.StartsWith("Prescribed frequency of administration per day is greater", dosing.GetMaxMinWarningMsg(1, 4, 10, range));
+                Assert.Equal(string.Empty, dosing.GetMaxMinWarningMsg(1, 3, 10, null));
+            }
+        }
+
         [Fact]
         public void DoseRangeAndImoProblemSearchAreNotLicensedWithoutALicence()
         {
