@@ -100,11 +100,10 @@ namespace FrameworkBO.Tests.Part10
                     parameter.BoolValue = value == null;
                 }
                 context.SaveChanges();
-                var cache = scope.GetService<IDralanoCache>();
-                foreach (var key in new[] { "TerminologyStandaloneClient", "TerminologyStandaloneAuthorization", "ImoStandaloneEnabled", "TerminologyService_GetEcho" })
-                    cache.Remove(key);
-
                 ((AppServerCurrentUserContext)scope.GetService<ICurrentUserContext>()).CurrentUser = new CurrentUser { UserId = Guid.NewGuid(), ClientId = "Clinic 7", IsReplicationDatabase = true };
+                var cache = scope.GetService<IDralanoCache>();
+                var cached = new[] { "TerminologyStandaloneClient", "TerminologyStandaloneAuthorization", "ImoStandaloneEnabled", "TerminologyService_GetEcho" };
+                Array.ForEach(cached, cache.Remove);
                 var service = scope.GetService<ITerminologyService>();
 
                 var session = service.CreateSession(new SessionRequest { ClientAppVersion = "9.1" }).Result;
@@ -127,6 +126,7 @@ namespace FrameworkBO.Tests.Part10
                 var secondary = Assert.Single(term.SecondaryDiagnoses);
                 Assert.Equal("Z79.4", secondary.Icd10Code);
                 Assert.Equal("31235", secondary.ParentLexicalCode);
+                Array.ForEach(cached, cache.Remove); // the settings this test cached are not the next test's
             }
         }
 
