@@ -15,6 +15,11 @@ using FrameworkBO.WebServices;
 using Neo.Core;
 using Xunit;
 
+// One test class at a time: Mono on this machine's arm64 has crashed the test host natively while two test classes loaded
+// types at once (a segmentation fault in its class loader), so the classes outside the "Start" collection no longer run
+// beside it.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace FrameworkBO.Tests.Host
 {
     [Collection("Start")]
