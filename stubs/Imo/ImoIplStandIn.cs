@@ -7,39 +7,26 @@
 // text); problems posted with the same lexical id are answered as duplicates; lapsed and related stay empty.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization.Json;
 using System.Text;
-using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
+using Stubs.PlatformServices;
 
 namespace Stubs.Imo
 {
-    public sealed class ImoIplStandIn : IDisposable
+    public sealed class ImoIplStandIn : LoopbackHttpServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly List<KeyValuePair<string, string>> _categories = new List<KeyValuePair<string, string>>();
         private readonly string _authorization;
 
-        public ImoIplStandIn(string clientId, string clientSecret)
+        /// <summary>The service categorizes at {BaseUrl}api/categorize.</summary>
+        public ImoIplStandIn(string clientId, string clientSecret) : base("ImoIplStandIn")
         {
             _authorization = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(clientId + ":" + clientSecret));
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true, Name = "ImoIplStandIn" }.Start();
         }
-
-        /// <summary>The service's root, with a trailing slash; it categorizes at {BaseUrl}api/categorize.</summary>
-        public string BaseUrl { get; }
 
         /// <summary>The request bodies posted, in order.</summary>
         public List<string> Requests { get; } = new List<string>();
@@ -51,38 +38,22 @@ namespace Stubs.Imo
                 _categories.Add(new KeyValuePair<string, string>(imoLexicalId, category));
         }
 
-        private void Listen()
+        protected override void Answer(HttpListenerContext context, string path, byte[] body)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Answer(context); }
-                catch (Exception) { context.Response.Abort(); }
-            }
-        }
-
-        private void Answer(HttpListenerContext context)
-        {
-            string body;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                body = reader.ReadToEnd();
-            string path = context.Request.Url.AbsolutePath.TrimEnd('/');
             if (context.Request.Headers["Authorization"] != _authorization)
             {
                 Reply(context, 401, "{\"Message\":\"Unauthorized\"}");
                 return;
             }
-            if (context.Request.HttpMethod != "POST" || !(path.EndsWith("/categorize") || path.EndsWith("/clean")))
+            if (context.Request.HttpMethod != "POST" || !new[] { "categorize", "clean" }.Contains(path.Split('/').Last()))
             {
                 Reply(context, 404, "{\"Message\":\"No resource " + path + "\"}");
                 return;
             }
             lock (Requests)
-                Requests.Add(body);
+                Requests.Add(Encoding.UTF8.GetString(body));
             XElement request;
-            using (var reader = JsonReaderWriterFactory.CreateJsonReader(Encoding.UTF8.GetBytes(body), XmlDictionaryReaderQuotas.Max))
+            using (var reader = JsonReaderWriterFactory.CreateJsonReader(body, XmlDictionaryReaderQuotas.Max))
                 request = XElement.Load(reader);
             var problems = (request.Element("Problems")?.Elements("item") ?? Enumerable.Empty<XElement>())
                 .Select(p => new { Code = (string)p.Element("Code"), Text = (string)p.Element("FreeText") ?? "", LexicalId = (string)p.Element("ImoLexicalId") })
@@ -113,28 +84,6 @@ namespace Stubs.Imo
         private static string SortOrder(int alpha, int imo)
         {
             return "{\"alpha\":" + (alpha + 1) + ",\"imo\":" + (imo + 1) + "}";
-        }
-
-        private static string Quote(string value)
-        {
-            return value == null ? "null" : "\"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
-        }
-
-        private static void Reply(HttpListenerContext context, int status, string json)
-        {
-            var bytes = Encoding.UTF8.GetBytes(json);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.OutputStream.Close();
-        }
-
-        public void Dispose()
-        {
-            if (_listener.IsListening)
-                _listener.Stop();
-            _listener.Close();
         }
     }
 }

@@ -6,35 +6,23 @@
 // TerminologyApi.StandaloneBaseUrl (BaseUrl) and TerminologyApi.StandaloneAuthorization (Authorization).
 using System;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
+using Stubs.PlatformServices;
 
 namespace Stubs.Terminology
 {
-    public sealed class TerminologyServer : IDisposable
+    public sealed class TerminologyServer : LoopbackHttpServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly ConcurrentDictionary<Guid, string> _sessionRequests = new ConcurrentDictionary<Guid, string>();
         private readonly ConcurrentDictionary<Guid, string> _choices = new ConcurrentDictionary<Guid, string>();
 
-        public TerminologyServer(string authorization, string version)
+        public TerminologyServer(string authorization, string version) : base("TerminologyServer")
         {
             Authorization = authorization;
             Version = version;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            BaseUrl = $"http://127.0.0.1:{port}/";
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true, Name = "TerminologyServer" }.Start();
         }
 
-        public string BaseUrl { get; }
         /// <summary>The Authorization header value every call must carry.</summary>
         public string Authorization { get; }
         public string Version { get; }
@@ -53,30 +41,14 @@ namespace Stubs.Terminology
             _choices[sessionToken] = selectionsJson;
         }
 
-        private void Listen()
+        protected override void Answer(HttpListenerContext context, string path, byte[] body)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Answer(context); }
-                catch (Exception) { context.Response.Abort(); }
-            }
-        }
-
-        private void Answer(HttpListenerContext context)
-        {
-            string body;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                body = reader.ReadToEnd();
             if (context.Request.Headers["Authorization"] != Authorization)
             {
                 Reply(context, 401, "{\"Message\":\"Authorization has been denied for this request.\"}");
                 return;
             }
 
-            var path = context.Request.Url.AbsolutePath.Trim('/');
             var method = context.Request.HttpMethod;
             if (method == "GET" && path == "api/echo")
             {
@@ -85,7 +57,7 @@ namespace Stubs.Terminology
             else if (method == "POST" && (path == "api/sessions" || path == "api/standalone/sessions"))
             {
                 var token = Guid.NewGuid();
-                _sessionRequests[token] = body;
+                _sessionRequests[token] = Encoding.UTF8.GetString(body);
                 Reply(context, 200, "{\"SessionToken\":\"" + token + "\",\"SessionUrl\":\"" + BaseUrl + "sessions/" + token + "\"}");
             }
             else if (method == "GET" && path.StartsWith("api/sessions/") && Guid.TryParse(path.Substring("api/sessions/".Length), out var sessionToken)
@@ -97,23 +69,6 @@ namespace Stubs.Terminology
             {
                 Reply(context, 404, "{\"Message\":\"No resource " + path + "\"}");
             }
-        }
-
-        private static void Reply(HttpListenerContext context, int status, string json)
-        {
-            var bytes = Encoding.UTF8.GetBytes(json);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.OutputStream.Close();
-        }
-
-        public void Dispose()
-        {
-            if (_listener.IsListening)
-                _listener.Stop();
-            _listener.Close();
         }
     }
 }
