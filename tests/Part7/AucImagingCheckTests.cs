@@ -27,12 +27,12 @@ namespace FrameworkBO.Tests.Part7
         public void ImagingOrderOpensACdsmSessionWithThePatientAndProcedure()
         {
             using (var host = ServerHost.Start(TextWriter.Null))
-            using (var cdsm = new PersiviaCdsmStandIn("clinic", "s3cret").Start())
+            using (var cdsm = new PersiviaCdsmStandIn("clinic", "s3cret"))
             using (var scope = new AppServerCompositionRoot())
             {
                 scope.Initialize(host.RuntimeContext.DBConnection);
                 var oc = new ObjectContext();
-                ListProductParameter.SetParameterValue(oc, "Persivia AUC CDSM URL - Test", cdsm.Url);
+                ListProductParameter.SetParameterValue(oc, "Persivia AUC CDSM URL - Test", cdsm.BaseUrl);
                 ListIntegrationPartner partner = new ListIntegrationPartnerFactory(oc).CreateObject(SystemGuid.ListIntegrationPartnerPersiviaAucCdsmUid);
                 partner.TestMode = true;
                 partner.AdditionalOutboundXML = "<options userName=\"clinic\" password=\"s3cret\" />";
@@ -69,7 +69,7 @@ namespace FrameworkBO.Tests.Part7
                 Assert.True(opened.IsSuccess, opened.GetFirstError());
                 Assert.Null(opened.Result.Error);
                 PersiviaCdsmSession session = cdsm.Sessions[opened.Result.SessionUUId];
-                Assert.Equal(cdsm.Url + "ui/auc?token=" + session.Token, opened.Result.UrlWithQueryParams);
+                Assert.Equal(cdsm.BaseUrl + "ui/auc?token=" + session.Token, opened.Result.UrlWithQueryParams);
                 Assert.Equal(visit.VisitUid.ToString(), opened.Result.CustomerUUId);
                 Assert.Equal("70551", (string)session.Request.Element("cpt"));
                 Assert.Equal("Hart", (string)session.Request.Element("patient_lastname"));
