@@ -8,12 +8,10 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
+using Stubs.PlatformServices;
 
 namespace Stubs.InteliChart
 {
@@ -27,41 +25,24 @@ namespace Stubs.InteliChart
         public IDictionary<string, string> Headers { get; set; }
     }
 
-    public sealed class InteliChartPortal : IDisposable
+    public sealed class InteliChartPortal : LoopbackHttpServer
     {
         public const string TokenPath = "connect/token";
-        private readonly HttpListener _listener = new HttpListener();
-        private readonly Thread _thread;
         private readonly List<PortalRequest> _received = new List<PortalRequest>();
         private readonly ConcurrentDictionary<string, ConcurrentQueue<(int Status, string Body)>> _replies =
             new ConcurrentDictionary<string, ConcurrentQueue<(int, string)>>(StringComparer.OrdinalIgnoreCase);
         private readonly ConcurrentDictionary<string, bool> _tokens = new ConcurrentDictionary<string, bool>();
 
-        public InteliChartPortal()
+        public InteliChartPortal() : base("InteliChartPortal")
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            BaseUrl = $"http://127.0.0.1:{Port}/";
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            _thread = new Thread(Listen) { IsBackground = true, Name = "InteliChartPortal" };
-            _thread.Start();
         }
 
-        public int Port { get; }
-        public string BaseUrl { get; }
         public string AuthenticationAddress => BaseUrl + TokenPath;
-
-        public IReadOnlyList<PortalRequest> Received
-        {
-            get { lock (_received) { return _received.ToList(); } }
-        }
 
         public IEnumerable<PortalRequest> ReceivedAt(string path)
         {
-            return Received.Where(r => string.Equals(r.Path, path.Trim('/'), StringComparison.OrdinalIgnoreCase));
+            lock (_received)
+                return _received.Where(r => string.Equals(r.Path, path.Trim('/'), StringComparison.OrdinalIgnoreCase)).ToList();
         }
 
         /// <summary>
@@ -72,26 +53,10 @@ namespace Stubs.InteliChart
             _replies.GetOrAdd(path.Trim('/'), _ => new ConcurrentQueue<(int, string)>()).Enqueue((status, json));
         }
 
-        private void Listen()
+        protected override void Answer(HttpListenerContext context, string path, byte[] body)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Answer(context); }
-                catch (Exception) { context.Response.Abort(); }
-            }
-        }
-
-        private void Answer(HttpListenerContext context)
-        {
-            string body;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                body = reader.ReadToEnd();
-            var path = context.Request.Url.AbsolutePath.Trim('/');
             var headers = context.Request.Headers.AllKeys.ToDictionary(k => k, k => context.Request.Headers[k], StringComparer.OrdinalIgnoreCase);
-            var request = new PortalRequest { Path = path, Body = body, Headers = headers };
+            var request = new PortalRequest { Path = path, Body = Encoding.UTF8.GetString(body), Headers = headers };
 
             if (string.Equals(path, TokenPath, StringComparison.OrdinalIgnoreCase))
             {
@@ -102,8 +67,7 @@ namespace Stubs.InteliChart
                 return;
             }
 
-            headers.TryGetValue("Authorization", out var authorization);
-            var bearer = authorization != null && authorization.StartsWith("Bearer ") ? authorization.Substring(7).Trim() : null;
+            var bearer = Bearer(context.Request);
             if (bearer == null)
             {
                 Reply(context, 401, "{\"Success\":false,\"ErrorMessage\":\"Not authorized\"}");
@@ -118,7 +82,7 @@ namespace Stubs.InteliChart
 
             if (_replies.TryGetValue(path, out var queue) && queue.TryDequeue(out var reply))
             {
-                Reply(context, reply.Status, reply.Body);
+                Reply(context, reply.Status, reply.Body ?? string.Empty);
                 return;
             }
             Reply(context, 200, "{\"Success\":true}");
@@ -128,23 +92,6 @@ namespace Stubs.InteliChart
         {
             lock (_received)
                 _received.Add(request);
-        }
-
-        private static void Reply(HttpListenerContext context, int status, string json)
-        {
-            var bytes = Encoding.UTF8.GetBytes(json ?? string.Empty);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.OutputStream.Close();
-        }
-
-        public void Dispose()
-        {
-            if (_listener.IsListening)
-                _listener.Stop();
-            _listener.Close();
         }
     }
 }

@@ -6,33 +6,20 @@
 using System;
 using System.Collections.Concurrent;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
+using Stubs.PlatformServices;
 
 namespace Stubs.MobileGateway
 {
-    public sealed class MobileGateway : IDisposable
+    public sealed class MobileGateway : LoopbackHttpServer
     {
         private const string ConfigPath = "api/appserviceconfig/";
-        private readonly HttpListener _listener = new HttpListener();
         private readonly ConcurrentDictionary<string, string> _relayUrls = new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-        public MobileGateway(string apiKey)
+        public MobileGateway(string apiKey) : base("MobileGateway")
         {
             ApiKey = apiKey;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            BaseUrl = $"http://127.0.0.1:{port}";
-            _listener.Prefixes.Add(BaseUrl + "/");
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true, Name = "MobileGateway" }.Start();
         }
 
-        /// <summary>The gateway's address, without a trailing '/' (the product appends "/api/...").</summary>
-        public string BaseUrl { get; }
         /// <summary>The ApiKey header value every call must carry.</summary>
         public string ApiKey { get; }
 
@@ -42,21 +29,8 @@ namespace Stubs.MobileGateway
             _relayUrls[clientId] = relayUrl;
         }
 
-        private void Listen()
+        protected override void Answer(HttpListenerContext context, string path, byte[] body)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Answer(context); }
-                catch (Exception) { context.Response.Abort(); }
-            }
-        }
-
-        private void Answer(HttpListenerContext context)
-        {
-            var path = context.Request.Url.AbsolutePath.TrimStart('/');
             if (context.Request.Headers["ApiKey"] != ApiKey)
             {
                 Reply(context, 401, "{\"Message\":\"Invalid ApiKey\"}");
@@ -74,23 +48,6 @@ namespace Stubs.MobileGateway
                 return;
             }
             Reply(context, 200, "{\"ClientId\":\"" + clientId + "\",\"AzureRelayAppServerUrl\":\"" + relayUrl + "\"}");
-        }
-
-        private static void Reply(HttpListenerContext context, int status, string json)
-        {
-            var bytes = Encoding.UTF8.GetBytes(json);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.OutputStream.Close();
-        }
-
-        public void Dispose()
-        {
-            if (_listener.IsListening)
-                _listener.Stop();
-            _listener.Close();
         }
     }
 }

@@ -31,7 +31,7 @@ namespace FrameworkBO.Tests.Part9
             using (var portal = new InteliChartPortal())
             using (var gateway = new MobileGateway("gateway-key"))
             {
-                server.RuntimeContext.MobileAPISettings = new MobileApiSettings { GatewayUrl = gateway.BaseUrl, ApiKey = "gateway-key", GatewayId = "482913t" };
+                server.RuntimeContext.MobileAPISettings = new MobileApiSettings { GatewayUrl = gateway.BaseUrl.TrimEnd('/'), ApiKey = "gateway-key", GatewayId = "482913t" };
                 gateway.Register("482913t", "https://relay.example/482913t/");
                 var context = PortalTaskAndPaymentTests.PortalSettings(portal);
                 var parameters = new ListProductParameterFactory(context);
