@@ -6,40 +6,27 @@
 // partner's credentials XML (its url) in ListIntegrationPartner.AdditionalOutboundXML.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization.Json;
 using System.Security;
 using System.Text;
-using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
+using Stubs.PlatformServices;
 
 namespace Stubs.Pdmp
 {
-    public sealed class PdmpGateway : IDisposable
+    public sealed class PdmpGateway : LoopbackHttpServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly List<(string State, string UserName, string Password)> _logins = new List<(string, string, string)>();
         private readonly List<(string State, string FirstName, string LastName, string Birthdate, string Drug, string Filled)> _dispensations =
             new List<(string, string, string, string, string, string)>();
 
-        public PdmpGateway(string mode = "PROD")
+        public PdmpGateway(string mode = "PROD") : base("PdmpGateway")
         {
             Mode = mode;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = $"http://127.0.0.1:{port}/pmp/report";
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true, Name = "PdmpGateway" }.Start();
         }
-
-        public string Url { get; }
 
         /// <summary>"PROD" or "TEST": the environment this endpoint serves.</summary>
         public string Mode { get; }
@@ -55,34 +42,20 @@ namespace Stubs.Pdmp
             lock (_dispensations) _dispensations.Add((state, firstName, lastName, birthdate, drug, filled));
         }
 
-        private void Listen()
+        /// <summary>Answers the report requests POSTed to {BaseUrl}pmp/report.</summary>
+        protected override void Answer(HttpListenerContext context, string path, byte[] body)
         {
-            while (_listener.IsListening)
+            if (context.Request.HttpMethod != "POST" || path != "pmp/report")
             {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Answer(context); }
-                catch (Exception) { context.Response.Abort(); }
-            }
-        }
-
-        private void Answer(HttpListenerContext context)
-        {
-            string body;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                body = reader.ReadToEnd();
-            if (context.Request.HttpMethod != "POST" || context.Request.Url.AbsolutePath != new Uri(Url).AbsolutePath)
-            {
-                Reply(context, 404, "NO REQUEST");
+                Reply(context, 404, "NO REQUEST", "text/plain");
                 return;
             }
             XElement request;
-            using (var reader = JsonReaderWriterFactory.CreateJsonReader(Encoding.UTF8.GetBytes(body), XmlDictionaryReaderQuotas.Max))
+            using (var reader = JsonReaderWriterFactory.CreateJsonReader(body, XmlDictionaryReaderQuotas.Max))
                 request = XElement.Load(reader);
             if ((string)request.Element("testOrProd") != Mode)
             {
-                Reply(context, 400, $"Environment {(string)request.Element("testOrProd")} is not supported at this endpoint");
+                Reply(context, 400, $"Environment {(string)request.Element("testOrProd")} is not supported at this endpoint", "text/plain");
                 return;
             }
             var states = request.Element("states")?.Descendants("item").Select(s => (string)s).ToList() ?? new List<string>();
@@ -93,7 +66,7 @@ namespace Stubs.Pdmp
                 states.All(s => _logins.Any(l => l.State == s && l.UserName == pair[0] && l.Password == pair[1]));
             if (!allowed)
             {
-                Reply(context, 401, "The user credentials are invalid for the requested states");
+                Reply(context, 401, "The user credentials are invalid for the requested states", "text/plain");
                 return;
             }
 
@@ -106,21 +79,7 @@ namespace Stubs.Pdmp
                     rows.Append("<tr><td>" + SecurityElement.Escape(d.Filled) + "</td><td>" + SecurityElement.Escape(d.Drug) + "</td><td>" + d.State + "</td></tr>");
             var report = "<html><body><h1>" + SecurityElement.Escape(first + " " + last) + " " + birth + "</h1><table>" +
                 (rows.Length > 0 ? rows.ToString() : "<tr><td>No dispensations found</td></tr>") + "</table></body></html>";
-            Reply(context, 200, "{\"ReportID\":\"" + Guid.NewGuid().ToString("N") + "\",\"Body\":\"" + report.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"}");
-        }
-
-        private static void Reply(HttpListenerContext context, int status, string text)
-        {
-            var bytes = Encoding.UTF8.GetBytes(text);
-            context.Response.StatusCode = status;
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.OutputStream.Close();
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
+            Reply(context, 200, "{\"ReportID\":\"" + Guid.NewGuid().ToString("N") + "\",\"Body\":" + Quote(report) + "}");
         }
     }
 }

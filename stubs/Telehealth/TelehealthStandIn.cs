@@ -6,14 +6,12 @@
 // cancels a known encounter (404 for an unknown one). Anything else is 404.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization.Json;
 using System.Text;
-using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
+using Stubs.PlatformServices;
 
 namespace Stubs.Telehealth
 {
@@ -26,11 +24,9 @@ namespace Stubs.Telehealth
         public bool Canceled { get; set; }
     }
 
-    public class TelehealthStandIn : IDisposable
+    public class TelehealthStandIn : LoopbackHttpServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly object _lock = new object();
-        private readonly string _prefix;
 
         /// <summary>The registered clients' API keys, by client id.</summary>
         public Dictionary<string, string> ApiKeys { get; } = new Dictionary<string, string>();
@@ -38,53 +34,23 @@ namespace Stubs.Telehealth
         /// <summary>The encounters, by the product's reference id (the appointment).</summary>
         public Dictionary<string, TelehealthEncounter> Encounters { get; } = new Dictionary<string, TelehealthEncounter>();
 
-        /// <summary>The service's base address (no trailing slash).</summary>
-        public string Url { get; }
-
-        public TelehealthStandIn()
+        public TelehealthStandIn() : base("TelehealthStandIn")
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _prefix = "http://127.0.0.1:" + port + "/";
-            _listener.Prefixes.Add(_prefix);
-            Url = _prefix.TrimEnd('/');
         }
 
-        public TelehealthStandIn Start()
+        protected override void Answer(HttpListenerContext context, string path, byte[] body)
         {
-            _listener.Start();
-            new Thread(Loop) { IsBackground = true, Name = "TelehealthStandIn" }.Start();
-            return this;
+            try { Handle(context, path, Encoding.UTF8.GetString(body)); }
+            catch (Exception ex) { Reply(context, 500, ex.Message, "text/plain"); }
         }
 
-        public void Dispose()
+        private void Handle(HttpListenerContext context, string path, string body)
         {
-            try { _listener.Close(); } catch (ObjectDisposedException) { }
-        }
-
-        private void Loop()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception ex) { Write(context.Response, 500, ex.Message); }
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
-        {
-            string body;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) { body = reader.ReadToEnd(); }
             // api/v1/{product}/{client}/{controller}/{verb or id/action}
-            string[] parts = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+            string[] parts = path.Split('/');
             if (context.Request.HttpMethod != "POST" || parts.Length < 5 || parts[0] != "api" || parts[1] != "v1")
             {
-                Write(context.Response, 404, "");
+                Reply(context, 404, "", "text/plain");
                 return;
             }
             string client = parts[3], controller = parts[4].ToLowerInvariant();
@@ -94,13 +60,13 @@ namespace Stubs.Telehealth
                 {
                     string key = Guid.NewGuid().ToString("N");
                     ApiKeys[client] = key;
-                    Write(context.Response, 200, key);
+                    Reply(context, 200, key, "text/plain");
                     return;
                 }
                 string expected;
                 if (!ApiKeys.TryGetValue(client, out expected) || context.Request.Headers["ApiKey"] != expected)
                 {
-                    Write(context.Response, 401, "Unknown client or API key");
+                    Reply(context, 401, "Unknown client or API key", "text/plain");
                     return;
                 }
                 if (controller == "encounter" && parts.Length == 6 && parts[5] == "add")
@@ -108,18 +74,18 @@ namespace Stubs.Telehealth
                     XElement dto = Parse(body);
                     string id = dto.Element("EncounterReferenceId")?.Value ?? Guid.NewGuid().ToString();
                     Encounters[id] = new TelehealthEncounter { ClientId = client, Json = body, Body = dto };
-                    Write(context.Response, 200, "{\"EncounterReferenceId\":\"" + id + "\",\"RoomUrl\":\"" + _prefix + "room/" + id + "\"}");
+                    Reply(context, 200, "{\"EncounterReferenceId\":\"" + id + "\",\"RoomUrl\":\"" + BaseUrl + "room/" + id + "\"}");
                     return;
                 }
                 TelehealthEncounter encounter;
                 if (controller == "encounter" && parts.Length == 7 && parts[6] == "encounter-canceled" && Encounters.TryGetValue(parts[5], out encounter) && encounter.ClientId == client)
                 {
                     encounter.Canceled = true;
-                    Write(context.Response, 200, "");
+                    Reply(context, 200, "", "text/plain");
                     return;
                 }
             }
-            Write(context.Response, 404, "");
+            Reply(context, 404, "", "text/plain");
         }
 
         private static XElement Parse(string json)
@@ -128,15 +94,6 @@ namespace Stubs.Telehealth
             {
                 return XElement.Load(reader);
             }
-        }
-
-        private static void Write(HttpListenerResponse response, int status, string body)
-        {
-            response.StatusCode = status;
-            var bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
-            response.ContentLength64 = bytes.Length;
-            response.OutputStream.Write(bytes, 0, bytes.Length);
-            response.Close();
         }
     }
 }

@@ -24,8 +24,13 @@ namespace FrameworkBO.Tests.Part7
     [Collection("Start")]
     public class PdmpReportTests
     {
-        static Visit MakeVisit(ObjectContext oc, string state)
+        /// <summary>The partner's row (its licence product and credentials XML) and a visit at a site in that state, saved.</summary>
+        static Visit MakeVisit(Guid partnerUid, string outboundXml, string state)
         {
+            var oc = new ObjectContext();
+            var partner = new ListIntegrationPartnerFactory(oc).CreateObject(partnerUid);
+            partner.ProductCode = "PDMP";
+            partner.AdditionalOutboundXML = outboundXml;
             ListServiceSite site = new ListServiceSiteFactory(oc).CreateObject();
             site.Name = "Main Street Clinic";
             site.Address.State = state;
@@ -46,6 +51,7 @@ namespace FrameworkBO.Tests.Part7
             visit.PatientUid = patient.PatientUid;
             visit.RenderingProviderUid = provider.ProviderUid;
             visit.ServiceSiteUid = site.ServiceSiteUid;
+            oc.SaveChanges();
             return visit;
         }
 
@@ -75,13 +81,8 @@ namespace FrameworkBO.Tests.Part7
                 gateway.RegisterLogin("MA", "clinic", "s3cret");
                 gateway.AddDispensation("MA", "Ana", "Rivera", "1980-04-02", "Oxycodone HCl 5 mg tablet", "2026-04-20");
                 gateway.AddDispensation("MA", "Bo", "Rivera", "1980-04-02", "Alprazolam 1 mg tablet", "2026-04-21");
-                var oc = new ObjectContext();
-                var row = new ListIntegrationPartnerFactory(oc).CreateObject(SystemGuid.ListIntegrationPartnerAppriussUid);
-                row.ProductCode = "PDMP";
                 // the older single-login form, which the service migrates to one login per state
-                row.AdditionalOutboundXML = "<options baseUrl=\"" + gateway.Url + "\" userName=\"clinic\" password=\"s3cret\"><state abbreviation=\"MA\" name=\"Massachusetts\" /></options>";
-                Visit made = MakeVisit(oc, "MA");
-                oc.SaveChanges();
+                Visit made = MakeVisit(SystemGuid.ListIntegrationPartnerAppriussUid, "<options baseUrl=\"" + gateway.BaseUrl + "pmp/report\" userName=\"clinic\" password=\"s3cret\"><state abbreviation=\"MA\" name=\"Massachusetts\" /></options>", "MA");
 
                 var (partner, state, visit) = BehindTheCheck(scope, SystemGuid.ListIntegrationPartnerAppriussUid, made.VisitUid);
                 var repository = scope.GetService<IApprissHealthRepositoryFactory>().Create(partner.Url, state.Username, state.Password, "PROD");
@@ -105,12 +106,7 @@ namespace FrameworkBO.Tests.Part7
             {
                 scope.Initialize(server.RuntimeContext.DBConnection);
                 gateway.RegisterLogin("NH", "clinic", "right");
-                var oc = new ObjectContext();
-                var row = new ListIntegrationPartnerFactory(oc).CreateObject(SystemGuid.ListIntegrationPartnerLogicoyUid);
-                row.ProductCode = "PDMP";
-                row.AdditionalOutboundXML = "<options baseUrl=\"" + gateway.Url + "\" userName=\"clinic\" password=\"wrong\"><state abbreviation=\"NH\" name=\"New Hampshire\" /></options>";
-                Visit made = MakeVisit(oc, "NH");
-                oc.SaveChanges();
+                Visit made = MakeVisit(SystemGuid.ListIntegrationPartnerLogicoyUid, "<options baseUrl=\"" + gateway.BaseUrl + "pmp/report\" userName=\"clinic\" password=\"wrong\"><state abbreviation=\"NH\" name=\"New Hampshire\" /></options>", "NH");
 
                 var (partner, state, visit) = BehindTheCheck(scope, SystemGuid.ListIntegrationPartnerLogicoyUid, made.VisitUid);
                 var repository = scope.GetService<ILogicoyRepositoryFactory>().Create(partner.Url, state.Username, state.Password, "PROD");
@@ -137,13 +133,7 @@ namespace FrameworkBO.Tests.Part7
         {
             using (var server = ServerHost.Start(TextWriter.Null))
             {
-                var oc = new ObjectContext();
-                var partner = new ListIntegrationPartnerFactory(oc).CreateObject(SystemGuid.ListIntegrationPartnerAppriussUid);
-                partner.ProductCode = "PDMP";
-                partner.AdditionalOutboundXML = "<apprissCredentials url=\"https://pdmp.invalid/\"><config><state abbreviation=\"MA\" name=\"Massachusetts\" /><userName>clinic</userName><password>s3cret</password></config></apprissCredentials>";
-                Visit visit = MakeVisit(oc, "MA");
-                oc.SaveChanges();
-
+                Visit visit = MakeVisit(SystemGuid.ListIntegrationPartnerAppriussUid, "<apprissCredentials url=\"https://pdmp.invalid/\"><config><state abbreviation=\"MA\" name=\"Massachusetts\" /><userName>clinic</userName><password>s3cret</password></config></apprissCredentials>", "MA");
                 using (var scope = new AppServerCompositionRoot())
                 using (var user = new PdmpUserWithoutLicence())
                 {

@@ -26,10 +26,10 @@ namespace FrameworkBO.Tests.Part8
         public void TheRegisteredPracticeSendsAndCancelsTheAppointmentsEncounter()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
-            using (var telehealth = new TelehealthStandIn().Start())
+            using (var telehealth = new TelehealthStandIn())
             {
                 var context = new ObjectContext();
-                ListProductParameter.SetParameterValue(context, "TelehealthServerUrl", telehealth.Url);
+                ListProductParameter.SetParameterValue(context, "TelehealthServerUrl", telehealth.BaseUrl.TrimEnd('/'));
                 ListProductParameter.SetParameterValue(context, "RegistrationCustomerNumber", "C-1001");
                 var settings = new PracticeSettingsFactory(context).CreateObject();
                 settings.Name = "Lakeside Clinic";
