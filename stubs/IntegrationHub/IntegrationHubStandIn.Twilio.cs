@@ -25,8 +25,7 @@ namespace Stubs.IntegrationHub
                 answer = "{\"code\":20003,\"message\":\"Authenticate\",\"status\":401}";
                 return 401;
             }
-            var form = (request.Body ?? string.Empty).Split('&').Select(p => p.Split(new[] { '=' }, 2))
-                .ToDictionary(p => Uri.UnescapeDataString(p[0]), p => Uri.UnescapeDataString(p.Length > 1 ? p[1].Replace('+', ' ') : string.Empty));
+            var form = PlatformServices.LoopbackHttpServer.Form(Encoding.UTF8.GetBytes(request.Body ?? string.Empty));
             var message = new HubSentMessage { MessageId = "SM" + Guid.NewGuid().ToString("N"), From = form["From"], To = new List<string> { form["To"] }, Body = form["Body"] };
             TextMessages.Add(message);
             answer = "{\"sid\":" + Quote(message.MessageId) + ",\"account_sid\":" + Quote(account) + ",\"to\":" + Quote(message.To[0]) + ",\"from\":" + Quote(message.From)

@@ -40,7 +40,7 @@ namespace Stubs.PlatformServices
         }
 
         /// <summary>The fields of a form-urlencoded body.</summary>
-        protected static Dictionary<string, string> Form(byte[] body)
+        protected internal static Dictionary<string, string> Form(byte[] body)
         {
             var fields = new Dictionary<string, string>();
             foreach (var pair in Encoding.UTF8.GetString(body).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
