@@ -31,7 +31,7 @@ namespace FrameworkBO.Tests.Part7
                 caretrak.RegisterClient("clinic", "s3cret");
                 var oc = new ObjectContext();
                 var partner = new ListIntegrationPartnerFactory(oc).CreateObject(SystemGuid.ListIntegrationPartnerPersiviaCareTrakUid);
-                partner.AdditionalOutboundXML = "<caretrak ProdBaseUrl=\"" + caretrak.BaseUrl + "\" TestBaseUrl=\"http://127.0.0.1:9/\" AuthEndPoint=\"auth\" iframeEndPoint=\"ui\" userName=\"clinic\" password=\"s3cret\" />";
+                partner.AdditionalOutboundXML = "<caretrak ProdBaseUrl=\"" + caretrak.BaseUrl.TrimEnd('/') + "\" TestBaseUrl=\"http://127.0.0.1:9/\" AuthEndPoint=\"/auth\" iframeEndPoint=\"/ui\" userName=\"clinic\" password=\"s3cret\" />";
                 Person person = new PersonFactory(oc).CreateObject();
                 person.FirstName = "Ana";
                 person.LastName = "Rivera";
@@ -69,7 +69,7 @@ namespace FrameworkBO.Tests.Part7
 
                     Assert.True(launch.IsSuccess, launch.GetErrorDescription());
                     Assert.Null(launch.Result.Error);
-                    Assert.Equal(caretrak.BaseUrl + "ui", launch.Result.Url);
+                    Assert.Equal(caretrak.BaseUrl.TrimEnd('/') + "/ui", launch.Result.Url);
                     using (var client = new HttpClient())
                     {
                         var page = client.GetStringAsync(launch.Result.UrlWithQueryParams).Result;
