@@ -158,17 +158,17 @@ namespace FrameworkBO.BatchProcessHandlers
             // Because birth date grows as it gets closer to today, have to swap the dates and < > operators
             if (from.HasValue && to.HasValue)
             {
-                // Each bound is turned into a date in the past by PrmDateTimeUtil, and the two
-                // dates are used in the same order, lower then upper.
-                return string.Format("[per].[Birthdate] >= '{0}' AND [per].[Birthdate] < '{1}'", from.Value.ToShortDateString(), to.Value.ToShortDateString());
+                // Each bound is turned into a date in the past by PrmDateTimeUtil; the upper age
+                // gives the earlier date, so it forms the lower end of the birth date range.
+                return string.Format("[per].[Birthdate] >= '{0}' AND [per].[Birthdate] < '{1}'", to.Value.ToShortDateString(), from.Value.ToShortDateString());
             }
             else if (from.HasValue)
             {
-                return string.Format("[per].[Birthdate] >= '{0}'", from.Value.ToShortDateString());
+                return string.Format("[per].[Birthdate] < '{0}'", from.Value.ToShortDateString());
             }
             else if (to.HasValue)
             {
-                return string.Format("[per].[Birthdate] < '{0}'", to.Value.ToShortDateString());
+                return string.Format("[per].[Birthdate] >= '{0}'", to.Value.ToShortDateString());
             }
             else
             {
