@@ -408,15 +408,15 @@ namespace FrameworkBO.BatchProcessHandlers
 
       if (!String.IsNullOrEmpty(icd9) && !String.IsNullOrEmpty(icd10))
       {
-        this.AppendWhere(where, "pat.[PersonUid] IN (SELECT PersonUid FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code = '{0}' OR vd.Code10 = '{1}')", icd9.Replace("'", "''"), icd10.Replace("'", "''"));
+        this.AppendWhere(where, "pat.[PersonUid] IN (SELECT v.[PatientUid] FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code = '{0}' OR vd.Code10 = '{1}')", icd9.Replace("'", "''"), icd10.Replace("'", "''"));
       }
       else if (!String.IsNullOrEmpty(icd9))
       {
-        this.AppendWhere(where, "pat.[PersonUid] IN (SELECT PersonUid FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code = '{0}')", icd9.Replace("'", "''"));
+        this.AppendWhere(where, "pat.[PersonUid] IN (SELECT v.[PatientUid] FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code = '{0}')", icd9.Replace("'", "''"));
       }
       else
       {
-        this.AppendWhere(where, "pat.[PersonUid] IN (SELECT PersonUid FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code10 = '{0}')", icd10.Replace("'", "''"));
+        this.AppendWhere(where, "pat.[PersonUid] IN (SELECT v.[PatientUid] FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code10 = '{0}')", icd10.Replace("'", "''"));
       }
     }
 
