@@ -68,7 +68,7 @@ namespace FrameworkBO.BatchProcessHandlers.PatientDocuments
             var generatedCcda = creator.CreateDocument(batchProcessDetail);
 
             stp.Stop();
-            generatedCcda.Debug.TotalCreationTimeElapsed = stp.Elapsed.ToString();
+            if (generatedCcda != null) generatedCcda.Debug.TotalCreationTimeElapsed = stp.Elapsed.ToString();
 
             SaveGeneratedDocumentAsDetailXml(batchProcessDetail, generatedCcda);
 
@@ -340,8 +340,8 @@ namespace FrameworkBO.BatchProcessHandlers.PatientDocuments
             // Birthdate bound and the "from" date is the exclusive upper bound, so {1} comes
             // first.
             if (from.HasValue && to.HasValue) return string.Format("[per].[Birthdate] >= '{1}' AND [per].[Birthdate] < '{0}'", from.Value.ToShortDateString(), to.Value.ToShortDateString());
-            if (from.HasValue) return string.Format("[per].[Birthdate] >= '{0}'", from.Value.ToShortDateString());
-            if (to.HasValue) return string.Format("[per].[Birthdate] < '{0}'", to.Value.ToShortDateString());
+            if (from.HasValue) return string.Format("[per].[Birthdate] < '{0}'", from.Value.ToShortDateString());
+            if (to.HasValue) return string.Format("[per].[Birthdate] >= '{0}'", to.Value.ToShortDateString());
             return null;
         }
 
@@ -421,10 +421,10 @@ namespace FrameworkBO.BatchProcessHandlers.PatientDocuments
 
             bool useRenderingProvider = GetCheckbox(xd, "radioRendering", false);
 
-            // With no visit dates and no providers this returns before the completed-date and
-            // service-site filters are added, so those two filters are applied only alongside one
-            // of the others.
-            if (!dtVisitFrom.HasValue && !dtVisitTo.HasValue && string.IsNullOrEmpty(providerUids)) return;
+            // With no visit dates, completed dates, providers or service sites there is nothing
+            // to add, so this returns early.
+            if (!dtVisitFrom.HasValue && !dtVisitTo.HasValue && !dtVisitCompletedFrom.HasValue && !dtVisitCompletedTo.HasValue && string.IsNullOrEmpty(providerUids)
+                && string.IsNullOrEmpty((string)xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']")?.Attribute("Guid"))) return;
 
             if (!string.IsNullOrEmpty(providerUids))
             {
