@@ -295,7 +295,7 @@ namespace FrameworkBO.BatchProcessHandlers.PatientDocuments
 
             if (!string.IsNullOrEmpty(xml))
             {
-                return Encoding.ASCII.GetBytes(xml);
+                return Encoding.UTF8.GetBytes(xml);
             }
             if (attachmentUid == Guid.Empty)
             {
