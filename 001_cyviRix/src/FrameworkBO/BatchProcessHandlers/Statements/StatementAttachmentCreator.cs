@@ -20,6 +20,7 @@ namespace FrameworkBO.BatchProcessHandlers.Statements
             StatementBatchProcessDocument document)
         {
             var attachment = CreateAttachment(objectContext, document);
+            CreateAttachmentGroup(objectContext, document, attachment);
 
             return attachment.AttachmentUid;
         }
