@@ -79,7 +79,7 @@ namespace FrameworkBO.BatchProcessHandlers.Statements
             var factory = new BatchProcessServiceFactory();
             // StageBatchProcess is synchronous, so Task.Run moves it off the caller's thread. The
             // dbContext is then used from a thread-pool thread.
-            await Task.Run(() => { factory.StageBatchProcess(dbContext, batchProcessUid, "create attachments", batchProcessDetailUids, serverUri); });
+            await Task.Run(() => { factory.StageBatchProcess(dbContext, batchProcessUid, "create attachments", batchProcessDetailUids, serverUri); }).ConfigureAwait(false);
         }
     }
 }
