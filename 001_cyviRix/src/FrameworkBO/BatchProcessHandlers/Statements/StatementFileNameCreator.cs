@@ -21,9 +21,9 @@ namespace FrameworkBO.BatchProcessHandlers.Statements
             {
                 return CreateFileNameFromTemplateProperties(arp, templateProperties, fileExtension);
             }            
-            // This fallback goes through arp.Person, so a corporation party without a person would
-            // throw here.
-            return CreateFileName(arp.Person.FullName, DateTime.Now, fileExtension, "Statement");
+            // This fallback uses arp.Person when present, and arp.Name for a corporation party
+            // without a person.
+            return CreateFileName(arp.Person != null ? arp.Person.FullName : arp.Name, DateTime.Now, fileExtension, "Statement");
         }
         
         static string CreateFileName(string arpName, DateTime creationTime, string fileExtension, string prefix)
