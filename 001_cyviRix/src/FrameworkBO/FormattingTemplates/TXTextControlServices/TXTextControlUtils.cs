@@ -213,8 +213,8 @@ namespace FrameworkBO.FormattingTemplates.TXTextControlServices
             Bitmap bmp = new Bitmap(width, height);
             using (Graphics g = Graphics.FromImage(bmp))
             {
-                // The page-sized bitmap starts filled with opaque white.
-                g.Clear(Color.White);
+                // The page-sized bitmap starts fully transparent.
+                g.Clear(Color.Transparent);
                 g.CompositingQuality = CompositingQuality.HighQuality;
                 g.SmoothingMode = SmoothingMode.HighQuality;
 
