@@ -133,12 +133,12 @@ namespace FrameworkBO.FormattingTemplates
 
                 int pos = 0;
                 // Only non-empty lines are copied, each placed after the text already written.
-                // Each selection spans one character at the running position.
+                // Each selection is empty at the running position, so the line is inserted there.
                 foreach (Line l in hf.Lines)
                 {
                     if (!string.IsNullOrEmpty(l.Text))
                     {
-                        dhf.Selection = new Selection(pos, 1);
+                        dhf.Selection = new Selection(pos, 0);
                         dhf.Selection.Text = l.Text;
                         pos += l.Text.Length;
                     }
