@@ -703,6 +703,8 @@ namespace FrameworkBO.FormattingTemplates
                     // The bullet text is wrapped as markup and parsed, so Bold, Italic, Strikeout
                     // and Underline tags in it become formatting.
                     XElement eValues = XUtil.TryParse(xml, true, (IWin32Window)null);
+                    if (eValues == null)
+                        eValues = new XElement("p", " - " + (e.Descendants().Count() == 0 ? e.Value : e.Descendants().First().Value));
                     Selection selection = new Selection(pos, 0);
                     selection.ForeColor = defaultColor;
                     InsertXmlString(eValues, ref pos, textControl, selection);
@@ -753,7 +755,7 @@ namespace FrameworkBO.FormattingTemplates
                     else if (string.Compare(xAttributes.Name.LocalName, "Strikeout", true) == 0)
                         selection.Strikeout = false;
                     else if (string.Compare(xAttributes.Name.LocalName, "Underline", true) == 0)
-                        selection.Underline = FontUnderlineStyle.StyleDouble;
+                        selection.Underline = FontUnderlineStyle.None;
                 }
             }
         }
