@@ -513,10 +513,11 @@ namespace FrameworkBO.FormattingTemplates
             }
             IEnumerable<XElement> elements = node.Elements();
 
-            // When the field has preceed text, the field text is left as it is rather than
-            // cleared.
+            // When the field has preceed text, the field text is cleared before it is
+            // inserted.
             if (field.Name.Contains("PreceedText="))
             {
+                field.Text = string.Empty;
                 InsertBorderText(BorderTextType.Preceed, new FieldInfo(field), textControl);
                 textControl.InputPosition = new InputPosition(field.Start);
             }
