@@ -292,7 +292,7 @@ namespace FrameworkBO.FormattingTemplates {
                             int fieldStartPos = (field.Start - 3 < 0) ? 0 : field.Start - 3;
                             textControl.Select(fieldStartPos, 1); //Get a char behind the field
                             string characterBehindField = textControl.Selection.Text; //and check if it is a space or line break character
-                            textControl.Selection = new Selection(field.Start + field.Length + 1, 1);
+                            textControl.Selection = new Selection(field.Start + field.Length + 1, 0);
                             // A form feed goes in front of the rendered PDF pages unless a line or
                             // page break already comes before the field, so the pages start on a
                             // fresh page.
@@ -466,7 +466,7 @@ namespace FrameworkBO.FormattingTemplates {
                         PDFiumSharp.RenderingExtensionsGdiPlus.Render(page, bitmap, PDFiumSharp.Enums.PageOrientations.Normal, PDFiumSharp.Enums.RenderingFlags.Annotations);
 
                         bitmap.Save(stream, imageFormat);
-                        Image image = Image.FromStream(stream);
+                        Image image = Image.FromStream(new MemoryStream(stream.ToArray()));
                         images.Add(image);
                     }
                 }
