@@ -682,8 +682,8 @@ namespace FrameworkBO.FormattingTemplates
 		}
 
 		/// <summary>
-		/// Returns null for content that is not a readable image. GDI+ requires the stream to stay
-		/// open for the bitmap's lifetime, and this one is disposed on return.
+		/// Returns null for content that is not a readable image. The returned bitmap is a copy,
+		/// so it does not depend on the stream, which is disposed on return.
 		/// </summary>
 		image ImageContext(byte[] value)
 		{
@@ -691,7 +691,10 @@ namespace FrameworkBO.FormattingTemplates
 			{
 				try
 				{
-					return new Bitmap(memoryStream);
+					using (Bitmap streamBitmap = new Bitmap(memoryStream))
+					{
+						return new Bitmap(streamBitmap);
+					}
 				}
 				catch
 				{
