@@ -345,7 +345,7 @@ namespace FrameworkBO.InstantMessaging
 
 		void IChatServer.PeerSendMessage(IPerson sendToUser, IPerson sendFromUser, string message)
 		{
-			LocalSendMessage( sendToUser, sendFromUser, message, true );
+			LocalSendMessage( sendToUser, sendFromUser, message, !message.StartsWith( "User is Offline - " ) );
 		}
 
 		void IChatServer.PeerUpdateStatus(IPerson user, UserChangeType op, string dbFilter)
@@ -539,8 +539,8 @@ namespace FrameworkBO.InstantMessaging
 						}
 					}
 
-					// update all on same database & server
-					if (FilterUser( person, subject ))
+					// update peer servers and all on same database & server
+					if (person.user.status == ChatServerStatus || FilterUser( person, subject ))
 					{
 						ThreadPool.QueueUserWorkItem( new WaitCallback( CallUserListChanged ), new object [] { this, person, subject } );
 					}
