@@ -117,7 +117,7 @@ namespace FrameworkBO.MobileLogging
 
         public void Fatal(string message, Exception exception)
         {
-            _logger.TraceEvent(TraceEventType.Critical, 0, message);
+            _logger.TraceEvent(TraceEventType.Critical, 0, "EXCEPTION: {1}. \"{0}\"", message, Convert.ToString(exception));
         }
 
 
