@@ -105,10 +105,10 @@ namespace FrameworkBO.MobileLogging
         {
             if (IsErrorEnabled)
             {
-                // The message, exception text and stack trace are joined into the format string,
-                // so braces in any of them will make the formatting throw.
+                // The message, exception text and stack trace are joined and passed as a single
+                // format argument, so braces in any of them are written as they are.
                 System.Diagnostics.Trace.TraceError(
-                    message + "\r\n" + exception.Message + "\r\n" + exception.StackTrace, new object[] { exception });
+                    "{0}", new object[] { message + "\r\n" + exception.Message + "\r\n" + exception.StackTrace });
             }
         }
 
