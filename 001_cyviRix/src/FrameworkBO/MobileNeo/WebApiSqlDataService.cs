@@ -397,7 +397,7 @@ namespace FrameworkBO.MobileNeo
         public IPrmDataStream PDSFetchStoredProcedure(bool useBusinessObjects, string storedProcedure,
             object[] args, IDataStoreContext ctx, int timeout)
         {
-            using (var dss = FetchStoredProcedure(useBusinessObjects, storedProcedure, args, ctx, -1))
+            using (var dss = FetchStoredProcedure(useBusinessObjects, storedProcedure, args, ctx, timeout))
                 return new PrmDataStream(dss);
         }
 
@@ -867,9 +867,10 @@ namespace FrameworkBO.MobileNeo
                 cStr = dbCommandBuilder.Command;
             }
 
-            var cmd = new DataStoreCommand(cStr, dbCommandBuilder.Parameters);
-            var resRaw = ExecuteScalar(cmd, ctx);
-            var res = (string) resRaw.Item1;
+            IDataStoreCommand cmd = new DataStoreCommand(cStr, dbCommandBuilder.Parameters);
+            cmd.CommandType = CommandType.Text;
+            var resRaw = Create(ctx).ExecuteScalar(cmd);
+            var res = (string) resRaw;
             return res;
         }
 
@@ -1354,7 +1355,7 @@ namespace FrameworkBO.MobileNeo
         public async Task<IPrmDataStream> PDSFetchStoredProcedureAsync(bool useBusinessObjects, string storedProcedure,
             object[] args, IDataStoreContext ctx, int timeout)
         {
-            using (var dss = await FetchStoredProcedureAsync(useBusinessObjects, storedProcedure, args, ctx, -1))
+            using (var dss = await FetchStoredProcedureAsync(useBusinessObjects, storedProcedure, args, ctx, timeout))
                 return new PrmDataStream(dss);
         }
 
