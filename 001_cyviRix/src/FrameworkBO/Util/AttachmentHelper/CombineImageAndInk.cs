@@ -27,7 +27,10 @@ namespace FrameworkBO.Util.AttachmentHelper
             {
                 try
                 {
-                    return new Bitmap(stm);
+                    using (Bitmap source = new Bitmap(stm))
+                    {
+                        return new Bitmap(source);
+                    }
                 }
                 catch
                 {
