@@ -449,9 +449,11 @@ namespace Leadtools.Drawing
 namespace Leadtools.WinForms
 {
     /// <summary>Holds the image and how it is painted; nothing is shown here.</summary>
-    public class RasterImageViewer
+    public class RasterImageViewer : System.IDisposable
     {
         public RasterImage Image { get; set; }
         public Leadtools.Drawing.RasterPaintProperties PaintProperties { get; set; }
+
+        public void Dispose() { }
     }
 }

@@ -87,6 +87,8 @@ namespace FrameworkBO.Util.AttachmentHelper
                     }
                 }
             }
+            rstView.Image.Dispose();
+            rstView.Dispose();
         }
 
         protected Image BuildImage()
