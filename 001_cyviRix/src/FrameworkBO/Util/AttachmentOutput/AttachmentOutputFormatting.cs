@@ -165,20 +165,30 @@ namespace FrameworkBO.Util.AttachmentOutput
 
             var pageEnumerator = this.TextControl.GetPages().GetEnumerator();
             pageEnumerator.MoveNext();
+            var pageIndex = 0;
 
             for (int i = 0; i < pageSaved; i++)
             {
                 var page = (Page)pageEnumerator.Current;
                 // A page holding a single character is treated as empty; the character before its
-                // start is deleted and the enumerator is not advanced.
+                // start is deleted and the pages are read again at the same position.
                 if (page.Length == 1)
                 {
                     this.TextControl.Select(page.Start - 1, 1);
                     this.TextControl.Selection.Text = "";
+                    pageEnumerator = this.TextControl.GetPages().GetEnumerator();
+                    for (int j = 0; j <= pageIndex; j++)
+                    {
+                        if (!pageEnumerator.MoveNext())
+                        {
+                            return;
+                        }
+                    }
                 }
                 else
                 {
                     pageEnumerator.MoveNext();
+                    pageIndex++;
                 }
             }
         }
