@@ -27,8 +27,8 @@ namespace FrameworkBO.Util.AttachmentOutput
             // string rather than the key being left out.
             var parameters = new NameValueCollection
             {
-                {"PrintedBy", IsHeaderRequired(attachment) ? printedByStr : string.Empty},
-                {"Header", IsFooterRequired(attachment) ? headerParameter : string.Empty}
+                {"PrintedBy", IsFooterRequired(attachment) ? printedByStr : string.Empty},
+                {"Header", IsHeaderRequired(attachment) ? headerParameter : string.Empty}
             };
             // PatientUid is added only when a patient is given, so callers must handle the key
             // being absent.
@@ -93,8 +93,9 @@ namespace FrameworkBO.Util.AttachmentOutput
                     var responsiblePartyForReport = attachment.AttachmentGroup.RelAttachmentGroupAttachmentGroup[0].AccountResponsibleParty;
 
                     // A related Person takes precedence over the responsible party.
-                    // Person.PatientPerson is read here without a null check.
-                    if (attachment.AttachmentGroup.RelAttachmentGroupAttachmentGroup[0].Person != null)
+                    // Person.PatientPerson is read only when it is present.
+                    if (attachment.AttachmentGroup.RelAttachmentGroupAttachmentGroup[0].Person != null
+                        && attachment.AttachmentGroup.RelAttachmentGroupAttachmentGroup[0].Person.PatientPerson != null)
                     {
                         fullName = attachment.AttachmentGroup.RelAttachmentGroupAttachmentGroup[0].Person.PatientPerson.ReportCaption;
                     }
