@@ -23,8 +23,10 @@ namespace FrameworkBO.Util.AttachmentOutput
                 return "ccd";
             }
             // Old database (bad data?), we are seeing AttachmentContentType = "application/octet-stream" for docs.
-            var type = !string.IsNullOrEmpty(attachment.AttachmentContentType) ? attachment.AttachmentContentType : attachment.FileExtension;
-            // A non-empty content type always wins over the extension. Content types that are not
+            var type = !string.IsNullOrEmpty(attachment.AttachmentContentType)
+                && !string.Equals(attachment.AttachmentContentType, "application/octet-stream", System.StringComparison.OrdinalIgnoreCase)
+                ? attachment.AttachmentContentType : attachment.FileExtension;
+            // A non-empty content type other than "application/octet-stream" wins over the extension. Content types that are not
             // in the normalizer's list come back unchanged.
             return GetNormalizedAttachmentType(type);
         }
