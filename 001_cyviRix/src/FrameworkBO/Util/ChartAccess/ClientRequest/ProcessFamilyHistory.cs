@@ -88,7 +88,7 @@ namespace FrameworkBO.Util.ChartAccess.ClientRequest
                     lstMyFamilyHistory.Sort("RecordDateTime", SortDirection.Descending);
 
                     // Family History
-                    if (lstMyFamilyHistory != null && lstMyFamilyHistory.Count > 0)
+                    if ((lstMyFamilyHistory != null && lstMyFamilyHistory.Count > 0) || lstPendingAddPatientFamilyHistoryItems.Count > 0)
                     {
                         ResultsDocument.WriteStartElement("PatientFamilyHistory");
 
@@ -208,6 +208,21 @@ namespace FrameworkBO.Util.ChartAccess.ClientRequest
                             {
                                 if (itemMyFamilyHistoryDisease.InactiveDate == NeoDate.Null || NeoDate.Compare(itemMyFamilyHistoryDisease.InactiveDate, (NeoDate)DateTime.Now) >= 0)
                                 {
+                                    // Only include diseases belonging to this patient's family history
+                                    bool bPatientItem = false;
+                                    foreach (PatientFamilyHistory itemPatientFamilyHistory in lstMyFamilyHistory)
+                                    {
+                                        if (string.Compare(itemPatientFamilyHistory.PatientFamilyHistoryUid.ToString(), itemMyFamilyHistoryDisease.PatientFamilyHistoryUid.ToString(), true) == 0)
+                                        {
+                                            bPatientItem = true;
+                                            break;
+                                        }
+                                    }
+                                    if (bPatientItem == false)
+                                    {
+                                        continue;
+                                    }
+
                                     // If we are only interested in a specific family history item check if this belongs to it
                                     if (string.IsNullOrEmpty(sPersonFamilyHistoryUid) == false)
                                     {
