@@ -31,10 +31,10 @@ namespace FrameworkBO.Util.ChartAccess.ClientRequest
 					Guid PersonUid = new Guid(GetNodeValue(xActionAndParams, "//ClientRequest/InputArguments/PersonUids/Uid"));
 					Guid MessageTypeUid = new Guid(GetNodeValue(xActionAndParams, "//ClientRequest/InputArguments/MessageTypeUid"));
 					Guid MessageSubTypeUid = new Guid(GetNodeValue(xActionAndParams, "//ClientRequest/InputArguments/MessageSubTypeUid"));
-					Guid MessageUrgencyUid = Guid.Empty;
+					Guid MessageUrgencyUid = SystemGuid.RoutineMessageUrgency;
 					string sMessageUrgencyUid = GetNodeValue(xActionAndParams, "//ClientRequest/InputArguments/MessageUrgencyUid");
 					if (!string.IsNullOrEmpty(sMessageUrgencyUid)) {
-						MessageUrgencyUid = SystemGuid.RoutineMessageUrgency;
+						MessageUrgencyUid = new Guid(sMessageUrgencyUid);
 					}
 					Guid ParentMessageUid = Guid.Empty;
 					string sParentMessageUid = GetNodeValue(xActionAndParams, "//ClientRequest/InputArguments/ParentMessageUid");
