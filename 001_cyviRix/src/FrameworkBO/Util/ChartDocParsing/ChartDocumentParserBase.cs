@@ -496,6 +496,8 @@ namespace FrameworkBO.Util.ChartDocParsing
             foreach (XmlNode dataRecordNode in dataRecordNodes)
             {
                 object singleResultObject = TypeResolver.CreateInstance(fullyQualifiedName);
+                bool parsedBefore = successfulParse;
+                successfulParse = false;
 
                 // Reset for each record, so a null flavor from one record never carries over to
                 // the next.
@@ -529,12 +531,13 @@ namespace FrameworkBO.Util.ChartDocParsing
                     PopulateDataObject(singleResultObject, narrativeMatchDestinationProperty, narrativeReferenceValue);
                     successfulParse = true;
                 }
-                // successfulParse is never reset inside the loop. Once one record succeeds, every
-                // later record is added as well, even ones with no values.
+                // Only records that yielded a value are added. The returned flag reports whether
+                // any record did.
                 if (successfulParse)
                 {
                     AddDataObjectToList(parentObject, destinationObjectListAddMethod, singleResultObject);
                 }
+                successfulParse = successfulParse || parsedBefore;
             }
             return successfulParse;
         }
