@@ -102,9 +102,9 @@ namespace FrameworkBO.Util.CreditCard
 
                 // The responsible party takes precedence over the consent id. When the party uid
                 // is the empty guid and ConsentId is 0, the filter is the merchant alone and every
-                // consent for that merchant is returned. A null party uid also counts as not equal
-                // to the empty guid and is used.
-                if (inputArgs.AccountResponsiblePartyUid != Guid.Empty.ToString())
+                // consent for that merchant is returned. A null or blank party uid is treated like
+                // the empty guid.
+                if (!string.IsNullOrWhiteSpace(inputArgs.AccountResponsiblePartyUid) && inputArgs.AccountResponsiblePartyUid != Guid.Empty.ToString())
                 {
                     filterStringBuilder.AppendFormat("&&(J='{0}')", EscapeFilterValue(inputArgs.AccountResponsiblePartyUid));
                 }
@@ -682,11 +682,10 @@ namespace FrameworkBO.Util.CreditCard
                         // charged but the posting failed.
                         if (ApplyPaymentToDralano(accountResponsiblePartyUid, financialCenterUid, arBatchUid, processedPaymentAmount, saleResult.TxID.ToString(), appointmentUid, depositMacroUid, notes, paymentTypeUid, inputArgs.CardTypeName))
                         {
-                            // The history is recorded against CreditCardMerchantId, not
-                            // finalMerchantId, so it can differ from the merchant that was
-                            // actually charged. The amount stored is processedPaymentAmount, so a
+                            // The history is recorded against finalMerchantId, the merchant that
+                            // was actually charged. The amount stored is processedPaymentAmount, so a
                             // partial approval records the authorized amount.
-                            Guid dralanoCreditCardTransactionHistoryUid = InsertDralanoCreditCardTransactionHistory(accountResponsiblePartyUid, consentId, "Annual", CreditCardMerchantId, processedPaymentAmount, applicationSubmittingPayment, saleResult);
+                            Guid dralanoCreditCardTransactionHistoryUid = InsertDralanoCreditCardTransactionHistory(accountResponsiblePartyUid, consentId, "Annual", finalMerchantId, processedPaymentAmount, applicationSubmittingPayment, saleResult);
 
                             outArgs.DepositUid = dralanoCreditCardTransactionHistoryUid.ToString();
                         }
