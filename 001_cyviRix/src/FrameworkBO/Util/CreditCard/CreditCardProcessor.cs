@@ -188,14 +188,14 @@ namespace FrameworkBO.Util.CreditCard
             var consentId = new XAttribute("ConsentId", ConsentId);
             var amount = new XAttribute("Amount", Amount.ToString());
             // A null string value here makes the XAttribute constructor throw. A detail created
-            // without CreatedOn, AcctMask or CardExpDate therefore cannot be exported this way.
+            // without CreatedOn, AcctMask or CardExpDate writes those attributes as empty strings.
             var expirationDate = new XAttribute("ExpirationDate", ExpirationDate);
-            var createdOn = new XAttribute("CreatedOn", CreatedOn);
+            var createdOn = new XAttribute("CreatedOn", CreatedOn ?? string.Empty);
             var limitLifeTime = new XAttribute("LimitLifeTime", LimitLifeTime.ToString());
             var limitPerCharge = new XAttribute("LimitPerCharge", LimitPerCharge.ToString());
             var remaining = new XAttribute("Remaining", Remaining.ToString());
-            var acctMask = new XAttribute("AcctMask", AcctMask);
-            var cardExpDate = new XAttribute("CardExpDate", CardExpDate);
+            var acctMask = new XAttribute("AcctMask", AcctMask ?? string.Empty);
+            var cardExpDate = new XAttribute("CardExpDate", CardExpDate ?? string.Empty);
             var cardType = new XAttribute("CardType", CardType);
 
             xmlElement.Add(merchantId);
