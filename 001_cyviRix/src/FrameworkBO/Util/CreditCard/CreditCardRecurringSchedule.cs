@@ -29,8 +29,8 @@ namespace FrameworkBO.Util.CreditCard
 
                 DateTime dateStart = inArgs.DueDateStart;
                 DateTime dateEnd = inArgs.DueDateEnd;
-                // A start date after the end date narrows the range to that single start day.
-                if (DateTime.Compare(dateStart, dateEnd) > 0)
+                // A start date after a given end date narrows the range to that single start day.
+                if (DateTime.Compare(dateEnd, new DateTime(1900, 1, 1)) > 0 && DateTime.Compare(dateStart, dateEnd) > 0)
                 {
                     dateEnd = dateStart;
                 }
