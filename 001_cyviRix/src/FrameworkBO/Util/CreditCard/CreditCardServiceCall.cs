@@ -50,11 +50,11 @@ namespace FrameworkBO.Util.CreditCard
                     if (submitDateStart > DateTime.MinValue)
                         qualifier.AppendCondition("SubmitDate",
                             DynamicQualifier.ComparisonType.GreaterThanOrEqual, submitDateStart);
-                    // The end bound is pushed one day forward so that calls later on the end day
-                    // still match. For example, an end of 3/5 becomes "SubmitDate <= 3/6".
+                    // The end bound is compared by date only so that all calls on the end day
+                    // still match. For example, an end of 3/5 becomes "SubmitDate <= 3/5".
                     if (submitDateEnd > DateTime.MinValue)
                         qualifier.AppendCondition("SubmitDate",
-                            DynamicQualifier.ComparisonType.LessThanOrEqual, submitDateEnd.AddDays(1));
+                            DynamicQualifier.ComparisonType.LessThanOrEqual, submitDateEnd.Date);
                 }
 
                 if (!string.IsNullOrWhiteSpace(inputArgs.RemoteSessionId))
