@@ -544,7 +544,7 @@ namespace FrameworkBO.Util.CreditCard {
 
                 // A begin date later than the end date is not rejected; the range collapses to the
                 // begin day, so a reversed range returns that single day.
-                if (DateTime.Compare(theBegin, theEnd) > 0)
+                if (DateTime.Compare(theEnd, new DateTime(1900, 1, 1)) > 0 && DateTime.Compare(theBegin, theEnd) > 0)
                     theEnd = theBegin;
 
                 string lastName = inArgs.LastName;
@@ -1052,7 +1052,7 @@ namespace FrameworkBO.Util.CreditCard {
                                 "Invalid credit card transaction status returned by credit card clearing house.", -1, "Invalid transaction status : '" + creditCardStatus + "'");
                         }
                     }
-                    else {
+                    else if (fullDetailResponse != null) {
 
                         outArgs.TxID = txId;
                         outArgs.DepositUid = depositUid.ToString();
