@@ -73,10 +73,10 @@ namespace FrameworkBO.Util.CreditCard
 
                         string strPartialDesc = "Partial payment amount of " + string.Format("{0:C}",decPaymentAmount) + " was accepted by the credit card vendor and not the full amount of " +
                             string.Format("{0:C}",Request.PaymentAmount) + ".";
-                        // Notes must not be null here, because Length is read directly. An empty
+                        // Notes may be null here. A null or empty
                         // note is replaced, and a non-empty one gets the partial text appended
                         // after two spaces.
-                        if (Request.Notes.Length > 0)
+                        if (!string.IsNullOrEmpty(Request.Notes))
                             Request.Notes = Request.Notes + "  " + strPartialDesc;
                         else
                             Request.Notes = strPartialDesc;
