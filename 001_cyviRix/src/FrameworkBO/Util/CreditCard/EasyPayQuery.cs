@@ -92,6 +92,7 @@ namespace FrameworkBO.Util.CreditCard
                 {
                     if (response != null && response.NumRecords > 0)
                     {
+                        outArgs.NumRecords = response.NumRecords;
                         int index = 0;
                         outArgs.ConsentGeneral = new ConsentGeneralResponseType[response.Consents.Length];
                         foreach (api_ConsentGeneral consent in response.Consents)
