@@ -240,25 +240,25 @@ namespace FrameworkBO.Util.DataFormatters
                 {
                     FormatElement("AppointmentSite" + MakeValidXMLName(appointment.ServiceSite.Phone1.PhoneType) + "Phone", appointment.ServiceSite.Phone1.PhoneNumber);
                     FormatElement("AppointmentSiteMainPhone", appointment.ServiceSite.Phone1.PhoneNumber);
-                    phones.Append(appointment.ServiceSite.Phone1.PhoneType + ": " + appointment.ServiceSite.Phone1.PhoneNumber);
+                    phones.Append(appointment.ServiceSite.Phone1.PhoneType + ": " + appointment.ServiceSite.Phone1.PhoneNumber + "  ");
                 }
 
                 if (appointment.ServiceSite.Phone2 != null && appointment.ServiceSite.Phone2.PhoneNumber != null && appointment.ServiceSite.Phone2.PhoneNumber.Length > 0)
                 {
                     FormatElement("AppointmentSite" + MakeValidXMLName(appointment.ServiceSite.Phone2.PhoneType) + "Phone", appointment.ServiceSite.Phone2.PhoneNumber);
-                    phones.Append(appointment.ServiceSite.Phone2.PhoneType + ": " + appointment.ServiceSite.Phone2.PhoneNumber);
+                    phones.Append(appointment.ServiceSite.Phone2.PhoneType + ": " + appointment.ServiceSite.Phone2.PhoneNumber + "  ");
                 }
 
                 if (appointment.ServiceSite.Phone3 != null && appointment.ServiceSite.Phone3.PhoneNumber != null && appointment.ServiceSite.Phone3.PhoneNumber.Length > 0)
                 {
                     FormatElement("AppointmentSite" + MakeValidXMLName(appointment.ServiceSite.Phone3.PhoneType) + "Phone", appointment.ServiceSite.Phone3.PhoneNumber);
-                    phones.Append(appointment.ServiceSite.Phone3.PhoneType + ": " + appointment.ServiceSite.Phone3.PhoneNumber);
+                    phones.Append(appointment.ServiceSite.Phone3.PhoneType + ": " + appointment.ServiceSite.Phone3.PhoneNumber + "  ");
                 }
 
                 if (appointment.ServiceSite.Phone4 != null && appointment.ServiceSite.Phone4.PhoneNumber != null && appointment.ServiceSite.Phone4.PhoneNumber.Length > 0)
                 {
                     FormatElement("AppointmentSite" + MakeValidXMLName(appointment.ServiceSite.Phone4.PhoneType) + "Phone", appointment.ServiceSite.Phone4.PhoneNumber);
-                    phones.Append(appointment.ServiceSite.Phone4.PhoneType + ": " + appointment.ServiceSite.Phone4.PhoneNumber);
+                    phones.Append(appointment.ServiceSite.Phone4.PhoneType + ": " + appointment.ServiceSite.Phone4.PhoneNumber + "  ");
                 }
 
                 if (phones.Length > 0)
