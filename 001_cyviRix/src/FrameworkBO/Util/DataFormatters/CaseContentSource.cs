@@ -263,7 +263,7 @@ namespace FrameworkBO.Util.DataFormatters
                     writer.WriteAttributeString(_fieldName, module.Name);
                     writer.WriteAttributeString("ModuleUid", module.PatientCaseModuleDataUid.ToString());
                     writer.WriteAttributeString("CaseName", module.PatientCase.Name);
-                    writer.WriteAttributeString("CaseType", module.PatientCase.CaseType.Name);
+                    writer.WriteAttributeString("CaseType", module.PatientCase.CaseType != null ? module.PatientCase.CaseType.Name : "");
                     // A case is reported as Open while its EndDate is null in the database, and
                     // Closed once any end date is set.
                     writer.WriteAttributeString("CaseStatus", module.PatientCase.IsDBNullValue("EndDate") ? "Open" : "Closed");
@@ -415,14 +415,15 @@ namespace FrameworkBO.Util.DataFormatters
                 nodeList = row.ChildNodes;
                 if (nodeList == null || nodeList.Count < 1)
                 {
-                    // Continuing here skips the WriteEndElement below, leaving the Row element
-                    // open for the next row.
+                    // The Row element is closed before continuing to the next row.
+                    writer.WriteEndElement();
                     continue;
                 }
 
                 XmlNode columns = nodeList.Item(0);
                 if (columns.Name != "data")
                 {
+                    writer.WriteEndElement();
                     continue;
                 }
 
