@@ -1658,6 +1658,8 @@ namespace FrameworkBO.Util.DataFormatters
                     {
                         foreach (PatientReferral referral in referrals)
                         {
+                            columns = new string[9];
+                            referLine.Length = 0;
                             if (relation.ProviderUid != Guid.Empty && relation.Provider != null && relation.Provider.Person != null)
                             {
                                 referLine.Append(relation.Provider.Person.FullNameFormal);									// Provider:  Dr. John Doe, MD, Specialty (pediatrics), Care Type for visit (primary care), Notes:  Out of town last week.  
