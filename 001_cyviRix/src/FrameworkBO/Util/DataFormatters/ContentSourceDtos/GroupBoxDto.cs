@@ -42,6 +42,10 @@ namespace FrameworkBO.Util.DataFormatters.ContentSourceDtos
         {
             XElement xGroupBox = new XElement(ControlTypes.PrmGroupBox);
             xGroupBox.SetAttributeValue(FieldConstants.Name, name ?? "");
+            if (children != null)
+            {
+                xGroupBox.Add(children.Where(c => c != null).Select(c => c.ToXElement()));
+            }
             return xGroupBox;
         }
 
