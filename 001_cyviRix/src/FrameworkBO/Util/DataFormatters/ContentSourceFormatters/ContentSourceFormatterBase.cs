@@ -376,8 +376,8 @@ namespace FrameworkBO.Util.DataFormatters.ContentSourceFormatters
             table.Header.Columns.ForEach(cell =>
             {
                 // Header attributes are written in the order Name, Width, ColSpan, Format. The
-                // width written here is the tableWidth text itself, not defaulTableWidthValue.
-                AddNameWidthTableHeaders(attributes, cell.Value, tableWidth);
+                // width written here is defaulTableWidthValue.
+                AddNameWidthTableHeaders(attributes, cell.Value, defaulTableWidthValue);
                 FormatTableCellAttributes(cell, attributes);
 
                 FormatElementNoPrefix("Header", "", attributes);
