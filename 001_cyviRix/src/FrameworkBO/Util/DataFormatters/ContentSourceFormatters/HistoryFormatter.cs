@@ -36,9 +36,8 @@ namespace FrameworkBO.Util.DataFormatters.ContentSourceFormatters
 
         /// <summary>
         /// Observation-type groups are sent to the date-column observation layout. Every other
-        /// type, including a group that is not found locally, goes through FormatHistoryDefault. In
-        /// that second case lhg is null, and FormatHistoryDefault reads lhg.ClassTypeID without any
-        /// null guard.
+        /// type goes through FormatHistoryDefault. A group that is not found locally writes
+        /// nothing.
         /// </summary>
         public void FormatUserDedfinedHistory(ObjectContext objectContext, Guid userDefHistoryUid,
             StringBuilder userDefinedHistory, StringBuilder userDefinedHistoryList,
@@ -49,7 +48,7 @@ namespace FrameworkBO.Util.DataFormatters.ContentSourceFormatters
             {
                 FormatObservationHistory(lhg, userDefinedHistory, userDefinedHistoryList, patientUid);
             }
-            else
+            else if (lhg != null)
             {
                 FormatHistoryDefault(lhg, userDefinedHistory, userDefinedHistoryList, asOfDate);
             }
