@@ -92,6 +92,7 @@ namespace FrameworkBO.Util.DataFormatters
             // Standalone overload: opens its own output and wraps everything in one AssessmentForm
             // element carrying the VisitUid.
             this.fieldParameters = inFieldParameters;
+            this.requestedFields = fieldsRequestedDocument;
 
             if (LoadData(context, inUid, fieldsRequestedDocument, inFieldParameters))
             {
@@ -260,6 +261,10 @@ namespace FrameworkBO.Util.DataFormatters
                     if (!assessmentFormUid.Equals(Guid.Empty))
                     {
                         assessmentForms = context.GetLocalObjects<VisitAssessmentForm>(fetchSpecification);
+                    }
+                    else
+                    {
+                        assessmentForms = Neo.Core.ObjectContext.EntityMapFactory.CreateEntityList<VisitAssessmentForm>();
                     }
                 }
             }
