@@ -257,8 +257,7 @@ namespace FrameworkBO.Util.DataFormatters
                 if (childNodes != null && childNodes.Count >= 1)
                 {
                     XmlNode firstChild = childNodes.Item(0);
-                    // Rows whose first child is not "data" get no column cells and no end tag, so
-                    // that Row element stays open.
+                    // Rows whose first child is not "data" get no column cells.
                     if (firstChild.Name == "data")
                     {
                         foreach (XmlNode childnode in firstChild.ChildNodes)
@@ -300,11 +299,10 @@ namespace FrameworkBO.Util.DataFormatters
                                 }
                             }
                         }
-                        // Closes the Row opened above, only on the path where the data element was
-                        // found.
-                        writer.WriteEndElement();
                     }
                 }
+                // Closes the Row opened above.
+                writer.WriteEndElement();
             }
             // Closes Table and then CaseModuleDetail, in reverse of the order they were opened.
             writer.WriteEndElement();
@@ -313,9 +311,9 @@ namespace FrameworkBO.Util.DataFormatters
             childNodes = node.SelectNodes("//data");
             XmlNode firstchild = childNodes.Item(0);
 
-            // formLayout comes only from the local context lookup, so the layout must already be
-            // loaded there.
-            string prefixName = MakeValidXMLName(formLayout.Name) + ".";
+            // formLayout comes only from the local context lookup; when the layout is not loaded
+            // there the prefix is empty.
+            string prefixName = formLayout != null ? MakeValidXMLName(formLayout.Name) + "." : "";
             if (firstchild != null && firstchild.Name == "data")
             {
                 foreach (XmlNode childnode in firstchild.ChildNodes)
@@ -353,6 +351,7 @@ namespace FrameworkBO.Util.DataFormatters
 
         private void ParseCaseFormUid(string parameters)
         {
+            caseFormUid = Guid.Empty;
             if (parameters == null || parameters.Length < 1 || !parameters.Contains("AssessmentFormUid"))
                 return;
 
