@@ -167,9 +167,10 @@ namespace FrameworkBO.Util.DataFormatters
                         {
                             ListFormLayout layout = (ListFormLayout)null;
                             // The data tag is the xpath text before the first slash, so
-                            // "Tag/Control" gives "Tag"; an xpath with no slash makes IndexOf
-                            // return -1 and Substring throws.
-                            string dataTag = xpath.Substring(0, xpath.IndexOf('/'));
+                            // "Tag/Control" gives "Tag"; an xpath with no slash is used whole
+                            // as the data tag.
+                            int slashIndex = xpath.IndexOf('/');
+                            string dataTag = slashIndex < 0 ? xpath : xpath.Substring(0, slashIndex);
                             if (!string.IsNullOrEmpty(dataTag))
                             {
 
