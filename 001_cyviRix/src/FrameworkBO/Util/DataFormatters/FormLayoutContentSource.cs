@@ -102,9 +102,9 @@ namespace FrameworkBO.Util.DataFormatters
                     {
                         IContentSourceFields contSource = TypeResolver.CreateInstance(relForm.FormLayout.UIControl.ContentSourceFieldsAQN) as IContentSourceFields;
                         // Visit paths get a suffix on the relation's DataTag. For a DataTag of
-                        // "Note", the path is "Note/currement".
+                        // "Note", the path is "Note/current".
                         if (contentSourceRoot == ContentSourceRoot.Visit)
-                            contSource.AddFields(fields, relForm.Caption, relForm.DataTag + "/currement", relForm.FormLayout.Data);
+                            contSource.AddFields(fields, relForm.Caption, relForm.DataTag + "/current", relForm.FormLayout.Data);
                         else
                             contSource.AddFields(fields, relForm.Caption, relForm.DataTag, relForm.FormLayout.Data);
                     }
