@@ -440,7 +440,8 @@ namespace FrameworkBO.Util.DataFormatters {
             // Retrieve the patient history items for this symptom and format them
             // as a cell in a column.
             var patientHistoryList = _historyFormatter.FilterInvalidAnswerRows(historyList)
-                .OrderBy(x => x.QuestionName)
+                .OrderBy(x => x.PatientHistoryUid)
+                .ThenBy(x => x.QuestionName)
                 .ThenBy(x => x.AnswerName)
                 .ToList();
 
