@@ -43,16 +43,16 @@ namespace FrameworkBO.Util.DataFormatters
             columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000034"), 2); //Gestational Age
             columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000035"), 3); //Duration of Labor
             columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000040"), 4); //Anesthesia Used
-            // Several questions share a column index (8 for place, 7 for comments); their answers
-            // are joined in the same cell in answer order. Index 8 matches "Place and Deliverer"
+            // Several questions share a column index (7 for place, 8 for comments); their answers
+            // are joined in the same cell in answer order. Index 7 matches "Place and Deliverer"
             // in nativeColumns.
-            columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000039"), 8); //In/Out of 3A-3C
+            columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000039"), 7); //In/Out of 3A-3C
             columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000036"), 5); //Birth Weight (g) xx lbs oz
             columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000037"), 6); //Gender/Sex
-            columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000083"), 8); //Inpatient
-            columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000084"), 8); //Outpatient
-            columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000042"), 7); //Comments/Complications
-            columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000085"), 7); //Infant Complications
+            columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000083"), 7); //Inpatient
+            columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000084"), 7); //Outpatient
+            columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000042"), 8); //Comments/Complications
+            columnQuestionUids.Add(new Guid("00000000-0000-0000-0000-000000000085"), 8); //Infant Complications
 
             List<string> summaryLabels = new List<string>();
             summaryLabels.Add("Gravida");
@@ -276,11 +276,11 @@ namespace FrameworkBO.Util.DataFormatters
 
                             // The "**" test must come before "*", since a name starting with "**"
                             // also starts with "*" and would otherwise keep one asterisk.
-                            if (item.QuestionName.StartsWith("**"))
+                            if (item.QuestionName != null && item.QuestionName.StartsWith("**"))
                             {
                                 buffer.Append(item.QuestionName.Substring(2, item.QuestionName.Length - 2));
                             }
-                            else if (item.QuestionName.StartsWith("*"))
+                            else if (item.QuestionName != null && item.QuestionName.StartsWith("*"))
                             {
                                 buffer.Append(item.QuestionName.Substring(1, item.QuestionName.Length - 1));
                             }
