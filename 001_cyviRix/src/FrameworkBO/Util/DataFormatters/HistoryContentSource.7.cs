@@ -55,10 +55,10 @@ namespace FrameworkBO.Util.DataFormatters
                         {
                             MedicationStatus status = medSIG.GetMedicationStatus(compareDate);
 
-                            // Only Active and Inactive medications reach the list here. Any other
-                            // status from GetMedicationStatus drops the medication from the flat
-                            // list.
-                            if (status == MedicationStatus.Active || status == MedicationStatus.Inactive)
+                            // Only Active, Inactive and Suspended medications reach the list here.
+                            // Any other status from GetMedicationStatus drops the medication from
+                            // the flat list.
+                            if (status == MedicationStatus.Active || status == MedicationStatus.Inactive || status == MedicationStatus.Suspended)
                             {
 
                                 // The full form (with SIG) feeds the CurrentMedication element.
