@@ -423,8 +423,7 @@ namespace FrameworkBO.Util.DataFormatters
                         else
                         {
                             // When visitDiagnoses has entries but this code is not among them,
-                            // only the first note is skipped. Later notes are still added without
-                            // a heading, because first is set false below regardless.
+                            // stopLoop drops every note for this problem.
                             if (visitDiagnoses != null && visitDiagnoses.Count > 0)
                             {
                                 var foundVisitDiags = visitDiagnoses.Find("Code = {0}", ppdh.Code);
@@ -433,6 +432,10 @@ namespace FrameworkBO.Util.DataFormatters
                                     problemStoryList.Add(string.Format("<b>{0}</b>: {1} <i>Date Changed: {2}</i>",
                                                                        ppdh.Name,
                                                                        ppnh.NotesHTML, ppnh.ActiveDate));
+                                }
+                                else
+                                {
+                                    stopLoop = true;
                                 }
                             }
                             else
@@ -596,12 +599,12 @@ namespace FrameworkBO.Util.DataFormatters
 					result += DrugDescription( item.MedicationSIG.FirstSIGDetail, false );
 					// Subtracting the date from DateTime.MaxValue makes later dates give smaller
 					// numbers, and zero-padding to 27 digits makes string order match numeric
-					// order, so later stop dates sort first. This reads OverallStopDate directly
-					// instead of the null-checked endDate above.
-					result += ( DateTime.MaxValue - (DateTime)item.MedicationSIG.OverallStopDate ).Ticks.ToString( "00000000000000000000000000#" );
+					// order, so later stop dates sort first. This uses the null-checked endDate
+					// above.
+					result += ( DateTime.MaxValue - endDate ).Ticks.ToString( "00000000000000000000000000#" );
 					// Same reversal as the stop date: later start dates sort first among items
 					// with equal status, description and stop date.
-					result += ( DateTime.MaxValue - (DateTime)item.MedicationSIG.OverallStartDate ).Ticks.ToString( "00000000000000000000000000#" );
+					result += ( DateTime.MaxValue - startDate ).Ticks.ToString( "00000000000000000000000000#" );
 				}
 				return result;
 			}
