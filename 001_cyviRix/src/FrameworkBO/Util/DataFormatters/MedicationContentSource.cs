@@ -235,7 +235,8 @@ namespace FrameworkBO.Util.DataFormatters
             }
 
             // Only the business-tier path looks up the drug class. The context-object path leaves
-            // drugClassID as it was.
+            // drugClassID null.
+            drugClassID = null;
             if (this.UseContextObjects)         // above the business logic tier
             {
                 FetchSpecification fetchSpec = new FetchSpecification(typeof(MedicationSIG));
