@@ -1065,7 +1065,7 @@ namespace FrameworkBO.Util.DataFormatters {
         /// </summary>
         /// <param name="fieldName">The fieldName<see cref="string"/>.</param>
         private void FormatWebAccountUserName(string fieldName) {
-            var contacts = patient.Person.PersonContactPerson.OrderBy(x => x.DisplayOrder).ToList();
+            var contacts = patient.Person.PersonContactPerson.Where(x => x.ContactPerson != null).OrderBy(x => x.DisplayOrder).ToList();
             var contactWebData = contacts.Select(x => (x.ContactPerson.PersonWebPerson?.UserName, x.ContactPerson.Name, x.ContactRelationship?.Name)).ToList();
 
             // OrderBy on IsMain sorts false before true, so the main account comes last.
