@@ -479,6 +479,7 @@ namespace FrameworkBO.Util.DataFormatters
                 XmlAttribute label;
 
                 InitializeEDDNames();
+                EDDOutput.Clear();
 
                 foreach (XmlNode node in nodelist)
                 {
@@ -669,7 +670,7 @@ namespace FrameworkBO.Util.DataFormatters
             EDDNames.Add("prmNumericUpDownUSDays", "Initial Ultrasound GA Days");
             EDDNames.Add("prmNumericUpDownUSWeeks", "Initial Ultrasound GA Weeks");
             EDDNames.Add("prmNumericUpDownIEDays", "Initial Exam GA Days");
-            EDDNames.Add("prmNumericUpDownIEWeeks", "Initial Ultrasound GA Weeks");
+            EDDNames.Add("prmNumericUpDownIEWeeks", "Initial Exam GA Weeks");
             EDDNames.Add("findDateBoxUltraSound", "Initial Ultrasound Date");
             EDDNames.Add("findDateBoxInitialExam", "Initial Exam Date");
             EDDNames.Add("findDateBoxLMP", "LMP Date");
