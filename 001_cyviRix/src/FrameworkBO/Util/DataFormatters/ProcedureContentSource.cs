@@ -324,7 +324,10 @@ namespace FrameworkBO.Util.DataFormatters
                 ProviderContentSource provider = new ProviderContentSource();
                 provider.UseContextObjects = false;
                 provider.NestedCall = true;
-                provider.Load(this.writer, "ProcedureReferral", this.objectContext, requestedFields, referrals[0].PatientProviderRelationship.ProviderUid , null, null);
+                if (referrals[0].PatientProviderRelationship != null)
+                {
+                    provider.Load(this.writer, "ProcedureReferral", this.objectContext, requestedFields, referrals[0].PatientProviderRelationship.ProviderUid , null, null);
+                }
 
                 PatientReferral referral = referrals[0];
                 PatientProviderRelationship ppr = referral.PatientProviderRelationship;
