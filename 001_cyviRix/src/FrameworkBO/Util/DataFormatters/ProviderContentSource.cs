@@ -1137,8 +1137,8 @@ namespace FrameworkBO.Util.DataFormatters
             var allPhones = GetPhones(phones);
             if(allPhones.Count > 0)
                 FormatElement("ProviderAllPhone", string.Join(newlineInXml, allPhones));
-            // GetPhoneTypes does not remove duplicates. A type shared by several phones is written
-            // once per occurrence, producing repeated elements with the same name.
+            // GetPhoneTypes removes duplicates. A type shared by several phones is written once,
+            // holding all phones of that type.
             GetPhoneTypes().ForEach(phoneType => {
                 var phonesByType = GetPhones(phoneType);
                 var allPhonesByType = GetPhones(phonesByType);
@@ -1150,7 +1150,7 @@ namespace FrameworkBO.Util.DataFormatters
 
         private List<string> GetPhoneTypes()
         {
-            return phones.Select(phone => phone.Item2.Item1).ToList();
+            return phones.Select(phone => phone.Item2.Item1).Distinct().ToList();
         }
 
         private List<(string, (string, string))> GetPhones(string phoneType)
