@@ -470,9 +470,10 @@ namespace FrameworkBO.Util.DataFormatters
             querySpecification.Contains(useList))
             {
                 int uStart = querySpecification.IndexOf(useList) + useList.Length;
-                // If no space follows the key, uEnd is -1 and Substring throws, so list values
-                // must end with a space.
+                // If no space follows the key, the list runs to the end of the query.
                 int uEnd = querySpecification.IndexOf(" ", uStart);
+                if (uEnd < 0)
+                    uEnd = querySpecification.Length;
                 uidList = querySpecification.Substring(uStart, uEnd - uStart);
             }
             return uidList;
