@@ -28,6 +28,7 @@ namespace FrameworkBO.Util.DataFormatters
     {
       this.writer = inWriter;
       Prefix = prefix;
+      this.fieldParameters = fieldParameters;
       if(LoadData(objectContext, superbillUid, fieldsRequestedDocument))
         FormatElements();
     }
