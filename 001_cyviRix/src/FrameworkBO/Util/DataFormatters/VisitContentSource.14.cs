@@ -123,18 +123,18 @@ namespace FrameworkBO.Util.DataFormatters
             {
                 this.FormatElement(typeName + MakeValidXMLName(plan.Phone.PhoneType) + "Phone", plan.Phone.PhoneNumber);
                 this.FormatElement(typeName + "MainPhone", plan.Phone.PhoneNumber);
-                b.Append(plan.Phone.PhoneType + ": " + plan.Phone.PhoneNumber);
+                b.Append(plan.Phone.PhoneType + ": " + plan.Phone.PhoneNumber + "  ");
             }
 
             if (plan.Phone2 != null && plan.Phone2.PhoneNumber != null && plan.Phone2.PhoneNumber.Length > 0)
             {
                 this.FormatElement(typeName + MakeValidXMLName(plan.Phone2.PhoneType) + "Phone", plan.Phone2.PhoneNumber);
-                b.Append(plan.Phone2.PhoneType + ": " + plan.Phone2.PhoneNumber);
+                b.Append(plan.Phone2.PhoneType + ": " + plan.Phone2.PhoneNumber + "  ");
             }
             if (plan.Phone3 != null && plan.Phone3.PhoneNumber != null && plan.Phone3.PhoneNumber.Length > 0)
             {
                 this.FormatElement(typeName + MakeValidXMLName(plan.Phone3.PhoneType) + "Phone", plan.Phone3.PhoneNumber);
-                b.Append(plan.Phone3.PhoneType + ": " + plan.Phone3.PhoneNumber);
+                b.Append(plan.Phone3.PhoneType + ": " + plan.Phone3.PhoneNumber + "  ");
             }
             if (plan.Phone4 != null && plan.Phone4.PhoneNumber != null && plan.Phone4.PhoneNumber.Length > 0)
             {
