@@ -130,9 +130,9 @@ namespace FrameworkBO.Util.DataFormatters
                 }
             }
 
-            // This lookup runs outside the VisitCommentVisit null check above, so it assumes
-            // VisitCommentVisit is present.
-            comments = visit.VisitCommentVisit.Find("CCComment != {0}");
+            // This lookup runs outside the VisitCommentVisit null check above, so it leaves
+            // comments null when VisitCommentVisit is absent.
+            comments = visit.VisitCommentVisit?.Find("CCComment != {0}");
             if (comments != null)
             {
                 // Descending order puts the highest-DisplayOrder CC comment at index 0. The test
