@@ -405,9 +405,10 @@ namespace FrameworkBO.Util.DataFormatters
                         sb.Append(CommaSeparatedList(axisIIList, " and "));
                         sb.Append(".  Axis III:  ");
                         sb.Append(CommaSeparatedList(axisIIIList, " and "));
-                        // In the text without codes, Axis IV is left empty, while the formatted
-                        // list below it still contains the Axis IV items.
+                        // In the text without codes, Axis IV lists the same items as the formatted
+                        // list below it.
                         sb.Append(".  Axis IV:  ");
+                        sb.Append(CommaSeparatedList(axisIVList, " and "));
                         sb.Append(".  Axis V:  ");
                         sb.Append(gafScore);
                         sb.Append(".  ");
