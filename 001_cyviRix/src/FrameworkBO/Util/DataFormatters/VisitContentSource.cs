@@ -175,6 +175,7 @@ namespace FrameworkBO.Util.DataFormatters
         {
             this.writer = inWriter;
             this.Prefix = prefix;
+            this.fieldParameters = fieldParameters;
             _visitFormatter = new ContentSourceFormatters.VisitFormatter(new ContentSourceFormatters.FormatterDtos.FormatterInfoDto()
             {
                 prefix = this.Prefix,
@@ -370,7 +371,7 @@ namespace FrameworkBO.Util.DataFormatters
                 {
                     int selExist = querySpecification.IndexOf(VisitContentSource.providerList) + VisitContentSource.providerList.Length;
                     int selEnd = querySpecification.IndexOf(" ", selExist);
-                    queryOfReferringProviders = querySpecification.Substring(selExist, selEnd - selExist);
+                    queryOfReferringProviders = querySpecification.Substring(selExist, (selEnd < 0 ? querySpecification.Length : selEnd) - selExist);
                 }
 
                 string queryOfAuthoringProviders = null;
@@ -379,7 +380,7 @@ namespace FrameworkBO.Util.DataFormatters
                 {
                     int rpList = querySpecification.IndexOf(VisitContentSource.renderProviderList) + VisitContentSource.renderProviderList.Length;
                     int rpEnd = querySpecification.IndexOf(" ", rpList);
-                    queryOfAuthoringProviders = querySpecification.Substring(rpList, rpEnd - rpList);
+                    queryOfAuthoringProviders = querySpecification.Substring(rpList, (rpEnd < 0 ? querySpecification.Length : rpEnd) - rpList);
                 }
 
                 string queryOfNoteTypes = null;
@@ -389,7 +390,7 @@ namespace FrameworkBO.Util.DataFormatters
                 {
                     int dtList = querySpecification.IndexOf(VisitContentSource.clinicalNoteTypeList) + VisitContentSource.clinicalNoteTypeList.Length;
                     int dtEnd = querySpecification.IndexOf(" ", dtList);
-                    queryOfNoteTypes = querySpecification.Substring(dtList, dtEnd - dtList);
+                    queryOfNoteTypes = querySpecification.Substring(dtList, (dtEnd < 0 ? querySpecification.Length : dtEnd) - dtList);
                 }
 
                 // locate the referring visits
