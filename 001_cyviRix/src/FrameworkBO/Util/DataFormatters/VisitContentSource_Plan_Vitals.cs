@@ -81,9 +81,9 @@ namespace FrameworkBO.Util.DataFormatters
                 }
                 this.useEncoding = false;
             }
-            // This second pass reuses commentQueue, which may still hold plan comment entries when
-            // they were not processed above. As a result, the instruction queue copy can carry
-            // those plan entries too.
+            // This second pass reuses commentQueue, which is emptied first so plan comment
+            // entries are not carried into the instruction queue copy.
+            commentQueue.Clear();
             notes = visit.VisitCommentVisit.Find("PatientInstruction != null OR DSTComment != null");
             if (notes != null && notes.Count > 0)
             {
@@ -336,8 +336,7 @@ namespace FrameworkBO.Util.DataFormatters
                                 continue;
 
                             planInformation.Append(Not_Otherwise_Specified + "<newline/>");
-                            // Held-back comments are merged only when an unnamed-diagnosis heading
-                            // was written. Otherwise they are not emitted in this branch.
+                            // Held-back comments are merged after the plans whenever any exist.
                             if (returnVisitCommentQueue.Count > 0 || instructionNotesQueue.Count > 0)
                                 handleReturnComment = true;
                         }
@@ -352,7 +351,9 @@ namespace FrameworkBO.Util.DataFormatters
                         planInformation.Append(articulatedPlan);
                     }
                 }
-                if (planInformation.Length > 0)
+                if (returnVisitCommentQueue.Count > 0 || instructionNotesQueue.Count > 0)
+                    handleReturnComment = true;
+                if (planInformation.Length > 0 || handleReturnComment)
                 {
                     if (handleReturnComment)
                     {
@@ -411,10 +412,14 @@ namespace FrameworkBO.Util.DataFormatters
             {
                 return;
             }
-            // The RichTextBox work runs on a separate task and is waited on synchronously, so the
-            // caller sees FormatRtfString finish before this method returns.
-            Task.Run(() =>
+            // The RichTextBox work runs on a separate single-threaded apartment thread and is
+            // waited on synchronously, so the caller sees FormatRtfString finish before this
+            // method returns.
+            Exception staError = null;
+            var staThread = new System.Threading.Thread(() =>
            {
+               try
+               {
                using (RichTextBox tb = new RichTextBox())
                {
 
@@ -488,7 +493,17 @@ namespace FrameworkBO.Util.DataFormatters
                    this.FormatRtfString(tb.Rtf, visitFieldNames.ArticulatedPlanText.ToString(), visit.VisitUid.ToString());
                    this.useEncoding = false;
                }
-           }).Wait();
+               }
+               catch (Exception ex)
+               {
+                   staError = ex;
+               }
+           });
+            staThread.SetApartmentState(System.Threading.ApartmentState.STA);
+            staThread.Start();
+            staThread.Join();
+            if (staError != null)
+                throw new AggregateException(staError);
         }
 
         private string RemoveMarkup(String input)
