@@ -241,7 +241,7 @@ namespace FrameworkBO.Util.DiagnosisOne
             attribute = xmlDoc.CreateAttribute("moodCode");
             attribute.Value = "RQO";
             node.Attributes.Append(attribute);
-            attribute = xmlDoc.CreateAttribute("ClassCode");
+            attribute = xmlDoc.CreateAttribute("classCode");
             attribute.Value = "ACTN";
             node.Attributes.Append(attribute);
             root.AppendChild(node);
