@@ -123,9 +123,9 @@ namespace FrameworkBO.Util.DiagnosisOne
 
                                     var clinicalDecisionSupportResults = clinicalDecisionSupportResultsFactory.CreateObject();
                                     clinicalDecisionSupportResults.PatientUid = processedPatientUid;
-                                    // The error text is inserted without escaping, so markup
-                                    // characters in it end up inside the stored XML as they are.
-                                    clinicalDecisionSupportResults.Response = "<ClinicalDocument xmlns:urn='urn:hl7-org:v3' xmlns='urn:hl7-org:v3' xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'><error>" + error.InnerText + "</error></ClinicalDocument>";
+                                    // The error text is escaped before insertion, so markup
+                                    // characters in it stay as text inside the stored XML.
+                                    clinicalDecisionSupportResults.Response = "<ClinicalDocument xmlns:urn='urn:hl7-org:v3' xmlns='urn:hl7-org:v3' xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'><error>" + System.Security.SecurityElement.Escape(error.InnerText) + "</error></ClinicalDocument>";
                                     clinicalDecisionSupportResults.RequestGeneratedDateTime = DateTime.Now;
                                 }
                             }
