@@ -69,7 +69,7 @@ namespace FrameworkBO.Util.DiagnosisOne
 
                 urlSB.Append("&pGender=" + Encode(visit.Patient.Person.Gender.ANSICode));
                 prescribingPhysicianName = visit.RenderingProvider.Person.FirstName + " " + visit.RenderingProvider.Person.LastName;
-                prescribingProviderNPI = visit.Provider.NPI;
+                prescribingProviderNPI = visit.RenderingProvider.NPI;
 
                 urlSB.Append("&prescribingPhysicianName=" + Encode(prescribingPhysicianName));
                 // Unlike the names, the NPI is not encoded, and a null value yields an empty
@@ -133,8 +133,8 @@ namespace FrameworkBO.Util.DiagnosisOne
                         break;
                 }
 
-                // Token and ids are appended without url encoding, unlike the order link.
-                urlSB.Append(wfp.BaseINRReportUrl + "&Token=" + securityToken + "&EnterpriseID=" + wfp.EntId + pValue);
+                // Ids are appended without url encoding, unlike the order link.
+                urlSB.Append(wfp.BaseINRReportUrl + "&Token=" + HttpUtility.UrlEncode(securityToken) + "&EnterpriseID=" + wfp.EntId + pValue);
             }
             return urlSB.ToString();
         }
