@@ -96,7 +96,7 @@ namespace FrameworkBO.Util.DiagnosisOne
                     ProviderCatalogCode = providerCatCode,
                     ProviderCatalogName = providerCatalogName,
                     ProviderCatalogDescription = providerCatalogDesc,
-                    RuleFirstVersionIds = ruleFirstVersionIDs as string[]
+                    RuleFirstVersionIds = ruleFirstVersionIDs == null ? null : Array.ConvertAll(ruleFirstVersionIDs, id => id as string)
                 };
 
                 var pubSimpCatReq = new PublishSimpleCatalogRequest(pubSimpCat);
