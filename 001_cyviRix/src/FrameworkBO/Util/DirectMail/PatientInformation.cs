@@ -110,6 +110,11 @@ namespace FrameworkBO.Util.DirectMail
         /// </summary>
         public string GetIdentifier(IdentificationIssuers idIssuer)
         {
+            if (Identifiers == null)
+            {
+                return null;
+            }
+
            return  Identifiers.Where(identificationData => identificationData.IdIssuer == idIssuer)
                 .Select(identificationData => identificationData.Id).FirstOrDefault();
         }
@@ -124,6 +129,11 @@ namespace FrameworkBO.Util.DirectMail
             if (string.IsNullOrEmpty(extension))
             {
                 return;
+            }
+
+            if (patientInformation.Identifiers == null)
+            {
+                patientInformation.Identifiers = new List<IdentificationData>();
             }
 
             if (root == SsnOid)
