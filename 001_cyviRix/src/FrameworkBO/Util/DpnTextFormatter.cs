@@ -246,9 +246,12 @@ namespace FrameworkBO.Util
                 // Get children
                 foreach (XmlNode child in level.ChildNodes)
                 {
-                    // Children's results are added even when empty, unlike the container branch,
-                    // so a filtered-out child can leave an empty entry in the list.
-                    values.Add(GetDPNOneLevel(child, useIndent, wantedDpnNodeTypes, unwantedDpnNodeTypes));
+                    // Only non-empty child results are added, as in the container branch.
+                    var childResult = GetDPNOneLevel(child, useIndent, wantedDpnNodeTypes, unwantedDpnNodeTypes);
+                    if (!string.IsNullOrEmpty(childResult))
+                    {
+                        values.Add(childResult);
+                    }
                 }
 
                 // If no selection and no children are present, the colon is left off and only the
