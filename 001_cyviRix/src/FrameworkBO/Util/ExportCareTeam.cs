@@ -340,7 +340,7 @@ namespace FrameworkBO.Util
                 RelationInfo relationInfo = entityMap.GetRelationInfo(relation);
                 // LastModifiedByUid relations are not followed, so the users who edited a row are
                 // not pulled into the export.
-                if (relationInfo.ChildEntity == entityMap && relationInfo.ParentKey != "LastModifiedByUid")
+                if (relationInfo.ChildEntity == entityMap && relationInfo.ChildKey != "LastModifiedByUid")
                 {
                     IEntityObject parentEO = this.GetParentEntityObject(eo, relationInfo);
                     if (parentEO != null)
@@ -423,9 +423,8 @@ namespace FrameworkBO.Util
         }
 
         /// <summary>
-        /// Searches up the parent chain depth-first for the given table. The first relation whose
-        /// parent is empty ends the whole search with null, even when other relations remain to be
-        /// checked.
+        /// Searches up the parent chain depth-first for the given table. A relation whose parent
+        /// is empty is skipped, and the search goes on with the remaining relations.
         /// </summary>
         protected IEntityObject GetParentEntityObject(IEntityObject eo, string parentTableName)
         {
@@ -443,7 +442,7 @@ namespace FrameworkBO.Util
                 IEntityObject parentEO = GetParentEntityObject(eo, relationInfo);
                 if (parentEO == null)
                 {
-                    return null;
+                    continue;
                 }
                 if (relationInfo.ParentEntity.TableName == parentTableName)
                 {
