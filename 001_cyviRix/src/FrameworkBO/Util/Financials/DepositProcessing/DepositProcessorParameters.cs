@@ -143,10 +143,11 @@ namespace FrameworkBO.Util.Financials.DepositProcessing
         {
             // The array order is fixed by position, and the internal constructor reads it back by
             // the same index, so both must change together. FinancialCenterUid, DepositMacroUid
-            // and CorporationUid are not carried, so a deposit started through Start never
-            // receives them.
+            // and CorporationUid are appended after the original entries, so older arrays without
+            // them can still be read.
             return new object[] {_accountResponsiblePartyUid, _paymentTypeUid, _suggestedArBatchUid, 
-            _creditCardDefaultBatchUserUid, _amount, _referenceNumber, _appointmentUid, _notes, _testMode};
+            _creditCardDefaultBatchUserUid, _amount, _referenceNumber, _appointmentUid, _notes, _testMode,
+            _financialCenterUid, _depositMacroUid, _corporationUid};
         }
 
         /// <summary>
@@ -174,6 +175,12 @@ namespace FrameworkBO.Util.Financials.DepositProcessing
             _appointmentUid = (Guid)parameters[6];
             _notes = (string)parameters[7];
             _testMode = (bool)parameters[8];
+            if (parameters.Length > 11)
+            {
+                _financialCenterUid = (Guid)parameters[9];
+                _depositMacroUid = (Guid)parameters[10];
+                _corporationUid = (Guid)parameters[11];
+            }
         }
 
         /// <summary>
