@@ -66,6 +66,8 @@ namespace FrameworkBO.Util.ImportExport
 		{
 			try
 			{
+				this.Init(dbContext, cacheMachineUidToExclude);
+
 				if (this.trace.IsTraceInformationEnabled)
 				{
 					this.trace.TraceInformation("Merge {0} {1} => {2}", businessObject, originalUid, newUid);
@@ -103,7 +105,7 @@ namespace FrameworkBO.Util.ImportExport
 				if (debugElement == null)
 				{
 					debugElement = new XElement("Merge");
-					this.debug.Add(debugElement);
+					this.debug.ReplaceNodes(debugElement);
 					debugElement.SetAttributeValue("TableName", emap.TableName);
 					debugElement.SetAttributeValue("OriginalUid", originalUid.ToString());
 					debugElement.SetAttributeValue("Original", originalName);
@@ -387,7 +389,7 @@ namespace FrameworkBO.Util.ImportExport
 
 						if (this.trace.IsTraceInformationEnabled)
 						{
-							this.trace.TraceInformation("    Relationship {0} {1}({2}) was updated from {3} to {4} using {5}", relation, foreignMap.TableName, foreignKey, originalUid, newUid);
+							this.trace.TraceInformation("    Relationship {0} {1}({2}) was updated from {3} to {4} using {5}", relation, foreignMap.TableName, foreignKey, originalUid, newUid, (string)relationship.Attribute("Update"));
 						}
 					}
 				}
