@@ -328,6 +328,7 @@ namespace FrameworkBO.Util
 					// If an object is not found, then create a new instance.  If an object is found then overwrite it with the import data
 					importPrimaryKey = eopkm.GetNewPrimaryKey(entityMap.TableName, importPrimaryKey);
 					eo = objectContext.GetObjectFromTable(entityMap.TableName, importPrimaryKey);
+					bool created = eo == null;
 					if (eo == null)
 						eo = objectContext.CreateObject(entityMap.ConcreteObjectType, importPrimaryKey);
 
@@ -338,7 +339,11 @@ namespace FrameworkBO.Util
 					{
 						// A row whose key reference points at a missing parent is dropped rather
 						// than saved with a dangling key.
-						eo.Delete();
+						if (created)
+							eo.Delete();
+						else if (eo.Row.RowState == System.Data.DataRowState.Modified)
+							eo.Row.RejectChanges();
+						eo = null;
 						break;
 					}
 
@@ -380,7 +385,7 @@ namespace FrameworkBO.Util
 				}
 
 				// Make sure it is default data
-				if (defaultData && eo.EntityMap.HasColumn("UserDefined"))
+				if (eo != null && defaultData && eo.EntityMap.HasColumn("UserDefined"))
 					eo.SetProperty("UserDefined", 0);
 			}
 
@@ -639,6 +644,8 @@ namespace FrameworkBO.Util
 					}
 
 					Type propType = eo.EntityMap.GetPropertyType(xmlAttr.Name);
+					if (propType == typeof(byte[]) && value is string)
+						value = StringToByteArray((string)value);
 					// Override-parent properties are also routed through HandleOverride, with the
 					// clinic-center flag taken from the attribute name.
 					if (typeof(IKdbOverrideParent).IsAssignableFrom(propType))
