@@ -229,7 +229,7 @@ namespace FrameworkBO.Util
 			}
 
 			// Create the select statement
-			FetchSpecification fs = new FetchSpecification(ObjectContext.EntityMapFactory.GetMap(xEntityMapDefinition.Name.ToString()));
+			FetchSpecification fs = new FetchSpecification(parentEmap);
 			fs.Qualifier = dq.Qualifer;
 			fs.FetchLimit = 1;
 			return objectContext.GetObject(fs);
