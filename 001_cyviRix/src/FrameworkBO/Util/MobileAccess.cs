@@ -22,7 +22,7 @@ namespace FrameworkBO.Util
                 if (disposeImage)
                     image.Dispose();
                 ms.Position = 0;
-                return ms.GetBuffer();
+                return ms.ToArray();
             }
         }
 
@@ -70,8 +70,9 @@ namespace FrameworkBO.Util
         public static Image GetImage(byte[] buffer)
         {
             using (MemoryStream ms = new MemoryStream(buffer))
+            using (Bitmap source = new Bitmap(ms))
             {
-                return new Bitmap(ms);
+                return new Bitmap(source);
             }
         }
 
