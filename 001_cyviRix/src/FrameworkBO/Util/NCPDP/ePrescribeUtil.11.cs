@@ -74,7 +74,7 @@ namespace FrameworkBO.Util.NCPDP
                             rvm.eRxStatusUid = SystemGuid.eRxControlledDrugStatusUid; //"Controlled substances cannot be prescribed as Fax"
                         }
                     }
-                    else if (GetDefaultCoverSheet(rvm, rvm.Visit.ServiceSiteUid) == null) //No fax cover sheet
+                    if (rvm.eRxStatusUid == SystemGuid.eRxQueueForTransmissionStatusUid && GetDefaultCoverSheet(rvm, rvm.Visit.ServiceSiteUid) == null) //No fax cover sheet
                     {
                         rvm.eRxStatusUid = new Guid("F2D16555-CBB4-48CC-86DD-322E67E1100A");
                     }
