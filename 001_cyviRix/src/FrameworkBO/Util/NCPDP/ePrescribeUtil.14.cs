@@ -334,6 +334,11 @@ namespace FrameworkBO.Util.NCPDP
             {
                 return null;
             }
+            if (medication.MedicationSIG == null)
+            {
+                warningText = "Warning: Unable to match refill request with medication history for the patient";
+                return medication;
+            }
             infoText = "Refill request matched with original ePrescribe Order Number";
 
             // Check is NDC is Obsolete
