@@ -375,7 +375,7 @@ namespace FrameworkBO.Util.NCPDP
 				errorList.Add("Unknown drug class CANNOT be ePrescribed");
 			}
 			// The NDC is only required when the drug type description carries this marker text.
-			if (string.IsNullOrEmpty(dto.Drug.Ndc) && dto.Drug.DrugTypeDescription.Contains("NDC Required for non-supply Rx"))
+			if (string.IsNullOrEmpty(dto.Drug.Ndc) && dto.Drug.DrugTypeDescription != null && dto.Drug.DrugTypeDescription.Contains("NDC Required for non-supply Rx"))
 			{
 				errorList.Add("NDC Required for non-supply ePrescibe");
 			}
