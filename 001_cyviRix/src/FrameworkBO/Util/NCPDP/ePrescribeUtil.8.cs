@@ -227,7 +227,7 @@ namespace FrameworkBO.Util.NCPDP
 				if (!string.IsNullOrEmpty(practiceSettings.MainAddress.Zip) && practiceSettings.MainAddress.Zip.Replace("-", "").Length > 9)
 					_Errors.Add("Practice Settings zip of the primary address is too long (maximum length allowed for ePrescribing is 9 numeric characters)");
 			}
-			else if (practiceSettings == null || practiceSettings.MainAddress == null || string.IsNullOrEmpty(practiceSettings.MainAddress.Address1))
+			else
 				_Errors.Add("Supervising Provider address is required");
 
 			return _Errors;
