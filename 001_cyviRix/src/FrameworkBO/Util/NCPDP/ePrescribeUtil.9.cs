@@ -135,7 +135,7 @@ namespace FrameworkBO.Util.NCPDP
             // ExternalID length is checked only when no SSN is entered.
             if (!string.IsNullOrEmpty(patient.Person.SocialSecurityNumber))
             {
-                if (!Regex.IsMatch(patient.Person.SocialSecurityNumber, @"^(\d{3}-\d{2}-\d{4})|(\d{3}\d{2}\d{4})$", RegexOptions.IgnorePatternWhitespace))
+                if (!Regex.IsMatch(patient.Person.SocialSecurityNumber, @"^((\d{3}-\d{2}-\d{4})|(\d{3}\d{2}\d{4}))$", RegexOptions.IgnorePatternWhitespace))
                 {
                     lstErrorMsgs.Add("Patient's social security number must be 9 digits if entered. Please correct or remove the social security number");
                 }
