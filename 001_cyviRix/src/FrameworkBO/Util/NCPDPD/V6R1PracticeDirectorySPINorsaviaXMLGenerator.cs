@@ -48,7 +48,7 @@ namespace FrameworkBO.Util.NCPDPD
                 new XElement("eRxApplicationName",_prescribeService.Scrub(PrescribeService.eRxApplicationName)),
                 new XElement("eRxAppVersion",_prescribeService.Scrub( PrescribeService.eRxAppVersion)),                
                   transmissonConfiguration == null ? null : new XElement("TransmissionConfiguration",
-                    new XAttribute("TransmissionConfigurationUid", _prescribeService.Scrub(SystemGuid.eRxWSMessageType_cancel_rx)),
+                    new XAttribute("TransmissionConfigurationUid", _prescribeService.Scrub(SystemGuid.TransmissionConfigurationeRxOrganizationDirectoryUid)),
                     new XAttribute("NorsaviaClientID", _prescribeService.Scrub((transmissonConfiguration).NorsaviaClientID)),
                     new XAttribute("NorsaviaMachineID", _prescribeService.Scrub((transmissonConfiguration).NorsaviaMachineID)),
                     new XAttribute("NorsaviaInboundConnectionID", _prescribeService.Scrub((transmissonConfiguration).NorsaviaInboundConnectionID)),
