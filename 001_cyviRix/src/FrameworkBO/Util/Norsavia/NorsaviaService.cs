@@ -65,11 +65,11 @@ namespace FrameworkBO.Util.Norsavia
       if (request == null)
         throw new ArgumentNullException("request");
 
-      var client = _dralanoCache.Get<HttpClient>(_httpClientCacheKey);
+      var client = _dralanoCache.Get<HttpClient>(_httpClientCacheKey + baseUrl);
       if (client == null)
       {
         client = GetClientFromBaseUrl(baseUrl, _httpClientCacheKey, null);
-        _dralanoCache.Add(Norsavia, client, DralanoCache.GetForeverDisposableCachePolicy());
+        _dralanoCache.Add(_httpClientCacheKey + baseUrl, client, DralanoCache.GetForeverDisposableCachePolicy());
       }
 
       var json = JsonConvert.SerializeObject(request);
