@@ -110,9 +110,9 @@ namespace FrameworkBO.Util.NotificationService
 
             foreach (Notification notificationDto in notificationDtoList)
             {
-                // The check reads the first record, not the current one, so if the first record
-                // has no address at all, no recipient from any record in the chunk is added.
-                if (!string.IsNullOrEmpty(firstRecord.Email1) || !string.IsNullOrEmpty(firstRecord.Email2)) //silentcall
+                // The check reads the current record, so a record with no address adds no
+                // recipient while the other records in the chunk still do.
+                if (!string.IsNullOrEmpty(notificationDto.Email1) || !string.IsNullOrEmpty(notificationDto.Email2)) //silentcall
                 {
                     if (!string.IsNullOrEmpty(notificationDto.Email1))
                     {
