@@ -173,7 +173,7 @@ namespace FrameworkBO.Util.PatientProcedureUtility
             {
                 if (restrictedVisitUids.Count > 0)
                 {
-                    // With restricted visits, a record passes when its VisitUid is greater than
+                    // With restricted visits, a record passes when its VisitUid differs from
                     // every restricted uid, or when it has no visit (Guid.Empty). A null or empty
                     // list adds no visit condition.
                     qualifier.BeginGroupCondition(DynamicQualifier.ConjunctorType.Or);
@@ -181,7 +181,7 @@ namespace FrameworkBO.Util.PatientProcedureUtility
 
                     for (int original = 0; original < restrictedVisitUids.Count; original++)
                     {
-                        qualifier.AppendCondition("VisitUid", DynamicQualifier.ComparisonType.GreaterThan, restrictedVisitUids[original]);
+                        qualifier.AppendCondition("VisitUid", DynamicQualifier.ComparisonType.NotEqual, restrictedVisitUids[original]);
                     }
 
                     qualifier.EndGroupCondition();
