@@ -11,8 +11,7 @@ namespace FrameworkBO.Util.Surescripts
     {
         /// <summary>
         /// Set as a side effect of SetParentOrganization and read afterwards in
-        /// InitializeNewProviderDirectory; it stays at the value of an earlier call when no parent
-        /// is found.
+        /// InitializeNewProviderDirectory; it is null when no parent is found.
         /// </summary>
         private string organizationName;
 
@@ -129,6 +128,7 @@ namespace FrameworkBO.Util.Surescripts
             if (parentOrganizationDirectory == null)
             {
                 // Without a parent, OrganizationID is left untouched.
+                organizationName = null;
                 return;
             }
             pd.OrganizationID = parentOrganizationDirectory.OrganizationID;
