@@ -47,7 +47,7 @@ namespace FrameworkBO.Util.TXTextControlServices
                 Point pageWatermarkPosition = new Point(page.Bounds.Width / 2 - PixelToTwips(watermarkBitmap.Size.Width) / 2,
                     page.Bounds.Height / 2 - PixelToTwips(watermarkBitmap.Size.Height) / 2);
 
-                textControl.Images.Add(pageWatermark, page.Number, pageWatermarkPosition, ImageInsertionMode.DisplaceCompleteLines | ImageInsertionMode.FixedOnPage);
+                textControl.Images.Add(pageWatermark, page.Number, pageWatermarkPosition, ImageInsertionMode.BelowTheText | ImageInsertionMode.FixedOnPage);
             }
         }
 
