@@ -197,10 +197,8 @@ namespace FrameworkBO.WebServices
                     else
                         Certificate.ValidationError = string.Format("The SSL certificate will expire on " + certificate.GetExpirationDateString() + System.Environment.NewLine);
 
-                    // Takes the 37 characters starting 4 past "CN=", skipping "CN=" and one more
-                    // character; an issuer shorter than that throws and is reported by the catch
-                    // below.
-                    Certificate.ValidationError += "SSL issued by: " + certificate.Issuer.Substring(certificate.Issuer.IndexOf("CN=") + 4, 37) + System.Environment.NewLine;
+                    // Reports the simple name (CN) of the issuer, whatever its length.
+                    Certificate.ValidationError += "SSL issued by: " + new X509Certificate2(certificate).GetNameInfo(X509NameType.SimpleName, true) + System.Environment.NewLine;
                 }
 
                 // remove the expired CA certificate if it is part of the chain
