@@ -42,11 +42,6 @@ namespace FrameworkBO.WebServices.Mitochon
         {
             var json = JsonConvert.SerializeObject(provInputDTO);
 
-            // Adds to the shared default headers on each call, so repeated calls keep adding more
-            // Accept entries.
-            httpClient.DefaultRequestHeaders
-                .Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-
             List<HeaderInfo> heads = new List<HeaderInfo>();
             heads.Add(new HeaderInfo() { Key = "Content-Type", Value = "application/json" });
             // Basic auth value for the partner: Base64 of "username:password" in ASCII. The relay
@@ -82,6 +77,7 @@ namespace FrameworkBO.WebServices.Mitochon
                 {
                     throw new Exception("No norsavia URL in Mitochon Partner");
                 }
+                request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 // Blocks synchronously on the send; calling this from a context that captures the
                 // synchronization context can deadlock.
                 var response = httpClient.SendAsync(request).Result;
@@ -115,9 +111,6 @@ namespace FrameworkBO.WebServices.Mitochon
         {
             var json = JsonConvert.SerializeObject(provInputDTO);
 
-            httpClient.DefaultRequestHeaders
-                .Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-
             List<HeaderInfo> heads = new List<HeaderInfo>();
             heads.Add(new HeaderInfo() { Key = "Content-Type", Value = "application/json" });
             heads.Add(new HeaderInfo() { Key = "Authorization", Value = "Basic " + Convert.ToBase64String(
@@ -147,6 +140,7 @@ namespace FrameworkBO.WebServices.Mitochon
                 {
                     throw new Exception("No norsavia URL in Mitochon Partner");
                 }
+                request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 var response = httpClient.SendAsync(request).Result;
                 var of = response.Content;
                 if (response.StatusCode == HttpStatusCode.OK)
