@@ -53,7 +53,7 @@ namespace FrameworkBO.WebServices
         /// </summary>
         public static async Task<bool> GetRxDocuments(PRMServerContext context, ObjectContext objContext, RelVisitMedication rvm, string loginName)
         {
-            await Task.Run(() =>
+            bool result = await Task.Run(() =>
                        {
                            // Only an active coupon partner record is used. If none is found,
                            // nothing is sent.
@@ -128,10 +128,6 @@ namespace FrameworkBO.WebServices
 
                                            var dataJson = Newtonsoft.Json.JsonConvert.SerializeXmlNode(data);
 
-                                           // This removes every backslash from the JSON text,
-                                           // including those in escape sequences.
-                                           dataJson = dataJson.Replace("\\", "");
-
                                            if (dataJson != "")
                                            {
                                                string base64Encoded = Util.Base64Tools.Base64Encode(dataJson);
@@ -176,7 +172,7 @@ namespace FrameworkBO.WebServices
                            }
                            return false;
                        });
-            return true;
+            return result;
         }
 
         /// <summary>
