@@ -232,7 +232,7 @@ namespace FrameworkBO.X12_270_271.Eligibility
             switch (coverageLevelCode.Trim())
             {
                 case "CHD":
-                    return CalculateCoverageForSPC(relationShipAnsiCode);
+                    return CalculateCoverageForCHD(relationShipAnsiCode);
                 case "DEP":
                     return CalculateCoverageForDEP(relationShipAnsiCode);
                 case "ECH":
