@@ -409,10 +409,13 @@ namespace RestClients.ActX
             lcSC.Headers.ContentType.CharSet = null;
             request.Content = lcSC;
 
-            // Unlike the single-name overload, the HTTP status is not checked here, so an error
-            // body is passed straight to deserialisation.
+            // As in the single-name overload, a non-OK HTTP status raises an exception with the
+            // reason phrase before deserialisation.
             HttpResponseMessage response = httpClient.SendAsync(request).Result;
             HttpContent responseContent = response.Content;
+            if (response.StatusCode != HttpStatusCode.OK)
+                throw new Exception(response.ReasonPhrase);
+
             string ret = responseContent.ReadAsStringAsync().Result;
             ClinicalResults clinicalResults = JsonConvert.DeserializeObject<ClinicalResults>(ret);
             return clinicalResults;
