@@ -113,8 +113,8 @@ namespace RestClients.ActX.JsonObjects
         public string sub_entity_3_choice { get; set; }
     }
     /// <summary>
-    /// Serialised whole into every request body, so the public fields are sent along with the
-    /// properties, including both secrets.
+    /// Serialised into every request body, so the public fields other than the two secrets are
+    /// sent along with the properties.
     /// </summary>
     public class UserInfo
     {
@@ -123,8 +123,10 @@ namespace RestClients.ActX.JsonObjects
         /// PartnerID are also signed and sent as headers.
         /// </summary>
         public string PartnerID;
+        [JsonIgnore]
         public string PartnerSecret;
         public string EntityID;
+        [JsonIgnore]
         public string EntitySecret;
         public string Product;
 
