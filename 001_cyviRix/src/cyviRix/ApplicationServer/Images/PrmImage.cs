@@ -124,7 +124,7 @@ namespace cyviRix.ApplicationServer.Images
             rasterImage.Page = page;
             using (MemoryStream ms = new MemoryStream())
             {
-                rasterCodecs.Save(rasterImage, ms, rasterImage.OriginalFormat, rasterImage.BitsPerPixel);
+                rasterCodecs.Save(rasterImage, ms, rasterImage.OriginalFormat, rasterImage.BitsPerPixel, page, page, 1, CodecsSavePageMode.Overwrite);
                 return ms.ToArray();
             }
         }
@@ -169,7 +169,7 @@ namespace cyviRix.ApplicationServer.Images
                 using (MemoryStream ms = new MemoryStream())
                 {
                     var format = PrmImage.ConvertImageFormat(imageFormat);
-                    rasterCodecs.Save(image, ms, format, image.BitsPerPixel);
+                    rasterCodecs.Save(image, ms, format, 0);
                     return ms.ToArray();
                 }
             }
