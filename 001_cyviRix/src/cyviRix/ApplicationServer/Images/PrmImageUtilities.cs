@@ -225,6 +225,8 @@ namespace cyviRix.ApplicationServer.Images
                         RasterImageFormat format = PrmImage.ConvertImageFormat(imageFormat);
                         
                         // set the image
+                        if (savePageMode == CodecsSavePageMode.Replace)
+                            stream.SetLength(0);
                         this.rasterCodecs.Save(rasterImage, stream, format, rasterImage.BitsPerPixel, 1, 1, (savePageMode == CodecsSavePageMode.Replace) ? 1 : i, savePageMode);
                         if (pages != null)
                             pages.Add(stream.ToArray());
@@ -282,6 +284,7 @@ namespace cyviRix.ApplicationServer.Images
                     using (RasterImage rasterImage = image.GetRasterImage(i))
                     {
                         rasterImage.RotateViewPerspective((int)rotationOption);
+                        stream.SetLength(0);
                         this.rasterCodecs.Save(rasterImage, stream, this.image.RasterImage.OriginalFormat, 
                             rasterImage.BitsPerPixel, 1, 1, i, CodecsSavePageMode.Overwrite);
                         if (pages != null)
