@@ -136,19 +136,23 @@ namespace cyviRix.Framework.Audit
                 {
                     XmlNodeList nodeViewMessagesModified = doc.SelectNodes("/audit/ViewMessages/modified");
                     XmlNodeList nodeHL7MessageDeleted = doc.SelectNodes("/audit/HL7Message/deleted");
+                    XmlNodeList nodeHL7MessageInserted = doc.SelectNodes("/audit/HL7Message/inserted");
 
                     if (nodeHL7Message != null)
                     {
                         // The "//" paths search the whole document from the root, not only beneath
                         // nodeHL7Message. Each path is evaluated again on every line, so the
                         // attribute removals act on the first match in the document.
-                        if (nodeHL7Message.SelectSingleNode("//inserted") != null)
+                        if (nodeHL7MessageInserted.Count > 0)
                         {
-                            if (nodeHL7Message.SelectSingleNode("//inserted").Attributes["XmlMessage"] != null)
-                                nodeHL7Message.SelectSingleNode("//inserted").Attributes.Remove(nodeHL7Message.SelectSingleNode("//inserted").Attributes["XmlMessage"]);
+                            foreach (XmlNode node in nodeHL7MessageInserted)
+                            {
+                                if (node.Attributes["XmlMessage"] != null)
+                                    node.Attributes.Remove(node.Attributes["XmlMessage"]);
 
-                            if (nodeHL7Message.SelectSingleNode("//inserted").Attributes["RawMessage"] != null)
-                                nodeHL7Message.SelectSingleNode("//inserted").Attributes.Remove(nodeHL7Message.SelectSingleNode("//inserted").Attributes["RawMessage"]);
+                                if (node.Attributes["RawMessage"] != null)
+                                    node.Attributes.Remove(node.Attributes["RawMessage"]);
+                            }
 
                             return doc.OuterXml;
                         }
@@ -1109,7 +1113,15 @@ namespace cyviRix.Framework.Audit
 
                 if (!alertMessageUserAndGroups.ContainsKey(dbKey))
                 {
-                    LoadMessageRouting(dbKey, xact);
+                    try
+                    {
+                        LoadMessageRouting(dbKey, xact);
+                    }
+                    catch
+                    {
+                        alertMessageUserAndGroups.Remove(dbKey);
+                        throw;
+                    }
                 }
                 if (alertMessageUserAndGroups[dbKey].ContainsKey(auditType))
                 {
