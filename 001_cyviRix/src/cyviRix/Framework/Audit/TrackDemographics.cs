@@ -28,11 +28,12 @@ namespace cyviRix.Framework.Audit
 		protected static readonly ILog logger = Logging.MyLogger;
 
 		/// <summary>
-		/// ValuesChanged is static, so every call on this class shares it. CreateTrackDemographics
+		/// ValuesChanged is thread-static, so calls on different threads do not share it. CreateTrackDemographics
 		/// resets it at the start and returns it at the end.
 		/// </summary>
 		protected static Hashtable sqlTypes = new Hashtable();
 
+		[ThreadStatic]
 		protected static bool ValuesChanged = false;
 		
 		#endregion
