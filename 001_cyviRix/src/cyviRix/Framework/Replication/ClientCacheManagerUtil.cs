@@ -340,7 +340,7 @@ namespace cyviRix.Framework.Replication
                     int columnIdx = ReplicationConfigUtil.GetPropertyOrdinal(ctv.TableName, primaryKeys[0]);
                     // Rows with equal primary key values are treated as one, so each key produces
                     // at most one DataRow.
-                    var distinctCvs = ctv.Values.Distinct((x, y) => x.Values.ElementAt(columnIdx).Equals(y.Values.ElementAt(columnIdx))).ToList();
+                    var distinctCvs = cvs.Distinct((x, y) => x.Values.ElementAt(columnIdx).Equals(y.Values.ElementAt(columnIdx))).ToList();
                     foreach (var cv in distinctCvs)
                     {
                         try
