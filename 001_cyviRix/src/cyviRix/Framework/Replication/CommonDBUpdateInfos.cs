@@ -193,9 +193,9 @@ namespace cyviRix.Framework.Replication
 				DateTime machineLastUpdate = GetLastUpdate(commonDBUpdateInfo.UpdateCategory, _CacheMachineFDBLastUpdate, _CacheMachineCommonDB_VersionLastUpdate, _CacheMachineProductCommonICD9LastUpdate, _CacheMachineProductCommonICD10LastUpdate, _CacheMachineProductCommonProcedureCodeLastUpdate);
 
 				// The table counts as complete if it was flagged so, or if its recorded date is at
-				// or after the cache timestamp. An entry that took the cache timestamp as its
+				// or before the cache timestamp. An entry that took the cache timestamp as its
 				// fallback therefore passes the date test.
-				if (commonDBUpdateInfo.UpdateComplete || commonDBUpdateInfo.LastUpdate >= machineLastUpdate)
+				if (commonDBUpdateInfo.UpdateComplete || commonDBUpdateInfo.LastUpdate <= machineLastUpdate)
 				{
 					isUpdateCompleted = true;
 				}
@@ -473,12 +473,12 @@ namespace cyviRix.Framework.Replication
 						//Set to ICD10 if the table is the IMO
 						updateCategory = "ICD10 Updates";
 					}
-					else if (tableConfig.GetAttribute("name").Equals("MasterDiagnosis "))
+					else if (tableConfig.GetAttribute("name").Equals("MasterDiagnosis"))
 					{
 						//Set to ICD9 if the table is the MasterDiagnosis
 						updateCategory = "ICD9 Updates";
 					}
-					else if (tableConfig.GetAttribute("name").Equals("MasterProcedure  "))
+					else if (tableConfig.GetAttribute("name").Equals("MasterProcedure"))
 					{
 						//Set to Procedure Code Updates if the table is the MasterProcedure
 						updateCategory = "Procedure Code Updates";
@@ -520,10 +520,10 @@ namespace cyviRix.Framework.Replication
 		{
 			if (_MasterServerFDBLastUpdate.Value > _CacheMachineFDBLastUpdate.Value)
 			{
-				// The version is raised only when every tracked entry is complete and belongs to
-				// FDB_Version. An empty list also passes, because All is true on an empty
-				// sequence.
-				bool shouldUpdateFDBVersion = this.All(s => s.UpdateComplete && s.UpdateCategory.Equals("FDB_Version"));
+				// The version is raised only when every tracked entry that belongs to
+				// FDB_Version is complete. An empty list also passes, because All is true on an
+				// empty sequence.
+				bool shouldUpdateFDBVersion = this.Where(s => s.UpdateCategory.Equals("FDB_Version")).All(s => s.UpdateComplete);
 
 				if (shouldUpdateFDBVersion)
 				{
@@ -562,7 +562,7 @@ namespace cyviRix.Framework.Replication
 			{
 				// The same all-entries rule as for FDB applies, here for the VersionCommon
 				// category.
-				bool shouldUpdateCommonDB_Version = this.All(s => s.UpdateComplete && s.UpdateCategory.Equals("VersionCommon"));
+				bool shouldUpdateCommonDB_Version = this.Where(s => s.UpdateCategory.Equals("VersionCommon")).All(s => s.UpdateComplete);
 
 				if (shouldUpdateCommonDB_Version)
 				{
@@ -611,7 +611,7 @@ namespace cyviRix.Framework.Replication
 				{
 					if (_MasterServerProductCommonICD9LastUpdate.Value > _CacheMachineProductCommonICD9LastUpdate.Value)
 					{
-						bool shouldUpdateProductCommon = this.All(s => s.UpdateComplete && s.UpdateCategory.Equals("ICD9 Updates"));
+						bool shouldUpdateProductCommon = this.Where(s => s.UpdateCategory.Equals("ICD9 Updates")).All(s => s.UpdateComplete);
 
 						if (shouldUpdateProductCommon)
 						{
@@ -669,7 +669,7 @@ namespace cyviRix.Framework.Replication
 				{
 					if (_MasterServerProductCommonICD10LastUpdate.Value > _CacheMachineProductCommonICD10LastUpdate.Value)
 					{
-						bool shouldUpdateProductCommon = this.All(s => s.UpdateComplete && s.UpdateCategory.Equals("ICD10 Updates"));
+						bool shouldUpdateProductCommon = this.Where(s => s.UpdateCategory.Equals("ICD10 Updates")).All(s => s.UpdateComplete);
 
 						if (shouldUpdateProductCommon)
 						{
@@ -725,7 +725,7 @@ namespace cyviRix.Framework.Replication
 				{
 					if (_MasterServerProductCommonProcedureCodeLastUpdate.Value > _CacheMachineProductCommonProcedureCodeLastUpdate.Value)
 					{
-						bool shouldUpdateProductCommon = this.All(s => s.UpdateComplete && s.UpdateCategory.Equals("Procedure Code Updates"));
+						bool shouldUpdateProductCommon = this.Where(s => s.UpdateCategory.Equals("Procedure Code Updates")).All(s => s.UpdateComplete);
 
 						if (shouldUpdateProductCommon)
 						{
