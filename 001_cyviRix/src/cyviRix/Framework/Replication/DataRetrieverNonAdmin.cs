@@ -308,11 +308,11 @@ namespace cyviRix.Framework.Replication
 						tableVariableNames[tableVariableSql] = tableVariableName;
 					}
 
-					// The group's oids now come from the table variable join, so the original
-					// WHERE clause is replaced.
-					data.sql = string.Format("SELECT {0}\r\nFROM [{1}]..[{2}] AS t1\r\nINNER JOIN {3} AS t2 ON t1.{4} = t2.ID", 
-                        _ru.DBInfo.GetColumnsForSelectStatement(data.tableName, "t1", false),
-                        ReplicationConfigUtil.GetDBForTable(dBPrefix, data.tableName), data.tableName, tableVariableName, data.keyColumn);
+					// The group's oids now come from the table variable, so the original
+					// WHERE clause is replaced with a lookup in it.
+					string whereClause = string.Format("WHERE {0} = '{1}'", data.keyColumn, data.oid.ToString());
+					data.sql = data.sql.Substring(0, data.sql.Length - whereClause.Length) +
+						string.Format("WHERE {0} IN (SELECT ID FROM {1})", data.keyColumn, tableVariableName);
 				}
 			}
 
