@@ -1321,7 +1321,7 @@ namespace cyviRix.Framework.Replication
                 }
                 else
                 {
-                    cmnText += onDeleteSP;
+                    cmnText += "EXEC " + onDeleteSP + " " + uidParameter + ", " + changeContextParameter;
                 }
 
                 DbObjectContextCommand objectCommand = new DbObjectContextCommand(cmnText);
@@ -1329,7 +1329,7 @@ namespace cyviRix.Framework.Replication
 
                 if (!string.IsNullOrEmpty(onDeleteSP))
                 {
-                    objectCommand.CommandType = System.Data.CommandType.StoredProcedure;
+                    objectCommand.CommandType = System.Data.CommandType.Text;
                 }
 
 
