@@ -688,7 +688,7 @@ namespace cyviRix.Framework.Replication
         public const string _searchValueAttributeTag = "searchValue";
         public const string _valueColumnAttributeTag = "valueColumn";
         public const string _OldValueParameter = "@OldValue";
-        public const string _NewValueParameter = "@OldValue";
+        public const string _NewValueParameter = "@NewValue";
         public const string DisplayOrderColumn = "DisplayOrder";
         public const string _selectNeverOverrideValueIfValueSetReferenceBySearchValue_XPATH = @"reference[@searchValue = ""{0}""]";
         public const string _oldValueOperatorAttributeTag = "oldValueOperator";
