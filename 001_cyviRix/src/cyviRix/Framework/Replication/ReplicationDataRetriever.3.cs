@@ -891,10 +891,11 @@ namespace cyviRix.Framework.Replication
             {
                 if (_tablesToReplicate.ContainsKey(tableName) == false)
                 {
-                    // The list built here is also the instance stored in the cache, so AddRange
-                    // below can put each entry into it twice.
-                    GetTablesToProcess(dbContext, cacheMachineUid, isUpload, tableName, keyColumn, tablesToProcess);
-                    _tablesToReplicate.Add(tableName, tablesToProcess);
+                    // The list built here is a separate instance stored in the cache, so AddRange
+                    // below copies each entry once.
+                    List<ReplicationRelation> cachedTables = new List<ReplicationRelation>();
+                    GetTablesToProcess(dbContext, cacheMachineUid, isUpload, tableName, keyColumn, cachedTables);
+                    _tablesToReplicate.Add(tableName, cachedTables);
                 }
 
                 if (_tablesToReplicate.ContainsKey(tableName))
