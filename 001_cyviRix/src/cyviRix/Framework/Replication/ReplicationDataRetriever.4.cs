@@ -431,18 +431,18 @@ namespace cyviRix.Framework.Replication
                 if (contentSizeLimit != null)
                 {
                     List<object> throttleAttachments = GetKeyValues(referencingTableName, referencingColumnName, referencedTableName, referencedColumnName, contentSizeLimit, keyValuesToProcess, ctvsResults_All);
-                    // The throttle list may already have had its exempt keys removed from
-                    // keyValuesToProcess by GetKeyValues. The Except and Intersect here work on
-                    // the list as it stands after that.
+                    // The returned list holds the exempt keys, which GetKeyValues has already
+                    // removed from keyValuesToProcess. The Except here works on the list as it
+                    // stands after that.
                     if (throttleAttachments.Count > 0)
                     {
-                        List<object> noThrottleAttachments = keyValuesToProcess.Except(throttleAttachments).Distinct().ToList();
+                        List<object> noThrottleAttachments = throttleAttachments.Distinct().ToList();
                         if (noThrottleAttachments.Count > 0)
                         {
                             itemToProcess = new ReplicationRelation(referencingTableName, referencingColumnName, referencedTableName, referencedColumnName, noThrottleAttachments);
                             itemToProcess.ThrottleAttachments = false;
                             listOfQueries.Add(itemToProcess);
-                            keyValuesToProcess = keyValuesToProcess.Intersect(throttleAttachments).Distinct().ToList();
+                            keyValuesToProcess = keyValuesToProcess.Except(throttleAttachments).Distinct().ToList();
                         }
                     }
                 }
