@@ -154,6 +154,7 @@ namespace cyviRix.Framework.Replication
                                     ClientCacheManagerUtil.StoreResults(ctv, ctvsResults);
                                 }
                             }
+                            ClientCacheManagerUtil.StoreResults(remCtvs.Except(tmpCtvs).ToList(), ctvsResults);
                         }
                         else
                         {
