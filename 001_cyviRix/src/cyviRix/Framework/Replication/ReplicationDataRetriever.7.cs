@@ -104,18 +104,18 @@ namespace cyviRix.Framework.Replication
 
                 if (catchException != null)
                 {
-                    // On a partial success, this swaps the list for its complement, leaving only
-                    // the elements not yet recorded as succeeded. For example, 5 elements with 3
-                    // succeeded leaves 2 to record as failed.
-                    if ((mergeElementsThatFailed != null) && (mergeElementsThatFailed.Count() > 0) && (mergeElementsThatFailed.Count() < mergeElementToProcess.Count()))
+                    // When any uid came back as successful, this swaps the list for its complement,
+                    // leaving only the elements not yet recorded as succeeded. For example, 5
+                    // elements with 3 succeeded leaves 2 to record as failed.
+                    if ((mergeElementsThatFailed != null) && (successfulDeleteOrMergeElementUids.Count() > 0))
                     {
                         // Elements are compared by OuterXml text, not by reference. Two elements
                         // with identical markup count as one here.
                         mergeElementsThatFailed = mergeElementToProcess.Except(mergeElementsThatFailed, (s, t) => s.OuterXml.Equals(t.OuterXml)).ToList();
                     }
-                    // If nothing succeeded, or the comparison removed everything, every input
-                    // element is recorded as failed.
-                    if ((mergeElementsThatFailed == null) || (mergeElementsThatFailed.Count() <= 0))
+                    // If nothing succeeded, every input element is recorded as failed. If every
+                    // element succeeded, none is recorded again.
+                    if (mergeElementsThatFailed == null)
                     {
                         mergeElementsThatFailed = mergeElementToProcess;
                     }
