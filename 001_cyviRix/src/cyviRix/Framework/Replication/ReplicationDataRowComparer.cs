@@ -43,9 +43,9 @@ namespace cyviRix.Framework.Replication
 
         public int GetHashCode(DataRow obj)
         {
-            // Hashes by row reference, so two rows this comparer calls equal usually hash
-            // differently; hash-based lookups will not pair them.
-            return obj.GetHashCode();
+            // Hashes by column count, which rows this comparer calls equal always share, so
+            // hash-based lookups pair them and leave the rest to Equals.
+            return obj.Table.Columns.Count;
         }
 
         public void Dispose()
@@ -89,17 +89,22 @@ namespace cyviRix.Framework.Replication
                     Util.Logging.LogMessage(_logger, String.Format("Attempt to convert mismatch data type of '{0}':[{1}, {2}].", columnName, type_x.ToString(), type_y.ToString()));
                 try
                 {
-                    // Only y is converted, toward x's type, so the result can depend on argument
-                    // order.
-                    data_y = Convert.ChangeType(data_y, type_x);
+                    // Only y is converted, toward x's type; a y that does not convert back to its
+                    // original value counts as different, so argument order does not matter.
+                    object converted_y = Convert.ChangeType(data_y, type_x);
+                    if (!data_y.Equals(Convert.ChangeType(converted_y, type_y)))
+                    {
+                        return false;
+                    }
+                    data_y = converted_y;
                 }
                 catch
                 {
                     if(_logger.IsDebugEnabled)
                         Util.Logging.LogMessage(_logger, String.Format("Mismatched data type conversion of '{0}' failed. Attempt to convert objects data type to string.", columnName));
                     // If y cannot become x's type, both sides are compared as strings instead.
-                    data_x = Convert.ChangeType(data_x, typeof(string));
-                    data_y = Convert.ChangeType(data_y, typeof(string));
+                    data_x = Convert.ToString(data_x);
+                    data_y = Convert.ToString(data_y);
                 }
             }
 
