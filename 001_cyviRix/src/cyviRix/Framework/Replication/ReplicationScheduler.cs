@@ -573,7 +573,7 @@ namespace cyviRix.Framework.Replication
                 Guid myUid = GetCacheMachineUid(_servers);
                 // This context is opened once for all purge attempts and is only used for the
                 // global-replication check.
-                ObjectContext context = _servers.CacheServer.PrmDatabase.GetObjectContext(GetType().ToString(), true);
+                using (ObjectContext context = _servers.CacheServer.PrmDatabase.GetObjectContext(GetType().ToString(), true))
                 for (int retry = 0; retry < 5; retry++)
                 {
                     try
@@ -650,8 +650,9 @@ namespace cyviRix.Framework.Replication
                                         }
                                     }
                                 }
-                                // Once a non-empty purge list has been handled, the retry loop
-                                // ends here, before the state update below is reached.
+                                // Once a non-empty purge list has been handled, the state is
+                                // moved back to UploadOnly and the retry loop ends here.
+                                UpdateProcessStatusFromDB(GetCacheMachineUid(_servers), ReplicationProcessState.UploadOnly);
                                 break;
                             }
                             UpdateProcessStatusFromDB(GetCacheMachineUid(_servers), ReplicationProcessState.UploadOnly);
