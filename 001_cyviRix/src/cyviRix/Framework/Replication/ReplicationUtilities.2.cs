@@ -283,14 +283,17 @@ namespace cyviRix.Framework.Replication
                 }
                 catch (Exception e)
                 {
-                    // Fatal exceptions always propagate. Of the others, only
-                    // ReplicationCommitException is kept; any other non-fatal exception from
-                    // ApplyDeleteOrMerge is dropped.
+                    // Fatal exceptions always propagate. Any other exception from
+                    // ApplyDeleteOrMerge, a ReplicationCommitException or not, is kept.
                     if (ReplicationExceptionUtil.IsFatalException(e))
                     {
                         throw;
                     }
                     else if (PRMReplicationUtil.IsExceptionOfType(e, typeof(ReplicationCommitException)))
+                    {
+                        exception = e;
+                    }
+                    else
                     {
                         exception = e;
                     }
