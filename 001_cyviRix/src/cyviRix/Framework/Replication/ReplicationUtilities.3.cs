@@ -345,7 +345,7 @@ namespace cyviRix.Framework.Replication
 
                     // Deletes that failed on reference constraints are retried in rounds. The loop
                     // stops on any fatal or non-reference-constraint failure, when no retry
-                    // candidates remain, or when the retry count does not grow past the previous
+                    // candidates remain, or when the retry count does not drop below the previous
                     // round's count.
                     if (exceptionInfoList.Count() > 0)
                     {
@@ -363,9 +363,9 @@ namespace cyviRix.Framework.Replication
                             sameFailedCount = ReplicationExceptionUtil.GetRetryDeleteElements((DBContext)dbContext, prmReplicationUtil, ref exceptionInfoList, ref NewitemsNode);
 
                             // Worked example: if round one yields 5 items and round two also
-                            // yields 5, then 5 <= 5 and the loop stops, so it cannot spin on the
+                            // yields 5, then 5 >= 5 and the loop stops, so it cannot spin on the
                             // same set of failures.
-                            if (sameFailedCount <= 0 || sameFailedCount <= lastFailedCount)
+                            if (sameFailedCount <= 0 || (lastFailedCount > 0 && sameFailedCount >= lastFailedCount))
                             {
                                 // If there is not any item to be deleted or the items count has not been decreased then loop would be exited.
                                 break;
