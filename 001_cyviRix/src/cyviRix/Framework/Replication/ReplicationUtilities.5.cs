@@ -164,7 +164,7 @@ namespace cyviRix.Framework.Replication
 
 
                             //translate the toBeSearched tables into xml string and hook it in the global xml doc
-                            var tableToPurgeXML = tablesToPurge.Select(s => "\t" + s.OuterXml + "\r\n")
+                            var tableToPurgeXML = toPurge.Select(s => "\t" + s.OuterXml + "\r\n")
                                 .Aggregate((current, next) => current + next);
                             tableToPurgeXML = string.Format("<{0}>\r\n{1}</{0}>", "tables", tableToPurgeXML);
 
