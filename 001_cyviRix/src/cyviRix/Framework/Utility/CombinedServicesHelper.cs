@@ -1183,8 +1183,8 @@ namespace cyviRix.Framework.Utility
 			}
 			try
 			{
-				// Changes are saved at once through a child context. Any failure is swallowed,
-				// which leaves that source line uncleared while the merge still goes ahead.
+				// Changes are saved at once through a child context. Any failure is passed on to
+				// the caller, so the merge is not saved while that source line stays uncleared.
 				using (ObjectContext childContext = ObjectContextFactory.CreateChildContext(superbillProcedure.Context, "ChildContext: clearSuperbillProcedureCharges"))
 				{
 					SuperbillProcedure superbillProcedureChild = new SuperbillProcedureFactory( childContext ).FindObject(  superbillProcedure.SuperbillProcedureUid);
@@ -1207,6 +1207,7 @@ namespace cyviRix.Framework.Utility
 			}
 			catch 
 			{
+				throw;
 			}
 		}
 
