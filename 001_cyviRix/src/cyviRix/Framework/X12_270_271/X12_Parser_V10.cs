@@ -76,7 +76,10 @@ namespace cyviRix.Framework.X12_270_271
         /// <returns></returns>
         public XmlDocument getMessageAsXML()
         {
-            this.parseMessageToXml();
+            if (this._oXmlInboundRequest != null && !this._oXmlInboundRequest.DocumentElement.HasChildNodes)
+            {
+                this.parseMessageToXml();
+            }
 
             return this._oXmlInboundRequest;
         }
@@ -88,8 +91,8 @@ namespace cyviRix.Framework.X12_270_271
         /// <param name="messageDocument">The message document.</param>
         public void getMessageAsXML(bool removedSEG, out XmlDocument messageDocument)
         {
-            // Parsing runs only when no document exists yet.
-            if (this._oXmlInboundRequest == null)
+            // Parsing runs only when no segments have been parsed yet.
+            if (this._oXmlInboundRequest == null || !this._oXmlInboundRequest.DocumentElement.HasChildNodes)
             {
                 this.parseMessageToXml();
             }
@@ -776,8 +779,8 @@ namespace cyviRix.Framework.X12_270_271
             // The header has a fixed layout, so the character right after "ISA" (index 3) is taken
             // as the data element separator for the whole interchange.
             this._cDataElementSeparator = Convert.ToChar(this._sX12Message.Substring(X12_Parser_V10._dataElementSeperatorIdx, 1));
-            // This is a placeholder until the loop reads ISA11. Any pass that ends without an
-            // exception overwrites it.
+            // This is a placeholder until the loop reads ISA11. It is kept again for a version
+            // 4010 header.
             this._repetitionSeparator = (char)31;
 
             // Position 4 is the first character of ISA01, just past the separator at index 3.
@@ -834,6 +837,12 @@ namespace cyviRix.Framework.X12_270_271
                 }
 
                 iCurrentDataElementPosition = iDataElementEndPosition + 1;
+            }
+
+            // In a version 4010 header ISA11 is the standards identifier, not a separator.
+            if (this._interchangeControlVersionNumber == "00401")
+            {
+                this._repetitionSeparator = (char)31;
             }
 
             // A fixed-width header puts the start of ISA16 at 104. A header whose fields are
