@@ -168,6 +168,9 @@ namespace cyviRix.FrameworkBO.ActionsEngine
                     case ControlRule<object> objectControlRule:
                         controlNames.Add(objectControlRule.ControlName);
                         break;
+                    case ControlRule<List<Guid>> listControlRule:
+                        controlNames.Add(listControlRule.ControlName);
+                        break;
                     case GroupRule groupRule:
                         controlNames.AddRange(GetControlRuleNames(groupRule.Rules));
                         break;
@@ -337,16 +340,25 @@ namespace cyviRix.FrameworkBO.ActionsEngine
                     {
                         return IsEmptyValue(value);
                     }
-                    return expectedValues.Contains(value);
+                    return expectedValues.Any(expected => ValuesEqual(expected, value));
                 case RuleOperator.NotEquals:
                     if (expectedValues == null || !expectedValues.Any())
                     {
                         return !IsEmptyValue(value);
                     }
-                    return !expectedValues.Contains(value);
+                    return !expectedValues.Any(expected => ValuesEqual(expected, value));
                 default:
                     return false;
             }
+        }
+
+        private static bool ValuesEqual<T>(T expected, T value)
+        {
+            if (expected is List<Guid> expectedList && value is List<Guid> valueList)
+            {
+                return expectedList.SequenceEqual(valueList);
+            }
+            return EqualityComparer<T>.Default.Equals(expected, value);
         }
 
         public void Dispose()
