@@ -53,9 +53,8 @@ namespace cyviRix.FrameworkBO.Audit
             DBContext dbContext = new DBContext(dataStore.DatabaseServer, dataStore.Database);
             using (ObjectContext auditOc = dbContext.GetObjectContext("Audit", true, null).NoAudit())
             {
-                // The workstation argument is not passed on; the entry is written with a null
-                // workstation.
-                Auditing.WriteAudit(auditOc, changes, userUid, patientUid, type, description, null);
+                // The workstation argument is passed on with the entry.
+                Auditing.WriteAudit(auditOc, changes, userUid, patientUid, type, description, workstation);
                 // Saved here with a 30 argument because the caller's context is never saved by
                 // this method.
                 auditOc.SaveChanges(true, 30, null, null);
