@@ -116,9 +116,13 @@ namespace cyviRix.FrameworkBO.Batch
 
         private bool? GetAutoStartDetailFromXmlIfPresent(string parametersXml)
         {
-            // XDocument.Parse throws on null, empty or malformed input, so both overloads that
-            // derive auto-start require parameter XML even though Create stores null for an empty
-            // string.
+            // XDocument.Parse throws on null, empty or malformed input; null or empty parameter
+            // text is treated as having no auto-start control.
+            if (string.IsNullOrEmpty(parametersXml))
+            {
+                return null;
+            }
+
             var doc = XDocument.Parse(parametersXml);
             var xNode = doc.Root?.XPathSelectElement("./Control[@Name='checkAutoStartDetail']");
             if (xNode == null)
