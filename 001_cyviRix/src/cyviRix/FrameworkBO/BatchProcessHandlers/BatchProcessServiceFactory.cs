@@ -407,8 +407,8 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers {
                 }
             };
                 var formattingTemplate = GetStatementAvailableFormattingTemplate(accountResponsiblePartyUid);
-                // Both callback uids are set to the statement batch detail uid.
-                var callbackHandler = CreateCallbackHandler(statementBatchDetailUid, statementBatchDetailUid);
+                // The callback carries the statement batch detail uid and the account responsible party uid.
+                var callbackHandler = CreateCallbackHandler(statementBatchDetailUid, accountResponsiblePartyUid);
                 var accountResponsiblePartyNotificationRequest = accountResponsiblePartyNotificationRequestCreator.CreateRequest(
                     accountResponsiblePartyUid,
                     formattingTemplate,
