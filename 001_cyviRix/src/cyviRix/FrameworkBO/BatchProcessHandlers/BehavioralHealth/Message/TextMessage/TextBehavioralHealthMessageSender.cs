@@ -50,9 +50,9 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers.BehavioralHealth.Message.Text
             }
             catch (Exception ex)
             {
-                // On any exception the counters are replaced by a new object holding one failure,
-                // so earlier batch totals are lost before the exception is rethrown.
-                BehavioralHealthSendCounterData textMessageSendCounters = new BehavioralHealthSendCounterData();
+                // On any exception one failure is added to the shared counters before the
+                // exception is rethrown.
+                BehavioralHealthSendCounterData textMessageSendCounters = batchProcessIntermediateXml.TextMessageSendCounters ?? new BehavioralHealthSendCounterData();
                 textMessageSendCounters.SendFailedCount++;
                 batchProcessIntermediateXml.TextMessageSendCounters = textMessageSendCounters;
                 throw;
