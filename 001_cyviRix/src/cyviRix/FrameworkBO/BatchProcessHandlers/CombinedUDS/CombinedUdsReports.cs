@@ -208,7 +208,7 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers.CombinedUDS
         public const string UDSCombined5SUDReportIdFileName = "UDSCombined5SUDSubstanceUseDisorderDetail.xlsx";
         public const string UDSCombined6ADXReportIdFileName = "UDSCombined6ADXPatsAndVisitsByDxCategory.xlsx";
         public const string UDSCombined6ACPTReportIdFileName = "UDSCombined6ACPTPatsAndVisitsByCPTCategory.xlsx";
-        public const string UDSCombined6BRefReportIdFileName = "UDSCombined6BRefPrenatalCareProvidedByReferralOnly.xslx";
+        public const string UDSCombined6BRefReportIdFileName = "UDSCombined6BRefPrenatalCareProvidedByReferralOnly.xlsx";
         public const string UDSCombined6BAAgeReportIdFileName = "UDSCombined6BAAgePatientsByPrenatalVisitsByAge.xlsx";
         public const string UDSCombined6BATrimReportIdFileName = "UDSCombined6BATrimPatientsByPrenatalVisitsByTrimester.xlsx";
         public const string UDSCombined6BC117ReportIdFileName = "UDSCombined6BC117PatientsByChildhoodImmunizationsCMS117.xlsx";
