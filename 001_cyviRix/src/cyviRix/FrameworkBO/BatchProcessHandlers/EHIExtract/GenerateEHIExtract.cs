@@ -44,7 +44,7 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers.EHIExtract
             // An empty Parameters string yields an XDocument, otherwise the stored XML is parsed;
             // every control lookup below reads Control elements under its root by their Name
             // attribute.
-            var xd = string.IsNullOrEmpty(batchProcess.Parameters) ? new XDocument() : XDocument.Parse(batchProcess.Parameters);
+            var xd = string.IsNullOrEmpty(batchProcess.Parameters) ? new XDocument(new XElement("Parameters")) : XDocument.Parse(batchProcess.Parameters);
             XElement xe = xd.Root.XPathSelectElement("./Control[@Name='findFormattingModel']");
             var format = " ";
 
