@@ -245,13 +245,13 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers.PatientMarketing
                     return string.Format("[per].[Birthdate] > '{0}' AND [per].[Birthdate] <= '{1}'", from.Value.ToShortDateString(), to.Value.ToShortDateString());
                 }
             }
-            else if (from != null)
-            {
-                from = from.Value.AddYears(-1);
-                return string.Format("[per].[Birthdate] > '{0}'", from.Value.ToShortDateString());
-            }
             else if (to != null)
-                return string.Format("[per].[Birthdate] <= '{0}'", to.Value.ToShortDateString());
+            {
+                to = to.Value.AddYears(-1);
+                return string.Format("[per].[Birthdate] > '{0}'", to.Value.ToShortDateString());
+            }
+            else if (from != null)
+                return string.Format("[per].[Birthdate] <= '{0}'", from.Value.ToShortDateString());
 
             return null;
         }
