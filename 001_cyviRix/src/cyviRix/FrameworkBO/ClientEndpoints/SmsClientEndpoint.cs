@@ -34,8 +34,7 @@ namespace cyviRix.FrameworkBO.ClientEndpoints
         //This is the dynamically created mailbox and UID for shorted URL redirect
         public bool Activate(Guid integrationPartnerUid)
         {
-            this.CreateMailboxes(integrationPartnerUid);
-            return true;
+            return this.CreateMailboxes(integrationPartnerUid);
         }
 
         /// <summary>
