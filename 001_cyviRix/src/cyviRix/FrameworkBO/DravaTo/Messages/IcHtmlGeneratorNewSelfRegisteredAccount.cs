@@ -62,6 +62,8 @@ namespace cyviRix.FrameworkBO.DravaTo.Messages
                 {
                     //Link addressing, specifically handling the case where a message owns multiple patients (make separate links)
                     Person matchedPatient = new PersonFactory(objectContext).FindFirst("PersonUid = {0} and Inactive = 0", patientGuid);
+                    if (matchedPatient == null)
+                        continue;
                     // The link text is external id, first name and last name. It is html-encoded
                     // inside CreateLinkToPatientDemographics.
                     string patientName = matchedPatient.PatientPerson.ExternalID + " " + matchedPatient.FirstName + " " + matchedPatient.LastName;
