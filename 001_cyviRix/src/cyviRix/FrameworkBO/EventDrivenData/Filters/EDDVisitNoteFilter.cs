@@ -79,7 +79,7 @@ namespace cyviRix.FrameworkBO.EventDrivenData.Filters
                 else
                 {
                     // An empty VisitUid leaves visit and visitCoSign null; the co-sign criteria
-                    // then skip, but the visit-type, superbill and appointment criteria below
+                    // then skip, but the visit-type and appointment criteria below
                     // dereference visit without a null check.
                     if (!String.IsNullOrEmpty(visitUidDetail.ColumnValue))
                     {
@@ -338,12 +338,12 @@ namespace cyviRix.FrameworkBO.EventDrivenData.Filters
                     }
                 }
 
-                // This block reads the IsComplete column, while the incomplete check and the
-                // second complete check read IsCompleted; when VisitComplete is on, both columns
+                // This block reads the IsCompleted column, as do the incomplete check and the
+                // second complete check; when VisitComplete is on, that column
                 // must be present.
                 if (visitNoteFilterValues.VisitComplete)
                 {
-                    EDDEntityDetail isCompleteDetail = GetEntityDetail(eventDetails, "IsComplete");
+                    EDDEntityDetail isCompleteDetail = GetEntityDetail(eventDetails, "IsCompleted");
                     if (isCompleteDetail == null)
                     {
                         return false;
@@ -447,6 +447,10 @@ namespace cyviRix.FrameworkBO.EventDrivenData.Filters
                             {
                                 // Passes when at least one superbill on the visit is Ready to
                                 // Submit.
+                                if (visit == null)
+                                {
+                                    return false;
+                                }
                                 var superbill = visit.SuperbillVisit.Where(x => x.SuperbillStatusUid == SystemGuid.ListSuperbillStatus_Ready_to_Submit);
                                 if (superbill.Count() == 0)
                                 {
@@ -474,6 +478,10 @@ namespace cyviRix.FrameworkBO.EventDrivenData.Filters
                             {
                                 // Passes when at least one superbill is Ready to Review or Ready
                                 // to Submit.
+                                if (visit == null)
+                                {
+                                    return false;
+                                }
                                 var superbill = visit.SuperbillVisit.Where(x => x.SuperbillStatusUid == SystemGuid.ListSuperbillStatus_Ready_to_Review || x.SuperbillStatusUid == SystemGuid.ListSuperbillStatus_Ready_to_Submit);
                                 if (superbill.Count() == 0)
                                 {
@@ -499,6 +507,10 @@ namespace cyviRix.FrameworkBO.EventDrivenData.Filters
 
                             if (isReadyToReview)
                             {
+                                if (visit == null)
+                                {
+                                    return false;
+                                }
                                 var superbill = visit.SuperbillVisit.Where(x => x.SuperbillStatusUid == SystemGuid.ListSuperbillStatus_Ready_to_Review);
                                 if (superbill.Count() == 0)
                                 {
