@@ -64,7 +64,8 @@ namespace cyviRix.FrameworkBO.FND
                 }
             }
 
-            entity.ProviderDefaultSIGUid = defaultSIG.ProviderDefaultSigId;
+            if (defaultSIG.ProviderDefaultSigId != System.Guid.Empty)
+                entity.ProviderDefaultSIGUid = defaultSIG.ProviderDefaultSigId;
             entity.MedicationSIGUid = defaultSIG.MedicationSigId;
             entity.KdbConfigurationUid = defaultSIG.KdbConfigurationId;
             entity.ExternalID = defaultSIG.ExternalId;
