@@ -268,7 +268,8 @@ namespace cyviRix.FrameworkBO.FND
             DynamicQualifier qualifier = new DynamicQualifier();
 
             // In spite of its name, bGuidInvalid is true when at least one admin id is a non-empty
-            // value. Only then is a query run; if neither id is set, the result is null.
+            // value and an id applies to the patient's age group. Only then is a query run;
+            // otherwise the result is null.
             bool bGuidInvalid = IsGuidValid(pediatricVaccAdminId) || IsGuidValid(adultVaccAdminId);
             // Patients at or below maxPediatricAge use the pediatric default. For example, with
             // maxPediatricAge 18, a patient aged 18 is pediatric and a patient aged 19 uses the
@@ -282,6 +283,10 @@ namespace cyviRix.FrameworkBO.FND
             {
                 qualifier.AppendCondition("VaccineAdminUid", adultVaccAdminId);
                 qualifier.AppendCondition("AdultAgeGroup", 1);
+            }
+            else
+            {
+                bGuidInvalid = false;
             }
             if (bGuidInvalid)
             {
@@ -414,7 +419,7 @@ namespace cyviRix.FrameworkBO.FND
             if (patient != null && typeofVaccineId.HasValue && adminDateTime.HasValue) 
             {
                 //Used main admin date time and typeofvaccineuid to match, previously hist id
-                list = patient.ImmunizationHistoryPatient.Where(x => (x.AdministeredDateTime.ToShortDateString() == adminDateTime.Value.ToShortDateString()
+                list = patient.ImmunizationHistoryPatient.Where(x => (x.AdministeredDateTime != null && x.AdministeredDateTime.ToShortDateString() == adminDateTime.Value.ToShortDateString()
                     && x.TypeofVaccineUid == typeofVaccineId)).ToList<cyviRix.Prm.BusinessObject.ImmunizationHistory>();
             }
             return list;
@@ -434,14 +439,15 @@ namespace cyviRix.FrameworkBO.FND
             {
                 bool isCombo = false;
                 var combos = ComboRelated(objContext, dto, ref isCombo);
+                Guid ownVaccineId = hist != null && hist.VaccineUid != Guid.Empty ? hist.VaccineUid : (combos.Count > 0 ? combos[0].VaccineUid : Guid.Empty);
                 foreach (ListVaccine vacc in combos)
                 {
                     if (isCombo && hist != null)
                     { //Should only be one when creating a combo vaccine history
-                        // dto.VaccineId is empty on this path, so every component is cloned. The
-                        // existing row only gets a vaccine through the else branch, and only while
-                        // it has none.
-                        if(vacc.VaccineUid != dto.VaccineId)
+                        // Every component other than the row's own (or the first one, when the
+                        // row has none) is cloned. The existing row only gets a vaccine through
+                        // the else branch, and only while it has none.
+                        if(vacc.VaccineUid != ownVaccineId)
                         {                            
                             var newHist = (cyviRix.Prm.BusinessObject.ImmunizationHistory)hist.Clone();
                             newHist.VaccineUid = vacc.VaccineUid;
@@ -537,8 +543,8 @@ namespace cyviRix.FrameworkBO.FND
         {
             bool bUpdated = true;
             // A row that already has a vaccine keeps it, which is what lets combo siblings share
-            // one dto. A new row needs dto.VaccineId to be set, because .Value is read here.
-            ListVaccine vaccine = hist.Vaccine == null ? GetVaccine(objContext, dto.VaccineId.Value) : hist.Vaccine;
+            // one dto. A row without one takes dto.VaccineId, which may be empty.
+            ListVaccine vaccine = hist.Vaccine == null ? GetVaccine(objContext, dto.VaccineId) : hist.Vaccine;
             ListTypeofVaccine tov = GetTypeofVaccine(objContext, dto.TypeofVaccineId);
             ListVaccineRoute route = GetRoute(objContext, dto.VaccineRouteId);
             ListVaccineSite site = GetSite(objContext, dto.VaccineSiteId);
