@@ -333,7 +333,7 @@ namespace cyviRix.FrameworkBO.FND
             {
                 result.Action = MacroActionValueDto.Actions.SetText;
                 result.Value = "Patient not found";
-                return result;
+                return CommandResult<MacroActionValueDto>.Success(result);
             }
 
             // Keeps at most one remembered text per editor, patient and user. It is created on
