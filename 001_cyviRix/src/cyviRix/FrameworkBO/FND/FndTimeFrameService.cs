@@ -136,9 +136,9 @@ namespace cyviRix.FrameworkBO.FND
 			var calculatedTimeFrame = CalculatedTimeFrame(objectContext, dto);
 
 			tf.Answer = calculatedTimeFrame.Answer;
-			// Date is written with the invariant culture but parsed with the current one, so a
-			// failed parse leaves FuzzyDate at its earlier value.
-			if (DateTime.TryParse(calculatedTimeFrame.Date, out DateTime dateVal))
+			// Date is written and parsed with the invariant culture; a failed parse leaves
+			// FuzzyDate at its earlier value.
+			if (DateTime.TryParse(calculatedTimeFrame.Date, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dateVal))
 			{
 				tf.FuzzyDate = dateVal;
 			}
