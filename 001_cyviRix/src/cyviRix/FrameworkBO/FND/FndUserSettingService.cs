@@ -54,7 +54,11 @@ namespace cyviRix.FrameworkBO.FND
 
             XmlElement element = doc.GetElement(path);
             // The path has to exist already, because no element is created, and a missing element
-            // makes this throw.
+            // returns a failure.
+            if (element is null)
+            {
+                return CommandResult.Failure<bool>($"Setting path {path} could not be found for user with ID {userId}!");
+            }
             element.SetAttribute(attribute, value);
 
             //Needed for changes to persist
