@@ -1266,7 +1266,7 @@ namespace cyviRix.FrameworkBO.FND
             Visit visit = objectContext.GetObject<Visit>(visitId);
             if (dstConfigId.HasValue && dstConfigId != Guid.Empty || visit?.Provider != null && visit.Provider.AutoLinkDxCpt != ProviderBase.AutoLinkDxCpts.Default)
             {
-                autoLinkDxCptsOverride = visit.Provider.AutoLinkDxCpt;
+                autoLinkDxCptsOverride = visit?.Provider?.AutoLinkDxCpt ?? ProviderBase.AutoLinkDxCpts.Default;
             }
 
             var procedureDto = new ProcedureDto()
