@@ -60,9 +60,9 @@ namespace cyviRix.FrameworkBO.FND.History.MedicalDevice
             var deviceHctpNode = xmlDoc.SelectSingleNode("//ns:device/ns:deviceHCTP", nsmgr);
             response.DeviceHctp = this.HandleDoesNotExist(deviceHctpNode?.InnerText, "gudid.device.deviceHCTP");
 
-            // This path has no prefix and no namespace manager, so it only matches udi and
-            // expirationDate elements that are in no namespace.
-            var expirationDate = xmlDoc.SelectSingleNode("//udi/expirationDate");
+            // This path uses the same "ns" prefix as the device paths, so it matches udi and
+            // expirationDate elements in that namespace.
+            var expirationDate = xmlDoc.SelectSingleNode("//ns:udi/ns:expirationDate", nsmgr);
             // Any field whose node is missing or has empty text gets a message naming its expected
             // location, e.g. "gudid.udi.ExpirationDate does not exist.", so callers never receive
             // null for a parsed document.
