@@ -52,9 +52,8 @@ namespace cyviRix.FrameworkBO.FND.Macros
 		{
 			var spec = new FetchSpecification(ObjectContext.EntityMapFactory.GetMap(typeof(Visit), true));
 			spec.Qualifier = Qualifier.Format("VisitUid = {0}", visitUid);
-			// The last span is one string holding two paths separated by a comma, unlike the other
-			// entries.
-			spec.Spans = new string[] { "Patient", "Patient.Person", "RenderingProvider", "RenderingProvider.Person", "Provider, Provider.Person" };
+			// Each span entry holds a single path, including the last two for the provider.
+			spec.Spans = new string[] { "Patient", "Patient.Person", "RenderingProvider", "RenderingProvider.Person", "Provider", "Provider.Person" };
 
 			var visit = new VisitFactory(objectContext).FindObject(spec);
 
