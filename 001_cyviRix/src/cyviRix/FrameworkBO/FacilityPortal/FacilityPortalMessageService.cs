@@ -781,7 +781,7 @@ namespace cyviRix.FrameworkBO.FacilityPortal
                 MessageThreadId = messageData.MessageThreadId,
                 ServiceSite = messageData.ServiceSiteName,
                 Program = FormatPatientProgramNames(messageData),
-                Patient = message.Person.FullName,
+                Patient = message.Person?.FullName,
                 Assigned = FormToPersonsAndUserGroups(messageData),
                 From = FormatFromPersons(messageData),
                 PracticeProvider = messageData.PracticeProvider,
