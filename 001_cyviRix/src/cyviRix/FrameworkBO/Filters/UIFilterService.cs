@@ -101,7 +101,7 @@ namespace cyviRix.FrameworkBO.Filters
 
             if (filterDto.RestrictedToUid != null)
             {
-                filterDto.RestrictedToUid = userId;
+                filter.RestrictedToUid = userId;
             }
 
             filter.AllowMaintenance = false;
