@@ -126,11 +126,11 @@ namespace cyviRix.FrameworkBO.FindControl
             if (!useDefaultColumns)
             {                
                 // Without a table column definition, the columns come from the element named after
-                // the table Id in the embedded XML; a missing element makes rootNode2 null.
+                // the table Id in the embedded XML; a missing element yields no columns.
                 using (Stream embeddedStream = ResourceLoader.GetEmbeddedResource(typeof(cyviRix.Prm.BusinessObject.ListFindTable), "cyviRix.Prm.BusinessObject.XML.Spread.xml"))
                 {
                     doc.Load(embeddedStream);
-                    rootNode2 = doc.DocumentElement.SelectSingleNode("//" + ft.Id);
+                    rootNode2 = doc.DocumentElement.SelectSingleNode("//" + ft.Id) ?? doc.CreateElement(ft.Id);
                     nodeList = rootNode2.ChildNodes;
                 }
             }
@@ -209,9 +209,9 @@ namespace cyviRix.FrameworkBO.FindControl
                 FindControlColumnConfigItemDto t = new FindControlColumnConfigItemDto();
 
                 //Setting Notes field as non - visiible to the grid
-                if (!(n.Attributes["name"].Value == "Notes"))
+                if (!(n.Attributes?["name"]?.Value == "Notes"))
                 {
-                    if (n.Attributes["name"] != null)
+                    if (n.Attributes?["name"] != null)
                     {
                         t.ColumnName = n.Attributes["name"].Value;
                         t.ColumnDisplayName = n.Attributes["caption"] != null ? n.Attributes["caption"].Value : n.Attributes["name"].Value;
