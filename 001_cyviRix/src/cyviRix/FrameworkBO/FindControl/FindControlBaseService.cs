@@ -735,11 +735,12 @@ namespace cyviRix.FrameworkBO.FindControl
             // The fetch limit is MaxRows + 1, so getting more than MaxRows rows back means more
             // matches exist. With MaxRows = 25, a 26th row sets AdditionalRows to true, and all 26
             // rows are still converted below.
-            if (find.MaxRows > 0)
+            int effectiveMaxRows = (searchDto.MaxRowsOverride.HasValue && searchDto.MaxRowsOverride.Value > 0) ? searchDto.MaxRowsOverride.Value : find.MaxRows;
+            if (effectiveMaxRows > 0)
             {
-                // The comparison uses the behavior's MaxRows even when the request gave a
-                // MaxRowsOverride, because MaxRowsOverride only changes the fetch limit.
-                result.AdditionalRows = entityObjResults.Result.Count > find.MaxRows;
+                // The comparison uses a positive MaxRowsOverride when the request gave one,
+                // matching the fetch limit, and the behavior's MaxRows otherwise.
+                result.AdditionalRows = entityObjResults.Result.Count > effectiveMaxRows;
             }
 
             result.Rows = ConvertToJObject(entityObjResults.Result, cols);
