@@ -580,7 +580,7 @@ namespace cyviRix.FrameworkBO.FindControl
             );
 
             // Rows come back in the order of selectedIds; an id the procedure did not return
-            // yields a null entry at its position.
+            // is omitted.
             result.Rows = ConvertToJObject(results, colConfig);
 
             return CommandResult.Success(result);
@@ -674,7 +674,10 @@ namespace cyviRix.FrameworkBO.FindControl
                         .ToList()
                         .FirstOrDefault(spObject => spObject.GetPrimaryKeyValue<Guid>() == pk);
 
-                    maxRowsList.Add(childObject);
+                    if (childObject != null)
+                    {
+                        maxRowsList.Add(childObject);
+                    }
                 });
 
                 // The list is cleared and refilled rather than replaced so the same list object is
