@@ -87,7 +87,7 @@ namespace cyviRix.FrameworkBO.FormattingTemplates
             {
                 // With a DynamicId, a field with the same Name counts as a duplicate only if its
                 // DynamicId also matches, so one name may be recorded once per DynamicId.
-                existingField = existingField.Where(x => x.GetAttributeValue<string>(ContentSourceFormatterBase.DynamicId, dynamicId) == dynamicId).ToList();
+                existingField = existingField.Where(x => x.GetAttributeValue<string>(ContentSourceFormatterBase.DynamicId, null) == dynamicId).ToList();
             }
             if (existingField.Any())
                 return;
