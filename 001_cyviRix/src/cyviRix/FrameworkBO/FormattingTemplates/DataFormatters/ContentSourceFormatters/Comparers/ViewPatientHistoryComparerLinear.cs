@@ -6,8 +6,8 @@ using Neo.Core;
 namespace cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceFormatters.Comparers
 {
     /// <summary>
-    /// Orders history answers for display; the typed Compare needs readOnlyContext, since it is
-    /// dereferenced without a null check.
+    /// Orders history answers for display; when readOnlyContext is null, questions are not
+    /// looked up and the rows' own values are used.
     /// </summary>
     public class ViewPatientHistoryComparerLinear : System.Collections.IComparer, IComparer<ViewPatientHistory>
     {
@@ -92,8 +92,8 @@ namespace cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceFo
                 return 1;
             }
 
-            var xq = readOnlyContext.GetObjectFromTable<ListQuestion>(x.QuestionUid);
-            var yq = readOnlyContext.GetObjectFromTable<ListQuestion>(y.QuestionUid);
+            var xq = readOnlyContext?.GetObjectFromTable<ListQuestion>(x.QuestionUid);
+            var yq = readOnlyContext?.GetObjectFromTable<ListQuestion>(y.QuestionUid);
             // The display order comes from the question in the context when it is found, otherwise
             // from the row's own value.
             var xdo = xq?.EffectiveDisplayOrder ?? x.QuestionDisplayOrderNull;
