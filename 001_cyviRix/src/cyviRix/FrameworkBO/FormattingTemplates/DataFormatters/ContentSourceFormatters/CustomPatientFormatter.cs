@@ -33,9 +33,9 @@ namespace cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceFo
                 return string.Empty;
             }
 
-            var code09 = fieldValue.Attributes["Code09"].Value;
-            var code10 = fieldValue.Attributes["Code10"].Value;
-            var description = fieldValue.Attributes["Description"].Value;
+            var code09 = fieldValue.Attributes["Code09"]?.Value;
+            var code10 = fieldValue.Attributes["Code10"]?.Value;
+            var description = fieldValue.Attributes["Description"]?.Value;
 
             var code = string.IsNullOrEmpty(code10) ? code09 : code10;
 
