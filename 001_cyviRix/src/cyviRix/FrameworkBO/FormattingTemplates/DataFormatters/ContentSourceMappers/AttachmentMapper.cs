@@ -162,7 +162,8 @@ namespace cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceMa
                 using (MemoryStream ms = new MemoryStream(GetAttachmentData(objectContext, eAttachment, out inkImage)))
                 {
 
-                    using (Bitmap bmp = (Bitmap)System.Drawing.Image.FromStream(ms))
+                    using (System.Drawing.Image srcImage = System.Drawing.Image.FromStream(ms))
+                    using (Bitmap bmp = srcImage as Bitmap ?? new Bitmap(srcImage))
                     {
                         int frameCount = bmp.GetFrameCount(FrameDimension.Page);
                         if (frameCount == 1 && inkImage != null && inkImage.Length > 0)
@@ -248,7 +249,7 @@ namespace cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceMa
                     }
                     else
                     {
-                        textControlAttach.Load(Encoding.ASCII.GetString(data), (StringStreamType)streamType);
+                        textControlAttach.Load(Encoding.UTF8.GetString(data), (StringStreamType)streamType);
                     }
                     foreach (TXTextControl.Image img in textControlAttach.Images)
                     {
