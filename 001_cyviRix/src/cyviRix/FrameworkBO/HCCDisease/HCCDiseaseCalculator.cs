@@ -103,6 +103,11 @@ namespace cyviRix.FrameworkBO.HCCDisease
 			return result;
 		}
 
+		private static bool MethodHasCategory(string method, string category)
+		{
+			return method.Split(new[] { '(', ')', ',', ' ', '\t', '*', '+', '-', '/' }, StringSplitOptions.RemoveEmptyEntries).Contains(category);
+		}
+
 		private bool IsNumeric(string value)
 		{
 			double val;
@@ -412,9 +417,9 @@ namespace cyviRix.FrameworkBO.HCCDisease
 			hccYear = diseaseHCCRoot.HCCYear.OrderByDescending(x => x.Year).First();
 			foreach (var item in hccYear.rules)
 			{
-				// Contains is case-sensitive and matches substrings, so "HCC1" also matches
-				// "HCC10".
-				if (item.method.Contains(category))
+				// The match is case-sensitive and compares whole category names, so "HCC1" does
+				// not match "HCC10".
+				if (MethodHasCategory(item.method, category))
 				{
 					return item;
 				}
@@ -430,7 +435,7 @@ namespace cyviRix.FrameworkBO.HCCDisease
 			var currentHccYear = diseaseHCCRoot.HCCYear.OrderByDescending(x => x.Year).First();
 			foreach (var item in currentHccYear.rules)
 			{
-				if (item.method.Contains(hccGrp))
+				if (MethodHasCategory(item.method, hccGrp))
 				{
 					return item.name;
 				}
