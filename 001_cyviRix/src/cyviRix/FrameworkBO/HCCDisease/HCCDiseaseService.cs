@@ -588,7 +588,7 @@ namespace cyviRix.FrameworkBO.HCCDisease
             List<HCC_Dto> dxsToCalc = new List<HCC_Dto>();
             foreach (PatientProblemDiagnosisHistory ppdh in ppdhList)
             {
-                HCC_Dto dto = _ppdhHccMapper.Map(ppdh);
+                HCC_Dto dto = GetHCCFromPatientProblemDiagnosisHistory(ppdh, null);
                 // Only diagnoses whose category belongs to the rule's method are calculated, so
                 // the total covers that rule alone.
                 if (dto != null && rule.method.Contains(dto.Category))
