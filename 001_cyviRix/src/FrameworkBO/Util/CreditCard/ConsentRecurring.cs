@@ -62,7 +62,7 @@ namespace FrameworkBO.Util.CreditCard
                 catch { }
 
                 //for query purpose...we'd want to make the end date by the 11:59 on that day.
-                if (DateTime.Compare(dtStartDate, dtEndDate) > 0)
+                if (DateTime.Compare(dtEndDate, new DateTime(1900, 1, 1)) > 0 && DateTime.Compare(dtStartDate, dtEndDate) > 0)
                     dtEndDate = dtStartDate;
 
                 // CreatedOn is added only when it is later than 1900, the same as the other dates.

@@ -247,7 +247,7 @@ namespace FrameworkBO.Util.CreditCard
                 DateTime EndDate = inputArgs.EndDate;
                 // A start after the end collapses the range to the single start day instead of
                 // producing an empty query.
-                if (DateTime.Compare(StartDate, EndDate) > 0)
+                if (DateTime.Compare(EndDate, new DateTime(1900, 1, 1)) > 0 && DateTime.Compare(StartDate, EndDate) > 0)
                 {
                     EndDate = StartDate;
                 }

@@ -41,7 +41,7 @@ namespace FrameworkBO.Util.CreditCard
                 try { submitDateEnd = inputArgs.SubmitDateEnd; } catch { }
 
                 // Check values of submitDateStart and submitDateEnd.
-                if (DateTime.Compare(submitDateStart, submitDateEnd) > 0)
+                if (submitDateEnd > DateTime.MinValue && DateTime.Compare(submitDateStart, submitDateEnd) > 0)
                     submitDateEnd = submitDateStart;
                 // DateTime.MinValue marks an unset date, so each bound is added only when it was
                 // actually supplied. If both are MinValue, no date filter is applied.

@@ -97,7 +97,7 @@ namespace FrameworkBO.Util.CreditCard
                 try { createdOnEnd = inputArgs.CreatedOnEnd; } catch { }
 
                 // Check values of createdOnBegin and createdOnEnd.
-                if (DateTime.Compare(createdOnBegin, createdOnEnd) > 0)
+                if (DateTime.Compare(createdOnEnd, new DateTime(1900, 1, 1)) > 0 && DateTime.Compare(createdOnBegin, createdOnEnd) > 0)
                     createdOnEnd = createdOnBegin;
 
                 // -1 is sent for ALL and for any unrecognised name, so an unknown status name

@@ -36,7 +36,7 @@ namespace FrameworkBO.Util.CreditCard
                 DateTime startDate = inArgs.StartDate;
                 DateTime endDate = inArgs.EndDate;
                 //adjust the value for end date without error.
-                if (DateTime.Compare(startDate, endDate) > 0)
+                if (DateTime.Compare(endDate, new DateTime(1900, 1, 1)) > 0 && DateTime.Compare(startDate, endDate) > 0)
                     endDate = startDate;
 
                 string queryString = "(A=-1)";
