@@ -270,15 +270,15 @@ namespace FrameworkBO.BatchProcessHandlers
 
             if (!String.IsNullOrEmpty(icd09Code) && !String.IsNullOrEmpty(icd10Code))
             {
-                AppendWhere(where, "pat.[PersonUid] IN (SELECT PersonUid FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code = '{0}' OR vd.Code10 = '{1}')", icd09Code.Replace("'", "''"), icd10Code.Replace("'", "''"));
+                AppendWhere(where, "pat.[PersonUid] IN (SELECT v.[PatientUid] FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code = '{0}' OR vd.Code10 = '{1}')", icd09Code.Replace("'", "''"), icd10Code.Replace("'", "''"));
             }
             else if (!String.IsNullOrEmpty(icd09Code))
             {
-                AppendWhere(where, "pat.[PersonUid] IN (SELECT PersonUid FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code = '{0}')", icd09Code.Replace("'", "''"));
+                AppendWhere(where, "pat.[PersonUid] IN (SELECT v.[PatientUid] FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code = '{0}')", icd09Code.Replace("'", "''"));
             }
             else
             {
-                AppendWhere(where, "pat.[PersonUid] IN (SELECT PersonUid FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code10 = '{0}')", icd10Code.Replace("'", "''"));
+                AppendWhere(where, "pat.[PersonUid] IN (SELECT v.[PatientUid] FROM Visit v INNER JOIN VisitDiagnosis vd ON v.VisitUid = vd.VisitUid WHERE vd.Code10 = '{0}')", icd10Code.Replace("'", "''"));
             }
         }
 
