@@ -306,17 +306,17 @@ namespace FrameworkBO.BatchProcessHandlers
       var toDate = PrmDateTimeUtil.GetDateFromToday(toText, timeTypeUid);
       if (fromDate.HasValue && toDate.HasValue)
       {
-        return String.Format("[per].[Birthdate] >= '{0}' AND [per].[Birthdate] < '{1}'", fromDate.Value.ToShortDateString(), toDate.Value.ToShortDateString());
+        return String.Format("[per].[Birthdate] >= '{0}' AND [per].[Birthdate] < '{1}'", toDate.Value.ToShortDateString(), fromDate.Value.ToShortDateString());
       }
 
       if (fromDate.HasValue)
       {
-        return String.Format("[per].[Birthdate] >= '{0}'", fromDate.Value.ToShortDateString());
+        return String.Format("[per].[Birthdate] < '{0}'", fromDate.Value.ToShortDateString());
       }
 
       if (toDate.HasValue)
       {
-        return String.Format("[per].[Birthdate] < '{0}'", toDate.Value.ToShortDateString());
+        return String.Format("[per].[Birthdate] >= '{0}'", toDate.Value.ToShortDateString());
       }
 
       return null;
