@@ -178,7 +178,7 @@ namespace FrameworkBO.BatchProcessHandlers
 
         /// <summary>
         /// Adds a patient subquery over visits filtered by provider, date range and service site.
-        /// Nothing is added unless a date or a provider is given; a service site alone is ignored.
+        /// Nothing is added unless a date, a provider or a service site is given.
         /// </summary>
         protected void GenerateVisitWhere(XDocument xd, StringBuilder where)
         {
@@ -217,7 +217,7 @@ namespace FrameworkBO.BatchProcessHandlers
             // provider.
             var renderingProviderRadio = GetCheckbox(xd, "radioRendering", false);
 
-            if (visitStartDate == null && visitEndDate == null && String.IsNullOrEmpty(providerGuid))
+            if (visitStartDate == null && visitEndDate == null && String.IsNullOrEmpty(providerGuid) && String.IsNullOrEmpty((string)xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']")?.Attribute("Guid")))
             {
                 return;
             }

@@ -356,7 +356,7 @@ namespace FrameworkBO.BatchProcessHandlers
       var useRenderingProvider = this.GetCheckbox(xd, "radioRendering", false);
 
       // if we aren't filtering on visits then return
-      if (!firstDate.HasValue && !lastDate.HasValue && String.IsNullOrEmpty(providerUid))
+      if (!firstDate.HasValue && !lastDate.HasValue && String.IsNullOrEmpty(providerUid) && String.IsNullOrEmpty((string)xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']")?.Attribute("Guid")))
       {
         return;
       }
