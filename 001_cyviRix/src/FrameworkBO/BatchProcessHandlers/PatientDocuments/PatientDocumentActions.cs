@@ -121,9 +121,9 @@ namespace FrameworkBO.BatchProcessHandlers.PatientDocuments
             att.AttachmentTypeUid = SystemGuid.AttachmentTypeGeneratedDocument;
             att.FileDate = document.CreationTime;
 
-            // Clinical documents are stored as the ASCII bytes of the detail's IntermediateXml,
+            // Clinical documents are stored as the UTF-8 bytes of the detail's IntermediateXml,
             // and other documents as the bytes from DocumentAsBase64.
-            var content = document.IsClinicalDocument ? Encoding.ASCII.GetBytes(bpd.IntermediateXml) : document.DocumentAsBase64();      //ascii for xml,istm
+            var content = document.IsClinicalDocument ? Encoding.UTF8.GetBytes(bpd.IntermediateXml) : document.DocumentAsBase64();
             att.AttachmentContentSize = content.Length;
             att.RawAttachment.AttachmentContent = content;
             att.FileName = document.FullFileName;
