@@ -46,5 +46,30 @@ namespace FrameworkBO.Tests.Part2
                 Assert.Equal(80m, history.ResponseAuthorizedAmount);
             }
         }
+
+        // A partially approved card payment sent without notes (not from the portal) is posted too: the deposit carries
+        // the authorized 80 with the partial-payment note alone.
+        [Fact]
+        public void PartiallyApprovedCardPaymentWithoutNotesIsPostedWithThePartialNote()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                var context = new ObjectContext();
+                new ListProductParameterFactory(context).CreateObject(SystemGuid.CreditCardProcessingEnabled).BoolValue = true;
+                ARBatch batch = new ARBatchFactory(context).CreateObject();
+                batch.Name = "Card payments";
+                batch.ARBatchState = ARBatchStateEnum.Open;
+                context.SaveChanges();
+
+                ApplyPaymentToDralanoResponseType response = SyncTaskManagerClient.StartSyncTaskWithMethod<ApplyPaymentToDralanoResponseType>(PRMServerContext.Current,
+                    typeof(CreditCardWindowsSyncTaskWrapper), "ApplyPaymentToDralanoPrm", Guid.NewGuid(), batch.ARBatchUid, 100m, 5102, Guid.Empty, Guid.Empty,
+                    null, "VISA", Guid.NewGuid(), true, 80m, 0, null);
+
+                Deposit deposit = new DepositFactory(new ObjectContext()).FindObject(new Guid(response.DepositUid));
+                Assert.Equal(80m, deposit.Amount);
+                Assert.StartsWith("Partial payment amount of ", deposit.Comment);
+            }
+        }
     }
 }
