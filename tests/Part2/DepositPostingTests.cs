@@ -45,5 +45,35 @@ namespace FrameworkBO.Tests.Part2
                 Assert.Equal(42.50m, Assert.Single(deposit.AR_LedgerDetailDeposit).Amount);
             }
         }
+
+        // The deposit's financial center and paying corporation, set on the parameters, reach the deposit through the
+        // sync task's parameter array.
+        [Fact]
+        public void CardPaymentPostedThroughTheSyncTaskKeepsItsFinancialCenterAndCorporation()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                var context = new ObjectContext();
+                ARBatch batch = new ARBatchFactory(context).CreateObject();
+                batch.Name = "Card payments";
+                batch.ARBatchState = ARBatchStateEnum.Open;
+                FinancialCenter center = new FinancialCenterFactory(context).CreateObject();
+                Corporation corporation = new CorporationFactory(context).CreateObject();
+                context.SaveChanges();
+                var parameters = new DepositProcessorParameters
+                {
+                    AccountResponsiblePartyUid = Guid.NewGuid(), Amount = 20m, ReferenceNumber = "5102", SuggestedArBatchUid = batch.ARBatchUid,
+                    FinancialCenterUid = center.FinancialCenterUid, CorporationUid = corporation.CorporationUid
+                };
+
+                var result = new DepositProcessorResult(SyncTaskManagerClient.StartSyncTask(PRMServerContext.Current, typeof(DepositProcessorServiceTask), parameters.ToParameters()));
+
+                Assert.True(result.Success, result.ErrorMessage);
+                Deposit deposit = new DepositFactory(new ObjectContext()).FindObject(result.DepositUid);
+                Assert.Equal(center.FinancialCenterUid, deposit.TargetFinancialCenterUid);
+                Assert.Equal(corporation.CorporationUid, deposit.WhoPaidInsuranceCarrierUid);
+            }
+        }
     }
 }
