@@ -220,6 +220,143 @@ namespace FrameworkBO.Tests.Part2
             }
         }
 
+
+        // An annual consent charged at the merchant the request names (not the settings' merchant 1): the card
+        // transaction recorded for the deposit names the merchant that was charged.
+        [Fact]
+        public void ConsentPaymentAtTheRequestsMerchantIsRecordedAgainstThatMerchant()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                var context = Processor(processor);
+                new ListProductParameterFactory(context).CreateObject(SystemGuid.CreditCardProcessingEnabled).BoolValue = true;
+                ARBatch batch = new ARBatchFactory(context).CreateObject();
+                batch.Name = "Card payments";
+                batch.ARBatchState = ARBatchStateEnum.Open;
+                context.SaveChanges();
+                string party = Guid.NewGuid().ToString();
+                CardConsent consent = processor.AddConsent(new CardConsent { MerchID = 2, RPGUID = party, CardType = "VISA", AcctMask = "1111",
+                    StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddYears(1), CreatedOn = DateTime.Now, LimitPerCharge = 100m, LimitLifeTime = 500m });
+
+                ServerResponseType paid = Send("ConsentAnnualProcessPayment", new InputArgumentsType { ConsentAnnualProcessPayment = new ConsentAnnualProcessPaymentRequestType {
+                    AccountResponsiblePartyUid = party, ConsentId = consent.ID, MerchantId = 2, PaymentAmount = 40m, ARBatchUid = batch.ARBatchUid.ToString(),
+                    AppointmentUid = Guid.Empty.ToString(), DepositMacroUid = Guid.Empty.ToString(), CardTypeName = "VISA" } });
+
+                Assert.Null(paid.Error);
+                Guid depositUid = new Guid(paid.Results.ConsentAnnualProcessPayment.DepositUid);
+                Assert.Equal("2", new CreditCardTransactionHistoryFactory(new ObjectContext()).FindFirst("DepositUid = {0}", depositUid).MerchID);
+            }
+        }
+
+        // A consent looked up by its id alone (no responsible party given) is found.
+        [Fact]
+        public void AnnualConsentLookedUpByItsIdAloneIsFound()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                Processor(processor).SaveChanges();
+                CardConsent consent = processor.AddConsent(new CardConsent { MerchID = 1, RPGUID = Guid.NewGuid().ToString(), CardType = "VISA", AcctMask = "1111",
+                    StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddYears(1), CreatedOn = DateTime.Now, LimitPerCharge = 100m, LimitLifeTime = 500m });
+
+                var found = Send("ConsentAnnualQueryCustom", new InputArgumentsType { ConsentAnnualQueryCustom = new ConsentAnnualQueryCustomRequestType { ConsentId = consent.ID } })
+                    .Results.ConsentAnnualQueryCustom;
+
+                Assert.Equal(1, found.NumRecords);
+            }
+        }
+
+        // A void while the processor gives no answer (it refuses the practice's login): the charge may still stand, so
+        // the deposit's recorded card transaction stays.
+        [Fact]
+        public void VoidWithoutAnAnswerFromTheProcessorKeepsTheDepositsCardTransaction()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                processor.Transactions.Add(new CardTransaction { ID = 5103, MerchID = 1, Amount = 40m, Status = 0, CreatedOn = DateTime.Now });
+                var context = new ObjectContext();
+                Setting(context, "EasyPay AuthenticateApiCredentialsUri", processor.Url);
+                Setting(context, "EasyPay AuthenticateAccountCode", "ACCT-1");
+                Setting(context, "EasyPay AuthenticateToken", "TOKEN-2");
+                Guid depositUid = Deposit(context, 5103, 40m);
+
+                ServerResponseType response = Send("TransactionVoid", new InputArgumentsType { TransactionVoid = new TransactionVoidRequestType { DepositUid = depositUid.ToString() } });
+
+                Assert.NotNull(response.Error);
+                Assert.Equal(0, processor.Transactions.Single(t => t.ID == 5103).Status);
+                Assert.NotNull(new CreditCardTransactionHistoryFactory(new ObjectContext()).FindFirst("DepositUid = {0}", depositUid));
+            }
+        }
+
+        // The processor's transactions asked from a begin date on, with no end date: those of the days after it are
+        // listed too.
+        [Fact]
+        public void TransactionsSinceABeginDateIncludeTheLaterDays()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                Processor(processor).SaveChanges();
+                processor.Transactions.Add(new CardTransaction { ID = 5104, MerchID = 1, Amount = 40m, CreatedOn = DateTime.Now });
+                processor.Transactions.Add(new CardTransaction { ID = 5105, MerchID = 1, Amount = 60m, CreatedOn = DateTime.Now });
+
+                var listed = Send("GetTransactions", new InputArgumentsType { GetTransactions = new GetTransactionsRequestType {
+                    MerchantId = 1, TxStatusName = "ALL", TxTypeName = "ALL", CreatedOnBegin = DateTime.Today.AddDays(-2) } }).Results.GetTransactions;
+
+                Assert.Equal(2, listed.NumRecords);
+            }
+        }
+
+        // A recurring consent's schedule asked from a due date on, with no end date: every payment due from then on is
+        // listed.
+        [Fact]
+        public void RecurringScheduleFromADueDateListsEveryLaterPayment()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                Processor(processor).SaveChanges();
+                CardRecurringConsent consent = processor.AddRecurringConsent(new CardRecurringConsent { MerchID = 1, AcctHolderLastName = "Lee", CardType = "VISA",
+                    StartDate = DateTime.Today, Period = "WEEKLY", PaymentAmt = 50m, NumPayments = 3 });
+
+                var schedule = Send("GetRecurringScheduleQuery", new InputArgumentsType { GetRecurringScheduleQuery = new GetRecurringScheduleQueryRequestType {
+                    ConsentID = consent.ID, Status = "ALL", DueDateStart = DateTime.Today } }).Results.GetRecurringScheduleQuery;
+
+                Assert.Equal(3, schedule.NumRecords);
+            }
+        }
+
+        // The service-call history up to an end date lists the calls of that day and none of the day after.
+        [Fact]
+        public void ServiceCallHistoryUpToAnEndDateLeavesOutTheDayAfter()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var processor = new CardProcessorStandIn("ACCT-1", "TOKEN-1"))
+            {
+                PRMServerContext.Current = new PRMServerContext("127.0.0.1", 8000, "127.0.0.1", "cyviRix", false);
+                var context = Processor(processor);
+                foreach (DateTime day in new[] { new DateTime(2026, 3, 5), new DateTime(2026, 3, 6) })
+                {
+                    ViewCreditCardServiceCallsAndErrorHistory call = context.CreateObject<ViewCreditCardServiceCallsAndErrorHistory>();
+                    call.CreditCardServiceCallUid = Guid.NewGuid();
+                    call.SubmitDate = day;
+                    call.SubmitDateTime = day.AddHours(10);
+                }
+                context.SaveChanges();
+
+                var history = Send("GetServiceCallsAndErrorHistory", new InputArgumentsType { GetServiceCallsAndErrorHistory = new GetServiceCallsAndErrorHistoryRequestType {
+                    SubmitDateStart = new DateTime(2026, 3, 5), SubmitDateEnd = new DateTime(2026, 3, 5) } }).Results.GetServiceCallsAndErrorHistory;
+
+                Assert.Equal(1, history.NumRecords);
+            }
+        }
         /// <summary>The card transaction recorded for a deposit posted from a payment at merchant 1 (saved); returns the deposit's uid.</summary>
         private static Guid Deposit(ObjectContext context, int txId, decimal amount)
         {
