@@ -212,6 +212,96 @@ namespace FrameworkBO.Tests.Part3
             }
         }
 
+        [Fact]
+        public void PrintParametersFillOnlyTheRequestedHeaderOrFooter()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                Patient patient = new PatientFactory(oc).CreateObject();
+                patient.ReportCaption = "Lovelace, Ada";
+                Attachment attachment = new AttachmentFactory(oc).CreateObject();
+
+                attachment.PrintingOptions = AttachmentPrintOptions.HeaderRequired;
+                var headerOnly = AttachmentPrintParameters.Create(attachment, patient, "Dr Jones");
+                Assert.Equal("Lovelace, Ada", headerOnly["Header"]);
+                Assert.Equal("", headerOnly["PrintedBy"]);
+
+                attachment.PrintingOptions = AttachmentPrintOptions.FooterRequired;
+                var footerOnly = AttachmentPrintParameters.Create(attachment, patient, "Dr Jones");
+                Assert.Equal("", footerOnly["Header"]);
+                Assert.Equal("Dr Jones", footerOnly["PrintedBy"]);
+            }
+        }
+
+        [Fact]
+        public void PrintHeaderNamesTheResponsiblePartyWhenTheGroupsPersonIsNoPatient()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                AttachmentGroup group = new AttachmentGroupFactory(oc).CreateObject();
+                RelAttachmentGroup rel = new RelAttachmentGroupFactory(oc).CreateObject();
+                rel.AttachmentGroupUid = group.AttachmentGroupUid;
+                rel.Person = new PersonFactory(oc).CreateObject();
+                AccountResponsibleParty party = new AccountResponsiblePartyFactory(oc).CreateObject();
+                party.ReportCaption = "Babbage, Charles";
+                rel.AccountResponsibleParty = party;
+                Attachment attachment = new AttachmentFactory(oc).CreateObject();
+                attachment.AttachmentGroupUid = group.AttachmentGroupUid;
+                attachment.PrintingOptions = AttachmentPrintOptions.HeaderRequired;
+
+                Assert.Equal("Babbage, Charles", AttachmentPrintParameters.Create(attachment, null, "Dr Jones")["Header"]);
+            }
+        }
+
+        [Fact]
+        public void RemovingAnEmptyPageKeepsTheTextOfThePagesAfterIt()
+        {
+            using (var textControl = new PrmServerTextControl())
+            {
+                textControl.Create();
+                // One 10 pt line fits on a page.
+                textControl.PageSize = new PageSize(12240, 1440 * 2 + 300);
+                textControl.Text = "Knee pain\n \nimproving\nwith therapy";
+
+                new AttachmentOutputFormatting(null, textControl, false, false).RemoveEmptyPages();
+
+                Assert.Equal("Knee pain \nimproving\nwith therapy", textControl.Text);
+            }
+        }
+
+        [Fact]
+        public void ProcedureNoteLeavesOutAnExcludedChildWithoutAStrayConjunctor()
+        {
+            string dpn = "<Dpn><current>"
+                + "<Node Level=\"1\" Name=\"Knee injection\"><Node Level=\"2\" Name=\"Medication\" SelectionDisplayValue=\"Kenalog\"/>"
+                + "<Node Level=\"2\" Name=\"Lot\" SelectionDisplayValue=\"A12\" ExcludeFromReport=\"true\"/></Node>"
+                + "</current></Dpn>";
+
+            Assert.Equal("Knee injection: Medication: Kenalog<newline/>", DpnTextFormatter.GetDynamicProcedureNote(dpn, false, false, true));
+        }
+
+        [Fact]
+        public void MobileJpegBytesAreTheSavedImageWithoutPadding()
+        {
+            using (var bitmap = new Bitmap(1200, 900))
+            {
+                for (int x = 0; x < bitmap.Width; x += 7)
+                    for (int y = 0; y < bitmap.Height; y += 5)
+                        bitmap.SetPixel(x, y, Color.FromArgb(x % 256, y % 256, (x * y) % 256));
+                byte[] jpeg = MobileAccess.ImageToJpgBytes(bitmap, false);
+
+                byte[] saved;
+                using (var ms = new MemoryStream())
+                {
+                    bitmap.Save(ms, ImageFormat.Jpeg);
+                    saved = ms.ToArray();
+                }
+                Assert.Equal(saved, jpeg);
+            }
+        }
+
         static string[] Lines(string text)
         {
             return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Select(text.Split('\n'), l => l.Trim()), l => l.Length > 0));
