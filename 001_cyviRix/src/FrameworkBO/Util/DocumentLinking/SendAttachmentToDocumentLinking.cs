@@ -66,9 +66,7 @@ namespace FrameworkBO.Util.DocumentLinking {
                         using (Image thumbnail = cyviRix.Framework.Util.ThumbnailGenerator.CreateThumbnail(img)) {
                             using (var resultStream = new System.IO.MemoryStream()) {
                                 thumbnail.Save(resultStream, ImageFormat.Jpeg);
-                                // GetBuffer returns the stream's whole internal buffer, which can
-                                // be longer than the bytes written.
-                                attachment.ThumbnailAttachmentContent = resultStream.GetBuffer();
+                                attachment.ThumbnailAttachmentContent = resultStream.ToArray();
                                 attachment.ThumbnailAttachmentContentType = ".jpeg";
                             }
                         }
