@@ -23,9 +23,7 @@ public static class AttachmentThumbnailCreator
 					using Image image = ThumbnailGenerator.CreateThumbnail(source);
 					using MemoryStream memoryStream2 = new MemoryStream();
 					image.Save(memoryStream2, ImageFormat.Jpeg);
-					// GetBuffer returns the stream's whole internal buffer, which can be longer
-					// than the written JPEG bytes.
-					attachment.ThumbnailAttachmentContent = memoryStream2.GetBuffer();
+					attachment.ThumbnailAttachmentContent = memoryStream2.ToArray();
 					// Thumbnails are always saved as JPEG, so the type is fixed regardless of the
 					// source format.
 					attachment.ThumbnailAttachmentContentType = ".jpeg";
