@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Xml;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.FormattingTemplates;
@@ -55,6 +57,86 @@ namespace FrameworkBO.Tests.Part3
                     // The case has no phase: its field is blanked, not left showing the field's name.
                     Assert.DoesNotContain("CasePhaseName", textControl.Text);
                 }
+            }
+        }
+
+        // A bullet whose text has an ampersand does not stop the template from being filled.
+        [Fact]
+        public void TemplateWithABulletTextHoldingAnAmpersandIsFilled()
+        {
+            string text = FillFixedTemplate(
+                "<Findings><FormattedList Format=\"xml\"><System>Joints<Finding>Knee &amp; hip pain</Finding></System></FormattedList></Findings>",
+                @"{\field{\*\fldinst Fixed.Findings<Field Layout=""List"" MaxLevel=""1""/>}{\fldrslt Findings}}");
+
+            Assert.Contains("Joints", text);
+        }
+
+        // A named list with text before it shows the text and the table, not the field's old text as well.
+        [Fact]
+        public void NamedListWithPreceedTextDropsTheFieldsOldText()
+        {
+            string text = FillFixedTemplate(
+                "<Contacts Type=\"NamedList\"><Contact>Mother</Contact></Contacts>",
+                @"Emergency: {\field{\*\fldinst Fixed.Contacts<Field PreceedText=""Contacts:""/>}{\fldrslt OldContactsText}} end");
+
+            Assert.Contains("Emergency: Contacts:", text);
+            Assert.DoesNotContain("OldContactsText", text);
+        }
+
+        static string FillFixedTemplate(string data, string field)
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                PatientCase patientCase = new PatientCaseFactory(oc).CreateObject();
+                ListDataFormatter formatter = new ListDataFormatterFactory(oc).CreateObject();
+                formatter.Name = "Fixed";
+                formatter.RootObjectType = "PatientCase";
+                formatter.ContentSourceAssemblyQualifiedName = typeof(FixedContentSource).AssemblyQualifiedName;
+                formatter.FieldDefinition = "<Fields/>";
+                ListFormattingTemplate template = new ListFormattingTemplateFactory(oc).CreateObject();
+                template.Name = "Fixed";
+                template.RootObjectType = "PatientCase";
+                template.Template = @"{\rtf1\ansi " + field + @"\par}";
+                oc.SaveChanges();
+
+                FixedContentSource.Data = data;
+                var interpreter = new TemplateInterpreter(new TemplateInterpreter.UIParameters { UseContextObjects = true });
+                using (var textControl = new PrmServerTextControl())
+                {
+                    textControl.Create();
+                    interpreter.Interpret(template, patientCase.PatientCaseUid, textControl, new RPNOptions(), oc);
+                    return textControl.Text;
+                }
+            }
+        }
+
+        // Writes the data a test sets, under the case.
+        public class FixedContentSource : ContentSourceBase
+        {
+            public static string Data;
+
+            public override void Load(ObjectContext context, string fieldsRequestedDocument, Guid rootObjectUid, string data, string fieldParameters)
+            {
+                InitializeOutput();
+                writer.WriteStartElement("PatientCase");
+                writer.WriteRaw(Data);
+                writer.WriteEndElement();
+            }
+
+            public override void Load(XmlTextWriter inWriter, string prefix, ObjectContext context, string fieldsRequestedDocument, Guid rootObjectUid, string data, string fieldParameters)
+            {
+                inWriter.WriteRaw(Data);
+            }
+
+            public override string Save()
+            {
+                return writer == null ? "" : TerminateOutput();
+            }
+
+            public override List<Guid> Navigate(ObjectContext context, string fromRootObject, Guid fromUid, string querySpecification, cyviRix.FrameworkBO.Util.ChartAccess.RestrictedPatient restrictedPatientInfo)
+            {
+                return new List<Guid> { fromUid };
             }
         }
     }
