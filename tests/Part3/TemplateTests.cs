@@ -83,11 +83,43 @@ namespace FrameworkBO.Tests.Part3
             Assert.DoesNotContain("OldContactsText", text);
         }
 
+        // The page break put in for an embedded PDF attachment overwrites none of the text after its field.
+        [Fact]
+        public void EmbeddedPdfAttachmentKeepsTheTextAfterItsField()
+        {
+            string text = FillFixedTemplate(null, @"Scan: {\field{\*\fldinst Fixed.AttachmentContent}{\fldrslt Scan}} signed", oc =>
+            {
+                byte[] pdf;
+                using (var document = new PrmServerTextControl())
+                {
+                    document.Create();
+                    document.Text = "Referral letter";
+                    document.Save(out pdf, TXTextControl.BinaryStreamType.AdobePDF);
+                }
+                Attachment attachment = new AttachmentFactory(oc).CreateObject();
+                attachment.AttachmentContentType = "pdf";
+                attachment.AttachmentContentSize = pdf.Length;
+                RawAttachment raw = new RawAttachmentFactory(oc).CreateObject(attachment.AttachmentUid);
+                raw.AttachmentContent = pdf;
+                return "<AttachmentContent BinaryFile=\"true\"><Attachment AttachmentUid=\"" + attachment.AttachmentUid + "\"/></AttachmentContent>";
+            }, new TemplateInterpreter(new TemplateInterpreter.TemplateParameters(new ListCustomNotePrint.CustomNoteParameters { embedAttachments = true })));
+
+            Assert.Contains("\f", text);
+            Assert.EndsWith(" signed", text.Replace("\f", "").TrimEnd());
+        }
+
         static string FillFixedTemplate(string data, string field)
+        {
+            return FillFixedTemplate(data, field, null, new TemplateInterpreter(new TemplateInterpreter.UIParameters { UseContextObjects = true }));
+        }
+
+        static string FillFixedTemplate(string data, string field, Func<ObjectContext, string> makeData, TemplateInterpreter interpreter)
         {
             using (ServerHost.Start(TextWriter.Null))
             using (var oc = new ObjectContext())
             {
+                if (makeData != null)
+                    data = makeData(oc);
                 PatientCase patientCase = new PatientCaseFactory(oc).CreateObject();
                 ListDataFormatter formatter = new ListDataFormatterFactory(oc).CreateObject();
                 formatter.Name = "Fixed";
@@ -101,7 +133,6 @@ namespace FrameworkBO.Tests.Part3
                 oc.SaveChanges();
 
                 FixedContentSource.Data = data;
-                var interpreter = new TemplateInterpreter(new TemplateInterpreter.UIParameters { UseContextObjects = true });
                 using (var textControl = new PrmServerTextControl())
                 {
                     textControl.Create();
