@@ -1,14 +1,24 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml;
+using System.Xml.Linq;
 using cyviRix.FrameworkBO.FormattingTemplates;
 using cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceFormatters;
+using cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceMappers;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.FormattingTemplates;
+using FrameworkBO.Host;
 using FrameworkBO.Util.DataFormatters.ContentSourceFormatters.FormatterDtos;
+using Neo.Core;
+using TXTextControl;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part3
 {
+    [Collection("Start")]
     public class TemplateFieldTests
     {
         // A template that uses a field both plainly and as a dynamic field (same name, with a DynamicId) asks its
@@ -34,6 +44,36 @@ namespace FrameworkBO.Tests.Part3
             string value = new CustomPatientFormatter(new FormatterInfoDto()).GetControlXmlValue(doc.DocumentElement);
 
             Assert.Equal("(F32.9) Major depressive disorder", value);
+        }
+    
+
+        // A text attachment placed into a document by its template field keeps its non-ASCII letters.
+        [Fact]
+        public void ATextAttachmentKeepsItsAccentedLetters()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                Attachment attachment = new AttachmentFactory(oc).CreateObject();
+                RawAttachment raw = new RawAttachmentFactory(oc).CreateObject();
+                raw.Attachment = attachment;
+                raw.AttachmentContent = Encoding.UTF8.GetBytes("Befund: Müller, Größe normal");
+                oc.SaveChanges();
+                var group = new XElement("AttachmentGroup", new XElement("Attachment",
+                    new XAttribute("FileExtension", "txt"), new XAttribute("FileName", "befund.txt"),
+                    new XAttribute("AttachmentUid", attachment.AttachmentUid), new XAttribute("AttachmentContentSize", raw.AttachmentContent.Length)));
+
+                using (var textControl = new PrmServerTextControl())
+                {
+                    textControl.Create();
+                    textControl.Load(@"{\rtf1\ansi Report: {\field{\*\fldinst Visit.Attachments}{\fldrslt Attachments}}\par}", StringStreamType.RichTextFormat);
+                    var field = new TXTextControlUtil.FieldInfo(textControl.TextFields.Cast<TextField>().First());
+
+                    new AttachmentMapper().MapToField(textControl, textControl.HeadersAndFooters, field, group, oc, new TemplateInterpreter.UIParameters());
+
+                    Assert.Contains("Befund: Müller, Größe normal", textControl.Text);
+                }
+            }
         }
     }
 }
