@@ -538,15 +538,9 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
 			}
 			else
 			{
-				// This branch is reached when no address source is complete. A single generic
-				// message is added only if the practice address has no line1. A practice address
-				// that has line1 but is missing the city, state or zip adds nothing here.
-				if (practiceSettings == null ||
-					practiceSettings.MainAddress == null ||
-					string.IsNullOrEmpty(practiceSettings.MainAddress.Address1))
-				{
-					out1.Add("Supervising Provider address is required");
-				}
+				// This branch is reached when no address source is complete, and a single generic
+				// message is added.
+				out1.Add("Supervising Provider address is required");
 			}
 
 			if (supervisingProviderDirectory != null)
