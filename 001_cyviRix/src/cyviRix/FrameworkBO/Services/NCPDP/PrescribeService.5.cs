@@ -183,8 +183,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             List<string> errorList = new List<string>();
             if (string.IsNullOrEmpty(dto.Drug.FederalDeaClassCode)) errorList.Add("Unknown drug class CANNOT be ePrescribed");
             // An NDC is demanded only when the drug type text contains the given phrase.
-            // DrugTypeDescription must therefore not be null.
-            if (string.IsNullOrEmpty(dto.Drug.Ndc) && dto.Drug.DrugTypeDescription.Contains("NDC Required for non-supply Rx")) errorList.Add("NDC Required for non-supply ePrescribe");
+            if (string.IsNullOrEmpty(dto.Drug.Ndc) && dto.Drug.DrugTypeDescription != null && dto.Drug.DrugTypeDescription.Contains("NDC Required for non-supply Rx")) errorList.Add("NDC Required for non-supply ePrescribe");
             if (dto.Drug.MedId <= 0) errorList.Add("User defined drug CANNOT be ePrescribed");
             if (string.IsNullOrEmpty(dto.Drug.Description)) errorList.Add("Medication can not be ePrescribed because drug name is not valid");
             else if (dto.Drug.Description.Length > 105) errorList.Add("Medication can not be ePrescribed because drug name is too long");
