@@ -46,5 +46,35 @@ namespace FrameworkBO.Tests.Part1
             Assert.Equal("25", parser.getElement("root/EB[2]/EB-070/EB-070-01").InnerText);
             Assert.Throws<System.ApplicationException>(() => new EligibilityResponseParser("GS*HB~"));
         }
+
+        // Asking for the document again gives the same segments, not a second copy of them.
+        [Fact]
+        public void TheDocumentAskedForTwiceHoldsEachSegmentOnce()
+        {
+            var parser = new EligibilityResponseParser(Response271);
+            parser.getMessageAsXML();
+
+            Assert.Equal(2, parser.getMessageAsXML().SelectNodes("root/EB").Count);
+        }
+
+        // The overload that gives a copy parses the message when nothing has been parsed yet.
+        [Fact]
+        public void TheCopyOfANewParsersDocumentHoldsTheSegments()
+        {
+            var parser = new EligibilityResponseParser(Response271);
+            XmlDocument copy;
+            parser.getMessageAsXML(true, out copy);
+
+            Assert.Equal(2, copy.SelectNodes("root/EB").Count);
+        }
+
+        // In a version 4010 header ISA11 is the standards identifier "U", which is no repetition separator.
+        [Fact]
+        public void AVersion4010ValueKeepsItsLetterU()
+        {
+            var parser = new EligibilityResponseParser(Response271.Replace("*^*00501*", "*U*00401*").Replace("ACME HEALTH", "UNITED HEALTH"));
+
+            Assert.Equal("UNITED HEALTH", parser.getMessageAsXML().SelectSingleNode("root/NM1/NM1-030/NM1-030-01").InnerText);
+        }
     }
 }
