@@ -50,6 +50,27 @@ namespace FrameworkBO.Tests.Part1
             }
         }
 
+        [Fact]
+        public void TheSecretsThatSignTheCallAreNotSentInItsBody()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var hub = new IntegrationHubStandIn().Start())
+            {
+                var context = new ObjectContext();
+                HL7Partner partner = new HL7PartnerFactory(context).CreateObject(SystemGuid.ActXPartner);
+                partner.RestTabXML = "<Rest><ActXClientID>E-7</ActXClientID><ActXClientSecret>entity-secret</ActXClientSecret><ActXPartnerID>P-3</ActXPartnerID>"
+                    + "<ActXPartnerSecret>partner-secret</ActXPartnerSecret><NorsaviaURL>" + hub.Url + "</NorsaviaURL><ActXURL>https://actx.invalid</ActXURL></Rest>";
+                Guid patient = AddPatient(context, "MRN-1");
+                context.SaveChanges();
+
+                ActXService.GetMedicationAlert(new ObjectContext(), "clopidogrel", patient);
+
+                string body = hub.Requests.First().Body;
+                Assert.DoesNotContain("entity-secret", body);
+                Assert.DoesNotContain("partner-secret", body);
+            }
+        }
+
         static Guid AddPatient(ObjectContext context, string externalId)
         {
             Person person = new PersonFactory(context).CreateObject();
