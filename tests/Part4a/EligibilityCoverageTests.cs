@@ -48,5 +48,31 @@ namespace FrameworkBO.Tests.Part4a
                 Assert.Null(tracker.SafeConvertDecimal("n/a"));
             }
         }
+
+        // A benefit line for the children only doesn't cover the subscriber's spouse.
+        [Fact]
+        public void AChildrenOnlyLineLeavesTheSpousesStatusUnset()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            using (var oc = new ObjectContext())
+            {
+                Guid plan = Guid.NewGuid();
+                new ListEligibilityStatusFactory(oc).CreateObject(Guid.NewGuid()).ANSICode = "1";
+                ListRelationship spouse = new ListRelationshipFactory(oc).CreateObject();
+                spouse.ANSICode = "01";
+                AccountInsurance insurance = new AccountInsuranceFactory(oc).CreateObject();
+                insurance.PersonInsurancePlanUid = plan;
+                insurance.RelationshipUid = spouse.ListRelationshipUid;
+                ListEligibilityServiceType counts = new ListEligibilityServiceTypeFactory(oc).CreateObject();
+                counts.EligibilityStatus = true;
+                oc.SaveChanges();
+
+                EligibilityRequest request = new EligibilityRequestFactory(oc).CreateObject();
+                request.PersonInsurancePlanUid = plan;
+                new EligibilityRequestBenefitTracker(request).EligibilityStatus("1", counts, "CHD");
+
+                Assert.Equal(Guid.Empty, request.EligibilityStatusUid);
+            }
+        }
     }
 }
