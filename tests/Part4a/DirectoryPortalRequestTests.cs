@@ -91,6 +91,25 @@ namespace FrameworkBO.Tests.Part4a
         }
 
         [Fact]
+        public void ThePrescriberIdRequestNamesTheDirectorysTransmissionConfiguration()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                new ListIntegrationPartnerFactory(context).CreateObject(SystemGuid.ListIntegrationPartnerSurescriptseRxServiceUid);
+                new ListPharmacyClearinghouseFactory(context).CreateObject(SystemGuid.PharmacyClearinghouseSureScriptsUid).ProductionMailboxName = "production-mailbox";
+                new TransmissionConfigurationFactory(context).CreateObject(SystemGuid.TransmissionConfigurationeRxOrganizationDirectoryUid).NorsaviaClientID = "org-mailbox";
+                context.SaveChanges();
+
+                XElement configuration = new V6R1PracticeDirectorySPINorsaviaXMLGenerator(server.Container.GetInstance<IPrescribeService>())
+                    .GeneratePracticeDirectorySPIRequest(new ObjectContext()).Root.Element("TransmissionConfiguration");
+
+                Assert.Equal(("org-mailbox", SystemGuid.TransmissionConfigurationeRxOrganizationDirectoryUid),
+                    ((string)configuration.Attribute("NorsaviaClientID"), Guid.Parse((string)configuration.Attribute("TransmissionConfigurationUid"))));
+            }
+        }
+
+        [Fact]
         public void ThePortalIsActivatedForTheActiveOrganizationsAndPrescribersOnly()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
