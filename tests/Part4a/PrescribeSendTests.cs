@@ -132,6 +132,57 @@ namespace FrameworkBO.Tests.Part4a
         }
 
         [Fact]
+        public void AFaxPrescriptionWithoutACoverSheetIsNotPendingTransmission()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                RelVisitMedication rvm = Prescription(context, Npi);
+                rvm.Pharmacy.MasterPharmacy.PharmacyClearinghouseUid = new ListPharmacyClearinghouseFactory(context).CreateObject(SystemGuid.PharmacyClearinghouseFaxUid).PharmacyClearinghouseUid;
+                rvm.Pharmacy.Phone1.PhoneTypeUid = SystemGuid.PhoneType_Fax;
+                rvm.MedicationSIG.Provider.IsFaxPrescribingEnabled = true;
+
+                server.Container.GetInstance<IPrescribeService>().EPrescribeStatus(rvm, true);
+
+                Assert.Equal(new Guid("F2D16555-CBB4-48CC-86DD-322E67E1100A"), rvm.eRxStatusUid);
+            }
+        }
+
+        [Fact]
+        public void APrescriptionForAPatientWithATenDigitSsnIsRefused()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                RelVisitMedication rvm = Prescription(new ObjectContext(), Npi);
+                rvm.Visit.Patient.Person.SocialSecurityNumber = "1234567890";
+
+                string refusal = server.Container.GetInstance<IPrescribeService>().EPrescribeValidate(rvm, false, Guid.Empty, true, true, false);
+
+                Assert.Contains("Patient's social security number must be 9 digits", refusal);
+            }
+        }
+
+        [Fact]
+        public void APrescriptionWhoseSupervisorHasNoCompleteAddressIsRefused()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                RelVisitMedication rvm = Prescription(context, Npi);
+                var supervisor = new PersonFactory(context).CreateObject(Guid.NewGuid());
+                supervisor.FirstName = "Lisa";
+                supervisor.LastName = "Cuddy";
+                rvm.MedicationSIG.SupervisingProviderUid = new ProviderFactory(context).CreateObject(supervisor.PersonUid).ProviderUid;
+                rvm.MedicationSIG.SupervisingProvider.PersonUid = supervisor.PersonUid;
+                PracticeSettings.GetPracticeSettings(context, false).MainAddress.Address1 = "1 Main Street";
+
+                string refusal = server.Container.GetInstance<IPrescribeService>().EPrescribeValidate(rvm, false, Guid.Empty, true, true, false);
+
+                Assert.Contains("Supervising Provider address is required", refusal);
+            }
+        }
+
+        [Fact]
         public void ADeniedChangeRequestIsAnsweredToThePharmacysRequest()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
