@@ -88,11 +88,12 @@ namespace FrameworkBO.Util.Norsavia
       if (request == null)
         throw new ArgumentNullException("request");
 
-      var client = _dralanoCache.Get<HttpClient>(_httpClientCacheKey);
+      var baseUrl = GetBaseUrl(oc, _httpClientCacheKey);
+      var client = _dralanoCache.Get<HttpClient>(_httpClientCacheKey + baseUrl);
       if (client == null)
       {
         client = GetClient(oc, _httpClientCacheKey);
-        _dralanoCache.Add(Norsavia, client, DralanoCache.GetForeverDisposableCachePolicy());
+        _dralanoCache.Add(_httpClientCacheKey + baseUrl, client, DralanoCache.GetForeverDisposableCachePolicy());
       }
 
       var json = JsonConvert.SerializeObject(request);
