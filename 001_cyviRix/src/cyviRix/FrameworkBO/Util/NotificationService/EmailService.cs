@@ -130,9 +130,9 @@ namespace cyviRix.FrameworkBO.Util.NotificationService
             // Add email addresses to list
             foreach (Notification notification in notificationDtoList)
             {
-                // This condition checks the first notification's addresses, not the current one's,
-                // so if the first has no address the batch gets no recipients.
-                if (!string.IsNullOrEmpty(initialMessageNotification.Email1) || !string.IsNullOrEmpty(initialMessageNotification.Email2))
+                // This condition checks the current notification's addresses, so one without an
+                // address adds no recipient while the others in the batch still do.
+                if (!string.IsNullOrEmpty(notification.Email1) || !string.IsNullOrEmpty(notification.Email2))
                 {
                     if (!string.IsNullOrEmpty(notification.Email1))
                     {
