@@ -94,6 +94,30 @@ namespace FrameworkBO.Tests.Part4b
         }
 
         [Fact]
+        public void ANewMessageKeepsTheUrgencyThePatientChoseAndIsRoutineWithoutOne()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                Guid type = Guid.NewGuid(), subType = Guid.NewGuid(), urgent = Guid.NewGuid();
+                var context = new ObjectContext();
+                Person person = new PersonFactory(context).CreateObject();
+                person.LastName = "Lee";
+                new PatientFactory(context).CreateObject().PersonUid = person.PersonUid;
+                new PracticeSettingsFactory(context).CreateObject().RoutePatientMessages = new PatientMessagesToUserGroup("<Routing/>");
+                context.SaveChanges();
+                string arguments = "<PersonUids><Uid>" + person.PersonUid + "</Uid></PersonUids><MessageTypeUid>" + type + "</MessageTypeUid><MessageSubTypeUid>" + subType
+                    + "</MessageSubTypeUid><MessageBody>Please call me</MessageBody>";
+
+                XmlDocument chosen = Request(server.RuntimeContext.DBConnection, "PutMessage_CreateNewMessage", arguments + "<MessageUrgencyUid>" + urgent + "</MessageUrgencyUid>");
+                XmlDocument plain = Request(server.RuntimeContext.DBConnection, "PutMessage_CreateNewMessage", arguments);
+
+                var read = new ObjectContext();
+                Assert.Equal(urgent, read.GetObject<Message>(new Guid(chosen.SelectSingleNode("//MessageResult/MessageUid").InnerText)).MessageUrgencyUid);
+                Assert.Equal(SystemGuid.RoutineMessageUrgency, read.GetObject<Message>(new Guid(plain.SelectSingleNode("//MessageResult/MessageUid").InnerText)).MessageUrgencyUid);
+            }
+        }
+
+        [Fact]
         public void FamilyHistoryChangesAreKeptTogetherInOnePendingMessageForReview()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
