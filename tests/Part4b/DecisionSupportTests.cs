@@ -49,6 +49,22 @@ namespace FrameworkBO.Tests.Part4b
         }
 
         [Fact]
+        public void RuleIdsPassedAsObjectsArePublishedWithTheCatalog()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var engine = new DecisionSupportStandIn("practice", "secret"))
+            {
+                Configure(engine);
+                var requester = new PatientEvaluationRequester();
+
+                requester.PublishSimpleCatalog(server.RuntimeContext.DBConnection, "DM", "Diabetes", "Glucose rules", new object[] { "R-301", "R-302" });
+                PESResponse retrieved = requester.RetrieveCatalog(server.RuntimeContext.DBConnection, "DM");
+
+                Assert.Equal(new object[] { "R-301", "R-302" }, retrieved.PESRespData);
+            }
+        }
+
+        [Fact]
         public void EachCatalogsBatchIsEvaluatedOnItsOwnAndAPatientWithoutAClinicalDocumentFailsOnlyHisBatch()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
