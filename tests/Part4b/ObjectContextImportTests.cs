@@ -46,5 +46,46 @@ namespace FrameworkBO.Tests.Part4b
                 Assert.Equal(0, read.GetObject<ListPharmacyClearinghouse>(network).UserDefined);
             }
         }
+
+        [Fact]
+        public void AStoredObjectStaysAsItWasWhenItsImportedCopyLacksItsParent()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                Guid master = Guid.NewGuid(), listed = Guid.NewGuid();
+                var stored = new ObjectContext();
+                new MasterPharmacyFactory(stored).CreateObject(master).Name = "Corner Drug";
+                ListPharmacy pharmacy = new ListPharmacyFactory(stored).CreateObject(listed);
+                pharmacy.MasterPharmacyUid = master;
+                pharmacy.Name = "Corner Drug (listed)";
+                stored.SaveChanges();
+                var document = new XmlDocument();
+                document.LoadXml("<Export><ListPharmacy uid='" + listed + "' MasterPharmacyUid='" + Guid.NewGuid() + "' Name='Moved'/></Export>");
+
+                var context = new ObjectContext();
+                Assert.True(new ImportExportUtil().ImportObjectContext(document, context, false));
+                context.SaveChanges();
+
+                ListPharmacy kept = new ObjectContext().GetObject<ListPharmacy>(listed);
+                Assert.Equal((master, "Corner Drug (listed)"), (kept.MasterPharmacyUid, kept.Name));
+            }
+        }
+
+        [Fact]
+        public void ABinaryColumnExportedAsHexImportsAsItsBytes()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                Guid note = Guid.NewGuid();
+                var document = new XmlDocument();
+                document.LoadXml("<Export><ListGraphicNote uid='" + note + "' AttachmentContent='" + ImportExportUtil.ByteArrayToString(new byte[] { 0x0A, 0xFF }) + "'/></Export>");
+
+                var context = new ObjectContext();
+                Assert.True(new ImportExportUtil().ImportObjectContext(document, context, false));
+                context.SaveChanges();
+
+                Assert.Equal(new byte[] { 0x0A, 0xFF }, new ObjectContext().GetObject<ListGraphicNote>(note).AttachmentContent);
+            }
+        }
     }
 }
