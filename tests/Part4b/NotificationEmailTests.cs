@@ -66,6 +66,26 @@ namespace FrameworkBO.Tests.Part4b
         }
 
         [Fact]
+        public void AChunkWhoseFirstPersonHasNoAddressStillGoesToTheOthers()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            using (var hub = new IntegrationHubStandIn().Start())
+            using (var oc = new ObjectContext())
+            {
+                TransmissionConfiguration configuration = new TransmissionConfigurationFactory(oc).CreateObject();
+                configuration.TransmissionType = "SENDGRID";
+                configuration.DralanoVaultURL = hub.Url;
+                ListProductParameter.SetParameterValue(oc, SystemGuid.ProductParameterSendGridAuthorization, "Bearer key-7");
+                oc.SaveChanges();
+
+                bool sent = new NotificationEmailService().SendNewMessageAsync(oc, new[] { To("Bob", "Ray", null, null), To("Ann", "Lee", "ann@example.org", null) }, false).Result;
+
+                Assert.True(sent);
+                Assert.Equal(new[] { "ann@example.org" }, Assert.Single(hub.SentMessages).To);
+            }
+        }
+
+        [Fact]
         public void AsAListEachPersonGetsAMailOfHisOwnAndPeopleWithoutAddressOrContentAreLeftOut()
         {
             using (ServerHost.Start(new StringWriter()))
