@@ -977,7 +977,15 @@ namespace cyviRix.Framework.Audit
 
                 if (!alertMessageUserAndGroups.ContainsKey(dbKey))
                 {
-                    LoadMessageRouting(dbKey, objectContext);
+                    try
+                    {
+                        LoadMessageRouting(dbKey, objectContext);
+                    }
+                    catch
+                    {
+                        alertMessageUserAndGroups.Remove(dbKey);
+                        throw;
+                    }
                 }
                 if (alertMessageUserAndGroups[dbKey].ContainsKey(auditType))
                 {
