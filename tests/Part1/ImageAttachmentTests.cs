@@ -4,6 +4,8 @@ using cyviRix.ApplicationServer.Images;
 using cyviRix.Framework.Context;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
+using Leadtools;
+using Leadtools.Codecs;
 using Neo.Core;
 using Xunit;
 
@@ -54,6 +56,52 @@ namespace FrameworkBO.Tests.Part1
                     Assert.Equal(40, images.GetImageInformation().Height);
                 }
             }
+        }
+
+        // Two pages of a stored two-page TIFF: asking for the second gives that page alone (40 x 20 turned, 20 x 40),
+        // not the whole document.
+        [Fact]
+        public void OnePageOfAStoredMultiPageTiffIsThatPageAlone()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var codecs = new RasterCodecs())
+            {
+                byte[] tiff;
+                using (var stream = new MemoryStream())
+                using (RasterImage page = codecs.Load(new MemoryStream(Convert.FromBase64String(Png40x20))))
+                {
+                    codecs.Save(page, stream, RasterImageFormat.TifLzw, 24, 1, 1, 1, CodecsSavePageMode.Overwrite);
+                    page.RotateViewPerspective(90);
+                    codecs.Save(page, stream, RasterImageFormat.TifLzw, 24, 1, 1, 2, CodecsSavePageMode.Append);
+                    tiff = stream.ToArray();
+                }
+                Guid attachmentUid = StoreAttachment(tiff);
+
+                using (var images = new PrmImageUtilities(new DBContext("127.0.0.1", "cyviRix")))
+                {
+                    Assert.True(images.GetImageInformationEx(attachmentUid));
+                    Assert.Equal(2, images.GetImageInformation().PageCount);
+                    using (RasterImage second = codecs.Load(new MemoryStream(images.GetFullImage(2))))
+                    {
+                        Assert.Equal(1, second.PageCount);
+                        Assert.Equal(20, second.Width);
+                        Assert.Equal(40, second.Height);
+                    }
+                }
+            }
+        }
+
+        private static Guid StoreAttachment(byte[] content)
+        {
+            var context = new ObjectContext();
+            AttachmentGroup group = new AttachmentGroupFactory(context).CreateObject();
+            group.Name = "Scans";
+            Attachment attachment = new AttachmentFactory(context).CreateObject();
+            attachment.AttachmentGroupUid = group.AttachmentGroupUid;
+            attachment.AttachmentContentSize = content.Length;
+            new RawAttachmentFactory(context).CreateObject(attachment.AttachmentUid).AttachmentContent = content;
+            context.SaveChanges();
+            return attachment.AttachmentUid;
         }
     }
 }
