@@ -44,5 +44,21 @@ namespace FrameworkBO.Tests.Part1
                 Assert.Contains("Access denied to the chart of patient 42", new MessageTaskFactory(after).FindObject(message.MessageUid).Note);
             }
         }
+
+        // Audit changes where a lab message is inserted after another table's row: the lab message's raw and XML
+        // payloads are stripped before the audit is stored, its other values kept.
+        [Fact]
+        public void InsertedLabMessagePayloadIsStrippedAfterAnotherTablesRow()
+        {
+            string changes = "<audit><Patient><inserted PatientUid=\"1\" /></Patient>" +
+                "<HL7Message><inserted HL7MessageUid=\"2\" RawMessage=\"MSH|^~\\&amp;|LAB\" XmlMessage=\"&lt;ORU/&gt;\" /></HL7Message></audit>";
+
+            string stored = Auditing.RemoveHL7RawMessage("write", changes);
+
+            Assert.DoesNotContain("RawMessage", stored);
+            Assert.DoesNotContain("XmlMessage", stored);
+            Assert.Contains("HL7MessageUid=\"2\"", stored);
+            Assert.Contains("PatientUid=\"1\"", stored);
+        }
     }
 }
