@@ -73,6 +73,43 @@ namespace FrameworkBO.Tests.Part1
             }
         }
 
+        // An upload whose changes hold a row deleted on the cache: the changed row is committed, the deleted one is not
+        // written to the master as a current row.
+        [Fact]
+        public void UploadedDeletedRowIsNotCommittedAsCurrentData()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                ListMessageUrgency changed = new ListMessageUrgencyFactory(context).CreateObject();
+                changed.Name = "Routine";
+                context.SaveChanges();
+                Guid deleted = Guid.NewGuid();
+
+                var table = new ClientCacheManager.CacheTableValues("ListMessageUrgency", false, true, false);
+                table.Values.Add(Row(ChangeValueOperations.Update, changed.MessageUrgencyUid, "Urgent"));
+                table.Values.Add(Row(ChangeValueOperations.Delete, deleted, "Obsolete"));
+
+                bool tryAgain;
+                Exception exception;
+                string failedToCommitXML;
+                List<Guid> deletedItems;
+                List<string> committedTables;
+                bool worked;
+                using (var utilities = new ReplicationUtilities())
+                {
+                    worked = utilities.SaveChanges(Database, "CACHE-1", Guid.NewGuid(), true, "ListMessageUrgency", Guid.Empty, true, -1, "MASTER", null,
+                        new List<ICacheTableValues> { table }, string.Empty, string.Empty, false, null, string.Empty,
+                        out tryAgain, out exception, out failedToCommitXML, out deletedItems, out committedTables);
+                }
+
+                Assert.True(worked, exception?.ToString());
+                var factory = new ListMessageUrgencyFactory(new ObjectContext());
+                Assert.Equal("Urgent", factory.FindObject(changed.MessageUrgencyUid).Name);
+                Assert.Null(factory.FindObject(deleted));
+            }
+        }
+
         // A table whose rule says EnsureExternalID gets, on the master, the next external id for each uploaded row that has
         // none (one above the highest it holds), and the master answers which ids it gave.
         [Fact]
