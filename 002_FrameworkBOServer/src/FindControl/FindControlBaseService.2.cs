@@ -810,11 +810,11 @@ namespace FrameworkBO.Server.FindControl
             }
 
             AppService.Core.Models.FindControl.FindControlResultDto resultDto = new AppService.Core.Models.FindControl.FindControlResultDto();
-            // This trim only follows find.MaxRows. When MaxRowsOverride set a different
-            // FetchLimit, the extra row is checked against MaxRows, not against the override.
-            if (find.MaxRows > 0)
+            // This trim follows the fetch limit used: a positive MaxRowsOverride, else MaxRows.
+            int effectiveMaxRows = (searchDto.MaxRowsOverride.HasValue && searchDto.MaxRowsOverride.Value > 0) ? searchDto.MaxRowsOverride.Value : find.MaxRows;
+            if (effectiveMaxRows > 0)
             {
-                resultDto.AdditionalRows = (result.Result.Count > find.MaxRows)
+                resultDto.AdditionalRows = (result.Result.Count > effectiveMaxRows)
                     ? true
                     : false;
                 if (resultDto.AdditionalRows)
