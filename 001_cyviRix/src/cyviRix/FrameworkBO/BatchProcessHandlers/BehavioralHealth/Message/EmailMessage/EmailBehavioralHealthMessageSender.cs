@@ -44,9 +44,9 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers.BehavioralHealth.Message.Emai
             }
             catch (System.Exception ex)
             {
-                // Any failure resets the email counters to a single failure, dropping earlier
-                // totals, and the exception is rethrown so the caller sees it.
-                BehavioralHealthSendCounterData emailMessageSendCounters = new BehavioralHealthSendCounterData();
+                // Any failure adds one failure to the shared email counters, and the exception
+                // is rethrown so the caller sees it.
+                BehavioralHealthSendCounterData emailMessageSendCounters = batchProcessIntermediateXml.EmailMessagesSendCounters ?? new BehavioralHealthSendCounterData();
                 emailMessageSendCounters.SendFailedCount++;
                 batchProcessIntermediateXml.EmailMessagesSendCounters = emailMessageSendCounters;
                 throw;
