@@ -55,9 +55,8 @@ namespace FrameworkBO.Server.BatchProcessing.Statements
 
             FormattingTemplateIdentifier formattingTemplateIdentifier = GetStatementAvailableFormattingTemplate(accountResponsiblePartyUid);
 
-            // The statement batch detail uid is passed as both callback uids, so Uid2 carries the
-            // detail uid, not the account responsible party uid that the parameter name suggests.
-            var callbackHandler = CreateCallbackHandler(statementBatchDetailUid, statementBatchDetailUid);
+            // The callback carries the statement batch detail uid and the account responsible party uid.
+            var callbackHandler = CreateCallbackHandler(statementBatchDetailUid, accountResponsiblePartyUid);
             var notificationRequest = accountResponsiblePartyNotificationRequestCreator.CreateRequest(accountResponsiblePartyUid,
                 formattingTemplateIdentifier,
                 Guid.Empty,
