@@ -367,11 +367,11 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers.EHIExtract
             }
             else if (date1.HasValue)
             {
-                return string.Format("[per].[Birthdate] >= '{0}'", date1.Value.ToShortDateString());
+                return string.Format("[per].[Birthdate] < '{0}'", date1.Value.ToShortDateString());
             }
             else if (date2.HasValue)
             {
-                return string.Format("[per].[Birthdate] < '{0}'", date2.Value.ToShortDateString());
+                return string.Format("[per].[Birthdate] >= '{0}'", date2.Value.ToShortDateString());
             }
 
             return null;
