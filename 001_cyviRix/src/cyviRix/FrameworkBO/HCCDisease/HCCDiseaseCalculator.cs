@@ -103,7 +103,7 @@ namespace cyviRix.FrameworkBO.HCCDisease
 			return result;
 		}
 
-		private static bool MethodHasCategory(string method, string category)
+		internal static bool MethodHasCategory(string method, string category)
 		{
 			return method.Split(new[] { '(', ')', ',', ' ', '\t', '*', '+', '-', '/' }, StringSplitOptions.RemoveEmptyEntries).Contains(category);
 		}

@@ -591,7 +591,7 @@ namespace cyviRix.FrameworkBO.HCCDisease
                 HCC_Dto dto = GetHCCFromPatientProblemDiagnosisHistory(ppdh, null);
                 // Only diagnoses whose category belongs to the rule's method are calculated, so
                 // the total covers that rule alone.
-                if (dto != null && rule.method.Contains(dto.Category))
+                if (dto != null && HCCDiseaseCalculator.MethodHasCategory(rule.method, dto.Category))
                 {
                     dxsToCalc.Add(dto);
                 }
