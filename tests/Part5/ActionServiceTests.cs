@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using cyviRix.FrameworkBO.ActionsEngine.Dtos;
@@ -46,6 +47,23 @@ namespace FrameworkBO.Tests.Part5
                 Assert.True(service.EvaluateState(states.Visible));
                 smoker.Hidden = true;
                 Assert.False(service.EvaluateState(states.Visible));
+            }
+        }
+
+        [Fact]
+        public void ARuleOnAListControlFiresWithItAndMatchesAnEqualSelection()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var service = server.Container.GetInstance<IActionService>())
+            {
+                var selected = new List<Guid> { new Guid("5b0a9c3e-6f1d-4a2b-9e8c-1d2f3a4b5c6d") };
+                var programs = new Control<List<Guid>>("FindPrograms", new List<Guid>(selected));
+                service.ActionControls = new List<IActionStateControl> { programs };
+
+                ActionStates states = service.ParseActionStates("{\"Visible\":{\"Rules\":[{\"ControlName\":\"FindPrograms\",\"Operator\":\"Equals\",\"Conjunction\":\"AND\",\"Values\":[[\"" + selected[0] + "\"]]}]}}");
+
+                Assert.Equal(new List<ActionStateType> { ActionStateType.Visible }, service.ActionStatesToRecalculate(states, new List<string> { "FindPrograms" }));
+                Assert.True(service.EvaluateState(states.Visible));
             }
         }
 
