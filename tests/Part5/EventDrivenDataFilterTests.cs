@@ -51,5 +51,29 @@ namespace FrameworkBO.Tests.Part5
                 Assert.False(new EDDVisitNoteFilter("").IsDataEventApplyToFilter(new EDDChangeEventDetails("Visit", new List<EDDEntityDetail>())));
             }
         }
+
+        [Fact]
+        public void AFilterOnCompletedVisitsPassesACompletedVisitRow()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var visit = new VisitFactory(context).CreateObject();
+                var filter = new ListFilterFactory(context).CreateObject();
+                filter.Criteria = "<Control Name='radioVisitComplete' Value='True' />";
+                context.SaveChanges();
+
+                var visitNoteFilter = new EDDVisitNoteFilter(new ObjectContext(), filter.FilterUid, Guid.NewGuid());
+                Func<string, bool> applies = completed => visitNoteFilter.IsDataEventApplyToFilter(
+                    new EDDChangeEventDetails("Visit", new List<EDDEntityDetail>
+                    {
+                        new EDDEntityDetail("VisitUid", visit.VisitUid.ToString()),
+                        new EDDEntityDetail("IsCompleted", completed)
+                    }), new ObjectContext());
+
+                Assert.True(applies("True"));
+                Assert.False(applies("False"));
+            }
+        }
     }
 }
