@@ -68,6 +68,26 @@ namespace FrameworkBO.Tests.Part6
         }
 
         [Fact]
+        public void ARuleIsFoundByItsWholeCategoryNameNotByAPrefix()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                new ListProductParameterFactory(context).CreateObject(SystemGuid.HCCDiseaseConfigurationUid).StringValue =
+                    "{\"HCCYear\":[{\"Year\":2020,\"Version\":\"V24\",\"Description\":\"CMS-HCC\",\"rules\":[" +
+                    "{\"name\":\"Renal\",\"method\":\"MAX(HCC10,HCC11)\"},{\"name\":\"Sepsis\",\"method\":\"MAX(HCC1,HCC2)\"}]}]}";
+                context.SaveChanges();
+
+                HCCDiseaseCalculator.HCCDiseaseConfiguration = "";
+                var calculator = new HCCDiseaseCalculator();
+                calculator.LoadHCCDiseaseConfiguration(new ObjectContext());
+
+                Assert.Equal("Sepsis", calculator.FindRule("HCC1").name);
+                Assert.Equal("Sepsis", calculator.HCCModelDescription(1));
+            }
+        }
+
+        [Fact]
         public void CallParticipantsAreSplitIntoContactsAndProvidersLeavingOutTheUninvited()
         {
             using (ServerHost.Start(TextWriter.Null))
