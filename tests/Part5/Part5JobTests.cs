@@ -45,6 +45,23 @@ namespace FrameworkBO.Tests.Part5
         }
 
         [Fact]
+        public void EachNewDefaultSigIsStoredUnderItsOwnKey()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var service = new cyviRix.FrameworkBO.FND.FndDefaultSIGService();
+                Guid user = Guid.NewGuid();
+                var daily = service.SaveDefaultSIG(new ObjectContext(), user, new AppService.Core.Models.FNC.Rx.DefaultSigDto { Name = "Once daily" });
+                var twice = service.SaveDefaultSIG(new ObjectContext(), user, new AppService.Core.Models.FNC.Rx.DefaultSigDto { Name = "Twice daily" });
+
+                Assert.NotEqual(Guid.Empty, daily.ProviderDefaultSIGUid);
+                Assert.NotEqual(daily.ProviderDefaultSIGUid, twice.ProviderDefaultSIGUid);
+                Assert.Equal(new[] { "Once daily", "Twice daily" },
+                    new ObjectContext().GetObjects<ProviderDefaultSIG>(new FetchSpecification<ProviderDefaultSIG>()).Select(s => s.Name).OrderBy(n => n).ToArray());
+            }
+        }
+
+        [Fact]
         public void DeletingAMacroRemovesAUserDefinedOneAndRefusesASystemOne()
         {
             using (ServerHost.Start(TextWriter.Null))
