@@ -108,6 +108,26 @@ namespace FrameworkBO.Tests.Part2
             }
         }
 
+        // A batch made without parameter text takes its auto-start from its type.
+        [Fact]
+        public void BatchWithoutParametersIsCreatedWithItsTypesAutoStart()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                ListBatchProcessType type = NewType(context, PatientPaymentsHandler);
+                type.AutoStartDetail = true;
+                context.SaveChanges();
+
+                Guid uid = new cyviRix.FrameworkBO.Batch.BatchProcessCreator().CreateBatchProcess(context, type.ListBatchProcessTypeUid, null, "No parameters");
+
+                BatchProcess batch = new BatchProcessFactory(new ObjectContext()).FindObject(uid);
+                Assert.Equal("No parameters", batch.Name);
+                Assert.True(batch.AutoStartDetail);
+                Assert.Null(batch.Parameters);
+            }
+        }
+
         private static ListBatchProcessType NewType(ObjectContext context, string processAqn)
         {
             ListBatchProcessType type = new ListBatchProcessTypeFactory(context).CreateObject();
