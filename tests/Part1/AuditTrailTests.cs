@@ -60,5 +60,21 @@ namespace FrameworkBO.Tests.Part1
             Assert.Contains("HL7MessageUid=\"2\"", stored);
             Assert.Contains("PatientUid=\"1\"", stored);
         }
+
+        // An audit written with its own save keeps the workstation it was given.
+        [Fact]
+        public void AnAuditSavedOnItsOwnKeepsItsWorkstation()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                Guid user = Guid.NewGuid();
+
+                new cyviRix.FrameworkBO.Audit.AuditService().WriteAuditWithSave(new ObjectContext(), null, user, Guid.NewGuid(), "chart-print", "Printed the chart", "WS-9");
+
+                Audit audit = new AuditFactory(new ObjectContext()).FindFirst("UserUid = {0}", user);
+                Assert.Equal("chart-print", audit.Type);
+                Assert.Equal("WS-9", audit.Workstation);
+            }
+        }
     }
 }
