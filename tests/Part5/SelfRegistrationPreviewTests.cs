@@ -44,6 +44,29 @@ namespace FrameworkBO.Tests.Part5
             }
         }
 
+        // A candidate made inactive since the match gets no link; the active ones still do.
+        [Fact]
+        public void AnInactiveCandidateIsLeftOutOfTheLinks()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                Person ada = NewPatient(context, "Ada", "Lovelace", "P-1");
+                Person gone = NewPatient(context, "Ada", "Lovelace", "P-3");
+                gone.Inactive = true;
+                context.SaveChanges();
+                var generator = server.Container.GetInstance<IIcHtmlGenerator<NewSelfRegistrationDto>>();
+
+                var duplicates = generator.GenerateHtml(context, null, new NewSelfRegistrationDto
+                {
+                    InteliChartAccountDto = new IcInteliChartAccountDto { FirstName = "Ada", LastName = "Lovelace" },
+                    MatchedPatientGuids = new List<Guid> { ada.PersonUid, gone.PersonUid }
+                });
+                Assert.Contains("P-1 Ada Lovelace", duplicates.Html);
+                Assert.DoesNotContain("P-3", duplicates.Html);
+            }
+        }
+
         static Person NewPatient(ObjectContext context, string first, string last, string externalId)
         {
             Person person = new PersonFactory(context).CreateObject();
