@@ -357,12 +357,11 @@ namespace FrameworkBO.FormattingTemplates {
                     localControl.Append(" ", StringStreamType.PlainText, AppendSettings.None);
                     try {
                         if (attachmentType.StartsWith("htm")) {
-                            // The bytes are decoded as ASCII, so any byte above 127 becomes '?'.
-                            localControl.Load(System.Text.Encoding.ASCII.GetString(raw.AttachmentContent), StringStreamType.HTMLFormat);
+                            localControl.Load(System.Text.Encoding.UTF8.GetString(raw.AttachmentContent), StringStreamType.HTMLFormat);
                         } else if (attachmentType.StartsWith("rtf")) {
-                            localControl.Load(System.Text.Encoding.ASCII.GetString(raw.AttachmentContent), StringStreamType.RichTextFormat);
+                            localControl.Load(System.Text.Encoding.UTF8.GetString(raw.AttachmentContent), StringStreamType.RichTextFormat);
                         } else {
-                            localControl.Load(System.Text.Encoding.ASCII.GetString(raw.AttachmentContent), StringStreamType.PlainText);
+                            localControl.Load(System.Text.Encoding.UTF8.GetString(raw.AttachmentContent), StringStreamType.PlainText);
                         }
                     } catch {
                         // If the load fails, a fixed note is appended so the field still receives
@@ -812,6 +811,8 @@ namespace FrameworkBO.FormattingTemplates {
                             }
 
                             RasterImageFormat leadImageFormat = PrmImage.ConvertImageFormat(destImageFormat);
+                            if (codecsSavePageMode == CodecsSavePageMode.Overwrite)
+                                memoryStream.SetLength(0);
                             rasterCodecs.Save(newRasterImage, memoryStream, leadImageFormat, newRasterImage.BitsPerPixel, 1, 1, 
                                 codecsSavePageMode == CodecsSavePageMode.Overwrite ? 1 : pageNumber, codecsSavePageMode);
 
