@@ -279,7 +279,7 @@ namespace cyviRix.FrameworkBO.FormattingTemplates.DataFormatters.ContentSourceMa
                     textControlAttach.Save(out data, BinaryStreamType.InternalFormat);
 
                     field.Text = string.Empty;
-                    textControl.Selection = new Selection(field.Start + field.Length + 1, 1);
+                    textControl.Selection = new Selection(field.Start + field.Length + 1, 0);
                     textControl.Selection.Load(data, BinaryStreamType.InternalFormat);
                     TXTextControlUtil.SaveCommonStorage(textControl, "Debug\\After " + XUtil.GetAttributeValue(eAttachment, "FileName"), BinaryStreamType.InternalFormat);
                 }
