@@ -17,7 +17,8 @@ namespace FrameworkBO.Tests.Part5
                 "<gudid xmlns='http://www.fda.gov/cdrh/gudid'><device>" +
                 "<brandName>CardioPace</brandName><companyName>Acme Devices</companyName>" +
                 "<gmdnTerms><gmdn><gmdnPTName>Pacemaker</gmdnPTName></gmdn></gmdnTerms>" +
-                "<MRISafetyStatus>MR Conditional</MRISafetyStatus></device></gudid>");
+                "<MRISafetyStatus>MR Conditional</MRISafetyStatus></device>" +
+                "<udi><expirationDate>2030-05-01</expirationDate></udi></gudid>");
             var udi = extractor.GetMedicalDeviceUniqueDeviceData(
                 "<NlmMedicalDeviceUdiDto><DeviceIdentifier>08717648200274</DeviceIdentifier><LotNumber>A123</LotNumber>" +
                 "<ExpirationDate>2027-01-31</ExpirationDate></NlmMedicalDeviceUdiDto>");
@@ -27,6 +28,7 @@ namespace FrameworkBO.Tests.Part5
             Assert.Equal("Acme Devices", device.CompanyName);
             Assert.Equal("MR Conditional", device.MriSafetyStatus);
             Assert.Equal("gudid.device.versionModelNumber does not exist.", device.ModelNumber);
+            Assert.Equal("2030-05-01", device.ExpirationDate);
             Assert.Equal("08717648200274", udi.DeviceIdentifier);
             Assert.Equal("A123", udi.LotNumber);
             Assert.Equal("2027-01-31", udi.ExpirationDate);
