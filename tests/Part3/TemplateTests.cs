@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.FormattingTemplates;
@@ -169,6 +171,97 @@ namespace FrameworkBO.Tests.Part3
             {
                 return new List<Guid> { fromUid };
             }
+        }
+
+        // A case with no case type still lists its modules, with an empty CaseType.
+        [Fact]
+        public void CaseWithoutACaseTypeStillListsItsModules()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                PatientCase patientCase = NewCaseWithModule(oc, null, "<Module><Row VisitDate=\"03/09/2026\"><data><Pain Value=\"4\" Label=\"Pain\"/></data></Row></Module>");
+
+                XElement module = LoadCase(oc, patientCase).Descendants("CaseModule").Single();
+                Assert.Equal("Intake", (string)module.Attribute("Name"));
+                Assert.Equal("", (string)module.Attribute("CaseType"));
+            }
+        }
+
+        // A module row without data is closed like any other, so the next row is its sibling, not its child.
+        [Fact]
+        public void CaseModuleRowWithoutDataDoesNotSwallowTheNextRow()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                PatientCase patientCase = NewCaseWithModule(oc, "Physiotherapy",
+                    "<Module><Row VisitDate=\"03/02/2026\"/><Row VisitDate=\"03/09/2026\"><data><Pain Value=\"4\" Label=\"Pain\"/></data></Row></Module>");
+
+                List<XElement> rows = LoadCase(oc, patientCase).Descendants("CaseModuleDetail").Single().Element("Table").Elements("Row").ToList();
+                Assert.Equal(2, rows.Count);
+                Assert.Equal(new[] { "03/02/2026" }, rows[0].Elements("Column").Select(c => c.Value));
+                Assert.Equal(new[] { "03/09/2026", "4" }, rows[1].Elements("Column").Select(c => c.Value));
+            }
+        }
+
+        // Two referred-to providers with an office phone give one OfficePhone element holding both numbers.
+        [Fact]
+        public void ProvidersSharingAPhoneTypeGetOneElementForIt()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                var relations = new List<PatientProviderRelationship>();
+                foreach (string number in new[] { "555-0100", "555-0111" })
+                {
+                    Person doctor = new PersonFactory(oc).CreateObject();
+                    doctor.Phone1.PhoneType = "Office";
+                    doctor.Phone1.PhoneNumber = number;
+                    Provider provider = new ProviderFactory(oc).CreateObject();
+                    provider.PersonUid = doctor.PersonUid;
+                    PatientProviderRelationship relation = new PatientProviderRelationshipFactory(oc).CreateObject();
+                    relation.ProviderUid = provider.ProviderUid;
+                    relations.Add(relation);
+                }
+                oc.SaveChanges();
+
+                var text = new StringWriter();
+                var writer = new XmlTextWriter(text);
+                writer.WriteStartElement("Root");
+                new ProviderContentSource { UseContextObjects = true }.Load(writer, "ReferTo", oc, "<Fields><Field Name=\"ReferToProviderPhones\"/></Fields>", relations, null);
+                writer.WriteEndElement();
+
+                string officePhones = XElement.Parse(text.ToString()).Descendants("ReferToProviderOfficePhone").Single().Value;
+                Assert.Contains("555-0100", officePhones);
+                Assert.Contains("555-0111", officePhones);
+            }
+        }
+
+        private static PatientCase NewCaseWithModule(ObjectContext oc, string caseTypeName, string moduleData)
+        {
+            PatientCase patientCase = new PatientCaseFactory(oc).CreateObject();
+            patientCase.Name = "Back pain";
+            patientCase.StartDate = new DateTime(2026, 3, 2);
+            if (caseTypeName != null)
+            {
+                ListMisc caseType = new ListMiscFactory(oc).CreateObject();
+                caseType.Name = caseTypeName;
+                patientCase.CaseTypeUid = caseType.MiscUid;
+            }
+            PatientCaseModuleData module = new PatientCaseModuleDataFactory(oc).CreateObject();
+            module.PatientCaseUid = patientCase.PatientCaseUid;
+            module.Name = "Intake";
+            module.ModuleData = moduleData;
+            oc.SaveChanges();
+            return patientCase;
+        }
+
+        private static XElement LoadCase(ObjectContext oc, PatientCase patientCase)
+        {
+            var contentSource = new CaseContentSource { UseContextObjects = true };
+            contentSource.Load(oc, "<Fields><Field Name=\"CaseName\"/></Fields>", patientCase.PatientCaseUid, null, null);
+            return XDocument.Parse(contentSource.Save()).Root;
         }
     }
 }
