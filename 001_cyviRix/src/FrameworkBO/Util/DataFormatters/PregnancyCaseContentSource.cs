@@ -346,7 +346,7 @@ namespace FrameworkBO.Util.DataFormatters
                 writer.WriteAttributeString(_fieldName, pcmData.Name);
                 writer.WriteAttributeString("ModuleUid", pcmData.PatientCaseModuleDataUid.ToString());
                 writer.WriteAttributeString("CaseName", pcmData.PatientCase.Name);
-                writer.WriteAttributeString("CaseType", pcmData.PatientCase.CaseType.Name);
+                writer.WriteAttributeString("CaseType", pcmData.PatientCase.CaseType != null ? pcmData.PatientCase.CaseType.Name : "");
                 // The case counts as open only when its EndDate is database null.
                 if (pcmData.PatientCase.IsDBNullValue("EndDate"))
                 {
