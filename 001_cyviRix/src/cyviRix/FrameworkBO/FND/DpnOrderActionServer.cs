@@ -142,7 +142,7 @@ namespace cyviRix.FrameworkBO.FND
             // there is none.
             if (visitProcedure.PatientReferralVisitProcedure.Count > 0)
             {
-                attendingProviderUid = visitProcedure.PatientReferralVisitProcedure[0].PatientProviderRelationship.ProviderUid;
+                attendingProviderUid = visitProcedure.PatientReferralVisitProcedure[0].PatientProviderRelationship?.ProviderUid ?? Guid.Empty;
             }
             using (PrmServerTextControl tx = new PrmServerTextControl())
             {

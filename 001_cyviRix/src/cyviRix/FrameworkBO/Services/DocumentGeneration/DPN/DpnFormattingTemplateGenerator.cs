@@ -82,7 +82,7 @@ namespace cyviRix.FrameworkBO.Services.DocumentGeneration.DPN
             Guid providerUid = Guid.Empty;
             if (visitProcedure.PatientReferralVisitProcedure.Count > 0)
             {
-                providerUid = visitProcedure.PatientReferralVisitProcedure[0].PatientProviderRelationship.ProviderUid;
+                providerUid = visitProcedure.PatientReferralVisitProcedure[0].PatientProviderRelationship?.ProviderUid ?? Guid.Empty;
             }
 
             using (PrmServerTextControl myTxControl = new PrmServerTextControl())

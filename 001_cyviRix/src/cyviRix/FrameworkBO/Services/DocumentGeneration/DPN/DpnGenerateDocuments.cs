@@ -39,7 +39,7 @@ namespace cyviRix.FrameworkBO.Services.DocumentGeneration.DPN
 
                 // Assumes the referral exists; a uid that is not found fails here with a null
                 // reference.
-                providerUid = patientReferral.PatientProviderRelationship.ProviderUid;
+                providerUid = patientReferral.PatientProviderRelationship?.ProviderUid ?? Guid.Empty;
             }
 
             var cdaSectionUids = new List<Guid>();
