@@ -175,6 +175,7 @@ namespace FrameworkBO.Util.DataFormatters
                 {
                     int pos1 = querySpecification.IndexOf(createdByList) + createdByList.Length;
                     int pos2 = querySpecification.IndexOf(" ", pos1);
+                    if (pos2 < 0) pos2 = querySpecification.Length;
                     if (msgquery.Length > 0) msgquery.Append(" AND");
                     msgquery.Append(" CreatedByUid IN (" + querySpecification.Substring(pos1, pos2 - pos1).Replace("{", "'").Replace("}", "'") + ") ");
                 }
@@ -185,6 +186,7 @@ namespace FrameworkBO.Util.DataFormatters
                 {
                     int pos1 = querySpecification.IndexOf(assignedList) + assignedList.Length;
                     int pos2 = querySpecification.IndexOf(" ", pos1);
+                    if (pos2 < 0) pos2 = querySpecification.Length;
                     if (msgquery.Length > 0) msgquery.Append(" AND");
                     string query = querySpecification.Substring(pos1, pos2 - pos1).Replace("{", "'").Replace("}", "'");
                     msgquery.Append("(MessageUserMessage.UserUid IN (" + query + ") OR MessageUserMessage.UserGroupUid IN (" + query + ") ) ");
