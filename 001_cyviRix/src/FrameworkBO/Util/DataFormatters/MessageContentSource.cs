@@ -127,6 +127,7 @@ namespace FrameworkBO.Util.DataFormatters
                     int pos = querySpecification.IndexOf(messageTypeQuery);
                     int lastPos = querySpecification.LastIndexOf(messageTypeQuery);
                     int endPos = querySpecification.IndexOf(" ", lastPos + messageTypeQuery.Length);
+                    if (endPos < 0) endPos = querySpecification.Length;
                     if (msgquery.Length > 0) msgquery.Append(" AND ");
                     msgquery.Append(querySpecification.Substring(pos, endPos - pos));
                 }
@@ -136,6 +137,7 @@ namespace FrameworkBO.Util.DataFormatters
                 int pos = querySpecification.IndexOf(messageSubTypeQuery);
                 int lastPos = querySpecification.LastIndexOf(messageSubTypeQuery);
                 int endPos = querySpecification.IndexOf(" ", lastPos + messageSubTypeQuery.Length);
+                if (endPos < 0) endPos = querySpecification.Length;
                 if (msgquery.Length > 0) msgquery.Append(" AND ");
                 msgquery.Append("( " + querySpecification.Substring(pos, endPos - pos)+ " )");
             }
