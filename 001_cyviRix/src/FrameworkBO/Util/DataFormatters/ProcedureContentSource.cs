@@ -397,7 +397,9 @@ namespace FrameworkBO.Util.DataFormatters
             {
                 foreach (XmlNode child in level.ChildNodes)
                 {
-                    arrOneLevel.Add(GetDPNOneLevel(child));
+                    string childText = GetDPNOneLevel(child);
+                    if (childText.Length > 0)
+                        arrOneLevel.Add(childText);
                 }
                 sb.Append(NewLineSeparatedList(arrOneLevel));
             }
@@ -424,7 +426,9 @@ namespace FrameworkBO.Util.DataFormatters
 
                 foreach (XmlNode child in level.ChildNodes)
                 {
-                    arrOneLevel.Add(GetDPNOneLevel(child));
+                    string childText = GetDPNOneLevel(child);
+                    if (childText.Length > 0)
+                        arrOneLevel.Add(childText);
                 }
 
                 // Children follow the node text after a space and are joined with the node's
