@@ -19,7 +19,8 @@ namespace FrameworkBO.Tests.Part5
     public class StatementStagingCommandTests
     {
         // The statement batch's create-attachment command (as its staging step makes it) stores a detail's generated
-        // document as a statement attachment linked to the statement; a detail without a generated document gets none.
+        // document as a statement attachment linked to the statement and, through its group, to the responsible party;
+        // a detail without a generated document gets none.
         [Fact]
         public void TheCreateAttachmentCommandStoresTheGeneratedStatementAndRefusesADetailWithoutOne()
         {
@@ -50,6 +51,8 @@ namespace FrameworkBO.Tests.Part5
                 Assert.Equal(SystemGuid.AttachmentTypeStatement, attachment.AttachmentTypeUid);
                 Assert.Equal(".pdf", attachment.FileExtension);
                 Assert.Equal("%PDF-1.4 statement", Encoding.ASCII.GetString(attachment.RawAttachment.AttachmentContent));
+                RelAttachmentGroup accountLink = new RelAttachmentGroupFactory(check).FindFirst("AttachmentGroupUid = {0}", attachment.AttachmentGroupUid);
+                Assert.Equal(document.AccountResponsiblePartyUid, accountLink.AccountResponsiblePartyUid);
                 Assert.Equal(Guid.Empty, check.GetObject<StatementBatchDetail>(empty.Uid).AttachmentUid);
             }
         }
