@@ -217,7 +217,11 @@ namespace FrameworkBO.BatchProcessHandlers
             // provider.
             var renderingProviderRadio = GetCheckbox(xd, "radioRendering", false);
 
-            if (visitStartDate == null && visitEndDate == null && String.IsNullOrEmpty(providerGuid) && String.IsNullOrEmpty((string)xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']")?.Attribute("Guid")))
+            // Find service site
+            var findServiceSiteNode = xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']");
+            var serviceSiteGuid = findServiceSiteNode == null ? (string)null : (string)findServiceSiteNode.Attribute("Guid");
+
+            if (visitStartDate == null && visitEndDate == null && String.IsNullOrEmpty(providerGuid) && String.IsNullOrEmpty(serviceSiteGuid))
             {
                 return;
             }
@@ -239,10 +243,6 @@ namespace FrameworkBO.BatchProcessHandlers
                 AppendWhere(whereVisit, "VisitDate <= '{0}'", visitEndDate);
             }
 
-
-            // Find service site
-            var findServiceSiteNode = xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']");
-            var serviceSiteGuid = findServiceSiteNode == null ? (string)null : (string)findServiceSiteNode.Attribute("Guid");
 
             if (!String.IsNullOrEmpty(serviceSiteGuid))
             {

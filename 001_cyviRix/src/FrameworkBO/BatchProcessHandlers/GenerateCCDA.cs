@@ -355,8 +355,11 @@ namespace FrameworkBO.BatchProcessHandlers
       var providerUid = (element == null) ? null : (string)element.Attribute("Guid");
       var useRenderingProvider = this.GetCheckbox(xd, "radioRendering", false);
 
+      // get the facility UIDs
+      element = xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']");
+      var facilityUids = (element == null) ? null : (string)element.Attribute("Guid");
       // if we aren't filtering on visits then return
-      if (!firstDate.HasValue && !lastDate.HasValue && String.IsNullOrEmpty(providerUid) && String.IsNullOrEmpty((string)xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']")?.Attribute("Guid")))
+      if (!firstDate.HasValue && !lastDate.HasValue && String.IsNullOrEmpty(providerUid) && String.IsNullOrEmpty(facilityUids))
       {
         return;
       }
@@ -381,9 +384,6 @@ namespace FrameworkBO.BatchProcessHandlers
         this.AppendWhere(visitWhere, "VisitDate <= '{0}'", lastDate);
       }
 
-      // get the facility UIDs
-      element = xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']");
-      var facilityUids = (element == null) ? null : (string)element.Attribute("Guid");
       if (!String.IsNullOrEmpty(facilityUids))
       {
         this.AppendWhere(visitWhere, "ServiceSiteUid {0}", this.GenerateFindWhere(facilityUids));

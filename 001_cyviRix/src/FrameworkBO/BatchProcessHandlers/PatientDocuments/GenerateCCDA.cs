@@ -421,10 +421,12 @@ namespace FrameworkBO.BatchProcessHandlers.PatientDocuments
 
             bool useRenderingProvider = GetCheckbox(xd, "radioRendering", false);
 
+            controlNode = xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']");
+            string serviceSiteUids = controlNode == null ? null : (string)controlNode.Attribute("Guid");
             // With no visit dates, completed dates, providers or service sites there is nothing
             // to add, so this returns early.
             if (!dtVisitFrom.HasValue && !dtVisitTo.HasValue && !dtVisitCompletedFrom.HasValue && !dtVisitCompletedTo.HasValue && string.IsNullOrEmpty(providerUids)
-                && string.IsNullOrEmpty((string)xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']")?.Attribute("Guid"))) return;
+                && string.IsNullOrEmpty(serviceSiteUids)) return;
 
             if (!string.IsNullOrEmpty(providerUids))
             {
@@ -453,8 +455,6 @@ namespace FrameworkBO.BatchProcessHandlers.PatientDocuments
                 AppendWhere(where, "[v].[VisitDate] <= '{0}'", dtVisitCompletedTo);
             }
 
-            controlNode = xd.Root.XPathSelectElement("./Control[@Name='findServiceSite']");
-            string serviceSiteUids = controlNode == null ? null : (string)controlNode.Attribute("Guid");
             if (!string.IsNullOrEmpty(serviceSiteUids))
             {
                 AppendWhere(where, "[v].[ServiceSiteUid] {0}", GenerateFindWhere(serviceSiteUids));
