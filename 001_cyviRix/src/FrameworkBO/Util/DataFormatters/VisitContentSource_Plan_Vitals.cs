@@ -312,7 +312,8 @@ namespace FrameworkBO.Util.DataFormatters
             // populated. The plan and instruction comments held back earlier are merged in here.
             if (visitPlanDXs!=null && visitPlanDXs.Count > 0 &&  (visitPlanDXpopulated))
             {
-                bool handleReturnComment = false;
+                // Held-back comments are merged after the plans whenever any exist.
+                bool handleReturnComment = returnVisitCommentQueue.Count > 0 || instructionNotesQueue.Count > 0;
                 planInformation.Clear();
                 foreach (VisitPlanDiagnosisListItem listItem in visitPlanDXs)
                 {
@@ -336,9 +337,6 @@ namespace FrameworkBO.Util.DataFormatters
                                 continue;
 
                             planInformation.Append(Not_Otherwise_Specified + "<newline/>");
-                            // Held-back comments are merged after the plans whenever any exist.
-                            if (returnVisitCommentQueue.Count > 0 || instructionNotesQueue.Count > 0)
-                                handleReturnComment = true;
                         }
                         else
                         {
@@ -351,8 +349,6 @@ namespace FrameworkBO.Util.DataFormatters
                         planInformation.Append(articulatedPlan);
                     }
                 }
-                if (returnVisitCommentQueue.Count > 0 || instructionNotesQueue.Count > 0)
-                    handleReturnComment = true;
                 if (planInformation.Length > 0 || handleReturnComment)
                 {
                     if (handleReturnComment)

@@ -289,10 +289,6 @@ namespace cyviRix.Framework.Replication
                     {
                         throw;
                     }
-                    else if (PRMReplicationUtil.IsExceptionOfType(e, typeof(ReplicationCommitException)))
-                    {
-                        exception = e;
-                    }
                     else
                     {
                         exception = e;
