@@ -45,7 +45,6 @@ namespace FrameworkBO.Tests.Part3
 
             Assert.Equal("(F32.9) Major depressive disorder", value);
         }
-    
 
         // A text attachment placed into a document by its template field keeps its non-ASCII letters.
         [Fact]
