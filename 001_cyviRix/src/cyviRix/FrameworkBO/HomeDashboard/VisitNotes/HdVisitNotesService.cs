@@ -114,8 +114,8 @@ namespace cyviRix.FrameworkBO.HomeDashboard.VisitNotes
 
             XmlDocument sortColumnDoc = new XmlDocument();
             sortColumnDoc.LoadXml(sortColumns);
-            XmlElement sortColumnRoot = null;
-            string sortColumnTag = sortColumnDoc.FirstChild == null ? null : sortColumnDoc.FirstChild.Name;
+            XmlElement sortColumnRoot = sortColumnDoc.FirstChild as XmlElement;
+            string sortColumnTag = sortColumnRoot == null || sortColumnRoot.FirstChild == null ? null : sortColumnRoot.FirstChild.Name;
             List<PropertyComparer> comparers = new List<PropertyComparer>();
 
             foreach (XmlElement element in xmlDoc.FirstChild.ChildNodes)
@@ -124,7 +124,7 @@ namespace cyviRix.FrameworkBO.HomeDashboard.VisitNotes
                 // Entries without a name are skipped rather than sorting on an empty property.
                 if (!string.IsNullOrEmpty(name))
                 {
-                    if (sortColumnRoot != null)
+                    if (sortColumnRoot != null && sortColumnTag != null)
                     {
                         XmlElement columnDef = (XmlElement)sortColumnRoot.SelectSingleNode(
                             "//" + sortColumnTag + "[@name='" + name + "']");
