@@ -254,18 +254,18 @@ namespace cyviRix.FrameworkBO
 					ListFindTable findTable = (ListFindTable)fl.Context.GetObject(fetchSpec, GetObjectsRules.PopulateAll);
 					if (findTable == null)
 					{
-						return;
+						continue;
 					}
 					if (findTable.UserDefined != 1)
 					{
-						return;
+						continue;
 					}
 					ExportBusinessObject(findTable, doc, true);
 
 					IEntityMap em = ObjectContext.EntityMapFactory.GetMap(findTable.EditBusinessObject != null ? findTable.EditBusinessObject : findTable.BusinessObject);
 					if (em.IsView || em.IsUDFView)
 					{
-						return;
+						continue;
 					}
 					fetchSpec = new FetchSpecification(em);
 					DynamicQualifier dynQualifier = new DynamicQualifier();
