@@ -146,8 +146,12 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
 			var allCurrentRaces = GetCurrentRacesString(localPerson);
 
 			var localRaces = new List<string>(allCurrentRaces.Split(','));
-			// sourceRace must not be null. Both lists come from comma splits, so an empty string
+			// A null sourceRace means no race was sent, so no row is made. Both lists come from comma splits, so an empty string
 			// gives one empty entry and "A,B" matches "B,A".
+			if (sourceRace == null)
+			{
+				return "";
+			}
 			var incomingRaces = new List<string>(sourceRace.Split(','));
 
 			// Count differs means changed; otherwise every incoming race must be present locally.
@@ -262,7 +266,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
 					if (localPhone != null)
 					{
 						// A delete request produces a row only when a local phone of that type
-						// exists; otherwise it falls through to the insert branch.
+						// exists; otherwise it produces no row.
 						if (incomingPhone.IsDeleted == true)
 						{
 							result.Append(CreateChangedItemHtml($"Deleted {phoneTypeString}", localPhone.PhoneNumber, "", htmlGenerationDetails));
@@ -283,7 +287,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
 
 					}
 					// No phone number exists for given type yet, so add it if there is an empty phone place
-					else
+					else if (incomingPhone.IsDeleted != true)
 					{
 						// A new number can go only into one of the four phone slots, so with all
 						// four filled it is reported as an error instead of a change.
@@ -313,8 +317,12 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
 			IcHtmlGenerationDetails htmlGenerationDetails)
 		{
 			var isEthnicityChanged = false;
-			// incomingEthnicities must not be null. Blank descriptions are dropped, and the joined
+			// A null incomingEthnicities means no list was sent, so no row is made. Blank descriptions are dropped, and the joined
 			// strings are compared in order, so a different order counts as a change.
+			if (incomingEthnicities == null)
+			{
+				return "";
+			}
 			var incomingEtnicitiesString = string.Join(",", incomingEthnicities.Select(x => x.Description).Where(x => !string.IsNullOrWhiteSpace(x)));
 			var currentEthnicities = GetCurrentEthnicitiesString(localPerson);
 
