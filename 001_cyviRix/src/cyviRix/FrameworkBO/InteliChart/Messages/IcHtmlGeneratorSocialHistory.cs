@@ -150,7 +150,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
             if (historyDetailRow != null)
             {
                 // Lower-casing both sides keeps a change in letter case alone out of the summary.
-                if (ValueIsChanged(historyDetailRow.AnswerName.ToLower(), newAnswerName.ToLower()))
+                if (ValueIsChanged((historyDetailRow.AnswerName ?? string.Empty).ToLower(), newAnswerName.ToLower()))
                 {
                     return CreateChangedItemHtml(question.Name, historyDetailRow.AnswerName, newAnswerName, htmlGenerationDetails);
                 }
