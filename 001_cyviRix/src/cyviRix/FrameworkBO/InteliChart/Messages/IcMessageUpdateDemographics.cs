@@ -102,7 +102,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
         {
             // Only the first incoming address is used. Any further entries in the list are
             // ignored.
-            if (incomingAddresses == null || incomingAddresses.Count == 0 || incomingAddresses[0] == null)
+            if (incomingAddresses == null || incomingAddresses.Count == 0 || incomingAddresses[0] == null || localPerson.Address1 == null)
             {
                 return;
             }
@@ -245,6 +245,11 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
 
         private void ApplyRaceChanges(ObjectContext objectContext, Person localPerson, string sourceRace)
         {
+            if (sourceRace == null)
+            {
+                return;
+            }
+
             bool racesChanged = false;
             // These names are compared after lowercasing when current races are carried into the
             // incoming list, and as stored when deciding which races to remove.
@@ -326,6 +331,11 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
 
         private void ApplyEthnicityChanges(ObjectContext objectContext, Person person, List<DemographicsUpdateDto.PersonEthnicityVersion> incomingEthnicities)
         {
+            if (incomingEthnicities == null)
+            {
+                return;
+            }
+
             bool ethnicitiesChanged = false;
 
             // Adding and Modifying Ethnicities
@@ -505,15 +515,15 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
         }
 
         /// <summary>
-        /// Returns 1 to 4 for the first slot whose number is null, empty or whitespace, or 0 when
-        /// all four hold a number.
+        /// Returns 1 to 4 for the first existing slot whose number is null, empty or whitespace, or
+        /// 0 when no existing slot is free.
         /// </summary>
         private int GetEmptyPhoneSlot(Person person)
         {
-            if (String.IsNullOrWhiteSpace(person.Phone1?.PhoneNumber)) return 1;
-            if (String.IsNullOrWhiteSpace(person.Phone2?.PhoneNumber)) return 2;
-            if (String.IsNullOrWhiteSpace(person.Phone3?.PhoneNumber)) return 3;
-            if (String.IsNullOrWhiteSpace(person.Phone4?.PhoneNumber)) return 4;
+            if (person.Phone1 != null && String.IsNullOrWhiteSpace(person.Phone1.PhoneNumber)) return 1;
+            if (person.Phone2 != null && String.IsNullOrWhiteSpace(person.Phone2.PhoneNumber)) return 2;
+            if (person.Phone3 != null && String.IsNullOrWhiteSpace(person.Phone3.PhoneNumber)) return 3;
+            if (person.Phone4 != null && String.IsNullOrWhiteSpace(person.Phone4.PhoneNumber)) return 4;
 
             return 0;
         }
