@@ -266,9 +266,13 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
             PatientFamilyHistoryDisease patFamHxDis;
             PatientFamilyHistoryDiseaseFactory factory = new PatientFamilyHistoryDiseaseFactory(oc);
 
-            patFamHxDis = factory.CreateObject();
-            patFamHxDis.PatientFamilyHistoryUid = patientFamilyHistoryRowId;
-            patFamHxDis.DiseaseUid = diseaseRowId;
+            patFamHxDis = factory.FindFirst("PatientFamilyHistoryUid = {0} AND DiseaseUid = {1}", patientFamilyHistoryRowId, diseaseRowId);
+            if (patFamHxDis == null)
+            {
+                patFamHxDis = factory.CreateObject();
+                patFamHxDis.PatientFamilyHistoryUid = patientFamilyHistoryRowId;
+                patFamHxDis.DiseaseUid = diseaseRowId;
+            }
 
             return patFamHxDis;
         }
