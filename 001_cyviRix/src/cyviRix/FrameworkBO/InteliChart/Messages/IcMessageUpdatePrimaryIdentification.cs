@@ -167,10 +167,12 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
         {
             if (updateDto == null) { return; }
 
+            // A person without an address record has no address fields to update.
+            if (localPerson.Address1 == null) { return; }
+
             bool wasAnyChangeMade = false;
 
-            // The null-conditional read lets a missing Address1 count as empty, but the assignment
-            // below still reads Address1 directly.
+            // Address1 is present here, so the assignments below can read it directly.
             if (IcMessagePrimaryIdentificationUtil.IsNewNonEmptyValue(localPerson.Address1?.Address1, updateDto.AddressLine1))
             {
                 wasAnyChangeMade = true;
