@@ -102,16 +102,16 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
         }
 
         /// <summary>
-        /// Returns 0 when all four slots hold a number; the caller then writes no cell phone at
+        /// Returns 0 when no existing slot lacks a number; the caller then writes no cell phone at
         /// all.
         /// </summary>
         private int GetEmptyPhoneSlot(Person person)
         {
             // Find the first local phone number which is empty. Return the integer for the slot (1-4)
-            if (string.IsNullOrWhiteSpace(person.Phone1?.PhoneNumber)) return 1;
-            if (string.IsNullOrWhiteSpace(person.Phone2?.PhoneNumber)) return 2;
-            if (string.IsNullOrWhiteSpace(person.Phone3?.PhoneNumber)) return 3;
-            if (string.IsNullOrWhiteSpace(person.Phone4?.PhoneNumber)) return 4;
+            if (person.Phone1 != null && string.IsNullOrWhiteSpace(person.Phone1.PhoneNumber)) return 1;
+            if (person.Phone2 != null && string.IsNullOrWhiteSpace(person.Phone2.PhoneNumber)) return 2;
+            if (person.Phone3 != null && string.IsNullOrWhiteSpace(person.Phone3.PhoneNumber)) return 3;
+            if (person.Phone4 != null && string.IsNullOrWhiteSpace(person.Phone4.PhoneNumber)) return 4;
             return 0;
         }
 
