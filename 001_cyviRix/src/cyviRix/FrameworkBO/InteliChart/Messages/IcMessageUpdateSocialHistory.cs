@@ -155,7 +155,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
                 PatientHistory localHistory = localRow.PatientHistory;
 
                 // if current value in PatientHistoryDetail is not empty and changed, then inactive current PatientHistory and create new PatientHistory and PatientHistoryDetail
-                if (ValueIsChanged(localRow.AnswerName.ToLower(), newAnswerName.ToLower()))
+                if (ValueIsChanged(localRow.AnswerName?.ToLower(), newAnswerName.ToLower()))
                 {
                     // The old history is retired rather than edited, so the previous answer stays
                     // in the record with an end time equal to the new row's start time.
