@@ -57,9 +57,9 @@ namespace cyviRix.FrameworkBO.InteliChart.Polling
 			// If we've narrowed down to one specific patient, return that
 			if (objFindPatList.Count == 1)
 			{
-				// The lookup requires Inactive = 0, so a lone match found only by the soft-deleted
-				// search gives a null Patient here.
-				patient = new PatientFactory(objectContext).FindFirst("PersonUid = {0} and Inactive = 0", new object[] { objFindPatList[0].PersonUid });
+				// The lookup does not filter on Inactive, so a lone match found only by the
+				// soft-deleted search is still returned here.
+				patient = new PatientFactory(objectContext).FindFirst("PersonUid = {0}", new object[] { objFindPatList[0].PersonUid });
 				return new NewSelfRegisteredAccountPatientMatchingResults(result, patient, null);
 			}
 
