@@ -485,8 +485,9 @@ namespace cyviRix.FrameworkBO
             else if (string.IsNullOrEmpty(format))
             {
                 // With no format, builds a wrapper named "bo" around an element named after the
-                // table with all="true", so every visible column is exported under root "bo".
-                xdoc.LoadXml(String.Format("<{0}><{1} all=\"true\" /></{0}>", "bo", tableName));
+                // table (or "bo" when no table is given) with all="true", so every visible column
+                // is exported under root "bo".
+                xdoc.LoadXml(String.Format("<{0}><{1} all=\"true\" /></{0}>", "bo", string.IsNullOrEmpty(tableName) ? "bo" : tableName));
                 xmlOut = xdoc.DocumentElement;
             }
             else
