@@ -493,7 +493,7 @@ namespace cyviRix.FrameworkBO.InviteToCall
                         atp_entities
                             .RemoveAt(db);
                         add_list.RemoveAt(lst);
-                        db--;
+                        break;
                     }
                 }
             }
