@@ -45,7 +45,7 @@ namespace cyviRix.FrameworkBO.Messages
                 }
 
                 //APCM Minutes
-                if (commandDto.CCMDto?.IsGuideTier == true)
+                if (commandDto.CCMDto != null)
                 {
                     UpdateGuide(objectContext, commandDto);       
                 }
@@ -109,7 +109,7 @@ namespace cyviRix.FrameworkBO.Messages
 
                 var messageAA = new MessageAAFactory(objectContext).FindUnique("MessageUid={0}", commandDto.Id);
 
-                var relAttachmentGroup = new RelAttachmentGroupFactory(objectContext)
+                var relAttachmentGroup = messageAA == null ? null : new RelAttachmentGroupFactory(objectContext)
                     .FindUnique("RelAttachmentGroupUid={0}", messageAA.RelAttachmentGroupUid);
 
                 if (relAttachmentGroup != null)
@@ -128,12 +128,12 @@ namespace cyviRix.FrameworkBO.Messages
 
                 var attachmentFactory = new AttachmentFactory(objectContext);
                 IEntityObjectList<Prm.BusinessObject.Attachment> attachmentList;
-                if (messageAA.RelAttachmentGroup != null)
+                if (messageAA?.RelAttachmentGroup != null)
                 {
                     attachmentList = attachmentFactory.Find("AttachmentGroupUid = {0}",
                         messageAA.RelAttachmentGroup?.AttachmentGroupUid);
                 }
-                else if (messageAA.VoiceAttachmentUid != Guid.Empty)
+                else if (messageAA != null && messageAA.VoiceAttachmentUid != Guid.Empty)
                 {
                     var attach = new AttachmentFactory(objectContext)
                         .FindUnique("AttachmentUid = {0}", messageAA.VoiceAttachmentUid);
@@ -176,11 +176,11 @@ namespace cyviRix.FrameworkBO.Messages
                     }
                 }
 
-                if (messageAA.RelAttachmentGroupUid != Guid.Empty)
+                if (messageAA != null && messageAA.RelAttachmentGroupUid != Guid.Empty)
                 {
                     var tempRel = new RelAttachmentGroupFactory(objectContext)
                         .FindFirst("RelAttachmentGroupUid = {0}", messageAA.RelAttachmentGroupUid);
-                    if (tempRel != null || !isPatientMatchCheck(objectContext, messageAA.Message.PersonUid, commandDto))
+                    if (tempRel != null && isPatientMatchCheck(objectContext, messageAA.Message.PersonUid, commandDto))
                     {
                         var newItemsToLink = CreateListOfItemsToLink(commandDto);
 
@@ -193,7 +193,7 @@ namespace cyviRix.FrameworkBO.Messages
                 {
                     if (commandDto.Approved || commandDto.Rejected)
                     {
-                        if (!messageAA.Rejected || !messageAA.Approved)
+                        if (!messageAA.Rejected && !messageAA.Approved)
                         {
                             if (commandDto.Approved)
                             {
@@ -359,7 +359,7 @@ namespace cyviRix.FrameworkBO.Messages
                     return;
                 }
             }
-            else
+            else if (updateDto.CCMDto.IsGuideTier)
             {
                 var newAPCM = new PatientCareManagementLogFactory(oc).CreateObject();
                 newAPCM.PatientUid = newMessage.PersonUid;
@@ -499,6 +499,11 @@ namespace cyviRix.FrameworkBO.Messages
 
             var messageUsers = messageUserFs.GetObjects(false);
             var assignedUsers = new List<Guid>();
+            if (commandDto.AssignedUsers == null)
+            {
+                return null;
+            }
+
             foreach (var assignedUser in commandDto.AssignedUsers)
             {
                 assignedUsers.Add(assignedUser.UserId);
@@ -581,7 +586,7 @@ namespace cyviRix.FrameworkBO.Messages
 
         private bool isPatientMatchCheck(ObjectContext objectContext, Guid personUid, UpdateAAMessageCommandDto commandDto)
         {
-            var firstObservationOrderUid = commandDto.ObservationOrders.FirstOrDefault();
+            var firstObservationOrderUid = commandDto.ObservationOrders?.FirstOrDefault() ?? Guid.Empty;
 
             if (firstObservationOrderUid == Guid.Empty)
             {
