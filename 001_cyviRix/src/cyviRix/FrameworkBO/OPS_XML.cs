@@ -155,13 +155,15 @@ namespace cyviRix.FrameworkBO
                 objectContext.ReplaceObjects(fetchSpec);
 
                 // The account period with no expiration date is taken as the current one. If there
-                // is none, accountPeriod is null, the next line throws, and the whole visit
-                // returns an empty string.
+                // is none, no account insurance is loaded.
                 AccountPeriod accountPeriod = visit.Patient.Person.MainAccount.AccountPeriodAccount.FindFirst("ExpirationDate = {0}", null);
-                fetchSpec = new Neo.Core.FetchSpecification(ObjectContext.EntityMapFactory.GetMap(AccountInsurance.CurrentEntityName));
-                fetchSpec.Qualifier = Neo.Core.Qualifier.Format("AccountPeriodUid = {0}", accountPeriod.AccountPeriodUid);
-                fetchSpec.SortOrderings = new PropertyComparer[] { new PropertyComparer("DisplayOrder") };
-                objectContext.ReplaceObjects(fetchSpec);
+                if (accountPeriod != null)
+                {
+                    fetchSpec = new Neo.Core.FetchSpecification(ObjectContext.EntityMapFactory.GetMap(AccountInsurance.CurrentEntityName));
+                    fetchSpec.Qualifier = Neo.Core.Qualifier.Format("AccountPeriodUid = {0}", accountPeriod.AccountPeriodUid);
+                    fetchSpec.SortOrderings = new PropertyComparer[] { new PropertyComparer("DisplayOrder") };
+                    objectContext.ReplaceObjects(fetchSpec);
+                }
 
                 fetchSpec = new Neo.Core.FetchSpecification(ObjectContext.EntityMapFactory.GetMap(PatientHistoryDetail.CurrentEntityName));
                 // Only history details that have an answer are loaded.
