@@ -114,7 +114,7 @@ namespace cyviRix.FrameworkBO.PDFAttachment
                 }
                 else if(extension == "doc")
                 {
-                    tx.Load(attachmentByteArray, BinaryStreamType.InternalUnicodeFormat);
+                    tx.Load(attachmentByteArray, BinaryStreamType.MSWord);
                 }
                 else if (extension == "txt")
                 {
@@ -186,8 +186,8 @@ namespace cyviRix.FrameworkBO.PDFAttachment
 
         /// <summary>
         /// Each TIFF page is placed at the origin, and the current section's margins and size are
-        /// set to match that page. startAtNewPage adds one section break before the first page
-        /// only.
+        /// set to match that page. startAtNewPage adds a section break before the first page, and
+        /// every later page starts after its own section break.
         /// </summary>
         protected byte[] ConvertTiffToPDF(byte[] attachmentByteArray, string filename, bool startAtNewPage)
         {
@@ -208,14 +208,11 @@ namespace cyviRix.FrameworkBO.PDFAttachment
                     try
                     {
                         TXTextControl.Image img = new TXTextControl.Image(image);
-                        if (!initial)
+                        if (initial || startAtNewPage)
                         {
-                            if (startAtNewPage)
-                            {
-                                tx.Sections.Add(SectionBreakKind.BeginAtNewPage);
-                                initial = true;
-                            }
+                            tx.Sections.Add(SectionBreakKind.BeginAtNewPage);
                         }
+                        initial = true;
                         tx.Images.Add(img, tx.InputPosition.Page, new Point(0, 0), ImageInsertionMode.MoveWithText);
                         tx.Sections.GetItem().Format.PageMargins = new PageMargins(0, 0, 0, 0);
                         tx.Sections.GetItem().Format.PageSize = new PageSize(img.Size.Width, img.Size.Height);
