@@ -375,8 +375,8 @@ namespace cyviRix.FrameworkBO.Replication
             while (iterator.MoveNext())
             {
                 XmlElement element = iterator.Current.UnderlyingObject as XmlElement;
-                if (element.Name == "parent")
-                    element = (XmlElement)element.ParentNode;
+                if (element.Name == "reference")
+                    element = (XmlElement)element.ParentNode.ParentNode;
                 if (IsCacheTable(element))
                 {
                     string tableName = element.GetAttribute("name");
@@ -576,11 +576,13 @@ namespace cyviRix.FrameworkBO.Replication
                             if (TableExists(connection, transaction, tableName))
                                 cacheTables.Add(new ClientCacheManager.CacheTable(tableName, -1, element.GetAttribute(name), name, false));
                         }
-                        // The early return leaves the transaction uncommitted, so disposing it
-                        // rolls back the CacheParentObject insert. The value is then added again
-                        // on the next call.
+                        // The transaction is committed before the early return, so the
+                        // CacheParentObject insert is kept.
                         if (cacheTables.Count == 0)
+                        {
+                            transaction.Commit();
                             return true;
+                        }
 
                         Stopwatch sw = new Stopwatch();
                         sw.Start();
@@ -736,6 +738,13 @@ namespace cyviRix.FrameworkBO.Replication
         /// </summary>
         protected void AddDeleteRelationships(string tableName, List<string> tableNames)
         {
+            AddDeleteRelationships(tableName, tableNames, new HashSet<string>());
+        }
+
+        private void AddDeleteRelationships(string tableName, List<string> tableNames, HashSet<string> visited)
+        {
+            if (!visited.Add(tableName))
+                return;
             IEntityMap map = DefaultEntityMapFactory.SharedInstance.GetMap(tableName);
             foreach (string relation in map.Relations)
             {
@@ -745,9 +754,9 @@ namespace cyviRix.FrameworkBO.Replication
                 {
                     if (!tableNames.Contains(childMap.TableName))
                         tableNames.Add(childMap.TableName);
-                    // Recursion is not guarded against cycles, so relations that cascade round in
-                    // a loop recurse without end.
-                    AddDeleteRelationships(childMap.TableName, tableNames);
+                    // Each table is expanded only once, so relations that cascade round in a
+                    // loop stop when they come back to a table already visited.
+                    AddDeleteRelationships(childMap.TableName, tableNames, visited);
                 }
                 else if (relationInfo.DeleteRule == Rule.SetNull)
                 {
@@ -1315,18 +1324,31 @@ namespace cyviRix.FrameworkBO.Replication
                 return;
             // Only one sync runs at a time. Names asked for during a sync are queued in
             // tablesToCache and replayed from the finally block once the current sync ends.
-            if (inSync)
+            lock (tablesToCache)
             {
-                // If  tableNames is empty do not add it to the tablesToCache because
-                // this will be able to requeue the cache manager more than once.  This will
-                // cause a full sync to be done more than once.
-                if(tableNames != null && tableNames.Length > 0)
-                    lock (tablesToCache)
-                        tablesToCache.AddRange(tableNames);
-                return;
+                if (inSync)
+                {
+                    // If  tableNames is empty do not add it to the tablesToCache because
+                    // this will be able to requeue the cache manager more than once.  This will
+                    // cause a full sync to be done more than once.
+                    if(tableNames != null && tableNames.Length > 0)
+                        lock (tablesToCache)
+                            tablesToCache.AddRange(tableNames);
+                    return;
+                }
+                inSync = true;
             }
 
-            WCFClientChannel< ApplicationServer.Interfaces.IClientCacheManager > client = WCFConnectionCache.GetClient<ApplicationServer.Interfaces.IClientCacheManager>(server.GetURI);
+            WCFClientChannel< ApplicationServer.Interfaces.IClientCacheManager > client;
+            try
+            {
+                client = WCFConnectionCache.GetClient<ApplicationServer.Interfaces.IClientCacheManager>(server.GetURI);
+            }
+            catch
+            {
+                inSync = false;
+                throw;
+            }
             bool noTablesName = tableNames == null;
             try
             {
