@@ -1612,6 +1612,7 @@ namespace cyviRix.FrameworkBO.Replication
                                                 catch
                                                 { }
                                             }
+                                            throw;
                                         }
                                     }
                                 }
