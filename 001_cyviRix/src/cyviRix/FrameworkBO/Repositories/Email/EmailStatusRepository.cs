@@ -143,15 +143,15 @@ namespace cyviRix.FrameworkBO.Repositories.Email
 
                 if (x.EmailTrackingUid == y.EmailTrackingUid)
                 {
-                    // When both rows are "Sent", x is ranked first, so Compare(x, y) and
-                    // Compare(y, x) can both put their first argument ahead.
-                    if(x.Status == "Sent")
-                    {
-                        sortOrder = -1;
-                     }
-                    else if(y.Status == "Sent")
+                    // When both rows are "Sent", they are ordered by CreatedDate like the others.
+                    // The values below are negated on return, so the "Sent" row goes ahead.
+                    if(x.Status == "Sent" && y.Status != "Sent")
                     {
                         sortOrder = 1;
+                     }
+                    else if(y.Status == "Sent" && x.Status != "Sent")
+                    {
+                        sortOrder = -1;
                     }
                     else
                     {
