@@ -42,7 +42,7 @@ namespace cyviRix.FrameworkBO.Repositories.Permissions
             }
 
             // Matching ignores case, so "TEST" and "Test" both become the test number.
-            if (customerNumber.Equals("test", StringComparison.CurrentCultureIgnoreCase))
+            if (string.Equals(customerNumber, "test", StringComparison.CurrentCultureIgnoreCase))
             {
                 customerNumber = TestCustomerNumber;
             }
