@@ -578,8 +578,8 @@ namespace cyviRix.FrameworkBO.Rx
 
         /// <summary>
         /// Returns strength times the daily amount, using 0 for a missing strength. For
-        /// millilitre-based ingredients the single amount is divided by the ingredient volume
-        /// first. For example, with strength 250, volume 5 and amount 10, the result is 500.
+        /// millilitre-based ingredients the daily amount is divided by the ingredient volume
+        /// first. For example, with strength 250, volume 5, amount 10 and frequency 1, the result is 500.
         /// IsMilliliterUnitVolume ensures the divisor is above zero.
         /// </summary>
         private static decimal DailyDosing(NDD_DoseRangeChecking drc, decimal amount, decimal frequencyPerDay)
@@ -593,7 +593,7 @@ namespace cyviRix.FrameworkBO.Rx
                 }
             if (IsMilliliterUnitVolume(drc))
                 {
-                ret = strength * (amount / drc.Ingredient_Volume);
+                ret = strength * (doseTotal / drc.Ingredient_Volume);
                 }
             else
                 {
@@ -930,9 +930,9 @@ namespace cyviRix.FrameworkBO.Rx
                 }
 
             singleDoseMG = Math.Round(mg, 3);
-            // Strength must be non-zero here. CalculateMGDosing passes 0 when the ingredient
-            // strength is missing, and dividing a decimal by zero throws.
-            var tabs = FormatEach(singleDoseMG / strength);
+            // CalculateMGDosing passes 0 when the ingredient strength is missing; the per-unit
+            // count is then left out.
+            var tabs = strength != 0 ? FormatEach(singleDoseMG / strength) : string.Empty;
             if (!string.IsNullOrEmpty(tabs))
                 {
                 sb.AppendLine();
