@@ -134,8 +134,8 @@ namespace cyviRix.FrameworkBO.Rx {
             foreach (ViewSearchDrugsAndSigs drug in rs) {
                 ViewFindDispensable.UnitDto unit = ViewFindDispensable.GetDosageUnit(drug);
 
-                // A null MnId is passed as 0 when looking up the standard unit for the dose form.
-                ListSIGQuantityUnitOfMeasure standardDoseForm = GetStandardUom(context, drug.DoseForm, drug.MnIdNull ?? 0);
+                // A null MedId is passed as 0 when looking up the standard unit for the dose form.
+                ListSIGQuantityUnitOfMeasure standardDoseForm = GetStandardUom(context, drug.DoseForm, drug.MedIdNull ?? 0);
 
                 var drugResult = new DrugResultDto {
                     Drug = new DrugDto {
