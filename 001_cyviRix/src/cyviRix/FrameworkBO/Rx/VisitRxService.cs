@@ -251,9 +251,8 @@ namespace cyviRix.FrameworkBO.Rx
             bool isRevised = relVisitMedication.RelPatientMedicationRelVisitMedication != null &&
                              relVisitMedication.RelPatientMedicationRelVisitMedication.Count > 0;
             short refillQty = relVisitMedication.MedicationSIG.RefillQuantity;
-            // This throws if the first detail has no duration, so every listed visit medication
-            // needs a Days value.
-            short medicationDays = relVisitMedication.MedicationSIG.FirstSIGDetail.DurationNull.Value;
+            // A first detail with no duration is listed with a Days value of 0.
+            short medicationDays = relVisitMedication.MedicationSIG.FirstSIGDetail.DurationNull.GetValueOrDefault();
             // Editing is allowed only for editable, unrevised, unsent, undeleted rows with no
             // workflow status. Delete follows the same rule.
             bool canEdit = !readOnly && !isRevised && !relVisitMedication.ReadyToPrescribe &&
