@@ -97,6 +97,12 @@ namespace cyviRix.FrameworkBO.RxWorkflow
             message.PersonUid = unmatchedMessageAssignment.PatientUid;
             oc.SaveChanges();
             IList<RxWorkflowQueueDto> rxWorkflowQueueDtoList = GetQueuedItems(oc, authorizedProviderIds.ToList(), rxWorkflowQueueSearchCriteria);
+
+            if (!rxWorkflowQueueDtoList.Any())
+            {
+                return CommandResult.Failure<RxWorkflowQueueDto>("Message is not in the authorized queue.");
+            }
+
             // The reloaded row now has IsRequestOriginallyUnmatched set in its XML, so it is
             // grouped by message and not by patient. The returned DTO is flagged to match that
             // grouping.
