@@ -110,11 +110,16 @@ namespace cyviRix.FrameworkBO.Schedule
 				_resultsArrayList.Insert(++i, afts.Spawn(EndTime, afts.EndTime));
 				afts.EndTime = StartTime;
 			}
-			else if (afts.StartTime < StartTime && afts.EndTime < EndTime)
+			else if (afts.StartTime < StartTime && afts.EndTime <= EndTime)
 			{
-				// The slot starts before the block and ends inside it, so only its tail is cut
-				// back to the block start.
+				// The slot starts before the block and ends inside it or at its end, so only its
+				// tail is cut back to the block start.
 				afts.EndTime = StartTime;
+			}
+			else if (afts.StartTime >= StartTime && afts.StartTime < EndTime && afts.EndTime > EndTime)
+			{
+				// The block covers only the slot's start, so the slot keeps its part after the block.
+				_resultsArrayList[i] = afts.Spawn(EndTime, afts.EndTime);
 			}
 			else if ((afts.StartTime >= StartTime && afts.EndTime <= EndTime) || (afts.StartTime < StartTime && afts.EndTime == EndTime) || afts.StartTime < EndTime)
 			{
@@ -230,7 +235,19 @@ namespace cyviRix.FrameworkBO.Schedule
 			{
 				return localtime;
 			}
-			TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(targetTimezone);
+			TimeZoneInfo tzi;
+			try
+			{
+				tzi = TimeZoneInfo.FindSystemTimeZoneById(targetTimezone);
+			}
+			catch (TimeZoneNotFoundException)
+			{
+				return localtime;
+			}
+			catch (InvalidTimeZoneException)
+			{
+				return localtime;
+			}
 			if (tzi == null)
 			{
 				return localtime;
