@@ -306,7 +306,7 @@ namespace cyviRix.FrameworkBO.Schedule
                 }
 
                 // Grab the date from date time.  
-                DateTime searchDateTime = DateTime.Parse(aftsOriginal.StartDateTime.ToString("ddd MM/dd/yyyy"));
+                DateTime searchDateTime = aftsOriginal.StartDateTime.Date;
 
                 DateTime curDateTime = aftsOriginal.StartDateTime;
                 // A duration of 0 would never move curDateTime forward and the loop below would
@@ -317,7 +317,7 @@ namespace cyviRix.FrameworkBO.Schedule
                 DateTime appointmentTime = curDateTime.AddMinutes(durationTime);
 
                 // Cut the free time into slots of the appointment duration
-                while (curDateTime < aftsOriginal.EndDateTime)
+                while (appointmentTime <= aftsOriginal.EndDateTime)
                 {
                     //  Modify the arraylist to sorted by time
                     if (sl.ContainsKey(searchDateTime))
