@@ -163,7 +163,7 @@ namespace cyviRix.FrameworkBO.Services.AucCsdm.Actions
                 if (vp.Visit.Patient.Person.Birthdate.HasValue)
                 {
                     // Dates go out as year-month-day with no time, for example 1980-03-07.
-                    openUiRequest.PatientDob = vp.Visit.Patient.Person.Birthdate.ToString("yyyy-MM-dd");
+                    openUiRequest.PatientDob = vp.Visit.Patient.Person.Birthdate.Value.ToString("yyyy-MM-dd");
                 }
 
                 personUid = vp.Visit.Patient.PersonUid;
