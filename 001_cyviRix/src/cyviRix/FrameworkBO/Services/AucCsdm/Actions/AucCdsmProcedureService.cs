@@ -204,7 +204,7 @@ namespace cyviRix.FrameworkBO.Services.AucCsdm.Actions
             VisitProcedure = rps.OriginalVisitProcedure,
             DeleteRequest = new VisitProcedureDeleteRequestDto() {
                IsCompleted = visit.IsCompleted,
-               StrikeoutLabOrder = IsStrikeoutLabOrderRequired(visit, rps.VisitProcedure)
+               StrikeoutLabOrder = IsStrikeoutLabOrderRequired(visit, rps.OriginalVisitProcedure)
             }
          };
          // Recorded before the delete call so the audit keeps the flag whatever the delete does.
