@@ -730,9 +730,8 @@ namespace cyviRix.FrameworkBO.Services.DocumentGeneration
                             continue;
                         }
 
-                        // Any error text drops the whole section, even if a document was also
-                        // produced.
-                        if (!String.IsNullOrEmpty(cat1GeneratedDocument.Errors))
+                        // Error text drops the section only when no document was produced.
+                        if (!String.IsNullOrEmpty(cat1GeneratedDocument.Errors) && string.IsNullOrEmpty(cat1GeneratedDocument.Document))
                         {
                             var errorMessages = GetGeneratedDocumentErrorText(fm.Name, rag.RelAttachmentGroupUid, cat1GeneratedDocument);
                             generationErrors.Add(new ValidationResult(errorMessages));
