@@ -72,9 +72,9 @@ namespace cyviRix.FrameworkBO.Services.HtmlTransformation
                 // "image00000003".
                 counter++;
                 
-                // Only bmp, tiff, png, jpg and gif data URIs are extracted. A src that is a plain
+                // Only bmp, tiff, png, jpeg, jpg and gif data URIs are extracted. A src that is a plain
                 // URL, or that holds more than one match, is left unchanged.
-                MatchCollection srcMatches = Regex.Matches(imageSourceAttribute.Value, @"data:image\/(bmp|tiff|png|jpg|gif);base64,([A-Za-z0-9+\/=]*)");
+                MatchCollection srcMatches = Regex.Matches(imageSourceAttribute.Value, @"data:image\/(bmp|tiff|png|jpeg|jpg|gif);base64,([A-Za-z0-9+\/=]*)");
                 if ((srcMatches.Count == 1) && (srcMatches[0].Groups.Count == 3))
                 {
                     string imageName = "image" + counter.ToString("D8"); // zero-padded
@@ -123,9 +123,9 @@ namespace cyviRix.FrameworkBO.Services.HtmlTransformation
             string extension = matches[0].Groups[1].Value; // e.g. png
             string base64EncodedData = matches[0].Groups[2].Value; // e.g. iVBORw0KGg etc
 
-            // The MIME type is built straight from the matched extension, giving for example
-            // "image/jpg" for jpg.
-            return new HtmlEmbeddedImageParts.HtmlImageAttachment(imageName + "." + extension, base64EncodedData, "image/" + extension, "inline", imageName);
+            // The MIME type is built from the matched extension, with jpg mapped to
+            // "image/jpeg".
+            return new HtmlEmbeddedImageParts.HtmlImageAttachment(imageName + "." + extension, base64EncodedData, "image/" + (extension == "jpg" ? "jpeg" : extension), "inline", imageName);
         }
     }
 }
