@@ -264,7 +264,7 @@ namespace cyviRix.FrameworkBO.Services.LogiCoy
             {
                 resp = Newtonsoft.Json.JsonConvert.DeserializeObject<WebServices.RestClients.LogiCoy.DTO.ReportDTO>(norsaviaResponse);
             }
-            catch (Newtonsoft.Json.JsonReaderException)
+            catch (Newtonsoft.Json.JsonException)
             {
                 Logging.LogError(Logging.MyAppLogger, "LogiCoy Report request failed. Response from Norsavia: " + norsaviaResponse);
                 return CreateErrorReport("Error. Could not display report.", "Please contact support for assistance.");
