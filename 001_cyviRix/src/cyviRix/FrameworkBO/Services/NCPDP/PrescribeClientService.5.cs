@@ -261,9 +261,9 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 changeRxItem.PharmacyUid = this.GetPharmacyFromMasterPharmacy(objectContext, changeRxItem.MasterPharmacyUid);
             }
 
-            // rxMessage is dereferenced here without a null check, unlike the guarded lookups
-            // above.
-            changeRxItem.RequestSupervisingProviderUid = _prescribeService.MatchRxProvider(objectContext, rxMessage.Body.Supervisor);
+            // rxMessage and its body may be missing, so they are read with null checks, like the
+            // guarded lookups above.
+            changeRxItem.RequestSupervisingProviderUid = _prescribeService.MatchRxProvider(objectContext, rxMessage?.Body?.Supervisor);
             changeRxItem.SupervisingProviderUid = changeRxItem.RequestSupervisingProviderUid;
 
             // Only the first NumberOfRefills entry is read, and the prescribed block takes
@@ -334,8 +334,8 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 }
             }
 
-            changeRxItem.PharmacyRequestType = rxMessage.Body.GetChangeRequestType();
-            changeRxItem.PharmacyRequestNote = rxMessage.Body.GetChangeRequestNote();
+            changeRxItem.PharmacyRequestType = rxMessage?.Body?.GetChangeRequestType();
+            changeRxItem.PharmacyRequestNote = rxMessage?.Body?.GetChangeRequestNote();
             // Requested authorizations are built only for the "Prescriber Authorization" request
             // type. Every other type keeps the empty list from the reset.
             if (changeRxItem.PharmacyRequestType == "Prescriber Authorization")
