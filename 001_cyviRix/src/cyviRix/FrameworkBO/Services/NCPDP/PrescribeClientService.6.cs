@@ -73,10 +73,9 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             }
             if (prescribedMedication != null)
             {
-                // This reads MedicationSIG even when the check above failed because
-                // MedicationSIGUid was empty, so it relies only on prescribedMedication not being
-                // null.
-                if (prescribedMedication.MedicationSIG.FDB_MEDID <= 0)
+                // This reads MedicationSIG even when the check above failed, but only when
+                // MedicationSIGUid is set.
+                if (prescribedMedication.MedicationSIGUid != Guid.Empty && prescribedMedication.MedicationSIG.FDB_MEDID <= 0)
                 {
                     ResetChangeRx(changeRxItem);
                     changeRxItem.Warnings.Add("Unable to match request to an FDB medication.");
@@ -381,8 +380,8 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                         IsFaxOnly = source.MasterPharmacy.IsFaxOnly,
                         PharmacyClearinghouseUid = source.MasterPharmacy.PharmacyClearinghouseUid,
                         IsEpcsPharmacy = source.MasterPharmacy.GetIsEpcsEnabled(),
-                        PharmacyClearinghouseInactivateFaxOnly = source.MasterPharmacy.PharmacyClearinghouse.InactivateFaxOnly,
-                        PharmacyClearinghouseInactive = source.MasterPharmacy.PharmacyClearinghouse.Inactive,
+                        PharmacyClearinghouseInactivateFaxOnly = source.MasterPharmacy.PharmacyClearinghouse?.InactivateFaxOnly ?? false,
+                        PharmacyClearinghouseInactive = source.MasterPharmacy.PharmacyClearinghouse?.Inactive ?? false,
                         ServiceLevelCode = source.MasterPharmacy.ServiceLevelCodeNull,
                         Inactive = source.MasterPharmacy.Inactive, 
                         ConfiguredForEPrescribing = source.MasterPharmacy.ConfiguredForEPrescribing(),
