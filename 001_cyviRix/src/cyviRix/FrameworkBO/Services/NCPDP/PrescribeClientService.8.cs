@@ -269,9 +269,8 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 rxRefillItem.PharmacyUid = GetPharmacyFromMasterPharmacy(objectContext, rxRefillItem.MasterPharmacyUid);
             }
 
-            // This dereferences the message body without a null check, unlike the optional
-            // chaining above. A missing message or body throws here.
-            rxRefillItem.RequestSupervisingProviderUid = _prescribeService.MatchRxProvider(objectContext, rxMessageFromRxRefillRequest.Body.Supervisor);
+            // A missing message or body leaves no requested supervisor.
+            rxRefillItem.RequestSupervisingProviderUid = rxMessageFromRxRefillRequest?.Body == null ? Guid.Empty : _prescribeService.MatchRxProvider(objectContext, rxMessageFromRxRefillRequest.Body.Supervisor);
 
             // A supervisor named in the request overrides any supervisor already set. An unmatched
             // one leaves the current value.
@@ -328,6 +327,11 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                         }
                         break;
                 }
+            }
+
+            if (rxMessageFromRxRefillRequest?.Body == null)
+            {
+                return;
             }
 
             rxRefillItem.PharmacyRequestType = rxMessageFromRxRefillRequest.Body.GetRefillRequestType();
