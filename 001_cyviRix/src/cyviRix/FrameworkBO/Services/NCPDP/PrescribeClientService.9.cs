@@ -274,7 +274,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 }
             }
 
-            if (relPatientMedication != null && relPatientMedication.MedicationSIGUid != Guid.Empty) //No point checking this stuff if we don't know what the original prescription was.  We error on this already.
+            if (relPatientMedication != null && relPatientMedication.PatientUid == patientUid && relPatientMedication.MedicationSIGUid != Guid.Empty) //No point checking this stuff if we don't know what the original prescription was.  We error on this already.
             {
                 // A discontinue reason of "Refilled" is expected for refills, so only other
                 // reasons produce a warning.
