@@ -154,7 +154,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
 
                     // The new entry is linked to the visit medication before UpdateCompleted, and
                     // the transport is sent only after both.
-                    relVisitMedication.RelPatientMedicationRelVisitMedication.Add(relPatientMedication);
+                    relVisitMedication.RelPatientMedicationRelVisitMedication?.Add(relPatientMedication);
                     relPatientMedication.UpdateCompleted();
                     List<string> errors;
                     SendePATransport(relVisitMedication, relVisitMedication.MedicationSIG.ProviderUid, out errors);
