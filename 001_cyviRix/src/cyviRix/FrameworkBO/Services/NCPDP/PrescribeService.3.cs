@@ -248,10 +248,9 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                         "LoadViewFindNDC",
                         new object[] { "@ndc", ndcString, "@medid", _pharmacyRequestedMedication.MedicationSIG.FDB_MEDID, "@patientuid", _pharmacyRequestedMedication.PatientUid });
 
-                // Sorted ascending, so this returns the oldest order that is newer than the
-                // requested one. Despite the summary's "NEWEST", it is not the most recent order
-                // overall. Guid.Empty means no later order was found.
-                rpmList.Sort("ActiveDate", SortDirection.Ascending);
+                // Sorted descending, so this returns the newest order that is newer than the
+                // requested one. Guid.Empty means no later order was found.
+                rpmList.Sort("ActiveDate", SortDirection.Descending);
                 foreach (RelPatientMedication patMed in rpmList)
                 {
                     //rpm active date is calculated property in some cases in RelPatientMedication based on RelVisitMedication RxWrittenDate. Preferable
@@ -292,6 +291,10 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             return refillResponseHoursStale.Value;
         }
 
+        private static XmlSerializer visitPrescriptionSerializer;
+        private static XmlSerializer visitPrescriptionSerializerNoFormulary;
+        private static readonly object visitPrescriptionSerializerLock = new object();
+
         public string SerializeVisitPrescriptionDto(AppService.Core.Models.Medication.SigwriterResultsDto dto, bool suppressFormularyResults = false)
         {
             // The model has several classes that share a simple name, such as two DrugDto classes
@@ -317,7 +320,14 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 overrides.Add(typeof(AppService.Core.Models.Medication.SigwriterResultsDto), "FormularyResults", formularyResultsIgnore);
             }
             
-            XmlSerializer xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(AppService.Core.Models.Medication.SigwriterResultsDto), overrides);
+            XmlSerializer xmlSerializer;
+            lock (visitPrescriptionSerializerLock)
+            {
+                if (suppressFormularyResults)
+                    xmlSerializer = visitPrescriptionSerializerNoFormulary ?? (visitPrescriptionSerializerNoFormulary = new System.Xml.Serialization.XmlSerializer(typeof(AppService.Core.Models.Medication.SigwriterResultsDto), overrides));
+                else
+                    xmlSerializer = visitPrescriptionSerializer ?? (visitPrescriptionSerializer = new System.Xml.Serialization.XmlSerializer(typeof(AppService.Core.Models.Medication.SigwriterResultsDto), overrides));
+            }
             
             using (MemoryStream ms = new MemoryStream())
             {
@@ -349,7 +359,11 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             overrides.Add(typeof(AppService.Core.Models.Surescripts.RFS.MetricDto), new XmlAttributes() { XmlType = new XmlTypeAttribute("RFSMetricDto") });
             overrides.Add(typeof(AppService.Core.Models.Surescripts.PMBC.MetricDto), new XmlAttributes() { XmlType = new XmlTypeAttribute("PMBCMetricDto") });
             
-            XmlSerializer xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(AppService.Core.Models.Medication.SigwriterResultsDto), overrides);
+            XmlSerializer xmlSerializer;
+            lock (visitPrescriptionSerializerLock)
+            {
+                xmlSerializer = visitPrescriptionSerializer ?? (visitPrescriptionSerializer = new System.Xml.Serialization.XmlSerializer(typeof(AppService.Core.Models.Medication.SigwriterResultsDto), overrides));
+            }
 
             // The bytes are encoded as ASCII, so the XML must match what
             // SerializeVisitPrescriptionDto produced, with the same type-name overrides.
