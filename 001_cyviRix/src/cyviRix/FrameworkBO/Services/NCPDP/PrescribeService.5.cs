@@ -374,7 +374,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                         bool prescribingMissingData = ValidatePVD_PC(
                             ePrescribeType.RefillRx, prescribingProviderDirectory, person, pharmacy, isControlledDrug, false).Count > 0;
                         Provider supervisingProvider = rxRefillItem.SupervisingProviderUid != Guid.Empty ? new ProviderFactory(objectContext).FindObject(rxRefillItem.SupervisingProviderUid) : null;
-                        ProviderDirectory supervisingProviderDirectory = rxRefillItem.SupervisingProviderUid != Guid.Empty ? new ProviderDirectoryFactory(objectContext).FindObject(rxRefillItem.SupervisingProviderUid) : null;
+                        ProviderDirectory supervisingProviderDirectory = supervisingProvider != null ? ProviderDirectory.GetProviderDirectory(supervisingProvider, rxRefillItem.ServiceSiteUid) : null;
                         ListServiceSite serviceSite = new ListServiceSiteFactory(objectContext).FindObject(rxRefillItem.ServiceSiteUid);
                         bool superviseMissingData = ValidatePVD_SU(supervisingProviderDirectory, supervisingProvider, serviceSite, PracticeSettings.GetPracticeSettings(objectContext, true), pharmacy, isControlledDrug).Count > 0;
                         if (controlled && (prescribingMissingData || superviseMissingData))
