@@ -183,6 +183,11 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         // The rest of the accept path reads the prescription from this deserialized DTO, not from
         // stored history.
         AppService.Core.Models.Medication.SigwriterResultsDto visitPrescriptionDto = DeserializeVisitPrescriptionDto(rxRefillItem.VisitPrescription);
+        if (visitPrescriptionDto?.Drug == null)
+        {
+          ret.AddRange(this.ValidateDRU(visitPrescriptionDto, message.Body, patient));
+          return ret;
+        }
 
         if (visitPrescriptionDto.RefillQuantity == null)
         { 
