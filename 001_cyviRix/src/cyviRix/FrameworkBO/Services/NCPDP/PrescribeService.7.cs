@@ -154,7 +154,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                         {
                             ObservationValueUid = observationValue.ObservationValueUid,
                             ObservationItemUid = observationValue.ObservationItemUid,
-                            PerformDate = observationValue.ObservationOrder.ExtractDate.ToString("yyyy-MM-dd"),
+                            PerformDate = observationValue.ObservationOrder.ExtractDate.Value.ToString("yyyy-MM-dd"),
                             Name = observationValue.ObservationItemUid == SystemGuid.Vital_MetricHeight ? "Height" : (observationValue.ObservationItemUid == SystemGuid.Vital_MetricWeight ? "Weight" : null),
                             MetricValue1 = SIGDetail.SurescriptsNumericTrim(observationValue.MetricValue1.ToString()),
                             EnglishValue1 = observationValue.ObservationItemUid == SystemGuid.Vital_MetricHeight ? 
