@@ -180,6 +180,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
 
             // Blank attributes are gathered first and removed in a second pass, because removing
             // from the collection while enumerating it throws.
+            if (node.Attributes != null)
             foreach (XmlAttribute att in node.Attributes)
             {
                 if (String.IsNullOrEmpty(att.Value))
