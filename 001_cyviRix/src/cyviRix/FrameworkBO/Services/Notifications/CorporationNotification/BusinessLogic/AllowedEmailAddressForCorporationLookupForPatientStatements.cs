@@ -12,8 +12,8 @@ using cyviRix.FrameworkBO.Services.Notifications.Models;
 namespace cyviRix.FrameworkBO.Services.Notifications.CorporationNotification.BusinessLogic
 {
     /// <summary>
-    /// Registered under the "PatientMarketing" instance id, yet the block check below always uses
-    /// the PatientStatements send group.
+    /// Registered under the "PatientMarketing" instance id, and the block check below uses that
+    /// same send group.
     /// </summary>
     [InstanceType(ClassName = "AllowedEmailAddressForCorporationLookupForPatientStatements", InstanceId = "PatientMarketing")]
     public class AllowedEmailAddressForCorporationLookupForPatientStatements 
@@ -69,7 +69,7 @@ namespace cyviRix.FrameworkBO.Services.Notifications.CorporationNotification.Bus
         /// </summary>
         private bool IsEmailAddressAllowed(EmailAddress emailAddress)
         {
-            var sendGroup = NotificationSendGroup.PatientStatements;
+            var sendGroup = NotificationSendGroup.PatientMarketing;
             var emailBlockStatus = emailStatusBlockService.ReadBlockStatus(emailAddress.Email);
             return emailBlockStatus.GetBlockStatusState(sendGroup).CanSend;
         }
