@@ -12,7 +12,7 @@ namespace cyviRix.FrameworkBO.Services.Notifications
         /// The type name is a fixed string, so moving or renaming the type breaks lookups that use
         /// it.
         /// </summary>
-        public static string GetAqnString() { return "cyviRix.FrameworkBO.Services.Notifications.NotificationEvents.ApplicationEvents.NullNotificationEventCallbackHandler, FrameworkBO"; }
+        public static string GetAqnString() { return "cyviRix.FrameworkBO.Services.Notifications.NullNotificationEventCallbackHandler, FrameworkBO"; }
 
         public override bool IsNullCallbackHandler { get { return true; } }
     }
