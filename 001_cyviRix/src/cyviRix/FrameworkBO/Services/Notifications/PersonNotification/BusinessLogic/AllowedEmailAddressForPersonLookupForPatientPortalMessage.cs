@@ -60,9 +60,8 @@ namespace cyviRix.FrameworkBO.Services.Notifications.PersonNotification.Business
 
         private bool IsEmailAddressAllowed(EmailAddress emailAddress)
         {
-            // The block status is read for the Undefined group here, not for the patient portal
-            // group.
-            NotificationSendGroup sendGroup = NotificationSendGroup.Undefined;
+            // The block status is read for the patient portal group.
+            NotificationSendGroup sendGroup = NotificationSendGroup.PatientPortalMessage;
             EmailBlockStatus blockStatus = emailStatusBlockService.ReadBlockStatus(emailAddress.Email);
             return blockStatus.GetBlockStatusState(sendGroup).CanSend;
         }
