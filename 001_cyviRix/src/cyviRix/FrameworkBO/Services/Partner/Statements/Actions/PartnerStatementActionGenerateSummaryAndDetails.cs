@@ -74,7 +74,7 @@ namespace cyviRix.FrameworkBO.Services.Partner.Statements.Actions
                     Task.Delay(1000).Wait();
                     index++;
                 }
-                else
+                else if (string.IsNullOrEmpty(message))
                 {
                     result.IsSuccess = true;
                 }
