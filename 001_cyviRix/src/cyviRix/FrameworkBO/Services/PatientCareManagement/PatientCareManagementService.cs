@@ -691,6 +691,11 @@ namespace cyviRix.FrameworkBO.Services.PatientCareManagement
                             }
                             else
                             {
+                                if (provider == null)
+                                {
+                                    warning = "Cannot proceed because there is no provider in the Care Management Definition.";
+                                    return false;
+                                }
                                 var provPerson = new PersonFactory(objectContext).FindObject(provider.PersonUid);
                                 warning = "For " + provPerson.FullName + ", cannot proceed because the provider does not have a default service site.";
                                 return false;
@@ -868,8 +873,8 @@ namespace cyviRix.FrameworkBO.Services.PatientCareManagement
         /// careManagementType picks the builder: "APCM", "GUIDE", "CCM" or "CPO" go to their own
         /// builders, and any other value, including "BHI", goes to CreateBHI. All work happens in a
         /// sibling context, so a failed validation leaves nothing pending in the caller's context.
-        /// A false result means no superbill was saved, and warning holds the reason when there is
-        /// one.
+        /// A false result means no superbill was saved, or its save or a step after it failed, and
+        /// warning holds the reason when there is one.
         /// </summary>
         public static bool ProcessCcmCpo(
             ObjectContext objectContext,
@@ -989,6 +994,7 @@ namespace cyviRix.FrameworkBO.Services.PatientCareManagement
                 var financialNoteWorkflowLog = WorkflowLog.Create("ControlCareManagementReviewFilter.CreateSuperbillButtonClick", LogEventLevel.Info);
                 // The save, the CCM status step and the date command run in one block, so a
                 // failure in any later step skips the rest.
+                var saved = true;
                 try
                 {
                     fn.Notes = string.Format("Superbill Autocreated by Care Management Review for {0}.", careManagementType);
@@ -1014,9 +1020,10 @@ namespace cyviRix.FrameworkBO.Services.PatientCareManagement
                 catch (Exception ex)
                 {
                     // Exceptions are recorded here and not rethrown, so the audit write below
-                    // still runs and the method still returns true.
-                    var notesLog = WorkflowLog.Create("FinancialNoteProcessor().Execute", LogEventLevel.Info);
-                    notesLog.Add($"Exception: {ex.Message}", true);
+                    // still runs and the method then returns false.
+                    saved = false;
+                    warning = p.Person.FullName + ": " + ex.Message;
+                    financialNoteWorkflowLog.Add($"Exception: {ex.Message}", true);
                 }
 
                 var writeWorkflowAuditArgs = new WorkflowAuditWriteArgs()
@@ -1026,6 +1033,10 @@ namespace cyviRix.FrameworkBO.Services.PatientCareManagement
                 };
                 // Runs whether or not the block above threw.
                 AuditWorkflowLog.WriteWorkflowAuditWithSafeSave(financialNoteContext, writeWorkflowAuditArgs);
+                if (!saved)
+                {
+                    return false;
+                }
             }
             return true;
         }
