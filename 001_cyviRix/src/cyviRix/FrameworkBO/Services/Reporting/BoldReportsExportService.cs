@@ -146,19 +146,19 @@ namespace cyviRix.FrameworkBO.Services.Reporting {
     }
 
     /// <summary>
-    /// Adds CustomerNumber and ReportInstanceUid once per query info, so a report with several
-    /// queries adds repeated values under the same keys.
+    /// Sets CustomerNumber and ReportInstanceUid once per query info, so a report with several
+    /// queries keeps one value under each key.
     /// </summary>
     private void HandleReportInstance(Framework.Interfaces.IReportDefinitionProvider reportDefinitionProvider, NameValueCollection parameters) {
       foreach (var queryInfo in reportDefinitionProvider.ReportQueryInfos) {
 
         if (reportDefinitionProvider.Modifier == Framework.Interfaces.DataQueryModifier.NorsaVia) {
-          parameters.Add("CustomerNumber", GetCustomerNumber(reportDefinitionProvider));
+          parameters["CustomerNumber"] = GetCustomerNumber(reportDefinitionProvider);
           Guid norsaviaRequestId = GetNorsaviaReportData(parameters, queryInfo.ResultSetName);
-          parameters.Add("ReportInstanceUid", norsaviaRequestId.ToString());
+          parameters["ReportInstanceUid"] = norsaviaRequestId.ToString();
         } else if (reportDefinitionProvider.Modifier == Framework.Interfaces.DataQueryModifier.AQS) {
-          parameters.Add("CustomerNumber", GetCustomerNumber(reportDefinitionProvider));
-          parameters.Add("ReportInstanceUid", Guid.NewGuid().ToString());
+          parameters["CustomerNumber"] = GetCustomerNumber(reportDefinitionProvider);
+          parameters["ReportInstanceUid"] = Guid.NewGuid().ToString();
         }
       }
     }
