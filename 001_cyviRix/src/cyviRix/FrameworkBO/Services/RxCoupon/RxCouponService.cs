@@ -199,6 +199,7 @@ namespace cyviRix.FrameworkBO.Services.RxCoupon
                             // doceree value.
                             if (outputNonFormulary?.doceree != null)
                             {
+                                output = output ?? new OfferDTO();
                                 output.doceree = outputNonFormulary.doceree;
                             }
 
@@ -254,11 +255,13 @@ namespace cyviRix.FrameworkBO.Services.RxCoupon
 
                 if (output.ldm != null && output.ldm.Program != null && output.ldm.Program.Count > 0)
                 {
-                    result = AddLdmToEduForm(rvm: rvm, ldm: output.ldm, loginName: loginName);
+                    ResultDto ldmResult = AddLdmToEduForm(rvm: rvm, ldm: output.ldm, loginName: loginName);
+                    result.RxCouponDownloadResponse.ConnectiveRxVisitEduFormUid = ldmResult.RxCouponDownloadResponse.ConnectiveRxVisitEduFormUid;
+                    result.RxCouponDownloadResponse.IsAvailable = result.RxCouponDownloadResponse.IsAvailable || ldmResult.RxCouponDownloadResponse.IsAvailable;
                 }
 
                 // At this point VisitEduFormUid is always the OptimizeRX form uid, or Guid.Empty
-                // if none was created, even when the LDM step replaced result. The LDM form uid
+                // if none was created, even when LDM forms were added. The LDM form uid
                 // goes in ConnectiveRxVisitEduFormUid instead.
                 result.RxCouponDownloadResponse.VisitEduFormUid = optimizeRxVisitEduFormUid;
 
