@@ -84,10 +84,10 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments.Recipients {
         }
 
         private SecureMessageArguments CreateSecureMessageArguments(SendDocumentSetupData setupData, RecipientInformation recipientInformation) {
-            // A blank or missing sender address falls back to the recipient's email.
+            // A blank or missing sender address is left unset.
             var fromEmailAddress = setupData.SecureMessage?.FromEmailAddress;
             if (string.IsNullOrWhiteSpace(fromEmailAddress))
-                fromEmailAddress = recipientInformation.Email;
+                fromEmailAddress = null;
 
             return new SecureMessageArguments() {
                 ToEmailAddress = recipientInformation.Email,
