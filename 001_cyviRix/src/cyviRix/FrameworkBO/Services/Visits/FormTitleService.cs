@@ -92,6 +92,7 @@ namespace cyviRix.FrameworkBO.Services.Visits
         public async Task<CommandResult<string>> GetFormTitleForPatientAsync(ObjectContext objectContext, Guid patientUid)
         {
             var patient = objectContext.GetObject<Patient>(patientUid);
+            if (patient == null) return CommandResult.Failure<string>("Patient not found");
             
             var caption = await patient.GetCaptionAsync();
 
