@@ -14,8 +14,8 @@ namespace cyviRix.FrameworkBO.TestingAttachmentName
     {
         /// <summary>
         /// Replaces the attachment's content with the base64 PDF from the DTO and updates the
-        /// modified dates. An unknown attachment id returns a failure. Missing group, relation or
-        /// message rows are not checked before they are dereferenced.
+        /// modified dates. An unknown attachment id or a missing linked message row returns a failure.
+        /// Missing group, relation or message rows are not checked before they are dereferenced.
         /// </summary>
         public CommandResult<EditAttachmentDto> SaveAttachment(ObjectContext objectContext, EditAttachmentDto editAttachmentDto)
         {
@@ -36,6 +36,11 @@ namespace cyviRix.FrameworkBO.TestingAttachmentName
 
             var msgAAFactory = new MessageAAFactory(objectContext);
             var messageAA = msgAAFactory.FindFirst("MessageUid = {0}", relAttachment.MessageUid);
+
+            if (messageAA == null)
+            {
+                return CommandResult.Failure<EditAttachmentDto>("Invalid MessageUid.");
+            }
 
             var messageFactory = new MessageFactory(objectContext);
             var message = messageFactory.FindFirst("MessageUid = {0}", messageAA.MessageUid);
@@ -85,6 +90,11 @@ namespace cyviRix.FrameworkBO.TestingAttachmentName
             Guid id)
         {
             var attachment = new AttachmentFactory(objectContext).FindObject(id);
+
+            if (attachment == null)
+            {
+                return CommandResult.Failure<AttachmentHandlerOptionsDto>("Invalid AttachmentId.");
+            }
 
             var attachmentHandlerOptionsDto = new AttachmentHandlerOptionsDto();
             string attachmentExtension = attachment.FileExtension;
