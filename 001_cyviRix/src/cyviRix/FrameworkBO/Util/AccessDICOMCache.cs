@@ -77,6 +77,7 @@ namespace cyviRix.FrameworkBO.Util
 			catch (Exception exception)
 			{
 				Console.WriteLine(exception.Message);
+				throw;
 			}
 
 
