@@ -212,11 +212,11 @@ namespace cyviRix.FrameworkBO.Util.ChartAccess
         private string ConvertDocumentToHtml(IDBContext idbContext, string xmlCcd)
         {
             StringBuilder sb = new StringBuilder();
-            // The same Encoding.Default is used for both writing and reading the bytes. This keeps
-            // the round trip lossless only for characters that the system code page can represent.
-            using (MemoryStream ms = new MemoryStream(Encoding.Default.GetBytes(xmlCcd)))
+            // The same Encoding.UTF8 is used for both writing and reading the bytes. This keeps
+            // the round trip lossless for all characters in the document.
+            using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(xmlCcd)))
             {
-                XPathDocument document = new XPathDocument(new StreamReader(ms, Encoding.Default));
+                XPathDocument document = new XPathDocument(new StreamReader(ms, Encoding.UTF8));
                 // The stylesheet is always the CCDA_CCD one, whatever document type GenerateCcd
                 // picked from the section uid. If GetXsl returns an empty XmlDocument, Load on the
                 // transform throws, and GetCCDDocument reports that as an error.
