@@ -457,6 +457,7 @@ namespace cyviRix.FrameworkBO.Util.ChartAccess
         /// Has no equality override, so list Contains compares references and two entries with the
         /// same codes are both kept.
         /// </summary>
+        [Serializable]
         public class RestrictedDiagnosis
         {
             public string Code9 { get; set; }
