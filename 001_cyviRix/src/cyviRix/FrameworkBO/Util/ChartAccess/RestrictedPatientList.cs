@@ -288,10 +288,10 @@ namespace cyviRix.FrameworkBO.Util.ChartAccess
                                                                         "@privateVisitUids",
                                                                         sbPrivateVisitUids.ToString() ))
                 {
-                    // An empty reply ends the whole loop, so patients after this one get no item
+                    // An empty reply skips this patient only; later patients still get their item
                     // lists.
                     if (ds == null || ds.Tables.Count == 0) 
-                        return;
+                        continue;
 
                     // First must determine if this patient is is restricted due to some criteria (isRestricted bit column)
                     if (ds.Tables.Count > 1)
