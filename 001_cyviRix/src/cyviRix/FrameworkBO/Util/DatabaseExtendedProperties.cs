@@ -31,8 +31,8 @@ namespace cyviRix.FrameworkBO.Util
             Dictionary<string, Dictionary<string, string>> dicNameAndExtendedProperies = new Dictionary<string, Dictionary<string, string>>();
             Dictionary<string, string> dicExtPropValues = null;
 
-            // Object types are always quoted, so a null type becomes '' rather than DEFAULT.
-            string strLevel1ObjectType = "'" + EscapeSqlLiteral(level1ObjectType) + "'";
+            // Object types are quoted unless they are NULL or DEFAULT; a null type becomes '' rather than DEFAULT.
+            string strLevel1ObjectType = ToObjectTypeArgument(level1ObjectType);
             // Empty, null or "NULL" (any case) becomes the bare keyword DEFAULT, which
             // fn_listextendedproperty treats as "all objects at this level". Any other value is
             // quoted and escaped.
@@ -48,7 +48,7 @@ namespace cyviRix.FrameworkBO.Util
                 strLevel1ObjectName = "'" + EscapeSqlLiteral(strLevel1ObjectName) + "'";
             }
 
-            string strLevel2ObjectType = "'" + EscapeSqlLiteral(level2ObjectType) + "'";
+            string strLevel2ObjectType = ToObjectTypeArgument(level2ObjectType);
             string strLevel2ObjectName = string.IsNullOrEmpty(level2ObjectName) ? "DEFAULT" : level2ObjectName;
             if (strLevel2ObjectName.ToUpper() == "NULL")
             {
@@ -330,7 +330,7 @@ namespace cyviRix.FrameworkBO.Util
                     strLevel1ObjectName = "'" + EscapeSqlLiteral(strLevel1ObjectName) + "'";
                 }
 
-                string strLevel2ObjectType = "'" + EscapeSqlLiteral(level2ObjectType) + "'";
+                string strLevel2ObjectType = ToObjectTypeArgument(level2ObjectType);
                 string strLevel2ObjectName = string.IsNullOrEmpty(level2ObjectName) ? "DEFAULT" : level2ObjectName;
                 if (strLevel2ObjectName.ToUpper() == "NULL")
                 {
@@ -410,6 +410,18 @@ namespace cyviRix.FrameworkBO.Util
         private static string EscapeSqlLiteral(string value)
         {
             return value?.Replace("'", "''");
+        }
+
+        /// <summary>
+        /// NULL or DEFAULT (any case) becomes the bare keyword DEFAULT; any other type is quoted.
+        /// </summary>
+        private static string ToObjectTypeArgument(string objectType)
+        {
+            if (objectType != null && (objectType.ToUpper() == "NULL" || objectType.ToUpper() == "DEFAULT"))
+            {
+                return "DEFAULT";
+            }
+            return "'" + EscapeSqlLiteral(objectType) + "'";
         }
 
         /// <summary>
