@@ -92,8 +92,8 @@ namespace cyviRix.FrameworkBO.Util
       String tableType = string.Empty;
       if (parameters[0] is TableType)
       {
-        // The enum name is used as-is, so the SQL filter gets "VIEW" or "BASE_TABLE".
-        tableType = ((TableType)parameters[0]).ToString();
+        // The enum name's underscore becomes a space, so the SQL filter gets "VIEW" or "BASE TABLE".
+        tableType = ((TableType)parameters[0]).ToString().Replace('_', ' ');
       }
       String tableName = string.Empty;
       if (parameters[1] != null)
