@@ -673,13 +673,13 @@ namespace cyviRix.FrameworkBO.Util.Email
         private PatientInternetEmails.PatientEmail GetEmailAttribute(PatientInternetEmails patientInternetEmails, string sName)
         {
             return patientInternetEmails?.PatientEmails?.DefaultIfEmpty(null)
-                .FirstOrDefault(p => p.Name.Equals(sName));
+                .FirstOrDefault(p => p != null && p.Name.Equals(sName));
         }
 
         private PatientInternetEmails.PatientEmail GetEmailAttribute(PatientInternetEmails patientInternetEmails, Guid FormattingTemplateUid)
         {
             return patientInternetEmails?.PatientEmails?.DefaultIfEmpty(null)
-                    .FirstOrDefault(p => p.FormattingTemplateUid.Equals(FormattingTemplateUid));
+                    .FirstOrDefault(p => p != null && p.FormattingTemplateUid.Equals(FormattingTemplateUid));
         }
 
         /// <summary>
