@@ -38,6 +38,11 @@ namespace cyviRix.FrameworkBO.Util
 					writer.WriteAttributeString("CaseAuthorizationName", messageAuthorization.CaseAuthorization.Name);
 				}
 			}
+			if (messageAuthorization.CaseAuthorization == null)
+			{
+				writer.WriteEndElement();
+				return;
+			}
 			// A visit number of zero or less is treated as not set and is left out.
 			if (!messageAuthorization.CaseAuthorization.IsDBNullValue("InitialVisitNum") && messageAuthorization.CaseAuthorization.InitialVisitNum > 0)
 			{
@@ -322,7 +327,7 @@ namespace cyviRix.FrameworkBO.Util
 						string phoneType = list.Substring(i, splitLoc - i);
 						// Skips the colon and the single space after it, so the number starts two
 						// characters past the colon.
-						i = splitLoc + 2;
+						i = Math.Min(splitLoc + 2, list.Length);
 						// Find separator if there is one
 						int end = list.IndexOf("  ", i);
 						if (end < 0)
