@@ -142,8 +142,8 @@ namespace cyviRix.FrameworkBO.Util
                         rtf.Rtf = child.InnerText;
                         int placement = rtf.Text.IndexOf("InkStream:");
                         // IndexOf is searched in the rendered text, not the raw RTF; if the marker
-                        // does not survive rendering, placement is -1 and Substring throws.
-                        string rttString = rtf.Text.Substring(0, placement);
+                        // does not survive rendering, placement is -1 and no RtfText is added.
+                        string rttString = placement >= 0 ? rtf.Text.Substring(0, placement) : "";
                         if (rttString.Length > 0) {
                             attributes.Add("RtfText");
                             attributes.Add(rttString);
@@ -896,11 +896,11 @@ namespace cyviRix.FrameworkBO.Util
             Person person = personFactory.FindObject(who);
             if (person == null) {
                 // When the person is not yet in the object context, InitProvider is called and the
-                // lookup retried; if it still returns null, the FullName access throws.
+                // lookup retried; if it still returns null, no name is written.
                 this.InitProvider(who);
                 person = personFactory.FindObject(who); 
             }
-            addendumString.Append(person.FullName);
+            addendumString.Append(person != null ? person.FullName : "");
 
             addendumString.Append("' ");
             addendumString.Append(when.ToString(dateFormatNumbersTime));
