@@ -67,9 +67,8 @@ namespace cyviRix.FrameworkBO.Util
                     nameFields.Add(dosageString);
                 }
                 
-                // Route is added only when FullTextSIG is non-null, so a SIG with a route but a
-                // null FullTextSIG prints no route.
-                if (IsNotEmptyString(sigDetail.MedicationSIG.Route) && medSIG.FullTextSIG != null)
+                // Route is added whenever the SIG has a non-empty route.
+                if (IsNotEmptyString(sigDetail.MedicationSIG.Route))
                 {
                     nameFields.Add(sigDetail.MedicationSIG.Route.Trim());
                 }
@@ -224,7 +223,7 @@ namespace cyviRix.FrameworkBO.Util
                 outString.Append(" formatted using " + order.Observation.Name);
             }
 
-            // Critical and Abnormal both print "Abnormal"; any value without a case prints "result
+            // Critical prints "Critical" and Abnormal prints "Abnormal"; any value without a case prints "result
             // is " with no word after it.
             if (order.AbnormalFlag != ObservationOrder.AbnormalFlagEnum.Undefined)
             {
@@ -232,7 +231,7 @@ namespace cyviRix.FrameworkBO.Util
                 switch (order.AbnormalFlag)
                 {
                     case ObservationOrder.AbnormalFlagEnum.Critical:
-                        outString.Append("<bold>Abnormal</bold>,");
+                        outString.Append("<bold>Critical</bold>,");
                         break;
                     case ObservationOrder.AbnormalFlagEnum.Alert:
                         outString.Append("<bold>Alert</bold>,");
@@ -252,29 +251,29 @@ namespace cyviRix.FrameworkBO.Util
                 outString.Append(" \"" + order.Notes + "\"");
             }
 
-            // These date checks compare against null; ToShortDateString uses the current culture,
+            // These dates are printed only when set; ToShortDateString uses the current culture,
             // unlike the fixed dateFormatMdy used for medications.
-            if (order.OrderDateTime != null)
+            if (!order.IsDBNullValue("OrderDateTime"))
             {
                 outString.Append(" ordered on " + order.OrderDateTime.ToShortDateString());
             }
 
-            if (order.ExtractDateTime != null)
+            if (!order.IsDBNullValue("ExtractDateTime"))
             {
                 outString.Append(" collected on " + order.ExtractDateTime.ToShortDateString());
             }
 
-            if (order.PerformDateTime != null)
+            if (!order.IsDBNullValue("PerformDateTime"))
             {
                 outString.Append(" performed on " + order.PerformDateTime.ToShortDateString());
             }
 
-            if (order.ReceiveDateTime != null)
+            if (!order.IsDBNullValue("ReceiveDateTime"))
             {
                 outString.Append(" received on " + order.ReceiveDateTime.ToShortDateString());
             }
 
-            if (order.ResultDateTime != null)
+            if (!order.IsDBNullValue("ResultDateTime"))
             {
                 outString.Append(" results on " + order.ResultDateTime.ToShortDateString());
             }
