@@ -180,19 +180,25 @@ namespace cyviRix.FrameworkBO.Util
                 sb.Append(input.Substring(closeIndex, 8));
 
                 // Resumes scanning just past the copied closing tag. The loop stops when no
-                // further '>' or "</Notes>" is found.
+                // further "<Notes ", '>' or "</Notes>" is found.
                 left = closeIndex + 8;
                 if (left > input.Length)
                 {
                     break;
                 }
-                openIndex = input.IndexOf(">", left);
+                openIndex = input.IndexOf("<Notes ", left);
+                if (openIndex < 0)
+                {
+                    break;
+                }
+                openIndex = input.IndexOf(">", openIndex);
                 if (openIndex < 1)
                 {
                     break;
                 }
                 closeIndex = input.IndexOf("</Notes>", openIndex);
             }
+            sb.Append(input.Substring(left));
             return sb.ToString();
         }
         #endregion Private Methods
@@ -209,12 +215,12 @@ namespace cyviRix.FrameworkBO.Util
 
             XmlDocument patientDocument = GetContentSourceDocument("Patient Standard Data", patientUid);
 
-            writer.WriteStartElement("Patient");
             XmlNode patNode = patientDocument.SelectSingleNode("Patient");
             if (patNode == null)
             {
                 return;
             }
+            writer.WriteStartElement("Patient");
 
             FormatElementFromNode(patNode, FieldNames.PatientInfoSentence.ToString(), FieldNames.PatientInfoSentence.ToString());
             FormatNamesNodes(patNode, "Patient", "Patient");
