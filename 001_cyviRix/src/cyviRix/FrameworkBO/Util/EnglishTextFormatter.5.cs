@@ -29,9 +29,14 @@ namespace cyviRix.FrameworkBO.Util
             }
 
             // The selection is made from the document root. If the source returned nothing,
-            // providerNode is null and is passed on as is.
+            // providerNode is null and no provider field is filled.
             XmlDocument providerNodes = this.GetContentSourceDocument("Provider Standard Data", this.providerUid);
             XmlNode providerNode = providerNodes.SelectSingleNode("Provider");
+
+            if (providerNode == null)
+            {
+                return;
+            }
 
             this.FormatNamesNodes(providerNode, "Provider", "Provider");
 
@@ -70,6 +75,11 @@ namespace cyviRix.FrameworkBO.Util
 
             XmlDocument appointmentNodes = this.GetContentSourceDocument("Appointment Standard Data", this.appointmentUid);
             XmlNode appointmentNode = appointmentNodes.SelectSingleNode("Appointment");
+
+            if (appointmentNode == null)
+            {
+                return;
+            }
 
             this.FormatElementFromNode(appointmentNode, FrameworkBO.Util.EnglishTextFormatter.FieldNames.AppointmentStatus.ToString(), FrameworkBO.Util.EnglishTextFormatter.FieldNames.AppointmentStatus.ToString());
             this.FormatElementFromNode(appointmentNode, FrameworkBO.Util.EnglishTextFormatter.FieldNames.AppointmentType.ToString(), FrameworkBO.Util.EnglishTextFormatter.FieldNames.AppointmentType.ToString());
