@@ -358,6 +358,8 @@ namespace cyviRix.FrameworkBO.Util
 
                 // Write out the case name, type, dates
                 XmlNode contentSourceNode = contentSourceDocument.SelectSingleNode("PatientCase");
+                if (contentSourceNode == null)
+                    continue;
                 // The case header is written as a PatientCaseModule element that is closed right
                 // away; education forms follow as a sibling, not a child.
                 writer.WriteStartElement(UnPublishedFields.PatientCaseModule.ToString());
@@ -384,9 +386,9 @@ namespace cyviRix.FrameworkBO.Util
                 node = contentSourceNode.SelectSingleNode("CaseEndDate/Text");
                 // A case end date that is only whitespace counts as missing.
                 if (node != null && node.InnerText.Trim().Length > 0)
-                    writer.WriteAttributeString("CaseStatus", "Open");
-                else
                     writer.WriteAttributeString("CaseStatus", "Closed");
+                else
+                    writer.WriteAttributeString("CaseStatus", "Open");
 
                 writer.WriteEndElement();
 
