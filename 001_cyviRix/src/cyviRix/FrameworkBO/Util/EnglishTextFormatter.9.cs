@@ -88,14 +88,17 @@ namespace cyviRix.FrameworkBO.Util
                     if (msgRefill.AcceptRefillRequest == 1)
                         {
                         writer.WriteAttributeString("Request", "Accepted");
-                        ArrayList medicationSigString = new ArrayList();
-                        foreach (SIGDetail detail in msgRefill.RelVisitMedication.MedicationSIG.SIGDetailMedicationSIG)
+                        if (msgRefill.RelVisitMedication.MedicationSIG != null)
                             {
-                            // Each line pairs the SIG name with one detail string. All details are
-                            // joined one per line into the MedicationName attribute.
-                            medicationSigString.Add(detail.MedicationSIG.Name + ", " + detail.SIGString);
+                            ArrayList medicationSigString = new ArrayList();
+                            foreach (SIGDetail detail in msgRefill.RelVisitMedication.MedicationSIG.SIGDetailMedicationSIG)
+                                {
+                                // Each line pairs the SIG name with one detail string. All details are
+                                // joined one per line into the MedicationName attribute.
+                                medicationSigString.Add(detail.MedicationSIG.Name + ", " + detail.SIGString);
+                                }
+                            writer.WriteAttributeString("MedicationName", NewLineSeparatedList(medicationSigString));
                             }
-                        writer.WriteAttributeString("MedicationName", NewLineSeparatedList(medicationSigString));
                         }
                     else
                         {
