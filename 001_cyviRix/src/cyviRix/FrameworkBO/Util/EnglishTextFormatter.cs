@@ -345,10 +345,18 @@ namespace cyviRix.FrameworkBO.Util
                                 accessGrantedPatientUids = (List<Guid>)parameters[8];
                             }
 
-                            returnData = GetXMLFormattedDataServer(dbContext, patientUid, providerUid, Guid.Empty);
-                            // The granted visit list is emptied after the call so that grants
-                            // passed for this request are not kept on the instance.
-                            accessGrantedVisitUids.Clear();
+                            try
+                            {
+                                returnData = GetXMLFormattedDataServer(dbContext, patientUid, providerUid, Guid.Empty);
+                            }
+                            finally
+                            {
+                                // The granted lists and requesting user are reset after the call so
+                                // that grants passed for this request are not kept on the instance.
+                                accessGrantedVisitUids = new List<Guid>();
+                                accessGrantedPatientUids = new List<Guid>();
+                                requestingUserUid = Guid.Empty;
+                            }
                         }
                         else if (parameters.Length > 1)
                         {
