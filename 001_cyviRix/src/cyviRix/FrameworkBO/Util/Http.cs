@@ -83,21 +83,17 @@ namespace cyviRix.FrameworkBO.Util
 
                             else
                             {
-                                // With no declared length, at most 8000 bytes are read and the
-                                // rest of the body is dropped.
+                                // With no declared length, the body is read in blocks of 8000
+                                // bytes until the stream ends.
                                 byte[] rBuf = new byte[8000];
-                                int nLeft = 8000, nCursor = 0;
-                                while (nLeft > 0)
+                                using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
                                 {
-                                    int nRead = stream.Read(rBuf, nCursor, nLeft);
+                                    int nRead;
+                                    while ((nRead = stream.Read(rBuf, 0, rBuf.Length)) > 0)
+                                        ms.Write(rBuf, 0, nRead);
 
-                                    if (nRead == 0) break;
-
-                                    nCursor += nRead;
-                                    nLeft -= nRead;
+                                    m_sResponse = enc.GetString(ms.ToArray());
                                 }
-
-                                m_sResponse = enc.GetString(rBuf, 0, nCursor);
                             }
                         }
                     }
