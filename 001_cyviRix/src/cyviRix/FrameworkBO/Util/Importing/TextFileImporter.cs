@@ -82,7 +82,14 @@ namespace cyviRix.FrameworkBO.Util.Importing
                 var processed = false;
                 if (text != null)
                 {
-                    processed = importAction.Perform(text);
+                    try
+                    {
+                        processed = importAction.Perform(text);
+                    }
+                    catch (Exception e)
+                    {
+                        _logger.Instance().Error("Unable to import text file " + fileName, e);
+                    }
                 }
 
                 // The file is deleted after any attempt, successful or not, so it is never
@@ -123,8 +130,14 @@ namespace cyviRix.FrameworkBO.Util.Importing
         private void CleanUp(TextFileImportConfig importConfig, IFileInfoWrapper fileInfo, bool processed)
         {
             // The copy has to be made before the delete, because the source is gone afterwards.
-            KeepFileIfRequested(importConfig, fileInfo, processed);
-            fileInfo.Delete();
+            try
+            {
+                KeepFileIfRequested(importConfig, fileInfo, processed);
+            }
+            finally
+            {
+                fileInfo.Delete();
+            }
         }
 
         private void KeepFileIfRequested(TextFileImportConfig importConfig, IFileInfoWrapper fileInfo,
