@@ -962,6 +962,10 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
             }
             var corpFactory = new CorporationFactory(oc);
             var corp = corpFactory.FindFirst("CorporationUid = {0}", insurancePlanDto.InsuranceCarrierUid);
+            if (corp?.Address == null)
+            {
+                return null;
+            }
             SavePayer savePayer = new SavePayer();
             savePayer.InsurancePlanUid = insurancePlanDto.InsurancePlanUid;
             savePayer.VendorPayerId = insurancePlanDto.InsurancePlanUid.ToString();
@@ -1095,22 +1099,22 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
                 InsurancePlanFactory insurancePlanFactory = new InsurancePlanFactory(context);
                 var insuranceCarrier = insurancePlanFactory.FindObject(insurancePlanDto.InsurancePlanUid);
 
-                var p = GetPhone(insuranceCarrier.Phone.PhoneNumber);
+                var p = GetPhone(insuranceCarrier.Phone?.PhoneNumber);
                 if (p != null)
                 {
                     return p;
                 }
-                p = GetPhone(insuranceCarrier.Phone2.PhoneNumber);
+                p = GetPhone(insuranceCarrier.Phone2?.PhoneNumber);
                 if (p != null)
                 {
                     return p;
                 }
-                p = GetPhone(insuranceCarrier.Phone3.PhoneNumber);
+                p = GetPhone(insuranceCarrier.Phone3?.PhoneNumber);
                 if (p != null)
                 {
                     return p;
                 }
-                p = GetPhone(insuranceCarrier.Phone4.PhoneNumber);
+                p = GetPhone(insuranceCarrier.Phone4?.PhoneNumber);
                 if (p != null)
                 {
                     return p;
@@ -1621,6 +1625,10 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
                     sep.ProcedureCount = vp.ProcedureCount;
                     VisitFactory visitFactory = new VisitFactory(context);
                     var visit = visitFactory.FindUnique("VisitUid = {0}", vp.VisitUid);
+                    if (visit == null)
+                    {
+                        continue;
+                    }
                     if (visit.VisitProcedureVisit.Count > 0)
                     {
                         foreach (VisitProcedure p in visit.VisitProcedureVisit)
