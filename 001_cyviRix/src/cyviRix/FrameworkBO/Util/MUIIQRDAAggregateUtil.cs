@@ -102,7 +102,7 @@ namespace cyviRix.FrameworkBO.Util
             {
                 // The provider looked up at the start is only used here, to name the person in the
                 // error message.
-                var errStr = new System.Text.StringBuilder(string.Format("Error while creating QRDA for the Patient {0} ", oProvider.Person.FullName));
+                var errStr = new System.Text.StringBuilder(string.Format("Error while creating QRDA for the Patient {0} ", oProvider != null && oProvider.Person != null ? oProvider.Person.FullName : provider));
                 if (!string.IsNullOrEmpty(missingRequiredfields))
                 {
                     errStr.Append(string.Format("Value for the below required fields are missing. Field name: {0} ", missingRequiredfields));
@@ -502,7 +502,7 @@ namespace cyviRix.FrameworkBO.Util
                     Convert.ToBoolean(childNode.Attributes["Required"].Value) && string.IsNullOrEmpty(value))
                 {
                     missingValueCount++;
-                    errMesg = childNode.Attributes["errMessage"].Value;
+                    errMesg = childNode.Attributes["errMessage"] != null ? childNode.Attributes["errMessage"].Value : "";
                     errMesg = errMesg.Replace("[0]", value_Unmodified);
                     // An empty message falls back to "BusinessObject.Field".
                     if (string.IsNullOrEmpty(errMesg))
@@ -612,7 +612,7 @@ namespace cyviRix.FrameworkBO.Util
             xmldoc.LoadXml(strUserDefinedProcedureNoteXML);
             XmlNode node = xmldoc.DocumentElement.SelectSingleNode("//Control[starts-with(Name, 'Route')]");
             strUid = node.SelectSingleNode("./Answer").InnerText;
-            if (strUid != null)
+            if (!string.IsNullOrEmpty(strUid))
             {
                 ListUserDefinedData lst = new ListUserDefinedDataFactory(objectContext).FindObject(new Guid(strUid));
                 str = lst.Name;
@@ -621,7 +621,7 @@ namespace cyviRix.FrameworkBO.Util
             if (!string.IsNullOrEmpty(str))
             {
                 MU2_InterfaceDataMapping mu2 = new MU2_InterfaceDataMappingFactory(objectContext).FindFirst("Rootid={0} and PRMCode={1}", "2.16.840.1.113883.5.112", str);
-                str = mu2.CCDCode;
+                str = mu2 != null ? mu2.CCDCode : "";
             }
 
             return str;
