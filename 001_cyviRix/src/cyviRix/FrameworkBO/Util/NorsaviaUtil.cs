@@ -311,7 +311,7 @@ namespace cyviRix.FrameworkBO.Util
                 }
                 string resulting_message = "";
 
-                resulting_message = SendSyncMessage(dbContext, tc, outgoingMsg);
+                resulting_message = SendSyncMessageWithTimeout(dbContext, tc, outgoingMsg, timeout);
 
                 return resulting_message;
             }
