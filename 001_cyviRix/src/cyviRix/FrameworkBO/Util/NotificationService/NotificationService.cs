@@ -141,7 +141,7 @@ namespace cyviRix.FrameworkBO.Util.NotificationService
             var serviceSiteDto = new ServiceSite();
             GetDefaultValues(oc, serviceSiteDto);
 
-            using (var unitOfWork = oc)
+            var unitOfWork = oc;
             {
                 var serviceSiteFactory = new ListServiceSiteFactory(unitOfWork);
                 var serviceSiteListBo = serviceSiteFactory.FindObject(serviceSiteId);
