@@ -59,14 +59,14 @@ namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
             }
         }
         /// <summary>
-        /// Exposes error_code as a string. The cast throws InvalidCastException if deserialization
-        /// stored a non-string value, such as a number, in error_code.
+        /// Exposes error_code as a string. A non-string value, such as a number, stored in error_code
+        /// by deserialization is converted to its string form.
         /// </summary>
         public string code
         {
             get
             {
-                return (string)error_code;
+                return error_code?.ToString();
             }
             set
             { 
@@ -74,7 +74,7 @@ namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
             } 
         }
         /// <summary>
-        /// Same cast rule as code: a non-string error_message makes the getter throw.
+        /// A non-string error_message makes the getter throw.
         /// </summary>
         public string message
         {
