@@ -244,6 +244,10 @@ namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
             sms.To = sms.SanitizePhoneToE164(to);
             sms.From = sms.SanitizePhoneToE164(from);
             sms.Body = msg;
+            Clear();
+            AddPair("To", sms.To);
+            AddPair("From", sms.From);
+            AddPair("Body", msg);
             HttpResponseMessage result = await SendSMS(sms);
             return result;
 
