@@ -123,12 +123,16 @@ namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
 
         }
         /// <summary>
-        /// The from, to, msg and callback arguments are not used; only the pairs already added are
-        /// sent.
+        /// The callback argument is not used; the from, to and msg arguments replace any pairs
+        /// already added.
         /// </summary>
         public async Task<HttpResponseMessage> SendSMS(string from, string to, string msg, NotificationEventCallbackDefinition notificationEventCallbackDefinition)
         {
             HttpResponseMessage result = null;
+            Clear();
+            AddPair("To", to);
+            AddPair("From", from);
+            AddPair("Body", msg);
             result = await SendSMS();
             
             return result;
@@ -147,7 +151,7 @@ namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
             }
         }
         /// <summary>
-        /// The HTTP response is not read; an empty string is handed to the processor instead.
+        /// The HTTP response body is handed to the processor.
         /// </summary>
         public async Task<SMSSendResponse> SendSMS(SMSMessage sms, NotificationEventCallbackDefinition notificationEventCallbackDefinition)
         {
@@ -158,7 +162,8 @@ namespace cyviRix.FrameworkBO.Util.Notifications.Twilio
            
             HttpResponseMessage resp = await SendSMS();
             SMSResponseProcessor rp = new SMSResponseProcessor();
-            return rp.ProcessSendResponse("");
+            string content = await resp.Content.ReadAsStringAsync();
+            return rp.ProcessSendResponse(content);
             
         }
 
