@@ -275,7 +275,7 @@ namespace cyviRix.FrameworkBO.Util.PQRI
 			foreach (PQRINumerator pqriNumerator in pqriNumeratorList)
 			{
 				FetchSpecification fetchSpec3 = new Neo.Core.FetchSpecification(typeof(PQRIHistory));
-				fetchSpec3.Qualifier = Qualifier.Format("PQRIMeasureUid = {0}", pqriNumerator.PQRIMeasureUid);
+				fetchSpec3.Qualifier = Qualifier.Format("PQRIMeasureUid = {0} AND VisitUid = {1}", pqriMeasureUid, Visit.VisitUid);
 
 				IEntityObjectList<PQRIHistory> pqriHistoryNumeratorList = Visit.Context.GetLocalObjects(fetchSpec3) as IEntityObjectList<PQRIHistory>;
 				foreach (PQRIHistory qpriHistory in pqriHistoryNumeratorList)
@@ -284,10 +284,8 @@ namespace cyviRix.FrameworkBO.Util.PQRI
 					break;
 				}
 
-				if (pqriNumeratorUid != Guid.Empty)
-				{
-					break;
-				}
+				// The history lookup does not depend on the numerator, so one lookup suffices.
+				break;
 
 			}
 
