@@ -300,11 +300,10 @@ namespace cyviRix.FrameworkBO.Util.PQRI
                 // The last second of the visit day, 23:59:59, so problems activated at any time
                 // that day are included.
                 DateTime visitEndDate = (_visit.VisitDate.DateTime.Date.AddDays(1)).AddSeconds(-1);
-                IEntityObjectList<PatientProblemDiagnosisHistory> _patientProblemDiagnosisHistoryList = _visit.Patient.PatientProblemDiagnosisHistoryPatient.Find("ActiveDate = {0} OR ActiveDate <= {1} OR IsActive = {2}", null, visitEndDate, 1);
+                IEntityObjectList<PatientProblemDiagnosisHistory> _patientProblemDiagnosisHistoryList = _visit.Patient.PatientProblemDiagnosisHistoryPatient.Find("(ActiveDate = {0} OR ActiveDate <= {1}) AND IsActive = {2}", null, visitEndDate, 1);
                 foreach (PatientProblemDiagnosisHistory ppdh in _patientProblemDiagnosisHistoryList)
                 {
-                    // IsActive is checked here as well, because the query also returns rows that
-                    // only satisfy the date conditions.
+                    // IsActive is checked here as well as in the query.
                     if (ppdh.IsActive && !string.IsNullOrEmpty(ppdh.Code9) && codeParser.IsCodePresent(ppdh.Code9))
                         return true;
                 }
@@ -391,7 +390,9 @@ namespace cyviRix.FrameworkBO.Util.PQRI
                 {
                     // Only performed procedures count here, so SO and SP never match the same
                     // visit procedure.
-                    if (vp.IsPerformed && !string.IsNullOrEmpty(vp.Procedure.Code) && codeParser.IsCodePresent(vp.Procedure.Code))
+                    if (vp.RowState != DataRowState.Deleted && 
+                        vp.RowState != DataRowState.Detached && 
+                        vp.IsPerformed && !string.IsNullOrEmpty(vp.Procedure.Code) && codeParser.IsCodePresent(vp.Procedure.Code))
                         return true;
                 }
             }
