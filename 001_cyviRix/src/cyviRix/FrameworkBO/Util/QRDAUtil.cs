@@ -193,7 +193,15 @@ namespace cyviRix.FrameworkBO.Util
             
            
             fs = new FetchSpecification(Neo.Core.ObjectContext.EntityMapFactory.GetMap("Provider"));
-            fs.Qualifier = Neo.Core.Qualifier.Format("PersonUid = {0}", providerUid);
+            string providerCondition = "";
+            List<object> providerParameters = new List<object>();
+            foreach (string provider in providerUid.Split(','))
+            {
+                providerCondition += string.Format(" {0} = {{{1}}} OR ", "PersonUid", providerParameters.Count);
+                providerParameters.Add(provider);
+            }
+            providerCondition = providerCondition.Substring(0, providerCondition.Length - 3);
+            fs.Qualifier = Neo.Core.Qualifier.Format(providerCondition, providerParameters.ToArray());
             objectContext.ReplaceObjects(fs);
             
 
@@ -226,14 +234,17 @@ namespace cyviRix.FrameworkBO.Util
             objectContext.ReplaceObjects(fs);
             
              // Takes the account period with no expiration date. If none exists, accountPeriod is
-             // null and the next line throws.
+             // null and no insurance is loaded.
              AccountPeriod accountPeriod = patient.Person.MainAccount.AccountPeriodAccount.FindFirst("ExpirationDate = {0}", null);
+            if (accountPeriod != null)
+            {
             fs = new FetchSpecification(Neo.Core.ObjectContext.EntityMapFactory.GetMap("AccountInsurance"));
             fs.Qualifier =Neo.Core.Qualifier.Format("AccountPeriodUid = {0}", accountPeriod.AccountPeriodUid);
             // DisplayOrder ordering decides which insurance is first, and getObjectValue takes the
             // first object when no parent is given.
             fs.SortOrderings = new Neo.Core.PropertyComparer[] { new Neo.Core.PropertyComparer("DisplayOrder", Neo.Core.SortDirection.Ascending) };
             objectContext.ReplaceObjects(fs);
+            }
            
 
              fs = new FetchSpecification(Neo.Core.ObjectContext.EntityMapFactory.GetMap("VisitCC"));
@@ -876,7 +887,7 @@ namespace cyviRix.FrameworkBO.Util
             XmlNode xmlNodeControl = userDefinedProcedureNoteDocument.DocumentElement.SelectSingleNode("//Control[starts-with(Name, 'Route')]");
             routeUid = xmlNodeControl.SelectSingleNode("./Answer").InnerText;
 
-            if (routeUid != null)
+            if (!string.IsNullOrEmpty(routeUid))
             {
                 ListUserDefinedData route = new ListUserDefinedDataFactory(objectContext).FindObject(new Guid(routeUid));
                 result = route.Name;
