@@ -719,7 +719,7 @@ namespace cyviRix.FrameworkBO.Util.RxFDB
                         // description differs from the previous row's. A later row with the same
                         // description as the row before it is never added, even if it is active,
                         // so at most one entry per run of equal descriptions reaches the list.
-                        if (!currentDrug.Equals(currentDrugComponent))
+                        if (!string.Equals(currentDrug, currentDrugComponent))
                         {
                             currentDrugComponent = currentDrug;
                             isMedicationActive = relPatientMedication.IsActiveDrug(visitDate);
