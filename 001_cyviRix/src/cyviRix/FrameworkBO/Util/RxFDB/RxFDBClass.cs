@@ -1185,7 +1185,7 @@ namespace cyviRix.FrameworkBO.Util.RxFDB
                 // The header is inserted at the front only after every section has been appended,
                 // because the empty checks just above must see only section text. If the header
                 // were added first, the "no alerts" message would never appear.
-                rtf_sb.Insert(0, RTFHeader(""));
+                rtf_sb.Insert(0, RTFHeader(parameters.RTFColorTable));
                 if (!string.IsNullOrEmpty(result.DisclaimerText))
                 {
                     rtf_sb.Append(@"\par\par ");
