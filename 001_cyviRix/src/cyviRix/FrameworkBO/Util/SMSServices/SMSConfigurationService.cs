@@ -28,7 +28,7 @@ namespace cyviRix.FrameworkBO.Util.SMSServices
             get
             {
                 ReadAndSetConfigurationIfNeeded();
-                return _transmissionConfiguration.NorsaviaClientId;
+                return _transmissionConfiguration?.NorsaviaClientId;
             }
         }
 
