@@ -76,10 +76,17 @@ namespace cyviRix.FrameworkBO.Util
                 patientUids.Add(patientUid);
                 List<Guid> unrestrictedPatients = new List<Guid>();
                 List<Guid> restrictedPatients = new List<Guid>();
-                this._cau.LoadOnlyRestrictedPatientAndVisitUids(dbContext, Guid.Empty, patientUids, restrictedPatients, unrestrictedPatients);
+                RestrictedPatientList restrictions = this._cau.LoadOnlyRestrictedPatientAndVisitUids(dbContext, Guid.Empty, patientUids, restrictedPatients, unrestrictedPatients);
                 using (PrmServerTextControl textControl = new PrmServerTextControl()) {
                     textControl.Create();
-                    this.PrepareOneChart(localContext, parms, patientUid, textControl, visitUid);
+                    if (restrictions.RestrictedPatientUids.Contains(patientUid))
+                    {
+                        this.IncludePatientChartAccessDeniedTemplate(localContext, patientUid, textControl);
+                    }
+                    else
+                    {
+                        this.PrepareOneChart(localContext, parms, patientUid, textControl, visitUid);
+                    }
                     Person byUid = new PersonFactory(localContext).FindObject(patientUid);
                     string outputName = FormatOutputName(byUid);
                     this.FormatDisclosureReason(byUid, parms);
