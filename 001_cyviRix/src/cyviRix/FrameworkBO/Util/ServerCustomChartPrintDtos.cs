@@ -34,7 +34,7 @@ namespace cyviRix.FrameworkBO.Util
                 this.extension = extension;
                 // A name that already ends with its extension is stripped down to the bare name so
                 // FileName does not double it. Name is later compared without the extension.
-                if (name.EndsWith(extension))
+                if (extension != null && name.EndsWith(extension))
                 {
                     this.name = Path.GetFileNameWithoutExtension(name);
                 }
