@@ -115,6 +115,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
         public int medid;
         private bool inProcess = false;
         private bool hadFetchWhileInProcess = false;
+        private readonly object _fetchLock = new object();
 
         /// <summary>
         /// Only one fetch runs at a time. A call made while one is running is recorded rather than
@@ -123,12 +124,15 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
         /// </summary>
         public void Fetch(bool resetRFS, bool delegatePermission)
         {
-            if (inProcess == true)
+            lock (_fetchLock)
             {
-                hadFetchWhileInProcess = true;
-                return;
+                if (inProcess == true)
+                {
+                    hadFetchWhileInProcess = true;
+                    return;
+                }
+                inProcess = true;
             }
-            inProcess = true;
 
             if (_relVisitMedication != null)
             {
@@ -151,7 +155,10 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
                     try {
                         // The in-process flag is cleared before the Completed event is raised, so
                         // a handler may call Fetch again and start a new run.
-                        inProcess = false;
+                        lock (_fetchLock)
+                        {
+                            inProcess = false;
+                        }
                         // When FetchAsync throws, subscribers get error, and an exception from a
                         // handler is swallowed. Any fetch that came in meanwhile is not rerun on
                         // this path.
@@ -165,9 +172,14 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
                             return;
                         }
                         OnRepresentativeFormularyServiceCompleted((t.Result));
-                        if( hadFetchWhileInProcess == true )
+                        bool replay;
+                        lock (_fetchLock)
                         {
+                            replay = hadFetchWhileInProcess;
                             hadFetchWhileInProcess = false;
+                        }
+                        if( replay == true )
+                        {
                             // This replays a fetch that was dropped while the previous run was
                             // active.
                             Fetch(false, delegatePermission);
@@ -304,7 +316,10 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
             PreviousParameters = s.Response.Parameters;
             if (s.Response.Metric != null)
             {
-                reportMetrics.Add(s.Response.Metric);
+                lock (_fetchLock)
+                {
+                    reportMetrics.Add(s.Response.Metric);
+                }
             }
             // UPDATE INDICATOR
             if (string.IsNullOrEmpty(s.Response.ResponseID) == false)
@@ -340,8 +355,16 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
         /// </summary>
         public void Flush()
         {
+            PRMServerContext serverContext = _serverContext;
+            string customerNumber = _customerNumber;
+            List<MetricDto> metrics;
+            lock (_fetchLock)
+            {
+                metrics = new List<MetricDto>(reportMetrics);
+                reportMetrics.Clear();
+            }
             Task.Run(() => {
-                RepresentativeFormularyService.FlushAudit(_serverContext, _customerNumber, reportMetrics, null);
+                RepresentativeFormularyService.FlushAudit(serverContext, customerNumber, metrics, null);
             });
         }
 
