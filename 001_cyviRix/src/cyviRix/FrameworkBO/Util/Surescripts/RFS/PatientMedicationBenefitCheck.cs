@@ -566,7 +566,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
             if (benefitResponse.Response == null) { return false; }
             // A NotProcessed reason anywhere in the reason list makes the whole reply count as
             // having no formulary, even when pricing rows exist.
-            if(benefitResponse.Response.ReasonCode.Any(x => x == ReasonCode20.NotProcessed)) { return false; }
+            if(benefitResponse.Response.ReasonCode != null && benefitResponse.Response.ReasonCode.Any(x => x == ReasonCode20.NotProcessed)) { return false; }
             return true;
         }
 
@@ -707,7 +707,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
                         // Name source order: business name, then the NCPDP lookup, then "#"
                         // followed by the raw id.
                         if (!string.IsNullOrEmpty(pricingCoverage.Pharmacy.BusinessName)) { pharmacy = pricingCoverage.Pharmacy.BusinessName; }
-                        else if (NCPDPDictionary.ContainsKey(pricingCoverage.Pharmacy.Identification.NCPDPID)) { pharmacy = NCPDPDictionary[pricingCoverage.Pharmacy.Identification.NCPDPID]; }
+                        else if (!string.IsNullOrEmpty(pricingCoverage.Pharmacy.Identification.NCPDPID) && NCPDPDictionary.ContainsKey(pricingCoverage.Pharmacy.Identification.NCPDPID)) { pharmacy = NCPDPDictionary[pricingCoverage.Pharmacy.Identification.NCPDPID]; }
                         else if (!string.IsNullOrEmpty(pricingCoverage.Pharmacy.Identification.NCPDPID)) { pharmacy = "#" + pricingCoverage.Pharmacy.Identification.NCPDPID; }
                     }
                     // Lower-casing first makes ToTitleCase normalise all-capital names. "MAIN ST
@@ -813,7 +813,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
                     {
                         if (!string.IsNullOrEmpty(pricingCoverage.Pharmacy.Identification.NCPDPID)) { copayPharmacyId = pricingCoverage.Pharmacy.Identification.NCPDPID; }
                         if (!string.IsNullOrEmpty(pricingCoverage.Pharmacy.BusinessName)) { pharmacy = pricingCoverage.Pharmacy.BusinessName; }
-                        else if (NCPDPDictionary.ContainsKey(pricingCoverage.Pharmacy.Identification.NCPDPID)) { pharmacy = NCPDPDictionary[pricingCoverage.Pharmacy.Identification.NCPDPID]; }
+                        else if (!string.IsNullOrEmpty(pricingCoverage.Pharmacy.Identification.NCPDPID) && NCPDPDictionary.ContainsKey(pricingCoverage.Pharmacy.Identification.NCPDPID)) { pharmacy = NCPDPDictionary[pricingCoverage.Pharmacy.Identification.NCPDPID]; }
                         else if (!string.IsNullOrEmpty(pricingCoverage.Pharmacy.Identification.NCPDPID)) { pharmacy = "#" + pricingCoverage.Pharmacy.Identification.NCPDPID; }
                     }
                     if (!string.IsNullOrEmpty(pharmacy)) { pharmacy = " " + System.Threading.Thread.CurrentThread.CurrentCulture.TextInfo.ToTitleCase(pharmacy.ToLower()); }
