@@ -844,7 +844,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 			DrugDto d = DrugPreFetch(context, ndc);
 			if (d != null)
 			{
-				return DrugDictionary[ndc].DrugTypeDescription;
+				return d.DrugTypeDescription;
 			}
 			else
 			{
@@ -857,7 +857,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 			DrugDto d = DrugPreFetch(context, ndc);
 			if (d != null)
 			{
-				return DrugDictionary[ndc].Class;
+				return d.Class;
 			}
 			else
 			{
@@ -1149,9 +1149,9 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 				{
 					if (drugCoded.ProductCode.Qualifier == ProductQualifiersCodeExtended.ND.ToString())
 					{
-						if (!string.IsNullOrEmpty(drugCoded.ProductCode.Code) && NDCDictionary.ContainsKey(drugCoded.ProductCode.Code))
+						if (!string.IsNullOrEmpty(drugCoded.ProductCode.Code) && NDCDictionary.ContainsKey(ConvertNDC2PMID(drugCoded.ProductCode.Code)))
 						{
-							medId = NDCDictionary[drugCoded.ProductCode.Code];
+							medId = NDCDictionary[ConvertNDC2PMID(drugCoded.ProductCode.Code)];
 						}
 					}
 				}
