@@ -529,7 +529,7 @@ namespace cyviRix.FrameworkBO.Util.Survey
 			{
 				// Only current employment is loaded; a record with an end date is skipped, so the
 				// EndDate check inside this block is never true when it is reached.
-				if (hpho.EndDate == DateTime.MinValue)
+				if (!hpho.EndDate.HasValue || hpho.EndDate == DateTime.MinValue)
 				{
 					EmployerRec rec = new EmployerRec();
 					rec.Active = true;
@@ -537,8 +537,8 @@ namespace cyviRix.FrameworkBO.Util.Survey
 					rec.EmploymentStatusUid = hpho.EmploymentStatusUid;
 					rec.Name = hpho.Employer.Corporation.Name;
 					rec.Occupation = hpho.Occupation.Name;
-					if (hpho.StartDate != DateTime.MinValue) rec.StartDate = hpho.StartDate.Value;
-					if (hpho.EndDate != DateTime.MinValue) rec.EndDate = hpho.EndDate.Value;
+					if (hpho.StartDate.HasValue && hpho.StartDate != DateTime.MinValue) rec.StartDate = hpho.StartDate.Value;
+					if (hpho.EndDate.HasValue && hpho.EndDate != DateTime.MinValue) rec.EndDate = hpho.EndDate.Value;
 					if (hpho.Employer.Corporation.Address != null)
 					{
 						rec.Address.Address1 = hpho.Employer.Corporation.Address.Address1;
