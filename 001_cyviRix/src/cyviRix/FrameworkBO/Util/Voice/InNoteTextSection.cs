@@ -95,10 +95,10 @@ namespace cyviRix.FrameworkBO.Util.Voice
 
 					for(int i=0; i < positions.Count; i++)
 					{
-						// Positions are sorted ascending, so the first one past startPos is the
+						// Positions are sorted ascending, so the first one at or past startPos is the
 						// nearest following tag; when none follows, endPos stays at the end of the
 						// text.
-						if((int)positions[i] > startPos)
+						if((int)positions[i] >= startPos)
 						{
 							endPos = (int)positions[i];
 							break;
