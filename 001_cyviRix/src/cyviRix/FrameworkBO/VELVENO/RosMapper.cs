@@ -17,14 +17,15 @@ namespace cyviRix.FrameworkBO.VELVENO
                 .ForMember(d => d.Notes, o => o.Ignore());
 
             // Validation checks source members here, so every PrmRos member must reach VisitRos.
-            // DefaultDeny is excluded because VisitRos has no member for it.
+            // DefaultDeny reaches VisitRos through DenyFlag, under a different name.
             this.CreateMap<PrmRos, VisitRos>(MemberList.Source)
                 .ForMember(d => d.RosSystemSystemDisplayOrder, o => o.MapFrom(s => s.RosSystemDisplayOrder))
+                .ForMember(d => d.DenyFlag, o => o.MapFrom(s => s.DefaultDeny))
                 .ForSourceMember(s => s.DefaultDeny, o => o.DoNotValidate())
                 .DisableCtorValidation();
 
             this.CreateMap<ViewFindRosSystemSymptom, PrmRos>()
-                .ForMember(d => d.DefaultDeny, o => o.MapFrom(s => !s.EffectiveDenyFlag))
+                .ForMember(d => d.DefaultDeny, o => o.MapFrom(s => s.EffectiveDenyFlag))
                 .ForMember(d => d.DisplayOrder, o => o.MapFrom(s => s.EffectiveSymptomDisplayOrder))
                 .ForMember(d => d.FollowUpFlagNull, o => o.Ignore())
                 .ForMember(d => d.Notes, o => o.MapFrom(s => ViewFindRosSystemSymptomToNotes(s)))
@@ -33,7 +34,7 @@ namespace cyviRix.FrameworkBO.VELVENO
                 .ForMember(d => d.RosSystemName, o => o.MapFrom(s => s.EffectiveRosSystemName));
 
             // DenyFlag maps back to DefaultDeny, reversing the name that the PrmRos-to-VisitRos
-            // map drops.
+            // map uses.
             this.CreateMap<VisitRos, PrmRos>()
                 .ForMember(d => d.DefaultDeny, o => o.MapFrom(s => s.DenyFlag));
         }
