@@ -182,21 +182,21 @@ namespace cyviRix.FrameworkBO.WebServices
             RTPSHeaderDTO header = crxService.CreateHeader(integrationPartner.AdditionalOutboundXML);
 
             var patientDTO = crxService.CreatePatient(patient, out var Error);
-            if (Error.Count > 1)
+            if (Error.Count > 0)
             {
 
                 return ResponseDTO = CreateRTPSResponse(StatusEnum.InvalidSCR, string.Join("\n", Error.ToArray()));
 
             }
             RTPSPrescriberDTO prescribder = crxService.CreatePrescriber(provider, out var Error1);
-            if (Error1.Count > 1)
+            if (Error1.Count > 0)
             {
                 return ResponseDTO = CreateRTPSResponse(StatusEnum.InvalidSCR, string.Join("\n", Error1.ToArray()));
             }
 
             RTPSInsuranceDTO insurance = crxService.CreateInsurance(patienteRxEligibility);
             RTPSMedicationRequestedInformationDTO medicationRequestedInformation = crxService.CreateMedReqInfoDTO(pmbcResponse, out var Error2);
-            if (Error2.Count > 1)
+            if (Error2.Count > 0)
             {
 
                 return ResponseDTO = CreateRTPSResponse(StatusEnum.InvalidSCR, string.Join("\n", Error2.ToArray()));
@@ -281,7 +281,7 @@ namespace cyviRix.FrameworkBO.WebServices
                 patientDTO.stateCode = patient.Person.Address1?.State ?? patient.Person.Address2?.State;
 
                 // Set zip code from one of the addresses
-                patientDTO.zipCode = patient.Person.Address1.Zip ?? patient.Person.Address2.Zip;
+                patientDTO.zipCode = patient.Person.Address1?.Zip ?? patient.Person.Address2?.Zip;
 
                 // Set date of birth and validate
                 patientDTO.dateOfBirth = (patient.Person.Birthdate != null)
@@ -340,8 +340,8 @@ namespace cyviRix.FrameworkBO.WebServices
                 dto.addressLine1 = provider.Address1?.Address1 ?? provider.Address2?.Address1;
                 dto.addressLine2 = provider.Address1?.Address2 ?? provider.Address2?.Address2;
                 dto.city = provider.Address1?.City ?? provider.Address2?.City;
-                dto.stateCode = provider.Address1.State ?? provider.Address2.State;
-                dto.zipCode = provider.Address1.Zip ?? provider.Address2.Zip;
+                dto.stateCode = provider.Address1?.State ?? provider.Address2?.State;
+                dto.zipCode = provider.Address1?.Zip ?? provider.Address2?.Zip;
                 // Only state and zip are checked; NPI and street lines may be sent empty.
                 if (dto.stateCode == null || dto.zipCode == null)
                     Error.Add(" Prescriber state Code (or) zipCode is null.");
@@ -388,7 +388,7 @@ namespace cyviRix.FrameworkBO.WebServices
                     // The selected medication's own coverage problems can stop the build; problems
                     // from alternatives are not checked.
                     dto.patientSpecificPricingCoverages = getPatientSpecificCoverages(medications, out var Error1);
-                    if (Error1.Count > 1)
+                    if (Error1.Count > 0)
                     {
                         Error = Error1;
                         return dto;
