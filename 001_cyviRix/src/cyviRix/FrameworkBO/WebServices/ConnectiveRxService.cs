@@ -14,6 +14,7 @@ namespace cyviRix.FrameworkBO.WebServices
 {
     public class ConnectiveRxService
     {
+        private static readonly ILog log = LogManager.GetLogger(typeof(ConnectiveRxService));
         ConnectiveRxRepository connectiveRxRepository;
         /// <summary>
         /// licenseKey and partnerId are accepted but never stored; the header reads them again from
@@ -86,6 +87,8 @@ namespace cyviRix.FrameworkBO.WebServices
         /// </summary>
         public static async void SendPostAdministeredRequest(ObjectContext context, ListIntegrationPartner lis, Visit visit, Patient patient)
         {
+            try
+            {
             await Task.Run(() =>
             {
                 ConnectiveRxService connectiveRxService = GetCRXService(lis);
@@ -115,6 +118,11 @@ namespace cyviRix.FrameworkBO.WebServices
                     connectiveRxService.CreateNorsaviaRequest(dtoRequestObj);
                 }
             });
+            }
+            catch (Exception ex)
+            {
+                log.Error("ConnectiveRx post-administered request failed.", ex);
+            }
         }
 
         /// <summary>
