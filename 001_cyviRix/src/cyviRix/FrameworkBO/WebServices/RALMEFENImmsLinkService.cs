@@ -215,8 +215,8 @@ namespace cyviRix.FrameworkBO.WebServices
             {
                 foreach (PatientData ph1 in immzHistory.patientDataList)
                 {
-                    // A null vaccinationList on a returned patient throws here.
-                    foreach (Vaccination vax in ph1.vaccinationList)
+                    // A null vaccinationList on a returned patient is treated as empty.
+                    foreach (Vaccination vax in ph1.vaccinationList ?? Enumerable.Empty<Vaccination>())
                     {
                         string vaccineCodeString;
 
@@ -300,10 +300,11 @@ namespace cyviRix.FrameworkBO.WebServices
                             }
                         }
                         // Each date must be exactly yyyyMMdd, e.g. "20240315" becomes
-                        // "2024-03-15"; a null or other form throws and ends the whole call.
-                        forecast.parsedMaxAllowableDate = DateTime.ParseExact(forecast.maxAllowableDate, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
+                        // "2024-03-15"; an empty max allowable or past due date is left null, and
+                        // any other null or other form throws and ends the whole call.
+                        forecast.parsedMaxAllowableDate = string.IsNullOrEmpty(forecast.maxAllowableDate) ? null : DateTime.ParseExact(forecast.maxAllowableDate, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
                         forecast.parsedMinAllowableDate = DateTime.ParseExact(forecast.minAllowableDate, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
-                        forecast.parsedPastDueDate = DateTime.ParseExact(forecast.pastDueDate, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
+                        forecast.parsedPastDueDate = string.IsNullOrEmpty(forecast.pastDueDate) ? null : DateTime.ParseExact(forecast.pastDueDate, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
                         forecast.parsedRecommendedDate = DateTime.ParseExact(forecast.recommendedDate, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
                     }
 
