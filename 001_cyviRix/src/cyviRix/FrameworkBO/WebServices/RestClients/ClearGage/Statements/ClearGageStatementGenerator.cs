@@ -68,6 +68,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.Statements
                     actionResult.IsSuccess = false;
                     actionResult.ResultMessage = errorMessage;
                     done = true;
+                    return actionResult;
                 }
                     
                 if (!done)
