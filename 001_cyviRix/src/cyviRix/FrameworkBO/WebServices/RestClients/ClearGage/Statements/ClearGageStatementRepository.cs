@@ -113,7 +113,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ClearGage.Statements
 		{
 			var listProductParameter = new ListProductParameterFactory(objectContext).FindFirst(Qualifier.Format("ParameterName = 'ClearGage.MaxResponsibleParties'")) as ListProductParameter;
 			// When the parameter row has no integer value, the limit falls back to 50.
-			if (!listProductParameter.IntegerValueNull.HasValue)
+			if (listProductParameter == null || !listProductParameter.IntegerValueNull.HasValue)
 			{
 				const int default_max = 50;
 				return default_max;
