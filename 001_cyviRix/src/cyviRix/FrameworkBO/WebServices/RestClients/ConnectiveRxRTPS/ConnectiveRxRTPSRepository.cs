@@ -134,7 +134,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ConnectiveRxRTPS
             }
             var httpRequestMessage = new HttpRequestMessage(HttpMethod.Post, _norsaviaUrl);
             List<HeaderInfo> Headerlist = new List<HeaderInfo>();
-            list.Add(new HeaderInfo { Key = "Content-Type", Value = "application/json" });
+            Headerlist.Add(new HeaderInfo { Key = "Content-Type", Value = "application/json" });
             NorsaviaResource c1 = new NorsaviaResource
             {
                 Body = JsonConvert.SerializeObject(obj),
