@@ -55,9 +55,10 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Dralano
             var request = new HttpRequestMessage(HttpMethod.Put, url);
             var strPlanDto = JsonConvert.SerializeObject(plan);
             request.Content = new StringContent(strPlanDto, Encoding.UTF8, "application/json");
-            // The response status is never checked, so a failed update is silent to the caller.
+            // A non-success response status is raised to the caller as an exception.
             var response = httpClient.SendAsync(request).Result;
             var body = response.Content.ReadAsStringAsync().Result;
+            response.EnsureSuccessStatusCode();
         }
 
     }
