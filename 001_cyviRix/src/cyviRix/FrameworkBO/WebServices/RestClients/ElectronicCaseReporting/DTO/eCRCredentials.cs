@@ -1,3 +1,4 @@
+using System.Security;
 using System.Xml.Linq;
 
 namespace cyviRix.FrameworkBO.WebServices.RestClients.ElectronicCaseReporting.DTO
@@ -35,12 +36,12 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ElectronicCaseReporting.DT
             OutboundID = root?.Element("OutboundID")?.Value;
         }
         /// <summary>
-        /// Values are inserted without escaping, so a value holding '&lt;' or '&amp;' gives XML
-        /// that the parsing constructor cannot read. The instance's own properties are not used.
+        /// Values are escaped before insertion, so the parsing constructor can read them back.
+        /// The instance's own properties are not used.
         /// </summary>
         public string toXML(string endpointUrl, string clientID, string machineID, string username, string password, string inboundID, string outboundID)
         {
-            return $"<settings><EndpointUrl>{endpointUrl}</EndpointUrl><ClientID>{clientID}</ClientID><MachineID>{machineID}</MachineID><Username>{username}</Username><Password>{password}</Password><InboundID>{inboundID}</InboundID><OutboundID>{outboundID}</OutboundID></settings>";
+            return $"<settings><EndpointUrl>{SecurityElement.Escape(endpointUrl)}</EndpointUrl><ClientID>{SecurityElement.Escape(clientID)}</ClientID><MachineID>{SecurityElement.Escape(machineID)}</MachineID><Username>{SecurityElement.Escape(username)}</Username><Password>{SecurityElement.Escape(password)}</Password><InboundID>{SecurityElement.Escape(inboundID)}</InboundID><OutboundID>{SecurityElement.Escape(outboundID)}</OutboundID></settings>";
         }
         /// <summary>
         /// XElement escapes the endpoint text. Only EndpointUrl is written, so a round trip through
