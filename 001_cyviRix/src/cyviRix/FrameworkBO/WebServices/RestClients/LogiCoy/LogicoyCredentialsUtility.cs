@@ -102,11 +102,11 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.LogiCoy
         private string GetMessageOptionValue(XmlNode xMapping, string optionName)
         {
             XmlNode localNode = xMapping;
-            // A document node has no attributes, so reading moves to its first child. If a
-            // declaration or comment comes first, nothing is found and every option reads " ".
+            // A document node has no attributes, so reading moves to its root element. A
+            // declaration or comment before the root element is skipped.
             if (localNode.NodeType == XmlNodeType.Document)
             {
-                localNode = localNode.FirstChild;
+                localNode = ((XmlDocument)localNode).DocumentElement;
             }
 
             if (localNode.Attributes != null && localNode.Attributes[optionName] != null)
