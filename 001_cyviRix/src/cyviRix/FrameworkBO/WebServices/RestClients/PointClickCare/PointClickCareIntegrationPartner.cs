@@ -1,3 +1,4 @@
+using System.Security;
 using System.Xml.Linq;
 
 namespace cyviRix.FrameworkBO.WebServices.RestClients.PointClickCare
@@ -39,14 +40,13 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.PointClickCare
         }
 
         /// <summary>
-        /// Builds the XML from the arguments, not from the instance properties; values are inserted
-        /// without escaping, so characters such as the ampersand yield XML that the constructor's
-        /// Parse cannot read.
+        /// Builds the XML from the arguments, not from the instance properties; values are escaped
+        /// so that characters such as the ampersand remain readable by the constructor's Parse.
         /// </summary>
         public string ToXML(string PointClickCareURL, string Key, string Secret, string OrganizationUid,
              string FormattingModel,  string documentCategory, string FacilityId)
         {
-            return $@"<PointClickCare><FormattingModel>{FormattingModel}</FormattingModel><DocumentCategory>{documentCategory}</DocumentCategory><PointClickCareURL>{PointClickCareURL}</PointClickCareURL><Key>{Key}</Key><Secret>{Secret}</Secret><OrganizationUid>{OrganizationUid}</OrganizationUid><FacilityId>{FacilityId}</FacilityId></PointClickCare>";
+            return $@"<PointClickCare><FormattingModel>{SecurityElement.Escape(FormattingModel)}</FormattingModel><DocumentCategory>{SecurityElement.Escape(documentCategory)}</DocumentCategory><PointClickCareURL>{SecurityElement.Escape(PointClickCareURL)}</PointClickCareURL><Key>{SecurityElement.Escape(Key)}</Key><Secret>{SecurityElement.Escape(Secret)}</Secret><OrganizationUid>{SecurityElement.Escape(OrganizationUid)}</OrganizationUid><FacilityId>{SecurityElement.Escape(FacilityId)}</FacilityId></PointClickCare>";
         }
     }
 }
