@@ -65,9 +65,9 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.RALMEFENImmsLink
 
             try
             {
-                // The status code is not checked, so an error body is parsed as a history
-                // response.
+                // A non-success status code is raised as an error before the body is parsed.
                 var response = httpClient.SendAsync(request).Result;
+                response.EnsureSuccessStatusCode();
 
                 var responseContent = response.Content;
                 var content1 = responseContent.ReadAsStringAsync().Result;
@@ -77,9 +77,9 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.RALMEFENImmsLink
             }
             catch (Exception ex)
             {
-                // Errors are logged and swallowed; the caller gets the empty response object.
+                // Errors are logged and passed on to the caller.
                 Framework.Util.Logging.LogMessage(Framework.Util.Logging.MyAppLogger, "Error making norsavia request: " + ex.Message);
-                return ret;
+                throw;
 
             }
         }
