@@ -100,10 +100,10 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.SureScripts
 
                 var jstring = res.Content.ReadAsStringAsync().Result;
                 // The cast works only because Json.NET builds a List for an IEnumerable target; an
-                // empty array makes First throw.
+                // empty array or a null body gives false.
                 var ret = (List<LookupResponseDto>)JsonConvert.DeserializeObject<IEnumerable<LookupResponseDto>>(jstring);
 
-                return ret.First()?.IsSpecialty ?? false;
+                return ret?.FirstOrDefault()?.IsSpecialty ?? false;
             }
 
             return null;
