@@ -73,7 +73,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron
                 Method = "POST",
                 Action = "AUTH",
                 Async = "true",
-                Environment = "TEST",
+                Environment = environment,
                 Service = "Chiron",
                 Headers = heads
             };
@@ -106,6 +106,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron
             {
                 // Transport and parse failures are reported in the same error shape as service
                 // errors.
+                response.hasError = true;
                 response.errorDetails = SetErrorDetails(ex.Message);
             }
 
