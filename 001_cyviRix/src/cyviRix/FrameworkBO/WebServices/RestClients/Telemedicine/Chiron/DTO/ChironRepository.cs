@@ -136,8 +136,8 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			catch (Exception ex)
 			{
 
-				// Covers transport and JSON parse failures. hasError keeps whatever value it held
-				// before the exception.
+				// Covers transport and JSON parse failures; both are reported as errors.
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 
@@ -944,6 +944,12 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 
 			//Get Authentication token
 			RenewAccessToken();
+			if (accessToken == null)
+			{
+				statusMsg.hasError = true;
+				statusMsg.errorDetails = SetErrorDetails("Access token was not obtained from Chiron!");
+				return statusMsg;
+			}
 			var headers = new List<HeaderInfo>();
 			headers.Add(new HeaderInfo
 			{
@@ -1014,6 +1020,12 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 
 			//Get Authentication token
 			RenewAccessToken();
+			if (accessToken == null)
+			{
+				statusMsg.hasError = true;
+				statusMsg.errorDetails = SetErrorDetails("Access token was not obtained from Chiron!");
+				return statusMsg;
+			}
 			var headers = new List<HeaderInfo>();
 			headers.Add(new HeaderInfo
 			{
@@ -1088,6 +1100,12 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 
 			//Get Authentication token
 			RenewAccessToken();
+			if (accessToken == null)
+			{
+				statusMsg.hasError = true;
+				statusMsg.errorDetails = SetErrorDetails("Access token was not obtained from Chiron!");
+				return statusMsg;
+			}
 			var headers = new List<HeaderInfo>();
 			headers.Add(new HeaderInfo
 			{
@@ -1148,6 +1166,12 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 
 			//Get Authentication token
 			RenewAccessToken();
+			if (accessToken == null)
+			{
+				statusMsg.hasError = true;
+				statusMsg.errorDetails = SetErrorDetails("Access token was not obtained from Chiron!");
+				return statusMsg;
+			}
 			var headers = new List<HeaderInfo>();
 			headers.Add(new HeaderInfo
 			{
@@ -1248,6 +1272,12 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 				resource = resource + "?user_identifier=" + user_Id.Trim(' ');
 				resource = resource + "&practice_identifier=" + practice_Id.Trim(' ');
 			}
+			if (accessToken == null)
+			{
+				statusMsg.hasError = true;
+				statusMsg.errorDetails = SetErrorDetails("Access token was not obtained from Chiron!");
+				return statusMsg;
+			}
 
 			var headers = new List<HeaderInfo>();
 			headers.Add(new HeaderInfo
@@ -1318,6 +1348,12 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 
 			//Get Authentication token
 			RenewAccessToken();
+			if (accessToken == null)
+			{
+				statusMsg.hasError = true;
+				statusMsg.errorDetails = SetErrorDetails("Access token was not obtained from Chiron!");
+				return statusMsg;
+			}
 			var headers = new List<HeaderInfo>();
 			headers.Add(new HeaderInfo
 			{
@@ -1386,6 +1422,12 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 
 			//Get Authentication token
 			RenewAccessToken();
+			if (accessToken == null)
+			{
+				response.hasError = true;
+				response.errorDetails = SetErrorDetails("Access token was not obtained from Chiron!");
+				return response;
+			}
 			string resource = "/v1/users";
 			var headers = new List<HeaderInfo>();
 			headers.Add(new HeaderInfo
@@ -1454,6 +1496,12 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 		{
 			ChironResponse<ChironUserDto_In> response = new ChironResponse<ChironUserDto_In>();
 			RenewAccessToken();
+			if (accessToken == null)
+			{
+				response.hasError = true;
+				response.errorDetails = SetErrorDetails("Access token was not obtained from Chiron!");
+				return response;
+			}
 			string resource = "/v1/users";
 			if (!string.IsNullOrEmpty(user_Id))
 			{
