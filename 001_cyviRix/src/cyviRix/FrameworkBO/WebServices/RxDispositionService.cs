@@ -137,9 +137,8 @@ namespace cyviRix.FrameworkBO.WebServices
         private static RxDispositionHeaderDTO CreateHeader(string TransactionId)
         {
             var msgHeader = new RxDispositionHeaderDTO();
-            // Local time is formatted with a literal trailing "Z", so the text does not carry the
-            // real UTC offset.
-            msgHeader.sentTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            // UTC time is formatted with a literal trailing "Z" marking it as UTC.
+            msgHeader.sentTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
             // Each message gets its own transaction id; the caller's id goes in relatesToTxId so
             // the reply can be tied to the original prescription.
             msgHeader.txId = Guid.NewGuid().ToString();
