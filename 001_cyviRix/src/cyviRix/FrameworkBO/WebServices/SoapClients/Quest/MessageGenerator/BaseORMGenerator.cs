@@ -20,11 +20,15 @@ namespace cyviRix.FrameworkBO.WebServices.SoapClients.Quest.MessageGenerator
 
             int setID = 1;
             FetchSpecification<VisitProcedure> fVisitProcedure = new FetchSpecification<VisitProcedure>();
-            // The fetch specification sets no filter, so every VisitProcedure the context returns
-            // is used, not only this visit's.
+            // The fetch specification sets no filter, so procedures of other visits are skipped
+            // in the loop and only this visit's are used.
             IEntityObjectList<VisitProcedure> lVisitProcedures = objectContext.GetLocalObjects<VisitProcedure>(fVisitProcedure);
             foreach (VisitProcedure vst_prcdr in lVisitProcedures)
             {
+                if (vst_prcdr.VisitUid != visitUid)
+                {
+                    continue;
+                }
                 // Reset per procedure so each call's missing fields are appended once to the
                 // running list.
                 segmentGenerator.missingFields = "";
