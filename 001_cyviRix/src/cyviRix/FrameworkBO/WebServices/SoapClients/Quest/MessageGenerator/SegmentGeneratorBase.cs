@@ -137,7 +137,7 @@ namespace cyviRix.FrameworkBO.WebServices.SoapClients.Quest.MessageGenerator
                 for (int i = 0; i < Fields.Length; i++)
                 {
                     // Whitespace-only entries count as missing.
-                    string columnString = Fields[i].Trim();
+                    string columnString = Fields[i]?.Trim();
 
                     if (columnString == null || columnString == "")
                     {
