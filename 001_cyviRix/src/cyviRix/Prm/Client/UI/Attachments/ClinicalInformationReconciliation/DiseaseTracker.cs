@@ -108,15 +108,18 @@ namespace cyviRix.Prm.Client.UI.Attachments.ClinicalInformationReconciliation
 
         private bool IsDiseaseUsed(ObjectContext objectContext, Guid diseaseUid)
         {
-            // Only the first matching diagnosis is checked, so a deleted first match makes the
-            // disease count as unused.
-            var diag = new PatientProblemDiagnosisHistoryFactory(objectContext).FindFirst("DiseaseUid={0} and PatientUid={1}", diseaseUid, patientUid);
+            // Every matching diagnosis is checked; the disease counts as used if any of them is
+            // not deleted.
+            var diags = new PatientProblemDiagnosisHistoryFactory(objectContext).Find("DiseaseUid={0} and PatientUid={1}", diseaseUid, patientUid);
 
-            if (diag == null)
+            foreach (var diag in diags)
             {
-                return false;
+                if (!diag.IsDeleted)
+                {
+                    return true;
+                }
             }
-            return !diag.IsDeleted && diag.IsCreated;
+            return false;
         }
 
         private void TrackNewQuestion(ListDisease disease)
