@@ -466,7 +466,8 @@ namespace cyviRix.WebServices
                             errStatus = "Please connect a token with certificate and try again.";
                             return string.Empty;
                         }
-                        return Encoding.ASCII.GetString(Decrypt(cert, Convert.FromBase64String(dataToDecrypt), out errStatus));
+                        byte[] decrypted = Decrypt(cert, Convert.FromBase64String(dataToDecrypt), out errStatus);
+                        return decrypted == null ? null : Encoding.ASCII.GetString(decrypted);
                         
                 }
             }
@@ -516,9 +517,9 @@ namespace cyviRix.WebServices
 
                                     foreach (string namePart in nameParts)
                                     {
-                                        if (namePart.StartsWith("RFC822 Name="))
+                                        if (namePart.Trim().StartsWith("RFC822 Name="))
                                         {
-                                            string email = namePart.Substring("RFC822 Name=".Length).ToLower();
+                                            string email = namePart.Trim().Substring("RFC822 Name=".Length).ToLower();
                                             if (_signerEmail.ToLower() == email)
                                             {
                                                 certs.Add(cert);
