@@ -141,7 +141,7 @@ namespace FrameworkBO.Server.AiDocumentLinking.AiClient
 
                     // True means retry needed; any other outcome has already set the send result,
                     // so the method returns.
-                    if (!TrySendDocumentAsync(httpClient, documentContext, configDto).Result)
+                    if (!TrySendDocumentAsync(httpClient, documentContext, configDto).GetAwaiter().GetResult())
                     {
                         return;
                     }
