@@ -95,10 +95,9 @@ namespace FrameworkBO.Server.AiDocumentLinking.Kno2Client
 
                 if (!string.IsNullOrWhiteSpace(aidlKno2ErrorResponse.Message))
                 {
-                    // A null ModelState makes the conversion throw a non-JSON exception.
-                    // InterpretError's general catch handles it, so the reply becomes an exception
-                    // message without the raw body.
-                    string modelStateMessage = ConvertModelStateToString(aidlKno2ErrorResponse);
+                    // A null ModelState adds no model-state text, so the conversion is skipped
+                    // and the message and raw body are still returned.
+                    string modelStateMessage = aidlKno2ErrorResponse.ModelState == null ? string.Empty : ConvertModelStateToString(aidlKno2ErrorResponse);
                     string errorMessage = $"{descriptionText} Failed HttpStatusCode: {statusCode}, {aidlKno2ErrorResponse.Message} {modelStateMessage}";
                     return LogAndReturn(errorMessage, errorResponse);
                 }
