@@ -165,7 +165,10 @@ namespace FrameworkBO.Server.AiDocumentLinking.Kno2Client
             // Maps the HTTP reply to the final result: no response gives Failure, 401 gives
             // NotAuthorized, another non-success code gives Failure, and a success code gives
             // Success.
-            kno2Content.SetSendResult(DetermineSendResponse(sendResponse.Response));
+            if (!sendResponse.IsCancelled)
+            {
+                kno2Content.SetSendResult(DetermineSendResponse(sendResponse.Response));
+            }
             return false;
         }
 
@@ -221,7 +224,7 @@ namespace FrameworkBO.Server.AiDocumentLinking.Kno2Client
 
         /// <summary>
         /// Entries with a blank key or a null value are skipped. Keys and values are URL-encoded
-        /// before they are added to the query.
+        /// when the query string is produced.
         /// </summary>
         private void AddQueryParameters(UriBuilder uriBuilder,
             IReadOnlyDictionary<string, string?>? queryParameters)
@@ -237,7 +240,7 @@ namespace FrameworkBO.Server.AiDocumentLinking.Kno2Client
 
             foreach (var key in queryParameters.Keys.Where(key => !string.IsNullOrWhiteSpace(key) && queryParameters[key] != null))
             {
-                query[HttpUtility.UrlEncode(key)] = HttpUtility.UrlEncode(queryParameters[key]);
+                query[key] = queryParameters[key];
             }
 
             uriBuilder.Query = query.ToString();
