@@ -258,9 +258,9 @@ namespace FrameworkBO.Server.AiDocumentLinking.Kno2Documents
                     _logger.Instance().InfoFormat("Too many attachments in message Kno2MessageId: {0}", messageContext.Kno2MessageId);
                     break;
                 case Kno2MessageErrorEnum.PatientNotFound:
-                    // Indexes Patients[0] directly, so an empty Patients list would throw here
-                    // despite the null-conditional operators.
-                    _logger.Instance().InfoFormat("Unable to match patient: Patient First Name {0} | Patient Last Name {1} | Patient DOB {2}", messageContext.DocumentContext?.Summary?.Patients[0]?.FirstName ?? "", messageContext.DocumentContext?.Summary?.Patients[0]?.LastName ?? "", messageContext.DocumentContext?.Summary?.Patients[0]?.DateOfBirth ?? "");
+                    // Uses the first patient if there is one, so an empty Patients list logs
+                    // blank values.
+                    _logger.Instance().InfoFormat("Unable to match patient: Patient First Name {0} | Patient Last Name {1} | Patient DOB {2}", messageContext.DocumentContext?.Summary?.Patients?.FirstOrDefault()?.FirstName ?? "", messageContext.DocumentContext?.Summary?.Patients?.FirstOrDefault()?.LastName ?? "", messageContext.DocumentContext?.Summary?.Patients?.FirstOrDefault()?.DateOfBirth ?? "");
                     break;
                 case Kno2MessageErrorEnum.RecipientNotFound:
                     _logger.Instance().InfoFormat("Unable to match patient: Recipient First Name {0} Recipient Last Name {1}", messageContext.DocumentContext?.Summary?.Recipient?.FirstName ?? "", messageContext.DocumentContext?.Summary?.Recipient?.LastName ?? "");
@@ -313,6 +313,7 @@ namespace FrameworkBO.Server.AiDocumentLinking.Kno2Documents
 
             if (!IdentifyDocument(message, documentData, config, messageContext, orchestratorResult))
             {
+                await UpdateStatus(messageContext, kno2Config, false);
                 return false;
             }
             
@@ -375,8 +376,8 @@ namespace FrameworkBO.Server.AiDocumentLinking.Kno2Documents
             KnO2MessageContext messageContext,
             AidlKno2OrchestratorResult orchestratorResult)
         {
-            // A failed identification is logged but not suspended remotely. With no status change,
-            // the message may be fetched again on a later page or run.
+            // A failed identification is logged here; the caller then suspends the message
+            // remotely so it drops out of later fetches.
             var documentContext = _documentIdentificationService.IdentifyDocument(documentData, config);
 
             if (documentContext.SendResult != AidlSendResponseResultType.Success)
