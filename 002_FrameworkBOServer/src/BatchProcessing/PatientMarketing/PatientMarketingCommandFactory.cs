@@ -136,7 +136,7 @@ namespace FrameworkBO.Server.BatchProcessing.PatientMarketing
                 detailXml.PatientUid,
                 formattingTemplateIdentifier,
                 batchProcessIntermediateXml.SendingPrmUserUid,
-                NotificationSendGroup.TestPatientPortal,
+                NotificationSendGroup.PatientMarketing,
                 callbackCreator,
                 batchProcessIntermediateXml.SendParameters.SendAsEmailAllowed,
                 batchProcessIntermediateXml.SendParameters.SendAsTextAllowed,
