@@ -55,7 +55,7 @@ namespace FrameworkBO.Server.Caching
         },
         {
           typeof(Guid),
-          (config, defaultValue) => config.GuidValue
+          (config, defaultValue) => config.GuidValue ?? (Guid)defaultValue
         },
         {
           typeof(DateTime?),

@@ -58,8 +58,7 @@ public static class IcProductParameterProviderExtensions
                 defaultValue = value;
 
 
-        // A Guid read never uses the default, because the getter returns the stored GuidValue
-        // directly.
+        // A Guid read uses the default only when the stored GuidValue is null.
         return cache.GetValue( key, defaultValue);
     }
 
