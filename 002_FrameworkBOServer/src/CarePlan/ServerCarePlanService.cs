@@ -522,10 +522,9 @@ namespace FrameworkBO.Server.CarePlan
                 switch (healthConcern.TableName)
                 {
                     case "ListCP_HealthConcern":
-                        // Concern is read from CP_HealthConcern before the key is set just below,
-                        // so this reads the row that was linked before the change.
-                        healthConcern.Concern = hcRecord.CP_HealthConcern.Name;
+                        // The key is set first, so Concern is read from the newly linked row.
                         hcRecord.CP_HealthConcernUid = healthConcern.TableId;
+                        healthConcern.Concern = hcRecord.CP_HealthConcern.Name;
                         break;
 
                     case "ListDisease":
@@ -1051,13 +1050,12 @@ namespace FrameworkBO.Server.CarePlan
                     // reason, including an allowed user on a later day.
                     if (userIsAdmin && isSameDay)
                     {
-                        // The ids for the procedure come from the DTO, not from itemToDelete, so
-                        // the client must send PatientUid, the history uid and the GroupingUid
-                        // that match the row.
-                        int resultCode = dbConcernHistoryUtility.DeleteCarePlanConcernHistoryFromDb(healthConcern.PatientUid,
-                              healthConcern.PatientCarePlanUid,
-                              healthConcern.PatientHealthConcernsHistoryUid,
-                              healthConcern.GroupingUid, dbContextProvider.DBContext.ConnectString);
+                        // The ids for the procedure come from itemToDelete, the row checked
+                        // above.
+                        int resultCode = dbConcernHistoryUtility.DeleteCarePlanConcernHistoryFromDb(itemToDelete.PatientCP_CarePlan.PatientUid,
+                              itemToDelete.PatientCP_CarePlanUid,
+                              PatientCP_HealthConcernHistoryUid,
+                              itemToDelete.GroupingUid, dbContextProvider.DBContext.ConnectString);
 
                         if (resultCode > 0)
                         {
@@ -1159,10 +1157,10 @@ namespace FrameworkBO.Server.CarePlan
                     // deleted with the reason.
                     if (userIsAdmin && isSameDay)
                     {
-                        int resultCode = goalHistoryUtilty.DeleteCarePlanGoalHistoryFromDb(goal.PatientUid,
-                                                                                           goal.PatientCarePlanUid,
-                                                                                           goal.PatientGoalHistoryUid,
-                                                                                           goal.GroupingUid,
+                        int resultCode = goalHistoryUtilty.DeleteCarePlanGoalHistoryFromDb(itemToDelete.PatientCP_CarePlan.PatientUid,
+                                                                                           itemToDelete.PatientCP_CarePlanUid,
+                                                                                           patientGoalHistoryUid,
+                                                                                           itemToDelete.GroupingUid,
                                                                                            dbContextProvider.DBContext.ConnectString);
 
                         if (resultCode > 0)
@@ -1512,18 +1510,17 @@ namespace FrameworkBO.Server.CarePlan
                     lastName = search;
                 }
 
-                // Qualifiers are built only when contains is true. With contains false, dq, dqpc
-                // and dqu stay empty, and the fetches below run with only the sort and FetchLimit
-                // applied.
-                if (contains)
+                // Qualifiers are built for both modes. With contains false, names are matched as
+                // prefixes instead of anywhere in the text.
+                string leading = contains ? "%" : string.Empty;
                 {
                     if (!string.IsNullOrEmpty(lastName) && !string.IsNullOrEmpty(firstName))
                     {
                         if ( providerSearch ) 
                         {
                             dq.BeginGroupCondition(DynamicQualifier.ConjunctorType.And);
-                            dq.AppendCondition("LastName", DynamicQualifier.ComparisonType.Like, "%" + lastName + "%");
-                            dq.AppendCondition("FirstName", DynamicQualifier.ComparisonType.Like, "%" + firstName + "%");
+                            dq.AppendCondition("LastName", DynamicQualifier.ComparisonType.Like, leading + lastName + "%");
+                            dq.AppendCondition("FirstName", DynamicQualifier.ComparisonType.Like, leading + firstName + "%");
                             // A provider view row must have a PersonUid, because each hit is
                             // resolved to a Provider through PersonUid below.
                             dq.AppendCondition("PersonUid", DynamicQualifier.ComparisonType.IsNotNull, null);
@@ -1538,7 +1535,7 @@ namespace FrameworkBO.Server.CarePlan
                             // Contacts are matched on FullName as "last, first", so this depends
                             // on FullName being stored in that order. The PersonUid condition ties
                             // the contacts to the patientUid that was passed in.
-                            dqpc.AppendCondition("FullName", DynamicQualifier.ComparisonType.Like, "%" + lastName + ", " + firstName + "%");
+                            dqpc.AppendCondition("FullName", DynamicQualifier.ComparisonType.Like, leading + lastName + ", " + firstName + "%");
                             dqpc.AppendCondition("PersonUid", DynamicQualifier.ComparisonType.EqualTo, patientUid);
                             dqpc.EndGroupCondition();
                         }
@@ -1547,8 +1544,8 @@ namespace FrameworkBO.Server.CarePlan
                         {
 
                             dqu.BeginGroupCondition( DynamicQualifier.ConjunctorType.And );
-                            dqu.AppendCondition( "LastName", DynamicQualifier.ComparisonType.Like, "%" + lastName + "%" );
-                            dqu.AppendCondition( "FirstName", DynamicQualifier.ComparisonType.Like, "%" + firstName + "%" );
+                            dqu.AppendCondition( "LastName", DynamicQualifier.ComparisonType.Like, leading + lastName + "%" );
+                            dqu.AppendCondition( "FirstName", DynamicQualifier.ComparisonType.Like, leading + firstName + "%" );
                             dqu.AppendCondition( "Inactive", DynamicQualifier.ComparisonType.EqualTo, false );
                             dqu.EndGroupCondition();
                         }
@@ -1558,7 +1555,7 @@ namespace FrameworkBO.Server.CarePlan
                         if ( providerSearch )
                         {
                             dq.BeginGroupCondition(DynamicQualifier.ConjunctorType.And);
-                            dq.AppendCondition("LastName", DynamicQualifier.ComparisonType.Like, "%" + lastName + "%");
+                            dq.AppendCondition("LastName", DynamicQualifier.ComparisonType.Like, leading + lastName + "%");
                             dq.AppendCondition("Inactive", DynamicQualifier.ComparisonType.EqualTo, false);
                             dq.EndGroupCondition();
                         }
@@ -1567,14 +1564,14 @@ namespace FrameworkBO.Server.CarePlan
                         {
                             dqpc.BeginGroupCondition(DynamicQualifier.ConjunctorType.And);
                             dqpc.AppendCondition("PersonUid", DynamicQualifier.ComparisonType.EqualTo, patientUid);
-                            dqpc.AppendCondition("FullName", DynamicQualifier.ComparisonType.Like, "%" + lastName + "%");
+                            dqpc.AppendCondition("FullName", DynamicQualifier.ComparisonType.Like, leading + lastName + "%");
                             dqpc.EndGroupCondition();
                         }
 
                         if ( userSearch )
                         {
                             dqu.BeginGroupCondition( DynamicQualifier.ConjunctorType.And );
-                            dqu.AppendCondition( "LastName", DynamicQualifier.ComparisonType.Like, "%" + lastName + "%" );
+                            dqu.AppendCondition( "LastName", DynamicQualifier.ComparisonType.Like, leading + lastName + "%" );
                             dqu.AppendCondition( "Inactive", DynamicQualifier.ComparisonType.EqualTo, false );
                             dqu.EndGroupCondition();
                         }
