@@ -502,9 +502,12 @@ namespace FrameworkBO.Server.ChargeTicket
 		{
 			if (result.IsSuccess)
 			{
-				// Unlike the diagnosis path, this assignment overwrites the flag, so the last
-				// successful add without a diagnosis decides the value.
-				chargeTicketAddProcedureResult.ImmunizationsChanged = result.Result.ImmunizationsChanged;
+				// As in the diagnosis path, the flag is only raised, never cleared, so it stays set
+				// for the whole batch once any add changed immunizations.
+				if (result.Result.ImmunizationsChanged)
+				{
+					chargeTicketAddProcedureResult.ImmunizationsChanged = result.Result.ImmunizationsChanged;
+				}
 				if (serviceOrder.IsPerformed)
 				{
 					chargeTicketAddProcedureResult.SPsAddedMessages.Add("SP " + this.GetDescriptionFromServiceOrder(serviceOrder));
@@ -609,8 +612,12 @@ namespace FrameworkBO.Server.ChargeTicket
 		{
 			if (result.IsSuccess)
 			{
-				// Overwritten per order, so the last successful delete decides the flag.
-				chargeTicketDeleteProcedureResult.ImmunizationsChanged = result.Result.ImmunizationsChanged;
+				// Only raised, never cleared, so any successful delete that changed immunizations
+				// keeps the flag set.
+				if (result.Result.ImmunizationsChanged)
+				{
+					chargeTicketDeleteProcedureResult.ImmunizationsChanged = result.Result.ImmunizationsChanged;
+				}
 				if (serviceOrder.IsPerformed)
 				{
 					chargeTicketDeleteProcedureResult.SPsDeletedMessages.Add("SP " + serviceOrder.Description);
