@@ -162,7 +162,7 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX
         }
         /// <summary>
         /// Uses the v3 route. Any failure, including a bad record id or a duplicate id, discards
-        /// everything and returns an empty dictionary.
+        /// everything and is passed on to the caller as an exception.
         /// </summary>
         public async Task<Dictionary<Guid, ConnectAppointmentStatus>> GetAppointmentStatusSinceLastCheck()
         {
@@ -185,15 +185,15 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX
                         Canceled = appointmentStatus.Canceled,
                         RawResponse = body
                     };
-                    // Add throws on a duplicate record id, which the catch turns into an empty
-                    // result.
+                    // Add throws on a duplicate record id, which the catch passes on to the
+                    // caller.
                     returnStatusList.Add(Guid.Parse(appointmentStatus.RecordID), convertedAppointmentStatus);
                 }
             }
             catch (Exception ex)
             {
                 var test = ex.Message;
-                returnStatusList = new Dictionary<Guid, ConnectAppointmentStatus>();
+                throw;
             }
             return returnStatusList;
         }
