@@ -116,10 +116,11 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX.Utilities
             }
 
             // Setting the port to -1 leaves the default port out of the URL text.
-            var builder = new UriBuilder($"{apiRootUrl}/api/{tagsWithToken}")
+            var builder = new UriBuilder($"{apiRootUrl}/api/{tagsWithToken}");
+            if (builder.Uri.IsDefaultPort)
             {
-                Port = -1
-            };
+                builder.Port = -1;
+            }
 
             var query = HttpUtility.ParseQueryString(builder.Query);
 
