@@ -30,8 +30,8 @@ namespace FrameworkBO.Server.Connect.Providers.VALVIVEX
                 _authToken = await _apiWrapper.GetAuthToken();
             }
 
-            // Returns true when no token was obtained, which is the opposite of success.
-            return string.IsNullOrEmpty(_authToken);
+            // Returns true when a token was obtained.
+            return !string.IsNullOrEmpty(_authToken);
         }
 
         public async Task<bool> DisposeAsync()
