@@ -44,9 +44,12 @@ namespace FrameworkBO.Server.Connect
 
                 bool result = await _connectService.SendAppointments(appointmentList, log);
 
-                // Records are created even when SendAppointments returns false, so a reported send
-                // failure is not retried for these appointments.
-                _appointmentService.CreateAppointmentConnectRecords(appointmentList, log);
+                // Records are created only when SendAppointments succeeds, so a reported send
+                // failure is retried for these appointments on the next run.
+                if (result)
+                {
+                    _appointmentService.CreateAppointmentConnectRecords(appointmentList, log);
+                }
 
                 return result;
             }
