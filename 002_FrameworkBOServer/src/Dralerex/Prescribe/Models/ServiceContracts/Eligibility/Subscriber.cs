@@ -33,6 +33,7 @@ namespace Dralerex.Prescribe.Models.ServiceContracts.Eligibility
         public string Suffix { get; set; }
         
         [Required]
+        [EnumDataType(typeof(Gender))]
         public Gender Gender { get; set; }
         
         /// <summary>
