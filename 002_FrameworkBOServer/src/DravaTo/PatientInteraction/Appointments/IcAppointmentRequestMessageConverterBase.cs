@@ -188,7 +188,7 @@ namespace FrameworkBO.Server.InteliChart.PatientInteraction.Appointments
                 return null;
 
             var requestingPerson = objectContext.GetObject<Person>(id);
-            return requestingPerson.Name;
+            return requestingPerson?.Name;
         }
 
         protected string GetBirthDateOnly(DateTime? birthDateTime)
