@@ -306,8 +306,8 @@ namespace FrameworkBO.Server.InteliChart.PatientInteraction
             {
                 var dateSpan = searchParams.EndDate.Date - searchParams.StartDate.Date;
                 searchParams.StartDate = now;
-                // If the search window spans multiple days, adjust the search window so there are slots to be found.
-                if (dateSpan.Days > 0)
+                // Keep the search window's length in days so there are slots to be found.
+                if (dateSpan.Days >= 0)
                 {
                     searchParams.EndDate = searchParams.StartDate.AddDays(dateSpan.Days);
                 }
