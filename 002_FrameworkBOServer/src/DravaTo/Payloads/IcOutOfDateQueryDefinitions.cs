@@ -91,10 +91,10 @@ namespace FrameworkBO.Server.InteliChart.Payloads
             }
 
             var limit = GetMaxPayloadSendLimit();
-            // No space follows the limit, so the View value must begin with its own whitespace or
-            // newline. A plain view name here would run into the number and give invalid SQL, so
+            // A space follows the limit, so the View value needs no leading whitespace. A plain
+            // view name here would have no column list and give invalid SQL, so
             // this method only suits column-list entries.
-            return $@"select Top {limit}{viewData.View}";
+            return $@"select Top {limit} {viewData.View}";
         }
 
         /// <summary>
