@@ -31,18 +31,19 @@ namespace FrameworkBO.Server.InteliChart.Payloads
         {
             var item = viewObject as Attachment_OutOfDate_DTO;
 
-            // VendorImagingResultId must parse as a Guid; a non-Guid string throws here as well as
-            // in the mapping path.
+            // VendorImagingResultId must parse as a Guid in the mapping path; here a non-Guid string
+            // is recorded with an empty id so the row is still rejected.
+            Guid.TryParse(item.VendorImagingResultId, out var attachmentUid);
             var payloadContext = new PayloadContext(icProcessorDto)
             {
-                MessageObjectId = new Guid(item.VendorImagingResultId),
+                MessageObjectId = attachmentUid,
                 DiagnosticMessage = "Exception creating save DTO",
                 Payload = null
             };
             payloadContext.AddTransactedIdentifier(
                 payloadContext.MessageName,
                 "Attachment",
-                new Guid(item.VendorImagingResultId));
+                attachmentUid);
             payloadContext.SetLocalRejected("Exception creating save DTO");
 
             srd.PayloadContexts.Add(payloadContext);
