@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests
 {
@@ -13,9 +14,22 @@ namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests
             Resource = $"asm/groups/{referenceId}";
             Method = "PATCH";
             Async = false;
-            // Values are interpolated into JSON unescaped, as in the create request.
-            Body = "{" + $"\"id\":{referenceId}, \"name\":\"{name}\", \"description\":\"{description}\"" + "}";
+            // Values are escaped as JSON string content before interpolation.
+            Body = "{" + $"\"id\":{referenceId}, \"name\":\"{EscapeJson(name)}\", \"description\":\"{EscapeJson(description)}\"" + "}";
             SuccessHttpStatusCode = HttpStatusCode.OK;
+        }
+
+        private static string EscapeJson(string value)
+        {
+            if (value == null) return null;
+            var sb = new StringBuilder(value.Length);
+            foreach (var c in value)
+            {
+                if (c == '"' || c == '\\') sb.Append('\\').Append(c);
+                else if (c < 0x20) sb.Append("\\u").Append(((int)c).ToString("x4"));
+                else sb.Append(c);
+            }
+            return sb.ToString();
         }
     }
 }
