@@ -91,7 +91,7 @@ namespace FrameworkBO.Server.Email.Providers.SendGrid
         {
             ReadAndSetConfigurationIfNeeded();
 
-            if (string.IsNullOrEmpty(_transmissionConfiguration.NorsaviaClientId))
+            if (_transmissionConfiguration == null || string.IsNullOrEmpty(_transmissionConfiguration.NorsaviaClientId))
             {
                 return false;
             }
