@@ -698,7 +698,7 @@ namespace FrameworkBO.Server.FND
             // Foreach problem check the categories for a match
             foreach (var item in items)
             {
-                foreach (var category in imoCategorizeResult.Categories)
+                foreach (var category in imoCategorizeResult.Categories ?? Array.Empty<IplCategories>())
                 {
                     foreach (var problem in category.Problems)
                     {
@@ -1150,7 +1150,7 @@ namespace FrameworkBO.Server.FND
                         imoCleanupResult = _imoIplService.GetIPLCategorize(objectContext, visitId, patientId, ppdhList, user, RequestMode.CleanUp).Result.Result;
                     }
                 }
-                catch (ArgumentException)
+                catch (Exception ex) when (ex is ArgumentException || ex is AggregateException)
                 {
                 }
 
@@ -1550,8 +1550,7 @@ namespace FrameworkBO.Server.FND
             }
 
             // An empty problem story leaves the persistent note untouched. Otherwise the current
-            // note is updated when it differs, and a new note is added when there is none or it is
-            // unchanged.
+            // note is updated when it differs, and a new note is added when there is none.
             if (!string.IsNullOrEmpty(activeProblem.ProblemStory))
             {
                 PersistentNoteHistoryUtility pnhu = new PersistentNoteHistoryUtility(
@@ -1564,7 +1563,7 @@ namespace FrameworkBO.Server.FND
                     dataSaved = true;
                     persistentNote = pnhu.UpdateNotesHTML(persistentNote, activeProblem.ProblemStory);
                 }
-                else
+                else if (persistentNote == null)
                 {
                     dataSaved = true;
                     // create a current item
