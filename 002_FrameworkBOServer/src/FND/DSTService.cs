@@ -142,7 +142,7 @@ namespace FrameworkBO.Server.FND
 
         /// <summary>
         /// When the visit or its patient is missing, the caller gets a PatientInfo with default
-        /// values. The cast on Birthdate throws if the person has no birthdate.
+        /// values. When the person has no birthdate, DOB keeps its default value.
         /// </summary>
         private PatientInfo SetPatientInfo(Neo.Core.ObjectContext objectContext, Guid visitUid)
         {
@@ -154,7 +154,10 @@ namespace FrameworkBO.Server.FND
                 patientInfo.FullName = visit.Patient.Person.FullName;
                 patientInfo.Age = visit.Patient.Person.Age;
                 patientInfo.Gender = visit.Patient.Person.Gender?.Name;
-                patientInfo.DOB = (DateTime)visit.Patient.Person.Birthdate;
+                if (visit.Patient.Person.Birthdate != null)
+                {
+                    patientInfo.DOB = (DateTime)visit.Patient.Person.Birthdate;
+                }
             }
 
             return patientInfo;
@@ -250,8 +253,12 @@ namespace FrameworkBO.Server.FND
 
                 // currently we only allow update of one dx
                 var dxs = new List<DxDto>();
-                // A null Dx is still added here, and the loops below read dx.Code10 without a null
+                // A null Dx is rejected here, because the loops below read dx.Code10 without a null
                 // check.
+                if (dxTextDto.Dx == null)
+                {
+                    return "invalid Dx";
+                }
                 dxs.Add(dxTextDto.Dx);
                 if (autoSyncDxs)
                 {
