@@ -348,11 +348,12 @@ public class FndPatientVitalsService : IFndPatientVitalsService
                         observationValue.MetricValue2Null = null;
                     }
 
-                    // An observation with no metrics and no Modifier2 name is treated as removed,
+                    // An observation with no metrics, no string value and no Modifier2 name is treated as removed,
                     // and its value is deleted. This check runs after the metric fields are set
                     // and before the modifiers, so a deleted value never gets modifier updates.
                     if (observation.MetricValue1 is null &&
                         observation.MetricValue2 is null &&
+                        string.IsNullOrEmpty(observation.StringValue) &&
                         string.IsNullOrEmpty(observation.Modifier2?.Name))
                     {
                         observationValue.Delete();
@@ -375,6 +376,12 @@ public class FndPatientVitalsService : IFndPatientVitalsService
                     {
                         observationValue.Modifier3Uid = observation.Modifier3.ModifierId.AsNonNullable();
                         observationValue.Modifier3Name = observation.Modifier3.Name;
+                    }
+
+                    if (!string.IsNullOrEmpty(observation.StringValue))
+                    {
+                        observationValue.StringValue = observation.StringValue;
+                        observationValue.ObservationValue = observation.StringValue; //Deprecated but we still save it
                     }
 
                     observationValue.IsVitals = true;
