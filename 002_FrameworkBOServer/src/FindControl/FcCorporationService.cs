@@ -374,7 +374,7 @@ namespace FrameworkBO.Server.FindControl
                 // number.
                 for (var i = 0; i < phones.Length; i++)
                 {
-                    if (phones[i].PhoneNumber != null)
+                    if (phones[i]?.PhoneNumber != null)
                     {
                         obj[$"Phone{i + 1}"] = JToken.FromObject(new
                         {
