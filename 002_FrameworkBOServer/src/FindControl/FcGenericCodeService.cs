@@ -83,7 +83,7 @@ namespace FrameworkBO.Server.FindControl
             FindControlColumnsConfigDto flatColumnsForSearchDto = GetDefaultColumnsConfigDto();
 
             ValidationResults validationResult = _findControlValidationService.ValidateItemDto(objectContext,
-                JObject.FromObject(modifyItemDto), behavior, Guid.Empty);
+                JObject.FromObject(modifyItemDto), behavior, itemPk);
             // Validation runs before the fetch, so an invalid DTO never touches the context
             // object.
             if (!validationResult.IsValid)
