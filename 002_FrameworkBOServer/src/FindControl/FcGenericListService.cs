@@ -161,8 +161,8 @@ namespace FrameworkBO.Server.FindControl
             fcSetup.ExternalID = genericListItem.ExternalID;
             fcSetup.Name = genericListItem.Name;
             fcSetup.Notes = genericListItem.Notes;
-            // Only 1 maps to true. Both 0 and 2 are reported as not user defined.
-            fcSetup.UserDefined = genericListItem.UserDefined == 1;
+            // Both 1 and 2 map to true. Only 0 is reported as not user defined.
+            fcSetup.UserDefined = genericListItem.UserDefined == 1 || genericListItem.UserDefined == 2;
             fcSetup.Inactive = genericListItem.Inactive;
             return fcSetup;
         }
