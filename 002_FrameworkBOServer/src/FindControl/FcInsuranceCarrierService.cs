@@ -196,7 +196,7 @@ namespace FrameworkBO.Server.FindControl {
 		}
 		private IList<FcMapItemDto> MapMapItemToFcMapItemDto(IEnumerable<MapItem> entityObjectMapItem) {
 			var fcMapItemDtos = new List<FcMapItemDto>();
-			foreach (var mapItem in entityObjectMapItem) {
+			foreach (var mapItem in entityObjectMapItem ?? Enumerable.Empty<MapItem>()) {
 				var fcMapItemDto = new FcMapItemDto {
 					MapItemUid = mapItem.MapItemUid,
 					FindTableToItemUid = mapItem.FindTableToItemUid,
@@ -269,7 +269,9 @@ namespace FrameworkBO.Server.FindControl {
 				if (updateRelItem == null) {
 					updateRelItem = CreateRelInsuranceCarrierProviderExclusion(objectContext, itemPk, providerUid);
 				}
-				entityObjects.Add(updateRelItem);
+				if (updateRelItem != null) {
+					entityObjects.Add(updateRelItem);
+				}
 			}
 
 			foreach (var item in existingRelInsuranceCarrierProviderExclusions) {
@@ -471,6 +473,11 @@ namespace FrameworkBO.Server.FindControl {
 			var findTableUId = "91716d23-9fed-4e35-8169-2ff1b4360c96";
 
 			foreach (var uid in preferredLaboratoriesUid) {
+				var record = listLabFac.FindFirst("LaboratoryUid = {0}", uid);
+				// Uids that match no laboratory are skipped, as in the insurance plan's list.
+				if (record == null) {
+					continue;
+				}
 				// The separator is added before every entry except the first, so no value ends
 				// with a stray ';'.
 				if (!string.IsNullOrEmpty(values)) {
@@ -481,8 +488,6 @@ namespace FrameworkBO.Server.FindControl {
 					externalId += ";";
 					foreignKeyUid += ";";
 				}
-
-				var record = listLabFac.FindFirst("LaboratoryUid = {0}", uid);
 
 				values += record != null ? record.LaboratoryUid.ToString() : null;
 				// Names are XML-escaped because they go into quoted attribute values.
