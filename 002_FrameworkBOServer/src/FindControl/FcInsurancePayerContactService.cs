@@ -56,7 +56,7 @@ public class FcInsurancePayerContactService : FindControlBaseService
     public override CommandResult<JObject> GetItem(ObjectContext objectContext, Guid itemPk)
     {
         var find = FindControlBehavior;
-        if (find.EditBusinessObject == null)
+        if (find.EditBusinessObject == null && find.BusinessObject == null)
             return CommandResult.Failure<JObject>("Cannot find EditBusinessObject for find table " + find.Name);
 
         // The edit map is preferred; the base business object map is used only when no edit map is
@@ -113,7 +113,7 @@ public class FcInsurancePayerContactService : FindControlBaseService
         var fs = new FetchSpecification(entityMap);
         qual.AppendCondition(colsCfg.PrimaryKey, itemPk);
         fs.Qualifier = qual.Qualifer;
-        var itm = objectContext.GetObject(fs, GetObjectsRules.DontTrackObject);
+        var itm = objectContext.GetObject(fs);
         return MapToEntityItem(objectContext, find, itm, itemDto, GetFieldsInUse(entityMap.Columns));
 
 
