@@ -240,6 +240,13 @@ namespace FrameworkBO.Server.FindControl
 
             foreach (Guid uid in insurancePlanDto.PreferredLaboratoriesUid)
             {
+                // Uids that match no laboratory are skipped, since Name and ExternalID are read
+                // from the result below.
+                var laboratory = listLaboratoryFactory.FindFirst("LaboratoryUid = {0}", uid);
+                if (laboratory == null)
+                {
+                    continue;
+                }
                 // The separator is added before every entry but the first. The empty check on
                 // strIDList marks the first pass; an entry whose uid is empty would make the next
                 // pass look like the first.
@@ -252,9 +259,6 @@ namespace FrameworkBO.Server.FindControl
                     strExternalIDList += ";";
                     strForeignKeyUidList += ";";
                 }
-                // The uid must match a laboratory, since Name and ExternalID are read from the
-                // result below.
-                var laboratory = listLaboratoryFactory.FindFirst("LaboratoryUid = {0}", uid);
                 strIDList += laboratory?.LaboratoryUid;
                 // Names are XML-escaped because they end up inside attribute values.
                 strLabelList += XmlLib.Escape(laboratory.Name);
