@@ -108,6 +108,10 @@ namespace FrameworkBO.Server.FindControl
             var entityObject = objectContext.GetObject(specification);
 
             var mapToEntityItemRes = MapToEntityItem(find, entityObject, modifyItemDto);
+            if (!mapToEntityItemRes.IsSuccess)
+            {
+                return mapToEntityItemRes;
+            }
 
             // Changes are saved before the reload below, so the fetched row reflects the values
             // just written.
@@ -149,6 +153,10 @@ namespace FrameworkBO.Server.FindControl
             var entityMap = Neo.Core.ObjectContext.EntityMapFactory.GetMap(find.EditBusinessObject);
             var entityObject = objectContext.CreateObject(entityMap.ObjectType);
             var mapToEntityItemRes = MapToEntityItem(find, entityObject, modifyItemDto);
+            if (!mapToEntityItemRes.IsSuccess)
+            {
+                return mapToEntityItemRes;
+            }
 
             // Saving first lets the following fetch by key find the newly created row.
             objectContext.SaveChanges();
