@@ -174,9 +174,9 @@ namespace FrameworkBO.Server.FindControl
                 // For Zip codes, check if they are user-defined or not
                 // 1 for Validated (system record), 2 for Unvalidated (user-defined record)
                 var userDefined = entityObject.GetProperty<int>("UserDefined");
-                // Sent to the client as a boolean that is true only for validated system records
-                // (value 1).
-                convertedItemDto["UserDefined"] = JToken.FromObject(userDefined == 1);
+                // Sent to the client as a boolean that is true only for unvalidated user-defined
+                // records (value 2).
+                convertedItemDto["UserDefined"] = JToken.FromObject(userDefined == (int)UserDefinedTypes.Unvalidated);
             }
             catch (Exception ex)
             {
