@@ -197,7 +197,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
                             }
                         }
                     }
-                    else
+                    else if (updatedPhone.IsDeleted != true)
                     {
                         // A phone type with no local match goes into the first slot whose number
                         // is blank.
