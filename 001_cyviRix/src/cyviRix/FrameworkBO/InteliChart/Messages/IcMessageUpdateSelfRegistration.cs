@@ -179,9 +179,12 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
 
         private void ApplyAddressChanges(ObjectContext objectContext, Person localPerson, IcInteliChartAccountDto updateDto)
         {
+            // A person without an address record has no address fields to update.
+            if (localPerson.Address1 == null)
+            {
+                return;
+            }
             var addressModified = false;
-            // The ?. only protects the comparison; if Address1 is null and a value differs, the
-            // assignment below throws and the whole update returns false.
             if (ValueIsChanged(localPerson.Address1?.Address1, updateDto.AddressLine1))
             {
                 localPerson.Address1.Address1 = updateDto.AddressLine1;
