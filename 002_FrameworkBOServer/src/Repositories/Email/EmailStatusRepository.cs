@@ -123,7 +123,7 @@ namespace FrameworkBO.Server.Repositories.Email
         /// <summary>
         /// Negates an ascending comparison to get newest first. Within one tracking uid, "Sent" is
         /// treated as greater so it leads after negation. Two "Sent" entries for the same email
-        /// compare as -1 both ways, so their order is undefined.
+        /// are ordered by CreatedDate like the others.
         /// </summary>
         public class EmailStatusDtoComparer : IComparer<EmailStatusDto>
         {
@@ -132,13 +132,13 @@ namespace FrameworkBO.Server.Repositories.Email
                 var result = 0;
                 if(x.EmailTrackingUid == y.EmailTrackingUid)
                 {
-                    if (x.Status == "Sent")
-                    {
-                        result = -1;
-                    }
-                    else if (y.Status == "Sent")
+                    if (x.Status == "Sent" && y.Status != "Sent")
                     {
                         result = 1;
+                    }
+                    else if (y.Status == "Sent" && x.Status != "Sent")
+                    {
+                        result = -1;
                     }
                     else
                     {
