@@ -66,8 +66,8 @@ namespace FrameworkBO.Server.InteliChart.Messages.Importing
             using (ObjectContext oc = (ObjectContext)this._dbContextProvider.GetDefaultObjectContext(TraceLocationService.TraceLocation()))
             {
 
-                // Stays Guid.Empty when no match is found or the matched person is inactive, and
-                // the message is then created without a patient.
+                // Stays Guid.Empty when no match is found, and the message is then created without
+                // a patient.
                 Guid id = Guid.Empty;
 
                 (commandResult, viewFindPatient) = this._selfRegisteredAccountService.FindPatient(oc, patientMatchTargets);
@@ -75,9 +75,9 @@ namespace FrameworkBO.Server.InteliChart.Messages.Importing
                 if (commandResult.IsSuccess && viewFindPatient != null && viewFindPatient.Count > 0)
                 {
 
-                    // Only the first match is used, and it must also be active; an inactive first
-                    // match leaves id empty even if later matches exist.
-                    patient = new PatientFactory(oc).FindFirst("PersonUid = {0} and Inactive = 0", viewFindPatient[0].PersonUid);
+                    // Only the first match is used; one found only by the soft-deleted search is
+                    // still returned here.
+                    patient = new PatientFactory(oc).FindFirst("PersonUid = {0}", viewFindPatient[0].PersonUid);
 
                     if (patient != null)
                     {
