@@ -60,5 +60,53 @@ namespace FrameworkBO.Tests.Part1
                 Assert.Contains(contact.PersonUid.ToString(), audit.Changes);
             }
         }
+
+        // Listing the invited contacts again, in either order, leaves their rows as they are.
+        [Fact]
+        public void ListingTheSameContactsInAnotherOrderChangesNoParticipant()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                Person patient = new PersonFactory(context).CreateObject();
+                Appointment appointment = new AppointmentFactory(context).CreateObject();
+                appointment.PatientUid = patient.PersonUid;
+                var contacts = new List<Guid>();
+                foreach (var name in new[] { "Ann", "Bea" })
+                {
+                    Person contact = new PersonFactory(context).CreateObject();
+                    contact.FirstName = name;
+                    contact.Email1 = name + "@example.org";
+                    ViewFindVideoPersonContact link = new ViewFindVideoPersonContactFactory(context).CreateObject();
+                    link.PersonUid = patient.PersonUid;
+                    link.ContactPersonUid = contact.PersonUid;
+                    link.JoinTelehealthCall = true;
+                    AppointmentTelehealthParticipant participant = new AppointmentTelehealthParticipantFactory(context).CreateObject();
+                    participant.AppointmentUid = appointment.AppointmentUid;
+                    participant.ParticipantUid = contact.PersonUid;
+                    participant.ParticipantType = ParticipantTypes.Contact;
+                    contacts.Add(contact.PersonUid);
+                }
+                context.SaveChanges();
+
+                foreach (var order in new[] { new List<Guid> { contacts[1], contacts[0] }, new List<Guid> { contacts[0], contacts[1] } })
+                {
+                    var work = new ObjectContext();
+                    var result = server.Container.GetInstance<IInviteToCallService>().UpdateParticipants(work, new InviteToCallParticipantsRequestDto
+                    {
+                        AppointmentId = appointment.AppointmentUid,
+                        ContactIds = order,
+                        ProviderIds = new List<Guid>(),
+                        UserId = Guid.NewGuid()
+                    });
+                    work.SaveChanges();
+                    Assert.True(result.Result.IsSuccessful, result.Result.ErrorMessage);
+                }
+
+                var rows = new AppointmentTelehealthParticipantFactory(new ObjectContext()).Find("AppointmentUid = {0}", appointment.AppointmentUid);
+                Assert.Equal(2, rows.Count);
+                Assert.All(rows, r => Assert.False(r.IsUninvited));
+            }
+        }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.ClientEndpoints;
+using cyviRix.FrameworkBO.Repositories.Interfaces;
 using cyviRix.FrameworkBO.Services.Email;
 using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.Prm.BusinessObject;
@@ -37,6 +39,24 @@ namespace FrameworkBO.Tests.Part5
                 email.ProcessEmailStatusChangeRequest(new EmailStatusChangeRequest { EmailAddress = "pat@example.org", Status = EmailStatusEnum.Dropped, Note = "Bounced" }, Guid.NewGuid());
                 var status = Assert.Single(email.ReadEmailStatusList("pat@example.org"));
                 Assert.Equal("Dropped", status.Status);
+            }
+        }
+
+        [Fact]
+        public void AnEmailsSentStatusIsListedAheadOfItsLaterStatuses()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var statuses = scope.GetService<IEmailStatusRepository>();
+                Guid tracking = Guid.NewGuid();
+                statuses.CreateEmailStatus(Guid.NewGuid(), tracking, "ann@example.org", "Sent", null, null, Guid.Empty, new DateTime(2024, 5, 1, 10, 0, 0));
+                statuses.CreateEmailStatus(Guid.NewGuid(), tracking, "ann@example.org", "Delivered", null, null, Guid.Empty, new DateTime(2024, 5, 1, 10, 5, 0));
+
+                var listed = scope.GetService<EmailClientEndpoint>().ReadEmailStatusList("ann@example.org");
+
+                Assert.Equal(new[] { "Sent", "Delivered" }, listed.Select(s => s.Status));
             }
         }
     }

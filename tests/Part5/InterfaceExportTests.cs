@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 using cyviRix.FrameworkBO;
 using cyviRix.Prm.BusinessObject;
@@ -44,6 +46,15 @@ namespace FrameworkBO.Tests.Part5
                 XElement none = XElement.Parse(new InterfaceExport().ExportUsingStringQualifier(db, format, "ListAppointmentStatus", "Name = 'Gone'", true));
                 Assert.Equal("-3", (string)none.Attribute("Code"));
             }
+        }
+
+        // With no format and nothing to export, the document is the default format's empty root.
+        [Fact]
+        public void AnEmptyListWithNoFormatGivesTheEmptyDefaultRoot()
+        {
+            XmlDocument empty = new InterfaceExport().Export(null, new ArrayList());
+
+            Assert.Equal("<bo />", empty.DocumentElement.OuterXml);
         }
     }
 }

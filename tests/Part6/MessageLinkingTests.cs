@@ -152,6 +152,39 @@ namespace FrameworkBO.Tests.Part6
         }
 
         [Fact]
+        public void AnApprovalWithoutAssignedUsersOrOrdersIsSavedAndAnApprovedAttachmentIsNotRejectedAfter()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                Guid patient = Guid.NewGuid(), provider = Guid.NewGuid();
+                var context = new ObjectContext();
+                var group = new AttachmentGroupFactory(context).CreateObject();
+                var attachment = new AttachmentFactory(context).CreateObject();
+                attachment.AttachmentGroupUid = group.AttachmentGroupUid;
+                var rag = Rag(context, group.AttachmentGroupUid, patient);
+                var message = new MessageFactory(context).CreateObject();
+                message.PersonUid = patient;
+                var messageAA = new MessageAAFactory(context).CreateObject();
+                messageAA.MessageUid = message.MessageUid;
+                messageAA.RelAttachmentGroupUid = rag.RelAttachmentGroupUid;
+                context.SaveChanges();
+                var service = scope.GetService<IAttachmentApprovalMesageService>();
+                var user = new CurrentUserDto { UserUid = provider, Login = "drsmith" };
+
+                var approved = service.UpdateMessageAA(new ObjectContext(), new UpdateAAMessageCommandDto { Id = message.MessageUid, Approved = true, ApproveProviderUid = provider }, user);
+                var rejected = service.UpdateMessageAA(new ObjectContext(), new UpdateAAMessageCommandDto { Id = message.MessageUid, Rejected = true, ApproveProviderUid = provider }, user);
+
+                Assert.True(approved.IsSuccess, approved.GetErrorDescription());
+                Assert.True(rejected.IsSuccess, rejected.GetErrorDescription());
+                var approval = new MessageAAFactory(new ObjectContext()).FindObject(messageAA.MessageAAUid);
+                Assert.True(approval.Approved);
+                Assert.False(approval.Rejected);
+            }
+        }
+
+        [Fact]
         public void OutstandingOrdersAreOrdersDueByTodayAndInboundReferrals()
         {
             using (var host = ServerHost.Start(TextWriter.Null))
