@@ -44,6 +44,29 @@ namespace FrameworkBO.Tests.Part6
             }
         }
 
+        [Fact]
+        public void TileSortsByTheFilterColumnTheSortNamesByCaption()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                Guid clinic = Guid.NewGuid();
+                Guid newer = Note(context, clinic, "Standard", false, new DateTime(2024, 4, 1));
+                Guid older = Note(context, clinic, "Standard", false, new DateTime(2024, 3, 1));
+                var filter = new ListFilterFactory(context).CreateObject();
+                filter.Criteria = "<Control Name='findServiceSite' Guid='" + clinic + "' />";
+                filter.Columns = "<Columns><Column name='VisitDate' caption='Visit Date' /></Columns>";
+                filter.Sort = "<Sort><Column name='Date' caption='Visit Date' ascending='true' /></Sort>";
+                context.SaveChanges();
+
+                var notes = scope.GetService<IHdVisitNotesService>().GetVisitNotes(new ObjectContext(), Guid.NewGuid(), filter.FilterUid).Result.ToList();
+
+                Assert.Equal(new[] { older, newer }, notes.Select(n => n.VisitId));
+            }
+        }
+
         static Guid Note(ObjectContext context, Guid serviceSite, string type, bool completed, DateTime date)
         {
             var note = context.CreateObject<ViewVisitFilter>();
