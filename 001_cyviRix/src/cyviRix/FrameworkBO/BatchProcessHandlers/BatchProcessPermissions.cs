@@ -76,7 +76,7 @@ namespace cyviRix.FrameworkBO.BatchProcessHandlers
 
 			// The comparison is case-insensitive, so "Test" and "TEST" also become
 			// TestCustomerNumber.
-			if (customerNumber.Equals("test", StringComparison.CurrentCultureIgnoreCase))
+			if (string.Equals(customerNumber, "test", StringComparison.CurrentCultureIgnoreCase))
 				customerNumber = TestCustomerNumber;
 
 			return customerNumber;
