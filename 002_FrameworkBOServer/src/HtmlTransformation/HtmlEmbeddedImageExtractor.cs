@@ -66,7 +66,7 @@ namespace FrameworkBO.Server.HtmlTransformation
                 // The counter rises for every src, including skipped ones, so image names can have
                 // gaps, such as image00000001 and image00000003.
                 imageFileNumber = imageFileNumber + 1;
-                var matches = Regex.Matches(childNode.Value, "data:image\\/(bmp|tiff|png|jpg|gif);base64,([A-Za-z0-9+\\/=]*)");
+                var matches = Regex.Matches(childNode.Value, "data:image\\/(bmp|tiff|png|jpeg|jpg|gif);base64,([A-Za-z0-9+\\/=]*)");
 
                 // A src that does not hold exactly one data URI of the listed types keeps its
                 // original value and adds no attachment.
@@ -102,13 +102,13 @@ namespace FrameworkBO.Server.HtmlTransformation
 
         public HtmlEmbeddedImageParts.HtmlImageAttachment AppendAttachment(string imageName, MatchCollection matches)
         {
-            var imageType = matches[0].Groups[1].Value; // Should be: bmp, tiff, png, jpg, or gif
+            var imageType = matches[0].Groups[1].Value; // Should be: bmp, tiff, png, jpeg, jpg, or gif
             var imageData = matches[0].Groups[2].Value; // Base 64 encoded image.
 
             // The file name and MIME type come from the matched subtype, for example
             // image00000002.png with image/png; the data stays base64.
             return new HtmlEmbeddedImageParts.HtmlImageAttachment($"{imageName}.{imageType}", imageData,
-                $"image/{imageType}",
+                $"image/{(imageType == "jpg" ? "jpeg" : imageType)}",
                 "inline", imageName);
         }
     }
