@@ -72,7 +72,7 @@ namespace cyviRix.FrameworkBO.Services.Appriss
             {
                 report = Newtonsoft.Json.JsonConvert.DeserializeObject<ReportDTO>(response);
             }
-            catch (Newtonsoft.Json.JsonReaderException)
+            catch (Newtonsoft.Json.JsonException)
             {
                 Logging.LogError(Logging.MyAppLogger, "Appriss Health report request failed. Response: " + response);
                 return CreateErrorReport("Error. Could not display report.", "Please contact support for assistance.");
