@@ -51,6 +51,33 @@ namespace FrameworkBO.Tests.Part4a
         }
 
         [Fact]
+        public void AMillilitreDailyDoseCountsTheFrequencyAndAMissingStrengthStillGivesTheMilligrams()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var dosing = scope.GetService<IRxDosingService>();
+                // 250 mg per 5 ml: 10 ml three times a day is 1500 mg a day.
+                var liquid = new NDD_DoseRangeChecking
+                {
+                    Ingredient_StrengthNull = 250,
+                    Ingredient_VolumeNull = 5,
+                    Ingredient_Volume_UOM_Abbr = "ml",
+                    AdjustedLowDoseNull = 500,
+                    AdjustedHighDoseNull = 1000,
+                    RangeLowDoseNull = 500,
+                    RangeLowDoseUnits = "mg/day",
+                    RangeHighDoseNull = 1000,
+                    RangeHighDoseUnits = "mg/day"
+                };
+
+                Assert.StartsWith("The dosing is greater than the recommended daily dosing", dosing.GetMaxMinWarningMsg(10, 3, 10, liquid));
+                Assert.Equal("Milligram(s) single dose 100", dosing.CalculateDosingInformation(new NDD_DoseRangeChecking(), 1, 100));
+            }
+        }
+
+        [Fact]
         public void DoseRangeAndImoProblemSearchAreNotLicensedWithoutALicence()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
