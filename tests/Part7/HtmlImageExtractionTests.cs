@@ -1,3 +1,4 @@
+using System.Linq;
 using cyviRix.FrameworkBO.Services.HtmlTransformation;
 using Xunit;
 
@@ -34,6 +35,16 @@ namespace FrameworkBO.Tests.Part7
 
             Assert.Empty(new HtmlEmbeddedImageExtractor().PartsFromMessage("<html><body><img src=\"x.png\"/></body></html>").HtmlAttachments);
             Assert.ThrowsAny<System.Xml.XmlException>(() => new HtmlEmbeddedImageExtractor().PartsFromMessage("<html><body><br></body></html>"));
+        }
+
+        [Fact]
+        public void JpegDataUriImagesBecomeJpegAttachments()
+        {
+            var parts = new HtmlEmbeddedImageExtractor().PartsFromMessage("<html><body><img src=\"data:image/jpeg;base64,/9j/4AAQ\"/><img src=\"data:image/jpg;base64,/9j/4AAQ\"/></body></html>");
+
+            Assert.Equal(new[] { "image00000001.jpeg", "image00000002.jpg" }, parts.HtmlAttachments.Select(a => a.FileName));
+            Assert.All(parts.HtmlAttachments, a => Assert.Equal("image/jpeg", a.Type));
+            Assert.DoesNotContain("base64", parts.HtmlContent);
         }
     }
 }
