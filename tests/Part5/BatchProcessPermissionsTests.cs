@@ -42,5 +42,20 @@ namespace FrameworkBO.Tests.Part5
                 Assert.True(permissions.IsTestCustomer(new ObjectContext()));
             }
         }
+
+        [Fact]
+        public void ACustomerNumberRowWithoutAValueIsNoTestCustomer()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                new ListProductParameterFactory(context).CreateObject().ParameterName = "RegistrationCustomerNumber";
+                context.SaveChanges();
+
+                var permissions = new BatchProcessPermissionsFactory().GetPermissionsForBatchProcessType(SystemGuid.StatementsBatchProcessTypeUid);
+                Assert.Null(permissions.GetCustomerNumber(new ObjectContext()));
+                Assert.False(permissions.IsTestCustomer(new ObjectContext()));
+            }
+        }
     }
 }
