@@ -115,7 +115,7 @@ namespace FrameworkBO.Util.NCPDP
             // The supervisor is cleared first, so a request without a recognisable supervisor
             // never keeps an earlier one.
             changeRxItem.RequestSupervisingProviderUid = Guid.Empty;
-            if (rxMessage.Body.Supervisor != null)
+            if (rxMessage?.Body?.Supervisor != null)
             {
                 string supervisorLastName = rxMessage.Body.Supervisor?.Person?.Name?.LastName;
                 string supervisorFirstName = rxMessage.Body.Supervisor?.Person?.Name?.FirstName;
@@ -202,8 +202,8 @@ namespace FrameworkBO.Util.NCPDP
                 }
             }
 
-            changeRxItem.PharmacyRequestType = rxMessage.Body.GetChangeRequestType();
-            changeRxItem.PharmacyRequestNote = rxMessage.Body.GetChangeRequestNote();
+            changeRxItem.PharmacyRequestType = rxMessage?.Body?.GetChangeRequestType();
+            changeRxItem.PharmacyRequestNote = rxMessage?.Body?.GetChangeRequestNote();
         }
 
         /// <summary>
