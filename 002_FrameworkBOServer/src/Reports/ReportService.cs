@@ -1162,22 +1162,21 @@ namespace FrameworkBO.Server.Reports
             {
                 // Modifier 3 registers the current parameters with Norsavia and passes the
                 // returned transaction id on as ReportInstanceUid. Modifier 4 only makes up a
-                // fresh Guid. Any other value adds nothing. Both branches run once per query info,
-                // so a report with two query infos gets CustomerNumber and ReportInstanceUid added
-                // twice. NameValueCollection.Add then joins the values with commas under one key.
+                // fresh Guid. Any other value adds nothing. Both branches run once per query info
+                // and set the values, so a report with two query infos keeps one value per key.
                 if (reportDefinitionProvider.Modifier == 3)
                 {
-                    parameters.Add(@"CustomerNumber",
-                        GetCustomerNumber(reportDefinitionProvider));
+                    parameters[@"CustomerNumber"] =
+                        GetCustomerNumber(reportDefinitionProvider);
                     var reportInstanceUid =
                         GetNorsaviaReportData(parameters, qInfo.ResultSetName);
-                    parameters.Add("ReportInstanceUid", reportInstanceUid.ToString());
+                    parameters["ReportInstanceUid"] = reportInstanceUid.ToString();
                 }
                 else if (reportDefinitionProvider.Modifier == 4)
                 {
-                    parameters.Add(@"CustomerNumber",
-                        GetCustomerNumber(reportDefinitionProvider));
-                    parameters.Add("ReportInstanceUid", Guid.NewGuid().ToString());
+                    parameters[@"CustomerNumber"] =
+                        GetCustomerNumber(reportDefinitionProvider);
+                    parameters["ReportInstanceUid"] = Guid.NewGuid().ToString();
                 }
             }
         }
