@@ -143,12 +143,12 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments.Recipients
 
         private SecureMessageArguments CreateSecureMessageArguments(SendDocumentSetupData setupData, RecipientInformation recipientInformation)
         {
-            // When no sender address is given, or it is whitespace only, the recipient's own
-            // e-mail is used as the From address.
+            // When no sender address is given, or it is whitespace only, the From address is
+            // left unset.
             var fromEmail = setupData.SecureMessage?.FromEmailAddress;
             if (string.IsNullOrWhiteSpace(fromEmail))
             {
-                fromEmail = recipientInformation.Email;
+                fromEmail = null;
             }
 
             return new SecureMessageArguments

@@ -94,11 +94,11 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments.Recipients {
         }
 
         private SecureMessageArguments CreateSecureMessageArguments(SendDocumentSetupData setupData, RecipientInformation recipientInformation) {
-            // The sender's from address wins unless it is null, empty or whitespace; then the
-            // recipient's own email is used as the from address.
+            // The sender's from address is used unless it is null, empty or whitespace; then it
+            // is left unset.
             var fromEmailAddress = setupData.SecureMessage?.FromEmailAddress;
             if (string.IsNullOrWhiteSpace(fromEmailAddress))
-                fromEmailAddress = recipientInformation.Email;
+                fromEmailAddress = null;
 
             return new SecureMessageArguments() {
                 ToEmailAddress = recipientInformation.Email,

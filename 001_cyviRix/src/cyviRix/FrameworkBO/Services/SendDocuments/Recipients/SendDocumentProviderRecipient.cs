@@ -113,10 +113,9 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments.Recipients {
 
         private SecureMessageArguments CreateSecureMessageArguments(SendDocumentSetupData setupData, RecipientInformation recipientInformation) {
             var fromEmailAddress = setupData.SecureMessage?.FromEmailAddress;
-            // The sender's from address is used unless blank; then it falls back to the
-            // recipient's email.
+            // The sender's from address is used unless blank; then it is left unset.
             if (string.IsNullOrWhiteSpace(fromEmailAddress))
-                fromEmailAddress = recipientInformation.Email;
+                fromEmailAddress = null;
 
             return new SecureMessageArguments() {
                 ToEmailAddress = recipientInformation.Email,
