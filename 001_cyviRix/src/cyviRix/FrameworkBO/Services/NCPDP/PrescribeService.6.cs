@@ -232,7 +232,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         ret.AddRange(this.ValidatePVD_PC(ePrescribeType.RefillRx, providerDirectory, currentUser, selectedPharmacy, isControlledSubstance, includeInformationalWarnings));
 
         Provider altApprover = (rxRefillItem.SupervisingProviderUid != Guid.Empty) ? new ProviderFactory(objectContext).FindObject(rxRefillItem.SupervisingProviderUid) : null;
-        ProviderDirectory providerDirectoryAltApprover = (rxRefillItem.SupervisingProviderUid != Guid.Empty) ? new ProviderDirectoryFactory(objectContext).FindObject(rxRefillItem.SupervisingProviderUid) : null;
+        ProviderDirectory providerDirectoryAltApprover = (altApprover != null) ? ProviderDirectory.GetProviderDirectory(altApprover, rxRefillItem.ServiceSiteUid) : null;
         ListServiceSite serviceSite = new ListServiceSiteFactory(objectContext).FindObject(rxRefillItem.ServiceSiteUid);
         bool hasNotPVD_SU = this.ValidatePVD_SU(
           providerDirectoryAltApprover,
