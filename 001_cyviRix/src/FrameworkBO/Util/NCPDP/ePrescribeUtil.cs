@@ -118,7 +118,7 @@ namespace FrameworkBO.Util.NCPDP
                     }
                     sigwriter.SetOverallStartStopDates(relPatientMedication.MedicationSIG);
 
-                    relVisitMedication.RelPatientMedicationRelVisitMedication.Add(relPatientMedication);
+                    relVisitMedication.RelPatientMedicationRelVisitMedication?.Add(relPatientMedication);
                     relPatientMedication.UpdateCompleted(null);
                 }
             }
