@@ -65,6 +65,29 @@ namespace FrameworkBO.Tests.Part5
             }
         }
 
+        [Fact]
+        public void CarePlanOversightForAProviderThatIsNotFoundIsRefusedWithAWarning()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            {
+                var context = new ObjectContext();
+                DateTime billMonth = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
+                var patient = Create<Patient>(context, p => p.PersonUid = Create<Person>(context, n => n.FullName = "Pat Example").PersonUid);
+                Create<PatientCareManagement>(context, c =>
+                {
+                    c.PatientUid = patient.PatientUid;
+                    c.CareTypeUid = SystemGuid.CarePlanOversightType;
+                    c.EffectiveDate = billMonth.AddMonths(-2);
+                });
+                context.SaveChanges();
+
+                var noteContext = context.CreateSiblingContext();
+                string warning;
+                Assert.False(PatientCareManagementService.CreateCPO(new CCMCPOFinancialNote(noteContext), new PatientFactory(noteContext).FindObject(patient.PatientUid), Guid.NewGuid(), billMonth, noteContext, out warning));
+                Assert.Contains("provider", warning);
+            }
+        }
+
         static T Create<T>(ObjectContext context, Action<T> set) where T : EntityObject
         {
             T entity = context.CreateObject<T>();
