@@ -40,6 +40,15 @@ namespace FrameworkBO.Tests.Part7
             }
         }
 
+        [Fact]
+        public void PatientTitleForAPatientThatIsNotFoundIsAFailure()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            {
+                Assert.True(new FormTitleService().GetFormTitleForPatientAsync(new ObjectContext(), Guid.NewGuid()).Result.IsFailure);
+            }
+        }
+
         static void User(ObjectContext context, Guid userUid, Guid userSettingUid)
         {
             var user = context.CreateObject<UserPRM>(userUid);
