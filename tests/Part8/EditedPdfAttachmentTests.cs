@@ -47,5 +47,24 @@ namespace FrameworkBO.Tests.Part8
                 Assert.False(new AttachmentService().SaveAttachment(context.CreateSiblingContext(), new EditAttachmentDto { AttachmentUid = attachment.AttachmentUid, Data = "not base64!" }).IsSuccess);
             }
         }
+
+        [Fact]
+        public void AttachmentWithoutItsMessageRowAndAnUnknownAttachmentsViewerAreRefused()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            {
+                var context = new ObjectContext();
+                var group = new AttachmentGroupFactory(context).CreateObject();
+                var rel = new RelAttachmentGroupFactory(context).CreateObject();
+                rel.AttachmentGroupUid = group.AttachmentGroupUid;
+                rel.MessageUid = Guid.NewGuid();
+                var attachment = new AttachmentFactory(context).CreateObject();
+                attachment.AttachmentGroupUid = group.AttachmentGroupUid;
+                context.SaveChanges();
+
+                Assert.False(new AttachmentService().SaveAttachment(context.CreateSiblingContext(), new EditAttachmentDto { AttachmentUid = attachment.AttachmentUid, Data = "JVBERi0x" }).IsSuccess);
+                Assert.False(new AttachmentService().GetAttachmentHandlerAQN(context.CreateSiblingContext(), Guid.NewGuid()).IsSuccess);
+            }
+        }
     }
 }
