@@ -10,7 +10,9 @@ using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
+using cyviRix.FrameworkBO.Services.Notifications.Interfaces;
 using FrameworkBO.Server.Notifications.NotificationEvents.ApplicationEvents;
+using FrameworkBO.Server.Notifications.NotificationEvents.Interfaces;
 using Neo.Core;
 using Xunit;
 
@@ -54,6 +56,21 @@ namespace FrameworkBO.Tests.Part7
                 Assert.NotNull(audit);
                 Assert.Equal("notification", audit.Type);
                 Assert.Equal("Notification Delivered to Ann Lee at ann@example.org", audit.Description);
+            }
+        }
+
+        [Fact]
+        public void ASendGroupWithoutItsOwnHandlerIsRoutedToTheNullHandler()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var callbackAqn = scope.GetService<INotificationEventCallbackDirectory>().GetAqn(NotificationSendGroup.PatientMessage);
+
+                var handler = scope.GetService<INotificationEventLookup>().GetHandler(new NotificationEventCallbackDefinition { CallbackAqn = callbackAqn });
+
+                Assert.True(handler.IsNullCallbackHandler);
             }
         }
     }
