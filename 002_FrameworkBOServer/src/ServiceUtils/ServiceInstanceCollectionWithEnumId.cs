@@ -34,7 +34,7 @@ namespace FrameworkBO.Server.ServiceUtils
                 var attr = service.GetType().GetCustomAttribute<cyviRix.Framework.CustomAttributes.InstanceTypeAttribute>();
                 // Implementations without the attribute are not skipped here, and a tag that does
                 // not parse as a TEnum name or number never matches.
-                var hasConvertion = Enum.TryParse(attr.InstanceId, out TEnum type);
+                var hasConvertion = Enum.TryParse(attr.InstanceId, true, out TEnum type);
                 // Both sides are compared by their enum names, ignoring case, so a numeric tag
                 // matches the member with that value.
                 return hasConvertion && type.ToString().Equals(instanceId.ToString(), StringComparison.InvariantCultureIgnoreCase);
