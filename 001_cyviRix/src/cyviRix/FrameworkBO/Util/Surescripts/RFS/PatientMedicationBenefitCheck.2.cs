@@ -130,6 +130,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
         public int medid = 0;
         private bool inProcess = false;
         private bool hadFetchWhileInProcess = false;
+        private readonly object _fetchLock = new object();
         private DateTime? debounceTime;
         /// <summary>
         /// resetTimer clears the wait so the next check sends at once; a call during a running
@@ -141,14 +142,15 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
             {
                 debounceTime = null;
             }
-            // These flags are plain fields with no lock, so overlapping calls from several threads
-            // can both see inProcess as false.
-            if (inProcess)
+            lock (_fetchLock)
             {
-                hadFetchWhileInProcess = true;
-                return;
+                if (inProcess)
+                {
+                    hadFetchWhileInProcess = true;
+                    return;
+                }
+                inProcess = true;
             }
-            inProcess = true;
             // A different drug (new MEDID) drops the wait so the first check for it is not held
             // back.
             if (_relVisitMedication != null && _relVisitMedication.MedicationSIGUid != Guid.Empty && _relVisitMedication.MedicationSIG.FDB_MEDID != medid)
@@ -168,7 +170,10 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
                 try
                 {
                     // Cleared before the events run so a handler can start another Fetch.
-                    inProcess = false;
+                    lock (_fetchLock)
+                    {
+                        inProcess = false;
+                    }
                     if (t.Exception != null)
                     {
                         try
@@ -181,9 +186,14 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
                         return;
                     }
                     OnPatientMedicationBenefitCheckCompleted(t.Result);
-                    if (hadFetchWhileInProcess)
+                    bool replay;
+                    lock (_fetchLock)
                     {
+                        replay = hadFetchWhileInProcess;
                         hadFetchWhileInProcess = false;
+                    }
+                    if (replay)
+                    {
                         // Only one rerun happens no matter how many calls arrived while busy, and
                         // it keeps the running timer.
                         Fetch(false, false, delegatePermission);
@@ -410,7 +420,10 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 
             //update our metrics in a collection for reporting statistics to the server.
             if (i.Response.Metric != null) 
-                reportMetrics.Add(i.Response.Metric);
+                lock (_fetchLock)
+                {
+                    reportMetrics.Add(i.Response.Metric);
+                }
 
             // An empty ResponseID leaves the stored message ID as it was.
             if(!string.IsNullOrEmpty(i.Response.ResponseID))
@@ -434,9 +447,17 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 
         public void Flush(string reportFormularyStatus, bool reportPriorAuthorization, string reportCoverageAlerts, bool reportePA, string reportePAID)
         {
-            // Runs without waiting, and reads _serverContext and reportMetrics when the task runs,
-            // so a Dispose before then can change what it sees.
-            Task.Run(() => PatientMedicationBenefitCheck.FlushAudit(_serverContext, _customerNumber, reportMetrics, reportFormularyStatus, reportPriorAuthorization, reportCoverageAlerts, reportePA, reportePAID, null));
+            // Runs without waiting, on the server context and metrics taken here, so a Dispose
+            // before the task runs does not change what it sees.
+            PRMServerContext serverContext = _serverContext;
+            string customerNumber = _customerNumber;
+            List<MetricDto> metrics;
+            lock (_fetchLock)
+            {
+                metrics = new List<MetricDto>(reportMetrics);
+                reportMetrics.Clear();
+            }
+            Task.Run(() => PatientMedicationBenefitCheck.FlushAudit(serverContext, customerNumber, metrics, reportFormularyStatus, reportPriorAuthorization, reportCoverageAlerts, reportePA, reportePAID, null));
         }
 
         private static ResponseDto SetResponseStatus(StatusEnum status, string denyStatus)
