@@ -500,7 +500,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
             List<string> restrictions = new List<string>();
             // A medication with no product code is looked up under the empty string, so it also
             // gets the NDC mismatch line unless that key is in NDCDictionary.
-            if(!NDCDictionary.ContainsKey(medication != null && medication.DrugCoded != null && medication.DrugCoded.ProductCode != null ? medication.DrugCoded.ProductCode.Code : string.Empty))
+            if(!NDCDictionary.ContainsKey(ConvertNDC2PMID(medication != null && medication.DrugCoded != null && medication.DrugCoded.ProductCode != null ? medication.DrugCoded.ProductCode.Code : string.Empty)))
             {
                 restrictions.Add("NDC does not match drug in database");
             }
