@@ -29,6 +29,45 @@ namespace FrameworkBO.Tests.Part8
             }
         }
 
+        [Fact]
+        public void AnActiveProblemCountsOnlyForVisitsOnOrAfterTheDayItWasActivated()
+        {
+            using (ServerHost.Start(new StringWriter()))
+            {
+                var context = new ObjectContext();
+                Guid activeBefore = ProblemVisit(context, new DateTime(2026, 2, 1), new DateTime(2026, 1, 10));
+                Guid activeAfter = ProblemVisit(context, new DateTime(2026, 2, 1), new DateTime(2026, 3, 10));
+                context.SaveChanges();
+
+                var reader = context.CreateSiblingContext();
+                Assert.True(QualifiesByProblem(reader, activeBefore));
+                Assert.False(QualifiesByProblem(reader, activeAfter));
+            }
+        }
+
+        static bool QualifiesByProblem(ObjectContext context, Guid visitUid)
+        {
+            var rules = new VisitRuleEngineItemList();
+            rules.Add(new VisitRuleEngineItem(VisitRuleEngineOperative.And, VisitRuleEngineDataType.ICD9Code, "250.00-250.93", 1));
+            return new VisitRuleEngine(rules, new VisitFactory(context).FindObject(visitUid)) { UseAdditionalCodes = false }.PreformRule();
+        }
+
+        static Guid ProblemVisit(ObjectContext context, DateTime visitDate, DateTime problemActiveDate)
+        {
+            Guid visitUid = Guid.NewGuid(), patientUid = Guid.NewGuid();
+            context.CreateObject<Patient>(patientUid).PersonUid = patientUid;
+            var visit = context.CreateObject<Visit>(visitUid);
+            visit.VisitUid = visitUid;
+            visit.PatientUid = patientUid;
+            visit.VisitDate = visitDate;
+            var problem = context.CreateObject<PatientProblemDiagnosisHistory>(Guid.NewGuid());
+            problem.PatientUid = patientUid;
+            problem.Code9 = "250.02";
+            problem.IsActive = true;
+            problem.ActiveDate = problemActiveDate;
+            return visitUid;
+        }
+
         static bool Qualifies(ObjectContext context, Guid visitUid)
         {
             var rules = new VisitRuleEngineItemList();
