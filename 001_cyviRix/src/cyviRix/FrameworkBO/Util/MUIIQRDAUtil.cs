@@ -151,7 +151,15 @@ namespace cyviRix.FrameworkBO.Util
 
             //Build the Fetchspecification
             fetchSpec = new FetchSpecification(ObjectContext.EntityMapFactory.GetMap("Provider"));
-            fetchSpec.Qualifier = Qualifier.Format("PersonUid = {0}", providerUid);
+            string providerCondition = "";
+            List<object> providerParameters = new List<object>();
+            foreach (string provider in providerUid.Split(','))
+            {
+                providerCondition += string.Format(" {0} = {{{1}}} OR ", "PersonUid", providerParameters.Count);
+                providerParameters.Add(provider);
+            }
+            providerCondition = providerCondition.Substring(0, providerCondition.Length - 3);
+            fetchSpec.Qualifier = Qualifier.Format(providerCondition, providerParameters.ToArray());
             objectContext.ReplaceObjects(fetchSpec);
 
             fetchSpec = new FetchSpecification(ObjectContext.EntityMapFactory.GetMap("Patient"));
@@ -177,13 +185,16 @@ namespace cyviRix.FrameworkBO.Util
             fetchSpec.SortOrderings = new PropertyComparer[] { new PropertyComparer("ObservationOrder.ResultDate", SortDirection.Ascending) };
             objectContext.ReplaceObjects(fetchSpec);
 
-            // This is the account period with no expiration date. One must exist, since its key is
-            // read directly.
+            // This is the account period with no expiration date. If none exists, no insurance is
+            // loaded.
             AccountPeriod accountPeriod = patient.Person.MainAccount.AccountPeriodAccount.FindFirst("ExpirationDate = {0}", null);
+            if (accountPeriod != null)
+            {
             fetchSpec = new FetchSpecification(ObjectContext.EntityMapFactory.GetMap("AccountInsurance"));
             fetchSpec.Qualifier = Qualifier.Format("AccountPeriodUid = {0}", accountPeriod.AccountPeriodUid);
             fetchSpec.SortOrderings = new PropertyComparer[] { new PropertyComparer("DisplayOrder", SortDirection.Ascending) };
             objectContext.ReplaceObjects(fetchSpec);
+            }
 
             fetchSpec = new FetchSpecification(ObjectContext.EntityMapFactory.GetMap("PatientProblemDiagnosisHistory"));
             fetchSpec.Qualifier = Qualifier.Format("Visit.PatientUid = {0} And Visit.IsCompleted={1} AND IsPatientProblem = 1", patient.PersonUid, true);
@@ -729,7 +740,7 @@ namespace cyviRix.FrameworkBO.Util
             XmlNode pnode = mXMLUserDefinedProcedureNote.DocumentElement.SelectSingleNode("//Control[starts-with(Name, 'Route')]");
             strUidValue = pnode.SelectSingleNode("./Answer").InnerText;
 
-            if (strUidValue != null)
+            if (!string.IsNullOrEmpty(strUidValue))
             {
                 ListUserDefinedData objListUserDefinedData = new ListUserDefinedDataFactory(objectContext).FindObject(new Guid(strUidValue));
                 strValue = objListUserDefinedData.Name;
