@@ -73,12 +73,12 @@ namespace cyviRix.FrameworkBO.Util
 
         public string SendSyncNorsaviaMessageWithTimeout(cyviRix.Framework.Context.IClientRuntimeContext context, string transmissionType, string outboundMsg, int timeout)
         {
-            return SendSyncNorsaviaMessage(context.Server, transmissionType, outboundMsg);
+            return SendSyncNorsaviaMessageWithTimeout(context.Server, transmissionType, outboundMsg, timeout);
         }
 
         public string SendSyncNorsaviaMessageWithTimeout(cyviRix.Framework.Context.PRMServerContext serverContext, string transmissionType, string outboundMsg, int timeout)
         {
-            return SendSyncNorsaviaMessage(serverContext, transmissionType, outboundMsg);
+            return NorsaviaUtil.CallNorsaviaSyncWithTimeout(serverContext.PrmDatabase, transmissionType, outboundMsg, timeout);
         }
 
         public static System.Xml.Linq.XDocument CreateEmptyRequest()
