@@ -235,7 +235,7 @@ namespace cyviRix.FrameworkBO.WebServices
         {
             RTPSHeaderDTO dto = new RTPSHeaderDTO
             {
-                sentTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ssZ"),
+                sentTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"),
                 txId = Guid.NewGuid().ToString(),
             };
 
