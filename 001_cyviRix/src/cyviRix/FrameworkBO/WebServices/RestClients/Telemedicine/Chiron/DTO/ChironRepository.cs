@@ -232,6 +232,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 				}
 				catch (Exception ex)
 				{
+					statusMsg.hasError = true;
 					statusMsg.errorDetails = SetErrorDetails(ex.Message);
 				}
 			}
@@ -354,6 +355,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails =SetErrorDetails(ex.Message);
 			}
 			return statusMsg;
@@ -450,6 +452,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 			return statusMsg;
@@ -555,6 +558,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 
@@ -655,6 +659,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 			return statusMsg;
@@ -754,6 +759,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 				}
 				catch (Exception ex)
 				{
+					response.hasError = true;
 					response.errorDetails = SetErrorDetails(ex.Message);
 				}
 			}
@@ -840,6 +846,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			catch (Exception ex)
 			{
 				
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 			return statusMsg;
@@ -923,6 +930,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 			return statusMsg;
@@ -998,6 +1006,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 
@@ -1075,6 +1084,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 			return statusMsg;
@@ -1151,6 +1161,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 			return statusMsg;
@@ -1223,6 +1234,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 			return statusMsg;
@@ -1328,6 +1340,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message); ;
 			}
 			return statusMsg;
@@ -1403,6 +1416,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				statusMsg.hasError = true;
 				statusMsg.errorDetails = SetErrorDetails(ex.Message);
 			}
 			return statusMsg;
@@ -1467,8 +1481,6 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 				var stringContent = new StringContent(strContent, Encoding.UTF8, "application/json");
 				requestMsg.Content = stringContent;
 				var data = this.client.SendAsync(requestMsg).Result;
-				// hasError is set before the body is read, so a read failure still leaves the
-				// status flag recorded.
 				response.hasError = !data.IsSuccessStatusCode;
 				string result = data.Content.ReadAsStringAsync().Result;
 				if (data.IsSuccessStatusCode)
@@ -1482,6 +1494,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				response.hasError = true;
 				response.errorDetails = SetErrorDetails(ex.Message);
 			}
 			return response;
@@ -1555,6 +1568,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO
 			}
 			catch (Exception ex)
 			{
+				response.hasError = true;
 				response.errorDetails = SetErrorDetails(ex.Message);
 			}
 			return response;
