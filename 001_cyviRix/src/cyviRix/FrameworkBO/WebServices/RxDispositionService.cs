@@ -98,7 +98,7 @@ namespace cyviRix.FrameworkBO.WebServices
         }
 
         /// <summary>
-        /// Reads an attribute from the document's first child (or from the node itself when it is
+        /// Reads an attribute from the document's root element (or from the node itself when it is
         /// not a document); returns null when the attribute is absent.
         /// </summary>
         public static String GetMessageOptionValue(XmlNode xMapping, string optionName)
@@ -109,9 +109,8 @@ namespace cyviRix.FrameworkBO.WebServices
             if (xNode.NodeType == XmlNodeType.Document)
             {
 
-                // FirstChild is the first node, so an XML declaration or comment ahead of the root
-                // element would be read instead and yield null.
-                xNode = xNode.FirstChild;
+                // The root element is read, so an XML declaration or comment ahead of it is skipped.
+                xNode = ((XmlDocument)xNode).DocumentElement;
 
             }
 
