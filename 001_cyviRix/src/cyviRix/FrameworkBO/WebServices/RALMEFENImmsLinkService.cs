@@ -404,8 +404,8 @@ namespace cyviRix.FrameworkBO.WebServices
         }
 
         /// <summary>
-        /// Same lookup as in RxDispositionService: reads the attribute from the document's first
-        /// child and returns null when absent.
+        /// Same lookup as in RxDispositionService: reads the attribute from the document's root
+        /// element and returns null when absent.
         /// </summary>
         private static String GetMessageOptionValue(XmlNode xMapping, string optionName)
         {
@@ -415,7 +415,7 @@ namespace cyviRix.FrameworkBO.WebServices
             if (xNode.NodeType == XmlNodeType.Document)
             {
 
-                xNode = xNode.FirstChild;
+                xNode = ((XmlDocument)xNode).DocumentElement;
 
             }
 
