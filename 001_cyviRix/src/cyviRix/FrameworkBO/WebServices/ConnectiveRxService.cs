@@ -272,12 +272,11 @@ namespace cyviRix.FrameworkBO.WebServices
         private static string GetMessageOptionValue(XmlNode xMapping, string optionName)
         {
             XmlNode mapOptionsNode = xMapping;
-            // Uses the first child of the document as the option element, so the option attributes
-            // must sit on the first top-level node; a leading XML declaration or comment becomes
-            // that first node instead. Absent attributes come back as null, not as an empty
-            // string.
+            // Uses the root element of the document as the option element, so a leading XML
+            // declaration or comment is skipped. Absent attributes come back as null, not as an
+            // empty string.
             if (mapOptionsNode.NodeType == XmlNodeType.Document)
-                mapOptionsNode = mapOptionsNode.FirstChild;
+                mapOptionsNode = ((XmlDocument)mapOptionsNode).DocumentElement;
             if (mapOptionsNode.Attributes != null && mapOptionsNode.Attributes[optionName] != null)
                 return mapOptionsNode.Attributes[optionName].Value;
             return null;
