@@ -596,13 +596,13 @@ namespace cyviRix.FrameworkBO.WebServices
         }
 
         /// <summary>
-        /// Reads an attribute from the document's first child. A declaration or comment placed
-        /// before the root element would give null here.
+        /// Reads an attribute from the document's root element. A declaration or comment placed
+        /// before the root element is skipped.
         /// </summary>
         private static string GetMessageOptionValue(XmlNode xMapping, string optionName)
         {
             XmlNode curNode = xMapping;
-            if (curNode.NodeType == XmlNodeType.Document) curNode = curNode.FirstChild;
+            if (curNode.NodeType == XmlNodeType.Document) curNode = ((XmlDocument)curNode).DocumentElement;
 
             if (curNode.Attributes != null && curNode.Attributes[optionName] != null)
             {
