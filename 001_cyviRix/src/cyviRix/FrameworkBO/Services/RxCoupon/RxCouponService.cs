@@ -744,7 +744,7 @@ namespace cyviRix.FrameworkBO.Services.RxCoupon
 
             if (node.NodeType == XmlNodeType.Document)
             {
-                node = node.FirstChild;
+                node = ((XmlDocument)node).DocumentElement;
             }
 
             if (node.Attributes != null && node.Attributes[optionName] != null)
