@@ -278,7 +278,7 @@ namespace FrameworkBO.WebServices
             XmlNode xNode = xMapping;
             if (xNode.NodeType == XmlNodeType.Document)
             {
-                xNode = xNode.FirstChild;
+                xNode = ((XmlDocument)xNode).DocumentElement;
             }
 
             if (xNode.Attributes != null && xNode.Attributes[optionName] != null)
