@@ -41,7 +41,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ApprissHealth
 
         private static string GetOption(XmlNode node, string optionName)
         {
-            XmlNode root = node.NodeType == XmlNodeType.Document ? node.FirstChild : node;
+            XmlNode root = node.NodeType == XmlNodeType.Document ? ((XmlDocument)node).DocumentElement : node;
             return root.Attributes != null && root.Attributes[optionName] != null ? root.Attributes[optionName].Value : " ";
         }
     }
