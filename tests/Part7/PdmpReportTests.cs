@@ -118,6 +118,26 @@ namespace FrameworkBO.Tests.Part7
             }
         }
 
+        // The older single-login form saved with an XML declaration ahead of its options: the migration still reads the
+        // gateway's address and the login from the options.
+        [Fact]
+        public void PdmpLogicoyLoginAfterAnXmlDeclarationIsMigrated()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var gateway = new PdmpGateway())
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                Visit made = MakeVisit(SystemGuid.ListIntegrationPartnerLogicoyUid, "<?xml version=\"1.0\" encoding=\"utf-8\"?><options baseUrl=\"" + gateway.BaseUrl + "pmp/report\" userName=\"clinic\" password=\"s3cret\"><state abbreviation=\"NH\" name=\"New Hampshire\" /></options>", "NH");
+
+                var (partner, state, _) = BehindTheCheck(scope, SystemGuid.ListIntegrationPartnerLogicoyUid, made.VisitUid);
+
+                Assert.Equal(gateway.BaseUrl + "pmp/report", partner.Url);
+                Assert.Equal("clinic", state.Username);
+                Assert.Equal("s3cret", state.Password);
+            }
+        }
+
         /// <summary>A signed-in user whose settings document holds no licence (the server loads it with a stored procedure).</summary>
         sealed class PdmpUserWithoutLicence : CurrentUserBase
         {
