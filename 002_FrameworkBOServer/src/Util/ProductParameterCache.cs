@@ -43,7 +43,7 @@ namespace FrameworkBO.Server.Util
             [typeof(bool)] = (config, defaultValue) => config.BoolValue ?? (bool)defaultValue,
             [typeof(decimal)] = (config, defaultValue) => config.DecimalValue ?? (decimal)defaultValue,
             [typeof(double)] = (config, defaultValue) => config.DoubleValue ?? (double)defaultValue,
-            [typeof(Guid)] = (config, defaultValue) => config.GuidValue,
+            [typeof(Guid)] = (config, defaultValue) => config.GuidValue ?? (Guid)defaultValue,
             [typeof(DateTime?)] = (config, defaultValue) => config.DateTimeValue ?? defaultValue,
             [typeof(NeoDate?)] = (config, defaultValue) => config.DateValue ?? defaultValue
         };
