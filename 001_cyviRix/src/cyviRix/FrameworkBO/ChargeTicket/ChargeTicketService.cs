@@ -446,9 +446,12 @@ namespace cyviRix.FrameworkBO.ChargeTicket
 		{
 			if (result.IsSuccess)
 			{
-				// Overwritten on each success, so with several orders the value reflects the last
-				// successful one, including a later false replacing an earlier true.
-				chargeTicketAddProcedureResult.ImmunizationsChanged = result.Result.ImmunizationsChanged;
+				// As in the diagnosis path, the flag is only raised, never cleared, so it stays set
+				// for the whole batch once any add changed immunizations.
+				if (result.Result.ImmunizationsChanged)
+				{
+					chargeTicketAddProcedureResult.ImmunizationsChanged = result.Result.ImmunizationsChanged;
+				}
 				if (serviceOrder.IsPerformed)
 				{
 					chargeTicketAddProcedureResult.SPsAddedMessages.Add("SP " + GetDescriptionFromServiceOrder(serviceOrder));
@@ -482,9 +485,7 @@ namespace cyviRix.FrameworkBO.ChargeTicket
 			if (result.IsSuccess)
 			{
 				// Flags are only ever raised here, never cleared, so one order that changed
-				// immunizations or needs drug screening keeps the flag set for the whole batch. In
-				// the no-Dx path the flag is overwritten instead, so the last successful order
-				// wins.
+				// immunizations or needs drug screening keeps the flag set for the whole batch.
 				if (result.Result.ImmunizationsChanged)
 				{
 					chargeTicketAddProcedureResult.ImmunizationsChanged = result.Result.ImmunizationsChanged;
@@ -545,9 +546,12 @@ namespace cyviRix.FrameworkBO.ChargeTicket
 		{
 			if (result.IsSuccess)
 			{
-				// Overwritten on each successful delete, so the last successful delete decides the
-				// value.
-				chargeTicketDeleteProcedureResult.ImmunizationsChanged = result.Result.ImmunizationsChanged;
+				// Only raised, never cleared, so any successful delete that changed immunizations
+				// keeps the flag set.
+				if (result.Result.ImmunizationsChanged)
+				{
+					chargeTicketDeleteProcedureResult.ImmunizationsChanged = result.Result.ImmunizationsChanged;
+				}
 				if (serviceOrder.IsPerformed)
 				{
 					// Delete messages use Description directly, with no fallback to code or short
