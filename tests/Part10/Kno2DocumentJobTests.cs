@@ -144,5 +144,74 @@ namespace FrameworkBO.Tests.Part10
                 Assert.Equal(labResult.AttachmentTypeUid, attachment.AttachmentTypeUid);
             }
         }
+
+        [Fact]
+        public void Kno2JobSuspendsFaxesItCannotIdentifyOrMatchToAPatient()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var exchange = new Kno2Exchange())
+            using (var identity = new IdentityServerStandIn("api-key-4"))
+            using (var documents = new AiDocumentServiceStandIn(identity, "api/documents/summary"))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                scope.GetService<IProductParameterCache>().ClearCache(-1);
+                scope.GetService<IDralanoCache>().Remove(IdentityApiRepository.IdentityClientCacheKey);
+                exchange.RegisterClient("practice", "secret", "app-1");
+                // a referral letter names no category; a lab result names no patient
+                foreach (var (id, lines) in new[] { ("m-3", new[] { "Referral letter", "Patient: Ada Lovelace" }), ("m-4", new[] { "Lab Result", "Hemoglobin A1c 6.1 %" }) })
+                {
+                    byte[] fax;
+                    using (var stream = new MemoryStream())
+                    {
+                        var document = new iTextSharp.text.Document();
+                        iTextSharp.text.pdf.PdfWriter.GetInstance(document, stream);
+                        document.Open();
+                        foreach (var line in lines)
+                            document.Add(new iTextSharp.text.Paragraph(line));
+                        document.Close();
+                        fax = stream.ToArray();
+                    }
+                    exchange.AddMessage(id, "{\"id\":\"" + id + "\",\"attachments\":[{\"id\":\"a-1\",\"messageId\":\"" + id + "\",\"mimeType\":\"application/pdf\",\"fileName\":\"" + id + ".pdf\",\"sizeInBytes\":" + fax.Length + "}]}");
+                    exchange.AddAttachment(id, "a-1", fax);
+                }
+
+                var context = new ObjectContext();
+                var partner = new ListIntegrationPartnerFactory(context).CreateObject(SystemGuid.ListIntegrationPartnerKno2DocumentLinkingUid);
+                partner.AdditionalOutboundXML = "<Credentials><Production><BaseUrl>" + exchange.BaseUrl +
+                    "</BaseUrl><AppId>app-1</AppId><UserName>practice</UserName><Password>secret</Password></Production></Credentials>";
+                var parameters = new ListProductParameterFactory(context);
+                foreach (var (name, value) in new[] { ("AI.DocumentLinking.DocumentService.Prompt.IntroText", "Classify the document into one of:"),
+                    ("AI.DocumentLinking.DocumentService.Prompt.DetailsText", "Find the patient and the recipient."), ("AI.DocumentLinking.DocumentService.Prompt.ResultsText", "Answer in JSON."),
+                    ("AIServicesApi.BaseUrl", documents.BaseUrl), ("AI.DocumentLinking.Url", "api/documents/summary"), ("IdentityApi.BaseUrl", identity.BaseUrl),
+                    ("IdentityApi.ApiKey", StringCipher.Encrypt(identity.ApiKey, IdentityApiRepository.IdentityHash)), ("IdentityApi.GrantType", "client_credentials") })
+                {
+                    var parameter = parameters.CreateObject();
+                    parameter.ParameterName = name;
+                    parameter.StringValue = value;
+                }
+                // every answer is confident enough, so the lab result reaches the patient match
+                var confidence = parameters.CreateObject();
+                confidence.ParameterName = "AI.DocumentLinking.MinimumConfidenceLevel";
+                confidence.IntegerValue = 0;
+                foreach (var (uid, name) in new[] { (SystemGuid.IdentityApiDralanoClientSecret, "IdentityApi.Dralano.ClientSecret"), (SystemGuid.IdentityApiDralanoClientId, "IdentityApi.Dralano.ClientId") })
+                    parameters.CreateObject(uid).ParameterName = name;
+                new MapSourceFactory(context).CreateObject(SystemGuid.MapSource_AiDocumentLinking_AttachmentTypes);
+                var item = new MapItemFactory(context).CreateObject();
+                item.MapSourceUid = SystemGuid.MapSource_AiDocumentLinking_AttachmentTypes;
+                item.MapItemFromName = "Lab Result";
+                item.SubstitutionText = "Results of laboratory tests";
+                context.SaveChanges();
+
+                // the run ends with its usage metrics, a stored procedure (README: needs SQL Server)
+                var error = Assert.Throws<NotSupportedException>(() => scope.GetService<IAidlKno2DocumentJobRunner>().Run());
+                Assert.Contains("UpdateGenericUsageMetric", error.Message);
+                scope.GetService<IProductParameterCache>().ClearCache(-1);
+
+                Assert.Equal(new[] { "m-3.pdf", "m-4.pdf" }, documents.FileNames);
+                Assert.Equal("suspended", exchange.StateOf("m-3"));
+                Assert.Equal("suspended", exchange.StateOf("m-4"));
+            }
+        }
     }
 }
