@@ -55,6 +55,32 @@ namespace FrameworkBO.Tests.Part1
         }
 
         [Fact]
+        public void ADiseaseCreatedDuringReconciliationThatAnExistingDiagnosisNowUsesIsKept()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                Guid patientUid = Guid.NewGuid();
+                var setup = new ObjectContext();
+                PatientProblemDiagnosisHistory existing = new PatientProblemDiagnosisHistoryFactory(setup).CreateObject();
+                existing.PatientUid = patientUid;
+                existing.Name = "Gout";
+                setup.SaveChanges();
+
+                var oc = new ObjectContext();
+                var tracker = new DiseaseTracker(patientUid);
+                var goutName = new DiseaseTracker.DiseaseCreationParameters();
+                goutName.CreateName("Gout");
+                ListDisease gout = tracker.Create(oc, goutName);
+                new PatientProblemDiagnosisHistoryFactory(oc).FindObject(existing.PatientProblemDiagnosisHistoryUid).DiseaseUid = gout.DiseaseUid;
+
+                tracker.DeleteUnusedDiseases(oc);
+                oc.SaveChanges();
+
+                Assert.NotNull(new ListDiseaseFactory(new ObjectContext()).FindObject(gout.DiseaseUid));
+            }
+        }
+
+        [Fact]
         public void QuestionsCreatedDuringReconciliationWithoutAPatientAnswerAreDeleted()
         {
             using (ServerHost.Start(TextWriter.Null))
