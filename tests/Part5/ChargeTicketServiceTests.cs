@@ -85,5 +85,47 @@ namespace FrameworkBO.Tests.Part5
                 Assert.True(added.IsPerformed);
             }
         }
+
+        [Fact]
+        public void AVaccineGivenBeforeAnotherServiceMarksTheImmunizationsChanged()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var oc = new ObjectContext();
+                Visit visit = new VisitFactory(oc).CreateObject();
+                visit.PatientUid = new PatientFactory(oc).CreateObject().PatientUid;
+                visit.ProviderUid = new ProviderFactory(oc).CreateObject().ProviderUid;
+                visit.VisitDate = new DateTime(2026, 6, 1);
+                ListProcedure flu = new ListProcedureFactory(oc).CreateObject();
+                flu.Code = "90686";
+                flu.ShortDescription = "Flu vaccine";
+                ListProcedure office = new ListProcedureFactory(oc).CreateObject();
+                office.Code = "99213";
+                office.ShortDescription = "Office visit";
+                ListTypeofVaccine influenza = new ListTypeofVaccineFactory(oc).CreateObject();
+                ListFindControlBehavior frequent = new ListFindControlBehaviorFactory(oc).CreateObject();
+                frequent.Id = "SP_DST";
+                frequent.AllowedTokenType = (short)TokenType.User;
+                oc.SaveChanges();
+
+                var work = new ObjectContext();
+                ChargeTicketAddProcedureResult result = scope.GetService<IChargeTicketService>().AddVisitProcedure(work, new ChargeTicketServiceArguments.AddVisitProcedureArgs
+                {
+                    User = new CurrentUserDto { UserUid = Guid.NewGuid(), Login = "doctor" },
+                    CurrentUserSettings = new CurrentUserSettingsDto(),
+                    VisitId = visit.VisitUid,
+                    ServiceOrders = new[]
+                    {
+                        new ServiceOrder { ProcedureId = flu.ProcedureUid, Code = "90686", ShortDescription = "Flu vaccine", Description = "Flu vaccine", IsPerformed = true, TypeOfVaccineId = influenza.TypeofVaccineUid },
+                        new ServiceOrder { ProcedureId = office.ProcedureUid, Code = "99213", ShortDescription = "Office visit", Description = "Office visit", IsPerformed = true },
+                    }
+                }, TokenType.User);
+
+                Assert.Empty(result.Errors);
+                Assert.True(result.ImmunizationsChanged);
+            }
+        }
     }
 }
