@@ -38,6 +38,33 @@ namespace FrameworkBO.Tests.Part10
             }
         }
 
+        [Fact]
+        public void APersonSearchForTheStartOfANameFindsOnlyTheUsersWhoseNameStartsWithIt()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                foreach (var (first, last) in new[] { ("Grace", "Hopper"), ("Ada", "Lovelace") })
+                {
+                    var person = new PersonFactory(context).CreateObject();
+                    person.FirstName = first;
+                    person.LastName = last;
+                    new UserPRMFactory(context).CreateObject(person.PersonUid);
+                    var found = context.CreateObject<ViewFindUser>();
+                    found.PersonUid = person.PersonUid;
+                    found.FirstName = first;
+                    found.LastName = last;
+                }
+                context.SaveChanges();
+
+                var people = scope.GetService<ServerCarePlanService>().SearchPerson(new ObjectContext(), "Hop", 10, false, searchUser: true).ToList();
+
+                Assert.Single(people);
+            }
+        }
+
         private static void AddMisc(ObjectContext context, string listType, string name, string val, int displayOrder)
         {
             var misc = new ListMiscFactory(context).CreateObject();
