@@ -9,8 +9,8 @@ namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests
             Resource = "asm/groups";
             Method = "POST";
             Async = false;
-            // Name and description are concatenated into the JSON string without escaping.
-            Body = "{\"name\":\"" + name + "\", \"description\":\"" + description + "\"}";
+            // Name and description are escaped as JSON string content, as in the edit request.
+            Body = "{\"name\":\"" + UnsubscribeGroupEditRequest.EscapeJson(name) + "\", \"description\":\"" + UnsubscribeGroupEditRequest.EscapeJson(description) + "\"}";
             SuccessHttpStatusCode = HttpStatusCode.Created;
         }
     }

@@ -19,7 +19,7 @@ namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests
             SuccessHttpStatusCode = HttpStatusCode.OK;
         }
 
-        private static string EscapeJson(string value)
+        internal static string EscapeJson(string value)
         {
             if (value == null) return null;
             var sb = new StringBuilder(value.Length);

@@ -1,6 +1,7 @@
 namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Requests
 {
     using System.Net;
+    using ServerEditRequest = global::FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests.UnsubscribeGroupEditRequest;
 
     public class UnsubscribeGroupCreateRequest : SendGridNorsaviaRequestBase
     {
@@ -9,9 +10,9 @@ namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Requests
             this.Resource = "asm/groups";
             this.Method = "POST";
             this.Async = false;
-            // The name and description are concatenated straight into the JSON, so quotes or
-            // backslashes in them change the body. Success is 201 Created.
-            this.Body = "{\"name\":\"" + name + "\", \"description\":\"" + description + "\"}";
+            // The name and description are escaped as JSON string content, as on edit. Success is
+            // 201 Created.
+            this.Body = "{\"name\":\"" + ServerEditRequest.EscapeJson(name) + "\", \"description\":\"" + ServerEditRequest.EscapeJson(description) + "\"}";
             this.SuccessHttpStatusCode = HttpStatusCode.Created;
         }
     }

@@ -1,6 +1,7 @@
 namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Requests
 {
     using System.Net;
+    using ServerEditRequest = global::FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests.UnsubscribeGroupEditRequest;
 
     public class UnsubscribeGroupEditRequest : SendGridNorsaviaRequestBase
     {
@@ -13,8 +14,8 @@ namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Requests
             this.Method = "PATCH";
             this.Async = false;
             // The id goes both into the route and into the body. The name and description are
-            // inserted unescaped, as they are on create.
-            this.Body = "{" + $"\"id\":{referenceId}, \"name\":\"{name}\", \"description\":\"{description}\"" + "}";
+            // escaped as JSON string content, as they are on create.
+            this.Body = "{" + $"\"id\":{referenceId}, \"name\":\"{ServerEditRequest.EscapeJson(name)}\", \"description\":\"{ServerEditRequest.EscapeJson(description)}\"" + "}";
             this.SuccessHttpStatusCode = HttpStatusCode.OK;
         }
     }
