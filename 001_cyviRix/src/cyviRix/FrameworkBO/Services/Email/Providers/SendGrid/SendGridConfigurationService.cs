@@ -72,7 +72,7 @@ namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid {
     /// </summary>
     public bool GetIsSetup() {
       ReadAndSetConfigurationIfNeeded();
-      if (String.IsNullOrEmpty(_transmissionConfiguration.NorsaviaClientId)) {
+      if (_transmissionConfiguration == null || String.IsNullOrEmpty(_transmissionConfiguration.NorsaviaClientId)) {
         return false;
       }
       if (String.IsNullOrEmpty(_transmissionConfiguration.NorsaviaUserName)) {
