@@ -120,7 +120,10 @@ namespace cyviRix.FrameworkBO.FND
                     patientInfo.FullName = visit.Patient.Person.FullName;
                     patientInfo.Age = visit.Patient.Person.Age;
                     patientInfo.Gender = visit.Patient.Person.Gender.Name;
-                    patientInfo.DOB = (DateTime)visit.Patient.Person.Birthdate;
+                    if (visit.Patient.Person.Birthdate != null)
+                    {
+                        patientInfo.DOB = (DateTime)visit.Patient.Person.Birthdate;
+                    }
                 }
             }
             
