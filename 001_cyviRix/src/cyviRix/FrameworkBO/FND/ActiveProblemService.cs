@@ -1127,7 +1127,7 @@ namespace cyviRix.FrameworkBO.FND
                     needsSave = true;
                     replaceNote = persistentNoteHistoryUtility.UpdateNotesHTML(replaceNote, activeProblem.ProblemStory);
                 }
-                else
+                else if (replaceNote == null)
                 {
                     needsSave = true;
                     replaceNote = persistentNoteHistoryUtility.AddPersistentNote(PatientPersistentNoteHistoryBase.DataTypeIds.ProblemStory,
