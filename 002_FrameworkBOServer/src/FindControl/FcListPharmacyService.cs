@@ -370,7 +370,7 @@ namespace FrameworkBO.Server.FindControl
                 {
                     // Only slots that hold a number are sent. The number is returned in display
                     // format, for example as produced by PhoneUtils.FormatAsPhone.
-                    if (phones[i].PhoneNumber != null)
+                    if (phones[i]?.PhoneNumber != null)
                     {
                         string formatted_phonefax = PhoneUtils.FormatAsPhone(phones[i].PhoneNumber);
                         res[$"Phone{i + 1}"] = JToken.FromObject(new

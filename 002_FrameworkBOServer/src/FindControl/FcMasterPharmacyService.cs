@@ -165,9 +165,9 @@ namespace FrameworkBO.Server.FindControl
 
                 for (int i = 0; i < phones.Length; i++)
                 {
-                    // Each phone must be non-null; only its number is checked. A phone with no
-                    // number is left out entirely, even if it has a type.
-                    if (phones[i].PhoneNumber != null)
+                    // An unset phone, or one with no number, is left out entirely, even if it
+                    // has a type.
+                    if (phones[i]?.PhoneNumber != null)
                     {
                         // Add one to get 1, 2, 3 instead of 0, 1, 2.
                         var phoneIndex = i + 1;
