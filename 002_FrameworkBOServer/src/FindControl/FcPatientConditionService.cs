@@ -93,9 +93,8 @@ namespace FrameworkBO.Server.FindControl
             dto.Name = entityObject.Name;
             dto.Notes = entityObject.Notes;
             dto.Color = colorStr;
-            // Only a value of 1 counts as user defined. The value 2, set on edit, and 0 both map
-            // to false.
-            dto.UserDefined = entityObject.UserDefined == 1;
+            // Both 1 and 2, the value set on edit, count as user defined. Only 0 maps to false.
+            dto.UserDefined = entityObject.UserDefined == 1 || entityObject.UserDefined == 2;
             dto.Inactive = entityObject.Inactive;
             return dto;
         }
