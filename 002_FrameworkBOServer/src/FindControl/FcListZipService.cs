@@ -69,7 +69,7 @@ namespace FrameworkBO.Server.FindControl
             var columnsConfig = GetDefaultColumnsConfigDto();
             // Validation runs before the entity is fetched, so an invalid payload never touches
             // the object context.
-            var validationResults = _findControlValidationService.ValidateItemDto(objectContext, modifyItemDto, findControlBehavior);
+            var validationResults = _findControlValidationService.ValidateItemDto(objectContext, modifyItemDto, findControlBehavior, itemPk);
             if (!validationResults.IsValid)
             {
                 return CommandResult.Failure<JObject>(validationResults, "");
