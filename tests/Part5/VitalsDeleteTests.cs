@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using AppService.Core.Models.FND.PatientVitals;
+using AppService.Core.Models.Patients.Results;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Interfaces.FND;
 using cyviRix.Prm.BusinessObject;
@@ -48,6 +50,43 @@ namespace FrameworkBO.Tests.Part5
                 var check = new ObjectContext();
                 Assert.True(check.GetObject<ObservationOrder>(inVisit.ObservationOrderUid).IsDelete);
                 Assert.Null(check.GetObject<ObservationOrder>(loose.ObservationOrderUid));
+            }
+        }
+
+        // A text vital changed on an order already saved keeps its value and takes the new text.
+        [Fact]
+        public void AnUpdatedTextVitalKeepsItsValueWithTheNewText()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var oc = new ObjectContext();
+                Visit visit = new VisitFactory(oc).CreateObject();
+                visit.VisitDate = DateTime.Today;
+                ObservationOrder order = new ObservationOrderFactory(oc).CreateObject();
+                order.VisitUid = visit.VisitUid;
+                ObservationValue value = new ObservationValueFactory(oc).CreateObject();
+                value.ObservationOrder = order;
+                value.VisitUid = visit.VisitUid;
+                value.ObservationItemUid = Guid.NewGuid();
+                value.StringValue = "Right arm";
+                oc.SaveChanges();
+
+                var update = new ObjectContext();
+                var result = scope.GetService<IFndPatientVitalsService>().UpdatePatientVitals(update, new UpdateVitalsDto
+                {
+                    ObservationOrderId = order.ObservationOrderUid,
+                    VisitId = visit.VisitUid,
+                    Observations = new List<ComprehensivePatientVitalsDto.VitalObservation>
+                    {
+                        new ComprehensivePatientVitalsDto.VitalObservation { ObservationValueId = value.ObservationValueUid, ObservationItemId = value.ObservationItemUid, StringValue = "Left arm" }
+                    }
+                });
+                Assert.True(result.IsSuccess, result.GetFirstError());
+                update.SaveChanges();
+
+                Assert.Equal("Left arm", new ObjectContext().GetObject<ObservationValue>(value.ObservationValueUid)?.StringValue);
             }
         }
     }
