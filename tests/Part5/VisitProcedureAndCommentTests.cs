@@ -115,6 +115,27 @@ namespace FrameworkBO.Tests.Part5
         }
 
         [Fact]
+        public void DecisionSupportPlanForADiagnosisOfAnotherVisitIsRefused()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var oc = new ObjectContext();
+                Visit visit = OpenVisit(oc);
+                VisitDiagnosis elsewhere = new VisitDiagnosisFactory(oc).CreateObject();
+                elsewhere.VisitUid = OpenVisit(oc).VisitUid;
+                elsewhere.Code10 = "I10";
+                ListDxTileConfiguration tile = oc.CreateObject<ListDxTileConfiguration>();
+                oc.SaveChanges();
+
+                var plan = scope.GetService<IDSTService>().UpdateDxPlan(new ObjectContext(), new List<Guid>(), new CurrentUserDto { UserUid = Guid.NewGuid(), Login = "doctor" },
+                    tile.DxTileConfigurationUid, new DstDxTextDto { VisitId = visit.VisitUid, Pk = elsewhere.VisitDiagnosisUid, Text = "<p>Low salt diet.</p>" });
+                Assert.Equal("invalid Dx", plan.GetFirstError());
+            }
+        }
+
+        [Fact]
         public void AucProcedureMadeFromAnOrderedOneKeepsItsModifiers()
         {
             using (var host = ServerHost.Start(TextWriter.Null))
