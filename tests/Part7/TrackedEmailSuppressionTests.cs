@@ -8,6 +8,7 @@ using cyviRix.FrameworkBO.Services.Email.Models;
 using cyviRix.FrameworkBO.Services.Notifications.Models;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
+using FrameworkBO.Server.Email.Providers.SendGrid.Interfaces;
 using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
@@ -52,6 +53,18 @@ namespace FrameworkBO.Tests.Part7
                 Assert.All(hub.Requests, r => Assert.Equal(401, r.StatusCode));
                 Assert.Contains(hub.Requests, r => r.Resource == "asm/suppressions/global");
                 Assert.Equal("Unsubscribe", Assert.Single(endpoint.ReadEmailStatusList("pat@example.org")).Status);
+            }
+        }
+
+        // With no SendGrid transmission saved yet, the provider reads as not set up.
+        [Fact]
+        public void WithoutTheTransmissionSavedTheProviderIsNotSetUp()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                Assert.False(scope.GetService<ISendGridConfigurationService>().GetIsSetup());
             }
         }
     }
