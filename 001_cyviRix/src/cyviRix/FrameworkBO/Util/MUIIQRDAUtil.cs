@@ -653,11 +653,11 @@ namespace cyviRix.FrameworkBO.Util
                 xmlCCD += CreateNode(childNode.Name, "Element", "string", value);
 
                 // Unlike repeat nodes, a leaf counts as required only when Required parses as
-                // true. errMessage must exist when it does.
+                // true.
                 if (childNode.Attributes["Required"] != null && Convert.ToBoolean(childNode.Attributes["Required"].Value) && string.IsNullOrEmpty(value))
                 {
                     missingValueCount += 1;
-                    string ErrMessage = childNode.Attributes["errMessage"].Value;
+                    string ErrMessage = childNode.Attributes["errMessage"] != null ? childNode.Attributes["errMessage"].Value : "";
                     // A "[0]" token in errMessage is replaced with the pre-formatting value, so
                     // the message can show what was found.
                     ErrMessage = ErrMessage.Replace("[0]", rawValue);
@@ -750,7 +750,7 @@ namespace cyviRix.FrameworkBO.Util
                 // The route's local name is mapped to its standard code through the mapping rows
                 // for this code system root.
                 MU2_InterfaceDataMapping mapping = new MU2_InterfaceDataMappingFactory(objectContext).FindFirst("Rootid={0} and PRMCode={1}", "2.16.840.1.113883.5.112", strValue);
-                strValue = mapping.CCDCode;
+                strValue = mapping != null ? mapping.CCDCode : "";
             }
 
             return strValue;
