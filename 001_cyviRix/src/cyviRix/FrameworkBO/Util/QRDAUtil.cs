@@ -778,7 +778,7 @@ namespace cyviRix.FrameworkBO.Util
                 if (childNode.Attributes["Required"] != null && Convert.ToBoolean(childNode.Attributes["Required"].Value) && string.IsNullOrEmpty(value))
                 {
                     missingValueCount++;
-                    string field1 = childNode.Attributes["errMessage"].Value;
+                    string field1 = childNode.Attributes["errMessage"] != null ? childNode.Attributes["errMessage"].Value : "";
                     // For the Alert message, using the actual message of the error
                     field1 = field1.Replace("[0]", valueText);
                     if (string.IsNullOrEmpty(field1))
@@ -874,8 +874,8 @@ namespace cyviRix.FrameworkBO.Util
         /// <summary>
         /// Reads the route answer from the procedure-note XML. That answer must be a
         /// ListUserDefinedData Guid. Its name is then mapped to a code through InterfaceDataMapping
-        /// under the fixed root id. A note with no Route control, or an unknown name in the
-        /// mapping, throws.
+        /// under the fixed root id. A note with no Route control throws; an unknown name in the
+        /// mapping gives no code.
         /// </summary>
         private string getRoute(string strUserDefinedProcedureNoteXML)
         {
@@ -895,7 +895,7 @@ namespace cyviRix.FrameworkBO.Util
             if (!string.IsNullOrEmpty(result))
             {
                 InterfaceDataMapping mapping = new InterfaceDataMappingFactory(objectContext).FindFirst("Rootid={0} and PRMCode={1}", "2.16.840.1.113883.5.112", result);
-                result = mapping.CCDCode;
+                result = mapping != null ? mapping.CCDCode : "";
             }
             return result;
         }
