@@ -395,15 +395,15 @@ namespace FrameworkBO.Util.DataFormatters
             if (order.Observation != null && !order.Observation.IsDBNullValue(_fieldName))
 				soResult.Append(" formatted using " + order.Observation.Name);
 
-			// The None flag writes no result phrase at all. Critical is shown with the same
-			// wording as Abnormal. Unknown flags fall back to the raw flag code.
+			// The None flag writes no result phrase at all. Unknown flags fall back to the raw
+			// flag code.
 			if ( order.AbnormalFlag != ObservationOrder.AbnormalFlagEnum.None )
 			{
 				soResult.Append(", result is ");
 				switch ( order.AbnormalFlag )
 				{
 					case ObservationOrder.AbnormalFlagEnum.Critical:
-						soResult.Append("<bold>Abnormal</bold>,");
+						soResult.Append("<bold>Critical</bold>,");
 						break;
 					case ObservationOrder.AbnormalFlagEnum.Alert:
 						soResult.Append("<bold>Alert</bold>,");
