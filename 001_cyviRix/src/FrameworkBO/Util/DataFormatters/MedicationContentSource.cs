@@ -384,8 +384,8 @@ namespace FrameworkBO.Util.DataFormatters
                     {
                         lineSummary.Add(frequencyContext);
                     }
-                    // Route is added only when FullTextSIG is non-null.
-                    if (IsNotEmptyString(det.MedicationSIG.Route) && medSIG.FullTextSIG != null)
+                    // Route is added whenever the SIG has a non-empty route.
+                    if (IsNotEmptyString(det.MedicationSIG.Route))
                     {
                         lineSummary.Add(det.MedicationSIG.Route.Trim());
                     }
