@@ -302,6 +302,30 @@ namespace FrameworkBO.Tests.Part3
             }
         }
 
+        // Letters whose patient, appointment or provider has no standard data still come out, without those sections.
+        [Fact]
+        public void LettersComeOutWithoutTheSectionsThatHaveNoStandardData()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var oc = new ObjectContext())
+            {
+                Patient patient = new PatientFactory(oc).CreateObject();
+                Appointment appointment = new AppointmentFactory(oc).CreateObject();
+                appointment.PatientUid = patient.PatientUid;
+                oc.SaveChanges();
+
+                var appointmentLetter = System.Xml.Linq.XDocument.Parse((string)server.Container.GetInstance<cyviRix.FrameworkBO.Util.EnglishTextFormatter>().Start(server.RuntimeContext.DBConnection,
+                    cyviRix.FrameworkBO.Util.EnglishTextFormatter.Style.Appointment, appointment.AppointmentUid, Guid.NewGuid()));
+                var providerLetter = System.Xml.Linq.XDocument.Parse((string)server.Container.GetInstance<cyviRix.FrameworkBO.Util.EnglishTextFormatter>().Start(server.RuntimeContext.DBConnection,
+                    cyviRix.FrameworkBO.Util.EnglishTextFormatter.Style.Provider, Guid.NewGuid(), Guid.NewGuid()));
+
+                Assert.Equal(new[] { "DateLetterCreated" }, System.Linq.Enumerable.Select(appointmentLetter.Root.Elements(), e => e.Name.LocalName));
+                Assert.Equal("VisitData", appointmentLetter.Root.Name.LocalName);
+                Assert.Equal(new[] { "DateLetterCreated" }, System.Linq.Enumerable.Select(providerLetter.Root.Elements(), e => e.Name.LocalName));
+                Assert.Equal("ProviderData", providerLetter.Root.Name.LocalName);
+            }
+        }
+
         static string[] Lines(string text)
         {
             return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Select(text.Split('\n'), l => l.Trim()), l => l.Length > 0));

@@ -57,5 +57,42 @@ namespace FrameworkBO.Tests.Part8
                 Directory.Delete(folder, true);
             }
         }
+
+        sealed class Throwing : ITextFileImportAction
+        {
+            public int Calls;
+
+            public bool Perform(string importedContent)
+            {
+                Calls++;
+                throw new FormatException("unreadable: " + importedContent);
+            }
+        }
+
+        // An action that throws on a file leaves it imported as failed: the file is removed all the same and not read again.
+        [Fact]
+        public void AFileWhoseImportThrowsIsRemovedAndNotImportedAgain()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                using (var server = ServerHost.Start(TextWriter.Null))
+                {
+                    File.WriteAllText(Path.Combine(folder, "c.json"), "{\"id\":");
+                    var importer = server.Container.GetInstance<ITextFileImporter>();
+                    var action = new Throwing();
+
+                    Assert.Equal((1, 0), importer.Import(new TextFileImportConfig { Path = folder, ImportEnabled = true }, action));
+                    Assert.Empty(Directory.GetFiles(folder));
+                    Assert.Equal((0, 0), importer.Import(new TextFileImportConfig { Path = folder, ImportEnabled = true }, action));
+                    Assert.Equal(1, action.Calls);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
