@@ -710,6 +710,10 @@ namespace cyviRix.FrameworkBO.Util
 
             XmlDocument responsibleDocument = GetContentSourceDocument("Account Responsible Party Standard Data", accountResponsibleUid);
             XmlNode accountResponsibleNode = responsibleDocument.SelectSingleNode("AccountResponsibleParty");
+            if (accountResponsibleNode == null)
+            {
+                return;
+            }
 
             GetAccountResponsibleInfo(accountResponsibleNode);
             // These collections fields are written even when the responsible-party block was
