@@ -302,7 +302,7 @@ namespace FrameworkBO.Tests.Part3
             }
         }
 
-        // Letters whose patient, appointment or provider has no standard data still come out, without those sections.
+        // Letters whose patient, appointment, provider or responsible party has no standard data still come out, without those sections.
         [Fact]
         public void LettersComeOutWithoutTheSectionsThatHaveNoStandardData()
         {
@@ -318,11 +318,15 @@ namespace FrameworkBO.Tests.Part3
                     cyviRix.FrameworkBO.Util.EnglishTextFormatter.Style.Appointment, appointment.AppointmentUid, Guid.NewGuid()));
                 var providerLetter = System.Xml.Linq.XDocument.Parse((string)server.Container.GetInstance<cyviRix.FrameworkBO.Util.EnglishTextFormatter>().Start(server.RuntimeContext.DBConnection,
                     cyviRix.FrameworkBO.Util.EnglishTextFormatter.Style.Provider, Guid.NewGuid(), Guid.NewGuid()));
+                var collectionsLetter = System.Xml.Linq.XDocument.Parse((string)server.Container.GetInstance<cyviRix.FrameworkBO.Util.EnglishTextFormatter>().Start(server.RuntimeContext.DBConnection,
+                    cyviRix.FrameworkBO.Util.EnglishTextFormatter.Style.AccountResponsible, Guid.NewGuid(), Guid.NewGuid()));
 
                 Assert.Equal(new[] { "DateLetterCreated" }, System.Linq.Enumerable.Select(appointmentLetter.Root.Elements(), e => e.Name.LocalName));
                 Assert.Equal("VisitData", appointmentLetter.Root.Name.LocalName);
                 Assert.Equal(new[] { "DateLetterCreated" }, System.Linq.Enumerable.Select(providerLetter.Root.Elements(), e => e.Name.LocalName));
                 Assert.Equal("ProviderData", providerLetter.Root.Name.LocalName);
+                Assert.Equal(new[] { "DateLetterCreated" }, System.Linq.Enumerable.Select(collectionsLetter.Root.Elements(), e => e.Name.LocalName));
+                Assert.Equal("AccountResponsibleData", collectionsLetter.Root.Name.LocalName);
             }
         }
 
