@@ -491,6 +491,11 @@ namespace cyviRix.FrameworkBO.Messages
 
         private string updateAssignedUser(ObjectContext objectContext, UpdateAAMessageCommandDto commandDto)
         {
+            if (commandDto.AssignedUsers == null)
+            {
+                return null;
+            }
+
             string errorString = null;
             var qualifier = new DynamicQualifier();
             qualifier.AppendCondition("MessageUid", commandDto.Id);
@@ -499,11 +504,6 @@ namespace cyviRix.FrameworkBO.Messages
 
             var messageUsers = messageUserFs.GetObjects(false);
             var assignedUsers = new List<Guid>();
-            if (commandDto.AssignedUsers == null)
-            {
-                return null;
-            }
-
             foreach (var assignedUser in commandDto.AssignedUsers)
             {
                 assignedUsers.Add(assignedUser.UserId);

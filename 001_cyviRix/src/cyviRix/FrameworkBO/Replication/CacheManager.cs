@@ -1332,8 +1332,7 @@ namespace cyviRix.FrameworkBO.Replication
                     // this will be able to requeue the cache manager more than once.  This will
                     // cause a full sync to be done more than once.
                     if(tableNames != null && tableNames.Length > 0)
-                        lock (tablesToCache)
-                            tablesToCache.AddRange(tableNames);
+                        tablesToCache.AddRange(tableNames);
                     return;
                 }
                 inSync = true;
