@@ -38,8 +38,13 @@ namespace FrameworkBO.Server.FindControl
             fs.FetchLimit = 1;
             fs.Spans = new[] { "RelMacroGroupSecurity" };
 
-            // If no group matches, result is null and is passed to the mapper as is.
+            // If no group matches, result is null and a failure is returned.
             var result = (ListMacroGroup)objectContext.GetObject(fs);
+
+            if (result == null)
+            {
+                return CommandResult.Failure<JObject>(ValidationResults.CreateFromError("Unable to find MacroGroup."));
+            }
 
             return JObject.FromObject(_macroGroupMapper.Map(result));
         }
