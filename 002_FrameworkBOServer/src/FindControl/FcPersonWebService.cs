@@ -105,7 +105,8 @@ namespace FrameworkBO.Server.FindControl
         {
             entityItem.SetPropertyIfDifferent("PersonUid", itemDto.PersonUid);
             entityItem.SetPropertyIfDifferent("UserName", itemDto.UserName);
-            entityItem.SetPropertyIfDifferent("Password", GenerateStringHash(itemDto.Password));
+            if (itemDto.Password != null || entityItem.GetProperty("Password") == null)
+                entityItem.SetPropertyIfDifferent("Password", GenerateStringHash(itemDto.Password));
             entityItem.SetPropertyIfDifferent("LimitedTimePassword", itemDto.LimitedTimePassword);
             entityItem.SetPropertyIfDifferent("ExpirationDate", itemDto.ExpirationDate);
             entityItem.SetPropertyIfDifferent("PatientWebAccess", itemDto.PatientWebAccess);
