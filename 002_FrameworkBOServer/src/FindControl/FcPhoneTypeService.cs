@@ -147,8 +147,8 @@ namespace FrameworkBO.Server.FindControl
                 }
 
                 var userDefined = entityObject.GetProperty<int>("UserDefined");
-                // The int flag becomes a bool for the client: true only for 1.
-                objToJsonMapper["UserDefined"] = JToken.FromObject(userDefined == 1);
+                // The int flag becomes a bool for the client: true for 1 and 2.
+                objToJsonMapper["UserDefined"] = JToken.FromObject(userDefined == 1 || userDefined == 2);
 
             }
             catch (Exception exception)
