@@ -31,6 +31,10 @@ namespace FrameworkBO.Server.FindControl
             var scheduledReportFactory = new FindScheduledReportFactory(objectContext);
 
             var jobSchedule = jobScheduleFactory.FindObject(itemPk);
+            if (jobSchedule == null)
+            {
+                return CommandResult.Failure<JObject>($"{GetType().Name} not found");
+            }
 
             // The FindScheduledReportFactory above is not used to build the result; only the job
             // schedule is mapped.
@@ -57,9 +61,10 @@ namespace FrameworkBO.Server.FindControl
 
             objectContext.SaveChanges();
 
-            // After create the mapped entity itself serves as the row; update instead reloads it
-            // through the stored procedure.
-            return ConvertToSearchResultJObject(entityItem, defaultColumnsConfigDto);
+            // After create the row is reloaded through the stored procedure, as update does.
+            var scheduledReport = objectContext.GetObject<FindScheduledReport>("GetScheduledReport", entityItem.JobScheduleUid.ToString());
+
+            return ConvertToSearchResultJObject(scheduledReport, defaultColumnsConfigDto);
         }
 
         public override CommandResult<JObject> UpdateItem(ObjectContext objectContext, Guid itemPk, JObject modifyItemDto)
