@@ -78,6 +78,7 @@ namespace FrameworkBO.Server.FindControl
             ApplyAttributesFromFindControlBehavior(columnConfigs, uiBehavior.ColumnsConfig?.Columns?.ToList());
 
             // set to FindControlColumnSetting
+            if (uiBehavior.ColumnsConfig == null) return;
             uiBehavior.ColumnsConfig.Columns =  columnConfigs.ToArray();
             // Columns are replaced wholesale; only Type, CanFilter, CanSelect and
             // AdditionalInfoDto survive from the behavior's own columns.
