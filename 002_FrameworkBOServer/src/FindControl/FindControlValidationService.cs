@@ -158,8 +158,8 @@ namespace FrameworkBO.Server.FindControl
                     // Included objects are validated against their own find control with no
                     // requiredByDefault, so the default Name/FirstName/LastName list applies
                     // there. The nested JObject comes from the property named after the business
-                    // object, and a missing property reaches the recursion as null.
-                    validationResults = ValidateItemDto(objectContext, (JObject) itemDto.GetValue(objectCombined.BusinessObjectName), findControlBehavior, validationResults, itemPk, null, null, objectCombined.UseNameInValidationStructure);
+                    // object, and a missing or null property is validated as an empty object.
+                    validationResults = ValidateItemDto(objectContext, itemDto.GetValue(objectCombined.BusinessObjectName) as JObject ?? new JObject(), findControlBehavior, validationResults, itemPk, null, null, objectCombined.UseNameInValidationStructure);
                 }
             }
             
@@ -170,7 +170,7 @@ namespace FrameworkBO.Server.FindControl
                 // nested "Corporation" object is also validated against the ViewCorporation find
                 // control.
                 var corporationFindControlBehavior = GetFindControlBehavior(objectContext, "ViewCorporation");
-                validationResults = ValidateItemDto(objectContext, (JObject) itemDto.GetValue("Corporation"), corporationFindControlBehavior, validationResults, itemPk);
+                validationResults = ValidateItemDto(objectContext, itemDto.GetValue("Corporation") as JObject ?? new JObject(), corporationFindControlBehavior, validationResults, itemPk);
             }
             if (columnsConfigValidation != null)
             {
@@ -183,7 +183,7 @@ namespace FrameworkBO.Server.FindControl
                     // becomes "" so the required check can fire.
                     if (cols.PrimaryKey == "CorporationUid" && find.EditBusinessObject != "Corporation" && columnName == "Name")
                     {
-                        fieldValue = itemDto["Corporation"] == null || itemDto["Corporation"][columnName] == null
+                        fieldValue = !(itemDto["Corporation"] is JObject) || itemDto["Corporation"][columnName] == null
                             ? ""
                             : itemDto["Corporation"][columnName].ToString();
                     }
@@ -223,6 +223,11 @@ namespace FrameworkBO.Server.FindControl
                 return null;
             }
             
+            if (columnsValidation.ColumnsValidation == null)
+            {
+                columnsValidation.ColumnsValidation = new List<FindControlValidationRulesDto>();
+            }
+
             // Set default required columns
             GetValidationRulesWithValidationRequired(columnsValidation.ColumnsValidation?.Select(o => o.ColumnName).Concat(map.Attributes).ToList() ?? new List<string>(), findTableUiId, columnsValidation.ColumnsValidation, requiredByDefault);
             
