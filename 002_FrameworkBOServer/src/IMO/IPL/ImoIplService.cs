@@ -76,6 +76,7 @@ namespace FrameworkBO.Server.IMO.IPL
             try
             {
                 var response = await client.SendAsync(request);
+                response.EnsureSuccessStatusCode();
                 var responseString = await response.Content.ReadAsStringAsync();
                 var resultDto = JsonConvert.DeserializeObject<ImoIplCategorizeDto>(responseString);
                 return CommandResult.Success(resultDto);
