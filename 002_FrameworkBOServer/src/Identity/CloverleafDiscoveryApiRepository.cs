@@ -78,6 +78,7 @@ namespace FrameworkBO.Server.Identity
         {
             var request = await BuildCloverleafDiscoveryResourceRequest(objectContextAsync, 
                 accessToken, clientId, couriername);
+            if (request.RequestUri == null) return await GetRegisteredClientResource(objectContextAsync, accessToken, clientId);
 
             using (var response = await (await GetClient(objectContextAsync)).SendAsync(request))
             {
