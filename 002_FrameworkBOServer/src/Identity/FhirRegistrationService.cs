@@ -71,10 +71,11 @@ namespace FrameworkBO.Server.Identity
                 else
                 {
                     _log.Info($"CHECK: Identity not previously registered");
-                    // The client id is not re-read after registering. If this branch runs,
-                    // clientId stays empty for the discovery check and the save below.
+                    // The client id is re-read after registering, so the discovery check and the
+                    // save below use the newly registered id.
                     if (await RegisterIdentity(objectContext))
                     {
+                        clientId = await _identityService.GetCustomersIdentityClientID(objectContext);
                         stepsCompleted.Add(RegistrationStep.Identity_Registration_Completed);
                         _log.Info($"REGISTRATION: {RegistrationStep.Identity_Registration_Completed.ToDescriptionString()}");
                     }
@@ -290,9 +291,8 @@ namespace FrameworkBO.Server.Identity
         }
 
         /// <summary>
-        /// Returns true whenever no exception occurs, even when the data fails validation. In that
-        /// case CourierConfigText is set to an empty string and the caller still records both
-        /// courier steps.
+        /// Returns true only when a config text was produced. When the data fails validation,
+        /// CourierConfigText is set to an empty string and false is returned.
         /// </summary>
         private bool GenerateCourierConfiguration(FhirRegistrationData data, string courierName, string courierServerUrl, string courierServerPort)
         {
@@ -318,7 +318,7 @@ namespace FrameworkBO.Server.Identity
                     $@"entered_port={courierServerPort}";
                 }
                 data.CourierConfigText = courierConfig;
-                return true;
+                return !string.IsNullOrEmpty(courierConfig);
             }
             catch (Exception ex)
             {
