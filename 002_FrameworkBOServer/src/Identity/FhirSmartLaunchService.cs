@@ -115,7 +115,7 @@ namespace FrameworkBO.Server.Identity
                     var additionalParms = new StringBuilder();
                     foreach (var launchParam in parms.Where(p => p.IsLaunchParameter == false))
                     {
-                        additionalParms.Append("&" + launchParam.Key + "=" + launchParam.Value);
+                        additionalParms.Append("&" + launchParam.Key + "=" + HttpUtility.UrlEncode(launchParam.Value));
                     }
 
                     // Result shape: ClientUrl?iss=<encoded base>&launch=<launch
