@@ -221,6 +221,8 @@ namespace FrameworkBO.Server.Identity {
                 string.IsNullOrEmpty(clientId))
             {
                 var newClientIdSecret = await RegisterIdentityClient(asyncObjectContext);
+                if (newClientIdSecret.IsFailure)
+                    return newClientIdSecret;
                 clientSecret = newClientIdSecret.Result.clientSecret;
                 clientId = newClientIdSecret.Result.clientId;
             }
@@ -238,8 +240,8 @@ namespace FrameworkBO.Server.Identity {
         {
 
             var asyncObjectContext = (IObjectContextAsync)objectContext;
-            var encryptedClientSecret = await _productParameterRepository.ReadByNameAsync(objectContext, "IdentityApi.Dralano.ClientSecret");
-            var clientId = (await _productParameterRepository.ReadByNameAsync(objectContext, "IdentityApi.Dralano.ClientId"))?.StringValue;
+            var encryptedClientSecret = await _productParameterRepository.ReadAsync(objectContext, SystemGuid.IdentityApiTelehealthClientSecret);
+            var clientId = (await _productParameterRepository.ReadAsync(objectContext, SystemGuid.IdentityApiTelehealthClientId))?.StringValue;
             string clientSecret;
             //the secret and client id will only be available after a client has been registered
             if (string.IsNullOrEmpty(encryptedClientSecret?.StringValue) ||
@@ -330,10 +332,12 @@ namespace FrameworkBO.Server.Identity {
         /// </summary>
         public async Task<CommandResult<string>> CreateParRequestAsync(IObjectContextAsync objectContext, string redirectUri, string username)
         {
-            // This reads the stored id directly. The Basic auth call on the next line may register
-            // a client when no id is stored yet.
-            string clientId = await GetCustomersIdentityClientID(objectContext);
+            // The Basic auth call may register a client when no id is stored yet, so the stored
+            // id is read after it.
             var CommandbasicAuth = await GetDralanoIdentityBasicAuth(objectContext);
+            if (CommandbasicAuth.IsFailure)
+                return CommandbasicAuth;
+            string clientId = await GetCustomersIdentityClientID(objectContext);
             return await _identityApiRepository.CreateParRequestAsync(objectContext, CommandbasicAuth.Result, clientId, redirectUri, username);
         }
 
