@@ -106,7 +106,7 @@ public class IntegrationPartnerService : IIntegrationPartnerService
             transmissionConfigurationDto.NorsaviaMailboxCreationUrl,
             overrideMailboxAttributes);
         localWorkflowLog.Add("After CreateMailboxNoOptionals");
-        localWorkflowLog.Add($"MailboxSettings: {mailboxSettings}");
+        localWorkflowLog.Add("MailboxSettings: ********");
 
         return NorsaviaUtil.ParseNewMailboxSettings(mailboxSettings);
     }
