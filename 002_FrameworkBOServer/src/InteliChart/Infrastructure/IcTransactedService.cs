@@ -234,9 +234,9 @@ namespace FrameworkBO.Server.InteliChart.Infrastructure
             // When the row is new, its uid is returned before any save. The caller can use it to
             // tie other objects to the same transaction.
             var transacted = (uid2 == null) ? InsertTransactedUid(context, inteliChartMessageApiName, dralanoTableName, uid) : new IcTransactedFactory(context).FindObject(uid2);
-            // Reviewed is overwritten on existing rows as well as new ones, not only when the row
-            // is created.
-            transacted.Reviewed = reviewed;
+            // Reviewed is set only when the row is created; existing rows keep their date.
+            if (uid2 == null)
+                transacted.Reviewed = reviewed;
             transacted.DeleteSent = deleteSent;
             return transacted.IcTransactedUid;
         }
@@ -258,7 +258,8 @@ namespace FrameworkBO.Server.InteliChart.Infrastructure
         {
             var uid = LocateTransactedUid(context, inteliChartMessageApiName, dralanoTableName1, uid1, dralanoTableName2, uid2);
             var transacted = (uid == null) ? InsertTransactedUid(context, inteliChartMessageApiName, dralanoTableName1, uid1, dralanoTableName2, uid2) : new IcTransactedFactory(context).FindObject(uid);
-            transacted.Reviewed = reviewed;
+            if (uid == null)
+                transacted.Reviewed = reviewed;
             transacted.DeleteSent = deleteSent;
             return transacted.IcTransactedUid;
         }
