@@ -35,6 +35,8 @@ namespace FrameworkBO.Server.InteliChart.Infrastructure
             // to carry the same settings.
             if (firstRecipient.NotifyOnFailure || firstRecipient.NotifyOnSuccess)
             {
+                NotifyOnFailure = firstRecipient.NotifyOnFailure;
+                NotifyOnSuccess = firstRecipient.NotifyOnSuccess;
                 Groups = GetRecipients(recipients);
                 Users = GetUsers(recipients);
                 // The helpers return null instead of an empty list, so counts are read through
