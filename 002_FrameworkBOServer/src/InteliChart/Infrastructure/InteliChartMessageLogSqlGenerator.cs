@@ -2,6 +2,7 @@ using Ardalis.GuardClauses;
 using cyviRix.FrameworkBO.InteliChart;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -130,20 +131,20 @@ namespace FrameworkBO.Server.InteliChart.Infrastructure
             }
             else
             {
-                // With a time-zone adjustment, the sorted query becomes a CTE. The WHERE clause is
-                // applied again to the converted columns, so the date filters compare against
-                // local times, not stored times. SQL Server accepts ORDER BY inside a CTE only
-                // when TOP is present, so this path needs a positive limit.
-                tempResultSet += descending ? " order by SentDateTime Desc" : " order by SentDateTime Asc";
+                // With a time-zone adjustment, the converted columns become a CTE. The WHERE
+                // clause, TOP and order by are applied to the converted columns, so the date
+                // filters compare against local times, not stored times.
                 string resultSet =
 ($@"With TempResultSet As (
-{tempResultSet})
+Select
+{select2}{from})
 
 ");
-                select1 = @"Select *
+                select1 += @"    *
 ";
                 from = "From TempResultSet WITH(NOLOCK)";
-                return declare + resultSet + select1 + from + where;
+                return declare + resultSet + select1 + from + where
+                    + (descending ? " order by SentDateTime Desc" : " order by SentDateTime Asc");
             }
         }
 
@@ -288,10 +289,10 @@ namespace FrameworkBO.Server.InteliChart.Infrastructure
             if (criteria == null ||
                 !criteria.SentMinimumDateTime.HasValue)
                 return null;
-            // The date is formatted with a month name ("MMM") in the current culture, and SQL
+            // The date is formatted with a month name ("MMM") in the invariant culture, and SQL
             // Server must be able to parse that text as a date. No time-zone conversion is done
             // here.
-            string dt = ((DateTime)criteria.SentMinimumDateTime).ToString(DateTimeFormat);
+            string dt = ((DateTime)criteria.SentMinimumDateTime).ToString(DateTimeFormat, CultureInfo.InvariantCulture);
             return $"(SentDateTime >= '{dt}')";
         }
 
@@ -309,7 +310,7 @@ namespace FrameworkBO.Server.InteliChart.Infrastructure
             if (criteria == null ||
                 !criteria.SentMaximumDateTime.HasValue)
                 return null;
-            string dt = ((DateTime)criteria.SentMaximumDateTime).ToString(DateTimeFormat);
+            string dt = ((DateTime)criteria.SentMaximumDateTime).ToString(DateTimeFormat, CultureInfo.InvariantCulture);
             return $"(SentDateTime <= '{dt}')";
         }
 
