@@ -60,14 +60,14 @@ public class InteliChartRealTimeActions: IInteliChartRealTimeActions
     {
         var (processor, processorConfig) = _inteliChartRequestProcessorFactory.GetInstance("SaveStatementData");
 
-        // An unparseable id is logged, and the response carries Success = true together with an
+        // An unparseable id is logged, and the response carries Success = false together with an
         // error message.
         if (!Guid.TryParse(sendStatementDto.VendorStatementId, out var vendorStatementUid))
         {
             _logger.Error("SendStatementToInteliChart Failed VendorStatementId not Found " + sendStatementDto.VendorStatementId);
             return new IcCallbackEventResponseDto
             {
-                Success = true,
+                Success = false,
                 ErrorMessage = "VendorStatementId missing or invalid"
             };
         }
