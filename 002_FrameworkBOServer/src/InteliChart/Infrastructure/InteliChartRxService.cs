@@ -54,6 +54,10 @@ namespace FrameworkBO.Server.InteliChart.Infrastructure
                 }
 
                 // Grab associated provider
+                if (medication.MedicationSIG == null)
+                {
+                    return CommandResult.Failure<Guid>("MedicationSIG not found");
+                }
                 var providerUid = medication.MedicationSIG.ProviderUid;
 
                 // Routing depends on the patient, the refill sub type and the prescribing
