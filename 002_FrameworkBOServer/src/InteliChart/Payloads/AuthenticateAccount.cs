@@ -134,11 +134,10 @@ namespace FrameworkBO.Server.InteliChart.Payloads
 
             // Only a Success transport result has its body parsed. Every other result becomes a
             // failed response and is logged in ProcessSendError.
-            var result = context.SendResult == SendResponseResultType.Success ? ProcessSendSuccess(context) : ProcessSendError(context);
+            var result = context.SendResult == SendResponseResultType.Success ? ProcessSendSuccess(context) : ProcessSendError(context, context.Payload as IcPatientAuthenticationRequestDto);
             // Records the failure only when the send or its response fails. A TryAgainLater send
-            // result returns here with no queued retry, because ProcessSendError is called without
-            // a request.
-            if (!result.Success && !savePersonOnDemandResult.TryAgainLater)
+            // result is queued for a background retry by ProcessSendError, which is given the request.
+            if (!result.Success && context.SendResult != SendResponseResultType.TryAgainLater)
                 _authenticateAccountFailure.AuthenticateAccountFailed(authenticationDto.VendorPersonId, authenticationDto.VendorUserId);
 
             return context;
