@@ -21,18 +21,18 @@ namespace FrameworkBO.Server.InteliChart.Payloads
 
         public override void CreateAndAddPayloadFailure<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
-            var outOfDateDto = viewObject as Lab_OutOfDate_DTO;
+            var inactive = viewObject as Inactive_OutOfDate_DTO;
 
             var payloadContext = new PayloadContext(icProcessorDto)
             {
-                MessageObjectId = outOfDateDto.VendorLabDetailId,
+                MessageObjectId = inactive.EntityId,
                 DiagnosticMessage = "Exception creating save DTO",
                 Payload = null
             };
 
-            // The failed record is tracked as an ObservationValue by its VendorLabDetailId, so it
+            // The failed record is tracked by its table and EntityId, so it
             // is marked alongside the others.
-            payloadContext.AddTransactedIdentifier(payloadContext.MessageName, "ObservationValue", outOfDateDto.VendorLabDetailId);
+            payloadContext.AddTransactedIdentifier(payloadContext.MessageName, icDeleteProcessorDto.TableName, inactive.EntityId);
 
             payloadContext.SetLocalRejected("Exception creating save DTO");
 
