@@ -231,7 +231,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads.EmrMessaging
             {
                 // The request is queued as JSON under this processor's instance id, with the
                 // priority taken from configuration and 10 passed as the last argument.
-                _backgroundTaskQueueService.EnqueueAsync(oc, InstanceId, json, _configurationService.ResendDeleteMessageToPatientWithPriority(), 10);
+                _backgroundTaskQueueService.EnqueueAsync(oc, InstanceId, json, _configurationService.ResendDeleteMessageToPatientWithPriority(), 10).GetAwaiter().GetResult();
             }
         }
 
