@@ -28,7 +28,7 @@ public class PhoneHelper : IPhoneHelper
             if(phone == null || phone.PhoneTypeUid!= phoneType){ 
                 continue;
             }
-            var ret = Regex.Replace(phone.PhoneNumber, "[^\\d]", "");
+            var ret = Regex.Replace(phone.PhoneNumber ?? "", "[^\\d]", "");
             if(!string.IsNullOrEmpty(ret)){
                 return ret; 
             }
