@@ -176,6 +176,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
             var problems = new Dictionary<Guid, CarePlan_Problems_DTO>(problemList.Count);
             var goals = new Dictionary<Guid, CarePlan_Problems_DTO>(problemList.Count);
             var goalreferences = new Dictionary<Guid, IList<Guid>>();
+            var goalInterventionRows = new Dictionary<Guid, List<CarePlan_Problems_DTO>>();
 
             foreach (var careplanItem in problemList)
             {
@@ -191,10 +192,17 @@ namespace FrameworkBO.Server.InteliChart.Payloads
                 // problem; CreateGoals drops the repeats.
                 goalreferences[careplanItem.ProblemDiagnosisGroupingUid].Add(careplanItem.GoalGroupingUid);
 
-                // The first row for a goal supplies that goal's data, including its single
-                // intervention, even if the goal appears under several problems.
+                // The first row for a goal supplies that goal's data, even if the goal appears
+                // under several problems; its interventions come from that problem's rows.
                 if (!goals.ContainsKey(careplanItem.GoalGroupingUid))
                     goals.Add(careplanItem.GoalGroupingUid, careplanItem);
+
+                if (goals[careplanItem.GoalGroupingUid].ProblemDiagnosisGroupingUid == careplanItem.ProblemDiagnosisGroupingUid)
+                {
+                    if (!goalInterventionRows.ContainsKey(careplanItem.GoalGroupingUid))
+                        goalInterventionRows.Add(careplanItem.GoalGroupingUid, new List<CarePlan_Problems_DTO>());
+                    goalInterventionRows[careplanItem.GoalGroupingUid].Add(careplanItem);
+                }
             }
 
             var expandoList = new List<SaveCarePlan_CareProblemDto>(problems.Count);
@@ -210,7 +218,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
                     Title = $"{careplan.ConcernName} - {careplan.ProblemDiagnosisName}",
                     Description = ProblemDescription(careplan),
                     Status = (CarePlanStatus)careplan.GoalStatus,
-                    Goals = CreateGoals(goals, goalreferences[problemKey])
+                    Goals = CreateGoals(goals, goalreferences[problemKey], goalInterventionRows)
                 };
                 expandoList.Add(dto);
             }
@@ -231,7 +239,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
         /// GoalsToUse must contain only keys of GoalList, or the lookup throws
         /// KeyNotFoundException.
         /// </summary>
-        private IList<SaveCarePlan_SaveGoalDto> CreateGoals(IDictionary<Guid, CarePlan_Problems_DTO> GoalList, IList<Guid> GoalsToUse)
+        private IList<SaveCarePlan_SaveGoalDto> CreateGoals(IDictionary<Guid, CarePlan_Problems_DTO> GoalList, IList<Guid> GoalsToUse, IDictionary<Guid, List<CarePlan_Problems_DTO>> goalInterventionRows)
         {
             var CareGoals = new List<SaveCarePlan_SaveGoalDto>(GoalsToUse.Count);
             foreach (var GoalUid in GoalsToUse)
@@ -239,7 +247,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
                 var CareGoal = new SaveCarePlan_SaveGoalDto();
                 var GoalData = GoalList[GoalUid];
                 var GoalSentence = GetGoalDescription(GoalData);
-                var GoalActions = GetGoalActions(GoalData);
+                var GoalActions = goalInterventionRows[GoalUid].SelectMany(row => GetGoalActions(row)).ToList();
 
                 CareGoal.TargetCompletionDate = GoalData.DateToAchieve.StandardDateFormat();
                 CareGoal.Category = "Goal";
@@ -312,8 +320,8 @@ namespace FrameworkBO.Server.InteliChart.Payloads
         }
 
         /// <summary>
-        /// Each row carries at most one intervention, so every goal gets exactly one action, built
-        /// from the row that first supplied the goal.
+        /// Each row carries at most one intervention, so this builds exactly one action from the
+        /// given row.
         /// </summary>
         private static IList<CareActionDto> GetGoalActions(CarePlan_Problems_DTO goal)
         {
