@@ -58,6 +58,8 @@ namespace  FrameworkBO.Server.InteliChart.Payloads
       {
         var personFactory = new cyviRix.Prm.BusinessObject.PersonFactory(dbContext);
         var person = personFactory.FindFirst("PersonUid = {0} AND Inactive = {1}", request.PersonId, false);
+        if (person == null)
+          return null;
 
         // Receives the number of emergency contacts found by the GetContact overload with an out
         // parameter; a count of zero replaces the contact with an empty one and marks the transfer
@@ -107,6 +109,8 @@ namespace  FrameworkBO.Server.InteliChart.Payloads
       // Unlike SendOnDemand, the result built here is discarded; it is only logged through the
       // success or error handler.
       PayloadContext payloadContext = base.Send(processorDto, parameters, updateTransactedRow);
+      if (payloadContext == null)
+        return null;
 
       if (payloadContext.SendResult != SendResponseResultType.Success)
         ProcessSendError(payloadContext);
@@ -132,6 +136,8 @@ namespace  FrameworkBO.Server.InteliChart.Payloads
 
       // Always updates the transacted row, whatever value Send would use by default.
       PayloadContext payloadContext = base.Send(icProcessorDto, parameters, updateTransactedRow: true);
+      if (payloadContext == null)
+        return (null, new IcSaveIndividualPracticePersonOnDemandResult { IsSuccess = false, ErrorMessage = "SaveIndividualPracticePerson call failed, no active person found." });
       IcSaveIndividualPracticePersonOnDemandResult result = payloadContext.SendResult == SendResponseResultType.Success
         ? ProcessSendSuccess(payloadContext)
         : ProcessSendError(payloadContext);
