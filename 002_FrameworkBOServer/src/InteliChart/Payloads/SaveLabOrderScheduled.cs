@@ -44,8 +44,8 @@ public class SaveLabOrderScheduled : PayloadsBaseWithLoopErrorHandling,
     {
         var x = viewObject as ObservationOrder_Scheduled_OutOfDate_DTO;
         // Unlike SaveLabOrderComplete and SaveLabOrderPending, this sets no VendorModifyUserId.
-        // Its ScheduleDate comes from the value's own ToString, so MinValue and MaxValue are sent
-        // as text rather than null.
+        // Its ScheduleDate uses the same standard format as VendorModifyDate; no date, MinValue
+        // and MaxValue are sent as null.
         SaveLabOrderScheduledDto saveLabOrderScheduledDto = new()
         {
             VendorModifyDate = DateHelper.StandardFormat(x.VendorModifyDate),
@@ -54,7 +54,7 @@ public class SaveLabOrderScheduled : PayloadsBaseWithLoopErrorHandling,
             Description = x.Description,
             Code = x.Code,
             CodeSystem = x.CodeSystem,
-            ScheduleDate = x.ScheduleDate.ToString(),
+            ScheduleDate = x.ScheduleDate is null || x.ScheduleDate == DateTime.MaxValue ? null : DateHelper.StandardFormat(x.ScheduleDate.Value),
             VendorPersonId = x.VendorPersonId.ToString()
         };
         PayloadContext payloadContext = new(icProcessorDto)
