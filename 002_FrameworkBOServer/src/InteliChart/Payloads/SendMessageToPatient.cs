@@ -184,8 +184,8 @@ public class SendMessageToPatient : IcRequestProcessorBase, ISendMessageToPatien
   private void ResendUsingBackgroundTask(IcSendMessageToPatientRequest request) {
     var jsonComment = JsonConvert.SerializeObject(request);
     using (var dbContext = _dbContextProvider.GetDefaultObjectContext("SendMessageToPatient")) {
-      // The returned task is not awaited, and the context is disposed when the using block ends.
-      _backgroundTaskQueueService.EnqueueAsync(dbContext, InstanceId, jsonComment, _configurationService.ResendMessageToPatientWithPriority());
+      // The enqueue completes before the context is disposed when the using block ends.
+      _backgroundTaskQueueService.EnqueueAsync(dbContext, InstanceId, jsonComment, _configurationService.ResendMessageToPatientWithPriority()).GetAwaiter().GetResult();
       }
     }
   #endregion
