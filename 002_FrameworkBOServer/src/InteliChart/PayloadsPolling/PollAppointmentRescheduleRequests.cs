@@ -48,6 +48,7 @@ namespace FrameworkBO.Server.InteliChart.PayloadsPolling
                 // Any exception stops the rest of the batch, but messages already saved stay saved
                 // because each has its own context.
                 Logger.Instance().Error(InstanceId + " ProcessSuccessPollErrorResult Error", ex);
+                throw;
             }
         }
 
