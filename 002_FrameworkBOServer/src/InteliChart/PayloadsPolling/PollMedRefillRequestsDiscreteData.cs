@@ -134,8 +134,7 @@ namespace FrameworkBO.Server.InteliChart.PayloadsPolling
         }
 
         /// <summary>
-        /// The Person loads are not null-checked, and neither is Address1. A missing patient or
-        /// provider makes this throw, which ends the batch.
+        /// A missing patient, provider or Address1 leaves the matching fields blank in the body.
         /// </summary>
         private string CreateMedRefillRequestBody(ObjectContext objectContext, MedRefillDto medRefillDto, Guid patientId, Guid providerId)
         {
@@ -145,13 +144,13 @@ namespace FrameworkBO.Server.InteliChart.PayloadsPolling
                    $"{Environment.NewLine}" +
                    $"Medication: {medRefillDto.Sig}{Environment.NewLine}" +
                    $"{Environment.NewLine}" +
-                   $"Prescribed by: {vendorProvider.FullDisplayName}{Environment.NewLine}" +
-                   $"Patient: {vendorPatient.FullDisplayName}{Environment.NewLine}" +
-                   $"Date of Birth: {vendorPatient.Birthdate}{Environment.NewLine}" +
+                   $"Prescribed by: {vendorProvider?.FullDisplayName}{Environment.NewLine}" +
+                   $"Patient: {vendorPatient?.FullDisplayName}{Environment.NewLine}" +
+                   $"Date of Birth: {vendorPatient?.Birthdate}{Environment.NewLine}" +
                    $"Address:{Environment.NewLine}" +
-                   $"{vendorPatient.Address1.AddressString}{Environment.NewLine}" +
-                   $"Phone: {vendorPatient.PreferredPhoneNumber()?.PhoneNumber}{Environment.NewLine}" +
-                   $"Refill Requested By: {vendorPatient.FullDisplayName}";
+                   $"{vendorPatient?.Address1?.AddressString}{Environment.NewLine}" +
+                   $"Phone: {vendorPatient?.PreferredPhoneNumber()?.PhoneNumber}{Environment.NewLine}" +
+                   $"Refill Requested By: {vendorPatient?.FullDisplayName}";
         }
 
         private void LogError(MedRefillDto medRefillDto, string errorMessage)
