@@ -195,7 +195,8 @@ namespace FrameworkBO.Server.InteliChart.PayloadsPolling
         {
             try
             {
-                return JsonConvert.DeserializeObject<SaveChartUpdateActionResponse>(payloadContext.RawReturn);
+                return JsonConvert.DeserializeObject<SaveChartUpdateActionResponse>(payloadContext.RawReturn)
+                    ?? new SaveChartUpdateActionResponse { ErrorMessage = "SaveChartUpdateActionResponse Empty Response", Success = false };
             }
             catch (Exception exception)
             when (exception is ArgumentException || exception is JsonException)
