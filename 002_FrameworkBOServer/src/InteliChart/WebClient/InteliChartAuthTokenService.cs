@@ -230,13 +230,12 @@ namespace FrameworkBO.Server.InteliChart.WebClient
                     return false;
                 }
 
-                // Stamped before parsing, but reset below if no usable token comes back.
-                icAuthorizationTokenData.AuthorizationTokenFetched = DateTime.Now;
+                // Stamped only after a usable token has been parsed.
 
                 // A body that is not JSON throws here; the lock is still released in finally.
                 var authTokenDto = JsonConvert.DeserializeObject<AuthTokenDto>(rawReturn);
 
-                icAuthorizationTokenData.AuthorizationToken = authTokenDto.access_token;
+                icAuthorizationTokenData.AuthorizationToken = authTokenDto?.access_token;
 
                 // A successful status without an access token counts as a failure, and the cache
                 // is cleared.
@@ -249,6 +248,7 @@ namespace FrameworkBO.Server.InteliChart.WebClient
                     return false;
                 }
 
+                icAuthorizationTokenData.AuthorizationTokenFetched = DateTime.Now;
                 payloadContext.DiagnosticMessage =
                     "The InteliChart Job Authenticated with the InteliChart API.";
                 return true;
