@@ -29,9 +29,6 @@ namespace FrameworkBO.Server.Lists
                 .AppendCondition("ShowInListEditor", DynamicQualifier.ComparisonType.Equals, true);
             dynamicQualifier.AppendCondition("AllowMaintenance", DynamicQualifier.ComparisonType.Equals, true);
             dynamicQualifier.AppendCondition("Inactive", DynamicQualifier.ComparisonType.Equals, false);
-            // Folder is also compared with ComparisonType.Empty and a null value on top of the
-            // other three conditions.
-            dynamicQualifier.AppendCondition("Folder", DynamicQualifier.ComparisonType.Empty, null);
 
             var f1 = new FetchSpecification<ViewFindTableListEditor>
             {
