@@ -46,8 +46,10 @@ namespace FrameworkBO.Server.Merge
                 mergeSuccess = _merge.MergeItem(_appServerDbContext.DBContext, businessObject, originalUid, originalName,
                     newUid, newName, userUid, machineName, cacheMachineUidToExclude);
 
-                // This message is set whenever no exception occurs, even if _merge returns false.
-                mergeMessage = $"\"{originalName}\" was deleted successfully.";
+                // The success message is set only when _merge returns true.
+                mergeMessage = mergeSuccess
+                    ? $"\"{originalName}\" was deleted successfully."
+                    : $"Unable to merge and delete item \"{originalName}\".";
             }
             catch (Exception ex)
             {
