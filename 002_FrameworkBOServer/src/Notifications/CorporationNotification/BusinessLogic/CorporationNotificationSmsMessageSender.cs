@@ -76,9 +76,9 @@ namespace FrameworkBO.Server.Notifications.CorporationNotification.BusinessLogic
         /// </summary>
         public IEnumerable<SendStatus> SendMessage(NotificationRequest request)
         {
-            // IsSendNeeded is skipped when a contact is already cached from an earlier call, so a
-            // prior check is trusted rather than repeated.
-            if ((this.notificationCorporationContactDto == null) && (IsSendNeeded(request) == false))
+            // IsSendNeeded runs on every call, so the cached contact and the permission and
+            // content checks always belong to this request.
+            if (IsSendNeeded(request) == false)
             {
                 var sendStatus = new SendStatus(this.SendType);
                 return new List<SendStatus>() { sendStatus };
