@@ -39,28 +39,32 @@ namespace FrameworkBO.Server.Notifications.PersonNotification.BusinessLogic
 
         private IEnumerable<EmailAddress> AllowedEmailAddresses { get; set; }
 
+        private NotificationRequest allowedEmailAddressesRequest;
+
         public string SendType => "email";
         
         public bool IsSendNeeded(NotificationRequest request)
         {
-            // No permission or no HTML content means no send, and the stored address list is left
-            // as it was.
+            // No permission or no HTML content means no send, and the stored address list is
+            // cleared.
             if (!request.Permissions.SendEmailIfConfigured || !NotificationRequest.IsHtmlContentAvailable(request))
             {
+                AllowedEmailAddresses = new List<EmailAddress>();
+                allowedEmailAddressesRequest = null;
                 return false;
             }
             Guid personUid = request.Details.NotificationRecipientIdentifier.PrmEntityBaseIdentifier.GetPersonUid();
             AllowedEmailAddresses = allowedEmailAddressForPersonDispatcher.AllowedEmailAddresses(request.Details.SendGroup, personUid);
+            allowedEmailAddressesRequest = request;
             return AllowedEmailAddresses.Any();
         }
 
         public IEnumerable<SendStatus> SendMessage(NotificationRequest request)
         {
             SendStatus sendTheMessage = new SendStatus(SendType);
-            // Skips a second lookup when IsSendNeeded already filled the list. A list left over
-            // from an earlier request is reused too, so the lookup only reruns when the list is
-            // empty.
-            if (AllowedEmailAddresses is null || !AllowedEmailAddresses.Any())
+            // Skips a second lookup when IsSendNeeded already filled the list for this request. The
+            // lookup reruns when the list is empty or was filled for another request.
+            if (!ReferenceEquals(allowedEmailAddressesRequest, request) || AllowedEmailAddresses is null || !AllowedEmailAddresses.Any())
             {
                 bool isSendNeeded = IsSendNeeded(request);
                 if (!isSendNeeded)
