@@ -45,8 +45,8 @@ namespace FrameworkBO.Server.Notifications.PersonNotification.BusinessLogic
                 return false;
             }
 
-            // The contact record is kept on the instance for CreateRecipientList, so calls on one
-            // instance for different people share it.
+            // The contact record is kept on the instance for CreateRecipientList; each call
+            // replaces it with the record of this request's person.
             personContactInformationDto = personContactInformationRepository.GetContactInformation(request.Details.NotificationRecipientIdentifier.PrmEntityBaseIdentifier.GetPersonUid());
             if (personContactInformationDto == null)
             {
@@ -59,9 +59,8 @@ namespace FrameworkBO.Server.Notifications.PersonNotification.BusinessLogic
 
         public IEnumerable<SendStatus> SendMessage(NotificationRequest request)
         {
-            // Once a contact record is stored, the lookup is skipped and the stored record is used
-            // even if it came from another request.
-            if (personContactInformationDto is null && !IsSendNeeded(request))
+            // The contact record is looked up again for each request before it is used.
+            if (!IsSendNeeded(request))
             {
                 SendStatus notNeeded = new SendStatus(SendType);
                 return new List<SendStatus> {notNeeded};
