@@ -278,7 +278,7 @@ namespace FrameworkBO.Server.Partner.Statements
         public bool IsBatchProcessErrorSet(ObjectContext objectContext, Guid batchProcessUid)
         {
             var batchProcess = this.GetBatchProcess(objectContext, batchProcessUid);
-            return batchProcess == null || String.IsNullOrEmpty(batchProcess.Error);
+            return batchProcess != null && !String.IsNullOrEmpty(batchProcess.Error);
         }
 
         public void SetBatchProcessErrorIfNotSet(ObjectContext objectContext, Guid batchProcessUid, string error)
