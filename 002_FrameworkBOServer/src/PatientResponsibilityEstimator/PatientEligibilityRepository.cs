@@ -113,7 +113,7 @@ namespace FrameworkBO.Server.PatientResponsibilityEstimator
             // request sent 3 days and 1 minute ago is ignored and a renewal follows.
             IEntityObjectList<EligibilityRequest> eligibilityRequests = new EligibilityRequestFactory(oc)
                 .Find(
-                "RequestDateTime > {0} AND PersonInsurancePlanUid = {1} AND ProviderUid = {2} AND ResponseX12 != {1}", eligibilityDate,
+                "RequestDateTime > {0} AND PersonInsurancePlanUid = {1} AND ProviderUid = {2} AND ResponseX12 != {3}", eligibilityDate,
                 personInsurancePlanUid, providerUid, null
             );
 
