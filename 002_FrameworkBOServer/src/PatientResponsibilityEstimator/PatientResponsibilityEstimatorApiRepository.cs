@@ -91,7 +91,7 @@ namespace FrameworkBO.Server.PatientResponsibilityEstimator
             {
                 var errorMessage = e.Message;
                 
-                return CommandResult.Success(new PostSessionResponse());
+                return CommandResult.Failure(errorMessage).Convert<PostSessionResponse>(null);
             }
         }
 
@@ -193,7 +193,7 @@ namespace FrameworkBO.Server.PatientResponsibilityEstimator
             {
                 var errorMessage = e.Message;
                 
-                return CommandResult.Success(new GetEstimateResponse());
+                return CommandResult.Failure(errorMessage).Convert<GetEstimateResponse>(null);
             }
         }
 
