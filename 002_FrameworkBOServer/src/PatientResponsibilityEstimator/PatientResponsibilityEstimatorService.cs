@@ -264,7 +264,9 @@ namespace FrameworkBO.Server.PatientResponsibilityEstimator
         return response;
       }
 
-      string suggestedFileName = GenerateEstimateFileName(estimateJsonResponse.Result);
+      string suggestedFileName = estimateJsonResponse.IsFailure || estimateJsonResponse.Result == null
+        ? $"{DateTime.Now:yyyyMMdd_HHmmss}_NONE_Estimate.pdf"
+        : GenerateEstimateFileName(estimateJsonResponse.Result);
 
       // The PDF bytes and file name are handed on as-is. This call opens its own object context,
       // separate from the fetches above.
