@@ -45,6 +45,12 @@ namespace FrameworkBO.Server.PatientResponsibilityEstimator
             {
                 // Retrieve the estimator inputs
                 UtilityRequest utilityRequest = ProcessCreateSessionRequest(request);
+                if (utilityRequest == null)
+                {
+                    result.Status = UtilityResponseStatusEnum.PatientNotFound;
+                    result.FailureMessage = "Patient not found";
+                    return result;
+                }
 
                 PatientDetails patientDetails = _patientDetailsRepository.GetPatientDetails(utilityRequest);
                 if (patientDetails == null)
