@@ -14,7 +14,7 @@ namespace FrameworkBO.Server.PlatformRx
             sb.Append(sb.Length == 0 ? "v0/organizations?" : "&");
             sb.Append(name);
             sb.Append("=");
-            sb.Append(value);
+            sb.Append(Uri.EscapeDataString(value));
         }
 
         public string GetQueryString(int startIndex, int pageSize)
