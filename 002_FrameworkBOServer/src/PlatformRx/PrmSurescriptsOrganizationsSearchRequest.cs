@@ -11,11 +11,11 @@ namespace FrameworkBO.Server.PlatformRx
         {
             if (String.IsNullOrEmpty(value)) return;
             // The first parameter written carries the v0 organizations path and '?'. Empty values
-            // are skipped and nothing is URL encoded.
+            // are skipped and values are URL encoded.
             sb.Append(sb.Length == 0 ? "v0/surescripts-organizations?" : "&");
             sb.Append(name);
             sb.Append("=");
-            sb.Append(value);
+            sb.Append(Uri.EscapeDataString(value));
         }
 
         public string GetQueryString(int startIndex, int pageSize, DateTime? lastModifiedDate)
