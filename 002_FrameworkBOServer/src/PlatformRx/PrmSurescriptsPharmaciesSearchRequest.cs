@@ -10,14 +10,14 @@ namespace FrameworkBO.Server.PlatformRx
         private void AppendQuery(StringBuilder sb, string name, string value)
         {
             // Null or empty values are skipped, so a name never appears with an empty value.
-            // Values are appended without URL encoding.
+            // Values are URL encoded before they are appended.
             if (string.IsNullOrEmpty(value)) return;
             // The first appended parameter also writes the path and '?'; every later one writes
             // '&'. The path switches on PlatformRxUtil.VALIDATE_IDENTITY.
             sb.Append(sb.Length == 0 ? (PlatformRxUtil.VALIDATE_IDENTITY ? "v0/surescripts-pharmacies?" : "v0/pharmacies?") : "&");
             sb.Append(name);
             sb.Append("=");
-            sb.Append(value);
+            sb.Append(Uri.EscapeDataString(value));
         }
 
         /// <summary>
