@@ -11,11 +11,11 @@ namespace FrameworkBO.Server.PlatformRx
         {
             if (string.IsNullOrEmpty(value)) return;
             // Only the first parameter writes the v1 prescribers path and '?'. Later parameters
-            // write '&'. Values are not URL encoded.
+            // write '&'. Values are URL encoded.
             sb.Append(sb.Length == 0 ? "v1/surescripts-prescribers?" : "&");
             sb.Append(name);
             sb.Append("=");
-            sb.Append(value);
+            sb.Append(Uri.EscapeDataString(value));
         }
 
         /// <summary>
