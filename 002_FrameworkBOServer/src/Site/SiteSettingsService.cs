@@ -86,7 +86,7 @@ namespace FrameworkBO.Server.Site
                     },
                     CustomerLicenseAssets = await _siteSettingAssetLoader.LoadAssetsForClientAsync(objectContext),
                     ValvivexPortalUrl = valvivexPortalUrl?.BoolValue == true ? valvivexPortalUrl.StringValue : null,
-                    ValvivexPortalChatUrl = valvivexPortalChatUrl.StringValue,
+                    ValvivexPortalChatUrl = valvivexPortalChatUrl?.StringValue,
                     IsVar = !string.IsNullOrWhiteSpace(license.GetVar()) || !string.IsNullOrWhiteSpace(license.GetVarId()),
                     ReportConfig = _reportService.GetReportServiceConfiguration(objectContext)
                 };
