@@ -34,8 +34,8 @@ namespace FrameworkBO.Server.SystemStatus {
         /// </summary>
         public async Task<string> GetHttpResponseStringAsync(HttpRequestMessage request, HttpClient client) {
             string returnString = null;
-            // Blocks on the send rather than awaiting it.
-            HttpResponseMessage response = client.SendAsync(request).Result;
+            // Awaits the send rather than blocking on it.
+            HttpResponseMessage response = await client.SendAsync(request);
             if (response.IsSuccessStatusCode) {
                 returnString = await response.Content.ReadAsStringAsync();
             }
