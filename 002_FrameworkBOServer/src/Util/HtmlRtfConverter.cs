@@ -36,7 +36,7 @@ namespace FrameworkBO.Server.Util {
             // The regex runs against the escaped text and its captured group is unescaped
             // afterwards. With no body match, the group is empty and an empty string is returned.
             var htmlEscaped = Regex.Escape(html);
-            var regEx = new Regex(@"(<*body[^>]*>(.*)<\s*\/\s*body\>.)");
+            var regEx = new Regex(@"(<*body[^>]*>(.*)<\s*\/\s*body\>)");
             return Regex.Unescape(regEx.Match(htmlEscaped).Groups[1].ToString());
         }
     }
