@@ -130,10 +130,9 @@ namespace FrameworkBO.Server.Util
 
             //STEP THREE get old node's parent and delete the old node
             XmlNode xmlnodeHolder = oldRoot.ParentNode;
-            // The renamed element is appended as the last child of the parent, not put back in the
-            // old position. A root element, whose parent is the document, has no position to lose.
-            xmlnodeHolder.AppendChild(xmlnodeNew);
-            xmlnodeHolder.RemoveChild(oldRoot);
+            // The renamed element takes the old element's position in the parent, which also works
+            // for a root element, whose parent is the document.
+            xmlnodeHolder.ReplaceChild(xmlnodeNew, oldRoot);
         }
 
         /// <summary>
