@@ -204,12 +204,14 @@ namespace cyviRix.FrameworkBO.Services.Appointments
                     }
                     else if (remoteConfirmed)
                     {
-                        // Confirming also replaces AppointmentStatusUid. If the remote status is
-                        // both canceled and confirmed, this overwrites the canceled status set
-                        // above.
+                        // Confirming also replaces AppointmentStatusUid, unless the remote status is
+                        // also canceled, in which case the canceled status is kept.
                         confirmUpdated = true;
                         appointment.CallConfirmStatusUid = SystemGuid.IVRCCStatus_Confirmed;
-                        appointment.AppointmentStatusUid = Guid.Parse("D3A581A5-2AC8-466D-B167-ADB03EB2BE24");
+                        if (!remoteCanceled)
+                        {
+                            appointment.AppointmentStatusUid = Guid.Parse("D3A581A5-2AC8-466D-B167-ADB03EB2BE24");
+                        }
                         log?.Info($"AppointmentForConnectService - SetLocalAppointmentStatusIfNeeded - Set appointment to confirmed");
                     }
 
