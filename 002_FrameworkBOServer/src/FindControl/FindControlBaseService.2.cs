@@ -1395,8 +1395,15 @@ namespace FrameworkBO.Server.FindControl
                     : find.Name + " item was deleted successfully.";
                 result.Result.DeleteItemStatus = AppService.Core.Models.FindControl.FindControlDeleteItemStatus.Success;
 
-                // The audit is written only after a successful save.
-                WriteDeleteAuditEntry(name, itemId);
+                // The audit is written only after a successful save; an audit failure does not
+                // undo the reported delete.
+                try
+                {
+                    WriteDeleteAuditEntry(name, itemId);
+                }
+                catch
+                {
+                }
             }
             catch
             {
@@ -1466,11 +1473,11 @@ namespace FrameworkBO.Server.FindControl
 
             //get names
             Neo.Core.IEntityObject fromeo = GetEntityObject(objectContext, find, originalId);
-            // fromeo is not null-checked. It was just loaded by CanDeleteItem, but
-            // GetProperty("Name") could still return null here.
+            // fromeo is not null-checked. It was just loaded by CanDeleteItem; a null Name
+            // becomes an empty name.
             if (fromeo.EntityMap.Contains("Name"))
             {
-                fromName = fromeo.GetProperty("Name").ToString();
+                fromName = fromeo.GetProperty("Name")?.ToString() ?? string.Empty;
             }
 
             string toName = string.Empty;
