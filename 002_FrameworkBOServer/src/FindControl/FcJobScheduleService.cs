@@ -28,6 +28,11 @@ namespace FrameworkBO.Server.FindControl
         public override CommandResult<JObject> GetItem(ObjectContext objectContext, Guid itemPk)
         {
             var findObject = new JobScheduleFactory(objectContext).FindObject(itemPk);
+            if (findObject == null)
+            {
+                return CommandResult.Failure<JObject>(GetType().Name + " not found");
+            }
+
             return JObject.FromObject(_entityToDtoJobScheduleMapper.Map(findObject));
         }
 
