@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using AppService.Core.Models.FindControl;
+using AppService.Core.Models.Security;
+using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.Prm.BusinessObject;
+using FrameworkBO.Host;
+using FrameworkBO.Tests.Host;
+using FrameworkBO.Server.FindControl;
+using Neo.Core;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace FrameworkBO.Tests.Part5
+{
+    /// <summary>
+    /// The web-user find control (FcPersonWebService) saves a person's web login: an update that sends no new password
+    /// keeps the stored password hash.
+    /// </summary>
+    [Collection("Start")]
+    public class PersonWebFindControlTests
+    {
+        [Fact]
+        public void UpdatingAWebUserWithoutANewPasswordKeepsTheStoredPassword()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                FindControlBehaviorRows.Add<FcPersonWebService>(context, "PersonWebs", "Web Users", nameof(PersonWeb), nameof(PersonWeb.PersonWebUid), nameof(PersonWeb.UserName));
+                var person = new PersonFactory(context).CreateObject(Guid.NewGuid());
+                var web = new PersonWebFactory(context).CreateObject(Guid.NewGuid());
+                web.PersonUid = person.PersonUid;
+                web.UserName = "jdoe";
+                web.Password = "5BAA61E4C9B93F3F0682250B6CF8331B7EE68FD8";
+                web.ExpirationDate = new DateTime(2030, 1, 1);
+                context.SaveChanges();
+
+                var service = (FindControlBaseService)scope.GetService<IFindControlServiceFactory>().Get(new ObjectContext(), "PersonWebs", TokenType.User);
+                var dto = new FcPersonWebDto { PersonUid = person.PersonUid, UserName = "john.doe", ExpirationDate = new DateTime(2030, 1, 1), PatientWebAccess = true };
+                Assert.True(service.UpdateItem(new ObjectContext(), web.PersonWebUid, JObject.FromObject(dto)).IsSuccess);
+
+                var read = new PersonWebFactory(new ObjectContext()).FindObject(web.PersonWebUid);
+                Assert.Equal("john.doe", read.UserName);
+                Assert.Equal("5BAA61E4C9B93F3F0682250B6CF8331B7EE68FD8", read.Password);
+            }
+        }
+    }
+}
