@@ -80,5 +80,21 @@ namespace FrameworkBO.Tests.Part5
                 Assert.Equal(2, read["RelMacroGroupSecurityList"].Count());
             }
         }
+
+        [Fact]
+        public void ReadingAGroupThatDoesNotExistFails()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                FindControlBehaviorRows.Add<FcMacroGroupService>(context, "MacroGroups", "Macro Groups", nameof(ListMacroGroup), nameof(ListMacroGroup.MacroGroupUid), nameof(ListMacroGroup.Name));
+                context.SaveChanges();
+
+                var service = (FindControlBaseService)scope.GetService<IFindControlServiceFactory>().Get(new ObjectContext(), "MacroGroups", TokenType.User);
+                Assert.False(service.GetItem(new ObjectContext(), Guid.NewGuid()).IsSuccess);
+            }
+        }
     }
 }
