@@ -96,5 +96,26 @@ namespace FrameworkBO.Tests.Part5
                 Assert.False(service.GetItem(new ObjectContext(), Guid.NewGuid()).IsSuccess);
             }
         }
+
+        [Fact]
+        public void AValidationConfigWithoutColumnRulesStillRequiresTheName()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                FindControlBehaviorRows.Add<FcMacroGroupService>(context, "MacroGroups", "Macro Groups", nameof(ListMacroGroup), nameof(ListMacroGroup.MacroGroupUid), nameof(ListMacroGroup.Name));
+                context.SaveChanges();
+                new ListFindControlBehaviorFactory(context).FindFirst("Id = {0}", "MacroGroups").ValidationConfig = "{}";
+                context.SaveChanges();
+
+                var service = (FindControlBaseService)scope.GetService<IFindControlServiceFactory>().Get(new ObjectContext(), "MacroGroups", TokenType.User);
+                var dto = new FcMacroGroupDto { Name = "", RelMacroGroupSecurityList = new List<FcMacroGroupDto.RelMacroGroupSecurityDto>() };
+                var created = service.CreateItem(new ObjectContext(), JObject.FromObject(dto));
+                Assert.False(created.IsSuccess);
+                Assert.Contains("Field 'Name' is required", created.GetValidationResultErrorMessages());
+            }
+        }
     }
 }
