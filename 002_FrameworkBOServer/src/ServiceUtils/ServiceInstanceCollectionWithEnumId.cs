@@ -32,9 +32,9 @@ namespace FrameworkBO.Server.ServiceUtils
             foreach (var service in services.Where(service =>
             {
                 var attr = service.GetType().GetCustomAttribute<cyviRix.Framework.CustomAttributes.InstanceTypeAttribute>();
-                // Implementations without the attribute are not skipped here, and a tag that does
+                // Implementations without the attribute never match, and a tag that does
                 // not parse as a TEnum name or number never matches.
-                var hasConvertion = Enum.TryParse(attr.InstanceId, true, out TEnum type);
+                var hasConvertion = Enum.TryParse(attr?.InstanceId, true, out TEnum type);
                 // Both sides are compared by their enum names, ignoring case, so a numeric tag
                 // matches the member with that value.
                 return hasConvertion && type.ToString().Equals(instanceId.ToString(), StringComparison.InvariantCultureIgnoreCase);
