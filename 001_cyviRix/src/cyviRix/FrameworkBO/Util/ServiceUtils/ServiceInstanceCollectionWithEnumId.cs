@@ -35,7 +35,7 @@ namespace cyviRix.FrameworkBO.Util.ServiceUtils
             foreach (var service in services.Where(service =>
             {
                 var attr = service.GetType().GetCustomAttribute<InstanceTypeAttribute>();
-                return Enum.TryParse(attr.InstanceId, true, out TEnum serviceInstanceId) && serviceInstanceId.ToString().Equals(instanceId.ToString(), StringComparison.InvariantCultureIgnoreCase);
+                return Enum.TryParse(attr?.InstanceId, true, out TEnum serviceInstanceId) && serviceInstanceId.ToString().Equals(instanceId.ToString(), StringComparison.InvariantCultureIgnoreCase);
             }))
             {
                 return service;
