@@ -72,6 +72,36 @@ namespace FrameworkBO.Tests.Part10
             }
         }
 
+        [Fact]
+        public void ImoIplErrorStatusIsNotTakenAsACategorization()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var imo = new ImoIplStandIn("imo-client", "imo-secret"))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                var partner = new ListIntegrationPartnerFactory(context).CreateObject(SystemGuid.ListIntegrationPartnerIMOIPLUid);
+                partner.TestMode = true;
+                ListProductParameter.SetParameterValue(context, "IMO.IPL.URL - Test", imo.BaseUrl + "api/categorize");
+                ListProductParameter.SetParameterValue(context, "Imo.Product.ProblemProfessional.ApiKey", "imo-client");
+                ListProductParameter.SetParameterValue(context, "Imo.Product.ProblemProfessional.ApiKeySecret", "old-secret");
+                var person = new PersonFactory(context).CreateObject();
+                var patient = new PatientFactory(context).CreateObject(person.PersonUid);
+                patient.PersonUid = person.PersonUid;
+                patient.Age = "40 Years";
+                var visit = new VisitFactory(context).CreateObject();
+                visit.PatientUid = person.PersonUid;
+                context.SaveChanges();
+                ((AppServerCurrentUserContext)scope.GetService<ICurrentUserContext>()).CurrentUser = new CurrentUser { UserId = Guid.NewGuid(), ClientId = "Clinic 7" };
+
+                var error = Assert.Throws<AggregateException>(() => scope.GetService<IImoIplService>().GetIPLCategorizeAsync(new ObjectContext(), visit.VisitUid.ToString()).Result);
+
+                Assert.IsType<ArgumentException>(error.InnerException);
+                Assert.Empty(imo.Requests);
+            }
+        }
+
         private static Guid NewProblem(ObjectContext context, Guid patientUid, ListProblemStatus status, long lexicalCode, string description)
         {
             var problem = new PatientProblemDiagnosisHistoryFactory(context).CreateObject();
