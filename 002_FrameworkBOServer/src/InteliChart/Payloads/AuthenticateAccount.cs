@@ -276,11 +276,10 @@ namespace FrameworkBO.Server.InteliChart.Payloads
         {
             var payload = JsonConvert.SerializeObject(request);
 
-            // The queue needs its own database context, and it is disposed as soon as EnqueueAsync
-            // returns. The returned task is not awaited here.
+            // The queue needs its own database context; the enqueue completes before it is disposed.
             using (var context = _dbContextProvider.GetDefaultObjectContext(nameof(AuthenticateAccount)))
             {
-                _backgroundTaskQueueService.EnqueueAsync(context, InstanceId, payload);
+                _backgroundTaskQueueService.EnqueueAsync(context, InstanceId, payload).GetAwaiter().GetResult();
             };
         }
 
@@ -301,7 +300,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
 
             using (var context = _dbContextProvider.GetDefaultObjectContext(nameof(AuthenticateAccount)))
             {
-                _backgroundTaskQueueService.EnqueueAsync(context, InstanceId, payload);
+                _backgroundTaskQueueService.EnqueueAsync(context, InstanceId, payload).GetAwaiter().GetResult();
             };
         }
 
