@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using cyviRix.FrameworkBO.InteliChart;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using Xunit;
@@ -26,6 +29,23 @@ namespace FrameworkBO.Tests.Part10
             Assert.Null(InteliChartMessageLogSqlGenerator.GetTransmissionStatusWhereClause(any));
             Assert.Null(InteliChartMessageLogSqlGenerator.GetWhereClause(any, out _));
             Assert.Equal("(SuccessfullyTransmitted = 1)", InteliChartMessageLogSqlGenerator.GetTransmissionStatusWhereClause(new IcMessageLogSelectionCriteria { TransmissionStatus = TransmissionStatusEnum.SuccessfullyTransmitted }));
+        }
+
+        [Fact]
+        public void TheDateFilterKeepsEnglishMonthNamesUnderAnotherCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
+            try
+            {
+                var march = new IcMessageLogSelectionCriteria { SentMinimumDateTime = new DateTime(2024, 3, 5, 14, 30, 0), SentMaximumDateTime = new DateTime(2024, 3, 6) };
+                Assert.Equal("(SentDateTime >= '2024-Mar-05 14:30:00')", InteliChartMessageLogSqlGenerator.GetMinimumSentDateTimeWhereClause(march));
+                Assert.Equal("(SentDateTime <= '2024-Mar-06 00:00:00')", InteliChartMessageLogSqlGenerator.GetMaximumSentDateTimeWhereClause(march));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
