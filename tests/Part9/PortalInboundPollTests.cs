@@ -1,7 +1,10 @@
+using System;
 using System.IO;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
 using FrameworkBO.Server.Interfaces.InteliChart;
 using Neo.Core;
 using Stubs.InteliChart;
@@ -46,6 +49,28 @@ namespace FrameworkBO.Tests.Part9
 
                 Assert.Single(portal.ReceivedAt(processor.WebApiDirectory));
                 Assert.Equal(arrived.AppointmentStatusUid, new AppointmentFactory(new ObjectContext()).FindObject(appointment.AppointmentUid).AppointmentStatusUid);
+            }
+        }
+
+        [Fact]
+        public void RefillRequestForAMedicationWithoutSigIsAFailureResultNotACrash()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var medication = new RelPatientMedicationFactory(context).CreateObject(Guid.NewGuid());
+                context.SaveChanges();
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var result = scope.GetService<IInteliChartRxService>().CreateRxRefillMessage(new MedRefillDto
+                    {
+                        VendorMedicationId = medication.RelPatientMedicationUid.ToString(),
+                        VendorPersonId = Guid.NewGuid().ToString()
+                    });
+                    Assert.True(result.IsFailure);
+                }
             }
         }
     }
