@@ -58,5 +58,27 @@ namespace FrameworkBO.Tests.Part9
                 Assert.Equal("application/pdf", (string)sent["MimeType"]);
             }
         }
+
+        [Fact]
+        public void StatementRequestWithAMissingIdIsNotReportedAsSent()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var portal = new InteliChartPortal())
+            {
+                var context = PortalTaskAndPaymentTests.PortalSettings(portal);
+                var processor = context.CreateObject<ListIcRequestProcessor>();
+                processor.SendablePayload = processor.MessageName = "SaveStatementData";
+                processor.WebApiDirectory = "api/statements/data";
+                context.SaveChanges();
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var response = scope.GetService<IInteliChartRealTimeActions>().SendStatement(new SendStatementDataCallbackDto { VendorStatementId = "" });
+                    Assert.False(response.IsSuccess && response.Result.Success);
+                    Assert.Empty(portal.ReceivedAt(processor.WebApiDirectory));
+                }
+            }
+        }
     }
 }
