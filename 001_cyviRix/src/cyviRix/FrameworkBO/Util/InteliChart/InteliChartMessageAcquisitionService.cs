@@ -1031,7 +1031,7 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
                 if (p != null && p.PhoneTypeUid == phoneType)
                 {
                     //remove all non digits (which may include extended formatting characters...
-                    var phone = System.Text.RegularExpressions.Regex.Replace(p.PhoneNumber, "[^\\d]", "");
+                    var phone = System.Text.RegularExpressions.Regex.Replace(p.PhoneNumber ?? "", "[^\\d]", "");
                     if (phone != null && !String.IsNullOrEmpty(phone))
                     {
                         return phone;
