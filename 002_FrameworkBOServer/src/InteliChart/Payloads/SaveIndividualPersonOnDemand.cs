@@ -59,6 +59,8 @@ namespace FrameworkBO.Server.InteliChart.Payloads
             using (var objectContext = _dbContextProvider.GetDefaultObjectContext(TraceLocationService.TraceLocation()))
             {
                 var person = new PersonFactory(objectContext).FindFirst("PersonUid = {0} AND Inactive = {1}", request.PersonId, false);
+                if (person == null)
+                    return default;
                 // Takes the first history row that has ended and still has an address, so
                 // PreviousAddress is whichever such row FindFirst returns, not necessarily the
                 // most recent.
@@ -127,6 +129,8 @@ namespace FrameworkBO.Server.InteliChart.Payloads
                 return default;
 
             var result = base.Send(processorDto, parameters, updateTransactedRow);
+            if (result == null)
+                return default;
 
             // Send logs non-success outcomes through ProcessSendError and discards the returned
             // result objects; only SendOnDemand hands a result back to the caller.
@@ -154,6 +158,8 @@ namespace FrameworkBO.Server.InteliChart.Payloads
 
             // Passes true for updateTransactedRow, unlike Send, whose default is false.
             var context = base.Send(icProcessorDto, parameters, true);
+            if (context == null)
+                return (null, new IcSaveIndividualPersonOnDemandResult { IsSuccess = false, ErrorMessage = "SaveIndividualPerson call failed, no active person found." });
 
             var result = context.SendResult == SendResponseResultType.Success
                 ? ProcessSendSuccess(context)
