@@ -45,6 +45,7 @@ namespace FrameworkBO.Server.InteliChart.PayloadsPolling
             catch (Exception e)
             {
                 Logger.Instance().Error($"{InstanceId} ProcessSuccessPollErrorResult Error", e);
+                throw;
             }
         }
 
