@@ -3,11 +3,15 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using AppService.Core.Models.InteliChart;
+using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.Server.Interfaces.InteliChart;
+using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Models;
 using Neo.Core;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Stubs.InteliChart;
 using Xunit;
@@ -56,6 +60,35 @@ namespace FrameworkBO.Tests.Part9
                 Assert.Equal(attachment.AttachmentUid.ToString(), (string)sent["VendorDocumentId"]);
                 Assert.Equal(content, Convert.FromBase64String((string)sent["Data"]));
                 Assert.Equal("application/pdf", (string)sent["MimeType"]);
+            }
+        }
+
+        [Fact]
+        public void PracticeLinkForAnInactivePersonFailsWithoutSending()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var portal = new InteliChartPortal())
+            {
+                var context = PortalTaskAndPaymentTests.PortalSettings(portal);
+                var processor = context.CreateObject<ListIcRequestProcessor>();
+                processor.SendablePayload = processor.MessageName = "SaveIndividualPracticePersonOnDemand";
+                processor.WebApiDirectory = "api/practice/person";
+                var person = new PersonFactory(context).CreateObject();
+                person.Inactive = true;
+                context.SaveChanges();
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var config = scope.GetService<IRequestPayloadConfig>().GetProcessorConfig(processor.SendablePayload);
+                    var request = JsonConvert.SerializeObject(new IcSaveIndividualPracticePersonOnDemandRequest { PersonId = person.PersonUid, UserId = Guid.NewGuid() });
+                    var (sent, result) = scope.GetService<ISaveIndividualPracticePersonOnDemand>().SendOnDemand(config, request);
+                    Assert.Null(sent);
+                    Assert.False(result.IsSuccess);
+                    Assert.False(result.TryAgainLater);
+                }
+
+                Assert.Empty(portal.ReceivedAt(processor.WebApiDirectory));
             }
         }
 
