@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using AppService.Core.Models.InteliChart;
+using cyviRix.FrameworkBO.DravaTo.Models;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
@@ -111,6 +112,34 @@ namespace FrameworkBO.Tests.Part9
                     Assert.False(response.IsSuccess && response.Result.Success);
                     Assert.Empty(portal.ReceivedAt(processor.WebApiDirectory));
                 }
+            }
+        }
+
+        [Fact]
+        public void ChartUpdateActionWithAnEmptyReplyIsAFailure()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var portal = new InteliChartPortal())
+            {
+                var context = PortalTaskAndPaymentTests.PortalSettings(portal);
+                new PracticeSettingsFactory(context).CreateObject();
+                context.SaveChanges();
+                portal.Enqueue("api/Polling/SaveChartUpdateAction", "");
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var sent = scope.GetService<ISaveChartUpdateAction>().Send(new SaveChartUpdateActionDetails
+                    {
+                        UpdateType = ChartUpdateEntityType.Address,
+                        Action = ChartUpdateAction.Add,
+                        EntityId = "E-4410",
+                        DiagnosticDetails = new DiagnosticDetails { IcTransactedIdentifierParameters = new IcTransactedIdentifierParameters() }
+                    });
+                    Assert.Equal(SendResponseResultType.Failure, sent.SendResult);
+                }
+
+                Assert.Single(portal.ReceivedAt("api/Polling/SaveChartUpdateAction"));
             }
         }
     }
