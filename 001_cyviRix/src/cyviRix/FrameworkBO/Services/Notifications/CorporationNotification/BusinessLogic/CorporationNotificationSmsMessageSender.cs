@@ -61,9 +61,9 @@ namespace cyviRix.FrameworkBO.Services.Notifications.CorporationNotification.Bus
 
         public IEnumerable<SendStatus> SendMessage(NotificationRequest request)
         {
-            // A cached contact from an earlier request skips the lookup, so recipients may belong
-            // to that earlier corporation.
-            if ((notificationCorporationContactDto == null) && !IsSendNeeded(request))
+            // IsSendNeeded runs on every call, so the cached contact and the permission and
+            // content checks always belong to this request.
+            if (!IsSendNeeded(request))
             {
                 var resultSendStatus = new SendStatus(SendType);
                 return new List<SendStatus> { resultSendStatus };
