@@ -41,8 +41,8 @@ namespace FrameworkBO.Server.Notifications.CorporationNotification.BusinessLogic
         public string SendType => "email";
 
         /// <summary>
-        /// State is held between calls on the same instance, so a shared instance handling more
-        /// than one request can mix up their recipients.
+        /// State is held between calls on the same instance; SendMessage fills it again for its own
+        /// request.
         /// </summary>
         private IEnumerable<EmailAddress> AllowedEmailAddresses { get; set; }
 
@@ -68,9 +68,9 @@ namespace FrameworkBO.Server.Notifications.CorporationNotification.BusinessLogic
         public IEnumerable<SendStatus> SendMessage(NotificationRequest request)
         {
             var sendStatus = new SendStatus(SendType);
-            // When the cache is empty the lookup runs again. If it still finds no address, a blank
-            // status with no recipients is returned.
-            if ((AllowedEmailAddresses is null || AllowedEmailAddresses.Any() == false) && IsSendNeeded(request) == false)
+            // The lookup runs again for each request. If it finds no address, a blank status with
+            // no recipients is returned.
+            if (IsSendNeeded(request) == false)
             {
                 return new List<SendStatus>
                 {
