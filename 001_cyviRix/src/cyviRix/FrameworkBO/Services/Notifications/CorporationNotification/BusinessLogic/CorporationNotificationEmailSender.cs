@@ -75,16 +75,13 @@ namespace cyviRix.FrameworkBO.Services.Notifications.CorporationNotification.Bus
         {
             var sendStatus = new SendStatus(SendType);
 
-            // Addresses are only looked up again when the cache is null or empty. A non-empty list
-            // left from an earlier request is reused as it stands.
-            if ((AllowedEmailAddresses == null) || !AllowedEmailAddresses.Any())
+            // Addresses are looked up again for each request, so a list left from an earlier
+            // request is never reused.
+            if (!IsSendNeeded(request))
             {
-                if (!IsSendNeeded(request))
-                {
-                    // The returned status carries no failure, so "nothing to send" is not reported
-                    // as an error.
-                    return new List<SendStatus> { sendStatus };
-                }
+                // The returned status carries no failure, so "nothing to send" is not reported
+                // as an error.
+                return new List<SendStatus> { sendStatus };
             }
 
             var toAddresses = CreateRecipientList();
