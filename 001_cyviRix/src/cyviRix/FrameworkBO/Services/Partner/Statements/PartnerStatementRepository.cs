@@ -382,18 +382,15 @@ namespace cyviRix.FrameworkBO.Services.Partner.Statements
         }
 
         /// <summary>
-        /// Returns true if batch process error is not set.
-        /// def IsBatchProcessAccessible
+        /// Returns true if batch process error is set.
         /// </summary>
         /// <param name="objectContext"></param>
         /// <param name="batchProcessUid"></param>
-        /// <returns>False is batch process has error is set, otherwise true (which means non-error or missing).</returns>
+        /// <returns>True if the batch process has an error set, otherwise false (no error or missing).</returns>
         public bool IsBatchProcessErrorSet(ObjectContext objectContext, Guid batchProcessUid)
         {
             var statementBatchProcess = this.GetBatchProcess(objectContext, batchProcessUid);
-            // This returns true both when the batch cannot be found and when its Error is empty.
-            // It returns false only when an error text is present.
-            return statementBatchProcess == null || string.IsNullOrEmpty(statementBatchProcess.Error);
+            return statementBatchProcess != null && !string.IsNullOrEmpty(statementBatchProcess.Error);
         }
 
         /// <summary>
