@@ -1,14 +1,21 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using AppService.Caching.InMemory;
 using AppService.Core.Models.PatientResponsibilityEstimate.Service;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.Services.Partner.Statements.Models.ClearGage;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
+using FrameworkBO.Server.Identity;
 using FrameworkBO.Server.Interfaces.Partner.Statements;
 using FrameworkBO.Server.Interfaces.PatientResponsibilityEstimator;
+using FrameworkBO.Server.PatientResponsibilityEstimator;
+using FrameworkBO.Util;
 using Neo.Core;
+using Stubs.PlatformServices;
 using Xunit;
 
 namespace FrameworkBO.Tests.Part10
@@ -69,6 +76,64 @@ namespace FrameworkBO.Tests.Part10
                 scope.Initialize(server.RuntimeContext.DBConnection);
 
                 Assert.False(scope.GetService<IPatientResponsibilityEstimatorService>().IsLicenced());
+            }
+        }
+
+        // The estimate's PDF is filed in the chart even when its JSON (read only for the file name) cannot be fetched.
+        [Fact]
+        public void EstimatePdfIsAttachedWhenTheEstimateJsonCannotBeFetched()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var identity = new IdentityServerStandIn("api-key-3"))
+            using (var estimator = new EstimateApiStandIn())
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                scope.GetService<IDralanoCache>().Remove(IdentityApiRepository.IdentityClientCacheKey);
+                scope.GetService<IDralanoCache>().Remove(PatientResponsibilityEstimatorApiRepository.PatientResponsibilityEstimatorClientCacheKey);
+                var context = new ObjectContext();
+                Parameter(context, "IdentityApi.BaseUrl", identity.BaseUrl);
+                Parameter(context, "IdentityApi.ApiKey", StringCipher.Encrypt(identity.ApiKey, IdentityApiRepository.IdentityHash));
+                Parameter(context, "IdentityApi.GrantType", "client_credentials");
+                Parameter(context, "IdentityApi.Dralano.ClientSecret", string.Empty, SystemGuid.IdentityApiDralanoClientSecret);
+                Parameter(context, "IdentityApi.Dralano.ClientId", string.Empty, SystemGuid.IdentityApiDralanoClientId);
+                Parameter(context, "PatientResponsibilityEstimatorApi.BaseUrl", estimator.BaseUrl);
+                Person person = new PersonFactory(context).CreateObject();
+                Patient patient = new PatientFactory(context).CreateObject();
+                patient.PersonUid = person.PersonUid;
+                context.SaveChanges();
+
+                var response = scope.GetService<IPatientResponsibilityEstimatorService>().GetAndAttachEstimatePdfToPatient(
+                    new AttachEstimatePdfToPatientRequest { PatientId = patient.PatientUid.ToString(), SessionToken = "s-1" }).Result.Result;
+
+                Assert.True(response.Success);
+                Attachment attachment = new AttachmentFactory(new ObjectContext()).FindObject(response.NewAttachmentUid);
+                Assert.EndsWith("_NONE_Estimate.pdf", attachment.FileName);
+            }
+        }
+
+        static void Parameter(ObjectContext context, string name, string value, Guid? uid = null)
+        {
+            var parameter = uid.HasValue ? new ListProductParameterFactory(context).CreateObject(uid.Value) : new ListProductParameterFactory(context).CreateObject();
+            parameter.ParameterName = name;
+            parameter.StringValue = value;
+        }
+
+        /// <summary>The estimate API: its PDF answers, its JSON breaks off part way.</summary>
+        sealed class EstimateApiStandIn : LoopbackHttpServer
+        {
+            public EstimateApiStandIn() : base("EstimateApi") { }
+
+            protected override void Answer(HttpListenerContext context, string path, byte[] body)
+            {
+                if (path.EndsWith("/pdf"))
+                {
+                    Reply(context, 200, "%PDF-", "application/pdf");
+                    return;
+                }
+                context.Response.ContentLength64 = 100;
+                context.Response.OutputStream.Write(new byte[] { 123 }, 0, 1);
+                context.Response.Abort();
             }
         }
 
