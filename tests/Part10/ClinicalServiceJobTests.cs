@@ -255,6 +255,31 @@ namespace FrameworkBO.Tests.Part10
         }
 
         [Fact]
+        public void ConnectKeepsAPatientsCancellationThatComesConfirmedToo()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var upcoming = NewAppointment(context, Guid.NewGuid(), DateTime.Today.AddDays(2));
+                var cancelled = new ListAppointmentStatusFactory(context).CreateObject();
+                cancelled.AppointmentStatusUid = SystemGuid.CancelledAppointmentStatusUid;
+                cancelled.IsCanceledStatus = true;
+                context.SaveChanges();
+                var log = log4net.LogManager.GetLogger(typeof(ClinicalServiceJobTests));
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    scope.GetService<IAppointmentForConnectService>().SetLocalAppointmentStatusIfNeeded(
+                        upcoming.AppointmentUid, new ConnectAppointmentStatus { Canceled = true, Confirmed = true }, log);
+                    var changed = new AppointmentFactory(new ObjectContext()).FindObject(upcoming.AppointmentUid);
+                    Assert.Equal(SystemGuid.CancelledAppointmentStatusUid, changed.AppointmentStatusUid);
+                    Assert.Equal(SystemGuid.IVRCCStatus_Confirmed, changed.CallConfirmStatusUid);
+                }
+            }
+        }
+
+        [Fact]
         public void ConnectIsNotLicensedWithoutTheLicence()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
