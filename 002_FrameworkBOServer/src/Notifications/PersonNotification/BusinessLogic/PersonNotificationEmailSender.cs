@@ -45,12 +45,10 @@ namespace FrameworkBO.Server.Notifications.PersonNotification.BusinessLogic
         
         public bool IsSendNeeded(NotificationRequest request)
         {
-            // No permission or no HTML content means no send, and the stored address list is
-            // cleared.
+            // No permission or no HTML content means no send, and the stored address list is left
+            // as it was; SendMessage looks it up again for another request.
             if (!request.Permissions.SendEmailIfConfigured || !NotificationRequest.IsHtmlContentAvailable(request))
             {
-                AllowedEmailAddresses = new List<EmailAddress>();
-                allowedEmailAddressesRequest = null;
                 return false;
             }
             Guid personUid = request.Details.NotificationRecipientIdentifier.PrmEntityBaseIdentifier.GetPersonUid();
