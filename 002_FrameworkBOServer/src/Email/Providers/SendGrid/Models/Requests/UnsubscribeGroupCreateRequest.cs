@@ -1,4 +1,5 @@
 using System.Net;
+using System.Web;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests
 {
@@ -10,7 +11,7 @@ namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests
             Method = "POST";
             Async = false;
             // Name and description are escaped as JSON string content, as in the edit request.
-            Body = "{\"name\":\"" + UnsubscribeGroupEditRequest.EscapeJson(name) + "\", \"description\":\"" + UnsubscribeGroupEditRequest.EscapeJson(description) + "\"}";
+            Body = "{\"name\":\"" + HttpUtility.JavaScriptStringEncode(name) + "\", \"description\":\"" + HttpUtility.JavaScriptStringEncode(description) + "\"}";
             SuccessHttpStatusCode = HttpStatusCode.Created;
         }
     }

@@ -1,5 +1,5 @@
 using System.Net;
-using System.Text;
+using System.Web;
 
 namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests
 {
@@ -15,21 +15,8 @@ namespace FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests
             Method = "PATCH";
             Async = false;
             // Values are escaped as JSON string content before interpolation.
-            Body = "{" + $"\"id\":{referenceId}, \"name\":\"{EscapeJson(name)}\", \"description\":\"{EscapeJson(description)}\"" + "}";
+            Body = "{" + $"\"id\":{referenceId}, \"name\":\"{HttpUtility.JavaScriptStringEncode(name)}\", \"description\":\"{HttpUtility.JavaScriptStringEncode(description)}\"" + "}";
             SuccessHttpStatusCode = HttpStatusCode.OK;
-        }
-
-        internal static string EscapeJson(string value)
-        {
-            if (value == null) return null;
-            var sb = new StringBuilder(value.Length);
-            foreach (var c in value)
-            {
-                if (c == '"' || c == '\\') sb.Append('\\').Append(c);
-                else if (c < 0x20) sb.Append("\\u").Append(((int)c).ToString("x4"));
-                else sb.Append(c);
-            }
-            return sb.ToString();
         }
     }
 }

@@ -1,7 +1,7 @@
 namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Requests
 {
     using System.Net;
-    using ServerEditRequest = global::FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests.UnsubscribeGroupEditRequest;
+    using System.Web;
 
     public class UnsubscribeGroupCreateRequest : SendGridNorsaviaRequestBase
     {
@@ -12,7 +12,7 @@ namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Requests
             this.Async = false;
             // The name and description are escaped as JSON string content, as on edit. Success is
             // 201 Created.
-            this.Body = "{\"name\":\"" + ServerEditRequest.EscapeJson(name) + "\", \"description\":\"" + ServerEditRequest.EscapeJson(description) + "\"}";
+            this.Body = "{\"name\":\"" + HttpUtility.JavaScriptStringEncode(name) + "\", \"description\":\"" + HttpUtility.JavaScriptStringEncode(description) + "\"}";
             this.SuccessHttpStatusCode = HttpStatusCode.Created;
         }
     }

@@ -1,7 +1,7 @@
 namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Requests
 {
     using System.Net;
-    using ServerEditRequest = global::FrameworkBO.Server.Email.Providers.SendGrid.Models.Requests.UnsubscribeGroupEditRequest;
+    using System.Web;
 
     public class UnsubscribeGroupEditRequest : SendGridNorsaviaRequestBase
     {
@@ -15,7 +15,7 @@ namespace cyviRix.FrameworkBO.Services.Email.Providers.SendGrid.Models.Requests
             this.Async = false;
             // The id goes both into the route and into the body. The name and description are
             // escaped as JSON string content, as they are on create.
-            this.Body = "{" + $"\"id\":{referenceId}, \"name\":\"{ServerEditRequest.EscapeJson(name)}\", \"description\":\"{ServerEditRequest.EscapeJson(description)}\"" + "}";
+            this.Body = "{" + $"\"id\":{referenceId}, \"name\":\"{HttpUtility.JavaScriptStringEncode(name)}\", \"description\":\"{HttpUtility.JavaScriptStringEncode(description)}\"" + "}";
             this.SuccessHttpStatusCode = HttpStatusCode.OK;
         }
     }
