@@ -270,7 +270,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             }
 
             // A missing message or body leaves no requested supervisor.
-            rxRefillItem.RequestSupervisingProviderUid = rxMessageFromRxRefillRequest?.Body == null ? Guid.Empty : _prescribeService.MatchRxProvider(objectContext, rxMessageFromRxRefillRequest.Body.Supervisor);
+            rxRefillItem.RequestSupervisingProviderUid = _prescribeService.MatchRxProvider(objectContext, rxMessageFromRxRefillRequest?.Body?.Supervisor);
 
             // A supervisor named in the request overrides any supervisor already set. An unmatched
             // one leaves the current value.

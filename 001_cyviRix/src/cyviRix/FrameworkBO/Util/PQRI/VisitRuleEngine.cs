@@ -390,9 +390,7 @@ namespace cyviRix.FrameworkBO.Util.PQRI
                 {
                     // Only performed procedures count here, so SO and SP never match the same
                     // visit procedure.
-                    if (vp.RowState != DataRowState.Deleted && 
-                        vp.RowState != DataRowState.Detached && 
-                        vp.IsPerformed && !string.IsNullOrEmpty(vp.Procedure.Code) && codeParser.IsCodePresent(vp.Procedure.Code))
+                    if (!vp.IsDeleted && vp.IsPerformed && !string.IsNullOrEmpty(vp.Procedure.Code) && codeParser.IsCodePresent(vp.Procedure.Code))
                         return true;
                 }
             }
