@@ -107,14 +107,14 @@ namespace cyviRix.FrameworkBO.Services.Cdsm
         public void AddCodes(ObjectContext objectContext, List<CdsmProcedures.CdsmLabProcedure> codesToAdd, List<CdsmProcedures.CdsmLabProcedure> incomingProcedures)
         {
             // get distinct codes so that new record with all aliases is created
-            var distinctNewCodes = codesToAdd.Select(x => x.Code).GroupBy(x => x.ToUpper()).Select(g => g.First());
+            var distinctNewCodes = codesToAdd.Select(x => x.Code.ToUpper()).Distinct();
 
             // create new records for distinct new codes
             foreach (var newCode in distinctNewCodes)
             {
                 // get alias (display name) for new code
                 // Codes are compared ignoring case, so "a1" and "A1" add their display names to one record.
-                var matches = incomingProcedures.FindAll(x => x.Code.ToUpper() == newCode.ToUpper());
+                var matches = incomingProcedures.FindAll(x => x.Code.ToUpper() == newCode);
                 string aliases = "";
                 if (matches.Count > 0)
                 {
