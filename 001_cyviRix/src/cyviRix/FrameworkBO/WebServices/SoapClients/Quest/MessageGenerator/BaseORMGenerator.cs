@@ -20,15 +20,11 @@ namespace cyviRix.FrameworkBO.WebServices.SoapClients.Quest.MessageGenerator
 
             int setID = 1;
             FetchSpecification<VisitProcedure> fVisitProcedure = new FetchSpecification<VisitProcedure>();
-            // The fetch specification sets no filter, so procedures of other visits are skipped
-            // in the loop and only this visit's are used.
+            // Only this visit's procedures are fetched.
+            fVisitProcedure.Qualifier = Qualifier.Format("VisitUid = {0}", visitUid);
             IEntityObjectList<VisitProcedure> lVisitProcedures = objectContext.GetLocalObjects<VisitProcedure>(fVisitProcedure);
             foreach (VisitProcedure vst_prcdr in lVisitProcedures)
             {
-                if (vst_prcdr.VisitUid != visitUid)
-                {
-                    continue;
-                }
                 // Reset per procedure so each call's missing fields are appended once to the
                 // running list.
                 segmentGenerator.missingFields = "";
