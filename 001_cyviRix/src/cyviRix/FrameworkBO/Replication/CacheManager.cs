@@ -1351,7 +1351,6 @@ namespace cyviRix.FrameworkBO.Replication
             bool noTablesName = tableNames == null;
             try
             {
-                inSync = true;
                 OnSyncing(true);
                 
                 using (DbConnection connection = sqlLib.CreateConnection())
