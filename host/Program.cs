@@ -165,7 +165,7 @@ namespace FrameworkBO.Host
                 log.WriteLine("Replication: neither replication server nor client; scheduler not started.");
             }
 
-            EventDrivenData = EventDrivenDataListener.Start((DBContext)RuntimeContext.DBConnection, Container.GetInstance<IEDDClientProfileService>());
+            EventDrivenData = EventDrivenDataListener.Start(RuntimeContext.DBConnection, Container.GetInstance<IEDDClientProfileService>());
             log.WriteLine("Event-driven data listener started.");
         }
 
