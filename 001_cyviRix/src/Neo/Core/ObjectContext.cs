@@ -84,8 +84,7 @@ namespace Neo.Core
 
         public Lazy<ObjectContext> ToStaticLazy()
         {
-            var context = this;
-            return new Lazy<ObjectContext>(() => context);
+            return new Lazy<ObjectContext>(() => this);
         }
 
         // ---- objects held ----
