@@ -147,8 +147,7 @@ namespace TXTextControl
         /// <summary>Inserts another part's content at position, with its fields, tables and images.</summary>
         internal void InsertPart(TextPart source, int position)
         {
-            string added = source.Text;
-            Replace(position, 0, added);
+            Replace(position, 0, source.Text);
             foreach (TextField f in source.TextFields.Items) TextFields.Items.Add(new TextField { Owner = this, Position = f.Position + position, Length = f.Length, Name = f.Name, ID = f.ID, Editable = f.Editable });
             foreach (Table t in source.Tables.Items) { t.Owner = this; t.TextPosition += position; Tables.Items.Add(t); }
             foreach (Image i in source.Images.Items) { i.TextPosition += position; Images.Items.Add(i); }
