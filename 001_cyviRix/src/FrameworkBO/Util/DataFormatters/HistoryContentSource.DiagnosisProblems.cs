@@ -111,7 +111,7 @@ namespace FrameworkBO.Util.DataFormatters
                                     continue;
                                 }
                             }
-                            var shortcode = MagicallyCreateDXCode(dxHistory);
+                            var shortcode = CombineDXCodes(dxHistory);
                             if (!string.IsNullOrEmpty(shortcode))
                             {
                                 if (!shortcodes.Contains(shortcode))
@@ -170,7 +170,7 @@ namespace FrameworkBO.Util.DataFormatters
                                     continue;
                                 }
                             }
-                            var shortcode = MagicallyCreateDXCode(dxHistory);
+                            var shortcode = CombineDXCodes(dxHistory);
                             // excludeCodes keeps only the first entry for each shortcode, in list
                             // order. A null or empty shortcode is also recorded once, so only one
                             // uncoded entry gets through.
@@ -225,7 +225,7 @@ namespace FrameworkBO.Util.DataFormatters
                                 {
                                     activeAttributeList.Add("Code");
                                     changed[2] = "Code";
-                                    shortcode = MagicallyCreateDXCode(dxHistory);
+                                    shortcode = CombineDXCodes(dxHistory);
                                     if (!string.IsNullOrEmpty(shortcode))
                                     {
                                         activeAttributeList.Add(shortcode);
@@ -476,7 +476,7 @@ namespace FrameworkBO.Util.DataFormatters
                                     continue;
                                 }
                             }
-                            var shortcode = MagicallyCreateDXCode(pdHistory);
+                            var shortcode = CombineDXCodes(pdHistory);
                             if (!string.IsNullOrEmpty(shortcode))
                             {
                                 if (!shortcodes.Contains(shortcode))
@@ -523,7 +523,7 @@ namespace FrameworkBO.Util.DataFormatters
                                     continue;
                                 }
                             }
-                            var shortcode = MagicallyCreateDXCode(dxHistory);
+                            var shortcode = CombineDXCodes(dxHistory);
                             if (!excludeCodes.Contains(shortcode) && !problemCodes.Contains(shortcode))
                             {
                                 excludeCodes.Add(shortcode);
@@ -549,7 +549,7 @@ namespace FrameworkBO.Util.DataFormatters
                                 {
                                     activeAttributeList.Add("Code");
                                     changed[2] = "Code";
-                                    shortcode = MagicallyCreateDXCode(dxHistory);
+                                    shortcode = CombineDXCodes(dxHistory);
                                     if (!string.IsNullOrEmpty(shortcode))
                                     {
                                         activeAttributeList.Add(shortcode);

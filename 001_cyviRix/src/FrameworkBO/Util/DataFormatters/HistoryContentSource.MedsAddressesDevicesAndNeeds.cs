@@ -392,7 +392,7 @@ namespace FrameworkBO.Util.DataFormatters
         /// Combines ICD codes. When Code10 is empty the result is just Code9. Otherwise it is
         /// Code10, a hyphen, then Code9. For example, Code10 "X" and Code9 "Y" give "X-Y".
         /// </summary>
-        string MagicallyCreateDXCode(PatientProblemDiagnosisHistory dxHistory)
+        string CombineDXCodes(PatientProblemDiagnosisHistory dxHistory)
         {
             string dxCode = "";
             if (string.IsNullOrEmpty(dxHistory.Code10))

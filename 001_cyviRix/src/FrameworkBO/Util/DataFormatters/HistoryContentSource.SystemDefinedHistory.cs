@@ -360,14 +360,14 @@ namespace FrameworkBO.Util.DataFormatters {
 
                 // Some History sheets that were not added with a question.
                 // Tag to the end of the list without an order,  or a very large number.
-                var todoPatientHistoryElements =
+                var noQuestionPatientHistoryElements =
                     patientHistory.PatientHistoryDetailPatientHistory.Find(
                         "QuestionUid", null);
-                todoPatientHistoryElements.Sort("AnswerName", SortDirection.Ascending);
+                noQuestionPatientHistoryElements.Sort("AnswerName", SortDirection.Ascending);
                 questionAndAnswer.Length = 0;
                 userUnderline = true;
 
-                FormatHistoryListDetails(todoPatientHistoryElements,
+                FormatHistoryListDetails(noQuestionPatientHistoryElements,
                     questionAndAnswer,
                     userUnderline,
                     patientHistory,
