@@ -978,8 +978,8 @@ namespace FrameworkBO.FormattingTemplates
             {
                 // F formats need a decimal value, and Parse throws on anything else. For example,
                 // "3.456" with "F2" gives "3.46".
-                decimal myNum = decimal.Parse(node.Value);
-                SetFieldText(textControl, field, myNum.ToString(format));
+                decimal decimalValue = decimal.Parse(node.Value);
+                SetFieldText(textControl, field, decimalValue.ToString(format));
             }
             else if (format.StartsWith("M/d"))
             {

@@ -577,8 +577,8 @@ namespace FrameworkBO.FormattingTemplates
 						// Markup is replaced before the invalid-character cleanup, and the
 						// selected radio button character is kept through it. This lets
 						// XDocument.Parse accept the result.
-						string templateInfo2 = XmlUtil.RemoveInvalidEncodedXmlChars(XmlUtil.RemoveInvalidXmlChars(ReplaceMarkup(templateInfo), new List<string> {SpecialCharacters.SelectedRadioButton}));
-						XDocument xInfo = XDocument.Parse(templateInfo2);
+						string cleanTemplateInfo = XmlUtil.RemoveInvalidEncodedXmlChars(XmlUtil.RemoveInvalidXmlChars(ReplaceMarkup(templateInfo), new List<string> {SpecialCharacters.SelectedRadioButton}));
+						XDocument xInfo = XDocument.Parse(cleanTemplateInfo);
 
 						// An empty RootObjectType means the provider's data sits under a "Default"
 						// element.
