@@ -290,8 +290,7 @@ namespace FrameworkBO.FormattingTemplates
             if (elements.FirstOrDefault() != null && elements.FirstOrDefault().HasAttributes)
             {
                 // Values were previously ordered may/may not be displayed on report!
-                var tempFirstColValue = elements.FirstOrDefault().Attribute("DisplayOrder");
-                displayColOrderAttr = tempFirstColValue != null;
+                displayColOrderAttr = elements.FirstOrDefault().Attribute("DisplayOrder") != null;
             }
             foreach (XElement row in elements)
             {
