@@ -183,11 +183,11 @@ namespace cyviRix.FrameworkBO.Util
             DynamicQualifier dq = new DynamicQualifier();
             dq.AppendCondition("Name", DynamicQualifier.ComparisonType.Equals, name);
             fs.Qualifier = dq.Qualifer;
-            var lhsCol = objectContext.GetObjects(fs);
+            var dataFormatters = objectContext.GetObjects(fs);
 
-            if (lhsCol.Count > 0)
+            if (dataFormatters.Count > 0)
             {
-                foreach (ListDataFormatter ldf in lhsCol)
+                foreach (ListDataFormatter ldf in dataFormatters)
                 {
                     if (ldf.ContentSourceAssemblyQualifiedName != null)
                     {

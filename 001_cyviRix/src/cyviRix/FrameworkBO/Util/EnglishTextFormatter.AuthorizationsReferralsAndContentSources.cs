@@ -374,8 +374,8 @@ namespace cyviRix.FrameworkBO.Util
 		{
 			// The millisecond suffix only ranges from 0 to 999, so two saves with the same name
 			// can pick the same file.
-			FileStream stream2 = CommonStorageLib.CreateFile(name + DateTime.Now.Millisecond.ToString() + ".xml");
-			StreamWriter sw = new StreamWriter(stream2);
+			FileStream stream = CommonStorageLib.CreateFile(name + DateTime.Now.Millisecond.ToString() + ".xml");
+			StreamWriter sw = new StreamWriter(stream);
 
 			if (sw != null)
 			{

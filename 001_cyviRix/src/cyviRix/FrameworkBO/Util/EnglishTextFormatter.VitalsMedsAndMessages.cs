@@ -25,7 +25,7 @@ namespace cyviRix.FrameworkBO.Util
 		{
 			var noteTuple = new ArrayList();
 			var mostRecentNote = string.Empty;
-			var changedDateUid = string.Empty;
+			var changedByUid = string.Empty;
 			XmlDocument xmldoc = new XmlDocument();
 
 			if ( documentText == null || documentText.Length == 0 )
@@ -55,7 +55,7 @@ namespace cyviRix.FrameworkBO.Util
 					{
 						mostRecentNote = noteNode.InnerText;
 					}
-					changedDateUid = changedByNode.Value;
+					changedByUid = changedByNode.Value;
 					changeDateTime = currentDate;
 				}
 			}
@@ -66,7 +66,7 @@ namespace cyviRix.FrameworkBO.Util
 				noteTuple.Add( mostRecentNote );
 				noteTuple.Add( (object)changeDateTime );
 				// ChangedBy must be Guid text, or the constructor throws.
-				noteTuple.Add( new Guid( changedDateUid ) );
+				noteTuple.Add( new Guid( changedByUid ) );
 			}
 			return noteTuple;
 		}
