@@ -64,7 +64,7 @@ namespace cyviRix.FrameworkBO.Util
 			if ( mostRecentNote.Length > 0 )
 			{
 				noteTuple.Add( mostRecentNote );
-				noteTuple.Add( (object)changeDateTime );
+				noteTuple.Add( changeDateTime );
 				// ChangedBy must be Guid text, or the constructor throws.
 				noteTuple.Add( new Guid( changedByUid ) );
 			}
