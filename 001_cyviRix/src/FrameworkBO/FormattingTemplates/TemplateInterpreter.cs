@@ -267,8 +267,7 @@ namespace FrameworkBO.FormattingTemplates
                 : true) & inIgnoreReferTo;
             processingHeader = false;
             localContext = inObjectContext;
-            Section s = ProcessTemplate(template, uid, textControl, subObjects, null, hfs);
-            return s;
+            return ProcessTemplate(template, uid, textControl, subObjects, null, hfs);
         }
 
         public void Interpret(ListFormattingTemplate template, Guid uid, ITextControl textControl,
@@ -443,8 +442,7 @@ namespace FrameworkBO.FormattingTemplates
         {
             try
             {
-                String s = InterpretToHtmlThrows<T>(dbContext, uid, templateUid);
-                return s;
+                return InterpretToHtmlThrows<T>(dbContext, uid, templateUid);
             }
             catch (Exception e)
             {
@@ -579,8 +577,7 @@ namespace FrameworkBO.FormattingTemplates
         {
             try
             {
-                byte[] result = InterpretToPDFThrows<T>(dbContext, uid, templateUid, documentSettings, aofParameters);
-                return result;
+                return InterpretToPDFThrows<T>(dbContext, uid, templateUid, documentSettings, aofParameters);
             }
             catch (Exception e)
             {

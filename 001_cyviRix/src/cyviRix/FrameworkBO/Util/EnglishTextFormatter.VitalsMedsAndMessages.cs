@@ -590,8 +590,7 @@ namespace cyviRix.FrameworkBO.Util
 				if ( nIndex <= 0 )
 					return sMessageBody;
 
-				string finalMessage = boldMessage.Insert( nIndex, "</b>" );
-				return finalMessage;
+				return boldMessage.Insert( nIndex, "</b>" );
 			}
 			else if ( messageSubTypeUid == SystemGuid.PremiumPortalGeneralQuestionMessageSubType )
 			{
@@ -620,8 +619,7 @@ namespace cyviRix.FrameworkBO.Util
 				if ( rtnIndex <= 0 )
 					return sMessageBody;
 
-				string finalMessage = boldMessage.Insert( rtnIndex, "</b>" );
-				return finalMessage;
+				return boldMessage.Insert( rtnIndex, "</b>" );
 			}
 
 			return sMessageBody;
