@@ -210,9 +210,9 @@ namespace FrameworkBO.Util.DataFormatters
             foreach (PatientProcedureHistory procedureHistory in pphl)
             {
                 // Deleted rows are dropped only from the list whose suffix is
-                // _completeHistotyExclude. Every other list keeps them and renders them struck
+                // _completeHistoryExclude. Every other list keeps them and renders them struck
                 // through further down.
-                if (!procedureHistory.IsDelete || suffix != _completeHistotyExclude)
+                if (!procedureHistory.IsDelete || suffix != _completeHistoryExclude)
                 {
                     list.Clear();
                     var details = new List<string>();
@@ -431,7 +431,7 @@ namespace FrameworkBO.Util.DataFormatters
                 // snapshot, so their order matches row for row.
                 FormatPatientProcedureHistoryList(fieldName, _completeHistory, cachedPphl);
 
-                FormatPatientProcedureHistoryList(fieldName, _completeHistotyExclude, cachedPphl);
+                FormatPatientProcedureHistoryList(fieldName, _completeHistoryExclude, cachedPphl);
             }
         }
 

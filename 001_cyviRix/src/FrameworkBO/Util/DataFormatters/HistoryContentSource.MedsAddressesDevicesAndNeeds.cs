@@ -342,7 +342,7 @@ namespace FrameworkBO.Util.DataFormatters
         /// </summary>
         void GetImplantableDeviceHistory()
         {
-            if (!NeedsImplantaableDeviceHistory())
+            if (!NeedsImplantableDeviceHistory())
                 return;
 
             // Device rows are loaded into a sibling context that is disposed when this block ends.
@@ -444,7 +444,7 @@ namespace FrameworkBO.Util.DataFormatters
             if (groupUid.Equals(SystemGuid.HistoryGroupAddressHistory))
                 return NeedsAddressHistory();
             if (groupUid.Equals(SystemGuid.HistoryGroupMedicalDeviceHistory))
-                return NeedsImplantaableDeviceHistory();
+                return NeedsImplantableDeviceHistory();
             if (groupUid.Equals(SystemGuid.HistoryGroupFunctionalAssessment))
                 return NeedsFunctionalAssessmentHistory();
             return true;
@@ -579,7 +579,7 @@ namespace FrameworkBO.Util.DataFormatters
             return need;
         }
 
-        bool NeedsImplantaableDeviceHistory()
+        bool NeedsImplantableDeviceHistory()
         {
             bool need = false;
             if (Needs.TryGetValue("NeedsImplantaableDeviceHistory", out need))

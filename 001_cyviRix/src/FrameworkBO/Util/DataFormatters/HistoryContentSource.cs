@@ -50,7 +50,7 @@ namespace FrameworkBO.Util.DataFormatters
 		private string requestedFieldsForInfo;
 		private readonly string _currentHistory = "Summary";
 		private readonly string _completeHistory = "Detail";
-		private readonly string _completeHistotyExclude = "DetailExclude";
+		private readonly string _completeHistoryExclude = "DetailExclude";
 		private DateTime activeDateNoMeds = DateTime.MinValue;
 		private bool observationDefaultSettingError;
 		private IEntityObjectList<PatientFamilyHistory> patientFamilyHistoryList;
