@@ -955,16 +955,15 @@ namespace FrameworkBO.FormattingTemplates
                 hfCollection.Add(HeaderFooterType.Header);
                 var hf = hfCollection.GetItem(HeaderFooterType.Header);
 
-                var tempHf = hf;
                 if (borderTextType == BorderTextType.Preceed)
                 {
-                    tempHf.Selection = new Selection(actualSelectionStart, 0);
+                    hf.Selection = new Selection(actualSelectionStart, 0);
                 }
                 else if (borderTextType == BorderTextType.Succeed)
                 {
-                    tempHf.Selection = new Selection(actualSelectionStart, 0);
+                    hf.Selection = new Selection(actualSelectionStart, 0);
                 }
-                selection = tempHf.Selection;
+                selection = hf.Selection;
             }
             else
             {
