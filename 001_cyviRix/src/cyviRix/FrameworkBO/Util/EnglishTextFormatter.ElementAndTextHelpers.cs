@@ -143,10 +143,10 @@ namespace cyviRix.FrameworkBO.Util
                         int placement = rtf.Text.IndexOf("InkStream:");
                         // IndexOf is searched in the rendered text, not the raw RTF; if the marker
                         // does not survive rendering, placement is -1 and no RtfText is added.
-                        string rttString = placement >= 0 ? rtf.Text.Substring(0, placement) : "";
-                        if (rttString.Length > 0) {
+                        string textBeforeInk = placement >= 0 ? rtf.Text.Substring(0, placement) : "";
+                        if (textBeforeInk.Length > 0) {
                             attributes.Add("RtfText");
-                            attributes.Add(rttString);
+                            attributes.Add(textBeforeInk);
                         }
                     }
 

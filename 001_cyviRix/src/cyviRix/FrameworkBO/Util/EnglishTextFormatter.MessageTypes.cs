@@ -315,16 +315,16 @@ namespace cyviRix.FrameworkBO.Util
                     }
                 else
                     {
-                    bool ertSent = false;
+                    bool eRxSent = false;
                     if (messageeRx.AcceptRefillRequest == 1)
                         {
                         writer.WriteAttributeString("AcceptStatus", "Approved");
                         if (messageeRx.RelVisitMedication != null && messageeRx.RelVisitMedication.MedicationSIG != null)
                             {
-                            // ertSent is set only on this accepted path when the visit medication
+                            // eRxSent is set only on this accepted path when the visit medication
                             // has a SIG. Otherwise it stays false and ERxTransmission is written
                             // as False.
-                            ertSent = messageeRx.RelVisitMedication.eRxStatusUid == SystemGuid.eRxSentSuccessfulStatusUid;
+                            eRxSent = messageeRx.RelVisitMedication.eRxStatusUid == SystemGuid.eRxSentSuccessfulStatusUid;
                             MedicationSIG sig = messageeRx.RelVisitMedication.MedicationSIG;
                             if (sig.SIGDetailMedicationSIG != null && sig.SIGDetailMedicationSIG.Count > 0)
                                 {
@@ -340,7 +340,7 @@ namespace cyviRix.FrameworkBO.Util
                             {
                             writer.WriteAttributeString("DAW", "False");
                             }
-                        if (ertSent)
+                        if (eRxSent)
                             {
                             writer.WriteAttributeString("ERxTransmission", "True");
                             }
@@ -373,12 +373,12 @@ namespace cyviRix.FrameworkBO.Util
                                         // This is OR-accumulated across the visit medications. One
                                         // successfully sent medication at the matching pharmacy is
                                         // enough to report ERxTransmission as True.
-                                        ertSent = ertSent || acceptMed.eRxStatusUid == SystemGuid.eRxSentSuccessfulStatusUid;
+                                        eRxSent = eRxSent || acceptMed.eRxStatusUid == SystemGuid.eRxSentSuccessfulStatusUid;
                                         }
                                     }
                                 }
                             }
-                        if (ertSent)
+                        if (eRxSent)
                             {
                             writer.WriteAttributeString("ERxTransmission", "True");
                             }

@@ -44,10 +44,10 @@ namespace cyviRix.FrameworkBO.Util
 
                 //This is the type of attachment that will be shown in the viewer. 
                 //The intention is to have the ability to show text (CCD and Non-Clinical Info)
-                string strCTogroup = string.Empty;
+                string contentTypeGroup = string.Empty;
                 if (attachment.AttachmentContentType != null)
                 {
-                    strCTogroup = TranslateContentType(attachment.AttachmentContentType);
+                    contentTypeGroup = TranslateContentType(attachment.AttachmentContentType);
                 }
 
                 attribList.Add("LinkType");
@@ -72,11 +72,11 @@ namespace cyviRix.FrameworkBO.Util
                     {
                         attribList.Add("Other");
                     }
-                    else if (attachment.GraphicNote != null || strCTogroup == "JPEG" || strCTogroup == "JPG" || strCTogroup == "BMP")
+                    else if (attachment.GraphicNote != null || contentTypeGroup == "JPEG" || contentTypeGroup == "JPG" || contentTypeGroup == "BMP")
                     {
                         attribList.Add("Image");
                     }
-                    else if (strCTogroup == "TXT")
+                    else if (contentTypeGroup == "TXT")
                     {
                         // Content is decoded only when raw content exists, a type is set and the
                         // size is positive. Any other TXT attachment is reported as Binary.
