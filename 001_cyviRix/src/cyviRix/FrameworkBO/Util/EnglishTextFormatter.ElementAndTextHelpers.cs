@@ -772,7 +772,7 @@ namespace cyviRix.FrameworkBO.Util
                             } else {
                                 rtBox = new RichTextBox();
                                 rtBox.Rtf = input;
-                                newInput = rtBox.Text.Replace("\n", "<newline/>");
+                                newInput = rtBox.Text.Replace("\n", newlineInXml);
                             }
                         } else {
                             newInput = input;
@@ -807,7 +807,7 @@ namespace cyviRix.FrameworkBO.Util
                             if (placement > 0) {
                                 newText = rtBox.Text.Substring(0, placement);
                             } else {
-                                newText = rtBox.Text.Replace("\n", "<newline/>");
+                                newText = rtBox.Text.Replace("\n", newlineInXml);
                             }
                         } catch (ArgumentException) {
                         } finally {
@@ -861,7 +861,7 @@ namespace cyviRix.FrameworkBO.Util
                         if (placement > 0) {
                             output.Append(rtBox.Text.Substring(0, placement));
                         } else {
-                            output.Append(rtBox.Text.Replace("\n", "<newline/>"));
+                            output.Append(rtBox.Text.Replace("\n", newlineInXml));
                         }
                     } catch (ArgumentException) {
                     } finally {

@@ -108,7 +108,7 @@ namespace cyviRix.FrameworkBO.Util
                 {
                     // Line breaks become "<newline/>" markers in the element text for the later
                     // formatting stage.
-                    FormatElement(UnPublishedFields.Attachment.ToString(), sb.ToString().Replace("\n", "<newline/>"), attribList);
+                    FormatElement(UnPublishedFields.Attachment.ToString(), sb.ToString().Replace("\n", newlineInXml), attribList);
                 }
                 else
                 {
