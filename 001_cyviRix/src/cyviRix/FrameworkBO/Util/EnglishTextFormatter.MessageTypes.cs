@@ -410,7 +410,7 @@ namespace cyviRix.FrameworkBO.Util
                                         // element.
                                         if (acceptMed.MedicationSIG != null && acceptMed.MedicationSIG.SIGDetailMedicationSIG != null && acceptMed.MedicationSIG.SIGDetailMedicationSIG.Count > 0)
                                             {
-                                            firstSig = (SIGDetail)acceptMed.MedicationSIG.SIGDetailMedicationSIG[0];
+                                            firstSig = acceptMed.MedicationSIG.SIGDetailMedicationSIG[0];
                                             }
                                         if (firstSig != null)
                                             {
