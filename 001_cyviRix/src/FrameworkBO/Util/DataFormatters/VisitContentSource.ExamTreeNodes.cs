@@ -517,7 +517,7 @@ namespace FrameworkBO.Util.DataFormatters
 						}
 					}
 
-					// Only add node if there are undeleted children -- Issue 5668
+					// Only add node if there are undeleted children
 					if( formattedNodes.Count > 0 )
 					{
 						nodeStrings.Add(
@@ -615,7 +615,7 @@ namespace FrameworkBO.Util.DataFormatters
 						}
 					}
 
-					// Only add node if there are undeleted children -- Issue 5668
+					// Only add node if there are undeleted children
 					if( formattedNodes.Count > 0 )
 					{
 						nodeStrings.Add(
@@ -715,7 +715,7 @@ namespace FrameworkBO.Util.DataFormatters
 						}
 					}
 
-					// Only add node if there are abnormal children -- Issue 5668
+					// Only add node if there are abnormal children
 					if( formattedNodes.Count > 0 )
 					{
 						nodeStrings.Add(
