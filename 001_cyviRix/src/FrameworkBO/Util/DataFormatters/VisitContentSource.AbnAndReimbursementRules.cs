@@ -483,7 +483,7 @@ namespace FrameworkBO.Util.DataFormatters
             {
                 foreach (ViewResultTracking track in vrt)
                 {
-                    if (DateTime.Compare(windowStartDate, (DateTime)track.OrderDate) <= 0)
+                    if (DateTime.Compare(windowStartDate, track.OrderDate) <= 0)
                     {
                         return true;
                     }

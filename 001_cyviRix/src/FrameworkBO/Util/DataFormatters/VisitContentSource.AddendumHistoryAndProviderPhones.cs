@@ -164,7 +164,7 @@ namespace FrameworkBO.Util.DataFormatters
 					// Fourth. Final Notes
 					if (!procedure.IsDBNullValue("Notes"))
 					{
-						noteText = (((string) procedure.Notes)?.ToString()?.Trim() ?? string.Empty);
+						noteText = (procedure.Notes?.Trim() ?? string.Empty);
 						if (noteText.Length > 0)
 						{
 							finalNotes = StripAddendumString(noteText);
