@@ -510,8 +510,7 @@ namespace FrameworkBO.Util.DataFormatters
 			else if (eo.GetType() == typeof(RelVisitMedication)) 
 			{
 				RelVisitMedication med = (RelVisitMedication) eo;
-				string text = FormatMedication(med.MedicationSIG, med, med.IsDelete);
-				return text;
+				return FormatMedication(med.MedicationSIG, med, med.IsDelete);
 			}
 			return "";
 		}

@@ -38,8 +38,7 @@ namespace FrameworkBO.Util.DataFormatters
       qualifier.EndGroupCondition();
       var spec = new FetchSpecification(typeof(PatientProviderRelationship));
       spec.Qualifier = qualifier.Qualifer;
-      var list = objectContext.GetLocalObjects<PatientProviderRelationship>(spec);
-      return list;
+      return objectContext.GetLocalObjects<PatientProviderRelationship>(spec);
     }
 
     private void GetMedicationSummary()

@@ -472,11 +472,8 @@ namespace FrameworkBO.Util.DataFormatters
         private string FormatAddendaEntry(string name, string addendumXml)
         {
             StringBuilder sbAddendaEntry = new StringBuilder();
-            string sTemp1 = name.Replace("<", "less than");
-            string sTemp2 = sTemp1.Replace(">", "greater than");
-            string sTemp3 = sTemp2.Replace("&", "and");
-            string sTemp4 = sTemp3.Replace("\"", "");
-            sbAddendaEntry.Append("<AddendumEntry Name=\"" + sTemp4 + "\">");
+            string attributeName = name.Replace("<", "less than").Replace(">", "greater than").Replace("&", "and").Replace("\"", "");
+            sbAddendaEntry.Append("<AddendumEntry Name=\"" + attributeName + "\">");
             sbAddendaEntry.Append(addendumXml);
             sbAddendaEntry.Append("</AddendumEntry>");
             return sbAddendaEntry.ToString();
@@ -585,10 +582,7 @@ namespace FrameworkBO.Util.DataFormatters
         private string ReplaceXmlSpecialChars(string input)
         {
             // & must be replaced first, or the & in &lt; and &gt; would be escaped a second time.
-            string s1 = input.Replace("&", "&amp;");
-            string s2 = s1.Replace("<", "&lt;");
-            string s3 = s2.Replace(">", "&gt;");
-            return s3;
+            return input.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
         }
 
         /// <summary>

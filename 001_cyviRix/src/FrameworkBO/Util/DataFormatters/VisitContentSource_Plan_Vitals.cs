@@ -504,13 +504,9 @@ namespace FrameworkBO.Util.DataFormatters
 
         private string RemoveMarkup(String input)
         {
-            String output = "";
             // Only the bold tags and the XML newline marker are converted. Any other markup
             // remains in the text.
-            String output2 = input.Replace("<bold>", "");
-            String output3 = output2.Replace("</bold>", "");
-            output = output3.Replace(newlineInXml, "\r\n");
-            return output;
+            return input.Replace("<bold>", "").Replace("</bold>", "").Replace(newlineInXml, "\r\n");
         }
         private void GetVisitConfidentialInfo()
         {
