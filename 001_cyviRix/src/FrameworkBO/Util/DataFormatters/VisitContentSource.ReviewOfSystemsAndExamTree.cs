@@ -208,17 +208,17 @@ namespace FrameworkBO.Util.DataFormatters
             result.Append("<underline>" + system + "</underline>:  ");
             // Example with no historian, both lists holding one entry each, a and b: "The patient
             // complained of b but denied a.<newline/>".
-            string istrue = hasHistorian ? "The historian reported" : "The patient complained of";
-            string isfalse = hasHistorian ? "The historian denied" : "The patient denied";
+            string complaintPhrase = hasHistorian ? "The historian reported" : "The patient complained of";
+            string denialPhrase = hasHistorian ? "The historian denied" : "The patient denied";
 
             if (deniesStrings.Count > 0 && complaintStrings.Count > 0)
                 result.AppendFormat("{0} {1} but denied {2}.<newline/>",
-                    istrue, CommaSeparatedList(complaintStrings, " and "),
+                    complaintPhrase, CommaSeparatedList(complaintStrings, " and "),
                     CommaSeparatedList(deniesStrings, " and "));
             else if (deniesStrings.Count > 0)
-                result.AppendFormat("{0} {1}.<newline/>", isfalse, CommaSeparatedList(deniesStrings, " and "));
+                result.AppendFormat("{0} {1}.<newline/>", denialPhrase, CommaSeparatedList(deniesStrings, " and "));
             else
-                result.AppendFormat("{0} {1}.<newline/>", istrue, CommaSeparatedList(complaintStrings, " and "));
+                result.AppendFormat("{0} {1}.<newline/>", complaintPhrase, CommaSeparatedList(complaintStrings, " and "));
 
 
             return result;
@@ -238,20 +238,20 @@ namespace FrameworkBO.Util.DataFormatters
             root.Add(systemElement);
             // A null system name becomes empty text.
             systemElement.Value = system ?? string.Empty;
-            string istrue = hasHistorian ? "The historian reported" : "The patient complained of";
-            string isfalse = hasHistorian ? "The historian denied" : "The patient denied";
+            string complaintPhrase = hasHistorian ? "The historian reported" : "The patient complained of";
+            string denialPhrase = hasHistorian ? "The historian denied" : "The patient denied";
 
             XElement symptomElement = new XElement("ROSSymptom");
             systemElement.Add(symptomElement);
 
             if (deniesStrings.Count > 0 && complaintStrings.Count > 0)
                 symptomElement.Value = string.Format("{0} {1} but denied {2}.<newline/>",
-                    istrue, CommaSeparatedList(complaintStrings, " and "),
+                    complaintPhrase, CommaSeparatedList(complaintStrings, " and "),
                     CommaSeparatedList(deniesStrings, " and "));
             else if (deniesStrings.Count > 0)
-                symptomElement.Value = string.Format("{0} {1}.<newline/>", isfalse, CommaSeparatedList(deniesStrings, " and "));
+                symptomElement.Value = string.Format("{0} {1}.<newline/>", denialPhrase, CommaSeparatedList(deniesStrings, " and "));
             else
-                symptomElement.Value = string.Format("{0} {1}.<newline/>", istrue, CommaSeparatedList(complaintStrings, " and "));
+                symptomElement.Value = string.Format("{0} {1}.<newline/>", complaintPhrase, CommaSeparatedList(complaintStrings, " and "));
 
         }
 
