@@ -327,8 +327,8 @@ namespace FrameworkBO.Util.DataFormatters
             // ObservationValues element. This is a separate element from the unprefixed one
             // written per order in GetResultTrackingInfo.
             writer.WriteStartElement(Prefix + FieldNames.ObservationValues.ToString());
-            FormattObservationValues(orders);
-            FormattObservationValuesTable(orders);
+            FormatObservationValues(orders);
+            FormatObservationValuesTable(orders);
             writer.WriteEndElement();
         }
     }

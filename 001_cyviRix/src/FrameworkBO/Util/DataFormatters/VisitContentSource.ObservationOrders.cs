@@ -230,7 +230,7 @@ namespace FrameworkBO.Util.DataFormatters
 		/// does not open its own element, so the caller must have one open. Items with no usable
 		/// label are skipped entirely rather than shown blank.
 		/// </summary>
-		private void FormattObservationValues(IEntityObjectList<ObservationOrder> orders)
+		private void FormatObservationValues(IEntityObjectList<ObservationOrder> orders)
 		{
 			ArrayList arrayList = new ArrayList();
 			ArrayList arrayList2 = new ArrayList();
@@ -317,7 +317,7 @@ namespace FrameworkBO.Util.DataFormatters
 		/// header rows carry the order name and a date/provider line. Each labelled result becomes
 		/// a Row with a label column and, when any field is present, a tab-joined detail column.
 		/// </summary>
-		private void FormattObservationValuesTable(IEntityObjectList<ObservationOrder> orders)
+		private void FormatObservationValuesTable(IEntityObjectList<ObservationOrder> orders)
 		{
 			ArrayList arrayList = new ArrayList();
 			List<string> list = new List<string>();
