@@ -56,7 +56,7 @@ namespace FrameworkBO.Util.DataFormatters
 						addendumNotes.Append(ExtractAddendumNotesHistoryText(eo));
 					}
 					// When Cancel Before Question still consider as Addendumm/
-					// Not correct but for display purpose only. Fixed in TFS #34543
+					// Not correct but for display purpose only.
 					if (!eo.IsDBNullValue("Notes"))
 					{
 						string cancelededNote = (string) eo.GetProperty("Notes");
@@ -141,7 +141,7 @@ namespace FrameworkBO.Util.DataFormatters
 						addendumNotes.Append(ExtractAddendumNotesHistoryText(procedure));
 					}
 					// When Cancel Before Question still consider as Addendumm/
-					// Not correct but for display purpose only. Fixed in TFS #34543
+					// Not correct but for display purpose only.
 					if (!procedure.IsDBNullValue("Notes"))
 					{
 						string cancelededNote = procedure.Notes;
@@ -468,7 +468,6 @@ namespace FrameworkBO.Util.DataFormatters
 
 		private string ExtractVisitItemName(IEntityObject eo)
 		{
-			//TFS# 76459: System Exceptions when submitting visit
 			if (eo.GetType() == typeof(VisitCC)) 
 			{
 				return eo.GetProperty<string>("CCSymptomName");
