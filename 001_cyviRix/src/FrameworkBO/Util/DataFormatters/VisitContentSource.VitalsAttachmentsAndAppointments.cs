@@ -22,7 +22,7 @@ namespace FrameworkBO.Util.DataFormatters
         private List<string> ExtractVitals(ObservationOrder observationOrder, string prefixToRemove, string postfixToAdd)
         {
             var results = new List<string>();
-            var observationValues = (observationOrder == null ? null : (Neo.Core.IEntityObjectList<cyviRix.Prm.BusinessObject.ObservationValue>)observationOrder.ObservationValueObservationOrder.RelatedEntityObjects);
+            var observationValues = (observationOrder == null ? null : observationOrder.ObservationValueObservationOrder.RelatedEntityObjects);
             if (observationValues != null && observationValues.Count > 0)
             {
                 // I could have pre-populated these before the loop, but, this way, if we decide to start using

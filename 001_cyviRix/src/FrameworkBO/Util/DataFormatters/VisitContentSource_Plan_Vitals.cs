@@ -654,7 +654,7 @@ namespace FrameworkBO.Util.DataFormatters
                         continue;
                     }
 
-                    var values = (IEntityObjectList<ObservationValue>)order.ObservationValueObservationOrder.RelatedEntityObjects;
+                    var values = order.ObservationValueObservationOrder.RelatedEntityObjects;
                     foreach (ObservationValue value in values)
                     {
                         string formattedValue = ObservationFormatter.FormatValue(value, false, true, true);
