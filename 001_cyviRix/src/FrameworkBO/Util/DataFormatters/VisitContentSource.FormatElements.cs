@@ -601,7 +601,7 @@ namespace FrameworkBO.Util.DataFormatters
 
             GetPlanInfo();
 
-            GetVitalsInfoNewWay();
+            GetVitalsInfo();
 
             // This code, to create a SOAP note from an attachment with Xdoc,which
             // is the last supported vendor for such a process, will remain available until

@@ -630,7 +630,7 @@ namespace FrameworkBO.Util.DataFormatters
 
         #region Vitals
 
-        private void GetVitalsInfoNewWay()
+        private void GetVitalsInfo()
         {
             if (!this.NeedsVitals())
             {
