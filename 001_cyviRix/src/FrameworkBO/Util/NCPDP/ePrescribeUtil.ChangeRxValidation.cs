@@ -51,7 +51,7 @@ namespace FrameworkBO.Util.NCPDP
                     // The visit medication link is copied only for accepted requests. An accepted
                     // item whose medication record is not found keeps its current
                     // RelVisitMedicationUid.
-                    if (changeRxItem.AcceptChangeRequest == 1)
+                    if (changeRxItem.AcceptChangeRequest == AcceptRx)
                     {
                         RelPatientMedication rpm = new RelPatientMedicationFactory(childContext).FindObject(changeRxItem.RelPatientMedicationUid);
                         if (rpm != null)
@@ -141,7 +141,7 @@ namespace FrameworkBO.Util.NCPDP
             }
             // Any non-zero value is treated as accept, and zero as deny. SendChangeRx looks up the
             // visit medication only when the value is exactly 1.
-            if (changeRxItem.AcceptChangeRequest.Value != 0)
+            if (changeRxItem.AcceptChangeRequest.Value != DenyRx)
             {
                 if (changeRxItem.ServiceSiteUid == Guid.Empty)
                 {

@@ -22,14 +22,14 @@ namespace FrameworkBO.Util.NCPDP
 
             // An accept goes out only while the medication sits in the refill-accept queue status;
             // in any other status the method returns before any outbound object is created.
-            if (msg.AcceptRefillRequest == 1) //accept, check to ensure RxStatus is proper
+            if (msg.AcceptRefillRequest == AcceptRx) //accept, check to ensure RxStatus is proper
             {
                 if (msg.RelVisitMedication.eRxStatusUid != SystemGuid.eRxQueueForRxRefillAcceptUid)
                     return;
             }
 
             //handle controlled drug validations here
-            if ((msg.AcceptRefillRequest == 1) && (msg.RelVisitMedication.MedicationSIGUid != Guid.Empty) && (msg.RelVisitMedication.MedicationSIG.IsControlledDrug))
+            if ((msg.AcceptRefillRequest == AcceptRx) && (msg.RelVisitMedication.MedicationSIGUid != Guid.Empty) && (msg.RelVisitMedication.MedicationSIG.IsControlledDrug))
             {
                 //require a signature on the prescription
                 if (!msg.RelVisitMedication.HasSignature)
@@ -47,7 +47,7 @@ namespace FrameworkBO.Util.NCPDP
             // through this link.
             msg.eRxOutboundUid = eRxOutbound.eRxOutboundUid;
 
-            if (msg.AcceptRefillRequest == 1)  //accept/deny/change.  Handle rel visit medication
+            if (msg.AcceptRefillRequest == AcceptRx)  //accept/deny/change.  Handle rel visit medication
             {
                 // Only accepts mark the medication as prescribed and copy its digital signature
                 // onto the outbound message; deny (0) and change (2) leave the medication as it
@@ -67,7 +67,7 @@ namespace FrameworkBO.Util.NCPDP
                 eRxOutbound.DigitalSignatureX509Data = msg.RelVisitMedication.DigitalSignatureX509Data;
 
             }
-            else if (msg.AcceptRefillRequest == 2)
+            else if (msg.AcceptRefillRequest == AcceptWithChanges)
             {
                 eRxOutbound.VisitUid = msg.VisitUid;
             }
