@@ -27,7 +27,7 @@ namespace cyviRix.Framework.Replication
         {
             string machineName = Environment.MachineName;
             bool attRawReconnect = false;
-            int maxRows = 5000;
+            int maxRows = ReplicationConstants.MaxRecords;
             int maxRowToFetchFromSql = maxRows;
             bool disposing = false;
             // Up to five attempts are made, and the break after the batch loop stops retrying once
@@ -106,7 +106,7 @@ namespace cyviRix.Framework.Replication
 
             string machineName = Environment.MachineName;
             bool attRawReconnect = false;
-            int maxRows = 5000;
+            int maxRows = ReplicationConstants.MaxRecords;
             int maxRowToFetchFromSql = maxRows;
 
             for (int i = 0; i < 5; i++)
@@ -528,7 +528,7 @@ namespace cyviRix.Framework.Replication
             List<ICacheTableValues> ctvsResults)
         {
             bool attRawReconnect = false;
-            int maxRows = 5000;
+            int maxRows = ReplicationConstants.MaxRecords;
             int maxRowToFetchFromSql = maxRows;
 
             bool unexpected_connection_lost = false;

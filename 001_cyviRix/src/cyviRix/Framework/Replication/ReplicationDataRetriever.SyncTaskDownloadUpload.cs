@@ -49,7 +49,7 @@ namespace cyviRix.Framework.Replication
             // 5000 is only the first-pass batch size. MaxRows replaces it on attempt 0 and again
             // whenever the exception check sets changeCacheCountAndCount, so a retry can run with
             // different limits.
-            var maxRows = 5000;
+            var maxRows = ReplicationConstants.MaxRecords;
             var maxRowToFetchFromSql = maxRows;
 
             bool isError = false;
@@ -285,7 +285,7 @@ namespace cyviRix.Framework.Replication
             , List<ICacheTableValues> ctvsResults)
         {
             bool changeCacheCountAndCount = false;
-            var maxRows = 5000;
+            var maxRows = ReplicationConstants.MaxRecords;
             var maxRowToFetchFromSql = maxRows;
 
             int index = 0;
@@ -466,7 +466,7 @@ namespace cyviRix.Framework.Replication
                 return;
 
             bool changeCacheCountAndCount = false;
-            var maxRows = 5000;
+            var maxRows = ReplicationConstants.MaxRecords;
             var maxRowToFetchFromSql = maxRows;
 
             int index = 0;

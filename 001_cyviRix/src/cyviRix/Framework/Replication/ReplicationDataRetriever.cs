@@ -219,7 +219,7 @@ namespace cyviRix.Framework.Replication
             }
 
             bool foundInfo = false;
-            int maxRows = 5000;
+            int maxRows = ReplicationConstants.MaxRecords;
             bool foundMaxRowToFetchFromSql = false;
             // This half value is only a placeholder; it is overwritten below either by the
             // configured RowToFetchFromSql attribute or by the final maxRows.
@@ -261,7 +261,7 @@ namespace cyviRix.Framework.Replication
             }
             if (!foundInfo)
             {
-                maxRows = 5000;
+                maxRows = ReplicationConstants.MaxRecords;
                 if (sequence > 0)
                 {
                     // With no configured entry the default 5000 is divided by twice the sequence,
