@@ -156,7 +156,7 @@ namespace cyviRix.Framework.Replication
                 sqlConn.Open();
                 using (SqlCommand sqlCmd = new SqlCommand("Replication_ViewListCacheMachine", sqlConn))
                 {
-                    sqlCmd.CommandTimeout = 300;
+                    sqlCmd.CommandTimeout = ReplicationConstants.MAX_SELECTCOMMAND_TIMEOUT;
                     sqlCmd.CommandType = CommandType.StoredProcedure;
                     sqlCmd.Parameters.Add("@URL", SqlDbType.VarChar, 255).Value = Url;
                     sqlCmd.Parameters.Add("@Inactive", SqlDbType.Bit).Value = false;
@@ -439,7 +439,7 @@ SELECT @maxLastSyncDate = IntegerValue FROM ReplicationSettings WHERE Name = @se
                 // Saves only when something was created or modified.
                 if (oc.HasChanges)
                 {
-                    oc.SaveChanges(true, 3636, null, null);
+                    oc.SaveChanges(true, ReplicationConstants._MaxTimeout, null, null);
                 }
             }
         }

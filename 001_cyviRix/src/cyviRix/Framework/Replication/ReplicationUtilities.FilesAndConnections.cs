@@ -124,14 +124,14 @@ namespace cyviRix.Framework.Replication
                 // Load the file into a base64 string
                 using (BinaryReader br = new BinaryReader(File.OpenRead(fileName)))
                 {
-                    var onebyte = new byte[4096];
+                    var onebyte = new byte[ReplicationConstants._MaxDataLenghtToRead];
                     using (MemoryStream memory = new MemoryStream())
                     {
                         int read;
                         // The file is copied in 4096-byte chunks into memory, so the whole file is
                         // held in memory at once. Base64 output is 4/3 of the input, so a
                         // 3000-byte file becomes 4000 characters.
-                        while ((read = br.Read(onebyte, 0, 4096)) > 0)
+                        while ((read = br.Read(onebyte, 0, ReplicationConstants._MaxDataLenghtToRead)) > 0)
                         {
                             memory.Write(onebyte, 0, read);
                         }
