@@ -141,8 +141,7 @@ namespace FrameworkBO.Util.NCPDP {
             }
             // A missing ChangeRxIndex element reads as 0, the first item. The control XML must
             // parse, or XDocument.Parse throws.
-            var ChangeRxIndex = XUtil.GetElementValue<int>(XDocument.Parse(ob.TransmissionControlXML), "//ChangeRx/ChangeRxIndex", 0);
-            return ChangeRxIndex;
+            return XUtil.GetElementValue<int>(XDocument.Parse(ob.TransmissionControlXML), "//ChangeRx/ChangeRxIndex", 0);
         }
         public static MessageChangeRxData.ChangeRxItem GetChangeRxItem(TransmissionData td) {
             if (td == null) {
