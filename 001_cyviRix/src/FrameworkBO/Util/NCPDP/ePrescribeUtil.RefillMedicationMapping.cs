@@ -62,14 +62,14 @@ namespace FrameworkBO.Util.NCPDP
 
                 // Use first try to find based on exact match of NDC
                 relPatientMed = null;
-                bool obsoletlanleRiation;
+                bool obsoleteMedication;
                 // An exact NDC match is tried first. Only if that fails are alternative NDCs
                 // accepted, so an exact match always wins over an alternative one.
-                relPatientMed = automapMedicationNDCDetail(medHist, ndcList, true, out obsoletlanleRiation);
+                relPatientMed = automapMedicationNDCDetail(medHist, ndcList, true, out obsoleteMedication);
                 if (relPatientMed == null)
                 {
                     // Try to find based on alternative NDC
-                    relPatientMed = automapMedicationNDCDetail(medHist, ndcList, false, out obsoletlanleRiation);
+                    relPatientMed = automapMedicationNDCDetail(medHist, ndcList, false, out obsoleteMedication);
                 }
 
                 // 09/20/2011 - Check if NDC is Obsolete
@@ -99,7 +99,7 @@ namespace FrameworkBO.Util.NCPDP
                         checkForLaterDiscontinue(previousOriginalId, relPatientMed, ndcList, ref warningText);
                     }
 
-                    if (obsoletlanleRiation)
+                    if (obsoleteMedication)
                     {
                         if (warningText != "") warningText += "\r\n";
                         warningText += "Warning: Requested medication being refilled is obsolete.";
@@ -346,7 +346,7 @@ namespace FrameworkBO.Util.NCPDP
             // Looks up the stored NDC of the matched medication rather than the NDC in the
             // request, so the obsolete check concerns what was originally prescribed.
             IEntityObjectList<ViewFindNDC> ndcList = fact.FetchEntityList("LoadViewFindNDC", new object[] { "@ndc", medication.MedicationSIG.NDC });
-            bool obsoletlanleRiation = false;
+            bool obsoleteMedication = false;
 
             bool dawToFill = medication.MedicationSIG.DispenseAsWritten;
             // The first row that matches the MEDID (directly or as alt_medid) and agrees on
@@ -361,7 +361,7 @@ namespace FrameworkBO.Util.NCPDP
                         // Obsolete when StatusCode is anything other than "0" or an ObsoleteDate
                         // is present. For example, StatusCode "0" with an empty ObsoleteDate is
                         // current.
-                        obsoletlanleRiation = vfn.StatusCode != "0" || (!String.IsNullOrEmpty(vfn.ObsoleteDate));
+                        obsoleteMedication = vfn.StatusCode != "0" || (!String.IsNullOrEmpty(vfn.ObsoleteDate));
                         break;
                     }
                 }
@@ -406,7 +406,7 @@ namespace FrameworkBO.Util.NCPDP
                 checkForLaterDiscontinue(medication.RelPatientMedicationUid, medication, ndcList, ref warningText);
             }
 
-            if (obsoletlanleRiation)
+            if (obsoleteMedication)
             {
                 if (warningText != "") warningText += "\r\n";
                 warningText += "Warning: Requested medication being refilled is obsolete.";
