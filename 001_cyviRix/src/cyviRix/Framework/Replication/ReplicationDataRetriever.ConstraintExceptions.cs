@@ -280,10 +280,10 @@ namespace cyviRix.Framework.Replication
                     element = (XmlElement)ReplicationRuleConfig.XmlDocument.SelectSingleNode(xpath);
                     if (element != null)
                     {
-                        string getMark = element.GetAttribute("TransferDirection");
+                        string transferDirection = element.GetAttribute("TransferDirection");
                         // Tables that transfer only by download have the conflicting record
                         // deleted, with no merge attempted.
-                        if (!string.IsNullOrEmpty(getMark) && getMark.Equals("Download"))
+                        if (!string.IsNullOrEmpty(transferDirection) && transferDirection.Equals("Download"))
                         {
                             objectMarkedForDelete = true;
                         }
