@@ -14,8 +14,8 @@ using Neo.Database;
 namespace cyviRix.Framework.Replication
 {
     /// <summary>
-    /// The retriever's process options, object detail reading, purge, and the commit-failure steps the other pieces
-    /// call (missing rows, unique indexes, merge references, deleted items).
+    /// The retriever's process options, object detail reading, purge, and the commit-failure steps the rest of the
+    /// class calls (missing rows, unique indexes, merge references, deleted items).
     /// </summary>
     public abstract partial class ReplicationDataRetriever
     {
