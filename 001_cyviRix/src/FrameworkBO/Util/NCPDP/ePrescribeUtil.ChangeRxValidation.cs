@@ -227,14 +227,14 @@ namespace FrameworkBO.Util.NCPDP
                 // An empty supervising provider uid means no supervisor. Null is passed to the
                 // supervision check in that case.
                 Provider supervisingProvider = changeRxItem.SupervisingProviderUid == Guid.Empty ? null : new ProviderFactory(rpm.Context).FindObject(changeRxItem.SupervisingProviderUid);
-                ProviderDirectory originalWriterPD = new ProviderDirectoryFactory(rpm.Context).FindObject(rpm.MedicationSIG.SupervisingProviderDirectoryUid);
+                ProviderDirectory supervisorPD = new ProviderDirectoryFactory(rpm.Context).FindObject(rpm.MedicationSIG.SupervisingProviderDirectoryUid);
                 Person person = new PersonFactory(rpm.Context).FindObject(currentUserGuid);
                 ListServiceSite originalServiceSite = new ListServiceSiteFactory(rpm.Context).FindObject(changeRxItem.ServiceSiteUid);
                 bool isControlledSubStance = rpm.MedicationSIG.IsControlledDrug;
                 changeRxItem.ValidationErrors.AddRange(ValidatePVD_PC(ePrescribeType.ChangeRx, newWriterPD, person, isControlledSubStance));
                 // Provider and supervision errors do not return early. They are gathered with the
                 // later prescription checks and caught by the final count.
-                changeRxItem.ValidationErrors.AddRange(ValidatePVD_SU(originalWriterPD, supervisingProvider, originalServiceSite,
+                changeRxItem.ValidationErrors.AddRange(ValidatePVD_SU(supervisorPD, supervisingProvider, originalServiceSite,
                     PracticeSettings.GetPracticeSettings(rpm.Context, true)));
                 // A prior-authorization request must carry no changed prescription. Every other
                 // request type must carry one with a refill quantity.
