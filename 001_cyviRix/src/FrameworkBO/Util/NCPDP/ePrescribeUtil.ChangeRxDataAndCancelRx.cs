@@ -250,8 +250,7 @@ namespace FrameworkBO.Util.NCPDP {
             var supervisingDirectoryEntry = new ProviderDirectoryFactory(rpm.Context).FindObject(rpm.MedicationSIG.SupervisingProviderDirectoryUid);
             var currentUser = new PersonFactory(rpm.Context).FindObject(currentUserGuid);
             var serviceSite = new ListServiceSiteFactory(rpm.Context).FindObject(serviceSiteUid);
-            var rxControlledDrug = rpm.MedicationSIG.IsControlledDrug;
-            errors.AddRange(ePrescribeUtil.ValidatePVD_PC(ePrescribeType.CancelRx, directoryEntry, currentUser, rxControlledDrug));
+            errors.AddRange(ePrescribeUtil.ValidatePVD_PC(ePrescribeType.CancelRx, directoryEntry, currentUser, rpm.MedicationSIG.IsControlledDrug));
             errors.AddRange(ePrescribeUtil.ValidatePVD_SU(supervisingDirectoryEntry, supervisingProvider, serviceSite, PracticeSettings.GetPracticeSettings(rpm.Context, true)));
             return errors.Count == 0;
         }

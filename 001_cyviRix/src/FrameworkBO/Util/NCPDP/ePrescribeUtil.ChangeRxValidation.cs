@@ -230,8 +230,7 @@ namespace FrameworkBO.Util.NCPDP
                 ProviderDirectory supervisorPD = new ProviderDirectoryFactory(rpm.Context).FindObject(rpm.MedicationSIG.SupervisingProviderDirectoryUid);
                 Person person = new PersonFactory(rpm.Context).FindObject(currentUserGuid);
                 ListServiceSite originalServiceSite = new ListServiceSiteFactory(rpm.Context).FindObject(changeRxItem.ServiceSiteUid);
-                bool isControlledSubStance = rpm.MedicationSIG.IsControlledDrug;
-                changeRxItem.ValidationErrors.AddRange(ValidatePVD_PC(ePrescribeType.ChangeRx, newWriterPD, person, isControlledSubStance));
+                changeRxItem.ValidationErrors.AddRange(ValidatePVD_PC(ePrescribeType.ChangeRx, newWriterPD, person, rpm.MedicationSIG.IsControlledDrug));
                 // Provider and supervision errors do not return early. They are gathered with the
                 // later prescription checks and caught by the final count.
                 changeRxItem.ValidationErrors.AddRange(ValidatePVD_SU(supervisorPD, supervisingProvider, originalServiceSite,
