@@ -446,9 +446,9 @@ namespace cyviRix.Framework.Replication
                 {
                     _changeContextToExclude = new List<string>(new string[]
                     {
-                        "Replication::MaintenanceJob111",
-                        "Replication::DownloadJob111111",
-                        "Replication::UploadJobXX111111",
+                        ReplicationConstants.MaintenanceJob,
+                        ReplicationConstants.DownloadJob,
+                        ReplicationConstants.UploadJob,
                         cacheMachineUid.ToString()
                     });
                 }
