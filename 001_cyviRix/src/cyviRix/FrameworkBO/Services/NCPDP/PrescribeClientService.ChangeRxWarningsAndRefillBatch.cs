@@ -170,11 +170,11 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 {
                     changeRxItem.Warnings.Add(messageDetail);
                 }
-                FDB_Dispensable fdbDispensabllanleRiation = new FDB_DispensableFactory(objectContext).FindFirst("medid = {0}", new object[] { prescribedMedication.MedicationSIG.FDB_MEDID });
-                if (fdbDispensabllanleRiation != null)
+                FDB_Dispensable fdbDispensableMedication = new FDB_DispensableFactory(objectContext).FindFirst("medid = {0}", new object[] { prescribedMedication.MedicationSIG.FDB_MEDID });
+                if (fdbDispensableMedication != null)
                 {
                     // A status code other than "0" or any obsolete date marks the drug obsolete.
-                    if (fdbDispensabllanleRiation.statuscode != "0" || !string.IsNullOrEmpty(fdbDispensabllanleRiation.obsoletedate))
+                    if (fdbDispensableMedication.statuscode != "0" || !string.IsNullOrEmpty(fdbDispensableMedication.obsoletedate))
                     {
                         changeRxItem.Warnings.Add("Requested medication being changed is obsolete.");
                     }
@@ -203,10 +203,10 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                              rxMessageFromChangeRxRequest?.Body?.MedicationPrescribed?.GetMedId(objectContext);
                 if (medId != null && medId.Value > 0)
                 {
-                    FDB_Dispensable fdbDispensabllanleRiation = new FDB_DispensableFactory(objectContext).FindFirst("medid = {0}", new object[] { medId.Value });
-                    if (fdbDispensabllanleRiation != null)
+                    FDB_Dispensable fdbDispensableMedication = new FDB_DispensableFactory(objectContext).FindFirst("medid = {0}", new object[] { medId.Value });
+                    if (fdbDispensableMedication != null)
                     {
-                        if (fdbDispensabllanleRiation.statuscode != "0" || !string.IsNullOrEmpty(fdbDispensabllanleRiation.obsoletedate))
+                        if (fdbDispensableMedication.statuscode != "0" || !string.IsNullOrEmpty(fdbDispensableMedication.obsoletedate))
                         {
                             changeRxItem.Warnings.Add("Requested medication being changed is obsolete.");
                         }

@@ -503,11 +503,11 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
       if (!string.IsNullOrEmpty(ndcRequested))
       {
         ViewFindNDCFactory fact = new ViewFindNDCFactory(vistMedicationToFill.Context);
-        IEntityObjectList<ViewFindNDC> dispensabllanleRiation = fact.FetchEntityList("LoadViewFindNDC", "@ndc", ndcRequested);
+        IEntityObjectList<ViewFindNDC> dispensableMedication = fact.FetchEntityList("LoadViewFindNDC", "@ndc", ndcRequested);
         if (vistMedicationToFill.MedicationSIG != null && vistMedicationToFill.MedicationSIG.SIGDetailMedicationSIG != null && vistMedicationToFill.MedicationSIG.SIGDetailMedicationSIG.Count > 0)
         {
           bool isBrand = vistMedicationToFill.MedicationSIG.DispenseAsWritten;
-          foreach (ViewFindNDC sigNDC in dispensabllanleRiation)
+          foreach (ViewFindNDC sigNDC in dispensableMedication)
           {
             if (sigNDC.medid == vistMedicationToFill.MedicationSIG.FDB_MEDID || sigNDC.alt_medid == vistMedicationToFill.MedicationSIG.FDB_MEDID)
             {
