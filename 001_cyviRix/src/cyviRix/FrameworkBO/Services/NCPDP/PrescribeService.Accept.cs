@@ -17,7 +17,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         public List<string> ValidatePVD_PC(ePrescribeType ePrescribeType, ProviderDirectory providerDirectory, Person authorizingPrescriberAgent,
             ListPharmacy pharmacy, bool isControlledDrug, bool includeInformationalWarnings)
         {
-            return PrescribeUtil.ValidatePVD_PC((PrescribeUtil.ePrescribeType)(int)ePrescribeType, providerDirectory, authorizingPrescriberAgent, isControlledDrug);
+            return PrescribeUtil.ValidatePVD_PC((PrescribeUtil.ePrescribeType)ePrescribeType, providerDirectory, authorizingPrescriberAgent, isControlledDrug);
         }
 
         /// <summary>The drug, its directions, quantity and refills as the message will carry them.</summary>
