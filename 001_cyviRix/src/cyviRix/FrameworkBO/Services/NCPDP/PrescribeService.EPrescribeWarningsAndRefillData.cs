@@ -674,8 +674,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
       }
       
       // A missing RxRefillIndex element falls back to 0, the first item.
-      int index = XUtil.GetElementValue(XDocument.Parse(ob.TransmissionControlXML), "//RxRefill/RxRefillIndex", 0);
-      return index;
+      return XUtil.GetElementValue(XDocument.Parse(ob.TransmissionControlXML), "//RxRefill/RxRefillIndex", 0);
     }
 
     /// <summary>

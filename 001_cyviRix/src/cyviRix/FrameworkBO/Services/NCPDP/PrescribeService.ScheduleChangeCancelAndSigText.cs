@@ -296,8 +296,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             // The index is read from the transmission control XML and is 0 when the element is
             // absent. Parse throws if the XML is null or malformed.
             System.Xml.Linq.XDocument tcd = System.Xml.Linq.XDocument.Parse(ob.TransmissionControlXML);
-            int changeRxIndex = tcd.GetElementValue("//ChangeRx/ChangeRxIndex", 0);
-            return changeRxIndex;
+            return tcd.GetElementValue("//ChangeRx/ChangeRxIndex", 0);
         }
 
         public MessageChangeRxData.ChangeRxItem GetChangeRxItem(TransmissionData td)

@@ -594,8 +594,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                     return ReconcileRelSenderDirectAddress_Server(serverContext.PrmDatabase);
                 } else
                 {
-                    bool rtn = cyviRix.Framework.Service.SyncTaskManagerClient.StartSyncTaskWithMethod<bool>(serverContext, typeof(PrescribeService), nameof(ReconcileRelSenderDirectAddress_Server));
-                    return rtn;
+                    return cyviRix.Framework.Service.SyncTaskManagerClient.StartSyncTaskWithMethod<bool>(serverContext, typeof(PrescribeService), nameof(ReconcileRelSenderDirectAddress_Server));
                 }
             } catch
             {
