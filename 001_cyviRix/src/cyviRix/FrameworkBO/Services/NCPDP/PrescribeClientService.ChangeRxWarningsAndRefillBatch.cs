@@ -106,7 +106,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 {
                     // The warning is suppressed when AcceptChangeRequest is 0, and shown for any
                     // other value.
-                    if (!(changeRxItem.AcceptChangeRequest == 0))
+                    if (!(changeRxItem.AcceptChangeRequest == (int)MessageChangeRxData.AcceptChangeRequest.Deny))
                     {
                         changeRxItem.Warnings.Add("Provider is inactive.");
                     }

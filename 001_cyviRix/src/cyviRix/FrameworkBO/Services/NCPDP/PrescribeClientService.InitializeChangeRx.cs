@@ -35,7 +35,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             // list.
             foreach (var changeItem in msg.MessageDataXML.ChangeRxItems)
             {
-                if (changeItem.AcceptChangeRequest == 1)
+                if (changeItem.AcceptChangeRequest == (int)MessageChangeRxData.AcceptChangeRequest.Accept)
                 {
                     isAccepted = true;
                     break;

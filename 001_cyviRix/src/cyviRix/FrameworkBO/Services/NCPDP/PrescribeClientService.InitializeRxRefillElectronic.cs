@@ -425,7 +425,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                     provider.Person.UserPRMPerson == null ||
                     provider.Person.UserPRMPerson.Inactive)
                 {
-                    if (rxRefillItem.AcceptRefillRequest != 0)
+                    if (rxRefillItem.AcceptRefillRequest != (int)MessageRxRefillData.AcceptRefillRequest.Deny)
                     {
                         rxRefillItem.Warnings.Add("Provider is inactive.");
                     }

@@ -252,7 +252,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 {
                     // A value of zero in AcceptRefillRequest marks a deny, and no
                     // inactive-provider warning is shown for it.
-                    if (rxRefillItem.AcceptRefillRequest != 0) //We don't need to display this warning on deny messages.
+                    if (rxRefillItem.AcceptRefillRequest != (int)MessageRxRefillData.AcceptRefillRequest.Deny) //We don't need to display this warning on deny messages.
                     {
                         rxRefillItem.Warnings.Add("Provider is inactive.");
                     }

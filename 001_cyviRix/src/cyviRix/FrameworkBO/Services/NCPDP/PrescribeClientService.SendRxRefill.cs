@@ -50,9 +50,9 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             // denials (0) and values already 2 are left alone.
             if (rxProviderDirectory == null || rxProviderDirectory.Inactive)
             {
-                if (rxRefillItem.AcceptRefillRequest == 1)
+                if (rxRefillItem.AcceptRefillRequest == (int)MessageRxRefillData.AcceptRefillRequest.Accept)
                 {
-                    rxRefillItem.AcceptRefillRequest = 2;
+                    rxRefillItem.AcceptRefillRequest = (int)MessageRxRefillData.AcceptRefillRequest.AcceptWithChanges;
                 }
             }
 
@@ -84,7 +84,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 // else if it is accept for original (meaning the pharmacist is accepting the refill request as it is.), 
                 // code no need to create a new Rx (which is what we used to do before we had the new Rx in the response (SupportingInfoType="RxFill"),  
                 // just have to pick up the original Rx and darw it to the patient medication.
-                if (rxRefillItem.AcceptRefillRequest == 1 || rxRefillItem.AcceptRefillRequest == 2)
+                if (rxRefillItem.AcceptRefillRequest == (int)MessageRxRefillData.AcceptRefillRequest.Accept || rxRefillItem.AcceptRefillRequest == (int)MessageRxRefillData.AcceptRefillRequest.AcceptWithChanges)
                 {
                     relVisitMedication = new RelVisitMedicationFactory(msg.Context).FindObject(rxRefillItem.RelVisitMedicationUid);
                     // Only a medication still queued for transmission, or waiting on an EPCS
@@ -198,7 +198,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             {
                 // Manual deny-with-new sources never produce an electronic refill response; an
                 // accept only submits the new prescription and records a non-electronic accept.
-                if (rxRefillItem.AcceptRefillRequest == 1 || rxRefillItem.AcceptRefillRequest == 2)
+                if (rxRefillItem.AcceptRefillRequest == (int)MessageRxRefillData.AcceptRefillRequest.Accept || rxRefillItem.AcceptRefillRequest == (int)MessageRxRefillData.AcceptRefillRequest.AcceptWithChanges)
                 {
                     rxRefillItem.IsNonElectronicAcceptResponse = true;
                     var relVisitMedication = new RelVisitMedicationFactory(msg.Context).FindObject(rxRefillItem.RelVisitMedicationUid);
@@ -261,7 +261,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             bool foundNonDeniedItem = false;
             foreach (var item in msg.MessageDataXML.RxRefillItems)
             {
-                if (item.AcceptRefillRequest != 0)
+                if (item.AcceptRefillRequest != (int)MessageRxRefillData.AcceptRefillRequest.Deny)
                 {
                     foundNonDeniedItem = true;
                     break;

@@ -91,7 +91,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
       Provider selectedProvider = new ProviderFactory(objectContext).FindObject(rxRefillItem.ProviderUid);
       // An inactive provider blocks only an accept or an unanswered request; a deny with
       // AcceptRefillRequest equal to 0 is still allowed.
-      if (selectedProvider.Inactive && rxRefillItem.AcceptRefillRequest != 0)
+      if (selectedProvider.Inactive && rxRefillItem.AcceptRefillRequest != (int)MessageRxRefillData.AcceptRefillRequest.Deny)
       {
         ret.Add("Provider is inactive");
         return ret;
@@ -109,7 +109,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         return ret;
       }
       // Any nonzero value is an accept; 0 is a deny, handled in the else branch.
-      if (rxRefillItem.AcceptRefillRequest.Value != 0)
+      if (rxRefillItem.AcceptRefillRequest.Value != (int)MessageRxRefillData.AcceptRefillRequest.Deny)
       {
         if (rxRefillItem.ServiceSiteUid == Guid.Empty)
         {

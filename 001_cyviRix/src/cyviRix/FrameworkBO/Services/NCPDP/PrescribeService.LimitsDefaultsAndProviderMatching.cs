@@ -75,7 +75,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         /// </summary>
         public bool IsIllegalEPCSReplace(int? acceptRefillRequest, RelVisitMedication rvm)
         {
-            if (acceptRefillRequest == 0) { return false; }
+            if (acceptRefillRequest == (int)MessageRxRefillData.AcceptRefillRequest.Deny) { return false; }
             if (rvm == null) { return false; }
             // A drug counts as non-controlled only when the DEA class is "0" and there is no
             // controlled schedule tag.

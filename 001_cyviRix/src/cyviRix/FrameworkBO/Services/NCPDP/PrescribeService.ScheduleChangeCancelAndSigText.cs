@@ -781,15 +781,15 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 return;
             }
 
-            if (changeRxItem.AcceptChangeRequest == 1)
+            if (changeRxItem.AcceptChangeRequest == (int)MessageChangeRxData.AcceptChangeRequest.Accept)
             {
                 if (changeRxItem.AcceptChangeRequestIndex == null)
                 {
-                    changeRxItem.AcceptChangeRequest = 2;
+                    changeRxItem.AcceptChangeRequest = (int)MessageChangeRxData.AcceptChangeRequest.AcceptWithChanges;
                 }
                 else if (!CanAccept(objectContext, changeRxItem, patientUid))
                 {
-                    changeRxItem.AcceptChangeRequest = 2;
+                    changeRxItem.AcceptChangeRequest = (int)MessageChangeRxData.AcceptChangeRequest.AcceptWithChanges;
                 }
             }
         }
