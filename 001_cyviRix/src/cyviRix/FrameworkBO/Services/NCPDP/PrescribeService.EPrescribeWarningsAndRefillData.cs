@@ -350,11 +350,11 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         int directionLength = directions.Length;
         // The limit depends on the pharmacy, taking Id first and PharmacyId when Id is null; with
         // no pharmacy both are null.
-        if (directionLength > this.SigDirectionsMax(((GeneralObject)patient).Context, dto.Pharmacy?.Id ?? dto.Pharmacy?.PharmacyId))
+        if (directionLength > this.SigDirectionsMax(patient.Context, dto.Pharmacy?.Id ?? dto.Pharmacy?.PharmacyId))
         {
           ret.Add(string.Format(
               "Medication CANNOT be ePrescribed because drug direction is too long (maximum length allowed for ePrescribing is {0} characters)",
-              this.SigDirectionsMax(((GeneralObject)patient).Context, dto.Pharmacy?.Id ?? dto.Pharmacy?.PharmacyId)));
+              this.SigDirectionsMax(patient.Context, dto.Pharmacy?.Id ?? dto.Pharmacy?.PharmacyId)));
         }
       }
 

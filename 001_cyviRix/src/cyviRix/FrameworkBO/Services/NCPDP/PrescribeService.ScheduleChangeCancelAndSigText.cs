@@ -76,7 +76,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             {
                 // Upper-cased so the Contains checks and the state match in the query compare
                 // alike.
-                states.Add(((PatientBase)patient).Person.Address1.State.ToUpper());
+                states.Add(patient.Person.Address1.State.ToUpper());
             }
 
             if (visitPrescriptionDto?.Pharmacy != null && visitPrescriptionDto.Pharmacy.MasterPharmacy != null)
