@@ -428,7 +428,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                 }
                 else if (ShouldExistingRelVisitMedicationBeUpdated(rvm, visitPrescriptionDto))
                 {
-                    UpdateDateExistingRelVisitMedication(rvm, visitPrescriptionDto);
+                    UpdateExistingRelVisitMedication(rvm, visitPrescriptionDto);
                     rvm.RxWorkflowStatusUid = Guid.Empty;
                     rvm.RxWorkflowQueuedDateTimeNull = null;
                     rvm.RxWorkflowXML.SigText = _prescribeService.CalculateSigText(visitPrescriptionDto, ePrescribeType.NewRx);

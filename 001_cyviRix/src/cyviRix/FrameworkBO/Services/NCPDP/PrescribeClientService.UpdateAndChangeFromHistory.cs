@@ -25,7 +25,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         /// null source clears the link by setting the id to empty, while an id not found in the
         /// database leaves the current link unchanged.
         /// </summary>
-        private void UpdateDateExistingRelVisitMedication(RelVisitMedication rvm, SigwriterResultsDto queuedVisitPrescription)
+        private void UpdateExistingRelVisitMedication(RelVisitMedication rvm, SigwriterResultsDto queuedVisitPrescription)
         {
             rvm.MedicationSIG.AdministeredDateTime = queuedVisitPrescription.AdministeredDateTime;
             rvm.MedicationSIG.AuthorCode = queuedVisitPrescription.AuthorCode;
