@@ -271,9 +271,9 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         /// <returns></returns>
         public int GetRefillResponseHoursStale(ObjectContext context)
         {
-            // The cached value lives in a field, so it is read from the database once per service
-            // instance. Later changes to the parameter are not seen until a new instance is
-            // created.
+            // The cached value lives in a static field, so it is read from the database once for
+            // all service instances. Later changes to the parameter are not seen until the
+            // application restarts.
             if (refillResponseHoursStale.HasValue)
                 return refillResponseHoursStale.Value;
             else
