@@ -94,7 +94,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                                     VisitIsCompleted = patHistory.VisitUid != Guid.Empty ? patHistory.Visit.IsComplete : false
                                     ,
                                     VisitTypeId = patHistory.VisitUid == Guid.Empty ? (Guid?)null :  patHistory.Visit.VisitTypeUid.AsNullable()
-                                }); ;
+                                });
 
                                 break;
                             }
@@ -163,7 +163,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                                     VisitIsCompleted = patHistory.VisitUid != Guid.Empty ? patHistory.Visit.IsComplete : false
                                     ,
                                     VisitTypeId = patHistory.VisitUid == Guid.Empty ? (Guid?)null : patHistory.Visit.VisitTypeUid.AsNullable()
-                                }); ;
+                                });
 
                                 break;
                             }
