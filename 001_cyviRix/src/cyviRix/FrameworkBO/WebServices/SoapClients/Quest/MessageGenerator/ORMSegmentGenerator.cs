@@ -103,7 +103,7 @@ namespace cyviRix.FrameworkBO.WebServices.SoapClients.Quest.MessageGenerator
                 {
                     diagnoses = visit.VisitDiagnosisVisit.Where(d => !d.IsDelete).ToList();
                 }
-                items = diagnoses.Select(d => new[] { Pair("VisitDiagnosis", (object)d) });
+                items = diagnoses.Select(d => new[] { Pair("VisitDiagnosis", d) });
             }
             return items.Select(pairs =>
             {
