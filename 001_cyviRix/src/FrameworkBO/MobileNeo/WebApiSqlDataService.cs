@@ -869,9 +869,7 @@ namespace FrameworkBO.MobileNeo
 
             IDataStoreCommand cmd = new DataStoreCommand(cStr, dbCommandBuilder.Parameters);
             cmd.CommandType = CommandType.Text;
-            var resRaw = Create(ctx).ExecuteScalar(cmd);
-            var res = (string) resRaw;
-            return res;
+            return (string) Create(ctx).ExecuteScalar(cmd);
         }
 
         // this method doesn't check security

@@ -1320,8 +1320,7 @@ namespace FrameworkBO.Util.DataFormatters.ContentSourceFormatters
         protected List<string> MapCareplanGoalToOutcome(GoalDto goal)
         {
             // Goals without a reviews list give no outcomes. Each review comment is trimmed.
-            var outcomes = goal.Reviews?.Select(x => x.Comments?.Trim() ?? string.Empty).ToList() ?? new List<string>();
-            return outcomes;
+            return goal.Reviews?.Select(x => x.Comments?.Trim() ?? string.Empty).ToList() ?? new List<string>();
         }
 
         protected List<string> MapCareplanHcToDiagnosis(HealthConcernDto hc)
