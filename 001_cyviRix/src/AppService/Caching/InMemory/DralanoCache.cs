@@ -107,9 +107,9 @@ namespace AppService.Caching.InMemory
             await gate.WaitAsync().ConfigureAwait(false);
             try
             {
-                if (Cache.TryGetValue(id, out cached) && cached is T hit2)
+                if (Cache.TryGetValue(id, out cached) && cached is T hitAfterWait)
                 {
-                    return hit2;
+                    return hitAfterWait;
                 }
 
                 var entry = Cache.CreateEntry(id);
