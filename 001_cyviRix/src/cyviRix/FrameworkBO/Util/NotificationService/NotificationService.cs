@@ -141,18 +141,15 @@ namespace cyviRix.FrameworkBO.Util.NotificationService
             var serviceSiteDto = new ServiceSite();
             GetDefaultValues(oc, serviceSiteDto);
 
-            var unitOfWork = oc;
-            {
-                var serviceSiteFactory = new ListServiceSiteFactory(unitOfWork);
-                var serviceSiteListBo = serviceSiteFactory.FindObject(serviceSiteId);
+            var serviceSiteFactory = new ListServiceSiteFactory(oc);
+            var serviceSiteListBo = serviceSiteFactory.FindObject(serviceSiteId);
 
-                if (serviceSiteListBo != null)
-                {
-                    // A site value that is null falls back to the default; an empty string is kept
-                    // as it is.
-                    serviceSiteDto.FromEmail = serviceSiteListBo.Email1 ?? serviceSiteDto.DefaultFromEmail;
-                    serviceSiteDto.FromName = serviceSiteListBo.FormalName ?? serviceSiteDto.DefaultFromName;
-                }
+            if (serviceSiteListBo != null)
+            {
+                // A site value that is null falls back to the default; an empty string is kept
+                // as it is.
+                serviceSiteDto.FromEmail = serviceSiteListBo.Email1 ?? serviceSiteDto.DefaultFromEmail;
+                serviceSiteDto.FromName = serviceSiteListBo.FormalName ?? serviceSiteDto.DefaultFromName;
             }
 
             return serviceSiteDto;
