@@ -334,11 +334,11 @@ namespace FrameworkBO.Server.Identity {
         {
             // The Basic auth call may register a client when no id is stored yet, so the stored
             // id is read after it.
-            var CommandbasicAuth = await GetDralanoIdentityBasicAuth(objectContext);
-            if (CommandbasicAuth.IsFailure)
-                return CommandbasicAuth;
+            var basicAuthResult = await GetDralanoIdentityBasicAuth(objectContext);
+            if (basicAuthResult.IsFailure)
+                return basicAuthResult;
             string clientId = await GetCustomersIdentityClientID(objectContext);
-            return await _identityApiRepository.CreateParRequestAsync(objectContext, CommandbasicAuth.Result, clientId, redirectUri, username);
+            return await _identityApiRepository.CreateParRequestAsync(objectContext, basicAuthResult.Result, clientId, redirectUri, username);
         }
 
         public async Task<CommandResult<TokenReponseDto>> GetDralanoIdentityAccessToken(IObjectContextAsync objectContext, string code, string redirectUri)
