@@ -131,10 +131,9 @@ namespace FrameworkBO.Server.FindControl
         /// </summary>
         public override CommandResult<JObject> CreateItem(ObjectContext objectContext, FcPharmacyClearinghouseDto modifyItemDto)
         {
-            var fc = FindControlBehavior;
             var cfg = GetDefaultColumnsConfigDto();
             var validationResult =
-                _findControlValidationService.ValidateItemDto(objectContext, JObject.FromObject(modifyItemDto), fc);
+                _findControlValidationService.ValidateItemDto(objectContext, JObject.FromObject(modifyItemDto), FindControlBehavior);
             if (!validationResult.IsValid)
             {
                 return CommandResult.Failure<JObject>(validationResult);
