@@ -1,6 +1,7 @@
 using System;
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Validation;
+using AppService.Frameworks.Core;
 using FrameworkBO.Server.Interfaces;
 using cyviRix.Prm.BusinessObject.Interfaces;
 using Microsoft.Extensions.Caching.Memory;
@@ -162,7 +163,7 @@ namespace FrameworkBO.Server.FindControl
             fcSetup.Name = genericListItem.Name;
             fcSetup.Notes = genericListItem.Notes;
             // Both 1 and 2 map to true. Only 0 is reported as not user defined.
-            fcSetup.UserDefined = genericListItem.UserDefined == 1 || genericListItem.UserDefined == 2;
+            fcSetup.UserDefined = genericListItem.UserDefined == (int)UserDefinedTypes.Validated || genericListItem.UserDefined == (int)UserDefinedTypes.Unvalidated;
             fcSetup.Inactive = genericListItem.Inactive;
             return fcSetup;
         }

@@ -1,6 +1,7 @@
 using AppService.Core.Models.FindControl;
 using AppService.Core.Utilities;
 using AppService.Frameworks.Validation;
+using AppService.Frameworks.Core;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Ardalis.GuardClauses;
@@ -94,7 +95,7 @@ namespace FrameworkBO.Server.FindControl
             dto.Notes = entityObject.Notes;
             dto.Color = colorStr;
             // Both 1 and 2, the value set on edit, count as user defined. Only 0 maps to false.
-            dto.UserDefined = entityObject.UserDefined == 1 || entityObject.UserDefined == 2;
+            dto.UserDefined = entityObject.UserDefined == (int)UserDefinedTypes.Validated || entityObject.UserDefined == (int)UserDefinedTypes.Unvalidated;
             dto.Inactive = entityObject.Inactive;
             return dto;
         }

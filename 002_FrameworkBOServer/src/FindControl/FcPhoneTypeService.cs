@@ -1,5 +1,6 @@
 using AppService.Core.Models.FindControl;
 using AppService.Frameworks.Validation;
+using AppService.Frameworks.Core;
 using cyviRix.Prm.BusinessObject;
 using Neo.Core;
 using Neo.Core.Qualifiers;
@@ -148,7 +149,7 @@ namespace FrameworkBO.Server.FindControl
 
                 var userDefined = entityObject.GetProperty<int>("UserDefined");
                 // The int flag becomes a bool for the client: true for 1 and 2.
-                objToJsonMapper["UserDefined"] = JToken.FromObject(userDefined == 1 || userDefined == 2);
+                objToJsonMapper["UserDefined"] = JToken.FromObject(userDefined == (int)UserDefinedTypes.Validated || userDefined == (int)UserDefinedTypes.Unvalidated);
 
             }
             catch (Exception exception)
