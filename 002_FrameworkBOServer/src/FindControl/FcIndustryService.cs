@@ -27,7 +27,7 @@ namespace FrameworkBO.Server.FindControl
             // A missing key passes whatever FindObject returns straight to the mapper.
             ListIndustry entity = new ListIndustryFactory(objectContext).FindObject(itemPk);
             var itemDto = _industryMapper.Map(entity); 
-            return (CommandResult<JObject>)JObject.FromObject((object)itemDto);
+            return (CommandResult<JObject>)JObject.FromObject(itemDto);
         }
 
         public override CommandResult<JObject> UpdateItem(
@@ -39,7 +39,7 @@ namespace FrameworkBO.Server.FindControl
             FindControlColumnsConfigDto colConfigDto = this.GetDefaultColumnsConfigDto();
             // Validation runs on the DTO converted to JSON, with the item key passed so the
             // validator can tell an update from a create.
-            ValidationResults validationResults = this._findControlValidationService.ValidateItemDto(objectContext, JObject.FromObject((object)modifyItemDto), findControlBehavior, itemPk);
+            ValidationResults validationResults = this._findControlValidationService.ValidateItemDto(objectContext, JObject.FromObject(modifyItemDto), findControlBehavior, itemPk);
             if (!validationResults.IsValid)
                 return CommandResult.Failure<JObject>((IValidationResults)validationResults);
             // Changes are made on the context's object only. Nothing is saved here, so committing
@@ -55,7 +55,7 @@ namespace FrameworkBO.Server.FindControl
             ListFindControlBehavior findControlBehavior = this.FindControlBehavior;
             FindControlColumnsConfigDto colConfigDto = this.GetDefaultColumnsConfigDto();
             // Guid.Empty marks a new item for the validator.
-            ValidationResults validationResults = this._findControlValidationService.ValidateItemDto(objectContext, JObject.FromObject((object)modifyItemDto), findControlBehavior, Guid.Empty);
+            ValidationResults validationResults = this._findControlValidationService.ValidateItemDto(objectContext, JObject.FromObject(modifyItemDto), findControlBehavior, Guid.Empty);
             if (!validationResults.IsValid)
                 return CommandResult.Failure<JObject>((IValidationResults)validationResults);
             ListIndustryFactory industryFactory = new ListIndustryFactory(objectContext);

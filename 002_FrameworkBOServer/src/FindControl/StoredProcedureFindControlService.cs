@@ -139,7 +139,7 @@ namespace FrameworkBO.Server.FindControl
             {
                 using (XmlWriter xmlWriter = XmlWriter.Create((TextWriter)w, settings))
                 {
-                    xmlSerializer.Serialize(xmlWriter, (object)parameters);
+                    xmlSerializer.Serialize(xmlWriter, parameters);
                     return w.ToString();
                 }
             }
@@ -224,7 +224,7 @@ namespace FrameworkBO.Server.FindControl
           ListFindControlBehavior find,
           Guid userId)
         {
-            return Qualifier.Format("RelFindTableMFU.FindControlBehaviorUid={0} AND RelFindTableMFU.UserUid={1} AND RelFindTableMFU.Exclude=0", (object)find.FindControlBehaviorUid, (object)userId);
+            return Qualifier.Format("RelFindTableMFU.FindControlBehaviorUid={0} AND RelFindTableMFU.UserUid={1} AND RelFindTableMFU.Exclude=0", find.FindControlBehaviorUid, userId);
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace FrameworkBO.Server.FindControl
           ListFindControlBehavior find,
           Guid userId)
         {
-            return Qualifier.Format("RelFindTableMRU.Exclude=0 AND RelFindTableMRU.FindControlBehaviorUid={0} AND RelFindTableMRU.UserUid={1}", (object)find.FindControlBehaviorUid, (object)userId);
+            return Qualifier.Format("RelFindTableMRU.Exclude=0 AND RelFindTableMRU.FindControlBehaviorUid={0} AND RelFindTableMRU.UserUid={1}", find.FindControlBehaviorUid, userId);
         }
 
         /// <summary>
@@ -383,12 +383,12 @@ namespace FrameworkBO.Server.FindControl
             };
             objectContext.FetchEntityList(find.BusinessObject, new object[6]
             {
-        (object) "@XAdditionalSearchParameters",
-        (object) this.SerializeParametersToXml<List<FindControlSearchParameterItemDto>>(additionalParameters),
-        (object) "@XFindControlStoredProcedureSearchParameters",
-        (object) this.SerializeParametersToXml<FindControlStoredProcedureSearchParameters>(procedureSearchParameters),
-        (object) "@XFindControlSecurityParameters",
-        (object) this.SerializeParametersToXml<FindControlSecurityParameters>(controlSecurityParameters)
+        "@XAdditionalSearchParameters",
+        this.SerializeParametersToXml<List<FindControlSearchParameterItemDto>>(additionalParameters),
+        "@XFindControlStoredProcedureSearchParameters",
+        this.SerializeParametersToXml<FindControlStoredProcedureSearchParameters>(procedureSearchParameters),
+        "@XFindControlSecurityParameters",
+        this.SerializeParametersToXml<FindControlSecurityParameters>(controlSecurityParameters)
             });
             // This replaces the local reference only, so the caller's cols object is not
             // reassigned. The fetch that follows uses fresh default columns.

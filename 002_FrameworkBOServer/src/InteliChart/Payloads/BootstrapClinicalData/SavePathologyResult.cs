@@ -34,7 +34,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads.BootstrapClinicalData
         {
             // An item that is not a PathologyResult_OutOfDate_DTO becomes null here, and the
             // property access below then throws inside the handler, whose catch swallows it.
-            var pathologyResult = (object)viewObject as PathologyResult_OutOfDate_DTO;
+            var pathologyResult = viewObject as PathologyResult_OutOfDate_DTO;
             var failureContext = new PayloadContext(icProcessorDto)
             {
                 MessageObjectId = pathologyResult.VendorPathologyResultId,
@@ -54,7 +54,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads.BootstrapClinicalData
         public override void MapAndAddPayload<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto,
             InteliChartSendResultDetails srd, T viewObject)
         {
-            var pathologyResult = (object)viewObject as PathologyResult_OutOfDate_DTO;
+            var pathologyResult = viewObject as PathologyResult_OutOfDate_DTO;
             var pathologyResultDto = new SavePathologyResultDto
             {
                 VendorPersonId = pathologyResult.VendorPersonId,
