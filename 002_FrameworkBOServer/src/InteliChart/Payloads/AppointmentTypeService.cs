@@ -76,8 +76,8 @@ namespace FrameworkBO.Server.InteliChart.Payloads
     AND lat.AllowPatientRequest = 1
     AND lat.Inactive = 0";
 
-			(string contextName, string tableName) = cyviRix.FrameworkBO.Util.InteliChart.SqlHelper.GetNames(dbContext.DBContext);
-			return cyviRix.FrameworkBO.Util.InteliChart.SqlHelper.SelectSingleResultSet<AppointmentTypeDto>(sql, "@CalendarUid", CalendarUid, (contextName, tableName));
+			(string contextName, string tableName) = SqlHelper.GetNames(dbContext.DBContext);
+			return SqlHelper.SelectSingleResultSet<AppointmentTypeDto>(sql, "@CalendarUid", CalendarUid, (contextName, tableName));
 		}
 	}
 }
