@@ -12,7 +12,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.BatchProcessing
 {
     /// <summary>
     /// The behavioral-health batch (details for the patients it names, each naming its patient) and the EHI export's

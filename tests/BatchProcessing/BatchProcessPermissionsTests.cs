@@ -6,7 +6,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.BatchProcessing
 {
     /// <summary>
     /// A batch may send email and text messages on a production database; on a test database only when the

@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part2
+namespace FrameworkBO.Tests.BatchProcessing
 {
     [Collection("Start")]
     public class BatchRunTests

@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.BatchProcessing
 {
     /// <summary>
     /// Part 10's batch processes, through the server's batch service from the start's container: a new batch may be

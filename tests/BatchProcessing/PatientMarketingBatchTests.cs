@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.BatchProcessing
 {
     /// <summary>
     /// The patient marketing batch handler: what a batch sends comes from its parameter controls, and each

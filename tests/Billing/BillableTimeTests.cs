@@ -5,7 +5,7 @@ using cyviRix.FrameworkBO.Interfaces;
 using FrameworkBO.Host;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Billing
 {
     [Collection("Start")]
     public class BillableTimeRecordsTests

@@ -11,7 +11,7 @@ using Neo.Core;
 using Stubs.CardProcessor;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part2
+namespace FrameworkBO.Tests.Billing
 {
     [Collection("Start")]
     public class CardConsentBatchTests

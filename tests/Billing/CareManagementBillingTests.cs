@@ -9,7 +9,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Billing
 {
     [Collection("Start")]
     public class CareManagementBillingTests

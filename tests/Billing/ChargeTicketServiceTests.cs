@@ -13,7 +13,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Billing
 {
     /// <summary>
     /// Adding services to a visit from the charge ticket, through the service the server's composition root hands out:

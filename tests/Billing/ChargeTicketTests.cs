@@ -10,7 +10,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Billing
 {
     /// <summary>
     /// The charge ticket of a visit: the visit provider's clinic center names a services-performed and a

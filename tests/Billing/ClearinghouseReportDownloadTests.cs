@@ -10,7 +10,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part1
+namespace FrameworkBO.Tests.Billing
 {
     [Collection("Start")]
     public class ClearinghouseReportDownloadTests

@@ -11,7 +11,7 @@ using Neo.Core;
 using Stubs.TransactionPortal;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Billing
 {
     /// <summary>
     /// A clearinghouse run of the transaction portal (EmedixProcessor through the product's proxy, which resolves it

@@ -8,7 +8,7 @@ using FrameworkBO.Util.CreditCard;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part2
+namespace FrameworkBO.Tests.Billing
 {
     [Collection("Start")]
     public class DralanoDepositPaymentTests

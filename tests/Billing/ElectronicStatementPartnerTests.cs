@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Billing
 {
     /// <summary>
     /// Electronic statements are on while one of the statement partners' HL7 interfaces is active (read through the

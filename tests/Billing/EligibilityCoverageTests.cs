@@ -6,7 +6,7 @@ using FrameworkBO.X12_270_271.Eligibility;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Billing
 {
     [Collection("Start")]
     public class EligibilityCoverageTests

@@ -18,7 +18,7 @@ using Neo.Core;
 using Stubs.PlatformServices;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Billing
 {
     /// <summary>
     /// Part 10's patient-responsibility estimate and statements to partners, resolved from the start's container in a

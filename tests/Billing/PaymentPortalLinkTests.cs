@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Billing
 {
     /// <summary>
     /// Payment-portal single sign-on links: the patient dashboard's link carries the patient's chart fields and, when

@@ -11,7 +11,7 @@ using Neo.Core;
 using Stubs.CardProcessor;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part2
+namespace FrameworkBO.Tests.Billing
 {
     /// <summary>
     /// The payment widget, as the client reaches it through the server's sync task: the server builds the encrypted link

@@ -8,7 +8,7 @@ using FrameworkBO.Server.Interfaces.Networks;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Billing
 {
     /// <summary>
     /// A provider's in-network insurance plans, through the networks service of the start's container: an update keeps

@@ -5,7 +5,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Billing
 {
     /// <summary>
     /// The reimbursement-rule warning at checkout: a procedure with no diagnosis, and one that breaks a diagnosis rule

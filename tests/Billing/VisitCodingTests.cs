@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Billing
 {
     [Collection("Start")]
     public class VisitCodingTests

@@ -1,7 +1,7 @@
 using FrameworkBO.Util;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Billing
 {
     public class X12DescriptionTests
     {

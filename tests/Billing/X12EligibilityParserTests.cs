@@ -2,7 +2,7 @@ using System.Xml;
 using cyviRix.Framework.X12_270_271;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part1
+namespace FrameworkBO.Tests.Billing
 {
     public class X12EligibilityParserTests
     {

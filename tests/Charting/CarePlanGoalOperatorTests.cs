@@ -7,7 +7,7 @@ using FrameworkBO.Server.CarePlan;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// Part 10's care plans: the goal operators a goal can compare with come from the care-plan operator rows of the

@@ -29,7 +29,7 @@ using FrameworkBO.Server.Users;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// Part 10's clinical and scheduling services from the start's container, on data in the store: the ePA accelerator,

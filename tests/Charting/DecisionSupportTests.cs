@@ -9,7 +9,7 @@ using Neo.Core;
 using Stubs.DecisionSupport;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// Decision support through the engine's WCF service (its stand-in on 127.0.0.1, reached through the DiagnosisOne

@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// A patient's implanted-device history by grouping, through the start's container's repository: the current row

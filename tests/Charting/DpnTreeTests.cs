@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// A visit procedure's dynamic procedure note (DPN) tree through the container's IFndVisitProcedureService: the

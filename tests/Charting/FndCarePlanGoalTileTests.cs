@@ -9,7 +9,7 @@ using FrameworkBO.Server.FND.DST;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// The visit note's care-plan tile: the observation goals of the patient's care plan, through the server's FND

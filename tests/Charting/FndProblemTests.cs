@@ -10,7 +10,7 @@ using Neo.Core;
 using Xunit;
 using IServerActiveProblemService = FrameworkBO.Server.Interfaces.FND.IActiveProblemService;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// Part 10's problem list and a visit's diagnoses, run by the server's active problem service from the start's

@@ -6,7 +6,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// Charting user settings: an attribute of an element of the user's settings XML is saved and read back;

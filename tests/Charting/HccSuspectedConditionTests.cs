@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// Suspected HCC conditions through the start's container: a chosen term is kept as the patient's suspected

@@ -12,7 +12,7 @@ using Neo.Core;
 using Stubs.Imo;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// The problem list's IMO categorization (what the active problem service asks for once its licence check has

@@ -1,7 +1,7 @@
 using cyviRix.FrameworkBO.FND.History.MedicalDevice;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// UDI parsing for the implantable device history: the device registry's answer and the parsed UDI,

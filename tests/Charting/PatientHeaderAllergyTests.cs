@@ -9,7 +9,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// The patient header's drug allergy status, read by the allergy service the start's container gives the header:

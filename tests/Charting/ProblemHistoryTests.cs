@@ -8,7 +8,7 @@ using FrameworkBO.Util.ProblemDiagnosis;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part3
+namespace FrameworkBO.Tests.Charting
 {
     [Collection("Start")]
     public class ProblemHistorySortTests

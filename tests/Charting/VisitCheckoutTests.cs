@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// Visit checkout's billing panel: a visit without a superbill shows one to be made; checking out with the

@@ -18,7 +18,7 @@ using FrameworkBO.Server.Interfaces.Assessments;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
     /// The visit's procedures and comment through the services a scope of the start's container builds: an assessment

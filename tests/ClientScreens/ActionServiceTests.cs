@@ -8,7 +8,7 @@ using cyviRix.FrameworkBO.Interfaces.ActionsEngine;
 using FrameworkBO.Host;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.ClientScreens
 {
     /// <summary>
     /// The screen action engine: stored action states are read back with their rule kinds, the states that a fired

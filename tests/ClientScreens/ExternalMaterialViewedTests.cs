@@ -8,7 +8,7 @@ using FrameworkBO.Server.Interfaces.ExternalMaterial;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.ClientScreens
 {
     /// <summary>
     /// Marking outside material (a quick-start guide) viewed by a user, through the service of the start's container:

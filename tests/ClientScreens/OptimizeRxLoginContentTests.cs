@@ -11,7 +11,7 @@ using Neo.Core;
 using Stubs.OptimizeRx;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.ClientScreens
 {
     /// <summary>
     /// OptimizeRx's login content for the signed-in provider, through the service of the start's container, against the

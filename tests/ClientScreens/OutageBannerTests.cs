@@ -11,7 +11,7 @@ using Neo.Core;
 using Newtonsoft.Json;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.ClientScreens
 {
     /// <summary>
     /// Part 10's outage banner, resolved from the start's container: without a notification service address and

@@ -11,7 +11,7 @@ using FrameworkBO.Server.PatientMenu.MenuItems;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.ClientScreens
 {
     [Collection("Start")]
     public class PatientMenuTests

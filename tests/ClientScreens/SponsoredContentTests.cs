@@ -6,7 +6,7 @@ using FrameworkBO.Server.Interfaces.Doceree;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.ClientScreens
 {
     /// <summary>
     /// Part 10's sponsored content on the login screen, resolved from the start's container: the ad code, its

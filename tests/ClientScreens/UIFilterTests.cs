@@ -9,7 +9,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.ClientScreens
 {
     /// <summary>
     /// Saved UI filters: a user saves a filter as the default for its filter type, reads it back as the default,

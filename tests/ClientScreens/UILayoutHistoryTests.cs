@@ -8,7 +8,7 @@ using Neo.Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.ClientScreens
 {
     /// <summary>
     /// UI layout history (IUIConfigurationHistoryService from the start's container): a layout saved after a published

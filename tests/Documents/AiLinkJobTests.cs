@@ -7,7 +7,7 @@ using FrameworkBO.Server.Interfaces.AiDocumentLinking;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Documents
 {
     /// <summary>
     /// The AI-link job for unlinked documents, resolved from the start's container: without the AI document linking

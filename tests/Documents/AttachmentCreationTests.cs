@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Documents
 {
     /// <summary>
     /// Attachments made through the start's container: one group of the attachment type, linked to the patient and

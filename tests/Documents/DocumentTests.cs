@@ -15,7 +15,7 @@ using Neo.Core;
 using TXTextControl;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part3
+namespace FrameworkBO.Tests.Documents
 {
     [Collection("Start")]
     public class DocumentTests

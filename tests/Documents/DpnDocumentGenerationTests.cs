@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Documents
 {
     /// <summary>
     /// The DPN document generator (IDpnGenerateDocuments from the start's container): an order action's formatting

@@ -2,7 +2,7 @@ using System.Linq;
 using cyviRix.FrameworkBO.Services.HtmlTransformation;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Documents
 {
     /// <summary>
     /// HTML image extraction: inline data-URI images of a message become cid: references and inline attachments.

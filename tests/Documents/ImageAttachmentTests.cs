@@ -9,7 +9,7 @@ using Leadtools.Codecs;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part1
+namespace FrameworkBO.Tests.Documents
 {
     [Collection("Start")]
     public class ImageAttachmentTests

@@ -9,7 +9,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part2
+namespace FrameworkBO.Tests.Documents
 {
     [Collection("Start")]
     public class PatientDocumentExportTests

@@ -12,7 +12,7 @@ using Neo.Core;
 using TXTextControl;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part2
+namespace FrameworkBO.Tests.Documents
 {
     [Collection("Start")]
     public class PatientDocumentPrintTests

@@ -9,7 +9,7 @@ using iTextSharp.text.pdf;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part1
+namespace FrameworkBO.Tests.Documents
 {
     [Collection("Start")]
     public class PdfRotationTests

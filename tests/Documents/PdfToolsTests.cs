@@ -5,7 +5,7 @@ using FrameworkBO.Host;
 using FrameworkBO.Server.PDF;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Documents
 {
     /// <summary>
     /// Part 10's PDF tools, resolved from the start's container: the server's PDF factory starts the PDF library with

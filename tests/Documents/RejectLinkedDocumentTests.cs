@@ -6,7 +6,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Documents
 {
     /// <summary>
     /// Rejecting a linked document (the attachment approval's reject step): the whole group goes to the rejected folder,

@@ -10,7 +10,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Documents
 {
     /// <summary>
     /// Sending a patient's document to a provider's fax through the start's container: the fax is queued with the

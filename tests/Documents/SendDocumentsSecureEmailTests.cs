@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Documents
 {
     /// <summary>
     /// Sending a patient's document by secure email through the start's container, with the secure mail partner's

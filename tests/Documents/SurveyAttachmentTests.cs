@@ -8,7 +8,7 @@ using FrameworkBO.Server.Interfaces.PatientResponsibilityEstimator;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Documents
 {
     [Collection("Start")]
     public class SurveyAttachmentTests

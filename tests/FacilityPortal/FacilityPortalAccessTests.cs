@@ -7,7 +7,7 @@ using FrameworkBO.Util.FacilityPortal;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.FacilityPortal
 {
     [Collection("Start")]
     public class FacilityPortalProgramLinkTests

@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.FacilityPortal
 {
     /// <summary>
     /// Facility-portal messages: a new message gets the active default urgency, and one that names no sender, a

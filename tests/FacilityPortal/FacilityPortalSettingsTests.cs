@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.FacilityPortal
 {
     /// <summary>
     /// Facility portal settings through the start's container: what is posted into the product parameters reads

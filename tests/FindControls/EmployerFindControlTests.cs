@@ -11,7 +11,7 @@ using Neo.Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.FindControls
 {
     /// <summary>
     /// The employer find control (FcEmployerService) validates the employer with its corporation: an employer sent

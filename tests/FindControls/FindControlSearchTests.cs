@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.FindControls
 {
     /// <summary>
     /// Part 10's find controls: the find-control factory, from the start's container in a scope over its database, hands out the

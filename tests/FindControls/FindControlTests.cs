@@ -13,7 +13,7 @@ using Neo.Core;
 using Newtonsoft.Json;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.FindControls
 {
     /// <summary>
     /// The find-control factory (the server's, which is built for both parts): a behavior is read from its table or built on the fly from an active find

@@ -13,7 +13,7 @@ using FrameworkBO.Server.FindControl;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.FindControls
 {
     /// <summary>
     /// The homepage layouts' find control, from the start's container: the factory builds its service, whose search lists the

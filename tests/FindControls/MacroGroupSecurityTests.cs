@@ -14,7 +14,7 @@ using Neo.Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.FindControls
 {
     /// <summary>
     /// The macro-group find control (FcMacroGroupService, named by its behavior row and made by the start's find-control

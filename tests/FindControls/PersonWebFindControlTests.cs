@@ -12,7 +12,7 @@ using Neo.Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.FindControls
 {
     /// <summary>
     /// The web-user find control (FcPersonWebService) saves a person's web login: an update that sends no new password

@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.HomeDashboard
 {
     /// <summary>
     /// The home dashboard's external patients tile: the active hospital rounds that the saved filter's service

@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.HomeDashboard
 {
     /// <summary>
     /// A user's home dashboard tile settings through the start's container: the first save of a tile makes its row, a

@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.HomeDashboard
 {
     /// <summary>
     /// The home dashboard's visit notes tile through the start's container: the saved visit filter picks the standard

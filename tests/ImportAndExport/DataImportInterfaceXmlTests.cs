@@ -8,7 +8,7 @@ using FrameworkBO.Util;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.ImportAndExport
 {
     [Collection("Start")]
     public class DataImportInterfaceXmlTests

@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.ImportAndExport
 {
     [Collection("Start")]
     public class ImportExportBusinessObjectXmlTests

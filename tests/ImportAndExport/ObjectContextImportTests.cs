@@ -8,7 +8,7 @@ using FrameworkBO.Util;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.ImportAndExport
 {
     /// <summary>
     /// Data import: an exported document's objects come into an object context in document order; an object already

@@ -7,7 +7,7 @@ using cyviRix.FrameworkBO.Util.Importing;
 using FrameworkBO.Host;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.ImportAndExport
 {
     /// <summary>
     /// Text import from a drop folder, through the importer the start's container hands out: each file of the pattern is

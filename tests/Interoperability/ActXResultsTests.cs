@@ -9,7 +9,7 @@ using RestClients.ActX.JsonResponseObjects;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part1
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// ActX pharmacogenomic results: ActXService reads the ActX partner's REST settings and the patient, and

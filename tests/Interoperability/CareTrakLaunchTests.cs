@@ -11,7 +11,7 @@ using Neo.Core;
 using Stubs.Persivia;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// The CareTrak launch is behind the Persivia licence of the visit's provider, which the client asks the partner's

@@ -10,7 +10,7 @@ using FrameworkBO.Util.ClincalDocument.Interface;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Interoperability
 {
     [Collection("Start")]
     public class CdaHeaderTests

@@ -8,7 +8,7 @@ using FrameworkBO.Util.ClincalDocument.ClinicalInformationReconciliation.ChartDo
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Interoperability
 {
     [Collection("Start")]
     public class ChartDocumentTests

@@ -9,7 +9,7 @@ using FrameworkBO.WebServices.RestClients.CommonWell.JsonPatientResponseObjects;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// CommonWell document search: the repository loads the organization's certificate from the integration engine,

@@ -11,7 +11,7 @@ using Xunit;
 using CwPatient = FrameworkBO.WebServices.RestClients.CommonWell.JsonObjects.Patient;
 using CwPerson = FrameworkBO.WebServices.RestClients.CommonWell.JsonObjects.Person;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// CommonWell enrolment, patient links and merge: the repository's calls go through the integration engine to

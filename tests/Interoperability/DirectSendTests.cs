@@ -9,7 +9,7 @@ using FrameworkBO.Util.DirectMail;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>Direct secure messages queued for sending through the product's Direct partner (IDirectMessageOutbound).</summary>
     [Collection("Start")]

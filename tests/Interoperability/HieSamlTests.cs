@@ -11,7 +11,7 @@ using Stubs.CallarexHIE;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// Opening a patient in the health information exchange: the assertion is signed with the "CallarexHIE" certificate

@@ -10,7 +10,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// Mailboxes for an integration partner, made through the start's container: each of the partner's transmission

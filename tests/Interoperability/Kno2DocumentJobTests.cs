@@ -14,7 +14,7 @@ using Stubs.Kno2;
 using Stubs.PlatformServices;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// The Kno2 download-and-link job, resolved from the start's container, against the Kno2 exchange's stand-in (and,

@@ -10,7 +10,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// Certificates from the integration engine: the request goes out through the Norsavia transmitter to the engine

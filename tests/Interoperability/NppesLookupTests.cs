@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// Looking a provider up in the NPI registry: the search goes to the integration hub as a wrapped GET of the

@@ -12,7 +12,7 @@ using Stubs.IntegrationHub;
 using Stubs.PointClickCare;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// Sending a document to the skilled-nursing partner: with the client certificate from the integration engine, the

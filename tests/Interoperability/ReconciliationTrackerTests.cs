@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part1
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// Clinical-document reconciliation: the diseases and history questions it creates while importing are

@@ -6,7 +6,7 @@ using FrameworkBO.Server.Identity;
 using FrameworkBO.Server.Interfaces.Identity;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// Part 10's SMART launch of a linked FHIR app, resolved from the start's container: a facility without the FHIR

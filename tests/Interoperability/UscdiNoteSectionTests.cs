@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// USCDI note sections: which note types a visit template marks (pairs of "[#[type]#]" fields), through the service

@@ -9,7 +9,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
     /// ConnectiveRx's vaccine messaging: the visit's practitioner, the patient and his shots go as an eCareRequest through

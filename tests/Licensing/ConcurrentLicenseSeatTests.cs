@@ -6,7 +6,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Licensing
 {
     /// <summary>
     /// Concurrent product seats: a seat is taken only under a licence that counts seats for the product (a fresh

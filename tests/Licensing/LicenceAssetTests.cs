@@ -7,7 +7,7 @@ using FrameworkBO.Server.Interfaces.Licenses;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Licensing
 {
     /// <summary>
     /// Part 10's licence assets, resolved from the start's container, over the customer licence kept in the product

@@ -3,7 +3,7 @@ using FrameworkBO.Host;
 using FrameworkBO.Util;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Licensing
 {
     /// <summary>The licence check of a database, as the server runs it: no licence key, no validation and no licences.</summary>
     [Collection("Start")]

@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Licensing
 {
     /// <summary>
     /// Whether a provider may bill care-plan oversight: the user must be a licensed CPO/CCM professional and the user's

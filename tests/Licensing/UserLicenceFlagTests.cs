@@ -9,7 +9,7 @@ using FrameworkBO.Host;
 using FrameworkBO.Server.Interfaces.UserSettings;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Licensing
 {
     /// <summary>
     /// The licences the client reads from the user's settings before the work behind them: the dosing calculator's dose

@@ -8,7 +8,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// The client endpoints through the WCF contracts they serve, as a scope of the start's container builds them:

@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// The client endpoints as a scope of the start's container builds them, on a fresh store: text messaging is not

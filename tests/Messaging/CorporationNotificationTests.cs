@@ -15,7 +15,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// A notification to a corporation (an account's responsible party that is a company) sent through the

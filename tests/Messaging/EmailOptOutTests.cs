@@ -5,7 +5,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// E-mail opt-outs, through the utility the start's container hands out: the unsubscribe link's access code and the

@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Newtonsoft.Json;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// A SendGrid webhook event, through the processing service as a scope of the start's container builds it, handed

@@ -10,7 +10,7 @@ using FrameworkBO.Host;
 using Newtonsoft.Json;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// SendGrid's delivery events coming back through the webhook, to the processing services as a scope of the start's

@@ -3,7 +3,7 @@ using System.IO;
 using cyviRix.FrameworkBO.Smtp;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Messaging
 {
     public class MailMessageTests
     {

@@ -10,7 +10,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// The message center's task messages and system notifications, made through the start's container in a scope over

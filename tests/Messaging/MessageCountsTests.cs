@@ -10,7 +10,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// Message center counts through a scope of the start's container: each saved message filter counts the user's open

@@ -14,7 +14,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// A message's attachment group linked to a patient's outstanding orders and referrals, and an attachment approval,

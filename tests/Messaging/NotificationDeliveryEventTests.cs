@@ -16,7 +16,7 @@ using FrameworkBO.Server.Notifications.NotificationEvents.Interfaces;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// A delivery event for a patient notification, reported through the email endpoint as a scope of the start's

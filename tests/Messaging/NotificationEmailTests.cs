@@ -12,7 +12,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// Notification e-mails as the notification senders hand them to EmailService (IEmailService, as a scope of the start's

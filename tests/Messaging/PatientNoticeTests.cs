@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// The new-patient and portal notices from a scope of the start's container, where they refuse before anything is

@@ -8,7 +8,7 @@ using Neo.Core;
 using Stubs.EmailService;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// Plain e-mail: the chart-access utility sends through the e-mail service the factory chooses (EmailSvc by

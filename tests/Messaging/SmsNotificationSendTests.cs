@@ -14,7 +14,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// A text notification queued for Twilio (as the enqueuer queues it once its TEXTING licence check has passed), handed

@@ -12,7 +12,7 @@ using Neo.Core;
 using Newtonsoft.Json;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// A text-message reply coming back from Twilio, taken by the SMS reply history repository as a scope of the

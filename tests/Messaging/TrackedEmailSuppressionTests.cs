@@ -13,7 +13,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Messaging
 {
     /// <summary>
     /// The email administration's provider connection and suppressions through the email endpoint, as a scope of the

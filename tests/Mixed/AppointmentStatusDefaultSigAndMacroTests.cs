@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Mixed
 {
     /// <summary>
     /// Part 5's jobs on data the tests make in the start's data store: the appointment queue's status

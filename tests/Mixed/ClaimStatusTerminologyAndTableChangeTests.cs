@@ -25,7 +25,7 @@ using Stubs.Terminology;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Mixed
 {
     /// <summary>
     /// Part 10's jobs on data the tests make in the start's data store: the clearinghouse's claim status answer, a

@@ -20,7 +20,7 @@ using FrameworkBO.MobileNeo;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Mixed
 {
     /// <summary>
     /// Part 6's jobs on data the tests make in the start's data store: HCC risk scoring, telehealth call

@@ -10,7 +10,7 @@ using Neo.Core;
 using Stubs.Persivia;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Orders
 {
     /// <summary>
     /// The AUC check of an imaging order is behind the ordering provider's Persivia licence, which the client asks the

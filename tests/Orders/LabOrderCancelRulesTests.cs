@@ -6,7 +6,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Orders
 {
     /// <summary>
     /// The lab-order cancel rules (IObservationOrderStatusChecker from the start's container): an order may be removed

@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Orders
 {
     /// <summary>
     /// The Quest lab order: a visit's billed lab procedure becomes an HL7 ORM message through the partner's field

@@ -10,7 +10,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Orders
 {
     /// <summary>
     /// Sending a visit's lab orders through the container's IFndVisitProcedureService: a lab order without the

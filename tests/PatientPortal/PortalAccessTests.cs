@@ -7,7 +7,7 @@ using FrameworkBO.Util.PatientPortal;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.PatientPortal
 {
     [Collection("Start")]
     public class PortalAccessTests

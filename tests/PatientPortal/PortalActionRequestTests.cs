@@ -9,7 +9,7 @@ using FrameworkBO.Util.ChartAccess.ClientRequest;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// The portal's requests beside its account (PortalRequestTests), each through ProcessClientRequest as the portal

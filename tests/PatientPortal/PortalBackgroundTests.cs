@@ -9,7 +9,7 @@ using FrameworkBO.Util.PatientPortal;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// The portal's background image goes to the job engine's Web API (its app server's port + 2), named by the

@@ -5,7 +5,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// The patient portal's client configuration through the start's container: the portal's vendor id is kept once set,

@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// Routing a message a patient sent through the premium portal (DravaTo): the routing XML of the product setting routes

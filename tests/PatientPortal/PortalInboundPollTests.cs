@@ -10,7 +10,7 @@ using Neo.Core;
 using Stubs.InteliChart;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part9
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// Part 9's inbound poll, resolved from the start's container in a job's scope over its database: an appointment status change the portal (its

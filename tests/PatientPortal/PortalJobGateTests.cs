@@ -7,7 +7,7 @@ using FrameworkBO.Server.InteliChart.Interfaces;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part9
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// Part 9's job gate, resolved from the start's container: a portal job runs only where the portal is licensed,

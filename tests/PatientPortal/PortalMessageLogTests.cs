@@ -6,7 +6,7 @@ using cyviRix.FrameworkBO.InteliChart;
 using FrameworkBO.Server.InteliChart.Infrastructure;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// The portal message log's filter: transmission status and message names become the WHERE clause of the

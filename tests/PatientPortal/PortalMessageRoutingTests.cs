@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.PatientPortal
 {
     [Collection("Start")]
     public class PortalMessageRoutingTests

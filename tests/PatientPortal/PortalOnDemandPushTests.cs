@@ -17,7 +17,7 @@ using Newtonsoft.Json.Linq;
 using Stubs.InteliChart;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part9
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// Part 9's on-demand pushes, resolved from the start's container against the portal's stand-in: a document the

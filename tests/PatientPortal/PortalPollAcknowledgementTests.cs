@@ -11,7 +11,7 @@ using Neo.Core;
 using Newtonsoft.Json;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// Acknowledging a patient's demographics update from the portal through the start's container: each part of the

@@ -5,7 +5,7 @@ using FrameworkBO.Host;
 using FrameworkBO.Util.ChartAccess.ClientRequest;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.PatientPortal
 {
     [Collection("Start")]
     public class PortalRequestTests

@@ -12,7 +12,7 @@ using Stubs.InteliChart;
 using Stubs.MobileGateway;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part9
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// Part 9's setup job, resolved from the start's container in a job's scope: a subscribed practice that needs a

@@ -12,7 +12,7 @@ using AppService.Core.Models.InteliChart;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part9
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// Part 9's callbacks, priority tasks and portal payments, resolved from the start's container in a job's scope,

@@ -10,7 +10,7 @@ using Neo.Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part9
+namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
     /// Part 9's import from a text file, resolved from the start's container: each JSON file of the folder names the

@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part3
+namespace FrameworkBO.Tests.Platform
 {
     [Collection("Start")]
     public class ChangeTrackingTests

@@ -11,7 +11,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Platform
 {
     [Collection("Start")]
     public class ClientCacheTests

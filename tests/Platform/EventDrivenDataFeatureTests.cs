@@ -5,7 +5,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Platform
 {
     [Collection("Start")]
     public class EventDrivenDataFeatureFlagTests

@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Platform
 {
     /// <summary>
     /// The visit-note filter of a data event: a saved list filter's date range and providers decide whether a

@@ -7,7 +7,7 @@ using FrameworkBO.Server.Versions;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Platform
 {
     /// <summary>
     /// The server's feature list: the database-driven features come from their switches (product parameters named

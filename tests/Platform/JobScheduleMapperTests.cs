@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Platform
 {
     /// <summary>
     /// The scheduled-report find control's mapping (the start's profiles): the report's parameters are packed

@@ -3,7 +3,7 @@ using cyviRix.Framework.Util;
 using FrameworkBO.Host;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Platform
 {
     /// <summary>
     /// The LDM content cache: the start runs LDM as a startup task, which brings the cache of its format (pdf) up to date

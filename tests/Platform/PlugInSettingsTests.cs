@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Platform
 {
     /// <summary>
     /// A clearinghouse plug-in's setting read by clearinghouse and name through the start's container, as the eMedix

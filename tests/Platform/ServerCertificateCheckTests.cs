@@ -6,7 +6,7 @@ using FrameworkBO.Host;
 using FrameworkBO.WebServices;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Platform
 {
     /// <summary>The server's web port check: the web client's start page answers, or the check fails naming the URL.</summary>
     [Collection("Start")]

@@ -8,7 +8,7 @@ using FrameworkBO.Transactions;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Platform
 {
     [Collection("Start")]
     public class ServerTransactionTests

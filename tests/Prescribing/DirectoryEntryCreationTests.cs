@@ -6,7 +6,7 @@ using FrameworkBO.Util.Surescripts;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Prescribing
 {
     [Collection("Start")]
     public class DirectoryEntryCreationTests

@@ -9,7 +9,7 @@ using FrameworkBO.Util.NCPDPD;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// The e-prescribing network's directory requests beside a prescriber's registration, built with the start's

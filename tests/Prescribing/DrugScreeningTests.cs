@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// Drug screening of a new medication against the patient's list, through the screening service the registries

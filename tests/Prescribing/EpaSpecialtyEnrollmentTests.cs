@@ -12,7 +12,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Prescribing
 {
     [Collection("Start")]
     public class EpaSpecialtyEnrollmentTests

@@ -7,7 +7,7 @@ using cyviRix.WebServices;
 using FrameworkBO.Host;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part1
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// EPCS signing with a hardware token: the signer's PIN goes to the token through its PKCS#11 library (the eToken

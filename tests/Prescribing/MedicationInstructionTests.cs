@@ -5,7 +5,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// Medication instruction text (IDrugCommonUtility from the start's container): one line per sig line in display

@@ -8,7 +8,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// Mitochon's eligibility banner: the visit's prescriber and patient go out through the integration hub (stand-in)

@@ -5,7 +5,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// Free-text directions parsed into the parts of a structured sig through the start's container; two steps joined by

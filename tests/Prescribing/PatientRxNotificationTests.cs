@@ -6,7 +6,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// DrFirst prescription text alerts through the start's container: they are on for a patient only with an

@@ -13,7 +13,7 @@ using Neo.Core;
 using Stubs.Pdmp;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// Prescription-monitoring reports (IPDPMPService from the start's container) are behind the partner's licence check:

@@ -7,7 +7,7 @@ using FrameworkBO.Util;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Prescribing
 {
     [Collection("Start")]
     public class PharmacyImportTests

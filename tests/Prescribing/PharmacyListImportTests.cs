@@ -10,7 +10,7 @@ using FrameworkBO.Server.Interfaces.Pharmacy;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// Part 10's pharmacy import, resolved from the start's container: the clearinghouse's master pharmacies that

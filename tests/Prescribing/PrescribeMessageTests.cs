@@ -11,7 +11,7 @@ using FrameworkBO.Util.NCPDPD;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// E-prescribing messages built from prescriptions made in the store: the sig text a message carries, the

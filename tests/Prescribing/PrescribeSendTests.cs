@@ -13,7 +13,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4a
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// Validating and sending a visit's prescriptions, answering a pharmacy's change request, registering a

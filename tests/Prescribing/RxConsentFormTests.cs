@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// Rx consent forms: each chosen template is filled for the visit into an RTF attachment of its own, in a new

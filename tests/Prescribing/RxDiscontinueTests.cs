@@ -15,7 +15,7 @@ using FrameworkBO.Server.Users;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// Discontinuing a prescribed medication through the start's container's discontinue/cancel service: the item the

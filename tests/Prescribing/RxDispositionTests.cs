@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>The prescription disposition the e-prescribing client reports to the copay-offer partner through the integration hub.</summary>
     [Collection("Start")]

@@ -7,7 +7,7 @@ using cyviRix.FrameworkBO.Interfaces;
 using FrameworkBO.Host;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part6
+namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
     /// The sig writer through the start's container: the quantity to dispense is the dose (a fraction too) times the

@@ -6,7 +6,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Reporting
 {
     [Collection("Start")]
     public class QualityRuleEngineTests

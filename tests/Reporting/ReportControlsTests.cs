@@ -11,7 +11,7 @@ using Neo.Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Reporting
 {
     /// <summary>
     /// Part 10's reports: a report's filter form is built from its user-defined controls (their stored control XML,

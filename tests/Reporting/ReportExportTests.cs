@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Reporting
 {
     /// <summary>
     /// Report export (BoldReportsExportService) over reports stored in the start's data store: a missing or inactive report

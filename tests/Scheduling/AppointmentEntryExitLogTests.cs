@@ -6,7 +6,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Scheduling
 {
     /// <summary>
     /// The user entry/exit log of an appointment: entering writes a row, leaving stamps its exit and hands the

@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Scheduling
 {
     /// <summary>
     /// Moving a queued appointment to a room, through the service the start's container hands out: an unknown room is

@@ -3,7 +3,7 @@ using cyviRix.FrameworkBO.Interfaces.AppointmentQueue;
 using FrameworkBO.Host;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Scheduling
 {
     [Collection("Start")]
     public class AppointmentQueueEligibilityNoteTests

@@ -7,7 +7,7 @@ using Xunit;
 using CallbackType = cyviRix.FrameworkBO.FollowUp.FollowUpUtil.FollowupSliderCallbackType;
 using ActionType = cyviRix.FrameworkBO.FollowUp.FollowUpUtil.FollowupSliderActionType;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Scheduling
 {
     /// <summary>
     /// The follow-up slider's save checks: a save goes ahead only when every registered check allows it; a check that

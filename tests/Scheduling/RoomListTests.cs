@@ -6,7 +6,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Scheduling
 {
     /// <summary>
     /// The appointment queue's room list: active rooms only, of the type asked for, or of every type when none is asked.

@@ -6,7 +6,7 @@ using cyviRix.Framework.Interfaces;
 using FrameworkBO.Security;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part4b
+namespace FrameworkBO.Tests.Security
 {
     public class ApiTokenTests
     {

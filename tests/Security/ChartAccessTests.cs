@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Security
 {
     /// <summary>
     /// Who may open a visit, through the start's container: the visit's own access, the provider's default chart access

@@ -4,7 +4,7 @@ using cyviRix.Framework.Interfaces;
 using cyviRix.FrameworkBO.Security;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Security
 {
     public class GeneratedDocumentTokenTests
     {

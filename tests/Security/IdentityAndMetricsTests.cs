@@ -16,7 +16,7 @@ using Newtonsoft.Json.Linq;
 using Stubs.PlatformServices;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part10
+namespace FrameworkBO.Tests.Security
 {
     /// <summary>
     /// Identity registration and tokens, and the metrics upload, resolved from the start's container, against the

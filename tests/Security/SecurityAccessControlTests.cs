@@ -9,7 +9,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Security
 {
     /// <summary>
     /// Permissions from a user's access control XML: security ids, a denied function audited in the store,

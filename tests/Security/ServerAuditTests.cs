@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part7
+namespace FrameworkBO.Tests.Security
 {
     /// <summary>
     /// A service's audit entry written through the server audit service of the start's container: the write is queued

@@ -10,7 +10,7 @@ using Neo.Core;
 using Xunit;
 using ViewFindUser = cyviRix.Prm.BusinessObject.ViewFindUser;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Security
 {
     [Collection("Start")]
     public class UserLookupTests

@@ -8,7 +8,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part1
+namespace FrameworkBO.Tests.Telehealth
 {
     [Collection("Start")]
     public class AuditTrailTelehealthInviteTests

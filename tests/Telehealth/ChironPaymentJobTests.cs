@@ -11,7 +11,7 @@ using Neo.Core;
 using Stubs.IntegrationHub;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Telehealth
 {
     [Collection("Start")]
     public class ChironPaymentJobTests

@@ -8,7 +8,7 @@ using Neo.Core;
 using Stubs.Telehealth;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part8
+namespace FrameworkBO.Tests.Telehealth
 {
     /// <summary>
     /// Telehealth (the practice's registration, encounters, their messages and payment links, and the invitations to a

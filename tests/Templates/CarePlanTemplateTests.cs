@@ -8,7 +8,7 @@ using FrameworkBO.Util.DataFormatters;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part3
+namespace FrameworkBO.Tests.Templates
 {
     [Collection("Start")]
     public class CarePlanTemplateTests

@@ -10,7 +10,7 @@ using FrameworkBO.Util.DataFormatters;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part3
+namespace FrameworkBO.Tests.Templates
 {
     /// <summary>
     /// Template filling with the results-tracking content source, which writes a lab order and, through the

@@ -16,7 +16,7 @@ using Neo.Core;
 using TXTextControl;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part3
+namespace FrameworkBO.Tests.Templates
 {
     [Collection("Start")]
     public class TemplateFieldTests

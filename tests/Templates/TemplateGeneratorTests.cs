@@ -7,7 +7,7 @@ using FrameworkBO.Host;
 using Neo.Core;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part5
+namespace FrameworkBO.Tests.Templates
 {
     [Collection("Start")]
     public class TemplateGeneratorHtmlPdfTests

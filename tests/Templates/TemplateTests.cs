@@ -13,7 +13,7 @@ using Neo.Core;
 using TXTextControl.Barcode;
 using Xunit;
 
-namespace FrameworkBO.Tests.Part3
+namespace FrameworkBO.Tests.Templates
 {
     [Collection("Start")]
     public class TemplateTests
