@@ -4,7 +4,6 @@ using System.Security.Cryptography.X509Certificates;
 using cyviRix.FrameworkBO.Util;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
-using FrameworkBO.Tests.Part4b;
 using FrameworkBO.Util;
 using Neo.Core;
 using Stubs.CallarexHIE;

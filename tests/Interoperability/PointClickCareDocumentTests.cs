@@ -5,7 +5,6 @@ using cyviRix.FrameworkBO.WebServices.RestClients.PointClickCare;
 using cyviRix.FrameworkBO.WebServices.RestClients.PointClickCare.DTO;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
-using FrameworkBO.Tests.Part4b;
 using FrameworkBO.Util;
 using Neo.Core;
 using Stubs.IntegrationHub;
