@@ -16,8 +16,9 @@ namespace FrameworkBO.Tests.Licensing
     /// range warning behind FDB dosing (asset DRGINT2, Licenses.HasFdbDosing) and the IMO problem search in the
     /// terminology service's sessions behind IMO diagnosis (asset CODES, Licenses.HasImoDiagnosis). On a database without
     /// a licence the server's licence load is refused and the user is licensed for neither. Behind the check the client
-    /// calls the server's dosing service as it is, as the first test does (the problem search: Part10JobTests): the
-    /// daily dose against the range (with the range in the text), then a frequency over the maximum; none within range.
+    /// calls the server's dosing service as it is, as the first test does (the problem search:
+    /// ClaimStatusTerminologyAndTableChangeTests): the daily dose against the range (with the range in the text), then a
+    /// frequency over the maximum; none within range.
     /// </summary>
     [Collection("Start")]
     public class UserLicenceFlagJobTests

@@ -18,7 +18,7 @@ namespace FrameworkBO.Tests.Mixed
     /// list and deleting charting macros.
     /// </summary>
     [Collection("Start")]
-    public class Part5JobTests
+    public class AppointmentStatusDefaultSigAndMacroTests
     {
         [Fact]
         public void AppointmentStatusListHasTheActiveStatusesByDisplayOrderThenNameMappedByTheStartsProfiles()

@@ -35,7 +35,7 @@ namespace FrameworkBO.Tests.Mixed
     /// server's service as it is, as here.
     /// </summary>
     [Collection("Start")]
-    public class Part10JobTests
+    public class ClaimStatusTerminologyAndTableChangeTests
     {
         [Fact]
         public void ClaimStatusAnswerMarksTheSuperbillAndReportsEachStatusWithItsCodeDescriptions()

@@ -28,7 +28,7 @@ namespace FrameworkBO.Tests.Mixed
     /// home dashboard tile, a configuration repository and converting an attachment to PDF.
     /// </summary>
     [Collection("Start")]
-    public class Part6JobTests
+    public class HccTelehealthTileConfigurationAndPdfTests
     {
         const string HccConfiguration =
             "{\"HCCYear\":[{\"Year\":2020,\"Version\":\"V24\",\"Description\":\"CMS-HCC\",\"rules\":[" +
