@@ -10,7 +10,7 @@ using Xunit;
 namespace FrameworkBO.Tests.BatchProcessing
 {
     /// <summary>
-    /// Part 10's batch processes, through the server's batch service from the start's container: a new batch may be
+    /// Batch processes, through the server's batch service from the start's container: a new batch may be
     /// made only of a known type that names both its handler and its configuration and whose handler makes details.
     /// </summary>
     [Collection("Start")]

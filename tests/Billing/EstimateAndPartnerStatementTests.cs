@@ -21,7 +21,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Billing
 {
     /// <summary>
-    /// Part 10's patient-responsibility estimate and statements to partners, resolved from the start's container in a
+    /// The patient-responsibility estimate and statements to partners, resolved from the start's container in a
     /// scope over its database, on data made in the store. The estimate's licence check is the client's: no licence is
     /// made, so the check refuses, and the server's service is run as the client runs it once its check has passed.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
-    /// Part 10's care plans: the goal operators a goal can compare with come from the care-plan operator rows of the
+    /// Care plans: the goal operators a goal can compare with come from the care-plan operator rows of the
     /// miscellaneous list, in display order, each with the operator code its value holds.
     /// </summary>
     [Collection("Start")]

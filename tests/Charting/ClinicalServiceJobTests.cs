@@ -32,7 +32,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
-    /// Part 10's clinical and scheduling services from the start's container, on data in the store: the ePA accelerator,
+    /// The clinical and scheduling services from the start's container, on data in the store: the ePA accelerator,
     /// delegate rights, carrying an assessment forward, the custom superbill, and the appointments for Connect, begun behind
     /// the Connect licence the client reads first (refused: no licence is made). What the server would have read from SQL
     /// Server before (a user's settings document, his access control) is in the server's cache, where it keeps them.

@@ -13,7 +13,7 @@ using IServerActiveProblemService = FrameworkBO.Server.Interfaces.FND.IActivePro
 namespace FrameworkBO.Tests.Charting
 {
     /// <summary>
-    /// Part 10's problem list and a visit's diagnoses, run by the server's active problem service from the start's
+    /// The problem list and a visit's diagnoses, run by the server's active problem service from the start's
     /// composition root on visits made in the store.
     /// </summary>
     [Collection("Start")]

@@ -14,7 +14,7 @@ using Xunit;
 namespace FrameworkBO.Tests.ClientScreens
 {
     /// <summary>
-    /// Part 10's outage banner, resolved from the start's container: without a notification service address and
+    /// The outage banner, resolved from the start's container: without a notification service address and
     /// nothing kept, the banner says the system is stable; a status kept in the last five minutes is served without
     /// asking the service, the most severe kind first as the current outage, its notices listed critical, restored,
     /// then caution.

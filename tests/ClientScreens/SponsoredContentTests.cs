@@ -9,7 +9,7 @@ using Xunit;
 namespace FrameworkBO.Tests.ClientScreens
 {
     /// <summary>
-    /// Part 10's sponsored content on the login screen, resolved from the start's container: the ad code, its
+    /// Sponsored content on the login screen, resolved from the start's container: the ad code, its
     /// placement (the id of the code's div), display time and rerun interval come from the product parameters; a
     /// database without a registered licence counts as a test licence.
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Documents
 {
     /// <summary>
-    /// Part 10's PDF tools, resolved from the start's container: the server's PDF factory starts the PDF library with
+    /// The PDF tools, resolved from the start's container: the server's PDF factory starts the PDF library with
     /// the licence of the product parameters and hands out the tool that counts a document's pages and loads and
     /// saves it.
     /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace FrameworkBO.Tests.FindControls
 {
     /// <summary>
-    /// Part 10's find controls: the find-control factory, from the start's container in a scope over its database, hands out the
+    /// Find controls: the find-control factory, from the start's container in a scope over its database, hands out the
     /// service for a find table's behavior, and a search through it returns the active rows whose name starts with the text typed.
     /// </summary>
     [Collection("Start")]

@@ -9,7 +9,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Interoperability
 {
     /// <summary>
-    /// Part 10's SMART launch of a linked FHIR app, resolved from the start's container: a facility without the FHIR
+    /// The SMART launch of a linked FHIR app, resolved from the start's container: a facility without the FHIR
     /// licence (product parameter FHIR.License) is refused before any token is asked for (no licence is made here).
     /// </summary>
     [Collection("Start")]

@@ -10,7 +10,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Licensing
 {
     /// <summary>
-    /// Part 10's licence assets, resolved from the start's container, over the customer licence kept in the product
+    /// The licence assets, resolved from the start's container, over the customer licence kept in the product
     /// parameters: an asset without seats, a portal asset past its usage end date and an asset the licence lacks are
     /// not enabled (no licence that enables anything is made here).
     /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Mixed
 {
     /// <summary>
-    /// Part 5's jobs on data the tests make in the start's data store: the appointment queue's status
+    /// Services on data the tests make in the start's data store: the appointment queue's status
     /// list and deleting charting macros.
     /// </summary>
     [Collection("Start")]

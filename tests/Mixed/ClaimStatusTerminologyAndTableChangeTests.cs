@@ -28,10 +28,10 @@ using Xunit;
 namespace FrameworkBO.Tests.Mixed
 {
     /// <summary>
-    /// Part 10's jobs on data the tests make in the start's data store: the clearinghouse's claim status answer, a
+    /// Services on data the tests make in the start's data store: the clearinghouse's claim status answer, a
     /// problem search in the terminology service (its stand-in) and a table change reaching the event-driven-data
     /// listener. The problem search is behind the user's IMO diagnosis licence (asset CODES, Licenses.HasImoDiagnosis),
-    /// which only the client checks (its refusal: Part4a's UserLicenceFlagJobTests); behind it the client calls the
+    /// which only the client checks (its refusal: UserLicenceFlagJobTests); behind it the client calls the
     /// server's service as it is, as here.
     /// </summary>
     [Collection("Start")]

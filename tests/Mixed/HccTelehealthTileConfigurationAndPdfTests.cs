@@ -23,7 +23,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Mixed
 {
     /// <summary>
-    /// Part 6's jobs on data the tests make in the start's data store: HCC risk scoring, telehealth call
+    /// Services on data the tests make in the start's data store: HCC risk scoring, telehealth call
     /// invitations (begun behind the client's telehealth licence check, which stays in force: no licence is made), a
     /// home dashboard tile, a configuration repository and converting an attachment to PDF.
     /// </summary>

@@ -13,7 +13,7 @@ using Xunit;
 namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
-    /// Part 9's inbound poll, resolved from the start's container in a job's scope over its database: an appointment status change the portal (its
+    /// The portal's inbound poll, resolved from the start's container in a job's scope over its database: an appointment status change the portal (its
     /// stand-in) holds for the practice is read and applied to the appointment in the store.
     /// It begins behind the portal's job gate (IcJobChecker: licence asset 540074, which stays in force; no licence is
     /// made): the runner's Run, in a job's scope, as the job host calls it once the gate has passed.

@@ -10,7 +10,7 @@ using Xunit;
 namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
-    /// Part 9's job gate, resolved from the start's container: a portal job runs only where the portal is licensed,
+    /// The portal's job gate, resolved from the start's container: a portal job runs only where the portal is licensed,
     /// its integration partner active and the vendor id set (the portal configuration over the store); otherwise the
     /// job's host is marked done with every reason. No licence is made, so the licence check always stops it here.
     /// </summary>

@@ -20,7 +20,7 @@ using Xunit;
 namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
-    /// Part 9's on-demand pushes, resolved from the start's container against the portal's stand-in: a document the
+    /// The portal's on-demand pushes, resolved from the start's container against the portal's stand-in: a document the
     /// portal asks for is sent with its stored content and the MIME type of its file name; an unknown document is
     /// refused before anything is sent.
     /// The caller asks the portal's licence (asset 540074, which stays in force; no licence is made) first; the

@@ -15,7 +15,7 @@ using Xunit;
 namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
-    /// Part 9's setup job, resolved from the start's container in a job's scope: a subscribed practice that needs a
+    /// The portal's setup job, resolved from the start's container in a job's scope: a subscribed practice that needs a
     /// subscription update gets new credentials and subscribes its callback feed at the portal (its stand-in), with
     /// the callback on the relay URL that the mobile gateway (its stand-in) holds for the practice's client id.
     /// It begins behind the portal's job gate (IcJobChecker: licence asset 540074, which stays in force; no licence is

@@ -15,7 +15,7 @@ using Xunit;
 namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
-    /// Part 9's callbacks, priority tasks and portal payments, resolved from the start's container in a job's scope,
+    /// The portal's callbacks, priority tasks and payments, resolved from the start's container in a job's scope,
     /// against the portal's stand-in: a queued priority task is sent by its request processor and marked sent; a
     /// callback from the portal with the practice's vendor id (configuration the licensed client stores, not a key)
     /// queues a priority poll; a payment the portal holds for an account is posted as a deposit to that account's

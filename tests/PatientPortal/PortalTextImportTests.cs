@@ -13,7 +13,7 @@ using Xunit;
 namespace FrameworkBO.Tests.PatientPortal
 {
     /// <summary>
-    /// Part 9's import from a text file, resolved from the start's container: each JSON file of the folder names the
+    /// The portal's import from a text file, resolved from the start's container: each JSON file of the folder names the
     /// update importer that takes its content; a demographics update for a patient of this practice becomes a portal
     /// input message for the patient, and an update for another practice is refused; the folder is emptied. Nothing in
     /// the server calls the importer, whose service has no licence check of its own; no portal licence is made.

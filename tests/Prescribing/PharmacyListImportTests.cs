@@ -13,7 +13,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Prescribing
 {
     /// <summary>
-    /// Part 10's pharmacy import, resolved from the start's container: the clearinghouse's master pharmacies that
+    /// The pharmacy import, resolved from the start's container: the clearinghouse's master pharmacies that
     /// match the criteria are copied into the practice's pharmacy list once; another clearinghouse's are left.
     /// </summary>
     [Collection("Start")]

@@ -14,7 +14,7 @@ using Xunit;
 namespace FrameworkBO.Tests.Reporting
 {
     /// <summary>
-    /// Part 10's reports: a report's filter form is built from its user-defined controls (their stored control XML,
+    /// Reports: a report's filter form is built from its user-defined controls (their stored control XML,
     /// flat or grouped), saved as a published UI configuration and linked to the report, which later calls read back;
     /// running a report takes the parameters its definition declares, filled from the filters and the practice.
     /// </summary>

@@ -12,7 +12,7 @@ namespace FrameworkBO.Tests.Telehealth
 {
     /// <summary>
     /// Telehealth (the practice's registration, encounters, their messages and payment links, and the invitations to a
-    /// call, Part 6's InviteToCallService) is behind the telehealth licence, asset 550027 of the customer licence, which the
+    /// call, the InviteToCallService) is behind the telehealth licence, asset 550027 of the customer licence, which the
     /// client asks the server's telehealth configuration for before any telehealth work. No licence is made here: the
     /// check refuses, and the visits begin behind it, through the service the server's composition root hands out, as
     /// the client calls it once the check has passed: the practice registers with the telehealth service (product
