@@ -94,7 +94,7 @@ namespace FrameworkBO.Util.NCPDP
                     // The sig is cloned, not shared, so later edits to the visit sig do not change
                     // the patient medication. The creator and creation time are copied back after
                     // the clone.
-                    sigwriter.ClonlanleRiationSigObject(relVisitMedication.MedicationSIG, newMedicationSig, true, true);
+                    sigwriter.CloneMedicationSigObject(relVisitMedication.MedicationSIG, newMedicationSig, true, true);
                     newMedicationSig.CreatedBy = relVisitMedication.MedicationSIG.CreatedBy;
                     newMedicationSig.CreatedDateTime = relVisitMedication.MedicationSIG.CreatedDateTime;
 

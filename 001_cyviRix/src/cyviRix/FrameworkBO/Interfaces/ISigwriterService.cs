@@ -47,9 +47,9 @@ namespace cyviRix.FrameworkBO.Interfaces
         /// Copies the sig from oSource into oTarget; cloneDx and cloneProblems decide whether
         /// diagnoses and problems are copied as well.
         /// </summary>
-        void ClonlanleRiationSigObject(MedicationSIG oSource, MedicationSIG oTarget, bool cloneDx, bool cloneProblems);
+        void CloneMedicationSigObject(MedicationSIG oSource, MedicationSIG oTarget, bool cloneDx, bool cloneProblems);
         /// <summary>Copies the sig and its details without its diagnoses and problems.</summary>
-        void ClonlanleRiationSigObject(MedicationSIG oSource, MedicationSIG oTarget, bool cloneSigDetails = true);
+        void CloneMedicationSigObject(MedicationSIG oSource, MedicationSIG oTarget, bool cloneSigDetails = true);
         /// <summary>
         /// A null maxRows leaves the number of rows returned unlimited.
         /// </summary>

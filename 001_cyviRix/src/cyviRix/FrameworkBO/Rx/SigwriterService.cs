@@ -921,12 +921,12 @@ namespace cyviRix.FrameworkBO.Rx
         }
 
         /// <summary>Copies the sig and its details (always) without its diagnoses and problems.</summary>
-        public void ClonlanleRiationSigObject(MedicationSIG oSource, MedicationSIG oTarget, bool cloneSigDetails = true)
+        public void CloneMedicationSigObject(MedicationSIG oSource, MedicationSIG oTarget, bool cloneSigDetails = true)
         {
-            ClonlanleRiationSigObject(oSource, oTarget, false, false);
+            CloneMedicationSigObject(oSource, oTarget, false, false);
         }
 
-        public void ClonlanleRiationSigObject(MedicationSIG oSource, MedicationSIG oTarget, bool cloneDx, bool cloneProblems)
+        public void CloneMedicationSigObject(MedicationSIG oSource, MedicationSIG oTarget, bool cloneDx, bool cloneProblems)
         {
             if (oSource == null)
                 return;

@@ -213,7 +213,7 @@ namespace cyviRix.FrameworkBO.Rx
             {
                 MedicationSIGFactory factory = new MedicationSIGFactory(medicationSig.Context);
                 var clonedSig = factory.CreateObject();
-                _sigwriterService.ClonlanleRiationSigObject(medicationSig, clonedSig, cloneSigDetails: true);
+                _sigwriterService.CloneMedicationSigObject(medicationSig, clonedSig, cloneSigDetails: true);
                 clonedSig.CreatedBy = origCreatedByUid;
                 // chain current sig
                 var curSigDetail = clonedSig.FirstSIGDetail;
@@ -403,7 +403,7 @@ namespace cyviRix.FrameworkBO.Rx
                 {
                     relVisitMed.VisitUid = visit.VisitUid;
                 }
-                _sigwriterService.ClonlanleRiationSigObject(sourceSig, medicationSig);
+                _sigwriterService.CloneMedicationSigObject(sourceSig, medicationSig);
 
                 // these are only used for retrieving the drug id and saving out (non-refill) code
                 if (relVisitMed.Visit != null)
@@ -458,7 +458,7 @@ namespace cyviRix.FrameworkBO.Rx
                 relVisitMed.MedicationSIG = medicationSig;
                 relVisitMed.VisitUid = visit.VisitUid;
 
-                _sigwriterService.ClonlanleRiationSigObject(relPatientMedication.MedicationSIG, medicationSig);
+                _sigwriterService.CloneMedicationSigObject(relPatientMedication.MedicationSIG, medicationSig);
 
                 // these are only used for retrieving the drug id and saving out (non-refill) code
                 SigwriterResultsDto retSwResults = _sigwriterService.GetSigwriterResultsFromMedication(consentParams, sigType, relVisitMed);

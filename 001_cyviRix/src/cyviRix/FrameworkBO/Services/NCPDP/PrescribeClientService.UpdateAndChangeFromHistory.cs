@@ -370,7 +370,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             rvm.VisitUid = changeRxVisit.VisitUid;
 
             //Clone the SIG
-            _sigwriterService.ClonlanleRiationSigObject(rpm.MedicationSIG, medSig, true, true);
+            _sigwriterService.CloneMedicationSigObject(rpm.MedicationSIG, medSig, true, true);
 
             var prescription = _sigwriterService.GetSigwriterResultsFromMedication(consentParameters, AppService.Core.Models.Medication.SigWriterType.ChangePrescription, rvm, null);
 

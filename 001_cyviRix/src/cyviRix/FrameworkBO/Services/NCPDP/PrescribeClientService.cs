@@ -122,7 +122,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                         MedicationSIGFactory factoryNewMedSig = new MedicationSIGFactory(relVisitMedication.Context);
                         clonedSig = factoryNewMedSig.CreateObject(newSigUid);
 
-                        _sigwriterService.ClonlanleRiationSigObject(relVisitMedication.MedicationSIG, clonedSig,
+                        _sigwriterService.CloneMedicationSigObject(relVisitMedication.MedicationSIG, clonedSig,
                             cloneDx: true, cloneProblems: true); // clone attributes from original Sig & sigDetails
                         // Creation audit fields are copied back from the original sig after
                         // cloning, so the copy keeps the original author and time.
