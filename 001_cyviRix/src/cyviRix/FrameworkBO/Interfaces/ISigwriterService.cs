@@ -63,14 +63,14 @@ namespace cyviRix.FrameworkBO.Interfaces
         /// </summary>
         SigwriterResultsDto GetSigwriterResultsFromMedication(ConsentParameters consentParams, SigWriterType sigType, RelVisitMedication relVisitMedication = null, MedicationSIG medicationSig = null);
         SigwriterResultsDto.VariableDosingDto GetVariableDosingFromMedication(SigWriterType sigType, SigText parsedSigXml);
-        void InitializeForChanglanleRiation(ObjectContext oc, Guid currentUserId, SigWriterType sigType, double quantityRemaining, Guid visitId, SigwriterResultsDto sigwriterResults);
+        void InitializeForChangeMedication(ObjectContext oc, Guid currentUserId, SigWriterType sigType, double quantityRemaining, Guid visitId, SigwriterResultsDto sigwriterResults);
         void InitializeNewMedication(ObjectContext oc, Guid currentUserId, SigWriterType sigType, Guid patientId, Guid? visitId, SigwriterResultsDto sigwriterResults);
         bool IsConsentRequired(SigWriterType sigType);
         /// <summary>
         /// Writes the writer results into the medication and returns the validation outcome rather
         /// than throwing.
         /// </summary>
-        ValidationResults PopulatlanleRiationFromSigwriterResults(SigWriterType sigType, SigwriterResultsDto sigwriterResults, MedicationSIG medication, Guid currentUserId);
+        ValidationResults PopulateMedicationFromSigwriterResults(SigWriterType sigType, SigwriterResultsDto sigwriterResults, MedicationSIG medication, Guid currentUserId);
         void SetEndDate(MedicationSIG medicationSig, DateTime stopDate);
         void SetOverallStartStopDates(MedicationSIG medicationSig);
         /// <summary>

@@ -85,7 +85,7 @@ namespace cyviRix.FrameworkBO.Rx
             }
             else
             {
-                _sigwriterService.PopulatlanleRiationFromSigwriterResults(SigWriterType.EPrescribePrescription, prescription, ms, currentUserId);
+                _sigwriterService.PopulateMedicationFromSigwriterResults(SigWriterType.EPrescribePrescription, prescription, ms, currentUserId);
                 ms.ProviderUid = prescription.Prescriber?.Id ?? Guid.Empty;
             }
 

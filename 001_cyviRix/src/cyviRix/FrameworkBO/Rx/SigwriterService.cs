@@ -2352,8 +2352,8 @@ namespace cyviRix.FrameworkBO.Rx
             return isLegacyPharmacyRefillMedication;
         }
 
-        //CO-15297: InitializeForChanglanleRiation:  Set Default Prescriber
-        public void InitializeForChanglanleRiation(ObjectContext oc, Guid currentUserId, SigWriterType sigType, double quantityRemaining, Guid visitId, SigwriterResultsDto sigwriterResults)
+        //CO-15297: InitializeForChangeMedication:  Set Default Prescriber
+        public void InitializeForChangeMedication(ObjectContext oc, Guid currentUserId, SigWriterType sigType, double quantityRemaining, Guid visitId, SigwriterResultsDto sigwriterResults)
         {
             if (sigwriterResults == null)
                 return;
@@ -2529,7 +2529,7 @@ namespace cyviRix.FrameworkBO.Rx
         /// procedure, problems and its one SIG detail with the directions, each as the sig type allows. The date,
         /// quantity and variable dosing checks are reported in the results, not thrown.
         /// </summary>
-        public ValidationResults PopulatlanleRiationFromSigwriterResults(SigWriterType sigType, SigwriterResultsDto sigwriterResults, MedicationSIG medication, Guid currentUserId)
+        public ValidationResults PopulateMedicationFromSigwriterResults(SigWriterType sigType, SigwriterResultsDto sigwriterResults, MedicationSIG medication, Guid currentUserId)
         {
             var validationResults = new List<ValidationResult>();
             var instruction = sigwriterResults.Instruction;

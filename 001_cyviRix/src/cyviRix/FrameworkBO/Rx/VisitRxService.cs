@@ -470,7 +470,7 @@ namespace cyviRix.FrameworkBO.Rx
                 {
                     remainingToChange = relPatientMedication.MedicationSIG.GetRemainingQuantity();
                 }
-                _sigwriterService.InitializeForChanglanleRiation(objectContext, currentUserId, sigType,
+                _sigwriterService.InitializeForChangeMedication(objectContext, currentUserId, sigType,
                     remainingToChange, visit.VisitUid, retSwResults);
                 return retSwResults;
             }
@@ -813,7 +813,7 @@ namespace cyviRix.FrameworkBO.Rx
             drug.AssignToMedicationSIG(medicationSig);
 
             // Drug options
-            var results = _sigwriterService.PopulatlanleRiationFromSigwriterResults(
+            var results = _sigwriterService.PopulateMedicationFromSigwriterResults(
                 sigType, 
                 prescription, 
                 medicationSig, 
