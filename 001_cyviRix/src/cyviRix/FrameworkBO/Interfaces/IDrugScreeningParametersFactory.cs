@@ -29,8 +29,8 @@ namespace cyviRix.FrameworkBO.Interfaces
         /// Takes a list of sig ids where the other new-prescription overloads take a single sig id.
         /// </summary>
         DrugScreeningParameters CreateForNewRx(DrugItem newDrug, List<DrugItem> drugList, Patient patient, Visit visit, DateTime visitDate, List<Guid> medicationSigIds, IDrugScreeningParametersFactoryCachedInputs cachedInputs);
-        DrugScreeningParameters CreateForSingllanleRiationAllergyScreening(Guid? providerUid, Patient patient, Visit visit, DrugItem newDrugItem, DateTime visitDate, ObjectContext objectContext);
-        DrugScreeningParameters CreateForSingllanleRiationAllergyScreening(Patient patient, Visit visit, DrugItem newDrugItem, DateTime visitDate, IDrugScreeningParametersFactoryCachedInputs cachedInputs);
+        DrugScreeningParameters CreateForSingleMedicationAllergyScreening(Guid? providerUid, Patient patient, Visit visit, DrugItem newDrugItem, DateTime visitDate, ObjectContext objectContext);
+        DrugScreeningParameters CreateForSingleMedicationAllergyScreening(Patient patient, Visit visit, DrugItem newDrugItem, DateTime visitDate, IDrugScreeningParametersFactoryCachedInputs cachedInputs);
     }
 
     /// <summary>

@@ -253,17 +253,17 @@ namespace cyviRix.FrameworkBO.Util.RxFDB
             return parameters;
         }
 
-        public DrugScreeningParameters CreateForSingllanleRiationAllergyScreening(Guid? providerUid, Patient patient, Visit visit, DrugItem newDrugItem, DateTime visitDate, ObjectContext objectContext)
+        public DrugScreeningParameters CreateForSingleMedicationAllergyScreening(Guid? providerUid, Patient patient, Visit visit, DrugItem newDrugItem, DateTime visitDate, ObjectContext objectContext)
         {
             IDrugScreeningParametersFactoryCachedInputs cachedInputs = DrugScreeningParametersFactory.CreateCachedInputs(objectContext, providerUid);
-            return this.CreateForSingllanleRiationAllergyScreening(patient, visit, newDrugItem, visitDate, cachedInputs);
+            return this.CreateForSingleMedicationAllergyScreening(patient, visit, newDrugItem, visitDate, cachedInputs);
         }
 
         /// <summary>
         /// Same inputs as CreateForNewRx, except that no SIG is excluded (Guid.Empty), so every
         /// active medication is included.
         /// </summary>
-        public DrugScreeningParameters CreateForSingllanleRiationAllergyScreening(Patient patient, Visit visit, DrugItem newDrugItem, DateTime visitDate, IDrugScreeningParametersFactoryCachedInputs cachedInputs)
+        public DrugScreeningParameters CreateForSingleMedicationAllergyScreening(Patient patient, Visit visit, DrugItem newDrugItem, DateTime visitDate, IDrugScreeningParametersFactoryCachedInputs cachedInputs)
         {
             List<DrugItem> drugList = new List<DrugItem>();
             List<DrugAllergyItem> allergyList = new List<DrugAllergyItem>();
