@@ -13,7 +13,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         RxParseDirectionDto InstructionPrnRouteFromParser(ObjectContext oc, string directions);
         RxParseDirectionDto InstructionStructuredSIGFromParser(ObjectContext oc, RxMedication rxMedication);
         RxParseDirectionDto InstructionStructuredSIGFromMedHx(ObjectContext oc, string directions);
-        void UpdatlanleRiationSIGForHxImport(MedicationSIG medication, RxParseDirectionDto dto, string directions);
+        void UpdateMedicationSIGForHxImport(MedicationSIG medication, RxParseDirectionDto dto, string directions);
         /// <summary>
         /// isAdded tells the legacy history import whether the entry is new or already exists.
         /// </summary>

@@ -621,7 +621,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         /// directions, the structured fields are cleared and the whole text is kept as start text.
         /// With neither, nothing changes.
         /// </summary>
-        public void UpdatlanleRiationSIGForHxImport(MedicationSIG medication, RxParseDirectionDto dto, string directions)
+        public void UpdateMedicationSIGForHxImport(MedicationSIG medication, RxParseDirectionDto dto, string directions)
         {
             if (medication == null)
             {
