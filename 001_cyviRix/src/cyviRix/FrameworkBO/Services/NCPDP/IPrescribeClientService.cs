@@ -24,7 +24,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
         /// The flag defaults to false; it tells the method whether the patient medication already
         /// has a unique sig to reference.
         /// </summary>
-        RelPatientMedication AddVisitToPatientMedication(RelVisitMedication relVisitMedication, bool haveRpmReferenceUniqulanleRiationSig = false);
+        RelPatientMedication AddVisitToPatientMedication(RelVisitMedication relVisitMedication, bool haveRpmReferenceUniqueMedicationSig = false);
         /// <summary>
         /// refillQuantity and startDate are nullable, so the sig can be built without them.
         /// </summary>

@@ -83,7 +83,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
             _visitRxService = visitRxService;
         }
 
-        public RelPatientMedication AddVisitToPatientMedication(RelVisitMedication relVisitMedication, bool haveRpmReferenceUniqulanleRiationSig = false)
+        public RelPatientMedication AddVisitToPatientMedication(RelVisitMedication relVisitMedication, bool haveRpmReferenceUniqueMedicationSig = false)
         {
             RelPatientMedication relPatientMedication = null;
             // The prior-authorization transport goes out here for any visit medication with a
@@ -112,7 +112,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
                     // By default the patient entry shares the visit's sig object, so later edits
                     // to one show in the other. With the flag set, it gets its own copy under a
                     // fresh uid.
-                    if (!haveRpmReferenceUniqulanleRiationSig)
+                    if (!haveRpmReferenceUniqueMedicationSig)
                     {
                         clonedSig = relVisitMedication.MedicationSIG;
                     }
