@@ -588,7 +588,7 @@ namespace cyviRix.FrameworkBO.Rx
             // key in ProcessGroup but not MedName.
             drugDescr += PatientMedicationHxSortItem.AppendMedIDToGroup(rpm.MedicationSIG.FDB_MEDID);
 
-            bool canChanglanleRiation = false;
+            bool canChangeMedication = false;
             bool canDelete = false;
             bool canDiscontinue = false;
             bool canPrint = false;
@@ -605,7 +605,7 @@ namespace cyviRix.FrameworkBO.Rx
                 if (isActive)
                 {
                     canDiscontinue = _sigwriterService.HasRxDiscontinueRights();
-                    canChanglanleRiation = rpm.CanChanglanleRiation();
+                    canChangeMedication = rpm.CanChangeMedication();
                     canPrint = (rpm.RelVisitMedication != null);
                 }
 
@@ -632,7 +632,7 @@ namespace cyviRix.FrameworkBO.Rx
 
             var result = new PmlPatientMedication
             {
-                CanChanglanleRiation = canChanglanleRiation,
+                CanChanglanleRiation = canChangeMedication,
                 CanDelete = canDelete,
                 CanDiscontinue = canDiscontinue,
                 CanPrint = canPrint,

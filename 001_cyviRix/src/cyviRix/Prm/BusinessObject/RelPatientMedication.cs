@@ -32,7 +32,7 @@ namespace cyviRix.Prm.BusinessObject
         }
 
         /// <summary>A prescribed medication still on the list can be changed.</summary>
-        public bool CanChanglanleRiation()
+        public bool CanChangeMedication()
         {
             return RelVisitMedication != null && !IsDeletedDrug();
         }
