@@ -21,14 +21,14 @@ namespace cyviRix.FrameworkBO.FormattingTemplates
         public CommandResult GenerateRxConsentFromVisit(ObjectContext objectContext, IList<Guid> templateUids, Guid visitUid, Guid attachmentTypeUid, Guid receipientProviderUid, Guid patientUid)
         {
             List<FormattingModelCDA> templates = FormattingModelCDA.CreateFromFormattingTemplateUids(objectContext, templateUids);
-            return GeneratlanleRiationConsent(objectContext, templates,visitUid,attachmentTypeUid,receipientProviderUid,patientUid);
+            return GenerateMedicationConsent(objectContext, templates,visitUid,attachmentTypeUid,receipientProviderUid,patientUid);
         }
 
         /// <summary>
         /// Each template gets a fresh interpreter and text control, so nothing carries over between
         /// documents. The result is always success, even when a template uid no longer loads.
         /// </summary>
-        private CommandResult GeneratlanleRiationConsent(ObjectContext objectContext, IList<FormattingModelCDA> templates,Guid visitUid,Guid attachmentTypeUid, Guid receipientProviderUid, Guid patientUid)
+        private CommandResult GenerateMedicationConsent(ObjectContext objectContext, IList<FormattingModelCDA> templates,Guid visitUid,Guid attachmentTypeUid, Guid receipientProviderUid, Guid patientUid)
         {
             foreach(FormattingModelCDA formmat in templates)
             { 
@@ -46,7 +46,7 @@ namespace cyviRix.FrameworkBO.FormattingTemplates
                     // If the template cannot be loaded, name comes back null and nothing is
                     // rendered, yet an attachment is still created below with an empty document
                     // and a file name built from a null name.
-                    GeneratlanleRiationConsent(formmat.Uid, receipientProviderUid, visitUid, textControl, objectContext, templateInterpreter, out name);
+                    GenerateMedicationConsent(formmat.Uid, receipientProviderUid, visitUid, textControl, objectContext, templateInterpreter, out name);
 
                     RelAttachmentGroup relAttachmentGroup = objectContext.CreateObject<RelAttachmentGroup>();
                     AttachmentGroup attachmentGroup;
@@ -106,7 +106,7 @@ namespace cyviRix.FrameworkBO.FormattingTemplates
         /// Returns false with a null name when the template uid does not match a template row;
         /// otherwise renders it and, if the template requires it, writes an audit entry.
         /// </summary>
-        private bool GeneratlanleRiationConsent(Guid formattingTemplateUid, Guid receipientProviderUid, Guid objectUid, ITextControl pageTextControl, ObjectContext objectContext, TemplateInterpreter interpreter, out string name)
+        private bool GenerateMedicationConsent(Guid formattingTemplateUid, Guid receipientProviderUid, Guid objectUid, ITextControl pageTextControl, ObjectContext objectContext, TemplateInterpreter interpreter, out string name)
         {
             ListFormattingTemplate formattingTemplate = objectContext.GetObjectFromTable<ListFormattingTemplate>((object)formattingTemplateUid, ObjectContext.LoadRules.Skeleton);
             if (formattingTemplate == null)
