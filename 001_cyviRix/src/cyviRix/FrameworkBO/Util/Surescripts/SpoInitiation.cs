@@ -150,7 +150,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts
             request.Add(GeneratePharmacy(messageValue));
             request.Add(GeneratePatient(messageValue));
             request.Add(GeneratePrescriber(messageValue));
-            request.Add(GeneratlanleRiationPrescribed(messageValue, relVisitMedication));
+            request.Add(GenerateMedicationPrescribed(messageValue, relVisitMedication));
 
             return body;
         }
@@ -215,7 +215,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts
             return prescriber;
         }
 
-        private static XElement GeneratlanleRiationPrescribed(InitiationMessageValue messageValue, RelVisitMedication relVisitMedication)
+        private static XElement GenerateMedicationPrescribed(InitiationMessageValue messageValue, RelVisitMedication relVisitMedication)
         {
             var service = new PrescribeService();
 
