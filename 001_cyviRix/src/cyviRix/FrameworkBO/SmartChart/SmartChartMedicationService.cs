@@ -76,7 +76,7 @@ namespace cyviRix.FrameworkBO.SmartChart
                 var refillInfo = matchedMeds.FirstOrDefault(x => x.OriginalSearchName == med.DrugName);
  
                 // calculate and set action in the medication model
-                med.MedicationAction = DeterminlanleRiationAction(med.MedicationAction, visit.VisitDate, refillInfo);
+                med.MedicationAction = DetermineMedicationAction(med.MedicationAction, visit.VisitDate, refillInfo);
 
                 // The AI name is replaced by the chart's matched name only when the med links to
                 // an existing refill. New meds keep the AI name, and so do offboarded ones even
@@ -123,7 +123,7 @@ namespace cyviRix.FrameworkBO.SmartChart
         /// refill's stop date is, and without a refill there is nothing to stop, so the med is
         /// skipped.
         /// </summary>
-        private MedicationAction DeterminlanleRiationAction(MedicationAction currentAction, NeoDate visitDate, AIRefillMedInfo refillInfo)
+        private MedicationAction DetermineMedicationAction(MedicationAction currentAction, NeoDate visitDate, AIRefillMedInfo refillInfo)
         {
             if (currentAction == MedicationAction.Offboarded)
             {
