@@ -77,7 +77,7 @@ namespace cyviRix.FrameworkBO.DravaTo.Messages
         /// </summary>
         /// <param name="input">The full message body</param>
         /// <returns>The filtered message body.</returns>
-        public static string SeparatlanleRiationFromBody(string input)
+        public static string SeparateMedicationFromBody(string input)
         {
             try
             {
