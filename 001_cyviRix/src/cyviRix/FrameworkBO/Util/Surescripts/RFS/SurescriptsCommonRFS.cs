@@ -899,7 +899,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 		/// <summary>
 		/// The substitute is the first entry of type GEN or TA, in array order.
 		/// </summary>
-		private static T SubstitutlanleRiation<T>(T[] meds)
+		private static T SubstituteMedication<T>(T[] meds)
 			where T : class, CyviRixtionAlternative
 		{
 			if (meds == null) return null;
@@ -918,16 +918,16 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 			return SelectedMedication(responsePMBC.Medications);
 		}
 
-		public static MedicationDto GetSubstitutlanleRiation(ResponseDto responseRFS)
+		public static MedicationDto GetSubstituteMedication(ResponseDto responseRFS)
 		{
 			if (responseRFS?.Medications == null) return null;
-			return SubstitutlanleRiation(responseRFS.Medications);
+			return SubstituteMedication(responseRFS.Medications);
 		}
 
-		public static PMBC.MedicationDto GetSubstitutlanleRiation(PMBC.ResponseDto responsePMBC)
+		public static PMBC.MedicationDto GetSubstituteMedication(PMBC.ResponseDto responsePMBC)
 		{
 			if (responsePMBC?.Medications == null) return null;
-			return SubstitutlanleRiation(responsePMBC.Medications);
+			return SubstituteMedication(responsePMBC.Medications);
 		}
 
 		/// <summary>
@@ -940,7 +940,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 			MedicationDto selectedMed = GetSelectedMedication(ResponseRFS);
 			if (DAW) return selectedMed;
 			if (!ResponseRFS.IsSubstitutePreferred) return selectedMed;
-			MedicationDto substituteMed = GetSubstitutlanleRiation(ResponseRFS);
+			MedicationDto substituteMed = GetSubstituteMedication(ResponseRFS);
 			return substituteMed ?? selectedMed;
 		}
 
@@ -953,7 +953,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 			PMBC.MedicationDto selectedMed = GetSelectedMedication(ResponsePMBC);
 			if (DAW) return selectedMed;
 			if (!isSubstitutePreferred) return selectedMed;
-			PMBC.MedicationDto substituteMed = GetSubstitutlanleRiation(ResponsePMBC);
+			PMBC.MedicationDto substituteMed = GetSubstituteMedication(ResponsePMBC);
 			return substituteMed ?? selectedMed;
 		}
 
