@@ -46,7 +46,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
         public override void MapAndAddPayload<T>(IcProcessorDto icProcessorDto, IcDeleteProcessorDto icDeleteProcessorDto, InteliChartSendResultDetails srd, T viewObject)
         {
             Medication_OutOfDate_DTO medication = viewObject as Medication_OutOfDate_DTO;
-            SavlanleRiationDto savlanleRiation = new SavlanleRiationDto
+            SavlanleRiationDto saveMedication = new SavlanleRiationDto
             {
                 VendorMedicationId = medication.RelPatientMedicationUid.ToString(),
                 VendorPersonId = medication.PersonUid.ToString(),
@@ -78,7 +78,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
             {
                 MessageObjectId = medication.RelPatientMedicationUid,
                 DiagnosticMessage = CreateDiagnosticMessage(medication),
-                Payload = savlanleRiation
+                Payload = saveMedication
             };
             payloadContext.AddTransactedIdentifier(payloadContext.MessageName, "RelPatientMedication", medication.RelPatientMedicationUid);
             srd.PayloadContexts.Add(payloadContext); 

@@ -42,7 +42,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
         {
             Medication_No_Known_OutOfDate_DTO medicationNoKnown = viewObject as Medication_No_Known_OutOfDate_DTO;
 
-            SavlanleRiationNoKnownDto savlanleRiationNoKnown = new SavlanleRiationNoKnownDto
+            SavlanleRiationNoKnownDto saveMedicationNoKnown = new SavlanleRiationNoKnownDto
             {
                 ReportedDate = DateHelper.StandardFormat(medicationNoKnown.ReportedDate),
                 VendorMedicationId = medicationNoKnown.VendorMedicationId.ToString(),
@@ -58,7 +58,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
             {
                 MessageObjectId = medicationNoKnown.VendorPersonId,
                 DiagnosticMessage = CreateDiagnosticMessage(medicationNoKnown),
-                Payload = savlanleRiationNoKnown
+                Payload = saveMedicationNoKnown
             };
             // Identifier type "Patient" must match the one in CreateAndAddPayloadFailure so
             // success and failure are recorded against the same kind of key.

@@ -2250,7 +2250,7 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
 
         public List<SavlanleRiation> GetSavlanleRiationPayloads()
         {
-            List<SavlanleRiation> savlanleRiations = new List<SavlanleRiation>();
+            List<SavlanleRiation> saveMedications = new List<SavlanleRiation>();
             using (var context = _dbContextProvider.GetDefaultObjectContext(TraceLocation()))
             {
                 var result = SqlHelper.SelectSingleResultSet<Medication_OutOfDate_DTO>(
@@ -2258,59 +2258,59 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
                     context.GetNames());
                 if (result == null || result.Count == 0)
                 {
-                    return savlanleRiations; //no records to process
+                    return saveMedications; //no records to process
                 }
                 foreach (var med in result)
                 {
-                    var savlanleRiation = new SavlanleRiation();
-                    savlanleRiation.MedicationSIGUid = med.VendorMedicationId;
-                    savlanleRiation.VendorMedicationId = med.VendorMedicationId.ToString();
-                    savlanleRiation.VendorPersonId = med.VendorPersonId.ToString();
-                    savlanleRiation.VendorPracticeId = VendorPracticeId();
-                    savlanleRiation.VendorEncounterId = med.VendorEncounterId.ToString();
-                    savlanleRiation.NDCCode = med.NDCCode;
-                    savlanleRiation.StartDate = DateHelper.StandardFormat(med.StartDate);
-                    savlanleRiation.StopDate = DateHelper.StandardFormat(med.StopDate);
-                    savlanleRiation.Sig = med.Sig;
-                    savlanleRiation.Dosage = med.Dosage;
-                    savlanleRiation.Quantity = med.Quantity;
-                    savlanleRiation.Refills = med.Refills;
-                    savlanleRiation.RefillInstructions = med.RefillInstructions;
-                    savlanleRiation.brand = med.brand;
-                    savlanleRiation.generic = med.generic;
+                    var saveMedication = new SavlanleRiation();
+                    saveMedication.MedicationSIGUid = med.VendorMedicationId;
+                    saveMedication.VendorMedicationId = med.VendorMedicationId.ToString();
+                    saveMedication.VendorPersonId = med.VendorPersonId.ToString();
+                    saveMedication.VendorPracticeId = VendorPracticeId();
+                    saveMedication.VendorEncounterId = med.VendorEncounterId.ToString();
+                    saveMedication.NDCCode = med.NDCCode;
+                    saveMedication.StartDate = DateHelper.StandardFormat(med.StartDate);
+                    saveMedication.StopDate = DateHelper.StandardFormat(med.StopDate);
+                    saveMedication.Sig = med.Sig;
+                    saveMedication.Dosage = med.Dosage;
+                    saveMedication.Quantity = med.Quantity;
+                    saveMedication.Refills = med.Refills;
+                    saveMedication.RefillInstructions = med.RefillInstructions;
+                    saveMedication.brand = med.brand;
+                    saveMedication.generic = med.generic;
                     // The source holds 1 for true; any other value is false.
-                    savlanleRiation.CanBeGeneric = med.CanBeGeneric == 1 ? true : false;
-                    savlanleRiation.PrescribedBy = med.PrescribedBy;
-                    savlanleRiation.RxNormCode = med.RxNormCode;
-                    savlanleRiation.NCIRouteCode = med.NCIRouteCode;
-                    savlanleRiation.IsPrescribedElsewhere = med.IsPrescribedElsewhere == 1 ? true : false;
-                    savlanleRiation.VendorModifyDate = DateHelper.StandardFormat(med.VendorModifyDate);
+                    saveMedication.CanBeGeneric = med.CanBeGeneric == 1 ? true : false;
+                    saveMedication.PrescribedBy = med.PrescribedBy;
+                    saveMedication.RxNormCode = med.RxNormCode;
+                    saveMedication.NCIRouteCode = med.NCIRouteCode;
+                    saveMedication.IsPrescribedElsewhere = med.IsPrescribedElsewhere == 1 ? true : false;
+                    saveMedication.VendorModifyDate = DateHelper.StandardFormat(med.VendorModifyDate);
                     // The source type code is text. A code other than "1", "2" or "3" leaves Type
                     // at its default.
                     switch (med.Type)
                     {
                         // MedicationSIG.MedicationType.Prescription
                         case "1":
-                            savlanleRiation.Type = cyviRix.FrameworkBO.Models.InteliChart.Enum.MedicationType.Prescription;
+                            saveMedication.Type = cyviRix.FrameworkBO.Models.InteliChart.Enum.MedicationType.Prescription;
                             break;
                         // MedicationSIG.MedicationType.OTC
                         case "2":
-                            savlanleRiation.Type = cyviRix.FrameworkBO.Models.InteliChart.Enum.MedicationType.OTC;
+                            saveMedication.Type = cyviRix.FrameworkBO.Models.InteliChart.Enum.MedicationType.OTC;
                             break;
                         // MedicationSIG.MedicationType.Unknown
                         case "3":
-                            savlanleRiation.Type = cyviRix.FrameworkBO.Models.InteliChart.Enum.MedicationType.Unknown;
+                            saveMedication.Type = cyviRix.FrameworkBO.Models.InteliChart.Enum.MedicationType.Unknown;
                             break;
                     }
-                    savlanleRiations.Add(savlanleRiation);
+                    saveMedications.Add(saveMedication);
                 }
             }
-            return savlanleRiations;
+            return saveMedications;
         }
 
-        public void RecordSavlanleRiationTransmitDate(SavlanleRiation savlanleRiation, DateTime transmittedDateTime)
+        public void RecordSavlanleRiationTransmitDate(SavlanleRiation saveMedication, DateTime transmittedDateTime)
         {
-            if (!savlanleRiation.SuccesfullyTransmitted)
+            if (!saveMedication.SuccesfullyTransmitted)
             {
                 return;
             }
@@ -2318,7 +2318,7 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
             {
                 // The table name "MedicationSig" must match the spelling the medication view
                 // checks.
-                SetIcTransactedSuccessfulTransmission(context, savlanleRiation.MessageName(), transmittedDateTime, "MedicationSig", savlanleRiation.MedicationSIGUid);
+                SetIcTransactedSuccessfulTransmission(context, saveMedication.MessageName(), transmittedDateTime, "MedicationSig", saveMedication.MedicationSIGUid);
                 context.SaveChanges();
             }
         }
