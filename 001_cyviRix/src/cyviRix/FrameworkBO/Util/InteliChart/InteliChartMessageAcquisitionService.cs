@@ -2248,7 +2248,7 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
         }
 
 
-        public List<SavlanleRiation> GetSavlanleRiationPayloads()
+        public List<SavlanleRiation> GetSaveMedicationPayloads()
         {
             List<SavlanleRiation> saveMedications = new List<SavlanleRiation>();
             using (var context = _dbContextProvider.GetDefaultObjectContext(TraceLocation()))
@@ -2308,7 +2308,7 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
             return saveMedications;
         }
 
-        public void RecordSavlanleRiationTransmitDate(SavlanleRiation saveMedication, DateTime transmittedDateTime)
+        public void RecordSaveMedicationTransmitDate(SavlanleRiation saveMedication, DateTime transmittedDateTime)
         {
             if (!saveMedication.SuccesfullyTransmitted)
             {
