@@ -14,7 +14,7 @@ namespace Surescripts.RFS {
 
         private BenefitResponslanleRiationRequestedInformationRepresentativeFormularyCoverage representativeFormularyCoverageField;
 
-        private BenefitResponslanleRiationRequestedInformationAlternativlanleRiationInformation[] alternativlanleRiationInformationField;
+        private BenefitResponslanleRiationRequestedInformationAlternativlanleRiationInformation[] alternativeMedicationInformationField;
 
         public PrescribedMedicationBenefitCheckDrugOnly MedicationRequested {
             get {
@@ -45,12 +45,12 @@ namespace Surescripts.RFS {
         }
 
         [System.Xml.Serialization.XmlElementAttribute("AlternativlanleRiationInformation")]
-        public BenefitResponslanleRiationRequestedInformationAlternativlanleRiationInformation[] AlternativlanleRiationInformation {
+        public BenefitResponslanleRiationRequestedInformationAlternativlanleRiationInformation[] AlternativeMedicationInformation {
             get {
-                return this.alternativlanleRiationInformationField;
+                return this.alternativeMedicationInformationField;
             }
             set {
-                this.alternativlanleRiationInformationField = value;
+                this.alternativeMedicationInformationField = value;
             }
         }
     }

@@ -215,11 +215,11 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 
             // Each alternative is marked Generic when its MedId equals the generic MedId looked up
             // for the requested drug. Otherwise it is an Alternative.
-            if (mri.AlternativlanleRiationInformation != null)
+            if (mri.AlternativeMedicationInformation != null)
             {
                 // When an alternative leaves out quantity or days supply, the requested drug's
                 // values are shown, so the two rows read alike.
-                medications.AddRange(mri.AlternativlanleRiationInformation.Select(x => new MedicationDto()
+                medications.AddRange(mri.AlternativeMedicationInformation.Select(x => new MedicationDto()
                 {
                     MedicationAlternativeType = GetMedId(x) == GetGenericMedId(context, GetMedId(mri)) ? MedicationAlternativeTypeEnum.Generic : MedicationAlternativeTypeEnum.Alternative,
                     MedId = GetMedId(x.AlternativlanleRiation.DrugCoded),
@@ -591,7 +591,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
             }
             // The generic is found by matching alternatives against the generic MedId of the
             // requested drug.
-            var be = GetGenericAlternative(context, mri.AlternativlanleRiationInformation, GetMedId(mri.MedicationRequested.DrugCoded));
+            var be = GetGenericAlternative(context, mri.AlternativeMedicationInformation, GetMedId(mri.MedicationRequested.DrugCoded));
             if (be != null && be.PatientSpecificPricingCoverages != null) { return true; }
             // A priced second requested block also counts as a preferred substitute.
             var mr2 = benefitResponse.MedicationRequestedInformation.Length > 1 ? benefitResponse.MedicationRequestedInformation[1] : null;

@@ -155,11 +155,11 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
                 }
             }
 
-            if (mri.AlternativlanleRiationInformation != null)
+            if (mri.AlternativeMedicationInformation != null)
             {
                 var medicationDtoCollection = new List<MedicationDto>();
 
-                medicationDtoCollection.AddRange(mri.AlternativlanleRiationInformation.Where(x => x != null).Select(x =>
+                medicationDtoCollection.AddRange(mri.AlternativeMedicationInformation.Where(x => x != null).Select(x =>
                 {
                     MedicationDto medication = new MedicationDto()
                     {
@@ -501,7 +501,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
                 }
             }
 
-            var alternativeMri = GetGenericAlternative(context, mri.AlternativlanleRiationInformation, GetMedId(mri.MedicationRequested.DrugCoded));
+            var alternativeMri = GetGenericAlternative(context, mri.AlternativeMedicationInformation, GetMedId(mri.MedicationRequested.DrugCoded));
 
             if (alternativeMri != null && alternativeMri.RepresentativeFormularyCoverage != null && alternativeMri.RepresentativeFormularyCoverage.FormularyAndCoverage != null && alternativeMri.RepresentativeFormularyCoverage.FormularyAndCoverage.FormularyStatus != null)
             {

@@ -422,9 +422,9 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 						}
 					}
 
-					if (medreqinf.AlternativlanleRiationInformation != null)
+					if (medreqinf.AlternativeMedicationInformation != null)
 					{
-						foreach (var almedinf in medreqinf.AlternativlanleRiationInformation)
+						foreach (var almedinf in medreqinf.AlternativeMedicationInformation)
 						{
 							if (almedinf.PatientSpecificPricingCoverages != null)
 							{
@@ -601,9 +601,9 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 						}
 					}
 
-					if (medreqinf.AlternativlanleRiationInformation != null)
+					if (medreqinf.AlternativeMedicationInformation != null)
 					{
-						foreach (var altmedinf in medreqinf.AlternativlanleRiationInformation)
+						foreach (var altmedinf in medreqinf.AlternativeMedicationInformation)
 						{
 							if (altmedinf.AlternativlanleRiation != null)
 							{
