@@ -1231,12 +1231,12 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 
 		protected global::Surescripts.RFS.BenefitResponslanleRiationRequestedInformationAlternativlanleRiationInformation GetGenericAlternative(
 			ObjectContext context, 
-			global::Surescripts.RFS.BenefitResponslanleRiationRequestedInformationAlternativlanleRiationInformation[] alternativlanleRiationInformation,
+			global::Surescripts.RFS.BenefitResponslanleRiationRequestedInformationAlternativlanleRiationInformation[] alternativeMedicationInformation,
 			int medid)
 		{
 			// A null alternative list means the response is for the original prescription, so
 			// there is nothing to substitute. A medid below 1 means no generic can be looked up.
-			if (alternativlanleRiationInformation == null)
+			if (alternativeMedicationInformation == null)
 			{
 				// Not a changed prescription. This is the original prescription.
 				return null;
@@ -1261,7 +1261,7 @@ namespace cyviRix.FrameworkBO.Util.Surescripts.RFS
 				}
 				else
 				{
-					foreach (var alt in alternativlanleRiationInformation)
+					foreach (var alt in alternativeMedicationInformation)
 					{
 						// Each alternative's medid is resolved through NDCDictionary, so
 						// SetNDCDictionary must already have run for the alternatives to be found.
