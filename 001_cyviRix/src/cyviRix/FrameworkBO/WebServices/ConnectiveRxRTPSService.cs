@@ -399,7 +399,7 @@ namespace cyviRix.FrameworkBO.WebServices
                 {
                     Alternative alternative = new Alternative
                     {
-                        alternativlanleRiation = new AlternativlanleRiation { ndc = medications.ProductCode, drugDescription = medications.Description },
+                        alternativlanleRiation = new AlternativeMedication { ndc = medications.ProductCode, drugDescription = medications.Description },
                         patientSpecificPricingCoverages = getPatientSpecificCoverages(medications, out var Error2)
 
                     };

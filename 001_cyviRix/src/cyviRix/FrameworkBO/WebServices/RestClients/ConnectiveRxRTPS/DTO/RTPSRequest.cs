@@ -30,11 +30,11 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.ConnectiveRxRTPS.DTO
 
     public class Alternative
     {
-        public AlternativlanleRiation alternativlanleRiation { get; set; }
+        public AlternativeMedication alternativlanleRiation { get; set; }
         public List<PatientSpecificPricingCoverage> patientSpecificPricingCoverages { get; set; }
     }
 
-    public class AlternativlanleRiation
+    public class AlternativeMedication
     {
         public string drugDescription { get; set; }
         public string ndc { get; set; }
