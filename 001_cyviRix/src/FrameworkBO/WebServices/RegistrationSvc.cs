@@ -52,7 +52,7 @@ namespace FrameworkBO.WebServices
         /// <returns></returns>
         private static string BuildServiceURL(string url, string suffix)
         {
-            // EPS-15746 - QA needs to change the reg server url (28 May 2015)
+            // QA needs to change the reg server url (28 May 2015)
             if (url.ToLower().Contains(".svc") == false)
             {
                 url = url.TrimEnd('/');

@@ -88,7 +88,7 @@ namespace FrameworkBO.Server.InteliChart.Payloads
                     // caught below and only logged.
                     var mostRecentVisitComment = GetMostRecentVisitComment(oodVisitComments, planOfTreatment.VendorEncounterId);
 
-                    // Add VisitComment description to Plan as per DE15458- May be a future unwanted change
+                    // Add VisitComment description to Plan - May be a future unwanted change
                     var vc = Rtf2Text(mostRecentVisitComment?.Description);
 
                     if (string.IsNullOrEmpty(vc))

@@ -129,7 +129,7 @@ namespace FrameworkBO.Util.DataFormatters
                             // A rendering provider takes precedence; the visit's own ProviderUid
                             // is used only when RenderingProviderUid is Guid.Empty.
                             appointmentUid = visit.AppointmentUid;
-                            // MC-11654: provider info comes from Visit.RenderingProviderUid
+                            // provider info comes from Visit.RenderingProviderUid
                             if (visit.RenderingProviderUid != Guid.Empty)
                             {
                                 providerUid = visit.RenderingProviderUid;
@@ -177,7 +177,7 @@ namespace FrameworkBO.Util.DataFormatters
                     if (visit != null)
                     {
                         appointmentUid = visit.AppointmentUid;
-                        // MC-11654: provider info comes from Visit.RenderingProviderUid
+                        // provider info comes from Visit.RenderingProviderUid
                         if (visit.RenderingProviderUid != Guid.Empty)
                         {
                             providerUid = visit.RenderingProviderUid;

@@ -164,7 +164,7 @@ namespace cyviRix.FrameworkBO.ChargeTicket
                 .ForMember(d => d.DisplayOrder, o => o.Ignore())
                 .ForMember(d => d.IsEM, o => o.MapFrom(s => s.IsEM))
                 .ForMember(d => d.IsStrikeoutLabOrder, o => o.MapFrom(s => s.IsStrikeoutLabOrder))
-                // for frmOrderService: something explicitly set demographics to null GH-11503
+                // for frmOrderService: something explicitly set demographics to null
                 .ForMember(x => x.Demographics, o => o.Ignore())
                 .ForMember(d => d.VisitProcedureDXAssociation, o => o.Ignore())
                 .ForMember(d => d.TypeOfVaccineId,

@@ -1009,7 +1009,6 @@ namespace cyviRix.FrameworkBO.Rx
                 if (string.IsNullOrEmpty(medicationSigDx.Code10))
                     continue;
 
-                // CO-3369:
                 //  This is an attempt to safeguard against the resurrection of historical problem records, rather than addressing the root cause, which, for various
                 //  reasons, is difficult to recreate.  One issue we discovered is that it takes until the "background" transactions to persist any ph record updates.
                 //  An added wrinkle is that MedicationSignatureComplete.aspx also calls this code and this code must work as documented if the SIG is being cloned
@@ -1073,7 +1072,7 @@ namespace cyviRix.FrameworkBO.Rx
                 // Problems without a DiseaseUid are never copied.
                 if (medicationSigProblem.DiseaseUid != System.Guid.Empty)
                 {
-                    // CO-3369:  We must skip this cloned medication problem if it's been deleted from the patients problem/diagnosis list.
+                    // We must skip this cloned medication problem if it's been deleted from the patients problem/diagnosis list.
                     if (ppdhList != null)
                     {
                         // For each cloned record, we'll make two passes checking the deleted list.  If there's is a Pph in the patients list that matches the Pph on the cloned record and
@@ -2301,7 +2300,7 @@ namespace cyviRix.FrameworkBO.Rx
                 if (drug.UnitId != null)
                 {
                     // Only save the Dosage Unit from the drug if the start text is empty or if the StartText is not a legacy Pharmacy Refill.
-                    // Dangerous Drugs that are Pharmacy Refills should not default the Dosage Unit.  See CO-13201 for details.
+                    // Dangerous Drugs that are Pharmacy Refills should not default the Dosage Unit.
                     if (string.IsNullOrWhiteSpace(sigwriterResults.Instruction.StartText) || !IsLegacyPharmacyRefillMedication(sigwriterResults))
                     {
                         sigwriterResults.Instruction.DosageUnit = new MedicationUnitDto() { Id = drug.UnitId.Value };
@@ -2309,7 +2308,7 @@ namespace cyviRix.FrameworkBO.Rx
                 }
             }
 
-            //See CO-3067. If a total quantity was not supplied and the user had indicated the need to calculate the total quantity required, CO-3067 requires that we calculate the
+            //If a total quantity was not supplied and the user had indicated the need to calculate the total quantity required, we calculate the
             //Total Quantity value.
             if (string.IsNullOrEmpty(sigwriterResults.Instruction.TotalQuantity) || sigwriterResults.Instruction.TotalQuantity == "0")
             {
@@ -2352,7 +2351,7 @@ namespace cyviRix.FrameworkBO.Rx
             return isLegacyPharmacyRefillMedication;
         }
 
-        //CO-15297: InitializeForChangeMedication:  Set Default Prescriber
+        //InitializeForChangeMedication:  Set Default Prescriber
         public void InitializeForChangeMedication(ObjectContext oc, Guid currentUserId, SigWriterType sigType, double quantityRemaining, Guid visitId, SigwriterResultsDto sigwriterResults)
         {
             if (sigwriterResults == null)
@@ -2606,7 +2605,7 @@ namespace cyviRix.FrameworkBO.Rx
             // 1753-01-01 is the lowest value the SQL Server datetime type accepts. Earlier stop
             // dates, including DateTime.MinValue, are stored as null instead of being written.
             var isNullDate = stopDate < DateTime.Parse("01/01/1753");
-            //Set the malformed overall stop date to null.   See CO-15130 for details
+            //Set the malformed overall stop date to null.
             if (isNullDate)
                 medicationSig.SetProperty(nameof(medicationSig.OverallStopDate), null); //Cannot Set to Null due to legacy dates.
             else
@@ -2620,7 +2619,7 @@ namespace cyviRix.FrameworkBO.Rx
                 foreach (SIGDetail sigD in medicationSig.SIGDetailMedicationSIG)
                 {
                     sigD.ItemStopDate = stopDate;
-                    if (isNullDate) //Set the malformed overall stop date to null.   See CO-15130 for details
+                    if (isNullDate) //Set the malformed overall stop date to null.
                         sigD.SetProperty(nameof(sigD.ItemStopDate), null); //Cannot Set to Null.
                     else
                         sigD.ItemStopDate = stopDate;
@@ -2632,7 +2631,7 @@ namespace cyviRix.FrameworkBO.Rx
         {
             DateTime startDate = DateTime.MinValue, stopDate = DateTime.MinValue;
 
-            // Ensure that we default to null before trying to recalculate the dates.  See CO-15130 for details
+            // Ensure that we default to null before trying to recalculate the dates.
             medicationSig.SetProperty(nameof(medicationSig.OverallStartDate), null); //Cannot Set to Null due to legacy dates.
             medicationSig.SetProperty(nameof(medicationSig.OverallStopDate), null); //Cannot Set to Null due to legacy dates.
 
