@@ -1,5 +1,5 @@
 // Stand-in: the Direct messaging partner's stored sender password is kept hidden by the product; the project writes no
-// decoder for it (the rules forbid one), so decoding always refuses.
+// decoder for it, so decoding always refuses.
 using System;
 
 namespace cyviRix.Prm.BusinessObject.NonEntityObjects.DirectMessage.Nitor
