@@ -24,12 +24,12 @@ namespace cyviRix.FrameworkBO.InteliChart.Polling
         /// </summary>
         public void Reject(Neo.Core.ObjectContext objectContext, MedicalHistoryUpdateDto medicalHistoryUpdate, DiagnosticDetails diagnosticDetails)
         {
-            AcknowledglanleRialHistoryUpdate(objectContext, medicalHistoryUpdate, ChartUpdateAction.Reject, diagnosticDetails);
+            AcknowledgeMedicalHistoryUpdate(objectContext, medicalHistoryUpdate, ChartUpdateAction.Reject, diagnosticDetails);
         }
 
         public void Accept(Neo.Core.ObjectContext objectContext, MedicalHistoryUpdateDto medicalHistoryUpdate, DiagnosticDetails diagnosticDetails)
         {
-            AcknowledglanleRialHistoryUpdate(objectContext, medicalHistoryUpdate, ChartUpdateAction.Accept, diagnosticDetails);
+            AcknowledgeMedicalHistoryUpdate(objectContext, medicalHistoryUpdate, ChartUpdateAction.Accept, diagnosticDetails);
         }
         
         /// <summary>
@@ -41,7 +41,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Polling
             return IcTransactedIdentifierParameters.CreateWithDeleteByObjectUid("SavlanleRialHistory", "PatientProblemDiagnosisHistory", patientUid);
         }
 
-        private void AcknowledglanleRialHistoryUpdate(Neo.Core.ObjectContext objectContext, MedicalHistoryUpdateDto medicalHistoryUpdate, ChartUpdateAction updateAction, DiagnosticDetails diagnosticDetails)
+        private void AcknowledgeMedicalHistoryUpdate(Neo.Core.ObjectContext objectContext, MedicalHistoryUpdateDto medicalHistoryUpdate, ChartUpdateAction updateAction, DiagnosticDetails diagnosticDetails)
         {
             // An update with no encrypted id is dropped and nothing is queued. A null
             // MedicalHistoryId or a null DTO would throw here.

@@ -2078,9 +2078,9 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
             }
         }
 
-        public List<SavlanleRialHistory> GetSavlanleRialHistoryPayloads()
+        public List<SavlanleRialHistory> GetSaveMedicalHistoryPayloads()
         {
-            List<SavlanleRialHistory> savlanleRialHistorys = new List<SavlanleRialHistory>();
+            List<SavlanleRialHistory> saveMedicalHistorys = new List<SavlanleRialHistory>();
             using (var context = _dbContextProvider.GetDefaultObjectContext(TraceLocation()))
             {
                 var result = SqlHelper.SelectSingleResultSet<Patient_MedicalHistory_OutOfDate_DTO>(
@@ -2088,43 +2088,43 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
                     context.GetNames());
                 if (result == null || result.Count == 0)
                 {
-                    return savlanleRialHistorys; //no records to process
+                    return saveMedicalHistorys; //no records to process
                 }
                 foreach (var mhod in result)
                 {
-                    var savlanleRialHistory = new SavlanleRialHistory();
-                    savlanleRialHistory.PatientExternalID = mhod.PatientExternalId;
-                    savlanleRialHistory.PatientLastName = mhod.PatientLastName;
-                    savlanleRialHistory.PatientFirstName = mhod.PatientFirstName;
-                    savlanleRialHistory.PersonUid = mhod.PersonUid;
-                    savlanleRialHistory.PatientProblemDiagnosisHistoryUid = mhod.PatientProblemDiagnosisHistoryUid;
-                    savlanleRialHistory.VendorPersonId = mhod.PersonUid.ToString();
-                    savlanleRialHistory.VendorPracticeId = VendorPracticeId();
-                    savlanleRialHistory.VendorMedicalHistoryId = mhod.PatientProblemDiagnosisHistoryUid.ToString();
-                    savlanleRialHistory.ReportedDate = DateHelper.StandardFormat(mhod.ReportedDate);
-                    savlanleRialHistory.PhysicalExamDate = DateHelper.StandardFormat(mhod.PhysicalExamDate);
+                    var saveMedicalHistory = new SavlanleRialHistory();
+                    saveMedicalHistory.PatientExternalID = mhod.PatientExternalId;
+                    saveMedicalHistory.PatientLastName = mhod.PatientLastName;
+                    saveMedicalHistory.PatientFirstName = mhod.PatientFirstName;
+                    saveMedicalHistory.PersonUid = mhod.PersonUid;
+                    saveMedicalHistory.PatientProblemDiagnosisHistoryUid = mhod.PatientProblemDiagnosisHistoryUid;
+                    saveMedicalHistory.VendorPersonId = mhod.PersonUid.ToString();
+                    saveMedicalHistory.VendorPracticeId = VendorPracticeId();
+                    saveMedicalHistory.VendorMedicalHistoryId = mhod.PatientProblemDiagnosisHistoryUid.ToString();
+                    saveMedicalHistory.ReportedDate = DateHelper.StandardFormat(mhod.ReportedDate);
+                    saveMedicalHistory.PhysicalExamDate = DateHelper.StandardFormat(mhod.PhysicalExamDate);
                     // The minimum DateTime value marks an unknown diagnosis date and is sent as
                     // null.
-                    savlanleRialHistory.DiagnosisDate = mhod.DiagnosisDate != DateTime.MinValue ? DateHelper.StandardFormat(mhod.DiagnosisDate) : null;
-                    savlanleRialHistory.SourceDisease = mhod.SourceDisease;
-                    savlanleRialHistory.SNOMEDNumber = mhod.SNOMEDNumber;
-                    savlanleRialHistory.VendorModifyDate = DateHelper.StandardFormat(mhod.MedicalHistoryLastModifiedDateTime);
-                    savlanleRialHistorys.Add(savlanleRialHistory);
+                    saveMedicalHistory.DiagnosisDate = mhod.DiagnosisDate != DateTime.MinValue ? DateHelper.StandardFormat(mhod.DiagnosisDate) : null;
+                    saveMedicalHistory.SourceDisease = mhod.SourceDisease;
+                    saveMedicalHistory.SNOMEDNumber = mhod.SNOMEDNumber;
+                    saveMedicalHistory.VendorModifyDate = DateHelper.StandardFormat(mhod.MedicalHistoryLastModifiedDateTime);
+                    saveMedicalHistorys.Add(saveMedicalHistory);
                 }
             }
-            return savlanleRialHistorys;
+            return saveMedicalHistorys;
         }
 
-        public void RecordSavlanleRialHistoryTransmitDate(SavlanleRialHistory savlanleRialHistory, DateTime TransmittedDateTime)
+        public void RecordSaveMedicalHistoryTransmitDate(SavlanleRialHistory saveMedicalHistory, DateTime TransmittedDateTime)
         {
-            if (!savlanleRialHistory.SuccesfullyTransmitted)
+            if (!saveMedicalHistory.SuccesfullyTransmitted)
             {
                 return;
             }
             using (var context = _dbContextProvider.GetDefaultObjectContext(TraceLocation()))
             {
                 SetIcTransactedSuccessfulTransmission(context,
-                    savlanleRialHistory.MessageName(), TransmittedDateTime, nameof(PatientProblemDiagnosisHistory), savlanleRialHistory.PatientProblemDiagnosisHistoryUid);
+                    saveMedicalHistory.MessageName(), TransmittedDateTime, nameof(PatientProblemDiagnosisHistory), saveMedicalHistory.PatientProblemDiagnosisHistoryUid);
                 context.SaveChanges();
             }
         }
