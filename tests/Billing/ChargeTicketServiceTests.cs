@@ -21,7 +21,7 @@ namespace FrameworkBO.Tests.Billing
     /// SP_DST); an order missing its short description is refused with its error while the others are still added.
     /// </summary>
     [Collection("Start")]
-    public class ChargeTicketServiceJobTests
+    public class ChargeTicketServiceTests
     {
         class ServiceOrder : IChargeTicketServiceOrderDto
         {

@@ -14,7 +14,7 @@ namespace FrameworkBO.Tests.Billing
     /// start's container's statements repository); other HL7 partners and inactive ones don't count.
     /// </summary>
     [Collection("Start")]
-    public class ElectronicStatementPartnerJobTests
+    public class ElectronicStatementPartnerTests
     {
         [Fact]
         public void AnActiveStatementPartnerTurnsElectronicStatementsOn()

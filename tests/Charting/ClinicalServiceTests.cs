@@ -38,7 +38,7 @@ namespace FrameworkBO.Tests.Charting
     /// Server before (a user's settings document, his access control) is in the server's cache, where it keeps them.
     /// </summary>
     [Collection("Start")]
-    public class ClinicalServiceJobTests
+    public class ClinicalServiceTests
     {
         [Fact]
         public void EpaAcceleratorAndSendRefuseAUserWithoutTheLicence()
@@ -234,7 +234,7 @@ namespace FrameworkBO.Tests.Charting
                 var schedule = new JobScheduleFactory(context).CreateObject();
                 schedule.JobUid = SystemGuid.ValvivexConnectJobUid;
                 context.SaveChanges();
-                var log = log4net.LogManager.GetLogger(typeof(ClinicalServiceJobTests));
+                var log = log4net.LogManager.GetLogger(typeof(ClinicalServiceTests));
 
                 using (var scope = new AppServerCompositionRoot())
                 {
@@ -265,7 +265,7 @@ namespace FrameworkBO.Tests.Charting
                 cancelled.AppointmentStatusUid = SystemGuid.CancelledAppointmentStatusUid;
                 cancelled.IsCanceledStatus = true;
                 context.SaveChanges();
-                var log = log4net.LogManager.GetLogger(typeof(ClinicalServiceJobTests));
+                var log = log4net.LogManager.GetLogger(typeof(ClinicalServiceTests));
 
                 using (var scope = new AppServerCompositionRoot())
                 {

@@ -15,7 +15,7 @@ namespace FrameworkBO.Tests.Charting
     /// first, then the older rows newest first, only of that patient and grouping.
     /// </summary>
     [Collection("Start")]
-    public class DeviceHistoryRepositoryJobTests
+    public class DeviceHistoryRepositoryTests
     {
         [Fact]
         public void GroupingHistoryListsTheCurrentRowThenOlderRowsNewestFirst()

@@ -18,7 +18,7 @@ namespace FrameworkBO.Tests.Charting
     /// diagnosis with its risk factor and model category, and a provider denies it with a reason.
     /// </summary>
     [Collection("Start")]
-    public class HccSuspectedConditionJobTests
+    public class HccSuspectedConditionTests
     {
         [Fact]
         public void ASuspectedConditionIsKeptWithItsHccValuesAndOnlyAKnownProviderDeniesIt()

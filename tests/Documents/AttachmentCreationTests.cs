@@ -18,7 +18,7 @@ namespace FrameworkBO.Tests.Documents
     /// visit, holding each file with its content; a group without a name or a file without a name is refused.
     /// </summary>
     [Collection("Start")]
-    public class AttachmentCreationJobTests
+    public class AttachmentCreationTests
     {
         [Fact]
         public void FilesBecomeOneGroupLinkedToThePatientsVisit()

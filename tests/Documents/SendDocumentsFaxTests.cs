@@ -18,7 +18,7 @@ namespace FrameworkBO.Tests.Documents
     /// can't carry stops the send.
     /// </summary>
     [Collection("Start")]
-    public class SendDocumentsFaxJobTests
+    public class SendDocumentsFaxTests
     {
         [Fact]
         public void DocumentIsQueuedForTheProvidersFaxAndUnsupportedFilesAreRefused()

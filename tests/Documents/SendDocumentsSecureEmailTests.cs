@@ -20,7 +20,7 @@ namespace FrameworkBO.Tests.Documents
     /// address, or with the partner inactive, nothing is sent.
     /// </summary>
     [Collection("Start")]
-    public class SendDocumentsSecureEmailJobTests
+    public class SendDocumentsSecureEmailTests
     {
         [Fact]
         public void DocumentIsMailedWithThePartnersCredentialsAndRefusedWithoutThem()

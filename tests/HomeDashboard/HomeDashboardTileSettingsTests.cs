@@ -14,7 +14,7 @@ namespace FrameworkBO.Tests.HomeDashboard
     /// later save of the same user's tile updates that row; another user's tile has none.
     /// </summary>
     [Collection("Start")]
-    public class HomeDashboardTileSettingsJobTests
+    public class HomeDashboardTileSettingsTests
     {
         [Fact]
         public void SavingATileTwiceKeepsOneRowWithTheLatestSettings()

@@ -15,7 +15,7 @@ namespace FrameworkBO.Tests.HomeDashboard
     /// notes of its service site that are still incomplete, newest visit first; an unknown filter lists none.
     /// </summary>
     [Collection("Start")]
-    public class HomeDashboardVisitNotesJobTests
+    public class HomeDashboardVisitNotesTests
     {
         [Fact]
         public void TileListsTheFiltersIncompleteStandardNotesNewestFirst()

@@ -18,7 +18,7 @@ namespace FrameworkBO.Tests.Interoperability
     /// and keeps its name and user; its creation attempts are reset; messages from it are then taken by the hub.
     /// </summary>
     [Collection("Start")]
-    public class IntegrationPartnerMailboxJobTests
+    public class IntegrationPartnerMailboxTests
     {
         [Fact]
         public void PartnersConfigurationGetsARegisteredMailbox()

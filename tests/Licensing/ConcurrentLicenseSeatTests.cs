@@ -13,7 +13,7 @@ namespace FrameworkBO.Tests.Licensing
     /// database has none, so no seat is taken); a seat left in use is given back by its id.
     /// </summary>
     [Collection("Start")]
-    public class ConcurrentLicenseSeatJobTests
+    public class ConcurrentLicenseSeatTests
     {
         [Fact]
         public void NoSeatIsTakenWithoutALicenceAndASeatInUseIsGivenBack()

@@ -14,7 +14,7 @@ namespace FrameworkBO.Tests.Licensing
     /// setting must allow CPO; an unknown user is a failure.
     /// </summary>
     [Collection("Start")]
-    public class ProviderCpoLicensingJobTests
+    public class ProviderCpoLicensingTests
     {
         [Fact]
         public void OnlyALicensedUserWhoseSettingAllowsCpoMayBillIt()

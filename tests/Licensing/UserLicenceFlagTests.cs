@@ -21,7 +21,7 @@ namespace FrameworkBO.Tests.Licensing
     /// frequency over the maximum; none within range.
     /// </summary>
     [Collection("Start")]
-    public class UserLicenceFlagJobTests
+    public class UserLicenceFlagTests
     {
         [Fact]
         public void TheDailyDoseIsCheckedAgainstTheRangeThenTheFrequency()

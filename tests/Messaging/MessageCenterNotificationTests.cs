@@ -17,7 +17,7 @@ namespace FrameworkBO.Tests.Messaging
     /// its database and saved by the caller, as the portal jobs do.
     /// </summary>
     [Collection("Start")]
-    public class MessageCenterNotificationJobTests
+    public class MessageCenterNotificationTests
     {
         [Fact]
         public void TaskMessageGoesToEachUserAndGroupAndInvalidTasksMakeNothing()

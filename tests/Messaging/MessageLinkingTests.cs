@@ -21,7 +21,7 @@ namespace FrameworkBO.Tests.Messaging
     /// through the start's container in a scope over its database (the links are read through the linked-orders view).
     /// </summary>
     [Collection("Start")]
-    public class MessageLinkingJobTests
+    public class MessageLinkingTests
     {
         static ObservationOrder Order(ObjectContext context, Guid patient)
         {

@@ -15,7 +15,7 @@ namespace FrameworkBO.Tests.Messaging
     /// sent (delivering a notice to a person needs SQL Server: see README, "Notifications to a person").
     /// </summary>
     [Collection("Start")]
-    public class PatientNoticeJobTests
+    public class PatientNoticeTests
     {
         [Fact]
         public void NewPatientNoticeToAnUnknownPatientIsRefused()

@@ -31,7 +31,7 @@ namespace FrameworkBO.Tests.Mixed
     /// Services on data the tests make in the start's data store: the clearinghouse's claim status answer, a
     /// problem search in the terminology service (its stand-in) and a table change reaching the event-driven-data
     /// listener. The problem search is behind the user's IMO diagnosis licence (asset CODES, Licenses.HasImoDiagnosis),
-    /// which only the client checks (its refusal: UserLicenceFlagJobTests); behind it the client calls the
+    /// which only the client checks (its refusal: UserLicenceFlagTests); behind it the client calls the
     /// server's service as it is, as here.
     /// </summary>
     [Collection("Start")]

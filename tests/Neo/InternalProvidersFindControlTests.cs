@@ -19,7 +19,7 @@ namespace FrameworkBO.Tests.Neo
     /// each provider to UserPRM on PersonUid, so only a provider with a user row is listed.
     /// </summary>
     [Collection("Start")]
-    public class InternalProvidersFindControlJobTests
+    public class InternalProvidersFindControlTests
     {
         [Fact]
         public void OnlyProvidersWithAUserRowAreListed()

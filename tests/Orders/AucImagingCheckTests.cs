@@ -21,7 +21,7 @@ namespace FrameworkBO.Tests.Orders
     /// stand-in), whose token opens the server's UI; wrong partner credentials end in the server's refusal.
     /// </summary>
     [Collection("Start")]
-    public class AucImagingCheckJobTests
+    public class AucImagingCheckTests
     {
         [Fact]
         public void ImagingOrderOpensACdsmSessionWithThePatientAndProcedure()

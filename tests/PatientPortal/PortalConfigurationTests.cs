@@ -13,7 +13,7 @@ namespace FrameworkBO.Tests.PatientPortal
     /// licensed and has no licence key (the client's check before it configures the portal, which stays in force).
     /// </summary>
     [Collection("Start")]
-    public class PortalConfigurationJobTests
+    public class PortalConfigurationTests
     {
         [Fact]
         public void VendorIdIsKeptSubscriptionChangeAsksToResubscribeAndNoLicenceMeansUnlicensed()

@@ -20,7 +20,7 @@ namespace FrameworkBO.Tests.PatientPortal
     /// the portal's job gate (licence asset 540074), which stays in force: nothing here passes it.
     /// </summary>
     [Collection("Start")]
-    public class PortalPollAcknowledgementJobTests
+    public class PortalPollAcknowledgementTests
     {
         [Fact]
         public void AcceptedDemographicsQueueOneActionPerIdentifiedPart()

@@ -14,7 +14,7 @@ namespace FrameworkBO.Tests.Platform
     /// transaction-portal settings read theirs.
     /// </summary>
     [Collection("Start")]
-    public class PlugInSettingsJobTests
+    public class PlugInSettingsTests
     {
         [Fact]
         public void SettingIsReadByItsClearinghouseAndName()

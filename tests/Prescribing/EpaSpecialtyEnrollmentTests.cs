@@ -19,7 +19,7 @@ namespace FrameworkBO.Tests.Prescribing
     {
         // The ePA request (IEpaRequestService.SendSpoAndEpaRequest) also posts the specialty enrollment, but the client
         // sends it only after the ePA licence check (IEpaCommonService.IsSendEpaAllowed) passes, which no licence here
-        // does (its refusal is tested in ClinicalServiceJobTests). The product also posts the enrollment when
+        // does (its refusal is tested in ClinicalServiceTests). The product also posts the enrollment when
         // the prescriber approves a pharmacy's change request (IPrescribeClientService.SendChangeRx), with no licence
         // check on that path: the test takes it. The enrolled specialty pharmacy (the integration hub, at the specialty
         // onboarding configuration's address) acknowledges it.

@@ -12,7 +12,7 @@ namespace FrameworkBO.Tests.Prescribing
     /// "then" keep the second as end text; text that no pattern reads gives nothing.
     /// </summary>
     [Collection("Start")]
-    public class ParseDirectionsJobTests
+    public class ParseDirectionsTests
     {
         [Fact]
         public void DirectionsAreSplitIntoActionDoseRouteFrequencyAndReason()

@@ -23,7 +23,7 @@ namespace FrameworkBO.Tests.Prescribing
     /// current user and has a cancel-enabled directory entry.
     /// </summary>
     [Collection("Start")]
-    public class RxCancelPrescribersJobTests
+    public class RxCancelPrescribersTests
     {
         [Fact]
         public void EachPrescriberWithAUserRowAndACancelEnabledDirectoryEntryIsOffered()

@@ -22,7 +22,7 @@ namespace FrameworkBO.Tests.Prescribing
     /// screen shows, the discontinue itself on the medication's SIG, and the refusal of a second discontinue.
     /// </summary>
     [Collection("Start")]
-    public class RxDiscontinueJobTests
+    public class RxDiscontinueTests
     {
         [Fact]
         public void APrescribedMedicationIsDiscontinuedWithItsReasonAndCannotBeDiscontinuedAgain()

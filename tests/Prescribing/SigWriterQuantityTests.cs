@@ -14,7 +14,7 @@ namespace FrameworkBO.Tests.Prescribing
     /// doses of all days, whole doses rounded up; refills stretch the stop date over every fill.
     /// </summary>
     [Collection("Start")]
-    public class SigWriterQuantityJobTests
+    public class SigWriterQuantityTests
     {
         [Fact]
         public void QuantityCoversEveryDoseAndRefillsMoveTheStopDate()

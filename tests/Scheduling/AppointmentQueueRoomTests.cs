@@ -15,7 +15,7 @@ namespace FrameworkBO.Tests.Scheduling
     /// answer is re-read with the stored procedure GetAppointmentQueueDetails, which only SQL Server runs.
     /// </summary>
     [Collection("Start")]
-    public class AppointmentQueueRoomJobTests
+    public class AppointmentQueueRoomTests
     {
         [Fact]
         public void KnownRoomIsSavedOnTheAppointmentAndAnUnknownOneIsRefused()

@@ -15,7 +15,7 @@ namespace FrameworkBO.Tests.Security
     /// and the patient's default, merged without repeats and named from the user and group list, sorted by name.
     /// </summary>
     [Collection("Start")]
-    public class ChartAccessJobTests
+    public class ChartAccessTests
     {
         [Fact]
         public void VisitProviderAndPatientAccessAreMergedIntoNamedUsersAndGroups()

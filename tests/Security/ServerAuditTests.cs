@@ -15,7 +15,7 @@ namespace FrameworkBO.Tests.Security
     /// becomes the machine's name.
     /// </summary>
     [Collection("Start")]
-    public class ServerAuditJobTests
+    public class ServerAuditTests
     {
         [Fact]
         public void QueuedAuditEntryIsWrittenWithItsRowAndTheMachineAsWorkstation()
