@@ -42,7 +42,7 @@ namespace FrameworkBO.Util.CreditCard
                 string queryString = "(A=-1)";
 
                 if (!string.IsNullOrWhiteSpace(inArgs.RPGUID))
-                    queryString += string.Format("&&(J='{0}')", inArgs.RPGUID);
+                    queryString += string.Format("&&(J='{0}')", inArgs.RPGUID.Replace("'", "''"));
 
                 if (DateTime.Compare(startDate, new DateTime(1900, 1, 1)) > 0)
                     queryString += string.Format("&&(B>'{0}')", startDate.ToString("MM/dd/yyyy"));
@@ -54,10 +54,10 @@ namespace FrameworkBO.Util.CreditCard
                     queryString += string.Format("&&(E>'{0}')", inArgs.CreatedOn.ToString("MM/dd/yyyy"));
 
                 if (!string.IsNullOrWhiteSpace(inArgs.AccountHolderLastName))
-                    queryString += string.Format("&&(D LIKE '{0}%')", inArgs.AccountHolderLastName);
+                    queryString += string.Format("&&(D LIKE '{0}%')", inArgs.AccountHolderLastName.Replace("'", "''"));
 
                 if (!string.IsNullOrWhiteSpace(inArgs.AccountHolderFirstName))
-                    queryString += string.Format("&&(K LIKE '{0}%')", inArgs.AccountHolderFirstName);
+                    queryString += string.Format("&&(K LIKE '{0}%')", inArgs.AccountHolderFirstName.Replace("'", "''"));
 
                 if (!inArgs.DisplayCancelled)  //so we do NOT display cancelled.. hide those guys
                     queryString += string.Format("&&(H='{0}')", "true");
@@ -80,7 +80,7 @@ namespace FrameworkBO.Util.CreditCard
                 queryString += string.Format("&&(G={0})", consentType.ToString());
                 
                 if (!string.IsNullOrWhiteSpace(inArgs.CustomerReferenceID))
-                    queryString += string.Format("&&(F='{0}')", inArgs.CustomerReferenceID);
+                    queryString += string.Format("&&(F='{0}')", inArgs.CustomerReferenceID.Replace("'", "''"));
 
                 if (inArgs.ConsentID > 0)
                     queryString += string.Format("&&(Z='{0}')", inArgs.ConsentID.ToString());
