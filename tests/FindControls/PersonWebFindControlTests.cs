@@ -16,7 +16,7 @@ namespace FrameworkBO.Tests.FindControls
 {
     /// <summary>
     /// The web-user find control (FcPersonWebService) saves a person's web login: an update that sends no new password
-    /// keeps the stored password hash.
+    /// keeps the stored password hash, and opening a person who has none offers a new one named by their e-mail.
     /// </summary>
     [Collection("Start")]
     public class PersonWebFindControlTests
@@ -45,6 +45,28 @@ namespace FrameworkBO.Tests.FindControls
                 var read = new PersonWebFactory(new ObjectContext()).FindObject(web.PersonWebUid);
                 Assert.Equal("john.doe", read.UserName);
                 Assert.Equal("5BAA61E4C9B93F3F0682250B6CF8331B7EE68FD8", read.Password);
+            }
+        }
+
+        [Fact]
+        public void OpeningAPersonWithoutAWebLoginOffersOneNamedByTheirEmail()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                FindControlBehaviorRows.Add<FcPersonWebService>(context, "PersonWebs", "Web Users", nameof(PersonWeb), nameof(PersonWeb.PersonWebUid), nameof(PersonWeb.UserName));
+                var person = new PersonFactory(context).CreateObject(Guid.NewGuid());
+                person.Name = "John Doe";
+                person.Email1 = "jdoe@example.com";
+                context.SaveChanges();
+
+                var service = (FindControlBaseService)scope.GetService<IFindControlServiceFactory>().Get(new ObjectContext(), "PersonWebs", TokenType.User);
+                var item = service.GetItem(new ObjectContext(), person.PersonUid).Result;
+
+                Assert.Equal("jdoe@example.com", (string)item["UserName"]);
+                Assert.False((bool)item["PersonWebExists"]);
             }
         }
     }
