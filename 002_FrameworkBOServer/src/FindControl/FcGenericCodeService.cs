@@ -77,6 +77,12 @@ namespace FrameworkBO.Server.FindControl
                     "Cannot find BusinessObject for find table " + behavior.Name);
             }
 
+            var security = CanModifyItem();
+            if (security.IsFailure)
+            {
+                return security.Convert<JObject>(null);
+            }
+
             IEntityMap map =
                 ObjectContext.EntityMapFactory.GetMap(behavior.EditBusinessObject ?? behavior.BusinessObject);
 
