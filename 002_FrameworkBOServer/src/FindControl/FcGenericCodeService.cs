@@ -128,6 +128,12 @@ namespace FrameworkBO.Server.FindControl
                     "Cannot find BusinessObject for find table " + behavior.Name);
             }
 
+            var security = CanCreateItem();
+            if (security.IsFailure)
+            {
+                return security.Convert<JObject>(null);
+            }
+
             FindControlColumnsConfigDto flatColumnsForSearchDto = GetDefaultColumnsConfigDto();
 
             ValidationResults validationResult = _findControlValidationService.ValidateItemDto(objectContext,
