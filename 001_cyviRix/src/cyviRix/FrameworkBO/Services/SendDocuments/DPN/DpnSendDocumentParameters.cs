@@ -133,9 +133,8 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments.DPN
                     return RecipientTypes.Provider;
                 case "cyviRix.Prm.BusinessObject.ListServiceSite":
                     return RecipientTypes.ServiceSite;
-                // A patient maps to ServiceSite here, not to a patient recipient type.
                 case "cyviRix.Prm.BusinessObject.Patient":
-                    return RecipientTypes.ServiceSite;
+                    return RecipientTypes.Patient;
                 default:
                     return RecipientTypes.None;
             }
