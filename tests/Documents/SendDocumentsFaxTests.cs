@@ -53,6 +53,27 @@ namespace FrameworkBO.Tests.Documents
             }
         }
 
+        [Fact]
+        public void QueuedFaxCarriesThePatientOfTheDocument()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var context = new ObjectContext();
+                var patient = new PersonFactory(context).CreateObject();
+                var attachment = new AttachmentFactory(context).CreateObject();
+                attachment.FileName = "referral.pdf";
+                attachment.FileExtension = ".pdf";
+                context.SaveChanges();
+
+                var result = scope.GetService<ISendDocumentService>().SendAttachment(new ObjectContext(), Sendable(attachment, patient.PersonUid), SendData(scope, Guid.NewGuid(), Guid.NewGuid(), "5551234567"));
+
+                Assert.True(result.IsSuccess);
+                Assert.Equal(patient.PersonUid, Assert.Single(new FaxQueueFactory(new ObjectContext()).FindAllObjects()).PatientUid);
+            }
+        }
+
         static SendDocumentSendableAttachment Sendable(Attachment attachment, Guid patient)
         {
             return new SendDocumentSendableAttachment { AttachmentUid = attachment.AttachmentUid, PatientUid = patient, FileName = attachment.FileName, FileExtension = attachment.FileExtension };

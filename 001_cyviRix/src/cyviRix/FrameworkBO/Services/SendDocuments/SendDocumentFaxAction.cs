@@ -53,9 +53,10 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments
             }
 
             // The fax must be queued after BuildListOfAttachmentIdsToFax, because that call writes
-            // the attachment ids into Fax.Parameters, which the queue entry copies.
-            var fq = QueueFaxRequest(objectContext, sendData);
+            // the attachment ids into Fax.Parameters, which the queue entry copies, and after
+            // CreateDisclosureAudit, which fills the patient the queue entry copies.
             this.CreateDisclosureAudit(objectContext, sal, sendData, patientSummaries);
+            var fq = QueueFaxRequest(objectContext, sendData);
 
             // When the caller owns saving, nothing is saved here and the queue entry and audits
             // stay pending in the context.
@@ -110,8 +111,8 @@ namespace cyviRix.FrameworkBO.Services.SendDocuments
             fq.FaxNumber = this.BuildFaxNumber(sendData.Recipient.Fax);
             fq.FaxType = "Document";
             fq.FaxReceipientName = sendData.Recipient.RecipientDetails.RecipientName;
-            // PatientUid is taken from the audit data, which CreateDisclosureAudit fills only
-            // after this call runs.
+            // PatientUid is taken from the audit data, which CreateDisclosureAudit fills before
+            // this call runs.
             fq.PatientUid = sendData.AuditCreationData.PatientUid;
             fq.UserUid = sendData.CurrentUser.UserUid;
             fq.Parameters = sendData.Recipient.Fax.Parameters;
