@@ -55,6 +55,29 @@ namespace FrameworkBO.Tests.Documents
         }
 
         [Fact]
+        public void RejectingClearsTheGroupFromItsDisclosureAudits()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var group = new AttachmentGroupFactory(context).CreateObject();
+                var scan = Attachment(context, group, "scan.pdf");
+                Order(context, group, 7).VisitUid = Guid.NewGuid();
+                var audit = new RecordDisclosureAuditFactory(context).CreateObject();
+                audit.AttachmentGroupUid = group.AttachmentGroupUid;
+                context.SaveChanges();
+
+                var work = new ObjectContext();
+                string reason;
+                MoveAttachmentToRejectedServer.MoveAttachmentToRejected(work, Guid.NewGuid(), scan.AttachmentUid, out reason);
+                work.SaveChanges();
+
+                Assert.Equal("", reason);
+                Assert.Equal(Guid.Empty, new RecordDisclosureAuditFactory(new ObjectContext()).FindObject(audit.RecordDisclosureAuditUid).AttachmentGroupUid);
+            }
+        }
+
+        [Fact]
         public void ApprovedDocumentsAndGroupsWithAnUnresultedOrderAreRefused()
         {
             using (ServerHost.Start(TextWriter.Null))

@@ -141,6 +141,9 @@ namespace cyviRix.FrameworkBO.Util.DocumentLinking
             }
 
             var attachmentGroup = attachment.AttachmentGroup;
+            // These find the links by the attachment's group uid, which the loop below clears.
+            UpdateVisitProcedureOrderAction(attachment);
+            UpdateRecordDisclosureAudit(attachment);
 
             // The whole group is rejected, not only the selected attachment. Each member gets its
             // own rejected-folder entry and loses its group link.
@@ -158,8 +161,6 @@ namespace cyviRix.FrameworkBO.Util.DocumentLinking
             // Photo and licence references are cleared only for the selected attachment, not for
             // the other group members rejected above.
             UpdatePersonPhotoOrDriverLicenseIfNecessary(attachmentUid, objectContext);
-            UpdateVisitProcedureOrderAction(attachment);
-            UpdateRecordDisclosureAudit(attachment);
 
             // The group and its link rows are deleted only when no attachment still belongs to it.
             if (attachmentGroup.AttachmentAttachmentGroup.Count == 0)
