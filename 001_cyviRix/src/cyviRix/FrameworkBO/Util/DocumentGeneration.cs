@@ -772,10 +772,13 @@ namespace cyviRix.FrameworkBO.Util
 			{
 				sw.Write(inStr.Substring(fieldStart, thisPos - fieldStart));
 				int offset = inStr.IndexOf(@"\'ab", thisPos);
-				int end = inStr.IndexOf(@"\'bb", offset);
-				int final = inStr.IndexOf("}", end);
+				int end = offset < 0 ? -1 : inStr.IndexOf(@"\'bb", offset);
+				int final = end < 0 ? -1 : inStr.IndexOf("}", end);
 				if (offset < 0 || end < 0 || final < 0)
+				{
+					fieldStart = thisPos;
 					break;
+				}
 
 				fieldCount++;
 				// end is moved past the four-character \'bb escape, so the name lies between
