@@ -49,7 +49,7 @@ namespace cyviRix.FrameworkBO.Util.Survey
 
         /// <summary>
         /// Only dates inside the SQL Server datetime range count as valid. Null or unparsable text
-        /// returns false. Parsing uses the current culture, and the bounds are parsed the same way.
+        /// returns false. Parsing uses the current culture; the bounds are fixed dates.
         /// </summary>
         public bool IsValidDate(string DateAsString)
         {
@@ -60,10 +60,10 @@ namespace cyviRix.FrameworkBO.Util.Survey
                 try
                 {
                     DateTime castDate = DateTime.Parse(DateAsString);
-                    if (castDate < DateTime.Parse("1/1/1753"))
+                    if (castDate < new DateTime(1753, 1, 1))
                         isValidDate = false;
 
-                    if (castDate > DateTime.Parse("12/31/9998"))
+                    if (castDate > new DateTime(9998, 12, 31))
                         isValidDate = false;
                 }
                 catch
