@@ -978,7 +978,7 @@ namespace cyviRix.FrameworkBO.Services.NCPDP
 
         //These are requested by the pharmacies.  This is workaround to work with the pharmacies. There is no matching SPI
         //qualifier, so they reused the 0B qualifier value.
-        public static void MapReferenceType(ref string p_sReferenceType, string p_sReferenceNumber)
+        public static void MapReferenceType(ref string p_sReferenceType, ref string p_sReferenceNumber)
         {
             // The match is case-sensitive on the type and looks for "CTP" anywhere in the number.
             if ("0B" == p_sReferenceType && p_sReferenceNumber.Contains("CTP")) //sReferenceType=0B
