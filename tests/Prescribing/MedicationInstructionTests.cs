@@ -37,6 +37,21 @@ namespace FrameworkBO.Tests.Prescribing
             }
         }
 
+        [Fact]
+        public void RefillsStayOnTheLinesWhenTheirQuantitiesAreSummed()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                MedicationSIG sig = Sig(new ObjectContext(), "10", "5");
+                sig.RefillQuantity = 2;
+
+                string text = server.Container.GetInstance<IDrugCommonUtility>().GetMedicationInstruction(sig, 0);
+
+                Assert.Contains("take 2 tabs today; Refills: 2", text);
+                Assert.Contains("Total Quantity: 15", text);
+            }
+        }
+
         static MedicationSIG Sig(ObjectContext context, string firstQuantity, string secondQuantity)
         {
             MedicationSIG sig = new MedicationSIGFactory(context).CreateObject();

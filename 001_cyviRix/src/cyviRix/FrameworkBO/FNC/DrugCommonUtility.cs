@@ -272,16 +272,16 @@ namespace cyviRix.FrameworkBO.FNC
                 }
             }
 
+            if (sigDetail.MedicationSIG.IsDBNullValue("RefillQuantity") == false)
+            {
+                if (sigDetail.MedicationSIG.RefillQuantity > 0)
+                {
+                    strb.Append("; Refills: " + sigDetail.MedicationSIG.RefillQuantity.ToString());
+                }
+            }
+
             if (includeQuantity == true)
             {
-                if (sigDetail.MedicationSIG.IsDBNullValue("RefillQuantity") == false)
-                {
-                    if (sigDetail.MedicationSIG.RefillQuantity > 0)
-                    {
-                        strb.Append("; Refills: " + sigDetail.MedicationSIG.RefillQuantity.ToString());
-                    }
-                }
-
                 if (sigDetail.IsDBNullValue("Quantity") == false && string.IsNullOrEmpty(sigDetail.Quantity) == false)
                 {
                     strb.Append("; Qty: " + sigDetail.Quantity);
