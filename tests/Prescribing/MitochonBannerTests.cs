@@ -76,6 +76,23 @@ namespace FrameworkBO.Tests.Prescribing
             }
         }
 
+        [Fact]
+        public void APatientAgedOnABandsFirstYearGetsThatBand()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                Guid visitUid = AddVisit(context, "1234567893");
+                context.SaveChanges();
+
+                var service = new MitochonService("http://127.0.0.1:1/", "ehr", "secret", "Test");
+                Visit visit = new ObjectContext().GetObject<Visit>(visitUid);
+                var bands = new[] { 4, 11, 16, 17, 21, 31 }.Select(age => { visit.Patient.Person.AgeInYears = age; return service.CreateEligibilityRequestDTO(visit).K3; });
+
+                Assert.Equal(new[] { 3, 4, 5, 5, 6, 7 }, bands.ToArray());
+            }
+        }
+
         static Guid AddVisit(ObjectContext context, string npi)
         {
             Person patientPerson = new PersonFactory(context).CreateObject();

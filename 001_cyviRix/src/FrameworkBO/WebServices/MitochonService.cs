@@ -138,7 +138,7 @@ namespace FrameworkBO.WebServices
 
         /// <summary>
         /// Maps an age in years to a band code from 1 to 14. For example, 0 gives 1, 2 gives 2, 35
-        /// gives 7 and 101 gives 14. An age matched by no branch returns 0.
+        /// gives 7 and 101 gives 14. Each band starts at the age where the one before it ends.
         /// </summary>
         private int GetAgeRange(int ageInYears)
         {
@@ -150,47 +150,47 @@ namespace FrameworkBO.WebServices
             {
                 return 2;
             }
-            else if (ageInYears > 4 && ageInYears < 11)
+            else if (ageInYears >= 4 && ageInYears < 11)
             {
                 return 3;
             }
-            else if (ageInYears > 11 && ageInYears < 16)
+            else if (ageInYears >= 11 && ageInYears < 16)
             {
                 return 4;
             }
-            else if (ageInYears > 17 && ageInYears < 21)
+            else if (ageInYears >= 16 && ageInYears < 21)
             {
                 return 5;
             }
-            else if (ageInYears > 21 && ageInYears < 31)
+            else if (ageInYears >= 21 && ageInYears < 31)
             {
                 return 6;
             }
-            else if (ageInYears > 31 && ageInYears < 41)
+            else if (ageInYears >= 31 && ageInYears < 41)
             {
                 return 7;
             }
-            else if (ageInYears > 41 && ageInYears < 51)
+            else if (ageInYears >= 41 && ageInYears < 51)
             {
                 return 8;
             }
-            else if (ageInYears > 51 && ageInYears < 61)
+            else if (ageInYears >= 51 && ageInYears < 61)
             {
                 return 9;
             }
-            else if (ageInYears > 61 && ageInYears < 71)
+            else if (ageInYears >= 61 && ageInYears < 71)
             {
                 return 10;
             }
-            else if (ageInYears > 71 && ageInYears < 81)
+            else if (ageInYears >= 71 && ageInYears < 81)
             {
                 return 11;
             }
-            else if (ageInYears > 81 && ageInYears < 91)
+            else if (ageInYears >= 81 && ageInYears < 91)
             {
                 return 12;
             }
-            else if (ageInYears > 91 && ageInYears < 101)
+            else if (ageInYears >= 91 && ageInYears < 101)
             {
                 return 13;
             }
