@@ -194,7 +194,7 @@ namespace cyviRix.FrameworkBO.Util.Voice
 			ListProductParameter alwaysImportTranscription = pFactory.FindFirst( "ParameterName = {0}" , "TranscriptionUnsolicited");
 
 			//If we allow transcriptions that don't have associated dictations, create a new one
-			if( alwaysImportTranscription != null && alwaysImportTranscription.BoolValue )	//unsolicitedtranscript || source systems such as QPID that will never have a dictation connected to it
+			if( vAttachment == null && alwaysImportTranscription != null && alwaysImportTranscription.BoolValue )	//unsolicitedtranscript || source systems such as QPID that will never have a dictation connected to it
 			{
 				Attachment attachment = aFactory.CreateObject() ;
 				attachment.AttachmentContentType = string.IsNullOrWhiteSpace( InNoteSection[ "stand alone" ] ) ? "InNoteDictation" : "Stand Alone" ;
