@@ -42,6 +42,9 @@ namespace cyviRix.FrameworkBO.Util.HttpUtil
 
             try
             {
+                // A sent request message cannot be sent again, so a send that may be retried keeps
+                // a copy taken before it for the retry.
+                var retryRequestMessage = sendRequest.HasRetried || sendRequest.HandleTooManyRequests ? null : await CopyRequestMessageAsync(sendRequest.RequestMessage);
                 var response = await httpClient.SendAsync(sendRequest.RequestMessage, cancellationToken);
                 if (response.IsSuccessStatusCode)
                 {
@@ -64,8 +67,9 @@ namespace cyviRix.FrameworkBO.Util.HttpUtil
 
                 await Task.Delay(TimeSpan.FromSeconds(retryAfterSeconds), cancellationToken);
                 // Set before recursing so the nested call returns on a second 429 instead of
-                // retrying again; the flag stays set on the request object.
+                // retrying again; the flag and the copied message stay set on the request object.
                 sendRequest.HasRetried = true;
+                sendRequest.RequestMessage = retryRequestMessage;
                 var retryResponse = await SendAsync(httpClient, sendRequest, cancellationToken);
 
                 // Overwrites the nested call's flag with the first attempt's so the result
@@ -95,6 +99,7 @@ namespace cyviRix.FrameworkBO.Util.HttpUtil
                 // Authentication is applied after the token wait and again on the retry, so
                 // credentials set here are fresh for each attempt.
                 await setAuthenticationDelegate.Invoke(sendRequest.RequestMessage);
+                var retryRequestMessage = sendRequest.HasRetried || sendRequest.HandleTooManyRequests ? null : await CopyRequestMessageAsync(sendRequest.RequestMessage);
                 var response = await httpClient.SendAsync(sendRequest.RequestMessage, cancellationToken);
                 if (response.IsSuccessStatusCode)
                 {
@@ -115,6 +120,7 @@ namespace cyviRix.FrameworkBO.Util.HttpUtil
 
                 await Task.Delay(TimeSpan.FromSeconds(retryAfterSeconds), cancellationToken);
                 sendRequest.HasRetried = true;
+                sendRequest.RequestMessage = retryRequestMessage;
                 var retryResponse = await SendAsync(httpClient, sendRequest, setAuthenticationDelegate, cancellationToken);
 
                 retryResponse.WasRateLimited = rateLimitedRequest;
@@ -212,6 +218,35 @@ namespace cyviRix.FrameworkBO.Util.HttpUtil
             }
 
             return 0;
+        }
+
+        /// <summary>
+        /// Copies method, address, version, headers, properties and content bytes; taken before the
+        /// send, as the sent message's content may be disposed once it is sent.
+        /// </summary>
+        private static async Task<HttpRequestMessage> CopyRequestMessageAsync(HttpRequestMessage requestMessage)
+        {
+            var copy = new HttpRequestMessage(requestMessage.Method, requestMessage.RequestUri) { Version = requestMessage.Version };
+            foreach (var header in requestMessage.Headers)
+            {
+                copy.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
+
+            foreach (var property in requestMessage.Properties)
+            {
+                copy.Properties.Add(property);
+            }
+
+            if (requestMessage.Content != null)
+            {
+                copy.Content = new ByteArrayContent(await requestMessage.Content.ReadAsByteArrayAsync());
+                foreach (var header in requestMessage.Content.Headers)
+                {
+                    copy.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                }
+            }
+
+            return copy;
         }
 
         private async Task<(bool IsOkay, bool RateLimited)> WaitForTokenAsync(string clientId, CancellationToken cancellationToken)
