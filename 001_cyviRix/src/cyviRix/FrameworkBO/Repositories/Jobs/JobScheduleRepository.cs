@@ -41,13 +41,13 @@ namespace cyviRix.FrameworkBO.Repositories.Jobs
         }
 
         /// <summary>
-        /// The DTO's JobScheduleUid is filled from the schedule's JobUid, not from its own key.
+        /// The DTO's JobScheduleUid is filled from the schedule's own key.
         /// </summary>
         static JobScheduleDto Map(JobSchedule jobSchedule)
         {
             return new JobScheduleDto
             {
-                JobScheduleUid = jobSchedule.JobUid,
+                JobScheduleUid = jobSchedule.JobScheduleUid,
                 Name = jobSchedule.Name,
                 Inactive = jobSchedule.Inactive
             };
