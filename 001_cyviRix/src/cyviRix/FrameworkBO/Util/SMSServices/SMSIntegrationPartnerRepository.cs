@@ -34,7 +34,7 @@ namespace cyviRix.FrameworkBO.Util.SMSServices
                 Repositories.Models.NotificationSmsMessageIntegrationCredentials.SiteConfigurationData sitecreds = GetSiteCredentials();
                 if (sitecreds != null)
                 {
-                    return sitecreds.PhoneNumber;
+                    return sitecreds.AccountID;
                 }
                 return null;
             }
