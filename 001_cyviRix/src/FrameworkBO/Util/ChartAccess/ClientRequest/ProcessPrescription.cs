@@ -695,12 +695,13 @@ namespace FrameworkBO.Util.ChartAccess.ClientRequest
                 }
             }
 
+            if (!sigDetail.MedicationSIG.IsDBNullValue("RefillQuantity") && sigDetail.MedicationSIG.RefillQuantity > 0)
+            {
+                sb.Append("; Refills: " + sigDetail.MedicationSIG.RefillQuantity);
+            }
+
             if (includeQuantity)
             {
-                if (!sigDetail.MedicationSIG.IsDBNullValue("RefillQuantity") && sigDetail.MedicationSIG.RefillQuantity > 0)
-                {
-                    sb.Append("; Refills: " + sigDetail.MedicationSIG.RefillQuantity);
-                }
                 if (!sigDetail.IsDBNullValue("Quantity") && !string.IsNullOrEmpty(sigDetail.Quantity))
                 {
                     sb.Append("; Qty: " + sigDetail.Quantity);
