@@ -55,7 +55,7 @@ namespace FrameworkBO.Tests.Documents
         }
 
         [Fact]
-        public void RejectingClearsTheGroupFromItsDisclosureAudits()
+        public void RejectingClearsTheGroupFromItsOrderActionsAndDisclosureAudits()
         {
             using (ServerHost.Start(TextWriter.Null))
             {
@@ -65,6 +65,8 @@ namespace FrameworkBO.Tests.Documents
                 Order(context, group, 7).VisitUid = Guid.NewGuid();
                 var audit = new RecordDisclosureAuditFactory(context).CreateObject();
                 audit.AttachmentGroupUid = group.AttachmentGroupUid;
+                var orderAction = new VisitProcedureFactory(context).CreateObject();
+                orderAction.RelAttachmentGroupUid = new RelAttachmentGroupFactory(context).FindFirst("AttachmentGroupUid = {0}", group.AttachmentGroupUid).RelAttachmentGroupUid;
                 context.SaveChanges();
 
                 var work = new ObjectContext();
@@ -74,6 +76,7 @@ namespace FrameworkBO.Tests.Documents
 
                 Assert.Equal("", reason);
                 Assert.Equal(Guid.Empty, new RecordDisclosureAuditFactory(new ObjectContext()).FindObject(audit.RecordDisclosureAuditUid).AttachmentGroupUid);
+                Assert.Equal(Guid.Empty, new VisitProcedureFactory(new ObjectContext()).FindObject(orderAction.VisitProcedureUid).RelAttachmentGroupUid);
             }
         }
 

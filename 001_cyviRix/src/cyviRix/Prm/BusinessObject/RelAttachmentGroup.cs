@@ -27,7 +27,7 @@ namespace cyviRix.Prm.BusinessObject
         public ObservationOrder ObservationOrder { get { return GetRelatedObject<ObservationOrder>("ObservationOrderUid"); } set { SetRelatedObject("ObservationOrderUid", value); } }
         public Person Person { get { return GetRelatedObject<Person>("PersonUid"); } set { SetRelatedObject("PersonUid", value); } }
         public Visit Visit { get { return GetRelatedObject<Visit>("VisitUid"); } set { SetRelatedObject("VisitUid", value); } }
-        public IEntityObjectList<VisitProcedure> VisitProcedureOrderActionRelAttachmentGroup { get { return GetRelatedObjects<VisitProcedure>("OrderActionRelAttachmentGroupUid"); } }
+        public IEntityObjectList<VisitProcedure> VisitProcedureOrderActionRelAttachmentGroup { get { return GetRelatedObjects<VisitProcedure>("RelAttachmentGroupUid"); } }
     }
 
     public class RelAttachmentGroupFactory : ObjectFactory<RelAttachmentGroup>
