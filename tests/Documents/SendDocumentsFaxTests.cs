@@ -45,32 +45,12 @@ namespace FrameworkBO.Tests.Documents
                 Assert.Equal("Dr. Smith", fax.FaxReceipientName);
                 Assert.Equal(attachment.AttachmentUid.ToString(), fax.Parameters);
                 Assert.Equal(user, fax.UserUid);
+                Assert.Equal(patient.PersonUid, fax.PatientUid);
 
                 var text = Sendable(attachment, patient.PersonUid);
                 text.FileExtension = ".xyz";
                 Assert.False(service.SendAttachment(new ObjectContext(), text, SendData(scope, user, provider, "5551234567")).IsSuccess);
                 Assert.Single(new FaxQueueFactory(new ObjectContext()).FindAllObjects());
-            }
-        }
-
-        [Fact]
-        public void QueuedFaxCarriesThePatientOfTheDocument()
-        {
-            using (var host = ServerHost.Start(TextWriter.Null))
-            using (var scope = new AppServerCompositionRoot())
-            {
-                scope.Initialize(host.RuntimeContext.DBConnection);
-                var context = new ObjectContext();
-                var patient = new PersonFactory(context).CreateObject();
-                var attachment = new AttachmentFactory(context).CreateObject();
-                attachment.FileName = "referral.pdf";
-                attachment.FileExtension = ".pdf";
-                context.SaveChanges();
-
-                var result = scope.GetService<ISendDocumentService>().SendAttachment(new ObjectContext(), Sendable(attachment, patient.PersonUid), SendData(scope, Guid.NewGuid(), Guid.NewGuid(), "5551234567"));
-
-                Assert.True(result.IsSuccess);
-                Assert.Equal(patient.PersonUid, Assert.Single(new FaxQueueFactory(new ObjectContext()).FindAllObjects()).PatientUid);
             }
         }
 
