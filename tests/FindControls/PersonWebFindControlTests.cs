@@ -29,10 +29,9 @@ namespace FrameworkBO.Tests.FindControls
             {
                 scope.Initialize(server.RuntimeContext.DBConnection);
                 var context = new ObjectContext();
-                FindControlBehaviorRows.Add<FcPersonWebService>(context, "PersonWebs", "Web Users", nameof(PersonWeb), nameof(PersonWeb.PersonWebUid), nameof(PersonWeb.UserName));
+                FindControlBehaviorRows.Add<FcPersonWebService>(context, "PersonWebs", "Web Users", nameof(PersonWeb), nameof(PersonWeb.PersonUid), nameof(PersonWeb.UserName));
                 var person = new PersonFactory(context).CreateObject(Guid.NewGuid());
-                var web = new PersonWebFactory(context).CreateObject(Guid.NewGuid());
-                web.PersonUid = person.PersonUid;
+                var web = new PersonWebFactory(context).CreateObject(person.PersonUid);
                 web.UserName = "jdoe";
                 web.Password = "5BAA61E4C9B93F3F0682250B6CF8331B7EE68FD8";
                 web.ExpirationDate = new DateTime(2030, 1, 1);
@@ -40,9 +39,9 @@ namespace FrameworkBO.Tests.FindControls
 
                 var service = (FindControlBaseService)scope.GetService<IFindControlServiceFactory>().Get(new ObjectContext(), "PersonWebs", TokenType.User);
                 var dto = new FcPersonWebDto { PersonUid = person.PersonUid, UserName = "john.doe", ExpirationDate = new DateTime(2030, 1, 1), PatientWebAccess = true };
-                Assert.True(service.UpdateItem(new ObjectContext(), web.PersonWebUid, JObject.FromObject(dto)).IsSuccess);
+                Assert.True(service.UpdateItem(new ObjectContext(), web.PersonUid, JObject.FromObject(dto)).IsSuccess);
 
-                var read = new PersonWebFactory(new ObjectContext()).FindObject(web.PersonWebUid);
+                var read = new PersonWebFactory(new ObjectContext()).FindObject(web.PersonUid);
                 Assert.Equal("john.doe", read.UserName);
                 Assert.Equal("5BAA61E4C9B93F3F0682250B6CF8331B7EE68FD8", read.Password);
             }
@@ -56,7 +55,7 @@ namespace FrameworkBO.Tests.FindControls
             {
                 scope.Initialize(server.RuntimeContext.DBConnection);
                 var context = new ObjectContext();
-                FindControlBehaviorRows.Add<FcPersonWebService>(context, "PersonWebs", "Web Users", nameof(PersonWeb), nameof(PersonWeb.PersonWebUid), nameof(PersonWeb.UserName));
+                FindControlBehaviorRows.Add<FcPersonWebService>(context, "PersonWebs", "Web Users", nameof(PersonWeb), nameof(PersonWeb.PersonUid), nameof(PersonWeb.UserName));
                 var person = new PersonFactory(context).CreateObject(Guid.NewGuid());
                 person.Name = "John Doe";
                 person.Email1 = "jdoe@example.com";

@@ -22,7 +22,6 @@ namespace FrameworkBO.Server.FindControl
             if(entityPersonItem is null)
             {
                 entityPersonItem = PersonWebFactory.CreateObject(itemPk);
-                entityPersonItem.PersonUid = itemPk;
                 entityPersonItem.UserName = entityPersonItem.Person.Email1 ?? entityPersonItem.Person.Name;
                 entityPersonItem.PersonUid = Guid.Empty;
                 entityPersonItem.PatientWebAccess = false;

@@ -4,9 +4,10 @@ using Neo.Framework;
 
 namespace cyviRix.Prm.BusinessObject
 {
+    /// <summary>A person's web login, one row for one, under the person's key.</summary>
+    [PrimaryKey("PersonUid")]
     public class PersonWeb : EntityObject
     {
-        public Guid PersonWebUid { get { return GetValue<Guid>(); } set { SetValue(value); } }
         public int ChartConsentVersion { get { return GetValue<int>(); } set { SetValue(value); } }
         public DateTime ExpirationDate { get { return GetValue<DateTime>(); } set { SetValue(value); } }
         public bool FacilityPortalWebAccess { get { return GetValue<bool>(); } set { SetValue(value); } }
