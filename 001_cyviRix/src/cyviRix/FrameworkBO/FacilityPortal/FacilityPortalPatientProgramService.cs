@@ -30,7 +30,6 @@ namespace cyviRix.FrameworkBO.FacilityPortal
             if (personWeb == null)
             {
                 personWeb = new PersonWebFactory(oc).CreateObject(personId);
-                personWeb.PersonUid = personId;
             }
             personWeb.FacilityPortalWebAccess = true;
             personWeb.LastModifiedDate = DateTime.UtcNow;
