@@ -56,6 +56,29 @@ namespace FrameworkBO.Tests.Messaging
             }
         }
 
+        // A group blocked locally (token "2": patient statements) that the provider allows is written as allowed.
+        [Fact]
+        public void AResyncWritesAGroupTheProviderAllowsAsAllowed()
+        {
+            using (var host = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                var context = new ObjectContext();
+                var block = new EmailStatusBlockFactory(context).CreateObject();
+                block.EmailAddress = "pat@example.org";
+                block.BlockToken = "2";
+                context.SaveChanges();
+                scope.Initialize(host.RuntimeContext.DBConnection);
+                var endpoint = scope.GetService<IEmailClientEndpoint>();
+
+                endpoint.SyncSendGridProvider(new System.Collections.Generic.Dictionary<string, EmailBlockStatus>());
+
+                var status = Assert.Single(endpoint.ReadEmailStatusList("pat@example.org"));
+                Assert.Equal(EmailStatusEnum.UndelivServiceAllowedFromResync.ToString(), status.Status);
+                Assert.Equal("2", status.StatusExtension);
+            }
+        }
+
         // With no SendGrid transmission saved yet, the provider reads as not set up.
         [Fact]
         public void WithoutTheTransmissionSavedTheProviderIsNotSetUp()

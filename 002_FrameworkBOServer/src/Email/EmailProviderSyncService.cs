@@ -112,12 +112,12 @@ namespace FrameworkBO.Server.Email
                     if (localStatusState.CanSendGroup && !providerStatusState.CanSendGroup)
                     {
 
-                        _emailStatusRepository.CreateEmailStatus(System.Guid.NewGuid(), System.Guid.Empty, email, EmailStatusEnum.UndelivServicePreventedFromResync.ToString(), coutcome, "From Resync", System.Guid.Empty);
+                        _emailStatusRepository.CreateEmailStatus(System.Guid.NewGuid(), System.Guid.Empty, email, EmailStatusEnum.UndelivServiceAllowedFromResync.ToString(), coutcome, "From Resync", System.Guid.Empty);
 
                     }
                     else if (!localStatusState.CanSendGroup && providerStatusState.CanSendGroup)
                     {
-                        _emailStatusRepository.CreateEmailStatus(System.Guid.NewGuid(), System.Guid.Empty, email, EmailStatusEnum.UndelivServiceAllowedFromResync.ToString(), coutcome, "From Resync", System.Guid.Empty);
+                        _emailStatusRepository.CreateEmailStatus(System.Guid.NewGuid(), System.Guid.Empty, email, EmailStatusEnum.UndelivServicePreventedFromResync.ToString(), coutcome, "From Resync", System.Guid.Empty);
                     }
 
                 }
