@@ -1,8 +1,14 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using ApplicationServer.Interfaces.Jobs;
+using cyviRix.FrameworkBO.Interfaces;
+using cyviRix.FrameworkBO.Interfaces.Messages;
+using cyviRix.FrameworkBO.Messages;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
+using FrameworkBO.Server.InteliChart.Infrastructure;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using Neo.Core;
 using Xunit;
@@ -21,6 +27,31 @@ namespace FrameworkBO.Tests.PatientPortal
         {
             public int StatusPercentComplete { get; set; }
             public string StatusMessage { get; set; }
+        }
+
+        private sealed class Creator : ITaskMessageCreator
+        {
+            public readonly List<TaskMessageCreator.TaskMessageCreatorDto> Made = new List<TaskMessageCreator.TaskMessageCreatorDto>();
+            public void CreateTaskMessage(ObjectContext objectContext, TaskMessageCreator.TaskMessageCreatorDto creatorDto) { Made.Add(creatorDto); }
+        }
+
+        // A job set to notify on failure only gets a task message for its error; one set to notify on success only does not.
+        [Fact]
+        public void AJobErrorIsSentWhereTheJobNotifiesOnFailure()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var creator = new Creator();
+                var notification = new PremiumPatientPortalJobErrorNotification(scope.GetService<IAppServerDbContext>(), creator);
+                var users = new List<Guid> { Guid.NewGuid() };
+
+                notification.ErrorNotification("Push failed", "Timeout", new InteliChartJobNotification { IsEnabled = true, NotifyOnSuccess = true, Users = users });
+                Assert.Empty(creator.Made);
+                notification.ErrorNotification("Push failed", "Timeout", new InteliChartJobNotification { IsEnabled = true, NotifyOnFailure = true, Users = users });
+                Assert.Equal("Timeout", Assert.Single(creator.Made).MessageDetails);
+            }
         }
 
         [Fact]

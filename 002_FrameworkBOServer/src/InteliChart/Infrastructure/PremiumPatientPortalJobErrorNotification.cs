@@ -36,8 +36,8 @@ namespace FrameworkBO.Server.InteliChart.Infrastructure
         /// <param name="jobNotification">Job notification data from DB.</param>
         public void ErrorNotification(string description, string errorText, InteliChartJobNotification jobNotification)
         {
-            // If is not active, notify on success or has no error text, return.
-            if (!jobNotification.IsEnabled || !jobNotification.NotifyOnSuccess || string.IsNullOrWhiteSpace(errorText))
+            // If is not active, not set to notify on failure or has no error text, return.
+            if (!jobNotification.IsEnabled || !jobNotification.NotifyOnFailure || string.IsNullOrWhiteSpace(errorText))
                 return;
 
             // Get the recipients for the error notification use TaskMessageNotificationRecipients.
