@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using cyviRix.FrameworkBO.InteliChart.Messages;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.Interfaces.Intelichart;
 using cyviRix.Prm.BusinessObject;
@@ -64,6 +65,22 @@ namespace FrameworkBO.Tests.PatientPortal
                 });
                 Assert.Contains("P-1 Ada Lovelace", duplicates.Html);
                 Assert.DoesNotContain("P-3", duplicates.Html);
+            }
+        }
+
+        // A self-registration matched to no local patient makes a new patient, saved with the name and address sent.
+        [Fact]
+        public void AnUnmatchedSelfRegistrationIsSavedAsANewPatient()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            {
+                var account = new IcInteliChartAccountDto { FirstName = "Ada", LastName = "Lovelace", AddressLine1 = "1 Main St", City = "Town" };
+                var applied = new IcMessageUpdateSelfRegistration().ApplySelfRegistrationChanges(new ObjectContext(), null, new NewSelfRegistrationDto { InteliChartAccountDto = account });
+
+                Assert.True(applied.success);
+                Patient patient = Assert.Single(new PatientFactory(new ObjectContext()).Find("PersonUid={0}", applied.patientUid));
+                Assert.Equal("Lovelace", patient.Person.LastName);
+                Assert.Equal("1 Main St", patient.Person.Address1.Address1);
             }
         }
 

@@ -257,6 +257,7 @@ namespace cyviRix.FrameworkBO.InteliChart.Messages
         private Person CreatePatient(ObjectContext objectContext, IcInteliChartAccountDto updateDto)
         {
             var patient = new PatientFactory(objectContext).CreateObject();
+            patient.Person = new PersonFactory(objectContext).CreateObject();
             patient.Person.FirstName = updateDto.FirstName;
             patient.Person.LastName = updateDto.LastName;
             var result = DateTime.MinValue;
