@@ -231,6 +231,9 @@ namespace cyviRix.FrameworkBO.Util.InteliChart
                 case "float":
                     return (new[] { "System.Double" }, 0D);
 
+                case "real":
+                    return (new[] { "System.Single" }, 0F);
+
                 case "uniqueidentifier":
                     return (new[] { "System.Guid" }, Guid.Empty);
 
