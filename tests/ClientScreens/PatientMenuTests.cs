@@ -44,5 +44,13 @@ namespace FrameworkBO.Tests.ClientScreens
                 }
             }
         }
+
+        [Fact]
+        public async Task DeleteWaitingListDetailShowsForASelectedWaitingListEntry()
+        {
+            var details = await new DeleteWaitingListDetailMenuItem().CreateMenuItemAsync(new PatientMenuItemCreateContext { IncludeWinFormsItems = true });
+            Assert.Equal(ActionMenuFilterShowHideTypes.ShowFirst, details.Single().Filters[(int)ActionMenuGroupTypes.ShowWaitingListDependent]);
+            Assert.False(details.Single().Filters.ContainsKey((int)ActionMenuGroupTypes.ShowAppointmentDependent));
+        }
     }
 }

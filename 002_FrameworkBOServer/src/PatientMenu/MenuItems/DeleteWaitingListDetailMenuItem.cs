@@ -26,8 +26,8 @@ namespace FrameworkBO.Server.PatientMenu.MenuItems
 				IsEvent = true
 			};
 
-			// Shown only when an appointment is selected.
-			detail.Filters[(int)ActionMenuGroupTypes.ShowAppointmentDependent] = ActionMenuFilterShowHideTypes.ShowFirst;
+			// Shown only when a waiting-list entry is selected.
+			detail.Filters[(int)ActionMenuGroupTypes.ShowWaitingListDependent] = ActionMenuFilterShowHideTypes.ShowFirst;
 
 			detail.SecurityIds = new List<string>
 			{
