@@ -39,11 +39,19 @@ namespace FrameworkBO.Tests.ClientScreens
                 Assert.True(byDefault.IsDefault);
                 Assert.Equal("open", Newtonsoft.Json.Linq.JObject.Parse(byDefault.Data)["status"].ToString());
                 Assert.Equal(Guid.Empty, service.GetDefault(new ObjectContext(), filterType, Guid.NewGuid()).Result.Pk);
+                Assert.True(saved.Result.IsDefault);
 
                 byDefault.IsDefault = false;
                 Assert.True(service.CreateOrUpdate(new ObjectContext(), byDefault, user).IsSuccess);
                 Assert.Equal(Guid.Empty, service.GetDefault(new ObjectContext(), filterType, user).Result.Pk);
                 Assert.Equal("My open visits", service.GetFilterData(new ObjectContext(), saved.Result.Pk, user).Result.Name);
+
+                // Another user marks the shared filter as their default; it is not the first user's default.
+                Guid other = Guid.NewGuid();
+                byDefault.IsDefault = true;
+                Assert.True(service.CreateOrUpdate(new ObjectContext(), byDefault, other).Result.IsDefault);
+                Assert.False(service.GetFilterData(new ObjectContext(), saved.Result.Pk, user).Result.IsDefault);
+                Assert.True(service.GetFilterData(new ObjectContext(), Guid.NewGuid(), user).IsSuccess);
             }
         }
     }

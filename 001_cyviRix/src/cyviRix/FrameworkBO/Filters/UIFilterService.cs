@@ -56,6 +56,10 @@ namespace cyviRix.FrameworkBO.Filters
         {
             var filter = oc.GetObject<ListUIFilter>(filterId);
             var result = _uiFilterDtoMapper.Map(filter);
+            if (filter != null)
+            {
+                result.IsDefault = filter.RelUIFilterUserPRMUIFilter.Any(x => x.UserPRMUid == userId);
+            }
 
             return CommandResult.Success(result);
         }
@@ -126,6 +130,7 @@ namespace cyviRix.FrameworkBO.Filters
             oc.SaveChanges();
 
             var result = _uiFilterDtoMapper.Map(filter);
+            result.IsDefault = filter.RelUIFilterUserPRMUIFilter.Any(x => x.UserPRMUid == userId);
             return CommandResult.Success(result);
         }
 
