@@ -280,6 +280,34 @@ namespace FrameworkBO.Tests.Charting
         }
 
         [Fact]
+        public void ConnectTakesACancellationBeforeTheStartUnderTheNoLateUpdateParameter()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var upcoming = NewAppointment(context, Guid.NewGuid(), DateTime.Today.AddDays(2));
+                var past = NewAppointment(context, Guid.NewGuid(), DateTime.Today.AddDays(-2));
+                var cancelled = new ListAppointmentStatusFactory(context).CreateObject();
+                cancelled.AppointmentStatusUid = SystemGuid.CancelledAppointmentStatusUid;
+                cancelled.IsCanceledStatus = true;
+                new ListProductParameterFactory(context).CreateObject().ParameterName = "VALVIVEXConnectionNoLateApptUpdate";
+                context.SaveChanges();
+                var log = log4net.LogManager.GetLogger(typeof(ClinicalServiceTests));
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var service = scope.GetService<IAppointmentForConnectService>();
+                    service.SetLocalAppointmentStatusIfNeeded(upcoming.AppointmentUid, new ConnectAppointmentStatus { Canceled = true }, log);
+                    service.SetLocalAppointmentStatusIfNeeded(past.AppointmentUid, new ConnectAppointmentStatus { Canceled = true }, log);
+                    var check = new AppointmentFactory(new ObjectContext());
+                    Assert.Equal(SystemGuid.CancelledAppointmentStatusUid, check.FindObject(upcoming.AppointmentUid).AppointmentStatusUid);
+                    Assert.NotEqual(SystemGuid.CancelledAppointmentStatusUid, check.FindObject(past.AppointmentUid).AppointmentStatusUid);
+                }
+            }
+        }
+
+        [Fact]
         public void ConnectIsNotLicensedWithoutTheLicence()
         {
             using (var server = ServerHost.Start(TextWriter.Null))

@@ -268,15 +268,16 @@ namespace cyviRix.FrameworkBO.Services.Appointments
         }
 
         /// <summary>
-        /// Only the existence of the product parameter matters; the appointment and the parameter's
-        /// value are not looked at. While the parameter exists, every late update is blocked.
+        /// While the product parameter exists, an update is late once the appointment has started or
+        /// the patient has checked in; the parameter's value is not looked at.
         /// </summary>
         public bool LateUpdateIsNotAllowed(ObjectContext oc, Appointment appt)
         {
             var showBackButtonParam = new ListProductParameterFactory(oc)
                 .FindFirst("ParameterName='VALVIVEXConnectionNoLateApptUpdate'");
 
-            if (showBackButtonParam != null)
+            if (showBackButtonParam != null
+                && (appt.StartDateTime <= DateTime.Now || appt.CheckinDateTimeNull.HasValue))
             {
                 return true;
             }
