@@ -405,7 +405,7 @@ namespace cyviRix.FrameworkBO.Schedule
 				XmlAttribute newHyperLinkAttribute = xmlResponseDoc.CreateAttribute("HyperLink");
 				// "1" when a single step fills the whole free period. For example, period
 				// 09:00–09:30 with a 30-minute type gives "1".
-				newHyperLinkAttribute.Value = endDateTime >= cAFTS.EndDateTime ? "1" : "0";
+				newHyperLinkAttribute.Value = endDateTime == cAFTS.EndDateTime ? "1" : "0";
 				newCalendarNode.Attributes.SetNamedItem(newHyperLinkAttribute);
 
 				XmlAttribute newEndTimeAttribute = xmlResponseDoc.CreateAttribute("EndTime");
@@ -424,10 +424,10 @@ namespace cyviRix.FrameworkBO.Schedule
 
 				XmlNode newAppointmentTimesNode = xmlResponseDoc.CreateElement("AppointmentTimes");
 
-				// Emits one bookable time per step from the period start. The last step may end
-				// after the period end. For example, 09:00–10:00 in 40-minute steps gives
-				// 09:00–09:40 and 09:40–10:20.
-				while (lastDateTime < cAFTS.EndDateTime)
+				// Emits one bookable time per step from the period start, while the step ends
+				// within the period. For example, 09:00–10:00 in 40-minute steps gives only
+				// 09:00–09:40.
+				while (endDateTime <= cAFTS.EndDateTime)
 				{
 					XmlNode newAppointmentTimeNode = xmlResponseDoc.CreateElement("AppointmentTime");
 
