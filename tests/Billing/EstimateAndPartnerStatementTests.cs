@@ -66,6 +66,29 @@ namespace FrameworkBO.Tests.Billing
             }
         }
 
+        // A superbill with no service date cannot be estimated: the session request says why, not that the patient is missing.
+        [Fact]
+        public void SessionRequestForASuperbillWithoutAServiceDateReportsTheFailure()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                var context = new ObjectContext();
+                var superbill = new SuperbillFactory(context).CreateObject();
+                superbill.PatientUid = System.Guid.NewGuid();
+                context.SaveChanges();
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var result = scope.GetService<IPatientResponsibilityEstimatorUtility>()
+                        .GetPatientResponsibilityEstimatorPostSessionRequest(new CreateSessionRequest { SuperbillId = superbill.SuperbillUid.ToString() });
+
+                    Assert.NotEqual(UtilityResponseStatusEnum.PatientNotFound, result.Status);
+                    Assert.StartsWith("Exception: ", result.FailureMessage);
+                }
+            }
+        }
+
         // The estimate's licence check, which the client makes before it asks for an estimate: with no licence it refuses.
         [Fact]
         public void EstimateIsRefusedWithoutTheEstimateLicence()

@@ -276,70 +276,61 @@ namespace FrameworkBO.Server.PatientResponsibilityEstimator
                 }
             }
 
-            try
+            DateTime dateOfService = DateTime.Now;
+            // The context label repeats the other method's name, so log entries from both
+            // share one label.
+            using (ObjectContext objectContext = _appServerDbContext.GetDefaultObjectContext("PatientResponsibilityEstimatorUtility.ProcessGetGatherDetailsRequest"))
             {
-                DateTime dateOfService = DateTime.Now;
-                // The context label repeats the other method's name, so log entries from both
-                // share one label.
-                using (ObjectContext objectContext = _appServerDbContext.GetDefaultObjectContext("PatientResponsibilityEstimatorUtility.ProcessGetGatherDetailsRequest"))
+                UtilityRequest utilityRequest = null;
+                // Same precedence as the gather method, but an appointment is not redirected
+                // to its superbill or visit here.
+                if (superbillId != Guid.Empty)
                 {
-                    UtilityRequest utilityRequest = null;
-                    // Same precedence as the gather method, but an appointment is not redirected
-                    // to its superbill or visit here.
-                    if (superbillId != Guid.Empty)
+                    var superbill = objectContext.GetObject<Superbill>(superbillId);
+                    if (superbill != null)
                     {
-                        var superbill = objectContext.GetObject<Superbill>(superbillId);
-                        if (superbill != null)
-                        {
-                            patientId = superbill.PatientUid;
-                            providerId = superbill.ClaimingProviderUid;
-                            // The cast throws when the superbill has no start date, and the catch
-                            // then returns null.
-                            dateOfService = (DateTime)superbill.ServiceDateStart;
-                            utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, superbill.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
-                        }
+                        patientId = superbill.PatientUid;
+                        providerId = superbill.ClaimingProviderUid;
+                        // The cast throws when the superbill has no start date.
+                        dateOfService = (DateTime)superbill.ServiceDateStart;
+                        utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, superbill.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
                     }
-                    else if (visitId != Guid.Empty)
-                    {
-                        var visit = objectContext.GetObject<Visit>(visitId);
-                        if (visit != null)
-                        {
-                            patientId = visit.PatientUid;
-                            providerId = visit.ProviderUid;
-                            dateOfService = (DateTime)visit.VisitDate;
-                            utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, visit.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
-                        }
-                    }
-                    else if (appointmentId != Guid.Empty)
-                    {
-                        var appointment = objectContext.GetObject<Appointment>(appointmentId);
-                        if (appointment != null)
-                        {
-                            patientId = appointment.PatientUid;
-                            providerId = appointment.ProviderUid;
-                            dateOfService = appointment.StartDateTime;
-                            utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, appointment.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
-                        }
-                    }
-                    else if (patientId != Guid.Empty)
-                    {
-                        var patient = objectContext.GetObject<Patient>(patientId);
-                        if (patient != null)
-                        {
-                            // For a bare patient the provider id from the request is kept, since
-                            // no record supplies one.
-                            dateOfService = (DateTime)NeoDate.Today;
-                            utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, patient.Person.MainAccount, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
-                        }
-                    }
-                    // Stays null when no id is given or the referenced record is missing.
-                    return utilityRequest;
                 }
-            }
-            catch
-            {
-                // Every exception is swallowed and shows up to the caller only as a null request.
-                return null;
+                else if (visitId != Guid.Empty)
+                {
+                    var visit = objectContext.GetObject<Visit>(visitId);
+                    if (visit != null)
+                    {
+                        patientId = visit.PatientUid;
+                        providerId = visit.ProviderUid;
+                        dateOfService = (DateTime)visit.VisitDate;
+                        utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, visit.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                    }
+                }
+                else if (appointmentId != Guid.Empty)
+                {
+                    var appointment = objectContext.GetObject<Appointment>(appointmentId);
+                    if (appointment != null)
+                    {
+                        patientId = appointment.PatientUid;
+                        providerId = appointment.ProviderUid;
+                        dateOfService = appointment.StartDateTime;
+                        utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, appointment.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                    }
+                }
+                else if (patientId != Guid.Empty)
+                {
+                    var patient = objectContext.GetObject<Patient>(patientId);
+                    if (patient != null)
+                    {
+                        // For a bare patient the provider id from the request is kept, since
+                        // no record supplies one.
+                        dateOfService = (DateTime)NeoDate.Today;
+                        utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, patient.Person.MainAccount, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                    }
+                }
+                // Stays null when no id is given or the referenced record is missing.
+                return utilityRequest;
             }
         }
 
@@ -347,8 +338,8 @@ namespace FrameworkBO.Server.PatientResponsibilityEstimator
         {
             var procedureCodes = new List<ProcedureCode>();
             // First() throws when the account period has no insurance with DisplayOrder 1, so the
-            // null check below never sees a null; the exception makes ProcessCreateSessionRequest
-            // return null.
+            // null check below never sees a null; the exception reaches the caller of
+            // ProcessCreateSessionRequest.
             AccountInsurance accountInsurance = account.GetAccountPeriod(dateOfService).AccountInsuranceAccountPeriod.Where(ai => ai.DisplayOrder == 1).First();
             foreach (var procedureUid in procedureUids)
             {
