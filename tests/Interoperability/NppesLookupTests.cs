@@ -26,6 +26,7 @@ namespace FrameworkBO.Tests.Interoperability
             {
                 hub.AddNppesProvider("1234567893", "Maria", "Lopez", "Family Medicine", "OH");
                 hub.AddNppesProvider("1588667638", "Mark", "Lopez", "Cardiology", "IN");
+                hub.AddNppesProvider("2198765432", "Ann", "Kim", "Pediatrics", "OH");
                 var service = new NPPESService();
 
                 string body = service.SendNorsaviaRequest("https://npiregistry.test/api/", hub.Url, "Test", new Request { first_name = "MAR*", last_name = "lopez" });
@@ -33,8 +34,9 @@ namespace FrameworkBO.Tests.Interoperability
 
                 var found = JsonConvert.DeserializeObject<Response>(body);
                 Assert.Equal(2, found.result_count);
-                Assert.Equal(new[] { 1234567893, 1588667638 }, found.results.Select(r => r.number));
+                Assert.Equal(new long[] { 1234567893, 1588667638 }, found.results.Select(r => r.number));
                 Assert.Equal("Cardiology", (string)JObject.Parse(byNumber)["results"][0]["taxonomies"][0]["desc"]);
+                Assert.Equal(2198765432L, JsonConvert.DeserializeObject<Response>(service.SendNorsaviaRequest("https://npiregistry.test/api/", hub.Url, "Test", new Request { number = "2198765432" })).results.Single().number);
                 var request = hub.Requests.First();
                 Assert.Equal("NPPES", request.Service);
                 Assert.Equal("GET", request.Method);

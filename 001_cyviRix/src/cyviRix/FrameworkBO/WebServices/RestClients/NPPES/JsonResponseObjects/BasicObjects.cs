@@ -12,18 +12,18 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.NPPES.JsonResponseObjects
     }
 
     /// <summary>
-    /// The epoch fields and number are int, so a registry value above int.MaxValue fails
-    /// deserialization.
+    /// One provider of a registry search. The epoch fields and number are long, so millisecond
+    /// epochs and ten-digit provider numbers above int.MaxValue deserialize.
     /// </summary>
     public class Result
     {
         public List<Address> addresses { get; set; }
         public Basic basic { get; set; }
-        public int created_epoch { get; set; }
+        public long created_epoch { get; set; }
         public string enumeration_type { get; set; }
         public List<Identifier> identifiers { get; set; }
-        public int last_updated_epoch { get; set; }
-        public int number { get; set; }
+        public long last_updated_epoch { get; set; }
+        public long number { get; set; }
         public List<object> other_names { get; set; }
         public List<Taxonomy> taxonomies { get; set; }
     }
