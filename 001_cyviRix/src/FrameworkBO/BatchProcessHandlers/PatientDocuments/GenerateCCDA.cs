@@ -447,12 +447,12 @@ namespace FrameworkBO.BatchProcessHandlers.PatientDocuments
 
             if (dtVisitCompletedFrom.HasValue)
             {
-                AppendWhere(where, "[v].[VisitDate] >= '{0}'", dtVisitCompletedFrom);
+                AppendWhere(where, "[v].[CompletedDate] >= '{0}'", dtVisitCompletedFrom);
             }
 
             if (dtVisitCompletedTo.HasValue)
             {
-                AppendWhere(where, "[v].[VisitDate] <= '{0}'", dtVisitCompletedTo);
+                AppendWhere(where, "[v].[CompletedDate] <= '{0}'", dtVisitCompletedTo);
             }
 
             if (!string.IsNullOrEmpty(serviceSiteUids))
