@@ -1732,7 +1732,7 @@ namespace cyviRix.FrameworkBO.Util
 					ink2.AddStrokesAtRectangle(ink.Strokes, bounds);
 					Ink.Renderer r = new Ink.Renderer();
 					r.Scale(1, 1);	//no change
-					r.Draw(g, ink.Strokes);
+					r.Draw(g, ink2.Strokes);
 					//	
 					// add the picture size to the rich text
 					//	Get the picture data in text form
