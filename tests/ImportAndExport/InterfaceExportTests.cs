@@ -48,6 +48,25 @@ namespace FrameworkBO.Tests.ImportAndExport
             }
         }
 
+        // A format element given straight to Export, with no format looked up first, is written under the given root.
+        [Fact]
+        public void AFormatElementGivenDirectlyIsWrittenUnderTheRootName()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            {
+                ListAppointmentStatus status = new ListAppointmentStatusFactory(new ObjectContext()).CreateObject();
+                status.Name = "Arrived";
+                var format = new XmlDocument();
+                format.LoadXml("<ListAppointmentStatus all='false' tablealias='Status'><columns Label='Name' /></ListAppointmentStatus>");
+
+                XmlDocument one = new InterfaceExport().Export("Statuses", format.DocumentElement, status, null, null);
+                XmlDocument list = new InterfaceExport().Export("Statuses", format.DocumentElement, new ArrayList { status });
+
+                Assert.Equal("<Statuses><Status Label=\"Arrived\" /></Statuses>", one.DocumentElement.OuterXml);
+                Assert.Equal("<Statuses><Status Label=\"Arrived\" /></Statuses>", list.DocumentElement.OuterXml);
+            }
+        }
+
         // With no format and nothing to export, the document is the default format's empty root.
         [Fact]
         public void AnEmptyListWithNoFormatGivesTheEmptyDefaultRoot()

@@ -439,10 +439,10 @@ namespace cyviRix.FrameworkBO
         {
             XmlDocument doc = new XmlDocument();
             // Output is reparsed so root attributes can be added; this needs a single top-level
-            // element and rootAttributes set by an earlier GetFormat.
+            // element. Root attributes come from an earlier GetFormat; without one there are none.
             doc.LoadXml(this.outputXml.Value);
             XmlElement rootNode = doc.DocumentElement;
-            foreach (XmlAttribute attribute in this.rootAttributes)
+            foreach (XmlAttribute attribute in (IEnumerable)this.rootAttributes ?? new XmlAttribute[0])
             {
                 string name = attribute.Name;
                 if (name != "rootname" && name != "dateFormat" && name != "dateTimeFormat")
