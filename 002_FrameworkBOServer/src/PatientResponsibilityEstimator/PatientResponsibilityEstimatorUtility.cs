@@ -276,61 +276,70 @@ namespace FrameworkBO.Server.PatientResponsibilityEstimator
                 }
             }
 
-            DateTime dateOfService = DateTime.Now;
-            // The context label repeats the other method's name, so log entries from both
-            // share one label.
-            using (ObjectContext objectContext = _appServerDbContext.GetDefaultObjectContext("PatientResponsibilityEstimatorUtility.ProcessGetGatherDetailsRequest"))
+            try
             {
-                UtilityRequest utilityRequest = null;
-                // Same precedence as the gather method, but an appointment is not redirected
-                // to its superbill or visit here.
-                if (superbillId != Guid.Empty)
+                DateTime dateOfService = DateTime.Now;
+                // The context label repeats the other method's name, so log entries from both
+                // share one label.
+                using (ObjectContext objectContext = _appServerDbContext.GetDefaultObjectContext("PatientResponsibilityEstimatorUtility.ProcessGetGatherDetailsRequest"))
                 {
-                    var superbill = objectContext.GetObject<Superbill>(superbillId);
-                    if (superbill != null)
+                    UtilityRequest utilityRequest = null;
+                    // Same precedence as the gather method, but an appointment is not redirected
+                    // to its superbill or visit here.
+                    if (superbillId != Guid.Empty)
                     {
-                        patientId = superbill.PatientUid;
-                        providerId = superbill.ClaimingProviderUid;
-                        // The cast throws when the superbill has no start date.
-                        dateOfService = (DateTime)superbill.ServiceDateStart;
-                        utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, superbill.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                        var superbill = objectContext.GetObject<Superbill>(superbillId);
+                        if (superbill != null)
+                        {
+                            patientId = superbill.PatientUid;
+                            providerId = superbill.ClaimingProviderUid;
+                            // The cast throws when the superbill has no start date, and the catch
+                            // passes the exception on.
+                            dateOfService = (DateTime)superbill.ServiceDateStart;
+                            utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, superbill.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                        }
                     }
-                }
-                else if (visitId != Guid.Empty)
-                {
-                    var visit = objectContext.GetObject<Visit>(visitId);
-                    if (visit != null)
+                    else if (visitId != Guid.Empty)
                     {
-                        patientId = visit.PatientUid;
-                        providerId = visit.ProviderUid;
-                        dateOfService = (DateTime)visit.VisitDate;
-                        utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, visit.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                        var visit = objectContext.GetObject<Visit>(visitId);
+                        if (visit != null)
+                        {
+                            patientId = visit.PatientUid;
+                            providerId = visit.ProviderUid;
+                            dateOfService = (DateTime)visit.VisitDate;
+                            utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, visit.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                        }
                     }
-                }
-                else if (appointmentId != Guid.Empty)
-                {
-                    var appointment = objectContext.GetObject<Appointment>(appointmentId);
-                    if (appointment != null)
+                    else if (appointmentId != Guid.Empty)
                     {
-                        patientId = appointment.PatientUid;
-                        providerId = appointment.ProviderUid;
-                        dateOfService = appointment.StartDateTime;
-                        utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, appointment.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                        var appointment = objectContext.GetObject<Appointment>(appointmentId);
+                        if (appointment != null)
+                        {
+                            patientId = appointment.PatientUid;
+                            providerId = appointment.ProviderUid;
+                            dateOfService = appointment.StartDateTime;
+                            utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, appointment.Account, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                        }
                     }
-                }
-                else if (patientId != Guid.Empty)
-                {
-                    var patient = objectContext.GetObject<Patient>(patientId);
-                    if (patient != null)
+                    else if (patientId != Guid.Empty)
                     {
-                        // For a bare patient the provider id from the request is kept, since
-                        // no record supplies one.
-                        dateOfService = (DateTime)NeoDate.Today;
-                        utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, patient.Person.MainAccount, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                        var patient = objectContext.GetObject<Patient>(patientId);
+                        if (patient != null)
+                        {
+                            // For a bare patient the provider id from the request is kept, since
+                            // no record supplies one.
+                            dateOfService = (DateTime)NeoDate.Today;
+                            utilityRequest = BuildUtilityRequest(objectContext, patientId, appointmentId, visitId, superbillId, patient.Person.MainAccount, dateOfService, providerId, proceduresUids, 1, request.OriginUrl);
+                        }
                     }
+                    // Stays null when no id is given or the referenced record is missing.
+                    return utilityRequest;
                 }
-                // Stays null when no id is given or the referenced record is missing.
-                return utilityRequest;
+            }
+            catch
+            {
+                // The exception goes on to the caller, which reports its message; null is kept for a missing record.
+                throw;
             }
         }
 
@@ -338,8 +347,8 @@ namespace FrameworkBO.Server.PatientResponsibilityEstimator
         {
             var procedureCodes = new List<ProcedureCode>();
             // First() throws when the account period has no insurance with DisplayOrder 1, so the
-            // null check below never sees a null; the exception reaches the caller of
-            // ProcessCreateSessionRequest.
+            // null check below never sees a null; the exception passes through
+            // ProcessCreateSessionRequest to its caller.
             AccountInsurance accountInsurance = account.GetAccountPeriod(dateOfService).AccountInsuranceAccountPeriod.Where(ai => ai.DisplayOrder == 1).First();
             foreach (var procedureUid in procedureUids)
             {
