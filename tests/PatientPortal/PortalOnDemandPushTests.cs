@@ -142,5 +142,30 @@ namespace FrameworkBO.Tests.PatientPortal
                 Assert.Single(portal.ReceivedAt("api/Polling/SaveChartUpdateAction"));
             }
         }
+
+        [Fact]
+        public void AttachmentReplyWithoutSuccessIsAFailureThatNamesTheAttachment()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var portal = new InteliChartPortal())
+            {
+                var context = PortalTaskAndPaymentTests.PortalSettings(portal);
+                var processor = context.CreateObject<ListIcRequestProcessor>();
+                processor.SendablePayload = processor.MessageName = "GetAttachmentData";
+                processor.WebApiDirectory = "api/attachments/data";
+                context.SaveChanges();
+                portal.Enqueue(processor.WebApiDirectory, "{\"Name\":\"scan.pdf\",\"MimeType\":\"application/pdf\"}");
+
+                using (var scope = new AppServerCompositionRoot())
+                {
+                    scope.Initialize(server.RuntimeContext.DBConnection);
+                    var config = scope.GetService<IRequestPayloadConfig>().GetProcessorConfig(processor.SendablePayload);
+                    var (_, result) = scope.GetService<IGetAttachmentData>().SendOnDemand(config,
+                        new IcGetAttachmentDataRequest { MessageId = "M-1", AttachmentId = "A-1", PersonId = Guid.NewGuid() });
+                    Assert.False(result.AttachmentDataResponse.Success);
+                    Assert.Contains("scan.pdf", result.AttachmentDataResponse.ErrorMessage);
+                }
+            }
+        }
     }
 }

@@ -73,6 +73,7 @@ public class GetAttachmentData : IcRequestProcessorBase, IGetAttachmentData {
 
       Logger.Instance().ErrorFormat("{0} Failed SendResult: {1} DiagnosticMessage {2} IcMessageLogUid {3} ErrorMessage: {4}",
         InstanceId, payloadContext.SendResult, payloadContext.DiagnosticMessage, payloadContext.IcMessageLogUid, response.ErrorMessage);
+      getAttachmentDataResponse.AttachmentDataResponse = response;
       CreateGetAttachmentDataResponseOnError(getAttachmentDataResponse);
 
       return getAttachmentDataResponse;
