@@ -1,10 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using cyviRix.Framework.Util;
+using cyviRix.FrameworkBO.InteliChart.Models;
+using cyviRix.FrameworkBO.ServerLogging.Interfaces;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using FrameworkBO.Server.InteliChart.Interfaces;
+using FrameworkBO.Server.InteliChart.Messages;
 using FrameworkBO.Server.InteliChart.Models;
+using FrameworkBO.Server.InteliChart.PatientInteraction.Appointments;
+using FrameworkBO.Server.InteliChart.PayloadsPolling;
 using FrameworkBO.Server.Interfaces.InteliChart;
 using Neo.Core;
 using Stubs.InteliChart;
@@ -71,6 +77,42 @@ namespace FrameworkBO.Tests.PatientPortal
                     });
                     Assert.True(result.IsFailure);
                 }
+            }
+        }
+
+        [Fact]
+        public void AppointmentRequestThatFailsIsNotSavedWithTheNextOne()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var messages = new MessageThatAddsAPerson();
+                var poller = new PollAppointmentRequests(null, messages, messages, scope.GetService<IInteliChartLogger>());
+                var context = new ObjectContext();
+                var payload = new PayloadContext("Polling", "PollAppointmentRequests");
+                poller.ProcessUpdate(context, payload, new AppointmentRequestDto { Details = "fail" });
+                poller.ProcessUpdate(context, payload, new AppointmentRequestDto { Details = "ok" });
+
+                Assert.Null(new PersonFactory(new ObjectContext()).FindObject(messages.Added[0]));
+                Assert.NotNull(new PersonFactory(new ObjectContext()).FindObject(messages.Added[1]));
+            }
+        }
+
+        /// <summary>Adds a person for each message and fails the ones whose body is "fail".</summary>
+        private class MessageThatAddsAPerson : IIcAppointmentRequestToMessageConverter, IIcSecureMessageService
+        {
+            public readonly List<Guid> Added = new List<Guid>();
+
+            public IcMessageDto Convert(ObjectContext objectContext, PayloadContext payloadContext, AppointmentRequestDto appointmentRequest)
+            {
+                return new IcMessageDto { Body = appointmentRequest.Details };
+            }
+
+            public IcCreatePortalMessageResult CreateDralanoMessage(ObjectContext oc, IcMessageDto inputMessage, Guid messageSubType, PayloadContext payloadContext)
+            {
+                Added.Add(new PersonFactory(oc).CreateObject().PersonUid);
+                return new IcCreatePortalMessageResult { Success = inputMessage.Body != "fail" };
             }
         }
     }

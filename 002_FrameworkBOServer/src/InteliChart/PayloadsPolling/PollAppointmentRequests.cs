@@ -39,8 +39,8 @@ namespace FrameworkBO.Server.InteliChart.PayloadsPolling
                 if (response.Success)
                 {
                     // One context is shared by every request in the response. SaveChanges runs per
-                    // request, so a failed request leaves its pending changes in the context for
-                    // the next successful save.
+                    // request, and a failed request's pending changes are dropped so the next
+                    // save does not write them.
                     using (var objectContext = DbContextProvider.GetDefaultObjectContext(TraceLocationService.TraceLocation()))
                     {
                         foreach (var appointmentRequest in response.Appointments)
@@ -74,6 +74,7 @@ namespace FrameworkBO.Server.InteliChart.PayloadsPolling
             }
             else
             {
+                objectContext.RejectChanges();
                 Logger.Instance().Error($"{InstanceId} Error processing update ${appointmentRequest?.VendorId?.EncryptedValue}");
             }
         }
