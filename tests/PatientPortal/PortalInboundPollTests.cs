@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using AppService.Frameworks.Validation;
 using cyviRix.Framework.Util;
 using cyviRix.FrameworkBO.InteliChart.Models;
 using cyviRix.FrameworkBO.ServerLogging.Interfaces;
@@ -9,6 +10,7 @@ using FrameworkBO.Host;
 using FrameworkBO.Server.InteliChart.Interfaces;
 using FrameworkBO.Server.InteliChart.Messages;
 using FrameworkBO.Server.InteliChart.Models;
+using FrameworkBO.Server.InteliChart.PatientInteraction;
 using FrameworkBO.Server.InteliChart.PatientInteraction.Appointments;
 using FrameworkBO.Server.InteliChart.PayloadsPolling;
 using FrameworkBO.Server.Interfaces.InteliChart;
@@ -99,8 +101,27 @@ namespace FrameworkBO.Tests.PatientPortal
             }
         }
 
+        [Fact]
+        public void GenericAppointmentRequestThatFailsIsNotSavedWithTheNextOne()
+        {
+            using (var server = ServerHost.Start(TextWriter.Null))
+            using (var scope = new AppServerCompositionRoot())
+            {
+                scope.Initialize(server.RuntimeContext.DBConnection);
+                var messages = new MessageThatAddsAPerson();
+                var poller = new PollGenericAppointmentRequests(null, scope.GetService<IInteliChartLogger>(), messages, null);
+                var context = new ObjectContext();
+                var payload = new PayloadContext("Polling", "PollGenericAppointmentRequests");
+                poller.ProcessUpdate(context, payload, new IcMessageDto { Body = "fail" });
+                poller.ProcessUpdate(context, payload, new IcMessageDto { Body = "ok" });
+
+                Assert.Null(new PersonFactory(new ObjectContext()).FindObject(messages.Added[0]));
+                Assert.NotNull(new PersonFactory(new ObjectContext()).FindObject(messages.Added[1]));
+            }
+        }
+
         /// <summary>Adds a person for each message and fails the ones whose body is "fail".</summary>
-        private class MessageThatAddsAPerson : IIcAppointmentRequestToMessageConverter, IIcSecureMessageService
+        private class MessageThatAddsAPerson : IIcAppointmentRequestToMessageConverter, IIcSecureMessageService, IGenericAppointmentRequestsUpdate
         {
             public readonly List<Guid> Added = new List<Guid>();
 
@@ -113,6 +134,11 @@ namespace FrameworkBO.Tests.PatientPortal
             {
                 Added.Add(new PersonFactory(oc).CreateObject().PersonUid);
                 return new IcCreatePortalMessageResult { Success = inputMessage.Body != "fail" };
+            }
+
+            public CommandResult Update(ObjectContext objectContext, PayloadContext payloadContext, IcMessageDto updateDto)
+            {
+                return CreateDralanoMessage(objectContext, updateDto, Guid.Empty, payloadContext).Success ? CommandResult.Success() : CommandResult.Failure("failed");
             }
         }
     }

@@ -44,8 +44,8 @@ namespace FrameworkBO.Server.InteliChart.PayloadsPolling
                     ConvertToDto<PollGenericAppointmentRequestsDto>(payloadContext.RawReturn);
                 if (restDtoResult.Success)
                 {
-                    // One context is shared by the whole batch, so each SaveChanges also writes
-                    // any pending changes left by earlier requests.
+                    // One context is shared by the whole batch; a request whose update fails has
+                    // its pending changes dropped, so a later SaveChanges does not write them.
                     using var objectContext = DbContextProvider.GetDefaultObjectContext(TraceLocationService.TraceLocation());
 
                     foreach (var appointment in restDtoResult.Appointments)
@@ -86,12 +86,12 @@ namespace FrameworkBO.Server.InteliChart.PayloadsPolling
 
             if (result.IsFailure)
             {
+                objectContext.RejectChanges();
                 Logger.Instance().Error(InstanceId + " Error processing update $" + message?.Id?.EncryptedValue);
                 return;
             }
 
-            // A failed update returns before SaveChanges, but its changes stay pending in the
-            // shared context and a later save can write them.
+            // A failed update returns before SaveChanges, with its pending changes rejected.
             objectContext.SaveChanges();
         }
 
