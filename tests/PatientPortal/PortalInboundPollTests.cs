@@ -82,8 +82,9 @@ namespace FrameworkBO.Tests.PatientPortal
             }
         }
 
+        // In both appointment-request pollers a request that fails leaves nothing for the next request's save to write.
         [Fact]
-        public void AppointmentRequestThatFailsIsNotSavedWithTheNextOne()
+        public void AnAppointmentRequestThatFailsIsNotSavedWithTheNextOne()
         {
             using (var server = ServerHost.Start(TextWriter.Null))
             using (var scope = new AppServerCompositionRoot())
@@ -91,32 +92,16 @@ namespace FrameworkBO.Tests.PatientPortal
                 scope.Initialize(server.RuntimeContext.DBConnection);
                 var messages = new MessageThatAddsAPerson();
                 var poller = new PollAppointmentRequests(null, messages, messages, scope.GetService<IInteliChartLogger>());
+                var generic = new PollGenericAppointmentRequests(null, scope.GetService<IInteliChartLogger>(), messages, null);
                 var context = new ObjectContext();
                 var payload = new PayloadContext("Polling", "PollAppointmentRequests");
                 poller.ProcessUpdate(context, payload, new AppointmentRequestDto { Details = "fail" });
                 poller.ProcessUpdate(context, payload, new AppointmentRequestDto { Details = "ok" });
+                generic.ProcessUpdate(context, payload, new IcMessageDto { Body = "fail" });
+                generic.ProcessUpdate(context, payload, new IcMessageDto { Body = "ok" });
 
-                Assert.Null(new PersonFactory(new ObjectContext()).FindObject(messages.Added[0]));
-                Assert.NotNull(new PersonFactory(new ObjectContext()).FindObject(messages.Added[1]));
-            }
-        }
-
-        [Fact]
-        public void GenericAppointmentRequestThatFailsIsNotSavedWithTheNextOne()
-        {
-            using (var server = ServerHost.Start(TextWriter.Null))
-            using (var scope = new AppServerCompositionRoot())
-            {
-                scope.Initialize(server.RuntimeContext.DBConnection);
-                var messages = new MessageThatAddsAPerson();
-                var poller = new PollGenericAppointmentRequests(null, scope.GetService<IInteliChartLogger>(), messages, null);
-                var context = new ObjectContext();
-                var payload = new PayloadContext("Polling", "PollGenericAppointmentRequests");
-                poller.ProcessUpdate(context, payload, new IcMessageDto { Body = "fail" });
-                poller.ProcessUpdate(context, payload, new IcMessageDto { Body = "ok" });
-
-                Assert.Null(new PersonFactory(new ObjectContext()).FindObject(messages.Added[0]));
-                Assert.NotNull(new PersonFactory(new ObjectContext()).FindObject(messages.Added[1]));
+                var saved = new PersonFactory(new ObjectContext());
+                Assert.Equal(new[] { false, true, false, true }, messages.Added.ConvertAll(uid => saved.FindObject(uid) != null));
             }
         }
 
