@@ -4,7 +4,6 @@ using System.IO;
 using ApplicationServer.Interfaces.Jobs;
 using cyviRix.FrameworkBO.Interfaces;
 using cyviRix.FrameworkBO.Interfaces.Messages;
-using cyviRix.FrameworkBO.Messages;
 using cyviRix.Framework.Util;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
@@ -29,12 +28,6 @@ namespace FrameworkBO.Tests.PatientPortal
             public string StatusMessage { get; set; }
         }
 
-        private sealed class Creator : ITaskMessageCreator
-        {
-            public readonly List<TaskMessageCreator.TaskMessageCreatorDto> Made = new List<TaskMessageCreator.TaskMessageCreatorDto>();
-            public void CreateTaskMessage(ObjectContext objectContext, TaskMessageCreator.TaskMessageCreatorDto creatorDto) { Made.Add(creatorDto); }
-        }
-
         // A job set to notify on failure only gets a task message for its error; one set to notify on success only does not.
         [Fact]
         public void AJobErrorIsSentWhereTheJobNotifiesOnFailure()
@@ -43,14 +36,13 @@ namespace FrameworkBO.Tests.PatientPortal
             using (var scope = new AppServerCompositionRoot())
             {
                 scope.Initialize(server.RuntimeContext.DBConnection);
-                var creator = new Creator();
-                var notification = new PremiumPatientPortalJobErrorNotification(scope.GetService<IAppServerDbContext>(), creator);
+                var notification = new PremiumPatientPortalJobErrorNotification(scope.GetService<IAppServerDbContext>(), scope.GetService<ITaskMessageCreator>());
                 var users = new List<Guid> { Guid.NewGuid() };
 
                 notification.ErrorNotification("Push failed", "Timeout", new InteliChartJobNotification { IsEnabled = true, NotifyOnSuccess = true, Users = users });
-                Assert.Empty(creator.Made);
+                Assert.Empty(new MessageFactory(new ObjectContext()).FindAllObjects());
                 notification.ErrorNotification("Push failed", "Timeout", new InteliChartJobNotification { IsEnabled = true, NotifyOnFailure = true, Users = users });
-                Assert.Equal("Timeout", Assert.Single(creator.Made).MessageDetails);
+                Assert.Equal("Push failed", Assert.Single(new MessageFactory(new ObjectContext()).FindAllObjects()).Header);
             }
         }
 
