@@ -397,14 +397,13 @@ namespace cyviRix.FrameworkBO.Util
                         string filter = "";
                         List<object> measureArgs = new List<object>();
                         // Argument {0} is reserved for the section Filter value, so measure
-                        // placeholders start at {1}. Unlike LoadObjects, the measure IDs are not
-                        // trimmed here.
+                        // placeholders start at {1}. As in LoadObjects, the measure IDs are trimmed.
                         measureArgs.Add(childNode.Attributes["Filter"].Value);
                         string[] measureList = measureIDs.Split(',');
                         foreach (string measureSel in measureList)
                         {
                             filter += " " + "DisplayOrder" + " = {" + measureArgs.Count + "} OR ";
-                            measureArgs.Add(measureSel);
+                            measureArgs.Add(measureSel.Trim());
                         }
                         if (filter.Length > 3)
                             filter = filter.Substring(0, (filter.Length - 3));
