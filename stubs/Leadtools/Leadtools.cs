@@ -331,9 +331,25 @@ namespace Leadtools.ImageProcessing
 
     public class FlipCommand
     {
-        public FlipCommand(bool vertical) { Vertical = vertical; }
-        public bool Vertical { get; set; }
-        public void Run(RasterImage image) { image.Current.RotateFlip(Vertical ? RotateFlipType.RotateNoneFlipY : RotateFlipType.RotateNoneFlipX); }
+        /// <summary>True mirrors the image left to right, false turns it upside down.</summary>
+        public FlipCommand(bool horizontal) { Horizontal = horizontal; }
+        public bool Horizontal { get; set; }
+
+        /// <summary>Draws the page mirrored onto a new bitmap: Mono's GDI+ leaves a drawn bitmap as it is for a flip without a turn.</summary>
+        public void Run(RasterImage image)
+        {
+            Bitmap source = image.Current;
+            int w = source.Width, h = source.Height;
+            var flipped = new Bitmap(w, h, PixelFormat.Format32bppArgb);
+            flipped.SetResolution(source.HorizontalResolution, source.VerticalResolution);
+            using (Graphics g = Graphics.FromImage(flipped))
+            {
+                g.InterpolationMode = InterpolationMode.NearestNeighbor;
+                g.DrawImage(source, Horizontal ? new[] { new Point(w, 0), new Point(0, 0), new Point(w, h) } : new[] { new Point(0, h), new Point(w, h), new Point(0, 0) });
+            }
+            image.Current = flipped;
+            source.Dispose();
+        }
     }
 
     public class RotateCommand

@@ -91,6 +91,35 @@ namespace FrameworkBO.Tests.Documents
             }
         }
 
+        // A vertical flip turns the stored image upside down: a 2 x 2 image, red above blue, comes back blue above red.
+        [Fact]
+        public void AVerticalFlipTurnsTheImageUpsideDown()
+        {
+            using (ServerHost.Start(TextWriter.Null))
+            using (var bitmap = new System.Drawing.Bitmap(2, 2))
+            using (var stream = new MemoryStream())
+            {
+                for (int x = 0; x < 2; x++)
+                {
+                    bitmap.SetPixel(x, 0, System.Drawing.Color.Red);
+                    bitmap.SetPixel(x, 1, System.Drawing.Color.Blue);
+                }
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                Guid attachmentUid = StoreAttachment(stream.ToArray());
+
+                using (var images = new PrmImageUtilities(new DBContext("127.0.0.1", "cyviRix")))
+                {
+                    Assert.True(images.GetImageInformationEx(attachmentUid));
+                    images.ConvertImageEx(0, 0, 24, ImageOutputTypes.Color, ImageFormats.Png, 0, ImageFlip.FlipVertical);
+                    using (var flipped = new System.Drawing.Bitmap(new MemoryStream(images.GetFullImage(1))))
+                    {
+                        Assert.Equal(System.Drawing.Color.Blue.ToArgb(), flipped.GetPixel(0, 0).ToArgb());
+                        Assert.Equal(System.Drawing.Color.Red.ToArgb(), flipped.GetPixel(1, 1).ToArgb());
+                    }
+                }
+            }
+        }
+
         private static Guid StoreAttachment(byte[] content)
         {
             var context = new ObjectContext();

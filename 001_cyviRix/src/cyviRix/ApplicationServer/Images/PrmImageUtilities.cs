@@ -189,7 +189,7 @@ namespace cyviRix.ApplicationServer.Images
                         // flip the image
                         if (flip != ImageFlip.None)
                         {
-                            FlipCommand flipCommand = new FlipCommand(flip == ImageFlip.FlipVertical);
+                            FlipCommand flipCommand = new FlipCommand(flip != ImageFlip.FlipVertical);
                             flipCommand.Run(rasterImage);
                         }
                         // rotate the image
