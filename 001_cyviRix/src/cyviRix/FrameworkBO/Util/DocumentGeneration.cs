@@ -915,6 +915,8 @@ namespace cyviRix.FrameworkBO.Util
 			wrdDoc.SaveAs(ref newDocName, ref oMissing, ref oMissing, ref oMissing, ref oMissing,
 				ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing,
 				ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing);
+			// Word now names the document by the new file, so that name is registered for the next save.
+			currentFileNames[wrdDoc.FullName] = attachUid;
 
 			// Word keeps the file it saved open, so the content is read from a copy, which is
 			// deleted after the update.
