@@ -1323,6 +1323,7 @@ namespace cyviRix.FrameworkBO.Util
 					int length = end2 - pos - 10;
 					string toRead = pastedInkstream.Text.Substring(pos + 10, length);
 					System.Windows.Forms.IDataObject iData;
+					bool inkCopied = false;
 					try
 					{
 						Ink.InkPicture ink = new Ink.InkPicture();
@@ -1330,6 +1331,7 @@ namespace cyviRix.FrameworkBO.Util
 						// FormatBitmapAsRtf, which Ink.Load reads back.
 						ink.Ink.Load(System.Text.Encoding.ASCII.GetBytes(toRead));
 						ink.Ink.ClipboardCopy(null, Ink.InkClipboardFormats.Bitmap, Ink.InkClipboardModes.Copy);
+						inkCopied = true;
 					}
 					catch (System.TypeLoadException)
 					{
@@ -1338,9 +1340,10 @@ namespace cyviRix.FrameworkBO.Util
 					}
 
 					iData = System.Windows.Forms.Clipboard.GetDataObject();
-					// Any bitmap on the clipboard is pasted over the whole range, removing both
-					// tags. Without a bitmap the range is cleared, tags included.
-					if (iData.GetDataPresent(DataFormats.Bitmap))
+					// The ink's bitmap is pasted over the whole range, removing both tags. When the
+					// ink was not copied, a bitmap already on the clipboard is not used: the range
+					// is cleared, tags included.
+					if (inkCopied && iData.GetDataPresent(DataFormats.Bitmap))
 					{
 						pastedInkstream.Paste();
 					}
