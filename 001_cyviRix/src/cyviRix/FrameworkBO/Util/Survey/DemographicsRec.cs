@@ -880,8 +880,18 @@ namespace cyviRix.FrameworkBO.Util.Survey
 				}
 				t.WriteEndElement();
 
-			// Employers are not written into this message, so SetStage finds no Employer elements
-			// in messages produced here.
+				// Each employer is written as an Employer element in the layout SetStage reads back.
+				foreach (EmployerRec EmployerRec in employer)
+				{
+					t.WriteStartElement("Employer");
+						t.WriteElementString("EmployerUid", Filter(EmployerRec.EmployerUid));
+						t.WriteElementString("EmploymentStatusUid", Filter(EmployerRec.EmploymentStatusUid));
+						t.WriteElementString("Occupation", EmployerRec.Occupation);
+						t.WriteElementString("StartDate", Filter(EmployerRec.StartDate));
+						t.WriteElementString("EndDate", Filter(EmployerRec.EndDate));
+					t.WriteEndElement();
+				}
+
 			t.WriteEndElement();
 			t.WriteEndDocument();
 			// Flush must come before loading, or the stream may not yet hold the closing elements
