@@ -536,7 +536,7 @@ namespace cyviRix.FrameworkBO.Util.Survey
 					rec.EmployerUid = hpho.EmployerUid;
 					rec.EmploymentStatusUid = hpho.EmploymentStatusUid;
 					rec.Name = hpho.Employer.Corporation.Name;
-					rec.Occupation = hpho.Occupation.Name;
+					if (hpho.Occupation != null) rec.Occupation = hpho.Occupation.Name;
 					if (hpho.StartDate.HasValue && hpho.StartDate != DateTime.MinValue) rec.StartDate = hpho.StartDate.Value;
 					if (hpho.EndDate.HasValue && hpho.EndDate != DateTime.MinValue) rec.EndDate = hpho.EndDate.Value;
 					if (hpho.Employer.Corporation.Address != null)
