@@ -218,7 +218,7 @@ namespace cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron
                         creds = (ChironCredentials)deserializer.Deserialize(reader);
                     };
 
-                    ChironRepository chironRepo = new ChironRepository(creds.ClientId, creds.ClientSecret, creds.SSOUrl, creds.NorsaviaUrl, "TEST");
+                    ChironRepository chironRepo = new ChironRepository(creds.ClientId, creds.ClientSecret, creds.SSOUrl, creds.NorsaviaUrl, integrationPartner.TestMode ? ChironConstants.NORSAVIA_TEST : ChironConstants.NORSAVIA_PRODUCTION);
                     // Looks the payment up by the appointment's Guid string, which assumes the
                     // partner stores that same value as its identifier.
                     return chironRepo.GetPayments(appointmentUid.ToString(), 1);
