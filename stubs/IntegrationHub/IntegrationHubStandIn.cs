@@ -46,6 +46,7 @@ namespace Stubs.IntegrationHub
         public string Body { get; set; }
         public string NorsaviaId { get; set; }
         public string NorsaviaClientId { get; set; }
+        public string Environment { get; set; }
         public bool Async { get; set; }
         public Dictionary<string, string> Headers { get; set; }
         public int StatusCode { get; set; }
@@ -204,6 +205,7 @@ namespace Stubs.IntegrationHub
                 Body = Text(dto, "Body"),
                 NorsaviaId = Text(dto, "NorsaviaId"),
                 NorsaviaClientId = Text(dto, "NorsaviaClientId") ?? string.Empty,
+                Environment = Text(dto, "Environment"),
                 Async = Text(dto, "Async") == "true",
                 Headers = (dto.Element("Headers")?.Elements() ?? Enumerable.Empty<XElement>())
                     .GroupBy(h => Text(h, "Key") ?? string.Empty).ToDictionary(g => g.Key, g => Text(g.Last(), "Value"))

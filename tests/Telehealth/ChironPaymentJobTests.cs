@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Xml.Serialization;
 using cyviRix.FrameworkBO.Joblist.Helpers;
 using cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron;
@@ -11,9 +8,7 @@ using cyviRix.FrameworkBO.WebServices.RestClients.Telemedicine.Chiron.DTO;
 using cyviRix.Prm.BusinessObject;
 using FrameworkBO.Host;
 using Neo.Core;
-using Newtonsoft.Json.Linq;
 using Stubs.IntegrationHub;
-using Stubs.PlatformServices;
 using Xunit;
 
 namespace FrameworkBO.Tests.Telehealth
@@ -24,7 +19,8 @@ namespace FrameworkBO.Tests.Telehealth
         // The nightly job, run by the start's scheduler from a due schedule, asks Chiron (through the integration hub, with
         // the partner's stored credentials) for each of the day's telemedicine appointments' payments: the 15.00 paid for
         // the first appointment becomes a deposit spread over its superbill's procedures in display order (10.00, then
-        // 5.00 of 8.00); the cancelled appointment is not asked about.
+        // 5.00 of 8.00); the cancelled appointment is not asked about. The partner is not in test mode, so each call asks
+        // Chiron's production environment.
         [Fact]
         public void ChironPaymentJobPostsTheDaysPaymentsOntoTheVisitsCharges()
         {
@@ -63,44 +59,7 @@ namespace FrameworkBO.Tests.Telehealth
                 Assert.Equal(5m, new AR_LedgerDetailFactory(after).Find("SuperbillProcedureUid = {0} and IsCredit = {1}", second.SuperbillProcedureUid, true).Single().Amount);
                 Assert.Equal(15m, new PatientPartnerTransactionFactory(after).FindAllObjects().Single().Amount);
                 Assert.DoesNotContain(hub.Requests, r => r.Resource.Contains(cancelled.AppointmentUid.ToString()));
-            }
-        }
-
-        // A partner not in test mode is a live one: the job asks Chiron's production environment for its payments, where
-        // the payments patients really made are, not the test environment.
-        [Fact]
-        public void ChironPaymentJobAsksALivePartnersPaymentsInTheProductionEnvironment()
-        {
-            using (var server = ServerHost.Start(TextWriter.Null))
-            using (var relay = new EnvironmentRecordingRelay())
-            {
-                var context = new ObjectContext();
-                ListIntegrationPartner partner = new ListIntegrationPartnerFactory(context).CreateObject(SystemGuid.ListIntegrationPartnerChironUid);
-                partner.TestMode = false;
-                var credentials = new StringWriter();
-                new XmlSerializer(typeof(ChironCredentials)).Serialize(credentials, new ChironCredentials { NorsaviaUrl = relay.BaseUrl, ClientId = "dralano-client", ClientSecret = "s3cret" });
-                partner.AdditionalOutboundXML = credentials.ToString();
-                TelemedicineVisit(context, "P-1", out _, out _);
-                context.SaveChanges();
-
-                new ChironInboundPaymentJob().StartJob(null, server.RuntimeContext.DBConnection, "");
-
-                Assert.NotEmpty(relay.Environments);
-                Assert.All(relay.Environments, environment => Assert.Equal(ChironConstants.NORSAVIA_PRODUCTION, environment));
-            }
-        }
-
-        /// <summary>The integration hub as far as the environment goes: keeps each call's Environment, refuses the call.</summary>
-        private sealed class EnvironmentRecordingRelay : LoopbackHttpServer
-        {
-            public EnvironmentRecordingRelay() : base("ChironRelay") { }
-
-            public List<string> Environments { get; } = new List<string>();
-
-            protected override void Answer(HttpListenerContext context, string path, byte[] body)
-            {
-                lock (Environments) { Environments.Add((string)JObject.Parse(Encoding.UTF8.GetString(body))["Environment"]); }
-                Reply(context, 401, "{\"errors\":[]}");
+                Assert.All(hub.Requests, r => Assert.Equal(ChironConstants.NORSAVIA_PRODUCTION, r.Environment));
             }
         }
 
